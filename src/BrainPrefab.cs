@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class BrainPrefab : MonoBehaviour {
+	public PlatformResolutionPlatform _platformResolution;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// An empty marker component with no members.
+/// </summary>
+public class CreditBalanceGizmo : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no logic of its own.
+/// </summary>
+public class CustomWildTuning : CustomMechanics {
+}

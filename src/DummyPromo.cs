@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DummyPromo : MonoBehaviour
+{
+    public DynamicPromoText _comboPrefab;
+    public RectTransform _comboRoot;
+}

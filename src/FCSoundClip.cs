@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+[System.Serializable]
+public class FCSoundClip
+{
+	public AudioClip _audioClip;
+	public AudioMixerGroup _mixer;
+	public bool _looping;
+	
+	public float _volume = 1.0f;
+
+	/// <summary>
+	/// A clip with no AudioClip counts as not set.
+	/// </summary>
+	public static bool IsValid(FCSoundClip clip)
+	{
+		return (clip != null && clip._audioClip != null);
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using Debug = ZENLANIX.Debug;
+using ZENLANIX.Platform;
+
+public static class FixUser {
+	public static void ResetFreeSpins(PersistedData pd) {
+		SlotMachineModel.ResetFreeSpins(pd);
+	}
+
+	internal static void RemovePurchasedSkuPrefixes(PersistedData _data) {
+	}
+}

@@ -1,0 +1,9 @@
+public class FriendCount : ValidatingMessage
+{
+	public int cnt;
+	public string deviceId;
+
+	public FriendCount()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// An unset GameState field reads as Lobby (0).
+/// </summary>
+public enum GameState
+{
+    Lobby,
+    SlotMachine
+}

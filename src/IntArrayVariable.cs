@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class IntArrayVariable : ScriptableObject
+{
+	public int[] _value;
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class LayoutPaylines1024 : PaytablePage
+{
+	public Transform _root;
+	public TextBoxProxy _caption;
+	public TextBoxProxy _text;
+
+	/// <summary>
+	/// Expects a single string, the body text; the root is not used here.
+	/// </summary>
+	public override void SetData(PaytablePage page, params object[] data)
+	{
+		if(data == null || data.Length != 1)
+		{
+			ZENLANIX.Debug.LogError("Wrong arguments.");
+			return;
+		}
+
+		string text = data[0] as string;
+		if(text == null)
+		{
+			ZENLANIX.Debug.LogError("Wrong argument type.");
+			return;
+		}
+		
+		_text.text = text;
+	}
+	
+	public override void SetCaption(string caption, string details = "")
+	{
+		if(_caption != null)
+		{
+			_caption.text = details;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using PatcherDto;
+
+using MiniJSON;
+
+[System.Serializable]
+public class LobbyConfigOvr : OverrideField<LobbyConfig>
+{
+    /// <summary>
+    /// Empty override, not in use; merge keeps the base value.
+    /// </summary>
+    public LobbyConfigOvr() { }
+    public LobbyConfigOvr(LobbyConfig val) : base(val) { }
+}

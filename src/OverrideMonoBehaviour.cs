@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using PatcherDto;
+
+/// <summary>
+/// Generic class that enables loading behavior override data / scripts
+/// </summary>
+public class OverrideMonoBehaviour<T> : MonoBehaviour
+{
+	
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Generic class that enables loading behavior override data / scripts
+/// </summary>
+public class OverrideScriptableObject<T> : ScriptableObject
+{
+	
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+/// <summary>
+/// Page indicator dots made of Toggles, one per page.
+/// </summary>
+public class Pager : MonoBehaviour
+{
+	public Toggle _bulletPrefab;
+
+	private List< Toggle > _bullets = new List< Toggle >();
+
+    public void AddBullet()
+	{
+		// With no prefab set, SetBulletNum would loop forever when bullets need to be added.
+		if ( _bulletPrefab != null )
+		{
+			Toggle b = Object.Instantiate(_bulletPrefab) as Toggle;
+			b.gameObject.SetActive(true);
+            b.transform.SetParent(this.transform, false);
+            _bullets.Add(b);
+		}
+	}
+	
+	public void RemoveBullet()
+	{
+		if ( _bullets.Count > 0 )
+		{
+			// Removes from the front; the bullets are all alike, so which one goes does not
+			// matter.
+			Toggle b = _bullets[0];
+			_bullets.RemoveAt(0);
+			
+			Object.Destroy( b.gameObject );
+		}
+	}
+	
+	public void SetBulletNum( int numBullets )
+	{
+		while ( _bullets.Count < numBullets )
+		{
+			AddBullet();
+		}
+		
+		while( _bullets.Count > numBullets )
+		{
+			RemoveBullet();
+		}
+	}
+	
+	public void Show( int index )
+	{
+		// An out-of-range index leaves every dot unchanged.
+		if ( index >= 0 && index < _bullets.Count )
+		{
+			for( int i = 0; i < _bullets.Count; i++ )
+			{
+				_bullets[i].isOn = (i == index);
+			}
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using PathologicalGames;
+using Sirenix.OdinInspector;
+
+
+
+/// <summary>
+/// Holds a particle system reference for other components to read.
+/// </summary>
+public class ParticleSystemWrapper : MonoBehaviour
+{
+    public ParticleSystem _particles;
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using PatcherDto;
+
+using MiniJSON;
+
+[System.Serializable]
+public class PrefabFootprintConfigOvr : OverrideField<PrefabFootprintConfig>
+{
+	/// <summary>
+	/// Empty override, not in use; merge keeps the base value.
+	/// </summary>
+	public PrefabFootprintConfigOvr() { }
+	public PrefabFootprintConfigOvr(PrefabFootprintConfig val) : base(val) { }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+
+public enum ReelSpinSFX
+{
+	None,
+	Build1,
+	BonusLand,
+	ScatterLand,
+	WildLand,
+	NormalReelStop,
+	Shing,
+	BonusTrigger,
+	ScatterTrigger,
+	VOBonus,
+	VOOneMore,
+	VOChance,
+	VODoubleWildChance,
+	Nudge1,
+	Nudge2,
+	Nudge3,
+	Nudge4,	
+	Nudge5,
+	Rumble,
+	VO1Bonus,
+	VO2Bonus,
+	VO3Bonus,
+	VO4Bonus,
+	VO5Bonus,
+	VO6Bonus,
+	VO7Bonus,
+	VO8Bonus,
+	VO9Bonus,
+	VO10Bonus,
+	VORetrigger,
+	VOTwoMore,
+	ThemeLaughingHead,
+	VOBonusToWild,
+	Cascade,
+	RiserEnd,
+	RumbleV2,
+	RumbleV3,
+	VORandomExclamation,
+	Nudge,
+	ThemeReelAnimation,
+	CommonLandingSound,
+	/// <summary>
+	/// Build2 to Build4 were appended, so the Build numbers are 1, 41, 42, 43. Don't derive one
+	/// from another by adding an offset.
+	/// </summary>
+	Build2,
+	Build3,
+	Build4,
+}

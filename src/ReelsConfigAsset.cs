@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Asset wrapper so a ReelsConfig can be created and shared as a ScriptableObject.
+/// </summary>
+[CreateAssetMenu]
+public class ReelsConfigAsset : ScriptableObject
+{
+    public ReelsConfig _reelsConfig;
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Loads reel layout assets on demand by configuration type and caches them; a single instance is
+/// exposed through the static field.
+/// </summary>
+public class ReelsConfigData : MonoBehaviour
+{
+	[SerializeField]
+	private PrefabFootprintConfig.CustomReelsConfigs[] _defaultReelsConfigs;
+
+	private Dictionary<ReelsConfig.ReelsConfiguration, ReelsConfig> _configDict;
+
+	public static ReelsConfigData instance;
+	
+	private void Start()
+	{
+		if ((UnityEngine.Object)instance != (UnityEngine.Object)null)
+		{
+			Debug.LogError((object)"Multiple ReelsConfigData instances");
+		}
+		// A second instance logs an error but still replaces the first.
+		instance = this;
+		this.StartCoroutine(WaitForLoaded());
+	}
+
+	private IEnumerator WaitForLoaded()
+	{
+		while (!Brain.FullyLoaded)
+		{
+			yield return (object)1;
+		}
+		// The cache only exists once loading finishes, so GetConfig before then has no dictionary
+		// to read.
+		this._configDict = new Dictionary<ReelsConfig.ReelsConfiguration, ReelsConfig>();
+		yield break;
+	}
+
+	public ReelsConfig GetConfig(ReelsConfig.ReelsConfiguration configType)
+	{
+		if (this._configDict.ContainsKey(configType))
+		{
+			return this._configDict[configType];
+		}
+		string text = string.Empty;
+		// Game-settings overrides are checked first; the serialized defaults are only consulted
+		// when no override path is found. The last matching entry wins in both lists.
+		PrefabFootprintConfig.CustomReelsConfigs[] customReelsConfigs = GameSettings.instance._footprint.customReelsConfigs;
+		if (customReelsConfigs != null)
+		{
+			for (int i = 0; i < customReelsConfigs.Length; i++)
+			{
+				PrefabFootprintConfig.CustomReelsConfigs customReelsConfigs2 = customReelsConfigs[i];
+				if (customReelsConfigs2.configType == configType)
+				{
+					text = customReelsConfigs2.reelsConfigResourcePath;
+				}
+			}
+		}
+		if (string.IsNullOrEmpty(text))
+		{
+			for (int j = 0; j < this._defaultReelsConfigs.Length; j++)
+			{
+				PrefabFootprintConfig.CustomReelsConfigs customReelsConfigs3 = this._defaultReelsConfigs[j];
+				if (customReelsConfigs3.configType == configType)
+				{
+					text = customReelsConfigs3.reelsConfigResourcePath;
+				}
+			}
+		}
+		if (!string.IsNullOrEmpty(text))
+		{
+			ReelsConfigAsset reelsConfigAsset = Resources.Load(text) as ReelsConfigAsset;
+			if (reelsConfigAsset == null)
+			{
+				Debug.LogError((object)("Cannot find reels config for type in resources " + configType));
+			}
+			else
+			{
+				Debug.Log((object)("Loading reels config: " + text));
+				reelsConfigAsset._reelsConfig.Init();
+				if (this._configDict.ContainsKey(configType))
+				{
+					this._configDict[configType] = reelsConfigAsset._reelsConfig;
+				}
+				else
+				{
+					// Keyed by the asset's own configuration value, so a later lookup misses the
+					// cache if that differs from the requested type.
+					this._configDict.Add(reelsConfigAsset._reelsConfig._Config, reelsConfigAsset._reelsConfig);
+				}
+				return reelsConfigAsset._reelsConfig;
+			}
+		}
+		else
+		{
+			Debug.LogError((object)("Cannot find reels config for type " + configType));
+			return null;
+		}
+		// Reached only when a path was found but the asset did not load.
+		return this._configDict[configType];
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no behaviour; it only works as a marker component.
+/// </summary>
+public class SpriteHint : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class StringVariable : ScriptableObject {
+	
+	[Multiline]
+	public string _value;
+}
