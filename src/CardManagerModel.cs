@@ -1,5 +1,4 @@
 using FC;
-using RemoteSaves;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections;

@@ -93,7 +93,7 @@ public class CustomSymbolAnimationSkin : MonoBehaviour
 				if (skin._vfx != null) {
 					skin._vfx.SetActive(true);
 					if (skin._vfxLayer.IsNotEmpty()) {
-						FC.HelperMethods.ChangeLayer(skin._vfx, skin._vfxLayer);
+						HelperMethods.ChangeLayer(skin._vfx, skin._vfxLayer);
 					}
 					if (skin._showAbovePaylineAnimations) {
 						// The effect is moved above the payline animations; ReparentVfx needs the
@@ -116,7 +116,7 @@ public class CustomSymbolAnimationSkin : MonoBehaviour
 			                animator.state.AddAnimation(0, oneShot._animationName, false, 0);
 			            }
 			            if (animator.gameObject.layer != LayerMask.NameToLayer(oneShot._layerName)) {
-			                FC.HelperMethods.ChangeLayer(animator.gameObject, oneShot._layerName);
+			                HelperMethods.ChangeLayer(animator.gameObject, oneShot._layerName);
 			            }
 			        }
 			    }

@@ -185,7 +185,7 @@ public class CustomUILayout : MonoBehaviour
 		src.gameObject.SetActive(true);
 		src.SetParent(dest);
 		src.anchoredPosition = Vector2.zero;
-		FC.HelperMethods.ChangeLayersRecursively(src, LayerMask.LayerToName(dest.gameObject.layer));
+		HelperMethods.ChangeLayersRecursively(src, LayerMask.LayerToName(dest.gameObject.layer));
 		if (updateAnchors) {
 			src.anchorMin = Vector2.zero;
 			src.anchorMax = Vector2.one;

@@ -678,7 +678,7 @@ public class DataPersister
                 // its own embedded hash together with the expected random id.
                 if (expectedHash.IsNotEmpty())
                 {
-                    if (!_json.ValidateMessage(expectedHash))
+                    if (!ValidatingMessage.ValidateMessage(_json, expectedHash))
                     {
                         errMsg = string.Format("failed validation: json({0}) ### checksum({1})",
                             _json, expectedHash);

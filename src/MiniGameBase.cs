@@ -288,7 +288,7 @@ public class MiniGameBase : MonoBehaviour, iWindow
         BrainForPausing.instance.EndFpsTracking();
         // Tracking switches back to the free-spin or regular feature before the early return, so
         // it runs even when the game was never shown.
-        BrainForPausing.instance.StartFpsTracking(SlotMachine.instance._themeId, (SlotMachine.instance.IsSpecialSpinningOrWonSpecialSpins() || SlotMachine.instance._inFreeSpinModeOrWonFreeSpins) ? BrainForPausing.MachineFeature.Freespin : BrainForPausing.MachineFeature.Regular);
+        BrainForPausing.instance.StartFpsTracking(SlotMachine.instance._themeId, (SlotMachine.instance.IsSpecialSpinningOrWonSpecialSpins() || SlotMachine.instance._inFreeSpinModeOrWonFreeSpins) ? BrainForPausing.MachineFeature.FreeSpin : BrainForPausing.MachineFeature.Spin);
 
         if (!_shown)
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using FC;
-using RemoteSaves;
 using UnityEngine;
 using Debug = FC.Debug;
 

@@ -1,0 +1,508 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using JsonFx.Json;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// The game's shared helpers: delayed calls, text splitting, short number notation, layers,
+/// timers and JSON. Most are extension methods, so callers use them either way.
+/// </summary>
+public static class HelperMethods
+{
+    public static readonly string[] SPLIT_NEWLINES = { "\r\n", "\n", "\r" };
+    public static readonly char[] SPLIT_TAB = { '\t' };
+    public static readonly char[] SPLIT_COMMA = { ',' };
+    public static readonly char[] SPLIT_COMMA_OR_SPACE = { ',', ' ' };
+
+    /// <summary>
+    /// Letters of the short number notation, one per power of a thousand.
+    /// </summary>
+    static readonly string[] NUMBER_LETTERS = { "", "K", "M", "B", "T", "Q" };
+
+    static readonly DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+    #region Delayed calls
+
+    /// <summary>
+    /// Calls function after delay seconds (game time). With cancelOnMachineExit the call runs on
+    /// the slot machine's CallAfterDelay object, so leaving the machine (UiManager.ShowLobby stops
+    /// its coroutines) cancels it; otherwise, or with no machine, it runs on Brain.
+    /// </summary>
+    public static void CallAfterDelay(Action function, float delay, bool cancelOnMachineExit = true)
+    {
+        MonoBehaviour host = Brain.instance;
+        if (cancelOnMachineExit && SlotMachine.instance != null && SlotMachine.instance._callAfterDelay != null)
+        {
+            host = SlotMachine.instance._callAfterDelay;
+        }
+        host.StartCoroutine(Brain.CallWithDelay(function, delay));
+    }
+
+    /// <summary>
+    /// Calls function on the first frame condition returns true.
+    /// </summary>
+    public static void CallAfterCondition(Action function, Func<bool> condition)
+    {
+        Brain.instance.StartCoroutine(Brain.CallAfterCondition(function, condition));
+    }
+
+    #endregion
+
+    #region Numbers
+
+    /// <summary>
+    /// The power of a thousand of value: 0 below 1,000, 1 for thousands (K), 2 for millions (M)...
+    /// </summary>
+    public static int GetLetterIndex(double value)
+    {
+        int index = 0;
+        value = Math.Abs(value);
+        while (value >= 1000d && index < NUMBER_LETTERS.Length - 1)
+        {
+            value /= 1000d;
+            index++;
+        }
+        return index;
+    }
+
+    /// <summary>
+    /// 2,500,000 gives "2.5M" with decimals and "2M" without. Values under 1,000 are written in
+    /// full.
+    /// </summary>
+    public static string ConvertToShortNumberNotation(this double value, bool allowDecimals = true)
+    {
+        int letterIndex = GetLetterIndex(value);
+        if (letterIndex == 0)
+        {
+            return Math.Floor(value).ToString("N0");
+        }
+        double scaled = value / Math.Pow(1000d, letterIndex);
+        scaled = allowDecimals ? Math.Floor(scaled * 10d) / 10d : Math.Floor(scaled);
+        return scaled.ToString("0.#") + NUMBER_LETTERS[letterIndex];
+    }
+
+    /// <summary>
+    /// Writes value with the letter of letterIndex, or with its own letter when letterIndex is
+    /// negative, and returns the letter index used, so a set of numbers can share one letter.
+    /// </summary>
+    public static string ConvertToShortNumberNotation(this double value, out int usedLetterIndex, int letterIndex = -1)
+    {
+        usedLetterIndex = letterIndex >= 0 ? Math.Min(letterIndex, NUMBER_LETTERS.Length - 1) : GetLetterIndex(value);
+        double scaled = value / Math.Pow(1000d, usedLetterIndex);
+        return scaled.ToString("#,0.##") + NUMBER_LETTERS[usedLetterIndex];
+    }
+
+    /// <summary>
+    /// Three significant digits: 1,234,567 gives "1.23M", 12,345,678 "12.3M". Values under a
+    /// million are written in full unless shortenThousands, and under 1,000 always.
+    /// </summary>
+    public static string ConvertToShortNumberNotation3(double value, bool shortenThousands = false)
+    {
+        int letterIndex = GetLetterIndex(value);
+        if (letterIndex == 0 || (letterIndex == 1 && !shortenThousands))
+        {
+            return Math.Floor(value).ToString("N0");
+        }
+        double scaled = value / Math.Pow(1000d, letterIndex);
+        int decimals = scaled >= 100d ? 0 : (scaled >= 10d ? 1 : 2);
+        double factor = Math.Pow(10d, decimals);
+        scaled = Math.Floor(scaled * factor) / factor;
+        return scaled.ToString("0.##") + NUMBER_LETTERS[letterIndex];
+    }
+
+    public static string ConvertToShortNumberNotationAlways3(double value)
+    {
+        return ConvertToShortNumberNotation3(value, true);
+    }
+
+    /// <summary>
+    /// A message number without float noise: 2.4999999 gives "2.5", 1500 gives "1,500".
+    /// </summary>
+    public static string FixRounding(double value)
+    {
+        return Math.Round(value, 2).ToString("#,0.##");
+    }
+
+    /// <summary>
+    /// Rounds to a number of significant digits: 1,234,567 to 2 digits is 1,200,000.
+    /// </summary>
+    public static double RoundToDigits(double value, int digits)
+    {
+        if (value == 0d)
+        {
+            return 0d;
+        }
+        double scale = Math.Pow(10d, Math.Floor(Math.Log10(Math.Abs(value))) + 1 - digits);
+        return Math.Round(value / scale) * scale;
+    }
+
+    /// <summary>
+    /// Modulo that stays positive: Mod(-1, 5) is 4.
+    /// </summary>
+    public static int Mod(this int value, int n)
+    {
+        int r = value % n;
+        return r < 0 ? r + n : r;
+    }
+
+    public static double RandomDouble(double min, double max)
+    {
+        return min + (max - min) * Random.value;
+    }
+
+    /// <summary>
+    /// Shuffles the list in place (Fisher-Yates).
+    /// </summary>
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = Random.Range(0, i + 1);
+            T tmp = list[i];
+            list[i] = list[j];
+            list[j] = tmp;
+        }
+    }
+
+    #endregion
+
+    #region Time
+
+    /// <summary>
+    /// A date left at its default value counts as not set.
+    /// </summary>
+    public static bool IsSet(this DateTime date)
+    {
+        return date != default(DateTime);
+    }
+
+    public static long ConvertToUnixTimestamp(DateTime date)
+    {
+        return (long)Math.Floor((date.ToUniversalTime() - UNIX_EPOCH).TotalSeconds);
+    }
+
+    public static DateTime ConvertFromUnixTimestamp(long timestamp)
+    {
+        return UNIX_EPOCH.AddSeconds(timestamp);
+    }
+
+    /// <summary>
+    /// The largest unit of the time left, e.g. "3" and "DAYS", "1" and "HOUR", "45" and "SECONDS".
+    /// </summary>
+    public static void GetTimerText(TimeSpan time, out string value, out string modifier)
+    {
+        int amount;
+        string unit;
+        if (time.TotalDays >= 1d)
+        {
+            amount = (int)time.TotalDays;
+            unit = "DAY";
+        }
+        else if (time.TotalHours >= 1d)
+        {
+            amount = (int)time.TotalHours;
+            unit = "HOUR";
+        }
+        else if (time.TotalMinutes >= 1d)
+        {
+            amount = (int)time.TotalMinutes;
+            unit = "MINUTE";
+        }
+        else
+        {
+            amount = Math.Max(0, (int)Math.Ceiling(time.TotalSeconds));
+            unit = "SECOND";
+        }
+        value = amount.ToString();
+        modifier = amount == 1 ? unit : unit + "S";
+    }
+
+    public static string GetTimerText(TimeSpan time)
+    {
+        string value, modifier;
+        GetTimerText(time, out value, out modifier);
+        return value + " " + modifier;
+    }
+
+    /// <summary>
+    /// "2d 05h" from a day on, "05:04:03" below that.
+    /// </summary>
+    public static string GetTimerTextSmall(TimeSpan time)
+    {
+        if (time.TotalSeconds < 0d)
+        {
+            time = TimeSpan.Zero;
+        }
+        if (time.TotalDays >= 1d)
+        {
+            return string.Format("{0}d {1:00}h", (int)time.TotalDays, time.Hours);
+        }
+        return string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
+    }
+
+    /// <summary>
+    /// A final tournament rank: 1 gives "1st" (or "1" without the suffix); no rank gives "-".
+    /// </summary>
+    public static string GetEndedRank(long rank, bool ordinalSuffix)
+    {
+        if (rank <= 0)
+        {
+            return "-";
+        }
+        if (!ordinalSuffix)
+        {
+            return rank.ToString("N0");
+        }
+        string suffix = "th";
+        if (rank % 100 < 11 || rank % 100 > 13)
+        {
+            switch (rank % 10)
+            {
+                case 1: suffix = "st"; break;
+                case 2: suffix = "nd"; break;
+                case 3: suffix = "rd"; break;
+            }
+        }
+        return rank.ToString("N0") + suffix;
+    }
+
+    #endregion
+
+    #region Objects and layers
+
+    public static void ChangeLayer(GameObject go, int layer, bool includeChildren = true)
+    {
+        if (go == null || layer < 0)
+        {
+            return;
+        }
+        go.layer = layer;
+        if (includeChildren)
+        {
+            foreach (Transform child in go.transform)
+            {
+                ChangeLayer(child.gameObject, layer, true);
+            }
+        }
+    }
+
+    public static void ChangeLayer(GameObject go, string layerName, bool includeChildren = true)
+    {
+        ChangeLayer(go, LayerMask.NameToLayer(layerName), includeChildren);
+    }
+
+    public static void ChangeLayersRecursively(this Transform t, string layerName)
+    {
+        if (t != null)
+        {
+            ChangeLayer(t.gameObject, layerName, true);
+        }
+    }
+
+    /// <summary>
+    /// Depth-first search of all descendants by name.
+    /// </summary>
+    public static Transform FindDeepChild(this Transform parent, string name)
+    {
+        foreach (Transform child in parent)
+        {
+            if (child.name == name)
+            {
+                return child;
+            }
+            Transform found = FindDeepChild(child, name);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
+    }
+
+    public static T GetOrAddComponent<T>(this GameObject go) where T : Component
+    {
+        T component = go.GetComponent<T>();
+        return component != null ? component : go.AddComponent<T>();
+    }
+
+    public static T GetOrAddComponent<T>(this Component owner) where T : Component
+    {
+        return owner.gameObject.GetOrAddComponent<T>();
+    }
+
+    #endregion
+
+    #region Json and enums
+
+    /// <summary>
+    /// Null when the text does not parse.
+    /// </summary>
+    public static T ParseJson<T>(string json)
+    {
+        try
+        {
+            return JsonReader.Deserialize<T>(json);
+        }
+        catch (Exception e)
+        {
+            FC.Debug.LogWarning("HelperMethods.ParseJson<" + typeof(T).Name + ">: " + e.Message);
+            return default(T);
+        }
+    }
+
+    public static string WriteJson<T>(T obj)
+    {
+        return JsonWriter.Serialize(obj);
+    }
+
+    public static bool TryParseEnum<T>(string value, out T result) where T : struct
+    {
+        return Enum.TryParse(value, true, out result);
+    }
+
+    public static T ParseEnum<T>(string value) where T : struct
+    {
+        return (T)Enum.Parse(typeof(T), value, true);
+    }
+
+    #endregion
+
+    #region Device and game
+
+    /// <summary>
+    /// The device's id with a platform prefix ("a-" on Android), as the server and the admin
+    /// lists know it.
+    /// </summary>
+    public static string DeviceId
+    {
+        get { return "a-" + SystemInfo.deviceUniqueIdentifier; }
+    }
+
+    /// <summary>
+    /// The build platform's name, as the asset bundle manifests are named.
+    /// </summary>
+    public static string Platform
+    {
+        get { return "Android"; }
+    }
+
+    public static string OperatingSystem
+    {
+        get { return "android"; }
+    }
+
+    public static bool IsApplicationPlaying()
+    {
+        return Application.isPlaying;
+    }
+
+    /// <summary>
+    /// The machine being played, or "Lobby".
+    /// </summary>
+    public static string CurrentSlotMachineName
+    {
+        get
+        {
+            if (SlotMachine.instance != null && SlotMachine.instance._themeId != null)
+            {
+                return SlotMachine.instance._themeId;
+            }
+            return "Lobby";
+        }
+    }
+
+    /// <summary>
+    /// The machine played last, or else the lobby theme with the highest unlock level the player
+    /// has reached.
+    /// </summary>
+    public static string GetLastMachineOrHighestPlayable()
+    {
+        PersistedDataLog log = DataPersister.instance._log;
+        if (log != null && log.lastSlotMachine.IsNotEmpty())
+        {
+            return log.lastSlotMachine;
+        }
+
+        int playerLevel = (int)DataPersister.instance._data.xpLevel;
+        string best = ThemeManager.defaultTheme;
+        int bestLevel = -1;
+        foreach (SlotMachineLobbyConfig theme in GameSettings.instance.LobbyThemes)
+        {
+            if (theme._unlockLevel <= playerLevel && theme._unlockLevel > bestLevel)
+            {
+                best = theme._id;
+                bestLevel = theme._unlockLevel;
+            }
+        }
+        return best;
+    }
+
+    /// <summary>
+    /// The bet that the theme's paytable values are based on.
+    /// </summary>
+    public static float GetBaseBet(SlotMachineThemeConfig themeConfig)
+    {
+        if (themeConfig._usePaytableBet)
+        {
+            return themeConfig._paytableBet;
+        }
+        return (float)PaylineResult.GetPayoutBaseValue();
+    }
+
+    static string _launchedGuid;
+
+    /// <summary>
+    /// Runs once per launch for each guid, when the game has loaded a save that has a guid: the
+    /// server gets the user's device data for that guid.
+    /// </summary>
+    public static void LaunchedGameAndGuidHasBeenSet(string guid)
+    {
+        if (guid.IsEmpty() || guid == _launchedGuid)
+        {
+            return;
+        }
+        _launchedGuid = guid;
+        FC.Debug.Log("LaunchedGameAndGuidHasBeenSet: " + guid);
+        RemoteSaves.instance.UploadUserTrackingData();
+    }
+
+    /// <summary>
+    /// Who and what this client is, for support mails, log dumps and crash reports.
+    /// </summary>
+    public static string GetClientDebugInfo()
+    {
+        StringBuilder sb = new StringBuilder();
+        PersistedData data = DataPersister.instance != null ? DataPersister.instance._data : null;
+        sb.AppendLine("guid: " + (data != null ? data.guid : "none"));
+        sb.AppendLine("deviceId: " + DeviceId);
+        sb.AppendLine("fbId: " + (data != null && data.fbUserId.IsNotEmpty() ? data.fbUserId : "none"));
+        sb.AppendLine("version: " + AppVersion._VersionNumber);
+        sb.AppendLine("server: " + RemoteSaves._server);
+        sb.AppendLine("machine: " + CurrentSlotMachineName);
+        sb.AppendLine("date: " + DateTime.UtcNow.ToString("u"));
+        foreach (string line in GetLoggingHeaderGetDeviceInfo())
+        {
+            sb.AppendLine(line);
+        }
+        return sb.ToString();
+    }
+
+    public static List<string> GetLoggingHeaderGetDeviceInfo()
+    {
+        return new List<string>
+        {
+            "device=" + SystemInfo.deviceModel,
+            "os=" + SystemInfo.operatingSystem,
+            "platform=" + Platform,
+            "ram=" + SystemInfo.systemMemorySize,
+            "cpu=" + SystemInfo.processorType + " x" + SystemInfo.processorCount,
+            "gpu=" + SystemInfo.graphicsDeviceVersion,
+            "screen=" + Screen.width + "x" + Screen.height + " dpi=" + Screen.dpi,
+        };
+    }
+    #endregion
+}
