@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.Debug and LogType: log lines go to the console and to Application.logMessageReceived.
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return true; } }
+
+        public static void Log(object message) { Write(LogType.Log, message, ""); }
+        public static void Log(object message, Object context) { Write(LogType.Log, message, ""); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, ""); }
+        public static void LogError(object message) { Write(LogType.Error, message, ""); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, message, ""); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
+        public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), ""); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), ""); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
+        public static void LogException(Exception exception) { LogException(exception, null); }
+        public static void LogException(Exception exception, Object context)
+        {
+            Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace ?? "");
+        }
+
+        // Nothing is drawn.
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+
+        static void Write(LogType type, object message, string stackTrace)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            if (type == LogType.Log) Console.Out.WriteLine(text);
+            else Console.Error.WriteLine(type + ": " + text + (stackTrace.Length > 0 ? "\n" + stackTrace : ""));
+            Application.OnLog(text, stackTrace, type);
+        }
+    }
+}

@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine.LayerMask (layer bit masks and Unity's built-in layer names).
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct LayerMask
+    {
+        int m_Mask;
+
+        // Unity's built-in layers; a project's own layers get the free slots by name as they are asked for.
+        static readonly string[] names = new string[32];
+
+        static LayerMask()
+        {
+            names[0] = "Default";
+            names[1] = "TransparentFX";
+            names[2] = "Ignore Raycast";
+            names[4] = "Water";
+            names[5] = "UI";
+        }
+
+        public int value { get { return m_Mask; } set { m_Mask = value; } }
+
+        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+        public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
+
+        public static string LayerToName(int layer)
+        {
+            if (layer < 0 || layer >= 32) return "";
+            lock (names) return names[layer] ?? "";
+        }
+
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName)) return -1;
+            lock (names)
+            {
+                for (int i = 0; i < 32; i++)
+                    if (names[i] == layerName) return i;
+                for (int i = 8; i < 32; i++)
+                    if (names[i] == null) { names[i] = layerName; return i; }
+            }
+            return -1;
+        }
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames)
+            {
+                int layer = NameToLayer(n);
+                if (layer != -1) mask |= 1 << layer;
+            }
+            return mask;
+        }
+    }
+}

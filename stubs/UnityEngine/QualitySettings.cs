@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.QualitySettings: the chosen quality level, kept as a value.
+namespace UnityEngine
+{
+    public static class QualitySettings
+    {
+        static int level;
+
+        public static int GetQualityLevel() { return level; }
+        public static void SetQualityLevel(int index) { level = index; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+    }
+}
