@@ -1,0 +1,84 @@
+// Stands in for the Anti-Cheat Toolkit's ObscuredLong (CodeStage.AntiCheat.ObscuredTypes): a long that is
+// kept in memory only XOR-ed with a crypto key, never as itself. SetNewCryptoKey sets the key
+// for values made from then on; each value keeps the key it was made with. It converts to and
+// from long implicitly, so the long operators apply to it, and it prints and compares as its value.
+using System;
+
+namespace CodeStage.AntiCheat.ObscuredTypes
+{
+    [Serializable]
+    public struct ObscuredLong : IEquatable<ObscuredLong>, IFormattable
+    {
+        static long cryptoKey = 444442L;
+
+        long currentCryptoKey;
+        long hiddenValue;
+
+        ObscuredLong(long value)
+        {
+            long key = cryptoKey;
+            currentCryptoKey = key;
+            hiddenValue = value ^ key;
+        }
+
+        public static void SetNewCryptoKey(long newKey)
+        {
+            cryptoKey = newKey;
+        }
+
+        long Decrypt()
+        {
+            return hiddenValue ^ currentCryptoKey;
+        }
+
+        public static implicit operator ObscuredLong(long value)
+        {
+            return new ObscuredLong(value);
+        }
+
+        public static implicit operator long(ObscuredLong value)
+        {
+            return value.Decrypt();
+        }
+
+        public static ObscuredLong operator ++(ObscuredLong input)
+        {
+            return new ObscuredLong(input.Decrypt() + 1);
+        }
+
+        public static ObscuredLong operator --(ObscuredLong input)
+        {
+            return new ObscuredLong(input.Decrypt() - 1);
+        }
+
+        public bool Equals(ObscuredLong other)
+        {
+            return Decrypt().Equals(other.Decrypt());
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ObscuredLong && Equals((ObscuredLong)obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return Decrypt().GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return Decrypt().ToString();
+        }
+
+        public string ToString(string format)
+        {
+            return Decrypt().ToString(format);
+        }
+
+        public string ToString(string format, IFormatProvider provider)
+        {
+            return Decrypt().ToString(format, provider);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Stands in for the UnityRandom asset's UnityRandom class: a seeded random source over NPack's
+// Mersenne Twister (_rand), with the draws the game calls. Range's upper bound is exclusive, like
+// UnityEngine.Random.Range for ints, as most of its callers index with it.
+using NPack;
+
+public class UnityRandom
+{
+    public MersenneTwister _rand;
+
+    public UnityRandom(int seed)
+    {
+        _rand = new MersenneTwister(seed);
+    }
+
+    /// <summary>A float in [0, 1).</summary>
+    public float Value()
+    {
+        return _rand.NextSingle();
+    }
+
+    /// <summary>A whole number from minValue up to, but not including, maxValue.</summary>
+    public float Range(int minValue, int maxValue)
+    {
+        return _rand.Next(minValue, maxValue);
+    }
+}
