@@ -25,32 +25,6 @@ public static class HelperMethods
 
     static readonly DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-    #region Delayed calls
-
-    /// <summary>
-    /// Calls function after delay seconds (game time). With cancelOnMachineExit the call runs on
-    /// the slot machine's CallAfterDelay object, so leaving the machine (UiManager.ShowLobby stops
-    /// its coroutines) cancels it; otherwise, or with no machine, it runs on Brain.
-    /// </summary>
-    public static void CallAfterDelay(Action function, float delay, bool cancelOnMachineExit = true)
-    {
-        MonoBehaviour host = Brain.instance;
-        if (cancelOnMachineExit && SlotMachine.instance != null && SlotMachine.instance._callAfterDelay != null)
-        {
-            host = SlotMachine.instance._callAfterDelay;
-        }
-        host.StartCoroutine(Brain.CallWithDelay(function, delay));
-    }
-
-    /// <summary>
-    /// Calls function on the first frame condition returns true.
-    /// </summary>
-    public static void CallAfterCondition(Action function, Func<bool> condition)
-    {
-        Brain.instance.StartCoroutine(Brain.CallAfterCondition(function, condition));
-    }
-
-    #endregion
 
     #region Numbers
 
@@ -374,15 +348,6 @@ public static class HelperMethods
     #region Device and game
 
     /// <summary>
-    /// The device's id with a platform prefix ("a-" on Android), as the server and the admin
-    /// lists know it.
-    /// </summary>
-    public static string DeviceId
-    {
-        get { return "a-" + SystemInfo.deviceUniqueIdentifier; }
-    }
-
-    /// <summary>
     /// The build platform's name, as the asset bundle manifests are named.
     /// </summary>
     public static string Platform
@@ -400,109 +365,5 @@ public static class HelperMethods
         return Application.isPlaying;
     }
 
-    /// <summary>
-    /// The machine being played, or "Lobby".
-    /// </summary>
-    public static string CurrentSlotMachineName
-    {
-        get
-        {
-            if (SlotMachine.instance != null && SlotMachine.instance._themeId != null)
-            {
-                return SlotMachine.instance._themeId;
-            }
-            return "Lobby";
-        }
-    }
-
-    /// <summary>
-    /// The machine played last, or else the lobby theme with the highest unlock level the player
-    /// has reached.
-    /// </summary>
-    public static string GetLastMachineOrHighestPlayable()
-    {
-        PersistedDataLog log = DataPersister.instance._log;
-        if (log != null && log.lastSlotMachine.IsNotEmpty())
-        {
-            return log.lastSlotMachine;
-        }
-
-        int playerLevel = (int)DataPersister.instance._data.xpLevel;
-        string best = ThemeManager.defaultTheme;
-        int bestLevel = -1;
-        foreach (SlotMachineLobbyConfig theme in GameSettings.instance.LobbyThemes)
-        {
-            if (theme._unlockLevel <= playerLevel && theme._unlockLevel > bestLevel)
-            {
-                best = theme._id;
-                bestLevel = theme._unlockLevel;
-            }
-        }
-        return best;
-    }
-
-    /// <summary>
-    /// The bet that the theme's paytable values are based on.
-    /// </summary>
-    public static float GetBaseBet(SlotMachineThemeConfig themeConfig)
-    {
-        if (themeConfig._usePaytableBet)
-        {
-            return themeConfig._paytableBet;
-        }
-        return (float)PaylineResult.GetPayoutBaseValue();
-    }
-
-    static string _launchedGuid;
-
-    /// <summary>
-    /// Runs once per launch for each guid, when the game has loaded a save that has a guid: the
-    /// server gets the user's device data for that guid.
-    /// </summary>
-    public static void LaunchedGameAndGuidHasBeenSet(string guid)
-    {
-        if (guid.IsEmpty() || guid == _launchedGuid)
-        {
-            return;
-        }
-        _launchedGuid = guid;
-        FC.Debug.Log("LaunchedGameAndGuidHasBeenSet: " + guid);
-        RemoteSaves.instance.UploadUserTrackingData();
-    }
-
-    /// <summary>
-    /// Who and what this client is, for support mails, log dumps and crash reports.
-    /// </summary>
-    public static string GetClientDebugInfo()
-    {
-        StringBuilder sb = new StringBuilder();
-        PersistedData data = DataPersister.instance != null ? DataPersister.instance._data : null;
-        sb.AppendLine("guid: " + (data != null ? data.guid : "none"));
-        sb.AppendLine("deviceId: " + DeviceId);
-        sb.AppendLine("fbId: " + (data != null && data.fbUserId.IsNotEmpty() ? data.fbUserId : "none"));
-        sb.AppendLine("version: " + AppVersion._VersionNumber);
-        sb.AppendLine("server: " + RemoteSaves._server);
-        sb.AppendLine("machine: " + CurrentSlotMachineName);
-        sb.AppendLine("date: " + DateTime.UtcNow.ToString("u"));
-        foreach (string line in GetLoggingHeaderGetDeviceInfo())
-        {
-            sb.AppendLine(line);
-        }
-        return sb.ToString();
-    }
-
-    public static List<string> GetLoggingHeaderGetDeviceInfo()
-    {
-        return new List<string>
-        {
-            "device=" + SystemInfo.deviceModel,
-            "os=" + SystemInfo.operatingSystem,
-            "platform=" + Platform,
-            "ram=" + SystemInfo.systemMemorySize,
-            "cpu=" + SystemInfo.processorType + " x" + SystemInfo.processorCount,
-            "gpu=" + SystemInfo.graphicsDeviceVersion,
-            "screen=" + Screen.width + "x" + Screen.height + " dpi=" + Screen.dpi,
-        };
-    }
     #endregion
 }

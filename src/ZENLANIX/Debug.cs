@@ -6,15 +6,16 @@ using Object = UnityEngine.Object;
 namespace ZENLANIX
 {
 	/// <summary>
-	/// The game's logger. Every message goes to UnityEngine.Debug, and each line is also appended to
+	/// The game's logger. Messages go to UnityEngine.Debug, and each line is also appended to
 	/// this session's log file under persistentDataPath, so that the next start can send the log of
 	/// a session that crashed (GetLastLog). FC.Debug hands every call on to this class.
 	/// </summary>
 	public static class Debug
 	{
 		/// <summary>
-		/// Raised for the messages that do not reach Unity's own log (when the engine's logger is
-		/// off), so listeners such as ConsoleLog still see every message exactly once.
+		/// Only development builds write to Unity's log (and so to Application.logMessageReceived);
+		/// in a release build each message is raised here instead, so listeners such as ConsoleLog
+		/// see every message exactly once either way.
 		/// </summary>
 		public static event Action<string, string, LogType> _handleLogCallback;
 
@@ -73,7 +74,7 @@ namespace ZENLANIX
 		public static void LogException(Exception exception)
 		{
 			AppendToFile(LogType.Exception, exception.ToString());
-			if (UnityEngine.Debug.unityLogger.logEnabled)
+			if (UnityEngine.Debug.isDebugBuild)
 			{
 				UnityEngine.Debug.LogException(exception);
 			}
@@ -123,7 +124,7 @@ namespace ZENLANIX
 			string text = message == null ? "Null" : message.ToString();
 			AppendToFile(type, text);
 
-			if (!UnityEngine.Debug.unityLogger.logEnabled)
+			if (!UnityEngine.Debug.isDebugBuild)
 			{
 				if (_handleLogCallback != null)
 				{
