@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using com.adjust.sdk;
 
 public static class AdjustExtension
 {

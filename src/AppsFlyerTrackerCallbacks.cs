@@ -1,5 +1,4 @@
 using UnityEngine;
-using FC2.JNI;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -18,6 +18,10 @@ namespace CUDLR
 		/// Defaults to true, so commands run on the Unity main thread unless told otherwise.
 		/// </summary>
 		public bool m_runOnMainThread;
+		/// <summary>
+		/// Whether the console lists the command among those it offers.
+		/// </summary>
+		public bool m_display;
 		public Callback m_callback;
 		/// <summary>
 		/// Command handler signature: receives the arguments typed after the command name.
@@ -35,11 +39,13 @@ namespace CUDLR
 		/// <param name="cmd">The command name</param>
 		/// <param name="help">Help text for a method</param>
 		/// <param name="runOnMainThread">If set to <c>true</c> the method will be run on the Unity main thread before the message is received, allowing access to main thread specific operations.</param>
-		public CommandAttribute(string cmd, string help, bool runOnMainThread=true)
+		/// <param name="display">If set to <c>true</c> the console lists the command with its help text.</param>
+		public CommandAttribute(string cmd, string help, bool runOnMainThread=true, bool display=false)
 		{
 			m_command = cmd;
 			m_help = help;
 			m_runOnMainThread = runOnMainThread;
+			m_display = display;
 		}
 	}
 }
