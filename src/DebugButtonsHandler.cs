@@ -282,7 +282,7 @@ public class DebugButtonsHandler : MonoBehaviour
     {
         if (PeterPanMiniGame.instance != null)
         {
-            PeterPanMiniGame.instance._dbgForceType = BOARD_GAME_MOVE_TYPES.TREASURE_BONUS;
+            PeterPanMiniGame.instance._dbgForceType = BoardGameMoveLocation.BOARD_GAME_MOVE_TYPES.TREASURE_BONUS;
         }
 
         ForceBonusGame();
@@ -292,7 +292,7 @@ public class DebugButtonsHandler : MonoBehaviour
     {
         if (PeterPanMiniGame.instance != null)
         {
-            PeterPanMiniGame.instance._dbgForceType = BOARD_GAME_MOVE_TYPES.EXTRA_MOVE;
+            PeterPanMiniGame.instance._dbgForceType = BoardGameMoveLocation.BOARD_GAME_MOVE_TYPES.EXTRA_MOVE;
         }
 
         ForceBonusGame();
@@ -302,7 +302,7 @@ public class DebugButtonsHandler : MonoBehaviour
     {
         if (PeterPanMiniGame.instance != null)
         {
-            PeterPanMiniGame.instance._dbgForceType = BOARD_GAME_MOVE_TYPES.COLLECT_CANNON_BALLS;
+            PeterPanMiniGame.instance._dbgForceType = BoardGameMoveLocation.BOARD_GAME_MOVE_TYPES.COLLECT_CANNON_BALLS;
         }
 
         ForceBonusGame();
@@ -312,7 +312,7 @@ public class DebugButtonsHandler : MonoBehaviour
     {
         if (PeterPanMiniGame.instance != null)
         {
-            PeterPanMiniGame.instance._dbgForceType = BOARD_GAME_MOVE_TYPES.FREE_SPINS;
+            PeterPanMiniGame.instance._dbgForceType = BoardGameMoveLocation.BOARD_GAME_MOVE_TYPES.FREE_SPINS;
         }
 
         ForceBonusGame();
@@ -853,7 +853,7 @@ public class DebugButtonsHandler : MonoBehaviour
             newQuest = QuestManager.instance.GetQuest(sm._themeId);
         }
 
-        if (newQuest != null && newQuest._type != QuestTypes.unset)
+        if (newQuest != null && newQuest._type != Quest.Type.None)
         {
             newQuest.Reset();
         }

@@ -254,7 +254,7 @@ public class DebugGameplayTracker : MonoBehaviour
 	private void OnQuestEnd(Quest quest)
 	{
 		// Quests of type Unset are ignored, and only completed quests add rewards.
-		if (quest == null || quest._type == QuestType.Unset)
+		if (quest == null || quest._type == Quest.Type.None)
 		{
 			return;
 		}

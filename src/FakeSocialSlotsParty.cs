@@ -199,7 +199,7 @@ public class FakeSocialSlotsParty : MonoBehaviour
 		// If the machine is not idle after the half-second delay, nothing is scheduled here.
 		HelperMethods.CallAfterDelay(() =>
 	    {
-			if (SlotMachine.instance._state == SlotStates.IdleState)
+			if (SlotMachine.instance._state == SlotMachine.State.Idle)
 			{
 				if (WindowManager.instance.IsBlocked())
 				{
@@ -220,7 +220,7 @@ public class FakeSocialSlotsParty : MonoBehaviour
 	private bool IsReadyForBonusGame()
 	{
 		return UiManager.instance._parentState == UiState.SlotMachine &&
-			SlotMachine.instance._state == SlotStates.IdleState &&
+			SlotMachine.instance._state == SlotMachine.State.Idle &&
 			!WindowManager.instance.IsBlocked() &&
 			_bonusGameInstance == null;
 	}

@@ -108,7 +108,7 @@ public class QuestBar : MonoBehaviour
 
     public void PlayBetUpFx()
     {
-        if (QuestManager.instance._round9 || !_sliderShowing || _currentQuest == null || _currentQuest._type == QuestType.None)
+        if (QuestManager.instance._round9 || !_sliderShowing || _currentQuest == null || _currentQuest._type == Quest.Type.None)
         {
             return;
         }
@@ -135,7 +135,7 @@ public class QuestBar : MonoBehaviour
 
     public void PlayBetDownFx()
     {
-        if (QuestManager.instance._round9 || !_sliderShowing || _currentQuest == null || _currentQuest._type == QuestType.None)
+        if (QuestManager.instance._round9 || !_sliderShowing || _currentQuest == null || _currentQuest._type == Quest.Type.None)
         {
             return;
         }
@@ -197,7 +197,7 @@ public class QuestBar : MonoBehaviour
 
     private void OnQuestStart(Quest quest)
     {
-        if (quest._type == QuestType.None)
+        if (quest._type == Quest.Type.None)
         {
             _root.SetActive(false);
         }
@@ -260,7 +260,7 @@ public class QuestBar : MonoBehaviour
                 return;
             }
             Quest quest = QuestManager.instance.GetCurrentQuest();
-            if (quest._type != QuestType.None && !quest.IsComplete())
+            if (quest._type != Quest.Type.None && !quest.IsComplete())
             {
                 QuestManager.instance.ShowQuestOverview();
             }

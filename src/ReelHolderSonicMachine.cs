@@ -297,7 +297,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
             var animalsRemaining = _animalContainers.Length - currentAnimal._position - 1;
             var currentQuest = QuestManager.instance.GetCurrentQuest();
             var willShowQuestComplete = false;
-            if(currentQuest != null && currentQuest._type != MissionType.None && currentQuest.IsComplete()) {
+            if(currentQuest != null && currentQuest._type != Quest.Type.None && currentQuest.IsComplete()) {
                 willShowQuestComplete = true;
             }
 

@@ -907,7 +907,7 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
         TurnOffChangeText();
 
         // When idle, selection opens now; otherwise it is queued as pending.
-        if (_sm._state == SlotBaseGame.SM_STATE.IDLE)
+        if (_sm._state == SlotMachine.State.Idle)
         {
             ShowSelectNewHero(true);
         }

@@ -20,7 +20,7 @@ public class TournamentLobbyWindow : WindowV2
 
     public RectTransform _slotRoot;
     public TournamentLobbyWindowSlot _tournamentSlotPrefab;
-    public TournamentLeaderboardRow[] _rows;
+    public TournamentRankSlot[] _rows;
     public CountdownTimer _leaderboardTimer;
 
     public Dictionary<string, TournamentLobbyWindowSlot> _slots;
@@ -148,7 +148,7 @@ public class TournamentLobbyWindow : WindowV2
                 // previous content.
                 for (int i = 0; i < Math.Min(_rows.Length, topRanks.Length); i++)
                 {
-                    _rows[i].Fill(topRanks[i]);
+                    _rows[i].SetData(topRanks[i]);
                 }
             }
 

@@ -45,7 +45,7 @@ public class TournamentPromoPack : MonoBehaviour
         packagetTracking.store = StorePopupOpenTypes.tournament_pack.ToString();
         packagetTracking.segment = StorePopupOpenTypes.tournament_pack.ToString();
         packagetTracking.refer = StorePopupOpenTypes.tournament_pack.ToString();
-        packagetTracking.interaction = TrackingEventInteraction.purchase.ToString();
+        packagetTracking.interaction = TrackingEventInteractionType.purchase.ToString();
         packagetTracking.sku = packageToPurchase.baseSku;
         packagetTracking.usd = packageToPurchase.dollarPrice;
         packagetTracking.coin_source = (ulong)packageToPurchase.finalCreditAmount;

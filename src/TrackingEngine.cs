@@ -186,7 +186,7 @@ public class TrackingEvent {
         quest_difficulty = "None";
         if (QuestManager.instance != null) {
             var quest = QuestManager.instance.GetCurrentQuest();
-            if (quest != null && quest._type != Quest.QuestType.None) {
+            if (quest != null && quest._type != Quest.Type.None) {
                 quest_difficulty = quest.GetDifficultyText();
                 quest_min_bet = (ulong) quest.GetMinBet();
             }

@@ -115,7 +115,7 @@ public class UEQuestsBetHint : MonoBehaviour
     {
         double d = _smModel.GetBetAmount();
         Quest quest = QuestManager.instance.GetCurrentQuest();
-        if (quest == null || quest._type == QuestType.NoQuest || quest.IsValidBet(d))
+        if (quest == null || quest._type == Quest.Type.None || quest.IsValidBet(d))
         {
             return false;
         }
