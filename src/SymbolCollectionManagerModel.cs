@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System;
 using System.Collections.Generic;
-using URandom = UnityRandom;
 
 public class SymbolCollectionManagerModel
 {
@@ -1307,7 +1306,7 @@ public class SymbolCollectionManagerModel
 		}
 	}
 
-	public void LoadNewSymbolCollectionFromReelsData(URandom rnd, Dictionary<SymbolValue, int[]> data, int reelId, bool finalSymbols = true)
+	public void LoadNewSymbolCollectionFromReelsData(UnityRandom rnd, Dictionary<SymbolValue, int[]> data, int reelId, bool finalSymbols = true)
 	{
 		// Each reel gets its own weighted bag. Weights of 0 or less, and symbols that were not
 		// loaded, are left out. Bags are appended in call order, so the caller must load reels in
@@ -1335,7 +1334,7 @@ public class SymbolCollectionManagerModel
 		}
 	}
 
-	private int GetStartReelPosition(URandom rand, int reelId, SymbolValue symbolOnStart, int symbolOnStartPosition)
+	private int GetStartReelPosition(UnityRandom rand, int reelId, SymbolValue symbolOnStart, int symbolOnStartPosition)
 	{
 		List<SymbolValue> osrCollection = _ordered._symbols[reelId];
 		int osrCount = osrCollection.Count;
@@ -1500,7 +1499,7 @@ public class SymbolCollectionManagerModel
 		SetupInitialPosition();
 	}
 
-	private OrderedReels SetupSecondaryReels(SlotMachineSpinResolverModel.NamedReels namedReels, URandom rnd)
+	private OrderedReels SetupSecondaryReels(SlotMachineSpinResolverModel.NamedReels namedReels, UnityRandom rnd)
 	{
 		// Missing data or an empty strip on any reel means this reel set is not built, and the
 		// caller skips it.
