@@ -41,29 +41,6 @@ namespace UnityEngine
         public int length { get { return keys.Length; } }
         public Keyframe this[int index] { get { return keys[index]; } }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            var list = new System.Collections.Generic.List<Keyframe>(keys);
-            for (int i = 0; i < list.Count; i++)
-                if (list[i].time == key.time) return -1;
-            list.Add(key);
-            keys = list.ToArray();
-            SortKeys();
-            return Array.IndexOf(keys, key);
-        }
-
         void SortKeys() { Array.Sort(keys, (a, b) => a.time.CompareTo(b.time)); }
 
         public float Evaluate(float time)

@@ -14,8 +14,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Write(LogType.Log, message, ""); }
         public static void Log(object message, Object context) { Write(LogType.Log, message, ""); }
         public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }

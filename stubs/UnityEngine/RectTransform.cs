@@ -102,7 +102,7 @@ namespace UnityEngine
         Rect ParentRect()
         {
             var p = m_Parent as RectTransform;
-            return p != null ? p.rect : Rect.zero;
+            return p != null ? p.rect : new Rect(0f, 0f, 0f, 0f);
         }
 
         Vector2 AnchorReference()
