@@ -427,7 +427,7 @@ public class Paytable : WindowV2
 			if (p._singlePage)
 				skipOtherPages = true;
 			var page = CreatePage(p._pageInfo != null
-				? PaytablePage.Layout.CustomPageFromInspector
+				? PaytablePage.Layout.GenericPage
 				: PaytablePage.Layout.CustomPage);
 			page.SetData(this, p);
 			page.SetCaption(p._captionText, p._detailsText);

@@ -404,7 +404,7 @@ public class PromoAction
             }
             case ActionType.OpenAppPage:
             {
-                UpdateDialog.GoToAppStore();
+                NewVersionAvailableDialog.GoToAppStore();
                 break;
             }
             case ActionType.FacebookConnect:
