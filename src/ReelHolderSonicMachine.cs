@@ -121,11 +121,11 @@ public class ReelHolderSonicMachine : MonoBehaviour {
         
         // Initial animals setup
         var capturedAnimals = _customSonicSpins.GetCapturedAnimals();
-        // Containers are filled by captured-animal index; slots holding SymbolValue.Invalid stay
+        // Containers are filled by captured-animal index; slots holding SymbolValue.None stay
         // empty.
         for (int i = 0; i < capturedAnimals.Length; i++) {
             var animal = capturedAnimals[i];
-            if (animal._symbolValue != SymbolValue.Invalid) {
+            if (animal._symbolValue != SymbolValue.None) {
                 var container = _animalContainers[i];
                 SetUpAnimalContainerData(animal, container);
                 container.PlayRiseSkeletonAnimation();
