@@ -55,7 +55,7 @@ public class GenericBigWinAnimatorUnity : BigWinAnimator
         Reset();
         _hideAnimComplete = false;
 
-        if (msg._source == BigWinText.CustomBigWin.Message.Source.BigWinRoutine)
+        if (msg._source == BigWinText.CustomBigWin.Message.Source.Win)
         {
             _bigWinTextsRoot.SetActive(true);
             // Win-to-bet ratio picks the tier, e.g. a payout of 500 on a bet of 10 gives 50. The

@@ -168,7 +168,7 @@ public class TournamentSlotUi : MonoBehaviour
 
 	void OnBigWinStart(BigWinText.CustomBigWin.Message message)
 	{
-		if (message._source == BigWinType.Custom)
+		if (message._source == BigWinText.CustomBigWin.Message.Source.Win)
 		{
 			PlayBigWinAnim();
 		}
