@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using Spine.Unity.AttachmentTools;
 
 /// <summary>
 /// Plays the in, idle and out Spine animations on every listed skeleton in that order, waiting the

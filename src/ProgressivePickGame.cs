@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
-using HighlightingSystem;
 using Holoville.HOTween;
 using Sirenix.OdinInspector;
 using spin;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using PathologicalGames;
-using HighlightingSystem;
 using UnityEngine.SceneManagement;
 
 public class SurvivorsBonusTriggerView : MonoBehaviour

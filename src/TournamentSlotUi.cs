@@ -8,7 +8,6 @@ using DG.Tweening;
 
 using Spine;
 using Spine.Unity;
-using Spine.Unity.Examples;
 
 
 /// <summary>

@@ -1,0 +1,13 @@
+// Stand-in for the Spine runtime (Spine): the skeleton data an animation state plays from.
+namespace Spine {
+
+	public class AnimationStateData {
+		public SkeletonData skeletonData;
+
+		public AnimationStateData (SkeletonData skeletonData) {
+			this.skeletonData = skeletonData;
+		}
+
+		public SkeletonData SkeletonData { get { return skeletonData; } }
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Spine runtime (Spine): one texture page of an atlas, as a texture loader
+// receives it.
+namespace Spine {
+
+	public class AtlasPage {
+		public string name;
+		public object rendererObject;
+		public int width, height;
+	}
+}
