@@ -8,7 +8,6 @@ using DG.Tweening;
 
 using Spine;
 using Spine.Unity;
-using Spine.Unity.Examples;
 
 
 /// <summary>
@@ -168,7 +167,7 @@ public class TournamentSlotUi : MonoBehaviour
 
 	void OnBigWinStart(BigWinText.CustomBigWin.Message message)
 	{
-		if (message._source == BigWinType.Custom)
+		if (message._source == BigWinText.CustomBigWin.Message.Source.Win)
 		{
 			PlayBigWinAnim();
 		}
