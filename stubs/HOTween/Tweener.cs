@@ -161,7 +161,7 @@ namespace Holoville.HOTween
 		{
 			if (a is Vector3) return (Vector3)a + ((Vector3)b - (Vector3)a) * t;
 			if (a is Color) return (Color)a + ((Color)b - (Color)a) * t;
-			if (a is Quaternion) return Quaternion.Slerp((Quaternion)a, (Quaternion)b, t);
+			if (a is Quaternion) return Quaternion.LerpUnclamped((Quaternion)a, (Quaternion)b, t);
 			double from = Convert.ToDouble(a);
 			return FromDouble(from + (Convert.ToDouble(b) - from) * t, type);
 		}

@@ -92,7 +92,7 @@ namespace DG.Tweening.Core
 		// Euler angles that turn the shortest way round to the end.
 		public static readonly ValueOps<Vector3> EulerShortest = new ValueOps<Vector3>((a, b, t) => a + (b - a) * t, (a, b) => a + b,
 			(a, b) => a + new UnityEngine.Vector3(Wrap180(b.x - a.x), Wrap180(b.y - a.y), Wrap180(b.z - a.z)));
-		public static readonly ValueOps<Quaternion> Quaternion = new ValueOps<Quaternion>(UnityEngine.Quaternion.Slerp, (a, b) => a * b);
+		public static readonly ValueOps<Quaternion> Quaternion = new ValueOps<Quaternion>(UnityEngine.Quaternion.LerpUnclamped, (a, b) => a * b);
 
 		internal static float Wrap180(float degrees)
 		{
