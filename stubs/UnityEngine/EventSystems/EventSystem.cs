@@ -1,0 +1,34 @@
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the scene's input hub, here only the
+// current instance and the selected object, which a click may set.
+namespace UnityEngine.EventSystems
+{
+	public class EventSystem : UIBehaviour
+	{
+		public static EventSystem current { get; set; }
+
+		GameObject _selected;
+
+		public GameObject currentSelectedGameObject
+		{
+			get { return _selected; }
+		}
+
+		public void SetSelectedGameObject(GameObject selected)
+		{
+			_selected = selected;
+		}
+
+		void OnEnable()
+		{
+			current = this;
+		}
+
+		void OnDisable()
+		{
+			if (current == this)
+			{
+				current = null;
+			}
+		}
+	}
+}

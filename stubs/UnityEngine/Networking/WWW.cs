@@ -1,0 +1,204 @@
+// Stand-in for Unity's UnityEngine.WWW: a real HTTP request (GET, or POST with a form or bytes) made
+// on a background task; file:// addresses are read from disk. A coroutine that yields it waits until
+// it is done. An asset bundle can't be loaded by the stand-in: assetBundle is null and says so.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		static readonly HttpClient _client = new HttpClient();
+
+		readonly string _url;
+		readonly CancellationTokenSource _cancel = new CancellationTokenSource();
+		volatile bool _isDone;
+		byte[] _bytes;
+		string _error;
+		long _bytesDownloaded;
+		long _length = -1;
+
+		public WWW(string url) : this(url, (byte[])null)
+		{
+		}
+
+		public WWW(string url, WWWForm form) : this(url, form.data)
+		{
+		}
+
+		public WWW(string url, byte[] postData)
+		{
+			_url = url;
+			Task.Run(() => Fetch(postData));
+		}
+
+		WWW(string url, string error)
+		{
+			_url = url;
+			_error = error;
+			_isDone = true;
+		}
+
+		public bool isDone
+		{
+			get { return _isDone; }
+		}
+
+		public override bool keepWaiting
+		{
+			get { return !_isDone; }
+		}
+
+		public string error
+		{
+			get { return _isDone ? _error : null; }
+		}
+
+		public byte[] bytes
+		{
+			get { return _isDone ? _bytes : null; }
+		}
+
+		public string text
+		{
+			get { return _isDone && _bytes != null ? System.Text.Encoding.UTF8.GetString(_bytes) : ""; }
+		}
+
+		public int bytesDownloaded
+		{
+			get { return (int)Interlocked.Read(ref _bytesDownloaded); }
+		}
+
+		// The share of the body received so far; 0 while its length is not known.
+		public float progress
+		{
+			get
+			{
+				if (_isDone)
+				{
+					return 1f;
+				}
+				long length = Interlocked.Read(ref _length);
+				return length > 0 ? Mathf.Clamp01((float)bytesDownloaded / length) : 0f;
+			}
+		}
+
+		// The image's size is read from its header; its pixels are not decoded.
+		public Texture2D texture
+		{
+			get
+			{
+				var texture = new Texture2D(2, 2);
+				LoadImageIntoTexture(texture);
+				return texture;
+			}
+		}
+
+		public void LoadImageIntoTexture(Texture2D texture)
+		{
+			texture.LoadImage(bytes);
+		}
+
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				Debug.LogWarning("WWW.assetBundle: the engine stand-in loads no asset bundles: " + _url);
+				return null;
+			}
+		}
+
+		public void Dispose()
+		{
+			_cancel.Cancel();
+		}
+
+		public static string EscapeURL(string s)
+		{
+			return System.Net.WebUtility.UrlEncode(s);
+		}
+
+		// No asset bundle can be had: the request ends at once with an error that says so.
+		public static WWW LoadFromCacheOrDownload(string url, int version)
+		{
+			return new WWW(url, "the engine stand-in loads no asset bundles: " + url);
+		}
+
+		async Task Fetch(byte[] postData)
+		{
+			try
+			{
+				var uri = new Uri(_url);
+				if (uri.IsFile)
+				{
+					_bytes = File.ReadAllBytes(uri.LocalPath);
+					Interlocked.Exchange(ref _bytesDownloaded, _bytes.Length);
+					return;
+				}
+
+				var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
+				if (postData != null)
+				{
+					request.Content = new ByteArrayContent(postData);
+					request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+				}
+				using (var response = await _client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, _cancel.Token))
+				{
+					Interlocked.Exchange(ref _length, response.Content.Headers.ContentLength ?? -1);
+					var body = new MemoryStream();
+					using (var stream = await response.Content.ReadAsStreamAsync(_cancel.Token))
+					{
+						var buffer = new byte[16384];
+						int read;
+						while ((read = await stream.ReadAsync(buffer, 0, buffer.Length, _cancel.Token)) > 0)
+						{
+							body.Write(buffer, 0, read);
+							Interlocked.Add(ref _bytesDownloaded, read);
+						}
+					}
+					_bytes = body.ToArray();
+					if (!response.IsSuccessStatusCode)
+					{
+						_error = (int)response.StatusCode + " " + response.ReasonPhrase;
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				_error = e is OperationCanceledException ? "Request aborted" : e.Message;
+			}
+			finally
+			{
+				_isDone = true;
+			}
+		}
+	}
+
+	// Stand-in for Unity's UnityEngine.WWWForm: fields sent url-encoded, as Unity sends a form without files.
+	public class WWWForm
+	{
+		readonly System.Text.StringBuilder _body = new System.Text.StringBuilder();
+
+		public void AddField(string fieldName, string value)
+		{
+			if (_body.Length > 0)
+			{
+				_body.Append('&');
+			}
+			_body.Append(WWW.EscapeURL(fieldName)).Append('=').Append(WWW.EscapeURL(value ?? ""));
+		}
+
+		public void AddField(string fieldName, int i)
+		{
+			AddField(fieldName, i.ToString());
+		}
+
+		public byte[] data
+		{
+			get { return System.Text.Encoding.UTF8.GetBytes(_body.ToString()); }
+		}
+	}
+}

@@ -1,0 +1,81 @@
+// Stand-in for Unity's UnityEngine.Rigidbody and Rigidbody2D: values kept, no simulation. An impulse or
+// a velocity change alters the velocity at once; a force or an acceleration would act over physics
+// steps, which the stand-in does not run, so it changes nothing.
+namespace UnityEngine
+{
+	public enum ForceMode
+	{
+		Force = 0,
+		Acceleration = 5,
+		Impulse = 1,
+		VelocityChange = 2
+	}
+
+	public enum ForceMode2D
+	{
+		Force = 0,
+		Impulse = 1
+	}
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity { get; set; }
+		public Vector3 position { get; set; }
+		public bool isKinematic { get; set; }
+		public float sleepThreshold { get; set; } = 0.005f;
+		public float mass { get; set; } = 1f;
+
+		public void AddForce(Vector3 force)
+		{
+			AddForce(force, ForceMode.Force);
+		}
+
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			if (isKinematic)
+			{
+				return;
+			}
+			if (mode == ForceMode.Impulse)
+			{
+				velocity += force / mass;
+			}
+			else if (mode == ForceMode.VelocityChange)
+			{
+				velocity += force;
+			}
+		}
+	}
+
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity { get; set; }
+		public Vector2 position { get; set; }
+		public float rotation { get; set; }
+		public float angularVelocity { get; set; }
+		public float gravityScale { get; set; } = 1f;
+		public bool isKinematic { get; set; }
+		public float mass { get; set; } = 1f;
+
+		public void AddForce(Vector2 force, ForceMode2D mode)
+		{
+			if (!isKinematic && mode == ForceMode2D.Impulse)
+			{
+				velocity += force / mass;
+			}
+		}
+
+		public void MoveRotation(float angle)
+		{
+			rotation = angle;
+		}
+	}
+
+	public static class Physics
+	{
+		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		public static float bounceThreshold { get; set; } = 2f;
+		public static float sleepThreshold { get; set; } = 0.005f;
+		public static int solverIterationCount { get; set; } = 6;
+	}
+}

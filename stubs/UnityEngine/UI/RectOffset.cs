@@ -1,0 +1,12 @@
+// Stand-in for Unity's UnityEngine.RectOffset: four edge offsets, as a layout group's padding.
+namespace UnityEngine
+{
+	[System.Serializable]
+	public class RectOffset
+	{
+		public int left { get; set; }
+		public int right { get; set; }
+		public int top { get; set; }
+		public int bottom { get; set; }
+	}
+}

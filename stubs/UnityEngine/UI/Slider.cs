@@ -1,0 +1,28 @@
+// Stand-in for Unity's UnityEngine.UI.Slider: a value kept between its minimum and maximum.
+namespace UnityEngine.UI
+{
+	public class Slider : Selectable
+	{
+		float _value;
+		float _minValue;
+		float _maxValue = 1f;
+
+		public float minValue
+		{
+			get { return _minValue; }
+			set { _minValue = value; this.value = _value; }
+		}
+
+		public float maxValue
+		{
+			get { return _maxValue; }
+			set { _maxValue = value; this.value = _value; }
+		}
+
+		public float value
+		{
+			get { return _value; }
+			set { _value = Mathf.Clamp(value, _minValue, _maxValue); }
+		}
+	}
+}
