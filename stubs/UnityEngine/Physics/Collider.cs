@@ -42,6 +42,7 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
 	}
 
 	public struct ContactPoint2D

@@ -45,6 +45,12 @@ namespace UnityEngine
 				velocity += force;
 			}
 		}
+
+		// The turn the force would give about the centre of mass is not simulated.
+		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
+		{
+			AddForce(force, mode);
+		}
 	}
 
 	public class Rigidbody2D : Component

@@ -37,6 +37,7 @@ namespace UnityEngine
 		public float GetFloat(int id) { return Get(id, 0f); }
 
 		public void SetInt(string name, int value) { SetFloat(name, value); }
+		public void SetInt(int id, int value) { SetFloat(id, value); }
 
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public void SetColor(int id, Color value) { _values[id] = value; }

@@ -44,8 +44,14 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		// Puts the meshes into this one, each moved by its matrix.
 		public void CombineMeshes(CombineInstance[] combine)
+		{
+			CombineMeshes(combine, true, true);
+		}
+
+		// Puts the meshes into this one as one submesh (there are no submeshes here), each moved by its
+		// matrix when useMatrices is set.
+		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
 			var vertices = new List<Vector3>();
 			var triangles = new List<int>();
@@ -58,7 +64,7 @@ namespace UnityEngine
 				int start = vertices.Count;
 				foreach (var v in part.mesh._vertices)
 				{
-					vertices.Add(part.transform.MultiplyPoint3x4(v));
+					vertices.Add(useMatrices ? part.transform.MultiplyPoint3x4(v) : v);
 				}
 				foreach (var t in part.mesh.triangles)
 				{

@@ -3,6 +3,11 @@ namespace UnityEngine
 {
 	public class Sprite : Object
 	{
+		static Sprite()
+		{
+			Texture.InstallPlaceholders();
+		}
+
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
@@ -24,11 +29,10 @@ namespace UnityEngine
 			return sprite;
 		}
 
-		// The blank stand-in for a sprite that the host never registered: a 4x4 texture, named as asked.
+		// The blank stand-in for a sprite that the host never registered: a blank 4x4 texture, named as asked.
 		internal static Sprite Placeholder(string name)
 		{
-			var texture = new Texture2D(4, 4);
-			texture.name = name;
+			var texture = Texture2D.Placeholder(name);
 			var sprite = Create(texture, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f), 100f);
 			sprite.name = name;
 			return sprite;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Texture, Texture2D and RenderTexture: a size and, for a Texture2D,
 // its pixels. Nothing is uploaded or drawn. An image file is read for its size only (PNG, JPEG); one
-// that can't be read leaves the 8x8 placeholder Unity leaves.
+// that can't be read leaves the 8x8 placeholder Unity leaves. A texture or sprite asked of Resources
+// and never registered is a blank 4x4 placeholder.
 namespace UnityEngine
 {
 	public enum TextureFormat
@@ -22,6 +23,29 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
+		static Texture()
+		{
+			InstallPlaceholders();
+		}
+
+		// A sprite or texture that Resources.Load is asked for and the host never registered is a blank placeholder.
+		internal static void InstallPlaceholders()
+		{
+			Resources.fallback = (path, type) =>
+			{
+				string name = System.IO.Path.GetFileName(path);
+				if (type == typeof(Sprite))
+				{
+					return Sprite.Placeholder(name);
+				}
+				if (type == typeof(Texture2D) || type == typeof(Texture))
+				{
+					return Texture2D.Placeholder(name);
+				}
+				return null;
+			};
+		}
+
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
 		public TextureWrapMode wrapMode { get; set; }
@@ -30,6 +54,18 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color32[] _pixels;
+
+		static Texture2D()
+		{
+			InstallPlaceholders();
+		}
+
+		internal static Texture2D Placeholder(string name)
+		{
+			var texture = new Texture2D(4, 4);
+			texture.name = name;
+			return texture;
+		}
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
 		{
