@@ -36,11 +36,14 @@ namespace UnityEngine
 				bounds = new Bounds(Vector3.zero, Vector3.zero);
 				return;
 			}
-			var b = new Bounds(_vertices[0], Vector3.zero);
+			Vector3 min = _vertices[0], max = _vertices[0];
 			foreach (var v in _vertices)
 			{
-				b.Encapsulate(v);
+				min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
+				max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
 			}
+			var b = new Bounds();
+			b.SetMinMax(min, max);
 			bounds = b;
 		}
 
@@ -64,7 +67,7 @@ namespace UnityEngine
 				int start = vertices.Count;
 				foreach (var v in part.mesh._vertices)
 				{
-					vertices.Add(useMatrices ? part.transform.MultiplyPoint3x4(v) : v);
+					vertices.Add(useMatrices ? Transformed(part.transform, v) : v);
 				}
 				foreach (var t in part.mesh.triangles)
 				{
@@ -74,6 +77,14 @@ namespace UnityEngine
 			_vertices = vertices.ToArray();
 			this.triangles = triangles.ToArray();
 			RecalculateBounds();
+		}
+
+		static Vector3 Transformed(Matrix4x4 m, Vector3 v)
+		{
+			return new Vector3(
+				m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03,
+				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13,
+				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23);
 		}
 	}
 

@@ -33,9 +33,10 @@ namespace UnityEngine.UI
 			{
 				return false;
 			}
-			foreach (var group in GetComponentsInParent<CanvasGroup>())
+			for (var t = transform; t != null; t = t.parent)
 			{
-				if (!group.interactable)
+				var group = t.GetComponent<CanvasGroup>();
+				if (group != null && !group.interactable)
 				{
 					return false;
 				}
