@@ -23,6 +23,7 @@ namespace UnityEngine
             m_Center = min + m_Extents;
         }
 
+        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
         public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
 
         public bool Contains(Vector3 point)

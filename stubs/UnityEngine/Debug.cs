@@ -14,6 +14,9 @@ namespace UnityEngine
 
     public static class Debug
     {
+        // A release build, as the game ships.
+        public static bool isDebugBuild { get { return false; } }
+
         public static void Log(object message) { Write(LogType.Log, message, ""); }
         public static void Log(object message, Object context) { Write(LogType.Log, message, ""); }
         public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.SystemInfo: the device's description, read from this machine where it has one.
 using System;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -11,6 +13,16 @@ namespace UnityEngine
         public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
         public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
+
+        // A stable id of this machine (a hash of its name), as Unity hashes the device's identifiers.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName));
+                return Convert.ToHexString(hash).ToLowerInvariant();
+            }
+        }
 
         // No graphics device: the lowest values Unity reports.
         public static int graphicsShaderLevel { get { return 0; } }
