@@ -405,7 +405,7 @@ namespace UnityEngine
                 if (!moved)
                 {
                     c.m_Stack.Pop();
-                    if (c.m_Stack.Count == 0) c.m_Done = true;
+                    if (c.m_Stack.Count == 0) Finished(c);
                     continue;
                 }
                 object y = top.Current;
@@ -418,6 +418,15 @@ namespace UnityEngine
                 c.m_Wait = null;
                 c.m_Stack.Push(nested);
             }
+        }
+
+        // A coroutine that waits for this one goes on at once, as in Unity.
+        static void Finished(Coroutine c)
+        {
+            c.m_Done = true;
+            foreach (Coroutine waiting in coroutines.ToArray())
+                if (!waiting.m_Done && waiting.m_Wait == c && Object.IsAlive(waiting.m_Owner) && waiting.m_Owner.m_GameObject.activeInHierarchy)
+                    Step(waiting);
         }
 
         // phase: null for the step after Update, else the yield type that this phase resumes.
