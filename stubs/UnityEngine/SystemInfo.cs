@@ -27,5 +27,6 @@ namespace UnityEngine
         // No graphics device: the lowest values Unity reports.
         public static int graphicsShaderLevel { get { return 0; } }
         public static string graphicsDeviceVersion { get { return "Null Device"; } }
+        public static bool SupportsTextureFormat(TextureFormat format) { return false; }
     }
 }
