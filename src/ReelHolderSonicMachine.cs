@@ -3,11 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using HotUpdate;
-using Runner;
-using SlotMachine.Scripts.COR.Buffering.HotUpdate;
-using SymbolAnimationSpace;
-using SymbolRelatedComponents;
 
 public class ReelHolderSonicMachine : MonoBehaviour {
     private const int MIDDLE_POSITION = 1;

@@ -1,4 +1,3 @@
-using FCUtilities;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +7,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using Debug = ZENLANIX.Debug;
-using UI;
 
 //
 // script added to the slot machine game object that handles spinning and stopping the card reels

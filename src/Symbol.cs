@@ -5,12 +5,12 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 public class Symbol : MonoBehaviour
 {
-	public const SymbolValue BONUS_GAME_SYMBOL = SymbolValue.Scatter;
-	public const SymbolValue FREE_SPIN_SYMBOL = SymbolValue.Wild;
-	public const SymbolValue EXP_SYMBOL = SymbolValue.Special1;
+	public const SymbolValue BONUS_GAME_SYMBOL = SymbolValue.Hi_Scatter;
+	public const SymbolValue FREE_SPIN_SYMBOL = SymbolValue.Hi_Wild;
+	public const SymbolValue EXP_SYMBOL = SymbolValue.Hi_Special1;
 	public const SymbolValue MAX_LOW_SYMBOL = SymbolValue.Low7;
 	public const SymbolValue MAX_MID_SYMBOL = SymbolValue.Mid7;
-	public const SymbolValue TOURNAMENT_SYMBOL = SymbolValue.Special5;
+	public const SymbolValue TOURNAMENT_SYMBOL = SymbolValue.Hi_Special5;
 	public const SymbolValue JACKPOT_SYMBOL = SymbolValue.Jackpot_Symbol;
 	
 	public SymbolValue _value;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZENLANIX.SpinMatch.Econ;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class TournamentDataManager : MonoBehaviour 
