@@ -1,0 +1,61 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Jobs of game components that run on the engine stand-in's UI, particles, networking and Android parts.
+public class UnityUiTests
+{
+    [Fact]
+    public void DiagnosticsOverlayShowsParticleTotalsAndTheWorstOffenderOverTheLimit()
+    {
+        Host.Reset();
+        // As the scene holds it: an inactive overlay whose fields point at its two labels.
+        var overlay = new GameObject("Diagnostics");
+        overlay.SetActive(false);
+        var diagnostics = overlay.AddComponent<FCDiagnostics>();
+        diagnostics._particleInfo = new GameObject("ParticleInfo").AddComponent<Text>();
+        diagnostics._memoryInfo = new GameObject("MemoryInfo").AddComponent<Text>();
+        diagnostics._particleLimit = 20;
+        diagnostics._particleInfo.transform.SetParent(overlay.transform, false);
+        diagnostics._memoryInfo.transform.SetParent(overlay.transform, false);
+        overlay.SetActive(true);
+
+        var coins = new GameObject("Coins").AddComponent<ParticleSystem>();
+        var sparks = new GameObject("Sparks").AddComponent<ParticleSystem>();
+        coins.startLifetime = 2f;
+        sparks.startLifetime = 2f;
+        coins.Emit(30);
+        sparks.Emit(5);
+
+        // The overlay refreshes on every 30th frame: one second at 30 frames a second.
+        Host.Run(1f);
+        Assert.Equal("Total particles: 35\nWorst offender: Coins\n   with: 30\n", diagnostics._particleInfo.text);
+        Assert.Equal(Color.red, diagnostics._particleInfo.color);
+        // No device answers the memory query: the Android bridge leaves both figures at 0.
+        Assert.Equal(string.Format("Memory (mb): {0:N2} / {1:N2}", 0f, 0f), diagnostics._memoryInfo.text);
+
+        // Once the particles have lived out their lifetime the total drops under the limit.
+        Host.Run(2f);
+        Assert.Equal("Total particles: 0\n", diagnostics._particleInfo.text);
+        Assert.Equal(Color.white, diagnostics._particleInfo.color);
+    }
+
+    [Fact]
+    public void ToggleShowsAndHidesItsObjectOnEachChange()
+    {
+        Host.Reset();
+        var panel = new GameObject("Panel");
+        var toggleObject = new GameObject("Toggle");
+        toggleObject.SetActive(false);
+        var helper = toggleObject.AddComponent<ToggleButtonHelper>();
+        helper._onObject = panel;
+        toggleObject.SetActive(true);
+
+        var toggle = toggleObject.GetComponent<Toggle>();
+        toggle.isOn = true;
+        Assert.True(panel.activeSelf);
+
+        toggle.isOn = false;
+        Assert.False(panel.activeSelf);
+    }
+}
