@@ -54,7 +54,7 @@ namespace UnityEngine
         {
             get
             {
-                string path = Path.Combine(Directory.GetCurrentDirectory(), "PersistentData");
+                string path = Path.Combine(Directory.GetCurrentDirectory(), "persistent");
                 Directory.CreateDirectory(path);
                 return path;
             }
