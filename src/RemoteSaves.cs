@@ -117,8 +117,8 @@ public class RemoteSaves : MonoBehaviour
 	public static string TOURNAMENTS_URL { get { return SAVE_HOST + "/Tournaments"; } }
 	public static string USER_TRACKING_DATA_URL { get { return SAVE_HOST + "/Tracking"; } }
 	public static string IAP_SUBSCRIPTION_URL { get { return SAVE_HOST + "/Subscriptions"; } }
-	public static string ANDROID_STORE_URL { get { return "market://details?id=" + Application.identifier; } }
-	public static string ANDROID_STORE_URL_ALTERNATE { get { return "https://play.google.com/store/apps/details?id=" + Application.identifier; } }
+	public static string ANDROID_STORE_URL { get { return "market://details?id=" + GameConsts.BUNDLE_ID; } }
+	public static string ANDROID_STORE_URL_ALTERNATE { get { return "https://play.google.com/store/apps/details?id=" + GameConsts.BUNDLE_ID; } }
 
 	#endregion
 
@@ -435,10 +435,10 @@ public class RemoteSaves : MonoBehaviour
 
 	IEnumerator RegisterPushTokenCor(string token)
 	{
-		PostData pd = NewPostData();
-		pd.json = token;
+		WWWForm form = NewPostData().HashMessageAndGetForm();
+		form.AddField("token", token);
 		Answer answer = new Answer();
-		yield return StartCoroutine(Post(SAVE_HOST + "/PushToken", pd.HashMessageAndGetForm(), answer));
+		yield return StartCoroutine(Post(SAVE_HOST + "/PushToken", form, answer));
 		if (answer.error == null)
 		{
 			DataPersister.instance._data.pushNotifToken = token;
@@ -645,9 +645,10 @@ public class RemoteSaves : MonoBehaviour
 			signature = check.signature
 		};
 		PostData pd = NewPostData();
-		pd.json = HelperMethods.WriteJson(request);
+		WWWForm form = pd.HashMessageAndGetForm();
+		form.AddField("receipt", HelperMethods.WriteJson(request));
 		Answer answer = new Answer();
-		yield return StartCoroutine(Post(SAVE_HOST + "/VerifyReceipt", pd.HashMessageAndGetForm(), answer));
+		yield return StartCoroutine(Post(SAVE_HOST + "/VerifyReceipt", form, answer));
 
 		if (answer.error != null)
 		{
@@ -676,8 +677,13 @@ public class RemoteSaves : MonoBehaviour
 	{
 		PostData pd = NewPostData();
 		pd.giftGuid = giftGuid;
-		pd.json = HelperMethods.WriteJson(new Dictionary<string, object> { { "quantity", quantity }, { "extraData", extraData } });
-		StartCoroutine(Post(SAVE_HOST + "/ClaimGift", pd.HashMessageAndGetForm(), new Answer()));
+		WWWForm form = pd.HashMessageAndGetForm();
+		form.AddField("quantity", quantity.ToString("R"));
+		if (extraData != null)
+		{
+			form.AddField("extraData", extraData);
+		}
+		StartCoroutine(Post(SAVE_HOST + "/ClaimGift", form, new Answer()));
 	}
 
 	/// <summary>
