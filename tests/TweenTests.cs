@@ -32,6 +32,31 @@ public class TweenTests
         Assert.Equal(Vector2.zero, panel.anchoredPosition);
     }
 
+    // The rays effect tweens its own alpha field and its scale with HOTween, and starts again each
+    // time the scale tween completes; FixedUpdate hands the alpha to the material.
+    [Fact]
+    public void RaysTweenTheirAlphaAndScaleAgainAndAgain()
+    {
+        Host.Reset();
+        GameObject go = new GameObject("rays");
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        ZeusRaysScrips rays = go.AddComponent<ZeusRaysScrips>();
+
+        Host.Run(0.3f);
+        Assert.InRange(rays.alpha, 0.55f, 0.99f);
+        Assert.InRange(go.transform.localScale.z, 0.5f, 0.7f);
+
+        Host.Run(1.0f);
+        Assert.InRange(rays.alpha, 0.5f, 0.8f);
+        Vector3 scale = go.transform.localScale;
+        Assert.Equal(0f, scale.z);
+        Assert.Equal(rays.alpha, go.GetComponent<Renderer>().material.color.a, 2);
+
+        // The completed scale tween chained a new one to a new random size.
+        Host.Run(0.4f);
+        Assert.NotEqual(scale, go.transform.localScale);
+    }
+
     static IEnumerator Show(FullScreenWindowAnimator animator, System.Action cb, System.Action done)
     {
         yield return animator.Show(null, cb);

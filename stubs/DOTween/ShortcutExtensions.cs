@@ -1,5 +1,5 @@
 // Stand-in for DOTween (DG.Tweening): the shortcut tweens on Transform and components (move,
-// scale, rotate, punch, shake, jump, path), each with its object as target.
+// scale, rotate, punch, shake, jump, path), Material and AudioSource, each with its object as target.
 using System;
 using DG.Tweening.Core;
 using UnityEngine;
@@ -173,6 +173,31 @@ namespace DG.Tweening
 		public static Tweener DOPath(this Transform target, Vector3[] path, float duration, PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D, int resolution = 10, Color? gizmoColor = null)
 		{
 			return DOTween.Add(new PathTweener(() => target.position, x => target.position = x, path, duration, pathType, resolution)).SetTarget(target);
+		}
+
+		public static Tweener DOColor(this Material target, Color endValue, string property, float duration)
+		{
+			return DOTween.To(() => target.GetColor(property), x => target.SetColor(property, x), endValue, duration).SetTarget(target);
+		}
+
+		public static Tweener DOFloat(this Material target, float endValue, string property, float duration)
+		{
+			return DOTween.To(() => target.GetFloat(property), x => target.SetFloat(property, x), endValue, duration).SetTarget(target);
+		}
+
+		public static Tweener DOOffset(this Material target, Vector2 endValue, string property, float duration)
+		{
+			return DOTween.To(() => target.GetTextureOffset(property), x => target.SetTextureOffset(property, x), endValue, duration).SetTarget(target);
+		}
+
+		public static Tweener DOTiling(this Material target, Vector2 endValue, string property, float duration)
+		{
+			return DOTween.To(() => target.GetTextureScale(property), x => target.SetTextureScale(property, x), endValue, duration).SetTarget(target);
+		}
+
+		public static Tweener DOFade(this AudioSource target, float endValue, float duration)
+		{
+			return DOTween.To(() => target.volume, x => target.volume = x, Mathf.Clamp01(endValue), duration).SetTarget(target);
 		}
 
 		public static int DOKill(this Component target, bool complete = false)

@@ -15,9 +15,26 @@ namespace Holoville.HOTween.Core
 			get { return core.isComplete; }
 		}
 
+		public float timeScale
+		{
+			get { return core.timeScale; }
+			set { core.timeScale = value; }
+		}
+
 		public void Play()
 		{
+			Play(false);
+		}
+
+		/// <summary>Plays; p_skipDelay drops what is left of the delay.</summary>
+		public void Play(bool p_skipDelay)
+		{
 			if (!core.active || core.isComplete) return;
+			if (p_skipDelay)
+			{
+				core.elapsedDelay = core.delay;
+				core.delayComplete = true;
+			}
 			if (core.sequenceParent == null) core.isPlaying = true;
 		}
 
