@@ -2,7 +2,7 @@ using Spine.Unity;
 using UnityEngine;
 using Xunit;
 
-// Jobs of the game that run through the renderer libraries' stand-ins (Spine, TextMesh Pro, tk2d).
+// Jobs of the game that run through the renderer libraries' stand-ins (Spine, 2D Toolkit).
 public class RendererTests
 {
     [Fact]
@@ -29,5 +29,25 @@ public class RendererTests
         Host.Run(0.2f);
         Assert.True(border == null);
         Assert.True(go == null);
+    }
+
+    [Fact]
+    public void TextMeshResizerShrinksALabelToFitItsWidthWhenItsTextChanges()
+    {
+        Host.Reset();
+        var go = new GameObject("Label");
+        var label = go.AddComponent<tk2dTextMesh>();
+        var resizer = go.AddComponent<tk2dTextMeshResizer>();
+        resizer._text = label;
+        resizer._fitWidth = 6;
+        resizer._maxSize = Vector3.one;
+        Host.Frame();
+
+        label.text = "123456789012";
+        Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), label.scale);
+        Assert.Equal(6f, label._currentTextWidth, 3);
+
+        label.text = "1234";
+        Assert.Equal(Vector3.one, label.scale);
     }
 }
