@@ -3,3 +3,4 @@
 // let both forms name the same types.
 global using SkeletonAnimation = Spine.Unity.SkeletonAnimation;
 global using SkeletonRenderer = Spine.Unity.SkeletonRenderer;
+global using SpineAnimation = Spine.Unity.SpineAnimation;

@@ -48,10 +48,16 @@ namespace Spine.Unity {
 		}
 
 		/// <summary>
-		/// Takes the mask id of the symbol the skeleton is drawn in. Nothing is drawn, so there is
-		/// no stencil to set.
+		/// The symbol mask whose id the mask material draws with.
+		/// </summary>
+		public FCSymbolMask maskProvider;
+
+		/// <summary>
+		/// Takes the mask of the symbol the skeleton is drawn in, when none is set. Nothing is
+		/// drawn, so there is no stencil to set.
 		/// </summary>
 		public void SetMaskId () {
+			if (maskProvider == null) maskProvider = GetComponentInParent<FCSymbolMask>();
 		}
 	}
 }
