@@ -33,7 +33,7 @@ public class tk2dFcHueShift : MonoBehaviour
   }
 
   //==========================================================================
-  public void Animate(float timePerLoop, int loops, AnimationCurve curve = null)
+  public void Animate(float timePerLoop, int loops = 1, AnimationCurve curve = null)
   {
     _animating = true;
     // Loops accumulate, so calling this mid-animation extends the current run.
