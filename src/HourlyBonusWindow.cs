@@ -7,7 +7,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using AppsFlyerExtension;
+using static AppsFlyerExtension;
 
 public class HourlyBonusWindow : WindowV2
 {
