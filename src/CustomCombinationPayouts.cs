@@ -1,6 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using ZENLANIX;
-using ZENLANIX.SimpleJSON;
 using System;
 using System.Collections.Generic;
 using Sirenix.OdinInspector;
