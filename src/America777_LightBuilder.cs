@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using ZENLANIX.Mobile;
 
 public class America777_LightBuilder : MonoBehaviour
 {

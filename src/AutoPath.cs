@@ -1,7 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using DarkTonic.MasterAudio;
 using DG.Tweening;
-using MaxyGames;
 using UnityEngine;
 
 public class AutoPath : MonoBehaviour {

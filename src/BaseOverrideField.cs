@@ -1,8 +1,6 @@
-using MiniJSON;
 
 
 
-using PatcherDto;
 
 public abstract class BaseOverrideField {
 	/// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FeralTic;
 
 /// <summary>
 /// Choice dialog after a bonus. Awake needs SlotMachine.instance and a SingleSymbolReelRespinsBase

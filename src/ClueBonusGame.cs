@@ -1,8 +1,5 @@
-using Athena.Tournaments;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
-using NorriLio;
-using SoundPlayer;
 using System;
 using System.Collections;
 using System.Collections.Generic;

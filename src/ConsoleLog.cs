@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using ZENLANIX;
-using ZENLANIX.Mobile;
 
 /// <summary>
 /// Keeps the most recent log messages in memory and uploads them as a dump, headed by client debug

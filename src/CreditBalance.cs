@@ -4,7 +4,6 @@ using System.Collections;
 using System.Diagnostics;
 using Debug = ZENLANIX.Debug;
 using Random = System.Random;
-using LightningBolt;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
 

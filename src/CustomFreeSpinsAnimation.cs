@@ -1,7 +1,6 @@
 using ZENLANIX;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 public class CustomFreeSpinsAnimation : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Reel;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Reel;
-using SymbolIdentification;
 using UnityEngine;
 
 

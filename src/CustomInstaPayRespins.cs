@@ -4,8 +4,6 @@ using FC;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using FC.Data;
-using Fpo.DebugMenu;
 
 /// <summary>
 /// implementation of Insta Pay reel feature.. mostly based on respins, but also jackpot feature.

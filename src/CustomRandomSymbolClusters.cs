@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NPack.Interfaces;
 using NPack;
 
 /// <summary>

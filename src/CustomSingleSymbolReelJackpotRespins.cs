@@ -3,10 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Malee;
 using UnityEngine;
 using Debug = FC.Debug;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 /// <summary>

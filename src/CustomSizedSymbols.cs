@@ -2,9 +2,7 @@ using System;
 using FC;
 
 using System.Collections.Generic;
-using FC_UI;
 using TMPro;
-using ToolboxEnums;
 using UnityEngine;
 
 

@@ -3,9 +3,7 @@ using FC;
 
 using System.Collections;
 using System.Collections.Generic;
-using FC_UI;
 using TMPro;
-using ToolboxEnums;
 using UnityEngine;
 using DG.Tweening;
 

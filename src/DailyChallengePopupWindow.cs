@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using System;
 using Prime31;
-using SyriNia.ThunderTruckCasino;
 
 /// <summary>
 /// Popup that slides in for a finished challenge, pays its coins when the first projectile lands

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SyriNia.ThunderTruckCasino;
 
 /// <summary>
 /// One challenge row: description, progress bar, reward and collect button; any optional field may

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SyriNia.ThunderTruckCasino;
 
 /// <summary>
 /// Lists every daily challenge with a reset countdown and the bonus chest for collecting all of

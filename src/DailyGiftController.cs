@@ -2,17 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Dialogs;
 using CodeStage.AntiCheat.ObscuredTypes;
-using FC2;
-using FC3;
-using FC3.GameState.Trackers;
 using Sirenix.OdinInspector;
-using UnityEngine.Assertions;
-using UnityEngine.Scripting;
-using ZENLANIX.Env.Components;
 using URandom;
-using FCReels;
 
 public class DailyGiftController : MonoBehaviour
 {

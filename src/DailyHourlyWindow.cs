@@ -1,13 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FeralTic;
 using System.Collections.Generic;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using Quests;
 using TMPro;
-using DeviceKit;
-using Game;
 
 /// <summary>
 /// Full-screen daily or hourly bonus popup. SetValues fills the amounts and then starts either the

@@ -1,11 +1,9 @@
 using UnityEngine;
 
-using SimpleJSON;
 using System.Collections;
 using System.Collections.Generic;
 
 using ZENLANIX;
-using Constants;
 using System;
 using Object = UnityEngine.Object;
 using Debug = ZENLANIX.Debug;

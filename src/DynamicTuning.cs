@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZENLANIX.DataManagement;
-using ZENLANIX.Utilities;
 
 /// <summary>
 /// One server-sent odds adjustment. It is checked each paid spin against the bet range and a random

@@ -1,6 +1,5 @@
 #pragma warning disable 618, 1591
 
-using ZENLANIX.NetworkMessages.Slots;
 using UnityEngine;
 
 /// <summary>

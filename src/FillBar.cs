@@ -1,6 +1,5 @@
 #pragma warning disable 618, 1591
 
-using ZENLANIX.Overlays;
 using UnityEngine;
 using ZENLANIX;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Debug = ZENLANIX.Debug;
-using ZENLANIX.Platform;
 
 public static class FixUser {
 	public static void ResetFreeSpins(PersistedData pd) {

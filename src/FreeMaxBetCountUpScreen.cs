@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using DG.Tweening;
-using SyriNia.ThunderTruckCasino;
 
 /// <summary>
 /// Result screen that fades congratulation text into a coin count-up of the free max-bet win.

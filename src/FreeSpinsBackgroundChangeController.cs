@@ -1,5 +1,4 @@
 using DG.Tweening;
-using FC.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

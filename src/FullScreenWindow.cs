@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using System;
-using Flow;
-using Modules.Utilities;
 using DG.Tweening;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using HamsterFramework.Audio.MultiSettings;
 using System.Collections;
 using DG;
 using DG.Tweening;

@@ -1,7 +1,4 @@
 using FC;
-using FC.Modules.Economy.Vip;
-using FC.Utils;
-using Gamification;
 using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;

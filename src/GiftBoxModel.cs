@@ -1,5 +1,4 @@
 using FC;
-using PDCVIncrementTrackingV2;
 
 public class GiftBoxModel {
 	public class Result {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using PDCVIncrementTrackingV2;
 using FC;
 using CodeStage.AntiCheat.ObscuredTypes;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using PDCVIncrementTrackingV2;
 
 public class GoldPassDialog : WindowV2 {
 	private const string GP_SKU = "goldpass1";

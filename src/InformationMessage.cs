@@ -1,5 +1,4 @@
 using ZENLANIX;
-using ZENLANIX.FC_Editor;
 using Sirenix.OdinInspector;
 using System;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using ZENLANIX;
-using ZENLANIX.CasinoServices;
-using ZENLANIX.FC_Editor;
 using NPack;
 using Sirenix.OdinInspector;
 using System;

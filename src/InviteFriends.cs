@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using ZENLANIX.Data;
 using UnityEngine;
 
 public static class InviteFriends

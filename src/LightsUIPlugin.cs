@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using FC.ReelGames;
 
 /// <summary>
 /// Injects this prefab's bonus display references into UiManagerLights once the reel spin manager

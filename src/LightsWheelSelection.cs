@@ -1,14 +1,11 @@
 using DG.Tweening;
 using DG.Tweening.Core;
-using FeatureGame;
 using Spine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using TMPro;
-using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 using System.Linq;
 

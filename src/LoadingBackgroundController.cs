@@ -1,5 +1,4 @@
 using ZENLANIX;
-using ZENLANIX.Themes;
 using Spine.Unity;
 using System;
 using System.Collections;

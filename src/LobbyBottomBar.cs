@@ -1,8 +1,6 @@
 using System.Collections;
 using System;
 using DG.Tweening;
-using ZENLANIX.Connection;
-using ZENLANIX.Data;
 using UnityEngine;
 
 public class LobbyBottomBar : MonoBehaviour

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using PatcherDto;
 
-using MiniJSON;
 
 [System.Serializable]
 public class LobbyConfigOvr : OverrideField<LobbyConfig>

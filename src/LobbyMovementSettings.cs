@@ -1,5 +1,4 @@
 using System;
-using Com.AlnoVan.BrickDataTracking;
 using DG.Tweening;
 using UnityEngine;
 

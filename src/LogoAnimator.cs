@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTonic;
 using DG.Tweening;
 
 /// <summary>

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
-using FC.ReelGames;
-using FC.ReelGames.ReelManagerViewMechanics;
 
 /// <summary>
 /// Custom Game mechanic that allows the player to progress

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using FC.ReelGames;
 
 public class MapProgressBonusBanner : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 using System.Collections.Generic;
-using FC.ReelGames;
 
 public class MapProgressBonusBar : MonoBehaviour
 {

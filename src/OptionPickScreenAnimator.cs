@@ -1,5 +1,4 @@
 using FC;
-using FC.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;

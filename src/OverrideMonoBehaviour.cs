@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using PatcherDto;
 
 /// <summary>
 /// Generic class that enables loading behavior override data / scripts

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PathologicalGames;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

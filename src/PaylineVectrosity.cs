@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Collections.Generic;
 
 using Debug = FC.Debug;
-using MathUtils;
 
 /// <summary>
 /// Draws winning paylines as Vectrosity lines with a particle head, flashes 3D symbols and places

@@ -5,10 +5,8 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
 using Holoville.HOTween;
 using Sirenix.OdinInspector;
-using spin;
 using UnityEngine;
 using Debug = FC.Debug;
-using DataStructures;
 using TMPro;
 
 // ReSharper disable once CheckNamespace

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZENLANIX;
-using ZENLANIX.Server;
 
 public class PromoRequest
 {

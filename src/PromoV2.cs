@@ -1,4 +1,3 @@
-using DataStores;
 using FC;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
-using UnityEngine.Assertions;
 using Random = UnityEngine.Random;
 
 public class PromoV2 : WindowV2

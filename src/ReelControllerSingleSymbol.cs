@@ -1,8 +1,6 @@
 using System;
 using DG.Tweening;
-using HuntForTheBigGameIsland.Scripts.TheBig6;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Reel that shows a single symbol in place of a board symbol, spins to a strip position and

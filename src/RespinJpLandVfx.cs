@@ -2,7 +2,6 @@
 
 using UnityEngine;
 using DG.Tweening;
-using ZENLANIX.Slots;
 
 public class RespinJpLandVfx : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZENLANIX.Utiltity;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;

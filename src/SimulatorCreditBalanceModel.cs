@@ -1,6 +1,4 @@
 using System;
-using Bellero;
-using Bellero.SlingshotDartTag.UI;
 using UnityEngine;
 using Application = UnityEngine.Application;
 using Random = UnityEngine.Random;

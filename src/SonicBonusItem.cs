@@ -1,5 +1,4 @@
 using System;
-using MaxyGames;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Sirenix.OdinInspector;
 using System.Linq;
-using MaxyGames;
 using UnityEngine;
 
 public class SonicTuning : ScriptableObject {

@@ -3,7 +3,6 @@
 using UnityEngine;
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CT = CardTrek;
 
 /// <summary>
 /// Groups spins into batches and sends one summary event per batch, plus events for bet changes,

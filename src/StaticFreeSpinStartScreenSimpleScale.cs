@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Fathom.Common;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Fathom.Common;
 using Sirenix.OdinInspector;
 using DG.Tweening;
 

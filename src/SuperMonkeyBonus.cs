@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using DarkTonic.MasterAudio;
-using MaxyGames;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
 using ZENLANIX;
-using FCU.Fav;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

@@ -1,10 +1,7 @@
 using UnityEngine;
-using WelnoRia.MathExtension;
 using System.Collections;
 using System.Collections.Generic;
-using MiteNex;
 using DG.Tweening;
-using FreeChipSocial;
 using Sirenix.OdinInspector;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using PathologicalGames;
 using UnityEngine.SceneManagement;
 
 public class SurvivorsBonusTriggerView : MonoBehaviour

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using P = Platform.Settings;
 using System.Collections.Generic;
-using Platform.Settings;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

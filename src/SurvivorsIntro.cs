@@ -1,6 +1,4 @@
-using Platform.Settings;
 using UnityEngine;
-using P = Platform.Settings;
 
 public class SurvivorsIntro : MonoBehaviour
 {

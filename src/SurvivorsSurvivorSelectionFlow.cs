@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System;
-using com.fenriza.GameEvents;
 
 public class SurvivorsSurvivorSelectionFlow : FlowMechanics
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using com.fenriza.GameEvents;
 using System.Linq;
 /// <summary>
 /// Creates landing animations on symbols as each reel stops. Blocking entries can hold back the

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using FC;
 using DG.Tweening;
-using MyST;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using FC;
 using Spine;
 using Spine.Unity;
-using MyST;
 
 /// <summary>
 /// A level node on the map: completed, active or locked, and on click it downloads its slot theme

@@ -1,4 +1,3 @@
-using ZENLANIX.Utils;
 using UnityEngine;
 
 /// <summary>

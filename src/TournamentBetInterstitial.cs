@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZENLANIX.Utils;
 using UnityEngine;
 
 

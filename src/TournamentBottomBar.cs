@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using DarkTonic.MasterAudio;
-using Com.ZalroLio;
 using System.Collections.Generic;
 using DG.Tweening;
 

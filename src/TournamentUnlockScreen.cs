@@ -1,5 +1,4 @@
 using UnityEngine;
-using CT = CardTrek;
 
 public class TournamentUnlockScreen : FullScreenWindow
 {

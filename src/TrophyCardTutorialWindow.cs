@@ -1,4 +1,3 @@
-using ZENLANIX.Platform;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

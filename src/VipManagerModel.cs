@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using ZenvaRex;
-using FC2.Tuning;
-using FC2;
 using System.Collections;
 using Random = UnityEngine.Random;
 using Zenject;

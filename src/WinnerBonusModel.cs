@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using ZenvaRex;
-using FC2.Tuning;
 using System.Text.RegularExpressions;
 using System;
-using FC2;
 
 /// <summary>
 /// Streak bonus: the player reaches coin goals level by level within a spin budget. Progress is
