@@ -21,6 +21,6 @@ public class AspectRatioScaler : MonoBehaviour
 	public static float GetLerpRatio(bool slotMachine)
 	{
 		float widescreen = slotMachine ? Brain.ASPECT_RATIO_FOR_WIDESCREEN_SLOTMACHINE : Brain.ASPECT_RATIO_FOR_WIDESCREEN;
-		return Mathf.InverseLerp(widescreen, Brain.ASPECT_RATIO_FOR_IPAD, Brain._aspectRatio);
+		return Mathf.Clamp01((Brain._aspectRatio - widescreen) / (Brain.ASPECT_RATIO_FOR_IPAD - widescreen));
 	}
 }

@@ -169,7 +169,7 @@ public class Bonus : MonoBehaviour
         //This is used for the "feature" page.
         Brain.instance._bonusModel = _bonusModel;
 
-        if (GameSettings.instance._isDorbetorOrAtlanta)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             TuningDataManager.instance.AddOnGotTuningDataCallback(GotTuningData);
             DataPersister.instance.AddOnDataLoadedCallback(OnDataLoaded);
@@ -216,7 +216,7 @@ public class Bonus : MonoBehaviour
 
     void CacheCollectEndTime()
     {
-        if (GameSettings.instance._isDorbetorOrAtlanta)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             TuningData td = TuningDataManager._data;
             PersistedData pd = DataPersister.instance._data;
@@ -266,7 +266,7 @@ public class Bonus : MonoBehaviour
         bool isBonusLocked = false;
         _unlockLevel = -1;
 
-        if (GameSettings.instance._isDorbetorOrAtlanta)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             var pd = DataPersister.instance._data;
             var td = TuningDataManager._data;
@@ -422,7 +422,7 @@ public class Bonus : MonoBehaviour
             _wasBonusReady = false;
 
             // Update relevant UI. Classic & FB update times live
-            if (GameSettings.instance._isDorbetorOrAtlanta)
+            if (GameSettings.instance._isSegaOrAtlanta)
             {
                 UpdateTimerText();
             }
@@ -525,7 +525,7 @@ public class Bonus : MonoBehaviour
 
         // The pinata is loaded from Resources only when the footprint names no hourly bonus
         // window. In that case the click does nothing unless the bonus is ready.
-        if (GameSettings.instance._isDorbetorOrAtlanta && GameSettings.instance._footprint.hourlyBonusWindow.IsEmpty())
+        if (GameSettings.instance._isSegaOrAtlanta && GameSettings.instance._footprint.hourlyBonusWindow.IsEmpty())
         {
             if (!_IsBonusReady)
             {
@@ -553,7 +553,7 @@ public class Bonus : MonoBehaviour
     {
         AudioPlayer.instance.PlaySoundEffect(AudioPlayer.instance._globalAudio._uiButtonClick, 0f, 1f, null, null, 0f, 1f, 0f, null, AudioPlayer.SoundGroup.Important, 0f, false);
 
-        if (GameSettings.instance._isDorbetorOrAtlanta)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             ShowTooltip();
             AnimateLock();

@@ -413,7 +413,7 @@ public partial class ClueBonusGame : MiniGameBase
         }
         // The 0.2 s debounce between picks is skipped when this setting is on, so several picks in
         // one frame are then possible.
-        if (!GameSettings.instance._isDorbetorOrAtlanta)
+        if (!GameSettings.instance._isSegaOrAtlanta)
         {
             if (_pickChestDelay > 0f)
             {

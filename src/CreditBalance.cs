@@ -425,7 +425,7 @@ public class CreditBalance : MonoBehaviour
         // check for a zero bet before they use it.
         float coinsMultipleOfBet = (float)(winAmount / lastBetAmount);
 
-        if (tag == "small_win" && GameSettings.instance._isDorbetorOrAtlanta)
+        if (tag == "small_win" && GameSettings.instance._isSegaOrAtlanta)
         {
             // segacard -> rapid wins
             return SlotMachine._paylineAnimTime / 2f;

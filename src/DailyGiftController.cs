@@ -317,7 +317,7 @@ public class DailyGiftController : MonoBehaviour
             {
                 if (GameSettings.instance._giveDailyGiftOnFirstSession) // Daily bonus works on first login
                 {
-                    if (GameSettings.instance._isDorbetorOrCymerio)
+                    if (GameSettings.instance._isSegaOrAtlanta)
                     {
                         if (!_nextCollectionTime.IsSet()) // Prevents rewinding feature being used to double gifts
                         {

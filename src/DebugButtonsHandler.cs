@@ -665,7 +665,7 @@ public class DebugButtonsHandler : MonoBehaviour
     public void ForcePopUpReview()
     {
         Hide();
-        if (GameSettings.instance._isDorbetorOrCymerio)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             UiManager.instance.ShowReviewQuestionnaireScreen(); 
         }
@@ -812,7 +812,7 @@ public class DebugButtonsHandler : MonoBehaviour
     /// </summary>
     public void IncreaseLevel()
     {
-        if (GameSettings.instance._isDorbetorOrCymerio)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             DebugSetLevel(Brain.instance._xp._expLevel + 1);
         }
@@ -941,7 +941,7 @@ public class DebugButtonsHandler : MonoBehaviour
     /// </summary>
     public void IncreaseVipLevel()
     {
-        if (VipManagerView.instance == null && !GameSettings.instance._isDorbetorOrCymerio)
+        if (VipManagerView.instance == null && !GameSettings.instance._isSegaOrAtlanta)
         {
             FC.Debug.LogWarning("VipManagerView is null. Most probably that user is on no-vip experiment. So nothing will happen.");
             return;

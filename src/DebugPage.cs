@@ -17,7 +17,7 @@ public class DebugPage : MonoBehaviour
 
 	void Awake()
 	{  
-		if (GameSettings.instance._isDorbetorOrCymerio) 
+		if (GameSettings.instance._isSegaOrAtlanta) 
 		{ 
 			 
 		}

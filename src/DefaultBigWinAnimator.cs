@@ -20,7 +20,7 @@ public class DefaultBigWinAnimator : BigWinAnimator
 		float delay = 0;
 		var doAnimation = true;
 
-		if (GameSettings.instance._isDorbetorOrCymerio)
+		if (GameSettings.instance._isSegaOrAtlanta)
 		{
 			var titleComponent = bigWinT.GetComponentInChildren<BigWinTextTitle>();
 
@@ -66,7 +66,7 @@ public class DefaultBigWinAnimator : BigWinAnimator
 				ornament.Hide();
 			}
 
-			if (!GameSettings.instance._isDorbetorOrCymerio)
+			if (!GameSettings.instance._isSegaOrAtlanta)
 			{
 				var titleComponent = bigWinT.GetComponentInChildren<BigWinTextTitle>();
 
@@ -77,7 +77,7 @@ public class DefaultBigWinAnimator : BigWinAnimator
 			bwScript.StopRays();
 		});
 
-		if (GameSettings.instance._isDorbetorOrCymerio)
+		if (GameSettings.instance._isSegaOrAtlanta)
 		{
 			duration = 0.5f;
 			hidePos = skin._hidePos;
@@ -103,7 +103,7 @@ public class DefaultBigWinAnimator : BigWinAnimator
 		var targetScale = new Vector3(0.1f, 0.1f, 0.1f);
 		var ease = EaseType.Linear;
 
-		if (GameSettings.instance._isDorbetorOrCymerio)
+		if (GameSettings.instance._isSegaOrAtlanta)
 		{
 			targetScale = bigWinT.localScale;
 			targetScale.y = 0;

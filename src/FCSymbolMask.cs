@@ -1,18 +1,41 @@
 using UnityEngine;
 
 /// <summary>
-/// The stencil mask of a symbol's animation: the animation is drawn where the stencil holds its
-/// unique id, read through its mask bits. Each reel gets its own id when masks overlap.
+/// The stencil mask of a symbol's animation: the renderers under it draw where the stencil holds
+/// their unique id, read through the mask bits. Each reel gets its own id when masks overlap.
 /// </summary>
 public class FCSymbolMask : MonoBehaviour
 {
+	private static int _stencilRefId;
+	private static int _stencilReadMaskId;
+
 	public int _uniqueId { get; private set; }
 	public int _maskBits { get; private set; } = 255;
+
+	/// <summary>
+	/// Looks up the stencil properties of the mask shaders once, at start-up.
+	/// </summary>
+	public static void CacheShaderProperties()
+	{
+		_stencilRefId = Shader.PropertyToID("_Stencil");
+		_stencilReadMaskId = Shader.PropertyToID("_StencilReadMask");
+	}
 
 	public void SetUniqueId(int uniqueId, int maskBits)
 	{
 		_uniqueId = uniqueId;
 		_maskBits = maskBits;
+		foreach (Renderer r in GetComponentsInChildren<Renderer>(true))
+		{
+			foreach (Material material in r.sharedMaterials)
+			{
+				if (material != null)
+				{
+					material.SetInt(_stencilRefId, uniqueId);
+					material.SetInt(_stencilReadMaskId, maskBits);
+				}
+			}
+		}
 	}
 
 	/// <summary>

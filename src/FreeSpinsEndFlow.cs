@@ -186,7 +186,7 @@ public class FreeSpinsEndFlow : FlowMechanics, IRequireBigWin, IRequireSlotMachi
         _slotMachine._inFreeSpinModeVfx = false;
         _slotMachine.TryDestroyFreeSpinsEffect();
         
-        bool immediate = _gameSettings._isClassic || _gameSettings._isDorbetorOrAtlanta;
+        bool immediate = _gameSettings._isClassic || _gameSettings._isSegaOrAtlanta;
         _slotMachine._uiManagerSlotMachine.SetFreeSpinUiEnabled(false, immediate);
         
         _slotMachine.SetBetButtonsNormal();

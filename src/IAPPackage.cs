@@ -154,7 +154,7 @@ public class IAPPackage : MonoBehaviour
 				// "X"), so no base is subtracted.
 				bonusPercent = data.percentBonus * (1f + vipModel.GetCurrentCoinPackageMultiplier());
 			}
-			else if (GameSettings.instance._isDorbetorOrAtlanta)
+			else if (GameSettings.instance._isSegaOrAtlanta)
 			{
 				bonusPercent = data.percentBonus;
 			}
@@ -212,7 +212,7 @@ public class IAPPackage : MonoBehaviour
 		{
 			string vipPts = "+{0} VIP POINTS";
 			
-			if (GameSettings.instance._isSlotsVacation || GameSettings.instance._isDorbetorOrAtlanta)
+			if (GameSettings.instance._isSlotsVacation || GameSettings.instance._isSegaOrAtlanta)
 			{
 				vipPts = "{0}";
 			}

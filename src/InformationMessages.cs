@@ -81,7 +81,7 @@ public class InformationMessages : MonoBehaviour
         // re-checked there too.
         CreditBalance.instanceTotalCredits.OnApplyPendingCredits += ResetOocMessage;
 
-        if (GameSettings.instance._isDorbetorOrCymerio)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             BigWinText bigWinTextObj = Core.Get<BigWinText>();
             if (bigWinTextObj != null)
@@ -108,7 +108,7 @@ public class InformationMessages : MonoBehaviour
             CreditBalance.instanceTotalCredits.OnApplyPendingCredits -= ResetOocMessage;
         }
 
-        if (GameSettings.instance._isDorbetorOrCymerio)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             BigWinText bigWinTextObj = Core.Get<BigWinText>();
             if (bigWinTextObj != null)
@@ -161,7 +161,7 @@ public class InformationMessages : MonoBehaviour
         }
 
         // On these themes the strip is hidden during a big win; OnBigWinEnd restores it.
-        if (GameSettings.instance._isDorbetorOrCymerio && _slotMachine._model._gotBigWin)
+        if (GameSettings.instance._isSegaOrAtlanta && _slotMachine._model._gotBigWin)
         {
             _slotMachine._uiManagerSlotMachine.SetInformationMessagesAlpha(0);
         }

@@ -40,7 +40,7 @@ public class InformationMessagesSwitcher : MonoBehaviour
 
         // On these themes the strip shows only when both the last-win and free-spin boxes are
         // absent or empty, and stays hidden if either credit instance is missing.
-        if (GameSettings.instance._isDorbetorOrCymerio)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             float visibility = 0;
 

@@ -132,7 +132,7 @@ public class LightsSelectionPrize : MonoBehaviour{
         DOTween.Complete(GetInstanceID());
         if (val)
         {
-            if (GameSettings.instance._isDorbetorOrCymerio)
+            if (GameSettings.instance._isSegaOrAtlanta)
             {
                 if (_prizeSpriteDark != null)
                 {
@@ -151,7 +151,7 @@ public class LightsSelectionPrize : MonoBehaviour{
         }
         else
         {
-            if (GameSettings.instance._isDorbetorOrCymerio)
+            if (GameSettings.instance._isSegaOrAtlanta)
             {
                 if (_prizeSpriteDark != null)
                 {

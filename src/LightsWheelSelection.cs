@@ -951,7 +951,7 @@ public class LightsWheelSelection : MonoBehaviour, iWindow {
 
 		// These games show the final total in the center; the others enlarge and raise the text
 		// already there.
-		if(GameSettings.instance._isDorbetorOrAtlanta) {
+		if(GameSettings.instance._isSegaOrAtlanta) {
 			ShowWinningsInCenter(_model._totalWinnings.ToString("N0"));
 		} else {
 			_centerObjectTexts.transform.DOScale(1.5f, 1f).SetEase(Ease.OutBack, 2f);

@@ -394,7 +394,7 @@ public class MachineSymbolTutorial : FullScreenWindow {
 				missingSymbols.Add(missingSymbol.ToString());
 			}
 
-			if(!GameSettings.instance._isDorbetorOrAtlanta)
+			if(!GameSettings.instance._isSegaOrAtlanta)
 			{
 				string error = "MachineSymbolTutorial: did not find all symbols! " + String.Join(", ", missingSymbols.ToArray());
 

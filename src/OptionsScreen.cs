@@ -233,7 +233,7 @@ public class OptionsScreen : WindowV2
     {
         // This branch logs in straight away and sets the label on success, skipping the
         // already-connected dialog and tracking; nothing happens until tuning data has downloaded.
-        if (GameSettings.instance._isDorbetorOrAtlanta)
+        if (GameSettings.instance._isSegaOrAtlanta)
         {
             if (!TuningDataManager.instance._tuningDataDownloaded)
                 return;

@@ -394,7 +394,7 @@ public  class OrderedReels
         // hold this reel's data too.
         if (_tallPositions != null && _tallPositions.Length > 0)
         {
-            symbol.SetTallSymbolData(_tallHeights[reelId][reelStripIndex], _tallPositions[reelId][reelStripIndex]);
+            symbol.SetTallSymbolData(_tallHeights[reelId][reelStripIndex], _tallPositions[reelId][reelStripIndex], 0);
             //Remember the strip position, so if this symbol will stop, we will urdain the static array of the sprite positions, so _stripPosition must be preserved
             symbol.SetStripPosition(reelStripIndex);
         }

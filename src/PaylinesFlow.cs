@@ -73,7 +73,7 @@ public class PaylinesFlow : FlowMechanics, IRequireSlotMachine
 
       bool playFirstSound = true;
       bool loopPayline = true;
-      if (_gameSettings._isDorbetorOrAtlanta)
+      if (_gameSettings._isSegaOrAtlanta)
       {
         loopPayline = !(_slotMachine._inFreeSpinModeVfx || _slotMachine._isAutoSpinning);
       }

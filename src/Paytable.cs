@@ -207,7 +207,7 @@ public class Paytable : WindowV2
 		}
 
 		var wholeDesiredOrder = new List<SymbolValue>();
-		if (GameSettings.instance._isDorbetorOrCymerio)
+		if (GameSettings.instance._isSegaOrAtlanta)
 		{
 			// if theme haven't explicitly defined the order show high symbols in a specific order
 			// hi_wild->hi_scatter->hi_bonus
@@ -254,7 +254,7 @@ public class Paytable : WindowV2
 				}
 			}
 
-			if (!GameSettings.instance._isDorbetorOrCymerio)
+			if (!GameSettings.instance._isSegaOrAtlanta)
 			{
 				CreateTallSymbolsPages(tallSymbols);
 				if (_pageCreated)
@@ -271,7 +271,7 @@ public class Paytable : WindowV2
 				_pageCreated = false;
 			}
 
-			if (GameSettings.instance._isDorbetorOrCymerio)
+			if (GameSettings.instance._isSegaOrAtlanta)
 			{
 				CreateTallSymbolsPages(tallSymbols);
 				if (_pageCreated)
@@ -287,7 +287,7 @@ public class Paytable : WindowV2
 				yield return 1;
 				_pageCreated = false;
 			}
-			if (GameSettings.instance._isDorbetorOrCymerio)
+			if (GameSettings.instance._isSegaOrAtlanta)
 			{
 				CreateMultiSymbolsWithDescPages(multiSymbolPageSymbols, _slotMachine._themeConfig._multiSymbolPages);
 				if (_pageCreated)
@@ -323,7 +323,7 @@ public class Paytable : WindowV2
 				yield return 1;
 				_pageCreated = false;
 			}
-			if (!GameSettings.instance._isDorbetorOrCymerio)
+			if (!GameSettings.instance._isSegaOrAtlanta)
 			{
 				CreateMultiSymbolsWithDescPages(multiSymbolPageSymbols, _slotMachine._themeConfig._multiSymbolPages);
 				if (_pageCreated)

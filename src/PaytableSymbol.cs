@@ -142,7 +142,7 @@ public class PaytableSymbol : MonoBehaviour
 				entryName = groupNameOverride;
 			}
 			// These games put the name on its own line under "ANY".
-			if(GameSettings.instance._isDorbetorOrCymerio)
+			if(GameSettings.instance._isSegaOrAtlanta)
 			{
 				_symbolNameText.text = "ANY\n" + entryName;
 			}
@@ -259,7 +259,7 @@ public class PaytableSymbol : MonoBehaviour
 					for (int j = 0; j < longestPayout - numLength; ++j)
 					{
 						string spacing = " ";
-						if(GameSettings.instance._isDorbetorOrCymerio)
+						if(GameSettings.instance._isSegaOrAtlanta)
 						{
 							spacing = "  ";
 						}

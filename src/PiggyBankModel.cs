@@ -60,7 +60,7 @@ public class PiggyBankModel
     {
         get
         {
-            if (GameSettings.instance._isDorbetorOrCymerio)
+            if (GameSettings.instance._isSegaOrAtlanta)
             {
                 // These games sell the bank as the coin SKU matching its price, so s must parse as
                 // a number.

@@ -131,7 +131,7 @@ public class PiggyBankWindow : WindowV2 {
 
     public static bool ShouldShowPiggyBankOnCreditButtonClick() {
 
-        if (GameSettings.instance._isDorbetorOrAtlanta) {
+        if (GameSettings.instance._isSegaOrAtlanta) {
             return false;
         }
 
@@ -168,7 +168,7 @@ public class PiggyBankWindow : WindowV2 {
 
     protected override void OnAfterShow() {
         base.OnAfterShow();
-        if (_showingValue && !GameSettings.instance._isDorbetorOrAtlanta) {
+        if (_showingValue && !GameSettings.instance._isSegaOrAtlanta) {
             StartCoroutine(PlayPiggyIdleAnimation());
         }
         TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.dialog, TrackingEventType.piggy_bank) { interaction = "view/open", sku = _currentSku });

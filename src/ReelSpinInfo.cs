@@ -391,7 +391,7 @@ public class ReelSpinInfo
 			if (sfxDict.ContainsKey(_sfx[x]))
 			{
 				bool shouldPlayRegularSound = true;
-				if (GameSettings.instance._isDorbetorOrCymerio)
+				if (GameSettings.instance._isSegaOrAtlanta)
 				{
 					if (_sfx[x] == ReelSpinSFX.ScatterLand || _sfx[x] == ReelSpinSFX.BonusLand)
 					{

@@ -273,7 +273,7 @@ public class SlotMachine : MonoBehaviour
 		if (_gameSettings._useInformationMessages)
 			_go.AddComponent<InformationMessages>();
 
-		if (_gameSettings._isDorbetorOrCymerio)
+		if (_gameSettings._isSegaOrAtlanta)
 			_go.AddComponent<NextRewardSliderManager>();
 
 		_symbolCollectionManager = (SymbolCollectionManager)Instantiate(_symbolCollectionManagerPrefab);
@@ -598,7 +598,7 @@ public class SlotMachine : MonoBehaviour
 
 	void DataPersisterOnDataLoaded(PersistedData data)
 	{
-		if (!_gameSettings._isLights && !_gameSettings._isDorbetorOrCymerio)
+		if (!_gameSettings._isLights && !_gameSettings._isSegaOrAtlanta)
 		{
 			if (DataPersister.instance._log.betAmounts == null)
 				DataPersister.instance._log.betAmounts = new Dictionary<string, int>();
@@ -706,7 +706,7 @@ public class SlotMachine : MonoBehaviour
 
 	public void SaveData()
 	{
-		if (_gameSettings._isLights || _gameSettings._isDorbetorOrCymerio)
+		if (_gameSettings._isLights || _gameSettings._isSegaOrAtlanta)
 			return;
 
 		// Saves only when the theme is loaded and the per-theme bet table exists; otherwise
@@ -784,7 +784,7 @@ public class SlotMachine : MonoBehaviour
 		{
 			_uiManagerSlotMachine.SetSpinSubText(GetSpinButtonSubText());
 
-			if (GameSettings.instance._isDorbetorOrCymerio)
+			if (GameSettings.instance._isSegaOrAtlanta)
 			{
 				_uiManagerSlotMachine.SetSpinButtonTexts(GetSpinButtonText(), GetSpinButtonSubText());
 				_uiManagerSlotMachine.SetSpinButtonAutoSpin(status);
@@ -806,7 +806,7 @@ public class SlotMachine : MonoBehaviour
 
 	public string GetSpinButtonText()
 	{
-		if (GameSettings.instance._isDorbetorOrCymerio)
+		if (GameSettings.instance._isSegaOrAtlanta)
 		{
 			return _isAutoSpinning ? "AUTO" : "SPIN";
 		}
@@ -892,7 +892,7 @@ public class SlotMachine : MonoBehaviour
 
 	public void BetMax()
 	{
-		if (GameSettings.instance._isDorbetorOrCymerio)
+		if (GameSettings.instance._isSegaOrAtlanta)
 			ChangeBetIndexToMaxAvailable();
 		else
 			ChangeBetIndexToMaxAffordable();
@@ -1838,7 +1838,7 @@ public class SlotMachine : MonoBehaviour
 		if (InformationMessages.instance != null)
 		{
 			InformationMessages.instance.ShowOutOfCoins();
-			if (_gameSettings._isDorbetorOrCymerio)
+			if (_gameSettings._isSegaOrAtlanta)
 			{
 				CreditBalance.instanceLastWin.Reset();
 			}
@@ -1855,7 +1855,7 @@ public class SlotMachine : MonoBehaviour
 		if (System.DateTime.UtcNow >= _oocEventLimiter)
 		{
 			_oocEventLimiter = System.DateTime.UtcNow.AddMinutes(1);
-			DataPersister.instance.SaveData(forced: true);
+			DataPersister.instance.SaveData(forceUploadSave: true);
             TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.play, TrackingEventType.out_of_coin) { bet = (ulong)_model.GetBetAmount(false) }, true);
 		}
 

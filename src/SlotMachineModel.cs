@@ -905,7 +905,7 @@ public class SlotMachineModel
 		double xp = 0d;
 		if(!SimulatorRunning()) {
 			if (GameSettings.instance._giveXpInFreeSpins || !this._IsFreeSpinningOrWonFreeSpins) {
-				if (!GameSettings.instance._isDorbetorOrAtlanta) {
+				if (!GameSettings.instance._isSegaOrAtlanta) {
 					//Give experience for the last spin, more of a function on completion of a spin
 					//as opposed to one ignited by the start of a new spin.
 					xp = this.AddExperience();

@@ -269,7 +269,7 @@ public class TournamentSlotUi : MonoBehaviour
 		// _bouncing blocks a second bounce until the first one's OnComplete clears it.
 		if (bounce && !_bouncing && transform != null)
 		{
-			Transform bounceThisTransform = GameSettings.instance._isDorbetorOrAtlanta && _coinsRoot != null? _coinsRoot: transform;
+			Transform bounceThisTransform = GameSettings.instance._isSegaOrAtlanta && _coinsRoot != null? _coinsRoot: transform;
 
 			_bouncing = true;
 
@@ -280,7 +280,7 @@ public class TournamentSlotUi : MonoBehaviour
 			pos.z = -10;
 			bounceThisTransform.localPosition = pos;
 
-			float duration = GameSettings.instance._isDorbetorOrAtlanta? 0.2f: 0.5f;
+			float duration = GameSettings.instance._isSegaOrAtlanta? 0.2f: 0.5f;
 
 			DG.Tweening.ShortcutExtensions.DOScale(bounceThisTransform, new Vector3(1.3f, 1.3f, 1.0f), duration).SetEase(_bounceCurve).OnComplete
 			(

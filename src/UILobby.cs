@@ -350,7 +350,7 @@ public class UILobby : MonoBehaviour {
                 if (_firstBuild) {
                     Canvas.ForceUpdateCanvases();
                     //Jump to first theme in the list that isn't locked, if we're on a platform that jumps.
-                    if (!GameSettings.instance._isDorbetorOrAtlanta) {
+                    if (!GameSettings.instance._isSegaOrAtlanta) {
                         lastCenteredTheme = SelectTheme(HelperMethods.GetLastMachineOrHighestPlayable(), false, 0f, false, true);
 						_lastThemeIndex = lastCenteredTheme;
 					} else {
@@ -1166,7 +1166,7 @@ public class UILobby : MonoBehaviour {
 
     public void Reset() {
         ResetTags();
-		if (!GameSettings.instance._isDorbetorOrAtlanta) {
+		if (!GameSettings.instance._isSegaOrAtlanta) {
 			SelectTheme(UiManager.GetFirstTheme());
         }
     }

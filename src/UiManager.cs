@@ -228,7 +228,7 @@ public class UiManager : MonoBehaviour
 			}
 			SetUiButtonStatus(false);
 
-			if(GameSettings.instance._isDorbetorOrAtlanta) {
+			if(GameSettings.instance._isSegaOrAtlanta) {
 				_hintManager = gameObject.AddComponent<LoadingScreenHintManager>();
 			}
 
@@ -351,7 +351,7 @@ public class UiManager : MonoBehaviour
 	{
 		PromoManager.SetTransitionState();
 		BrainForPausing.instance.EndFpsTracking();
-		if(GameSettings.instance._isDorbetor)
+		if(GameSettings.instance._isSega)
 			Bonus.instance.UnloadPinataAssets();
 		// Switching to a different theme drops the references to the previous theme's config and
 		// prefab before UnloadAssets runs, so Resources.UnloadUnusedAssets can release them.
@@ -1368,7 +1368,7 @@ public class UiManager : MonoBehaviour
 
 			_inStateTransition = true;
 		
-			if(!GameSettings.instance._isDorbetorOrAtlanta) {
+			if(!GameSettings.instance._isSegaOrAtlanta) {
 				HideLobbyBottomBar();
 			}
 
@@ -2814,7 +2814,7 @@ public class UiManager : MonoBehaviour
 		if(DailyBonusDialog.instance != null) {
 			return;
 		}
-		if(GameSettings.instance._isDorbetorOrAtlanta || PrepareShowingFullscreenWindow()) {
+		if(GameSettings.instance._isSegaOrAtlanta || PrepareShowingFullscreenWindow()) {
 			if(_footprint.dailyBonus.IsNotEmpty()) {
 				WindowManager.instance.TryShowWindow(_footprint.dailyBonus);
 			}

@@ -580,7 +580,7 @@ public class UiManagerSlotMachine : MonoBehaviour
 			// On Dorbetor or Atlanta, leaving free spins fades the free-spin areas out over 1
 			// second first. The bet and normal areas then fade in after a 2 second delay, and the
 			// free-spin balance is reset only at the end, so it stays visible during the fade.
-			if(_gameSettings._isDorbetorOrAtlanta && !status)
+			if(_gameSettings._isSegaOrAtlanta && !status)
 			{
 				freeSpinAreaDelay = 2f;
 				DOVirtual.Float(0, 1, 1f, (float a) => SetFSAreasAlpha(status ? a : 1 - a)).SetId("ui_fs");
@@ -588,13 +588,13 @@ public class UiManagerSlotMachine : MonoBehaviour
 			
 			DOVirtual.Float(0f, 1f, 1f, (float a) =>
 			{
-				if(_gameSettings._isDorbetorOrAtlanta && !status)
+				if(_gameSettings._isSegaOrAtlanta && !status)
 					SetFSAlpha(fadeIn, fadeOut, a, status, true);
 				else
 					SetFSAlpha(fadeIn, fadeOut, a, status);
 			}).SetId("ui_fs").SetDelay(freeSpinAreaDelay).OnComplete(() =>
 			{
-				if(_gameSettings._isDorbetorOrAtlanta && !status)
+				if(_gameSettings._isSegaOrAtlanta && !status)
 					CreditBalance.instanceFreeSpin.Reset();
 			});
 		}
@@ -886,10 +886,10 @@ public class UiManagerSlotMachine : MonoBehaviour
 	{
 		_latestButtonPressed = _betMinus;
 		UiManager.instance.BetDecrease();
-		if(!_gameSettings._isClassic && !_gameSettings._isDorbetorOrAtlanta)
+		if(!_gameSettings._isClassic && !_gameSettings._isSegaOrAtlanta)
 			AudioPlayer.instance.PlaySoundEffect( AudioPlayer.instance._globalAudio._uiButtonClick, 0f, 1f, null, null, 0f, 1f, 0f, null, AudioPlayer.SoundGroup.Important, 0f, false );
         
-        if(_gameSettings._isDorbetorOrAtlanta)
+        if(_gameSettings._isSegaOrAtlanta)
             QuestBar.instance.PlayBetDownFx();
 		
 		if (_instantiatedToolTip != null && _instantiatedToolTip._Shown)
@@ -900,10 +900,10 @@ public class UiManagerSlotMachine : MonoBehaviour
 	{
 		_latestButtonPressed = _betPlus;
 		UiManager.instance.BetIncrease();
-		if(!_gameSettings._isClassic && !_gameSettings._isDorbetorOrAtlanta)
+		if(!_gameSettings._isClassic && !_gameSettings._isSegaOrAtlanta)
 			AudioPlayer.instance.PlaySoundEffect( AudioPlayer.instance._globalAudio._uiButtonClick, 0f, 1f, null, null, 0f, 1f, 0f, null, AudioPlayer.SoundGroup.Important, 0f, false );
         
-        if(_gameSettings._isDorbetorOrAtlanta)
+        if(_gameSettings._isSegaOrAtlanta)
             QuestBar.instance.PlayBetUpFx();
 		
 		if (_instantiatedToolTip != null && _instantiatedToolTip._Shown)
@@ -1008,7 +1008,7 @@ public class UiManagerSlotMachine : MonoBehaviour
 				}
 			}
 
-            if(_gameSettings._isDorbetorOrAtlanta)
+            if(_gameSettings._isSegaOrAtlanta)
                 QuestBar.instance.PlayBetUpFx();
 		}
    	}
