@@ -1,3 +1,8 @@
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -57,5 +62,69 @@ public class UnityUiTests
 
         toggle.isOn = false;
         Assert.False(panel.activeSelf);
+    }
+
+    // The object a caller starts FCWWW's coroutine on.
+    class Caller : MonoBehaviour
+    {
+    }
+
+    [Fact]
+    public void FormPostedThroughFcwwwReachesTheServerAndItsAnswerComesBack()
+    {
+        Host.Reset();
+        // A server on this machine that answers a post to /score with what it received, and 404 elsewhere.
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        server.Start();
+        var serving = new Thread(() =>
+        {
+            try
+            {
+                while (server.IsListening)
+                {
+                    var context = server.GetContext();
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    context.Response.StatusCode = context.Request.Url.AbsolutePath == "/score" ? 200 : 404;
+                    byte[] answer = System.Text.Encoding.UTF8.GetBytes(context.Request.HttpMethod + " " + context.Request.ContentType + " " + body);
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                }
+            }
+            catch (HttpListenerException)
+            {
+            }
+        });
+        serving.Start();
+        try
+        {
+            var caller = new GameObject("Caller").AddComponent<Caller>();
+            var form = new WWWForm();
+            form.AddField("name", "Lucky Joe");
+            form.AddField("score", 1200);
+            var posted = new FCWWW.FCWWWResult();
+            var missing = new FCWWW.FCWWWResult();
+            caller.StartCoroutine(new FCWWW().Post(posted, "http://127.0.0.1:" + port + "/score", form));
+            caller.StartCoroutine(new FCWWW().Post(missing, "http://127.0.0.1:" + port + "/missing", null, System.Text.Encoding.UTF8.GetBytes("x")));
+
+            var clock = Stopwatch.StartNew();
+            while ((posted.www == null || missing.www == null) && clock.Elapsed.TotalSeconds < 10)
+            {
+                Host.Frame();
+                Thread.Sleep(5);
+            }
+
+            Assert.Null(posted.error);
+            Assert.Equal("POST application/x-www-form-urlencoded name=Lucky+Joe&score=1200", posted.text);
+            Assert.StartsWith("404", missing.error);
+        }
+        finally
+        {
+            server.Stop();
+        }
     }
 }
