@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.AudioSource, AudioClip and AudioLowPassFilter: nothing is heard.
 // A clip is a length and a sample rate; a source that plays a clip counts as playing for the clip's
-// length in game time (for ever when it loops), and its play position moves with Time.time.
+// length (for ever when it loops), and its play position moves with Time.unscaledTime, as sound is
+// not slowed by Time.timeScale.
 namespace UnityEngine
 {
 	public class AudioClip : Object
@@ -29,7 +30,7 @@ namespace UnityEngine
 	{
 		AudioClip _clip;
 		bool _playing;
-		float _startTime;		// Time.time at which the play position was 0
+		float _startTime;		// Time.unscaledTime at which the play position was 0
 
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
@@ -54,7 +55,7 @@ namespace UnityEngine
 				return;
 			}
 			_playing = true;
-			_startTime = Time.time - (_pendingTime > 0f ? _pendingTime : 0f);
+			_startTime = Time.unscaledTime - (_pendingTime > 0f ? _pendingTime : 0f);
 			_pendingTime = 0f;
 		}
 
@@ -66,7 +67,7 @@ namespace UnityEngine
 
 		float Elapsed
 		{
-			get { return (Time.time - _startTime) * Mathf.Abs(pitch); }
+			get { return (Time.unscaledTime - _startTime) * Mathf.Abs(pitch); }
 		}
 
 		public bool isPlaying
@@ -103,7 +104,7 @@ namespace UnityEngine
 			{
 				if (isPlaying)
 				{
-					_startTime = Time.time - value / Mathf.Max(Mathf.Abs(pitch), 0.0001f);
+					_startTime = Time.unscaledTime - value / Mathf.Max(Mathf.Abs(pitch), 0.0001f);
 				}
 				else
 				{

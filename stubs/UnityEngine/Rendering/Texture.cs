@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5,
 		ETC_RGB4 = 34,

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	[RequireComponent(typeof(RectTransform))]
+	[RequireComponent(typeof(RectTransform), typeof(CanvasRenderer))]
 	public abstract class Graphic : UIBehaviour
 	{
 		Color _color = Color.white;
@@ -36,11 +36,7 @@ namespace UnityEngine.UI
 
 		public CanvasRenderer canvasRenderer
 		{
-			get
-			{
-				var canvasRenderer = GetComponent<CanvasRenderer>();
-				return canvasRenderer != null ? canvasRenderer : gameObject.AddComponent<CanvasRenderer>();
-			}
+			get { return GetComponent<CanvasRenderer>(); }
 		}
 
 		public virtual void SetMaterialDirty()
