@@ -64,7 +64,7 @@ public class LayoutSymbols : PaytablePage {
 
 		foreach(Symbol symbol in symbols) {
 			// skipp unused symbols
-			if(symbol._value == SymbolValue.Invalid) {
+			if(symbol._value == SymbolValue.None) {
 				continue;
 			}
 

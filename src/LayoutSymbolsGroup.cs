@@ -49,7 +49,7 @@ public class LayoutSymbolsGroup : PaytablePage
 		string groupNameOverride = string.Empty;
 		foreach(Symbol symbol in symbols) {
 			// skipp unused symbols
-			if(symbol._value == SymbolValue.Invalid) {
+			if(symbol._value == SymbolValue.None) {
 				continue;
 			}
 
