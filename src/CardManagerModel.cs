@@ -616,7 +616,7 @@ public static class CardManagerModel
 			if (_levelGrantConfig._forcedTutorialDropTable.IsEmpty())
 			{
 				FC.Debug.LogError("CardManagerModel.ParseLevelCardGrantConfig: Forced tutorial card is not in season but we have no replacement drop table!");
-				ConsoleLog.instance.SendLogDump(false, LogDumpType.GenericError);
+				ConsoleLog.instance.SendLogDump(false, RemoteSaves.LogDumpType.GenericError);
 			}
 			else
 			{
@@ -626,7 +626,7 @@ public static class CardManagerModel
 				if (weightedItems._items.Count == 0)
 				{
 					FC.Debug.LogError("CardManagerModel.ParseLevelCardGrantConfig: Forced tutorial card drop table has no cards!");
-					ConsoleLog.instance.SendLogDump(false, LogDumpType.GenericError);
+					ConsoleLog.instance.SendLogDump(false, RemoteSaves.LogDumpType.GenericError);
 				}
 			}
 		}

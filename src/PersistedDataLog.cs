@@ -52,7 +52,7 @@ public class PersistedDataLog {
 
     public int serverTypeOverride = 3;
 
-    public IncentivizedPush.IncentivizedPushStatus incPuStatus = IncentivizedPush.IncentivizedPushStatus.Unsubscribed;
+    public IncentivizedPush.IncentivizedPushStatus incPuStatus = IncentivizedPush.IncentivizedPushStatus.HaventSeen;
     public int incPuSeenCount;
     public DateTime incPuSeenTime = DateTime.MinValue;
 

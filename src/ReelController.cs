@@ -698,7 +698,7 @@ public partial class ReelController : MonoBehaviour
     if (Mathf.Abs(_reelPosition) > 5f)
     {
       Debug.LogError(string.Format("ReelId({0}) out of sync. _reelPosition({1})", _reelId, _reelPosition));
-      ConsoleLog.instance.SendLogDump(false, LogDumpType.GenericError);
+      ConsoleLog.instance.SendLogDump(false, RemoteSaves.LogDumpType.GenericError);
     }
 
     // Moves the reel back by the leftover so it rests exactly on a symbol.

@@ -15,12 +15,15 @@ using UnityEngine;
 /// </summary>
 public class RemoteSaves : MonoBehaviour
 {
+	/// <summary>
+	/// Prod is 3, the server a new log (PersistedDataLog.serverTypeOverride) starts on.
+	/// </summary>
 	public enum ServerType
 	{
-		Prod,
+		Local,
 		Dev,
 		Stage,
-		Local
+		Prod
 	}
 
 	public enum LogDumpType

@@ -71,5 +71,8 @@ public enum TrackingEventType
 
 	subscription,
 	
-	click
+	click,
+
+	success,
+	fail
 }
