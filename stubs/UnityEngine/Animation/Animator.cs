@@ -7,7 +7,6 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public int fullPathHash { get; internal set; }
-		public float normalizedTime { get; internal set; }
 	}
 
 	public class Animator : Behaviour
@@ -45,7 +44,7 @@ namespace UnityEngine
 
 		public void Play(int stateNameHash, int layer, float normalizedTime)
 		{
-			_state = new AnimatorStateInfo { fullPathHash = stateNameHash, normalizedTime = normalizedTime };
+			_state = new AnimatorStateInfo { fullPathHash = stateNameHash };
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

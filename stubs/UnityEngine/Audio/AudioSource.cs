@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public int samples { get; private set; }
 		public int frequency { get; private set; }
-		public int channels { get; private set; }
 
 		public float length
 		{
@@ -20,7 +19,6 @@ namespace UnityEngine
 			var clip = new AudioClip();
 			clip.name = name;
 			clip.samples = lengthSamples;
-			clip.channels = channels;
 			clip.frequency = frequency;
 			return clip;
 		}

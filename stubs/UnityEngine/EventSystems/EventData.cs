@@ -24,7 +24,6 @@ namespace UnityEngine.EventSystems
 		public InputButton button { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 pressPosition { get; set; }
-		public Vector2 delta { get; set; }
 		public Camera pressEventCamera { get; set; }
 	}
 }
