@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using DG.Tweening;
 using JsonFx.Json;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -24,7 +25,6 @@ public static class HelperMethods
     static readonly string[] NUMBER_LETTERS = { "", "K", "M", "B", "T", "Q" };
 
     static readonly DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
 
     #region Numbers
 
@@ -140,6 +140,60 @@ public static class HelperMethods
             list[i] = list[j];
             list[j] = tmp;
         }
+    }
+
+    /// <summary>
+    /// Shuffles the list in place with the given generator.
+    /// </summary>
+    public static void Shuffle<T>(IList<T> list, UnityRandom rnd)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = Mathf.Min((int)rnd.Range(0, i + 1), i);
+            T tmp = list[i];
+            list[i] = list[j];
+            list[j] = tmp;
+        }
+    }
+
+    #endregion
+
+    #region Tweens
+
+    /// <summary>
+    /// Moves t to endPosition on a curve that bends towards the middle point plus curveOffset.
+    /// </summary>
+    public static Tweener DOCurvedMove(this Transform t, Vector3 endPosition, Vector3 curveOffset, float duration)
+    {
+        bool started = false;
+        Vector3 start = Vector3.zero;
+        Vector3 control = Vector3.zero;
+        return DOTween.To(x =>
+        {
+            if (!started)
+            {
+                started = true;
+                start = t.position;
+                control = (start + endPosition) * 0.5f + curveOffset;
+            }
+            t.position = Bezier(start, control, endPosition, x);
+        }, 0f, 1f, duration).SetTarget(t);
+    }
+
+    /// <summary>
+    /// Moves t to endPosition on a curve that bends sideways (in the screen's plane) by power.
+    /// </summary>
+    public static Tweener DOCurvedMove2D(this Transform t, Vector3 endPosition, float power, float duration)
+    {
+        Vector3 direction = endPosition - t.position;
+        Vector3 side = new Vector3(-direction.y, direction.x, 0f).normalized * power;
+        return t.DOCurvedMove(endPosition, side, duration);
+    }
+
+    static Vector3 Bezier(Vector3 a, Vector3 b, Vector3 c, float x)
+    {
+        float u = 1f - x;
+        return u * u * a + 2f * u * x * b + x * x * c;
     }
 
     #endregion
@@ -347,6 +401,37 @@ public static class HelperMethods
 
     #region Device and game
 
+    const string DEVICE_ID_PREF = "deviceId";
+    static string _deviceId;
+
+    /// <summary>
+    /// The device's id (its advertising id, else its Android id) with the platform's prefix
+    /// ("a-"), as the server and the admin lists know it. A device that has neither gets an id of
+    /// its own, kept in the player prefs.
+    /// </summary>
+    public static string DeviceId
+    {
+        get
+        {
+            if (_deviceId == null)
+            {
+                string id = AdjustExtension.deviceUniqueIdentifier;
+                if (id.IsEmpty())
+                {
+                    id = PlayerPrefs.GetString(DEVICE_ID_PREF, string.Empty);
+                    if (id.IsEmpty())
+                    {
+                        id = Guid.NewGuid().ToString();
+                        PlayerPrefs.SetString(DEVICE_ID_PREF, id);
+                        PlayerPrefs.Save();
+                    }
+                }
+                _deviceId = "a-" + id;
+            }
+            return _deviceId;
+        }
+    }
+
     /// <summary>
     /// The build platform's name, as the asset bundle manifests are named.
     /// </summary>
@@ -365,5 +450,18 @@ public static class HelperMethods
         return Application.isPlaying;
     }
 
+    public static List<string> GetLoggingHeaderGetDeviceInfo()
+    {
+        return new List<string>
+        {
+            "device=" + SystemInfo.deviceModel,
+            "os=" + SystemInfo.operatingSystem,
+            "platform=" + Platform,
+            "ram=" + SystemInfo.systemMemorySize,
+            "cpu=" + SystemInfo.processorType + " x" + SystemInfo.processorCount,
+            "gpu=" + SystemInfo.graphicsDeviceVersion,
+            "screen=" + Screen.width + "x" + Screen.height + " dpi=" + Screen.dpi,
+        };
+    }
     #endregion
 }

@@ -17,7 +17,7 @@ public class WinNotif {
 		bool notifValid = !string.IsNullOrEmpty(fbId) &&
 						  win != 0 &&
 						  !string.IsNullOrEmpty(machine) &&
-						  type != WinNotification.NotifType.Invalid &&
+						  type != WinNotification.NotifType.None &&
 						  timestamp != default(DateTime);
 		if ( !notifValid ) {
 			return false;
