@@ -50,7 +50,8 @@ public class TweenTests
         Assert.InRange(rays.alpha, 0.5f, 0.8f);
         Vector3 scale = go.transform.localScale;
         Assert.Equal(0f, scale.z);
-        Assert.Equal(rays.alpha, go.GetComponent<Renderer>().material.color.a, 2);
+        // The material takes the alpha in FixedUpdate, so it lags the tween by at most a frame.
+        Assert.Equal(rays.alpha, go.GetComponent<Renderer>().material.color.a, 0.02f);
 
         // The completed scale tween chained a new one to a new random size.
         Host.Run(0.4f);
