@@ -7,7 +7,7 @@ using System;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredDouble : IEquatable<ObscuredDouble>, IFormattable
+    public struct ObscuredDouble : IFormattable
     {
         static long cryptoKey = 230887L;
 
@@ -41,24 +41,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return value.Decrypt();
         }
 
-        public static ObscuredDouble operator ++(ObscuredDouble input)
-        {
-            return new ObscuredDouble(input.Decrypt() + 1);
-        }
-
-        public static ObscuredDouble operator --(ObscuredDouble input)
-        {
-            return new ObscuredDouble(input.Decrypt() - 1);
-        }
-
-        public bool Equals(ObscuredDouble other)
-        {
-            return Decrypt().Equals(other.Decrypt());
-        }
-
         public override bool Equals(object obj)
         {
-            return obj is ObscuredDouble && Equals((ObscuredDouble)obj);
+            return obj is ObscuredDouble && Decrypt().Equals(((ObscuredDouble)obj).Decrypt());
         }
 
         public override int GetHashCode()

@@ -7,7 +7,7 @@ using System;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredFloat : IEquatable<ObscuredFloat>, IFormattable
+    public struct ObscuredFloat : IFormattable
     {
         static int cryptoKey = 230887;
 
@@ -41,24 +41,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return value.Decrypt();
         }
 
-        public static ObscuredFloat operator ++(ObscuredFloat input)
-        {
-            return new ObscuredFloat(input.Decrypt() + 1);
-        }
-
-        public static ObscuredFloat operator --(ObscuredFloat input)
-        {
-            return new ObscuredFloat(input.Decrypt() - 1);
-        }
-
-        public bool Equals(ObscuredFloat other)
-        {
-            return Decrypt().Equals(other.Decrypt());
-        }
-
         public override bool Equals(object obj)
         {
-            return obj is ObscuredFloat && Equals((ObscuredFloat)obj);
+            return obj is ObscuredFloat && Decrypt().Equals(((ObscuredFloat)obj).Decrypt());
         }
 
         public override int GetHashCode()

@@ -7,7 +7,7 @@ using System;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredInt : IEquatable<ObscuredInt>, IFormattable
+    public struct ObscuredInt : IFormattable
     {
         static int cryptoKey = 444444;
 
@@ -51,14 +51,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return new ObscuredInt(input.Decrypt() - 1);
         }
 
-        public bool Equals(ObscuredInt other)
-        {
-            return Decrypt().Equals(other.Decrypt());
-        }
-
         public override bool Equals(object obj)
         {
-            return obj is ObscuredInt && Equals((ObscuredInt)obj);
+            return obj is ObscuredInt && Decrypt().Equals(((ObscuredInt)obj).Decrypt());
         }
 
         public override int GetHashCode()

@@ -7,7 +7,7 @@ using System;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredLong : IEquatable<ObscuredLong>, IFormattable
+    public struct ObscuredLong : IFormattable
     {
         static long cryptoKey = 444442L;
 
@@ -41,24 +41,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return value.Decrypt();
         }
 
-        public static ObscuredLong operator ++(ObscuredLong input)
-        {
-            return new ObscuredLong(input.Decrypt() + 1);
-        }
-
-        public static ObscuredLong operator --(ObscuredLong input)
-        {
-            return new ObscuredLong(input.Decrypt() - 1);
-        }
-
-        public bool Equals(ObscuredLong other)
-        {
-            return Decrypt().Equals(other.Decrypt());
-        }
-
         public override bool Equals(object obj)
         {
-            return obj is ObscuredLong && Equals((ObscuredLong)obj);
+            return obj is ObscuredLong && Decrypt().Equals(((ObscuredLong)obj).Decrypt());
         }
 
         public override int GetHashCode()

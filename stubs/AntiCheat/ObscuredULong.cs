@@ -7,7 +7,7 @@ using System;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredULong : IEquatable<ObscuredULong>, IFormattable
+    public struct ObscuredULong : IFormattable
     {
         static ulong cryptoKey = 444443UL;
 
@@ -41,24 +41,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return value.Decrypt();
         }
 
-        public static ObscuredULong operator ++(ObscuredULong input)
-        {
-            return new ObscuredULong(input.Decrypt() + 1);
-        }
-
-        public static ObscuredULong operator --(ObscuredULong input)
-        {
-            return new ObscuredULong(input.Decrypt() - 1);
-        }
-
-        public bool Equals(ObscuredULong other)
-        {
-            return Decrypt().Equals(other.Decrypt());
-        }
-
         public override bool Equals(object obj)
         {
-            return obj is ObscuredULong && Equals((ObscuredULong)obj);
+            return obj is ObscuredULong && Decrypt().Equals(((ObscuredULong)obj).Decrypt());
         }
 
         public override int GetHashCode()
