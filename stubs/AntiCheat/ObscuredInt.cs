@@ -41,16 +41,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return value.Decrypt();
         }
 
-        public static ObscuredInt operator ++(ObscuredInt input)
-        {
-            return new ObscuredInt(input.Decrypt() + 1);
-        }
-
-        public static ObscuredInt operator --(ObscuredInt input)
-        {
-            return new ObscuredInt(input.Decrypt() - 1);
-        }
-
         public override bool Equals(object obj)
         {
             return obj is ObscuredInt && Decrypt().Equals(((ObscuredInt)obj).Decrypt());
