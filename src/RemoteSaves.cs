@@ -262,8 +262,12 @@ public class RemoteSaves : MonoBehaviour
 			yield break;
 		}
 
-		bool firstSave = _firstSave;
 		_firstSave = false;
+		if (response.saveVersion > 0)
+		{
+			// The server counts the saves it has of this guid; an upload carries the count it knows.
+			DataPersister.instance._data.versionNumber = response.saveVersion;
+		}
 		FlushUserErrors();
 
 		if (response.t != null)
@@ -306,10 +310,6 @@ public class RemoteSaves : MonoBehaviour
 			QuestManager.instance.GotQuestData(response.ql);
 		}
 
-		if (firstSave)
-		{
-			CheckVersion();
-		}
 	}
 
 	/// <summary>
