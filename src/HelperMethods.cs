@@ -10,9 +10,10 @@ using Random = UnityEngine.Random;
 
 /// <summary>
 /// The game's shared helpers: delayed calls, text splitting, short number notation, layers,
-/// timers and JSON. Most are extension methods, so callers use them either way.
+/// timers and JSON. Most are extension methods, so callers use them either way. The helpers that
+/// read the game's own state are in HelperMethods.Game.cs.
 /// </summary>
-public static class HelperMethods
+public static partial class HelperMethods
 {
     public static readonly string[] SPLIT_NEWLINES = { "\r\n", "\n", "\r" };
     public static readonly char[] SPLIT_TAB = { '\t' };
@@ -25,6 +26,29 @@ public static class HelperMethods
     static readonly string[] NUMBER_LETTERS = { "", "K", "M", "B", "T", "Q" };
 
     static readonly DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+    #region Delayed calls
+
+    /// <summary>
+    /// Calls function after delay seconds (game time). With cancelOnMachineExit the call runs on
+    /// the slot machine's CallAfterDelay object while there is a machine, so leaving the machine
+    /// cancels it; otherwise it runs on one that lasts.
+    /// </summary>
+    public static void CallAfterDelay(Action function, float delay, bool cancelOnMachineExit = true)
+    {
+        CallAfterDelayObj host = CallAfterDelayObj.Get(cancelOnMachineExit);
+        host.StartCoroutine(CallAfterDelayObj.CallWithDelay(function, delay));
+    }
+
+    /// <summary>
+    /// Calls function on the first frame condition returns true.
+    /// </summary>
+    public static void CallAfterCondition(Action function, Func<bool> condition)
+    {
+        CallAfterDelayObj.Get(false).StartCoroutine(CallAfterDelayObj.CallAfterCondition(function, condition));
+    }
+
+    #endregion
 
     #region Numbers
 
