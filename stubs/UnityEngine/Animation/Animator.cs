@@ -15,6 +15,8 @@ namespace UnityEngine
 		readonly HashSet<int> _triggers = new HashSet<int>();
 		AnimatorStateInfo _state;
 
+		public float speed { get; set; } = 1f;
+
 		// Unity's hash of a state or parameter name: the CRC-32 of its characters.
 		public static int StringToHash(string name)
 		{

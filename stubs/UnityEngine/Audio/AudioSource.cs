@@ -34,6 +34,7 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public int priority { get; set; } = 128;
+		public float panStereo { get; set; }
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		public AudioClip clip

@@ -28,6 +28,7 @@ namespace UnityEngine
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
 		public float startLifetime { get; set; } = 5f;
+		public float startDelay { get; set; }
 		public Color startColor { get; set; } = Color.white;
 		public bool playOnAwake { get; set; } = true;
 		public bool enableEmission { get; set; } = true;

@@ -48,6 +48,7 @@ namespace UnityEngine
 	public struct ContactPoint2D
 	{
 		public Vector2 point { get; set; }
+		public Vector2 normal { get; set; }
 	}
 
 	public class Collision

@@ -20,10 +20,17 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
 		public Vector3 position { get; set; }
 		public bool isKinematic { get; set; }
 		public float sleepThreshold { get; set; } = 0.005f;
 		public float mass { get; set; } = 1f;
+
+		// A body sleeps while its energy of motion per unit of mass is under the threshold, as Unity's does.
+		public bool IsSleeping()
+		{
+			return 0.5f * (velocity.sqrMagnitude + angularVelocity.sqrMagnitude) < sleepThreshold;
+		}
 
 		public void AddForce(Vector3 force)
 		{
@@ -69,6 +76,12 @@ namespace UnityEngine
 			{
 				velocity += force / mass;
 			}
+		}
+
+		// Under Unity's 2D sleep tolerances: 0.01 units and 2 degrees a second.
+		public bool IsSleeping()
+		{
+			return velocity.sqrMagnitude < 0.0001f && Mathf.Abs(angularVelocity) < 2f;
 		}
 
 		public void MoveRotation(float angle)

@@ -49,12 +49,12 @@ namespace UnityEngine
 			}
 		}
 
-		float halfHeight
+		internal float halfHeight
 		{
 			get { return OrthographicSize; }
 		}
 
-		float halfWidth
+		internal float halfWidth
 		{
 			get { return OrthographicSize * Screen.width / Mathf.Max(1, Screen.height); }
 		}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Renderer and its kinds (MeshRenderer, SpriteRenderer, TrailRenderer):
-// materials, sorting and colour kept as values; nothing is drawn.
+// materials, sorting and colour kept as values; nothing is drawn. SpriteMask too.
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -71,6 +71,10 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class SpriteMask : Renderer
 	{
 	}
 
