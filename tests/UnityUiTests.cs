@@ -1,8 +1,10 @@
 using System.Diagnostics;
+using System.Reflection;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,6 +12,69 @@ using Xunit;
 // Jobs of game components that run on the engine stand-in's UI, particles, networking and Android parts.
 public class UnityUiTests
 {
+    // A scene's serialized value for a private [SerializeField] field.
+    static void SetField(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    // A label as the scene builds it: a TextMesh Pro text with the proxy the game writes through.
+    static TextBoxProxy Label(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        go.AddComponent<TextMeshProUGUI>();
+        return go.AddComponent<TextBoxProxy>();
+    }
+
+    static Button ButtonUnder(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        go.AddComponent<Image>();
+        return go.AddComponent<Button>();
+    }
+
+    [Fact]
+    public void HourlyBonusPopupShowsItsSlotAndAClickRunsTheCallbackAndHidesIt()
+    {
+        Host.Reset();
+        var popupObject = new GameObject("HourlyBonusPopup");
+        popupObject.SetActive(false);
+        var popup = popupObject.AddComponent<HourlyBonusPopup>();
+        Transform root = popupObject.transform;
+        SetField(popup, "_mainPanel", new GameObject("Panel").AddComponent<RectTransform>());
+        SetField(popup, "_arrow", new GameObject("Arrow").AddComponent<RectTransform>());
+        SetField(popup, "_hideButton", ButtonUnder("Hide", root));
+        var start = new HourlyBonusPopup.StartPanel { _root = new GameObject("Start"), _hours = Label("Hours", root), _startButton = ButtonUnder("StartButton", root) };
+        var locked = new HourlyBonusPopup.LockedPanel { _root = new GameObject("Locked"), _gems = Label("LockedGems", root), _button = ButtonUnder("Unlock", root) };
+        var running = new HourlyBonusPopup.RunningPanel { _root = new GameObject("Running"), _gems = Label("RunningGems", root), _button = ButtonUnder("Skip", root) };
+        SetField(popup, "_startPanel", start);
+        SetField(popup, "_lockedPanel", locked);
+        SetField(popup, "_runningPanel", running);
+        var chestView = new QuestChestInfo.View { _coins = Label("ChestCoins", root), _gems = Label("ChestGems", root) };
+        SetField(popup, "_chestView", chestView);
+        popupObject.SetActive(true);
+
+        bool started = false;
+        var chest = QuestChestInfo.Parse("Silver\t4\t10\t5\t1,000\t25\t3", 1);
+        popup.Fill(HourlyBonusPopup.View.Start,
+            new HourlyBonusPopup.StartViewParams { _time = "4", _clickCb = () => started = true },
+            new HourlyBonusPopup.CommonViewParams { _chestInfo = chest, _slotId = 1 });
+        Host.Frame();
+
+        Assert.True(start._root.activeSelf);
+        Assert.False(locked._root.activeSelf);
+        Assert.False(running._root.activeSelf);
+        Assert.Equal("4H", start._hours.GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("1,000", chestView._coins.GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("25", chestView._gems.GetComponent<TextMeshProUGUI>().text);
+
+        // The start button of the slot: its callback runs, then the popup hides.
+        start._startButton.onClick.Invoke();
+        Assert.True(started);
+        Assert.False(popupObject.activeSelf);
+    }
     [Fact]
     public void DiagnosticsOverlayShowsParticleTotalsAndTheWorstOffenderOverTheLimit()
     {
