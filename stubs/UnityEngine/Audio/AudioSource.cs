@@ -27,8 +27,9 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		AudioClip _clip;
-		bool _playing;
-		float _startTime;		// Time.unscaledTime at which the play position was 0
+		// What is playing now is not copied by Instantiate.
+		[System.NonSerialized] bool _playing;
+		[System.NonSerialized] float _startTime;		// Time.unscaledTime at which the play position was 0
 
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
@@ -86,7 +87,7 @@ namespace UnityEngine
 		}
 
 		// A position set before Play is where the next Play starts.
-		float _pendingTime;
+		[System.NonSerialized] float _pendingTime;
 
 		public float time
 		{

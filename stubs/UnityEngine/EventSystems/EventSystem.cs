@@ -6,7 +6,7 @@ namespace UnityEngine.EventSystems
 	{
 		public static EventSystem current { get; set; }
 
-		GameObject _selected;
+		[System.NonSerialized] GameObject _selected;
 
 		public GameObject currentSelectedGameObject
 		{

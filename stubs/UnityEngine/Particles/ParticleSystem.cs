@@ -19,10 +19,11 @@ namespace UnityEngine
 		{
 		}
 
-		bool _playing;
-		bool _paused;
-		float _playStart;		// Time.time at which the play time was 0
-		float _pausedTime;
+		// What is playing now is not copied by Instantiate.
+		[System.NonSerialized] bool _playing;
+		[System.NonSerialized] bool _paused;
+		[System.NonSerialized] float _playStart;		// Time.time at which the play time was 0
+		[System.NonSerialized] float _pausedTime;
 		readonly List<float> _births = new List<float>();
 
 		public float duration { get; set; } = 5f;

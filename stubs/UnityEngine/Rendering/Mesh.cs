@@ -105,7 +105,7 @@ namespace UnityEngine
 		}
 
 		// The first read makes this filter's own copy of a shared mesh, as Unity does.
-		bool _ownsMesh;
+		[System.NonSerialized] bool _ownsMesh;
 
 		public Mesh mesh
 		{

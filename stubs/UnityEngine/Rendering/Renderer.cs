@@ -5,7 +5,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material[] _materials = new Material[0];
-		bool _ownsMaterials;
+		[System.NonSerialized] bool _ownsMaterials;	// a copy made by Instantiate makes its own instances again
 
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
