@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-public sealed class AlternatingBonusGame : CustomMechanics {
+public sealed partial class AlternatingBonusGame : CustomMechanics {
     public GameObject _bonus1Prefab;
     public SlotMachineBonusGameType _bonus1Type;
 

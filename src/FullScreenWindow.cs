@@ -7,27 +7,6 @@ using System;
 using DG.Tweening;
 
 /// <summary>
-/// Contract between a window and the static window stack; the stack calls these to move the black
-/// layer, focus and top bar to whichever window is on top.
-/// </summary>
-public interface iWindow
-{
-    void SetBlackStatus(bool status);
-    bool StillShowTopBar();
-    bool CanCloseFromBlackClick();
-    bool IsBlackEnabled();
-    void LostFocus();
-    void GainedFocus();
-    Vector3 GetPosition();
-    void SetPosition(Vector3 position);
-    void HideOrHideImmediately(bool runPendingActions = true);
-    void HideImmediately();
-
-    // sku methods
-    bool HasCustomPendingSkuMessage();
-}
-
-/// <summary>
 /// Lifecycle: Awake may register with the stack, Start computes the final pose, DoneLoading waits a
 /// frame then shows or deactivates, Show and Hide each wait one frame before animating.
 /// </summary>
@@ -583,6 +562,16 @@ public class FullScreenWindow : MonoBehaviour, iWindow
         {
             Hide(true, runPendingActions);
         }
+    }
+
+    public Vector3 GetPosition()
+    {
+        return _t.position;
+    }
+
+    public void SetPosition(Vector3 position)
+    {
+        _t.position = position;
     }
 
     public virtual void Hide(bool overrideAdvance)

@@ -3,6 +3,10 @@ using UnityEngine;
 
 // NOTE:
 //  If you are going to be adding iWindow Logic you MUST add it to FullScreenWindow.cs
+/// <summary>
+/// Contract between a window and the static window stack; the stack calls these to move the black
+/// layer, focus and top bar to whichever window is on top.
+/// </summary>
 public interface iWindow
 {
 	/// <summary>
@@ -38,4 +42,8 @@ public interface iWindow
 	// This allows iWindows to control if they want the Sku message replaying when they are hidden
 	//Useful for things like coin stores where you don't want the message to replay too soon after closing the window
 	bool HasCustomPendingSkuMessage();
+
+	Vector3 GetPosition();
+	void SetPosition(Vector3 position);
+	void HideOrHideImmediately(bool runPendingActions = true);
 }
