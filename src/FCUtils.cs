@@ -50,7 +50,7 @@ public static class FCUtils
     /// <param name="parent"></param>
     /// <param name="resetPosAndScale"></param>
     /// <returns></returns>
-    public static Transform InstantiateAsChild(Transform prefab, Transform parent, bool resetPosAndScale = true)
+    public static Transform InstantiateAsChild(this Transform prefab, Transform parent, bool resetPosAndScale = true)
     {
         if (prefab == null)
         {
@@ -167,7 +167,7 @@ public static class FCUtils
     /// Returns whether the object existed. Unity's overloaded null check also treats destroyed
     /// objects as null.
     /// </summary>
-    public static bool SafeSetStatus(Component obj, bool status)
+    public static bool SafeSetStatus(this Component obj, bool status)
     {
         if (obj != null)
         {
@@ -178,7 +178,7 @@ public static class FCUtils
         return false;
     }
 
-    public static bool SafeSetStatus(Transform obj, bool status)
+    public static bool SafeSetStatus(this Transform obj, bool status)
     {
         if (obj != null)
         {
@@ -189,7 +189,7 @@ public static class FCUtils
         return false;
     }
 
-    public static bool SafeSetStatus(GameObject obj, bool status)
+    public static bool SafeSetStatus(this GameObject obj, bool status)
     {
         if (obj != null)
         {

@@ -66,6 +66,14 @@ public static class StringExtensions
     }
 
     /// <summary>
+    /// string.Format with this string as the format, e.g. "Subscribe to unlock {0}!".F(name).
+    /// </summary>
+    public static string F(this string format, params object[] args)
+    {
+        return String.Format(format, args);
+    }
+
+    /// <summary>
     /// Returns formatted time in format mm:ss[:xx]
     /// </summary>
     public static string ToStringMinutesSeconds(this TimeSpan timeSpan)
