@@ -280,7 +280,7 @@ public static class CudlrMelroNor
 	[CUDLR.Command("memory warning", "send memory warning message", display: true)]
 	public static void CudlrMemoryWarning()
 	{
-		Brain.instance.ReceivedMemoryWarning();
+		Brain.instance.ReceivedMemoryWarning(string.Empty);
 		Brain.instance.CollectMemoryStats();
 		FC.Debug.Log(Brain.instance.GetMemoryDebugMessage());
 	}
@@ -962,12 +962,12 @@ public static class CudlrMelroNor
 	{
 		// double.Parse throws on a missing or non-numeric argument, before the start date changes.
 		double hours = double.Parse(args[0]);
-		FC.Debug.Log("change account age: " + hours.ToString("N2") + ", age before: " + FC.ServerTimeManager.instance.GetServerTimeUtcNow().Subtract(DataPersister.instance._data.startedDate));
+		FC.Debug.Log("change account age: " + hours.ToString("N2") + ", age before: " + ServerTimeManager.instance.GetServerTimeUtcNow().Subtract(DataPersister.instance._data.startedDate));
 		// Moving the start date back by the given hours makes the account older by that much: 5
 		// moves startedDate 5 hours earlier and adds 5 hours to the age. A negative value makes it
 		// younger.
 		DataPersister.instance._data.startedDate = DataPersister.instance._data.startedDate.AddHours(-hours);
-		FC.Debug.Log("change account age: " + hours.ToString("N2") + ", age after : " + FC.ServerTimeManager.instance.GetServerTimeUtcNow().Subtract(DataPersister.instance._data.startedDate));
+		FC.Debug.Log("change account age: " + hours.ToString("N2") + ", age after : " + ServerTimeManager.instance.GetServerTimeUtcNow().Subtract(DataPersister.instance._data.startedDate));
 	}
 
 	[CUDLR.Command("change client time", "change time on the client by the number of hours you put in (negative or positive). not everything will be effected by this. change client time -5.25", display: true)]
