@@ -1,14 +1,11 @@
 using DG.Tweening;
 using DG.Tweening.Core;
-using FeatureGame;
 using Spine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using TMPro;
-using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 using System.Linq;
 
@@ -954,7 +951,7 @@ public class LightsWheelSelection : MonoBehaviour, iWindow {
 
 		// These games show the final total in the center; the others enlarge and raise the text
 		// already there.
-		if(GameSettings.instance._isDorbetorOrAtlanta) {
+		if(GameSettings.instance._isSegaOrAtlanta) {
 			ShowWinningsInCenter(_model._totalWinnings.ToString("N0"));
 		} else {
 			_centerObjectTexts.transform.DOScale(1.5f, 1f).SetEase(Ease.OutBack, 2f);
