@@ -19,15 +19,17 @@ namespace UnityEngine
 		{
 		}
 
-		bool _playing;
-		bool _paused;
-		float _playStart;		// Time.time at which the play time was 0
-		float _pausedTime;
+		// What is playing now is not copied by Instantiate.
+		[System.NonSerialized] bool _playing;
+		[System.NonSerialized] bool _paused;
+		[System.NonSerialized] float _playStart;		// Time.time at which the play time was 0
+		[System.NonSerialized] float _pausedTime;
 		readonly List<float> _births = new List<float>();
 
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
 		public float startLifetime { get; set; } = 5f;
+		public float startDelay { get; set; }
 		public Color startColor { get; set; } = Color.white;
 		public bool playOnAwake { get; set; } = true;
 		public bool enableEmission { get; set; } = true;

@@ -1,11 +1,11 @@
 // Stand-in for Unity's UnityEngine.Renderer and its kinds (MeshRenderer, SpriteRenderer, TrailRenderer):
-// materials, sorting and colour kept as values; nothing is drawn.
+// materials, sorting and colour kept as values; nothing is drawn. SpriteMask too.
 namespace UnityEngine
 {
 	public class Renderer : Component
 	{
 		Material[] _materials = new Material[0];
-		bool _ownsMaterials;
+		[System.NonSerialized] bool _ownsMaterials;	// a copy made by Instantiate makes its own instances again
 
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
@@ -71,6 +71,10 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class SpriteMask : Renderer
 	{
 	}
 
