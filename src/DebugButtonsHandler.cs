@@ -932,7 +932,7 @@ public class DebugButtonsHandler : MonoBehaviour
         data._goldPass = !data._goldPass;
 
         DailyGiftController.instance.ResetCollectTime();
-        LobbyBottomBar.instance.RefreshGoldPass();
+        LobbyBottomBar.instance.RefreshGoldPass(TuningDataManager._data);
     }
 
     /// <summary>

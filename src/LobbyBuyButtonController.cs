@@ -71,7 +71,7 @@ public class LobbyBuyButtonController : MonoBehaviour
         PromoInfo coinstorePromo = PromoManager.GetCoinStorePromo();
         bool changed = false;
 
-        if (coinstorePromo != null && coinstorePromo._saleType != PromoInfo.SaleType.NO_SALE)
+        if (coinstorePromo != null && coinstorePromo._saleType != PromoInfo.SaleType.Default)
         {
             TurnOnSaleButton(coinstorePromo);
             changed = true;
@@ -133,7 +133,7 @@ public class LobbyBuyButtonController : MonoBehaviour
         SlotMachine _SlotMachine = SlotMachine.instance;
         SpinResultSummary summary = _SlotMachine._model._currentSpinResultSummary;
         // The attention animation is considered only on spins that pay nothing.
-        if (Mathf.Approximately(summary._totalPayout, 0f)) // no-pay spin
+        if (Mathf.Approximately((float)summary._totalPayout, 0f)) // no-pay spin
         {
             // The number of current bets the balance covers. Fewer bets left means a higher
             // chance: 100 or more bets gives 5%, fewer than 10 gives 50%.

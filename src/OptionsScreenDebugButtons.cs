@@ -122,8 +122,8 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 		// bet index is reapplied so the slot machine picks up the changed bet table.
 		QuestManager.instance.GotTuningData(TuningDataManager._data);
 		BetAmountManager.LoadTuningData(TuningDataManager._data);
-		SlotMachine.instance._model.UpdateBetAmounts(testSetIndex: false);
-		SlotMachine.instance.ChangeBetIndex();
+		SlotMachine.instance._model.UpdateBetAmounts();
+		SlotMachine.instance.ChangeBetIndex(0);
 	}
 
 	private void Awake()
@@ -230,11 +230,11 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			AddButton("De-admin", component.DisableAdmin, hideWindow: false),
 			AddButton("Send Log", delegate
 			{
-				ConsoleLog.instance.SendLogDump(sendAsAttachment: false, RemoteSaves.LogDumpType.Manual);
+				ConsoleLog.instance.SendLogDump(stackTrace: false, RemoteSaves.LogDumpType.Manual);
 			}, hideWindow: false),
 			AddButton("Hide HUD", delegate
 			{
-				DebugButtonsHandler.SetHudVisible(makeVisible: false);
+				DebugButtonsHandler.SetHudVisible(visible: false);
 			}),
 			AddButton("reset symbol\ntutorial times", component.ResetSymbolTutorialTimes),
 			AddButton("reset promo\n display times", component.ResetPromoViewTimes, hideWindow: false),
@@ -268,15 +268,15 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			}, hideWindow: false),
 			AddButton("DC: BigWin +1", delegate
 			{
-				DailyChallengeManager.DebugAddProgress(Quest.Type.BigWinX);
+				DailyChallengeManager.DebugAddProgress(Quest.Type.BigWinX, 1.0);
 			}, hideWindow: false),
 			AddButton("DC: FST +1", delegate
 			{
-				DailyChallengeManager.DebugAddProgress(Quest.Type.FreeSpinXTriggers);
+				DailyChallengeManager.DebugAddProgress(Quest.Type.FreeSpinXTriggers, 1.0);
 			}, hideWindow: false),
 			AddButton("DC: Pinata +1", delegate
 			{
-				DailyChallengeManager.DebugAddProgress(Quest.Type.PinataX);
+				DailyChallengeManager.DebugAddProgress(Quest.Type.PinataX, 1.0);
 			}, hideWindow: false),
 			_toggleDynTuning
 		};
@@ -315,11 +315,11 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			{
 				if (Sidebar.instance != null)
 				{
-					Sidebar.instance.TryHide(immediate: false);
+					Sidebar.instance.TryHide(ignoreButtonBlock: false);
 				}
 				if (OptionsScreen.instance != null)
 				{
-					OptionsScreen.instance.TryHide(immediate: false);
+					OptionsScreen.instance.TryHide(ignoreButtonBlock: false);
 				}
 			}
 		}, vis);

@@ -169,7 +169,7 @@ public class Paytable : WindowV2
 			if (added) continue;
 			if (s._paytableHints._isTallSymbol)
 				tallSymbols.Add(s);
-			else if (s._value <= SymbolValue.High7)
+			else if (s._value <= SymbolValue.Low7)
 			{
 				if (s._paytableHints._isMidSymbol)
 					midSymbols.Add(s);
@@ -547,9 +547,9 @@ public class Paytable : WindowV2
 
 			PaytablePage page;
 			if (groupSymbols.Count > 3)
-				page = CreatePage(PaytablePage.Layout.GroupWithDescription);
+				page = CreatePage(PaytablePage.Layout.GroupSymbolsHorizontal);
 			else
-				page = CreatePage(PaytablePage.Layout.GroupWithTitle);
+				page = CreatePage(PaytablePage.Layout.GroupSymbols);
 			page.SetData(this, groupSymbols, _symbolPrefab, entry);
 			SetSymbolsCaption(page);
 		}

@@ -292,14 +292,14 @@ public class Sidebar : WindowV2 {
 
 	private void PaytableButtonPressed() {
 		TryHide(false);
-		PaytablePage.Layout layout = PaytablePage.Layout.Info;
+		PaytablePage.Layout layout = PaytablePage.Layout.None;
 		// Opt-in layouts appear only when tournament play is allowed outside classic mode. A
 		// progressive tournament takes precedence over a regular one.
 		if (TournamentDataManager.instance.CanPlayInTournament(true ) && !GameSettings.instance._isClassic) {
 			if (TournamentDataManager.instance.ProgressiveTournamentActive()) {
-				layout = PaytablePage.Layout.ProgressiveOptIn;
+				layout = PaytablePage.Layout.ProgressiveTournament;
 			} else {
-				layout = PaytablePage.Layout.TournamentOptIn;
+				layout = PaytablePage.Layout.Tournament;
 			}
 		}
 		UiManager.instance.ShowPaytable(layout);
@@ -402,7 +402,7 @@ public class Sidebar : WindowV2 {
 			// Track choice: non-lights classic games and the lobby get the first music. Otherwise
 			// the theme's music plays if the theme has one, and lights games fall back to in-game
 			// ambience.
-			if ((GameSettings.instance._isClassic && GameSettings.instance._isLights == false) || UiManager.instance._parentState == GameState.Lobby) {
+			if ((GameSettings.instance._isClassic && GameSettings.instance._isLights == false) || UiManager.instance._parentState == UiState.Lobby) {
 				UiManager.instance.PlayFirstMusic();
 			} else if (SlotMachine.instance._themeConfig != null && SlotMachine.instance._themeConfig._music != null) {
 				MusicController.instance.PlayMusic();

@@ -260,7 +260,7 @@ public class TournamentBottomBar : MonoBehaviour {
 
         SmallTooltipBox.SetupAndShow("tbb-unlock", "UNLOCKS AT\nLEVEL " + lowestLock, (GameObject go) => {
             go.transform.SetParent(_tooltipParent, false);
-        });
+        }, null);
 
     }
 

@@ -132,7 +132,7 @@ public class TournamentGameUiFCE : MonoBehaviour
 
                 // The bet list is rebuilt for tournament play and the bet index is reset to the
                 // first entry, so the starting bet comes from the updated list.
-                SlotMachine.instance._model.UpdateBetAmounts(updateToValidValue: true);
+                SlotMachine.instance._model.UpdateBetAmounts();
                 SlotMachine.instance.ChangeBetIndex(0);
 
                 TournamentDataManager.instance.PotentiallyShowFacebookIdentityScreen();
@@ -378,12 +378,12 @@ public class TournamentGameUiFCE : MonoBehaviour
 
     public void ShowPaytablePage()
     {
-        UiManager.instance.ShowPaytable((TournamentDataManager.instance.ProgressiveTournamentActive() ? PaytablePage.Layout.TOURNAMENTS_PROG : PaytablePage.Layout.TOURNAMENTS), presentModally: false);
+        UiManager.instance.ShowPaytable((TournamentDataManager.instance.ProgressiveTournamentActive() ? PaytablePage.Layout.ProgressiveTournament : PaytablePage.Layout.Tournament));
     }
 
     public void TryShowPaytablePage()
     {
-        if (TournamentDataManager.instance.CanPlayInTournament(playRestricted: true))
+        if (TournamentDataManager.instance.CanPlayInTournament(checkBetAmount: true))
         {
             ShowPaytablePage();
         }

@@ -328,7 +328,7 @@ public class TournamentGameUiRankingSection : MonoBehaviour
                 // then slide into place.
                 TournamentSlotUi newSlot = CreateSlot(ranks[i], _distanceBetweenSlots, ranks[i].r < newPlayerRank ? -2 : 8);
                 newSlots[i] = newSlot;
-                newSlot.PlaySlotMoveAnimation(GetSlotPosition(i));
+                newSlot.PlaySlotMoveAnimation(GetSlotPosition(i), false, false);
 
                 if (ranks[i].fakeRank)
                 {

@@ -152,7 +152,7 @@ public class TournamentLobbyWindow : WindowV2
                 }
             }
 
-            _leaderboardTimer.StartTimer(leaderboard.startTime, leaderboard.endTime);
+            _leaderboardTimer.StartTimer(leaderboard.startTime, leaderboard.endTime, null);
         }
     }
 

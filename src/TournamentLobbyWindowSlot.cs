@@ -63,7 +63,7 @@ public class TournamentLobbyWindowSlot : MonoBehaviour
 		// from subscribing TimerTick twice.
 		_timer._onTimerTick -= TimerTick;
 		_timer._onTimerTick += TimerTick;
-		_timer.StartTimer(t.startTime, t.endTime);
+		_timer.StartTimer(t.startTime, t.endTime, null);
 
 		_tournament = t;
 	}

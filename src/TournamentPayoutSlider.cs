@@ -50,7 +50,7 @@ public class TournamentPayoutSlider : MonoBehaviour
 
      public void UpdatePlayerScore(double score)
     {
-	_playerSlot.SetScore(score, doCascade: false);
+	_playerSlot.SetScore(score, bounce: false);
     }
 
     public void ConnectedToFacebook(string fbId)
@@ -116,7 +116,7 @@ public class TournamentPayoutSlider : MonoBehaviour
         {
             if (leaderboard[i].IsCurrentPlayer())
             {
-		_playerSlot.SetData(leaderboard[i], -3, doCascade: false);
+		_playerSlot.SetData(leaderboard[i], -3);
                 break;
             }
         }
@@ -235,7 +235,7 @@ public class TournamentPayoutSlider : MonoBehaviour
 
     void ShowRankingScreen()
     {
-    	TournamentDataManager.instance.ShowRankingScreen(string.Empty, doNotLoadLocalResults: false, userPosition: -1);
+    	TournamentDataManager.instance.ShowRankingScreen(string.Empty, avoidCache: false, playerRank: -1);
     }
 
     void FacebookButtonClicked()

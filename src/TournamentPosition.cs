@@ -26,7 +26,7 @@ public class TournamentPosition : MonoBehaviour {
 	void OnEnable()
 	{
 
-        bool hasTourney = TournamentDataManager.instance.TournamentActive(withMargin: true) || (TimedEventQuestsManager.instance != null && TimedEventQuestsManager.instance.HasActiveQuests());
+        bool hasTourney = TournamentDataManager.instance.TournamentActive(includeProgressive: true) || (TimedEventQuestsManager.instance != null && TimedEventQuestsManager.instance.HasActiveQuests());
 
         if (Brain._widescreen)
         {

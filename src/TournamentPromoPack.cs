@@ -71,7 +71,7 @@ public class TournamentPromoPack : MonoBehaviour
         Brain.instance._credits.AddCredits(mainCoins, false, CreditBalanceModel.Giver.Other, 0, false);
         Brain.instance._gems.AddCredits(purchPackage.gemAmount, false, CreditBalanceModel.Giver.Other, 0, false);
 
-        VipManagerModel.AddPointsResult vipResult = Brain.instance._vipManagerModel.AddPointsNoMult(purchPackage.GetFinalVIPPointsAmount(), TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow());
+        VipManagerModel.AddPointsResult vipResult = Brain.instance._vipManagerModel.AddPointsNoMult(purchPackage.GetFinalVIPPointsAmount(), TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow(), true);
 
         PersistedData data = DataPersister.instance._data;
         data.loyaltyStars = (ObscuredInt)data.loyaltyStars + purchPackage.loyaltyStars;

@@ -349,7 +349,7 @@ public class TournamentResultsScreenFCE : WindowV2
 	static IEnumerator SpinAgain()
 	{
 		yield return new WaitForSeconds(0.25f);
-		while (SlotMachine.instance._isAutoSpinning && SlotMachine.instance._state == SlotMachine.State.READY) {
+		while (SlotMachine.instance._isAutoSpinning && SlotMachine.instance._state == SlotMachine.State.Idle) {
 			SlotMachine.instance.TrySpinAgain();
 			yield return new WaitForSeconds(0.25f);
 		}

@@ -295,7 +295,7 @@ public class TournamentResultsSlideout : MonoBehaviour
             RegularWinMessages.instance.ShowWinAmount(amount);
         }
 
-        var vipAddPointsResult = Brain.instance._vipManagerModel.AddPointsNoMult(package.GetFinalVIPPointsAmount(), TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow());
+        var vipAddPointsResult = Brain.instance._vipManagerModel.AddPointsNoMult(package.GetFinalVIPPointsAmount(), TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow(), true);
         PurchaseResult purchaseResult = new PurchaseResult {
             _vipPoints = vipAddPointsResult,
             _coinsAmount = amount,

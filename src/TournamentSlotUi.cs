@@ -245,12 +245,12 @@ public class TournamentSlotUi : MonoBehaviour
 		// N0 adds group separators for the current culture, so 1234 shows as "#1,234" under en-US.
 		if (rank > 0)
 		{
-			_rankText.SafeSetText("#" + rank.ToString("N0"));
+			TextBoxProxy.SafeSetText(_rankText, "#" + rank.ToString("N0"));
 			FCUtils.SafeSetStatus(_playerPicture, true);
 		}
 		else
 		{
-			_rankText.SafeSetText("Loading");
+			TextBoxProxy.SafeSetText(_rankText, "Loading");
 			FCUtils.SafeSetStatus(_playerPicture, false);
 		}
 	}

@@ -322,7 +322,7 @@ public class UILobby : MonoBehaviour {
 	#region Build & Modify State
 	
 	public void OnDataLoaded(TuningData data) {
-		UaTrackerWrapper._instance.ProcessConversionData();
+		UaTrackerWrapper._instance.ProcessConversionData(null);
 		ResetTags(false);
 	}
 
@@ -383,15 +383,15 @@ public class UILobby : MonoBehaviour {
 			_loadingTrigger._triggerInfiniteScroll = true;
             if (lastCenteredTheme >= 0 && _firstBuild) {
                 if (_tiles[lastCenteredTheme]._theme._DlLobby)
-                    DownloadManager.instance.DownloadLobbyCard(_tiles[lastCenteredTheme]._theme._id, DownloadRequestSource.Dummy);
+                    DownloadManager.instance.DownloadLobbyCard(_tiles[lastCenteredTheme]._theme._id, DownloadRequestSource.Dummy, null);
                 // Preload the centered card and both neighbours. The modulo and the wrap keep
                 // indexes valid at both ends of the loop.
                 int next = (lastCenteredTheme + 1) % _tiles.Count;
                 int prev = lastCenteredTheme - 1 >= 0 ? lastCenteredTheme - 1 : _tiles.Count - 1;
                 if (_tiles[next]._theme._DlLobby)
-                    DownloadManager.instance.DownloadLobbyCard(_tiles[next]._theme._id, DownloadRequestSource.Dummy);
+                    DownloadManager.instance.DownloadLobbyCard(_tiles[next]._theme._id, DownloadRequestSource.Dummy, null);
                 if (_tiles[prev]._theme._DlLobby)
-                    DownloadManager.instance.DownloadLobbyCard(_tiles[prev]._theme._id, DownloadRequestSource.Dummy);
+                    DownloadManager.instance.DownloadLobbyCard(_tiles[prev]._theme._id, DownloadRequestSource.Dummy, null);
             }
 		}
 		_loadingTrigger.gameObject.SetActive(true);
@@ -1277,7 +1277,7 @@ public class UILobby : MonoBehaviour {
 		}
 
 		//Unload everything
-		UiManager.instance.UnloadAssets();
+		UiManager.instance.UnloadAssets(0f);
 	}
 
 

@@ -32,7 +32,7 @@ public class UILobbyContainer : MonoBehaviour
 		{
 			return;
 		}
-		UiManager.instance._escapeKeyOverrideCb = (Action)Delegate.Combine(UiManager.instance._escapeKeyOverrideCb, new Action(this.GoBack));
+		UiManager.instance._escapeKeyOverrideCb += new Action(this.GoBack);
 		this._fader.gameObject.SetActive(true);
 		this._shown = true;
 		WindowManager.instance.AddWindowBlock("Showing fake window lobby");
@@ -73,7 +73,7 @@ public class UILobbyContainer : MonoBehaviour
 		WindowManager.instance.RemoveWindowBlock("Hiding fake window lobby");
 		// A new delegate for the same instance and method matches the one combined in Show, so
 		// that entry is removed.
-		UiManager.instance._escapeKeyOverrideCb = (Action)Delegate.Remove(UiManager.instance._escapeKeyOverrideCb, new Action(this.GoBack));
+		UiManager.instance._escapeKeyOverrideCb -= new Action(this.GoBack);
 	}
 
 	public void ToggleCloseButton(bool active)

@@ -368,15 +368,15 @@ public class UILobbyMap : MonoBehaviour
             }
             else if (_pinataUnlocksDictionary != null && _pinataUnlocksDictionary.ContainsKey(levelIndex + 1))
             {
-                _instantiatedEvents[i].SetUnlockedReward(shouldAnimateGift, pinataIndex: _pinataUnlocksDictionary[levelIndex + 1]);
+                _instantiatedEvents[i].SetUnlockedReward(shouldAnimateGift, null, pinataRank: _pinataUnlocksDictionary[levelIndex + 1]);
             }
             else if (QuestManager.instance.IsTreasureNode(levelIndex))
             {
-                _instantiatedEvents[i].SetUnlockedReward(shouldAnimateGift, treasureNode: true);
+                _instantiatedEvents[i].SetUnlockedReward(shouldAnimateGift, null, isTreasure: true);
             }
             else if (TournamentDataManager.instance._tournamentsOnTuning && _tournamentNode == levelIndex)
             {
-                _instantiatedEvents[i].SetUnlockedReward(shouldAnimateGift, tournamentNode: true);
+                _instantiatedEvents[i].SetUnlockedReward(shouldAnimateGift, null, isTournament: true);
             }
             else
             {
@@ -527,15 +527,15 @@ public class UILobbyMap : MonoBehaviour
             }
             else if (_pinataUnlocksDictionary != null && _pinataUnlocksDictionary.ContainsKey(levelIndex + 1))
             {
-                ev.SetUnlockedReward(shouldAnimateGift, pinataIndex: _pinataUnlocksDictionary[levelIndex + 1]);
+                ev.SetUnlockedReward(shouldAnimateGift, null, pinataRank: _pinataUnlocksDictionary[levelIndex + 1]);
             }
             else if (QuestManager.instance.IsTreasureNode(levelIndex))
             {
-                ev.SetUnlockedReward(shouldAnimateGift, treasureNode: true);
+                ev.SetUnlockedReward(shouldAnimateGift, null, isTreasure: true);
             }
             else if (TournamentDataManager.instance._tournamentsOnTuning && _tournamentNode == levelIndex)
             {
-                ev.SetUnlockedReward(shouldAnimateGift, tournamentNode: true);
+                ev.SetUnlockedReward(shouldAnimateGift, null, isTournament: true);
             }
 
             ev.SetLevel(levelIndex + 1);

@@ -352,7 +352,7 @@ public class UiManager : MonoBehaviour
 		PromoManager.SetTransitionState();
 		BrainForPausing.instance.EndFpsTracking();
 		if(GameSettings.instance._isSega)
-			Bonus.instance.UnloadPinataAssets();
+			Bonus.instance.UnloadPinataAssets(null);
 		// Switching to a different theme drops the references to the previous theme's config and
 		// prefab before UnloadAssets runs, so Resources.UnloadUnusedAssets can release them.
 		// Re-entering the same theme keeps _themeConfig, and LoadSlotMachineFromResources then
@@ -882,7 +882,7 @@ public class UiManager : MonoBehaviour
 			Brain.instance.ShowDownloadingAndErrorDialog(DownloadingAndErrorDialog.DialogState.DownloadingTuningData, "trying to open coin store without tuning data", null);
 			PromoManager.ResetSaveTimer();
 			//try downloading data again
-			DataPersister.instance.SaveToServer(true, true);
+			DataPersister.instance.SaveToServer(true, true, true);
 			return;
 		}
 
@@ -1727,7 +1727,7 @@ public class UiManager : MonoBehaviour
 		}
 		LobbyTopBar.instance.UpdateCustomerSupportBadgeCount();
 
-		TournamentDataManager.instance.EndTournament();
+		TournamentDataManager.instance.EndTournament(false);
 		if(GameSettings.instance._hasTournaments) {
 			string sidebar = GameSettings.instance._footprint.sideBar;
 			if(sidebar.IsNotEmpty()) {
@@ -2946,7 +2946,7 @@ public class UiManager : MonoBehaviour
 			PaytablePage.Layout startLayout = PaytablePage.Layout.None;
 			if(!GameSettings.instance._isClassic && TournamentDataManager.instance != null
 				&& TournamentDataManager._data != null && TournamentDataManager.instance.CanPlayInTournament()) {
-				startLayout = TournamentDataManager.instance.ProgressiveTournamentActive() ? PaytablePage.Layout.Tournament_06 : PaytablePage.Layout.Tournament_05;
+				startLayout = TournamentDataManager.instance.ProgressiveTournamentActive() ? PaytablePage.Layout.ProgressiveTournament : PaytablePage.Layout.Tournament;
 			}
 			ShowPaytable(startLayout, themeStart:true);
 		}

@@ -932,9 +932,9 @@ public class UiManagerSlotMachine : MonoBehaviour
 			return;
 
 		_latestButtonPressed = _payTable;
-		PaytablePage.Layout layout = PaytablePage.Layout.Classic;
+		PaytablePage.Layout layout = PaytablePage.Layout.None;
 		if(TournamentDataManager.instance.CanPlayInTournament(true) && !_gameSettings._isClassic)
-			layout = TournamentDataManager.instance.ProgressiveTournamentActive() ? PaytablePage.Layout.TourneyWithProgressives : PaytablePage.Layout.Tourney;
+			layout = TournamentDataManager.instance.ProgressiveTournamentActive() ? PaytablePage.Layout.ProgressiveTournament : PaytablePage.Layout.Tournament;
 		UiManager.instance.ShowPaytable(layout, 0, false);
 	}
 

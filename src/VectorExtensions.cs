@@ -10,4 +10,12 @@ public static class VectorExtensions
         vector.y = y;
         return vector;
     }
+
+    /// <summary>
+    /// The vector in 3D, with z 0 (as ScrollableAreaWithPool places its items).
+    /// </summary>
+    public static Vector3 ToVector3(this Vector2 vector)
+    {
+        return new Vector3(vector.x, vector.y, 0f);
+    }
 }

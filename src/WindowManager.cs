@@ -224,7 +224,7 @@ public class WindowManager : MonoBehaviour
         _backClickBlock.raycastTarget = window._blockBackClicks;
 
         // if window wants a black layer underneath, add one
-        if (window._blackLayerStyle != Window.BlackLayerStyle.None)
+        if (window._blackLayerStyle != UiManager.BlackLayer.Style.None)
         {
             UiManager.instance.AddBlackLayer(window._blackLayerStyle, 0.2f, 0f, window._blackAlpha);
         }
@@ -424,7 +424,7 @@ public class WindowManager : MonoBehaviour
             _backClickBlock.gameObject.SetActive(false);
 
         // if window has a black layer, detach it from this window and fade it away, it will remove itself when alpha = 0
-        if (window._blackLayerStyle != Window.BlackLayerStyle.None)
+        if (window._blackLayerStyle != UiManager.BlackLayer.Style.None)
         {
             UiManager.instance.RemoveBlackLayer(0.2f, 0f);
         }
