@@ -838,7 +838,7 @@ public class BigWinText : MonoBehaviour, IRequireGameSettings, IRequireSlotMachi
                 .Prop("position", hidePos, true)
                 .Ease(EaseType.EaseOutCirc)
                 .Delay(1f)
-                .OnComplete(delegate {
+                .OnComplete(delegate() {
                     onComplete();
                 })
                 .Id("default"));
@@ -1173,7 +1173,7 @@ public class BigWinText : MonoBehaviour, IRequireGameSettings, IRequireSlotMachi
                     }
                 })
                 .OnUpdate(CurrentTextUpdate)
-                .OnComplete(delegate {
+                .OnComplete(delegate() {
                     this._animatedTextTweener = null;
                     if (onComplete != null) {
                         onComplete();

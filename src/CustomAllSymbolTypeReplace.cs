@@ -91,7 +91,7 @@ public class CustomAllSymbolTypeReplace : CustomMechanics {
         } else {
             var v = ServerSpinsManager.GetCurrentSpin()._allSymbolTypeReplace;
             // Blank from the server means no replacement this spin.
-            if (v != SymbolValue.Blank) {
+            if (v != SymbolValue.None) {
                 _currentReplacement = _model._symbolCollectionManagerModel.GetSymbol(v);
             }
         }

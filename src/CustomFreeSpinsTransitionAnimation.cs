@@ -265,7 +265,7 @@ public class CustomFreeSpinsTransitionAnimation : MonoBehaviour
 		
 		yield return new WaitForSeconds(_spineDelay);
 		
-		_background.PlayIdleFromFreeSpins();
+		_background.PlayIdleFromFreeSpins(0);
 		
 		yield return new WaitForSeconds(_spineAnimTime);
 		

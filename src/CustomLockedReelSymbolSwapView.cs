@@ -149,8 +149,8 @@ public class CustomLockedReelSymbolSwapView : MonoBehaviour
 
         _runner.ChangeSpeed (_runner._runnerBallConfig, 
             _runner._jumpAnimTimeFromTarget + _runner._jumpAnimTimeToTarget, 
-            useTargetSpeed: false, 
-            keepTargetSpeed: false);//switch to to lower speed
+            ignoreIfSlower: false, 
+            noTweens: false);//switch to to lower speed
 		// Everything in the callback runs only when the attack reaches the target, so the shake,
 		// the animals and the swap all land on the hit.
 		_runner.SpinAttackAtTargetFull (target, ()=>

@@ -55,7 +55,7 @@ public class CustomMultiplierWinVoiceOvers : MonoBehaviour
                 if (voiceOver != null && voiceOver._audioClip != null)
                 {
                     AudioPlayer.instance.PlaySoundEffect(voiceOver,
-                        priority: AudioPlayer.SoundGroup.Important);
+                        soundGroup: AudioPlayer.SoundGroup.Important);
 
                     return true;
                 }

@@ -96,9 +96,9 @@ public class CustomPartialSymbolAnimationManager : MonoBehaviour {
 
         PartialAnimationSection section;
         if (isTopPart) {
-            section = rowNum == 1 ? PartialAnimationSection.TOP_ONE : PartialAnimationSection.TOP_TWO;
+            section = rowNum == 1 ? PartialAnimationSection.Top1 : PartialAnimationSection.Top2;
         } else {
-            section = rowNum == 1 ? PartialAnimationSection.BOTTOM_ONE : PartialAnimationSection.BOTTOM_TWO;
+            section = rowNum == 1 ? PartialAnimationSection.Bottom1 : PartialAnimationSection.Bottom2;
         }
 
         SymbolAnimation anim;

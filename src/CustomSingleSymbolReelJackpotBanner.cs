@@ -19,7 +19,7 @@ public class CustomSingleSymbolReelJackpotBanner : MonoBehaviour
     public virtual IEnumerator PlayAnimationCor()
     {
         _clickCatcher.SetActive(true); // enable click catcher to prevent player from spamming auto spin during jp wins
-        Core.Get<BigWinText>().StartCoins(true, new Vector3(512F, 0F, 0F));
+        Core.Get<BigWinText>().StartCoins(true, new Vector3(512F, 0F, 0F), null);
         _progLite = SlotMachine.instance._model.GetCustomMechanics<ProgressiveLite>();
         // Prize pool winnings are a fixed-point multiplier of the bet: with PRIZEPOOL_MOD 100, 250
         // winnings at a bet of 10 pays 25.

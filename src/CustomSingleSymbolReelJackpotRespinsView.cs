@@ -341,7 +341,7 @@ public class CustomSingleSymbolReelJackpotRespinsView : CustomMechanicsView {
         // Collects prizes in reel then row order, one per _timeBetweenJpCollects. Only symbols
         // with a SingleSymbolReelJackpotSymbol component pay.
         for (int reelId = 0; reelId < _reels.Length; reelId++) {
-            ReelSymbol[] symbols = ReelManagerView.instance.GetSymbols(reelId, noBonus: false);
+            ReelSymbol[] symbols = ReelManagerView.instance.GetSymbols(reelId, includeExtra: false);
             for (int s = 0; s < symbols.Length; s++) {
                 SingleSymbolReelJackpotSymbol jpSymbol = ((symbols[s] as ReelSymbol2D)._symbolAnimation
                     .GetComponent<SingleSymbolReelJackpotSymbol>());
@@ -450,7 +450,7 @@ public class CustomSingleSymbolReelJackpotRespinsView : CustomMechanicsView {
         _reels = new ReelControllerSingleSymbol[ReelManagerView.instance._NumReels][];
         _vfx = new RespinJpLandVfx[ReelManagerView.instance._NumReels][];
         for (int reelId = 0; reelId < _reels.Length; reelId++) {
-            ReelSymbol[] symbols = ReelManagerView.instance.GetSymbols(reelId, noBonus: false);
+            ReelSymbol[] symbols = ReelManagerView.instance.GetSymbols(reelId, includeExtra: false);
             _reels[reelId] = new ReelControllerSingleSymbol[symbols.Length];
             _vfx[reelId] = new RespinJpLandVfx[symbols.Length];
 

@@ -96,7 +96,7 @@ public class CustomSizedSymbols : MonoBehaviour {
     }
 
 	private void ForceBigExpansion(SymbolValue value) {
-		if(value == SymbolValue.Undefined) {
+		if(value == SymbolValue.None) {
 			_debugButtonsHandler.ForceCustom(() => _bigExpansionTriggered, false);
 		} else { 
 			// Only a big expansion of this exact symbol satisfies the force.

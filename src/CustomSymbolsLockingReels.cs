@@ -62,7 +62,7 @@ public sealed class CustomSymbolsLockingReels : CustomMechanics {
     private void OnAfterBoardGeneration(SlotMachineModel.SpinType spinType, SymbolSpriteData[][] board, BoardGenerationPhase phase) {
         // Runs once per spin, on the original board only, so later phases don't rotate the results
         // twice.
-        if (phase != BoardGenerationPhase.Original) {
+        if (phase != BoardGenerationPhase.Final) {
             return;
         }
 

@@ -69,7 +69,7 @@ public class CustomWildMultiplierBigBonusView : CustomMechanicsView{
                 _lockedSymbols[k].HideSymbol();
                 // Only one spin sound plays at a time, even when several symbols are locked.
                 if (_spinSoundSource == null || !_spinSoundSource.isPlaying)
-                    AudioPlayer.instance.PlaySoundEffect(_spinSound, option_outGameObjectSource: (source) => _spinSoundSource = source);
+                    AudioPlayer.instance.PlaySoundEffect(_spinSound, sourceCb: (source) => _spinSoundSource = source);
             }
             else {  //power toggling
                 OffScreenCameras.instance.PauseAnimation(_lockedSymbols[k]._VisibleSymbolPosition, true);
@@ -113,7 +113,7 @@ public class CustomWildMultiplierBigBonusView : CustomMechanicsView{
             symbol.HideSymbol();
             // These symbols stay locked until a spin starts with the mechanic inactive.
             _lockedSymbols.Add(symbol);
-            AudioPlayer.instance.PlaySoundEffect(_spinSound, option_outGameObjectSource: (source) => _spinSoundSource = source);
+            AudioPlayer.instance.PlaySoundEffect(_spinSound, sourceCb: (source) => _spinSoundSource = source);
         }
 
         yield return new WaitForSeconds(_preAnimHold);

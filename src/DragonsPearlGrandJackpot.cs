@@ -34,7 +34,7 @@ public class DragonsPearlGrandJackpot : CustomSingleSymbolReelJackpotBanner
         _anim.state.AddAnimation(0, _animLoop, true,_animInTime);
 
         // Big win text
-        Core.Get<BigWinText>().StartCoins(standalone: true,  _legacyOffset: new Vector3(512, 0f, 0f));
+        Core.Get<BigWinText>().StartCoins(inBonusGame: true,  startPos: new Vector3(512, 0f, 0f), bigWinTitle: null);
 
         AudioPlayer.instance.PlaySoundEffect(_triggerSound);
 
@@ -42,7 +42,7 @@ public class DragonsPearlGrandJackpot : CustomSingleSymbolReelJackpotBanner
 
         AudioSource countUpSource = null;
         // The loop sound is forced to last the whole count-up, the hold and the out animation.
-        AudioPlayer.instance.PlaySoundEffect(_countUpLoop, option_outGameObjectSource: (src) => countUpSource = src, option_forceDuration: _countUpTime + _delayBeforeClose + _animOutTime);
+        AudioPlayer.instance.PlaySoundEffect(_countUpLoop, sourceCb: (src) => countUpSource = src, stopAfterTime: _countUpTime + _delayBeforeClose + _animOutTime);
         _creditBalance.gameObject.SetActive(true);
         _creditBalance.Reset();
 
@@ -50,8 +50,8 @@ public class DragonsPearlGrandJackpot : CustomSingleSymbolReelJackpotBanner
         yield return null;
 
 
-        _creditBalance.AddCredits(winnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, option_overrideAddTime: _countUpTime);
-        CreditBalance.instanceLastWin.AddCredits(winnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, option_overrideAddTime: _countUpTime);
+        _creditBalance.AddCredits(winnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, timeOverride: _countUpTime);
+        CreditBalance.instanceLastWin.AddCredits(winnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, timeOverride: _countUpTime);
         // Includes the jackpot in this spin's total payout.
         SlotMachine.instance._model._currentSpinResultSummary._totalPayout += winnings;
 

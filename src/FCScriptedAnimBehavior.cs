@@ -28,11 +28,11 @@ public class FCScriptedAnimBehavior : MonoBehaviour {
 			if (anim._delay > 0)
 				yield return new WaitForSeconds(anim._delay);
 		
-			// Forwards and BackAndForth loop forever, so no later entries in the list ever run.
+			// Loop and BackAndForth loop forever, so no later entries in the list ever run.
 			if (anim._loopType == FCScriptAnimLoopType.OneTime) {
 				yield return StartCoroutine(RunAnim(anim));
 				
-			} else if (anim._loopType == FCScriptAnimLoopType.Forwards) {
+			} else if (anim._loopType == FCScriptAnimLoopType.Loop) {
 				while (true) {
 					yield return StartCoroutine(RunAnim(anim));
 				}
@@ -55,7 +55,7 @@ public class FCScriptedAnimBehavior : MonoBehaviour {
 			Vector3 startPos;
 			Vector3 endPos;
 
-			if (anim._coordinatesType == FCScriptAnimCoordinatesType.World) {
+			if (anim._coordinatesType == FCScriptAnimCoordinatesType.Global) {
 				startPos = anim._t.position;
 				endPos = startPos + anim._position;
 				

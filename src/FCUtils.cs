@@ -70,7 +70,7 @@ public static class FCUtils
         return go;
     }
 
-    public static Transform InstantiateAt(Transform prefab, Transform posTarget, bool resetRotAndScale = true)
+    public static Transform InstantiateAt(this Transform prefab, Transform posTarget, bool resetRotAndScale = true)
     {
         if (prefab == null)
         {

@@ -55,7 +55,7 @@ public class GoldenAxeBigWinAnimation : MonoBehaviour
     {
         if (_slotMachine._model._gotBigWin)
         {
-            _animation.Show();
+            _animation.Show(null);
             _slotMachine._uiManagerSlotMachine.SetBetAreaAlpha(0f);
             yield return new WaitForSeconds(0.3f);
         }
@@ -66,13 +66,13 @@ public class GoldenAxeBigWinAnimation : MonoBehaviour
     /// </summary>
     private void BigWinOnStart(BigWinText.CustomBigWin.Message msg)
     {
-        _animation.Show();
+        _animation.Show(null);
         _slotMachine._uiManagerSlotMachine.SetBetAreaAlpha(0f);
     }
 
     private void BigWinOnHide()
     {
-        _animation.Hide();
+        _animation.Hide(null);
         _slotMachine._uiManagerSlotMachine.SetBetAreaAlpha(1f);
     }
 }

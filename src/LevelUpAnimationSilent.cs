@@ -127,7 +127,7 @@ public class LevelUpAnimationSilent : LevelUpAnimationBase
 		{
 			var prizeChance = _model._prizesToGive[i];
 
-			if(prizeChance._type == TreasurePrizeType.NoPrize)
+			if(prizeChance._type == TreasurePrizeType.None)
 			{
 				containsNoWin = true;
 			}
@@ -148,7 +148,7 @@ public class LevelUpAnimationSilent : LevelUpAnimationBase
 		for (int i=0; i < _model._numOfPrizesToPick; i++)
 		{
 			TreasurePrizeWeight prize = _model._prizesToGive[i];
-			if(prize._type == TreasurePrizeType.NoPrize)
+			if(prize._type == TreasurePrizeType.None)
 			{
 				continue;
 			}

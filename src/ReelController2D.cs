@@ -124,7 +124,7 @@ public sealed class ReelController2D : ReelController
         {
           InvokeOnReelVfx(vfx);
         }
-        else if (vfx._type != ReelSpinVFXConfiguration.ReelSpinVfxType.Normal && vfx._reelEffect)
+        else if (vfx._type != ReelSpinVFXConfiguration.ReelSpinVfxType.None && vfx._reelEffect)
         {
           reelVfx = vfx;
           break;

@@ -243,7 +243,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
                 coverGlow.SetParent(_t);
                 coverGlow.position = new Vector3(symbolPos.x, symbolPos.y, coverGlow.position.z);
                 coverGlowParticlesList.Add(coverGlow.gameObject);
-                _reelSymbolsForAnimation[i]._symbolAnimation.PlaySpecialAnimation2(reelToStopSpinning:_reelSymbolsForAnimation[i]._ReelId);
+                _reelSymbolsForAnimation[i]._symbolAnimation.PlaySpecialAnimation2(null, null, reelId:_reelSymbolsForAnimation[i]._ReelId);
             }
 
             // Bob animations take _bobAnimationDelay per earlier animal; the shorter that is, the
@@ -266,7 +266,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
                 Destroy(coverGlowParticlesList[i]);
             }
 
-            AudioPlayer.instance.PlaySoundEffect(_newAnimalCaptureTone, importantSound:true);
+            AudioPlayer.instance.PlaySoundEffect(_newAnimalCaptureTone, soundGroup: AudioPlayer.SoundGroup.Important);
             // Waits out the full ball flight plus a kill margin before destroying the balls.
             yield return new WaitForSeconds(_ballKillWaitTime + _energyBallAnimTime);
             
@@ -315,7 +315,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
         for (int i = 0; i < currentAnimal; i++)
         {
             _animalContainers[i].PlayBobSkeletonAnimation();
-            AudioPlayer.instance.PlaySoundEffect(_animalCaptureTones[i], importantSound:true);
+            AudioPlayer.instance.PlaySoundEffect(_animalCaptureTones[i], soundGroup: AudioPlayer.SoundGroup.Important);
             yield return new WaitForSeconds(_bobAnimationDelay);
         }
         
@@ -323,7 +323,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
         // position, so _animalCaptureTones needs at least as many entries as containers minus one.
         _animalContainers[currentAnimal].SetAnimal(animalName);
         _animalContainers[currentAnimal].PlayRiseSkeletonAnimation();
-        AudioPlayer.instance.PlaySoundEffect(_newAnimalCapsuleRise, importantSound:true);
+        AudioPlayer.instance.PlaySoundEffect(_newAnimalCapsuleRise, soundGroup: AudioPlayer.SoundGroup.Important);
     }
 
     /// <summary>
@@ -407,14 +407,14 @@ public class ReelHolderSonicMachine : MonoBehaviour {
         if (row == MIDDLE_POSITION)
         {
             _laserVfx.gameObject.SetActive(true);
-            AudioPlayer.instance.PlaySoundEffect(_laserSound, importantSound:true);
+            AudioPlayer.instance.PlaySoundEffect(_laserSound, soundGroup: AudioPlayer.SoundGroup.Important);
         }
         else
         {
             _laserGun.DOLocalMoveY(_laserYPositions[row], _laserMoveAnimTime).OnComplete(() =>
             {
                 _laserVfx.gameObject.SetActive(true);
-                AudioPlayer.instance.PlaySoundEffect(_laserSound, importantSound:true);
+                AudioPlayer.instance.PlaySoundEffect(_laserSound, soundGroup: AudioPlayer.SoundGroup.Important);
             });
         }
     }
@@ -586,7 +586,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
             var sound = _bonusIntroSounds[i];
             HelperMethods.CallAfterDelay(() => {
                 if (_skipAnimalAbsorbAnimation == false) {
-                    AudioPlayer.instance.PlaySoundEffect(sound, importantSound:true, action: aSrc => {
+                    AudioPlayer.instance.PlaySoundEffect(sound, soundGroup: AudioPlayer.SoundGroup.Important, sourceCb: aSrc => {
                         _absorbSounds.Add(aSrc);
                     });
                 }

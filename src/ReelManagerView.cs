@@ -265,6 +265,21 @@ public class ReelManagerView : MonoBehaviour
         ForEachReel((reel) => { reel._onReelVfx -= callback; });
     }
 
+    /// <summary>
+    /// The symbols (XP stars, tournament gems) placed over each reel's visible symbols for the
+    /// spin, SymbolValue.None where there is none; CustomOverlaySymbols sets them reel by reel.
+    /// </summary>
+    public SymbolValue[][] _overlaySymbols { get; private set; }
+
+    public void SetOverlaySymbols(int reelId, SymbolValue[] overlaySymbols)
+    {
+        if (_overlaySymbols == null || _overlaySymbols.Length != _reels.Length)
+        {
+            _overlaySymbols = new SymbolValue[_reels.Length][];
+        }
+        _overlaySymbols[reelId] = overlaySymbols;
+    }
+
     public int[] GetFinalReelIndexesArray()
     {
         var finalReelIndexes = new int[_reels.Length];

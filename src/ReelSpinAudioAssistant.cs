@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System;
 
 [RequireComponent(typeof(ReelSpinManager))]
@@ -250,26 +251,26 @@ public class ReelSpinAudioAssistant : MonoBehaviour
 
         _sfxDict = new Dictionary<ReelSpinSFX, List<FCSoundClip>>()
         {
-            { ReelSpinSFX.Anticipate, new List<FCSoundClip>() { pack._lights_SFX_Riser_1 } },
-            { ReelSpinSFX.Riser1, new List<FCSoundClip>() { pack._lights_SFX_Riser_2 } },
-            { ReelSpinSFX.Riser2, new List<FCSoundClip>() { pack._lights_SFX_Riser_3 } },
-            { ReelSpinSFX.Riser3, new List<FCSoundClip>() { pack._lights_SFX_Riser_4 } },
+            { ReelSpinSFX.Build1, new List<FCSoundClip>() { pack._lights_SFX_Riser_1 } },
+            { ReelSpinSFX.Build2, new List<FCSoundClip>() { pack._lights_SFX_Riser_2 } },
+            { ReelSpinSFX.Build3, new List<FCSoundClip>() { pack._lights_SFX_Riser_3 } },
+            { ReelSpinSFX.Build4, new List<FCSoundClip>() { pack._lights_SFX_Riser_4 } },
             { ReelSpinSFX.BonusLand, pack._defaultBonusSymbolHits.ToList() },
             { ReelSpinSFX.ScatterTrigger, new List<FCSoundClip>() { pack._lights_bonus_trigger } },
             { ReelSpinSFX.NormalReelStop, new List<FCSoundClip>() { pack._lights_normal_stop } },
-            { ReelSpinSFX.ClusterWin, new List<FCSoundClip>() { pack._lights_shing} },            
+            { ReelSpinSFX.Shing, new List<FCSoundClip>() { pack._lights_shing} },            
             { ReelSpinSFX.WildLand, new List<FCSoundClip>() { pack._defaultWildSymbolHit } },
-            { ReelSpinSFX.NudgeSFX_01, new List<FCSoundClip>() { pack._lights_nudge_1 } },
-            { ReelSpinSFX.NudgeSFX_02, new List<FCSoundClip>() { pack._lights_nudge_2 } },
-            { ReelSpinSFX.NudgeSFX_03, new List<FCSoundClip>() { pack._lights_nudge_3 } },
-            { ReelSpinSFX.NudgeSFX_04, new List<FCSoundClip>() { pack._lights_nudge_4 } },
-            { ReelSpinSFX.NudgeSFX_05, new List<FCSoundClip>() { pack._lights_nudge_5 } },
+            { ReelSpinSFX.Nudge1, new List<FCSoundClip>() { pack._lights_nudge_1 } },
+            { ReelSpinSFX.Nudge2, new List<FCSoundClip>() { pack._lights_nudge_2 } },
+            { ReelSpinSFX.Nudge3, new List<FCSoundClip>() { pack._lights_nudge_3 } },
+            { ReelSpinSFX.Nudge4, new List<FCSoundClip>() { pack._lights_nudge_4 } },
+            { ReelSpinSFX.Nudge5, new List<FCSoundClip>() { pack._lights_nudge_5 } },
             { ReelSpinSFX.Rumble, new List<FCSoundClip>() { pack._lights_rumble} },
-            { ReelSpinSFX.CascadeSFX, new List<FCSoundClip>() { pack._lights_cascade} },
-            { ReelSpinSFX.RiserEndSFX, new List<FCSoundClip>() { pack._lights_riser_end} },
+            { ReelSpinSFX.Cascade, new List<FCSoundClip>() { pack._lights_cascade} },
+            { ReelSpinSFX.RiserEnd, new List<FCSoundClip>() { pack._lights_riser_end} },
             { ReelSpinSFX.RumbleV2, new List<FCSoundClip>() { pack._lights_rumble_v2} },
             { ReelSpinSFX.RumbleV3, new List<FCSoundClip>() { pack._lights_rumble_v3} },
-            { ReelSpinSFX.ScatterHitSFX, pack._defaultScatterSymbolHits.Length > 0 ? pack._defaultScatterSymbolHits.ToList() : new List<FCSoundClip>(){pack._lights_nudge_1, pack._lights_nudge_2, pack._lights_nudge_3, pack._lights_nudge_4, pack._lights_nudge_5} }
+            { ReelSpinSFX.ScatterLand, pack._defaultScatterSymbolHits.Length > 0 ? pack._defaultScatterSymbolHits.ToList() : new List<FCSoundClip>(){pack._lights_nudge_1, pack._lights_nudge_2, pack._lights_nudge_3, pack._lights_nudge_4, pack._lights_nudge_5} }
         };
 
         AudioVoPack voPack = AudioPlayer.instance._globalVo;

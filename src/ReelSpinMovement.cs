@@ -17,5 +17,6 @@ public enum ReelSpinMovement
 	/// None sits mid-list at 11, not zero, so the default value is Rumble.
 	/// </summary>
 	None,
-	ReverseBounceStop
+	ReverseBounceStop,
+	Roulette
 }

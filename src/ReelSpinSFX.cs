@@ -50,4 +50,5 @@ public enum ReelSpinSFX
 	Build2,
 	Build3,
 	Build4,
+	VOFreeSpins,
 }

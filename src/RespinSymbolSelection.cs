@@ -259,7 +259,7 @@ public class RespinSymbolSelection : MonoBehaviour
             sound = _selectionSoundFromBonus;
         }
 
-        AudioPlayer.instance.PlaySoundEffect(sound, callback: (AudioSource source) => { _selectSoundSource = source; });
+        AudioPlayer.instance.PlaySoundEffect(sound, sourceCb: (AudioSource source) => { _selectSoundSource = source; });
         // _heroSelectVoiceOvers and _winVoiceOversPerSymbol must have an entry for every option
         // index.
         AudioPlayer.instance.PlaySoundEffect(_heroSelectVoiceOvers[option]);

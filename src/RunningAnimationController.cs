@@ -688,7 +688,7 @@ public class RunningAnimationController : MonoBehaviour {
 
 	void OnPaylineSymbolAnimation(PaylineSymbolPositions payline, PaylineController.PaylineAnimationState state, int index) {
 		//only think about winning lines
-		if (_showedRingsThisSpin || state._phase != PaylineController.PaylineAnimationState.Phase.Start) {
+		if (_showedRingsThisSpin || state._phase != PaylineController.Phase.All) {
 			return;
 		}
 

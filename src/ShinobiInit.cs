@@ -104,7 +104,7 @@ public class ShinobiInit : MonoBehaviour
 
         buttons.Add(debug.AddButton("Key Win", () =>
         {
-            CudlrMelroNor.ReplaySpin(_keyWin.Value);
+            CudlrMelroNor.ReplaySpin(new string[] { _keyWin.Value });
         }));
     }
 

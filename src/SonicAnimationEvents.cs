@@ -17,7 +17,7 @@ public class SonicAnimationEvents : MonoBehaviour
 		// The intro sets this flag so the spin-ball sound stays silent until the intro completes.
 		if (!_rac._noBallSound)
 		{
-			AudioPlayer.instance.PlaySoundEffect(_rac._spinBall, 0f, 1f, null, null, 0f, 1f, 0f, null, AudioPlayer.SoundGroup.Important, 0f, playWhenSlowDown: false);
+			AudioPlayer.instance.PlaySoundEffect(_rac._spinBall, 0f, 1f, null, null, 0f, 1f, 0f, null, AudioPlayer.SoundGroup.Important, 0f, checkSoundDict: false);
 		}
 	}
 
@@ -41,12 +41,12 @@ public class SonicAnimationEvents : MonoBehaviour
 	{
 		// The trail is switched off for the bounce and back on at its end; these two events must
 		// stay paired in the clip.
-		_SonicFXController.SonicTrailGpuHack(ActiveState: false);
+		_SonicFXController.SonicTrailGpuHack(state: false);
 	}
 
 	public void OnBounceAnimationEnd()
 	{
-		_SonicFXController.SonicTrailGpuHack(ActiveState: true);
+		_SonicFXController.SonicTrailGpuHack(state: true);
 	}
 
 	public void OnRespinJumpEnd()

@@ -261,7 +261,7 @@ public class SonicIntroAnimation : MonoBehaviour
 			}, delegate(AudioSource src)
 			{
 				_audioSources.Remove(src);
-			}, 0f, 1f, 0f, null, AudioPlayer.SoundGroup.Important, 0f, playWhenSlowDown: false);
+			}, 0f, 1f, 0f, null, AudioPlayer.SoundGroup.Important, 0f, checkSoundDict: false);
 		}
 	}
 
@@ -368,22 +368,22 @@ public class SonicIntroAnimation : MonoBehaviour
 
 	public void TurnOnLaserBorder()
 	{
-		ReelHolderSonicMachine.instance.ToggleFreeSpinLaserBorder(DisplayLaser: true);
+		ReelHolderSonicMachine.instance.ToggleFreeSpinLaserBorder(active: true);
 	}
 
 	public void TurnOffLaserBorder()
 	{
-		ReelHolderSonicMachine.instance.ToggleFreeSpinLaserBorder(DisplayLaser: false);
+		ReelHolderSonicMachine.instance.ToggleFreeSpinLaserBorder(active: false);
 	}
 
 	public void TurnOnEngineBurst()
 	{
-		ReelHolderSonicMachine.instance.ToggleEngineBurst(display: true);
+		ReelHolderSonicMachine.instance.ToggleEngineBurst(active: true);
 	}
 
 	public void TurnOffEngineBurst()
 	{
-		ReelHolderSonicMachine.instance.ToggleEngineBurst(display: false);
+		ReelHolderSonicMachine.instance.ToggleEngineBurst(active: false);
 	}
 
 	private void OnThemeLoadingAnimationFinished()
@@ -394,7 +394,7 @@ public class SonicIntroAnimation : MonoBehaviour
 			// Only while the intro is still active: the reel animator speed is forced back to
 			// normal and the buttons are locked for the intro.
 			SlotMachine.instance._reelHolderAnimator.speed = 1f;
-			UiManager.instance.SetSlotMachineButtonStatus(clickable: false, blockSpinButton: true);
+			UiManager.instance.SetSlotMachineButtonStatus(status: false, hideBigWinMessage: true);
 		}
 	}
 
@@ -455,7 +455,7 @@ public class SonicIntroAnimation : MonoBehaviour
 
 	public void ReelsOut()
 	{
-		SlotMachine.instance.SetChildRendering(render: false);
+		SlotMachine.instance.SetChildRendering(status: false);
 	}
 
 	public void StopAnimation()

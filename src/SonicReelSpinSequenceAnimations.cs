@@ -57,7 +57,7 @@ public class SonicReelSpinSequenceAnimations : MonoBehaviour
 		// The speed is saved so OnRespinJumpEnd can restore it; a second respin jump before that
 		// end would overwrite it with the rocket config.
 		_originalSpeed = _rac._currentSpeedConfig;
-		_rac.ChangeSpeed(_rac._runnerRocketConfig, 0f, forceZeroTime: true, stopFsBonusMusic: true);
+		_rac.ChangeSpeed(_rac._runnerRocketConfig, 0f, noTweens: true);
 		Vector3 reelPosition = ReelManagerView.instance.GetReelPosition(reelId);
 		Camera symbols = CameraLocator.instance._symbols;
 		Vector3 position = symbols.WorldToScreenPoint(reelPosition);
@@ -82,7 +82,7 @@ public class SonicReelSpinSequenceAnimations : MonoBehaviour
 
 	public void OnRespinJumpEnd()
 	{
-		_rac.ChangeSpeed(_originalSpeed, 0f, forceZeroTime: true, stopFsBonusMusic: true);
+		_rac.ChangeSpeed(_originalSpeed, 0f, noTweens: true);
 		// The runner is snapped off-screen to the left and, after a delay, runs back to the X it
 		// had before the jump.
 		_rac._runnerRoot.localPosition = new Vector3(_offscreenX, _rac._runnerRoot.localPosition.y, _rac._runnerRoot.localPosition.z);

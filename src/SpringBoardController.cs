@@ -59,7 +59,7 @@ public class SpringBoardController : MonoBehaviour
 		}
 		else
 		{
-			_rac.Jump(playSfx: true, 26f);
+			_rac.Jump(highJump: true, 26f);
 		}
 		_animator.SetTrigger("Bounce");
 	}

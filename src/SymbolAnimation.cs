@@ -532,7 +532,7 @@ public class SymbolAnimation : MonoBehaviour
 		}
 	}
 			
-	public void PlaySpecialAnimation1(ReelSymbol symbol, PaylineController.PaylineAnimationState state)
+	public void PlaySpecialAnimation1(ReelSymbol symbol = null, PaylineController.PaylineAnimationState state = null)
 	{	
 		_isPlaying = true;
 

@@ -112,4 +112,14 @@ public partial class SymbolHighlight : MonoBehaviour {
     public virtual void FlashColor()
     {
     }
+
+    /// <summary>
+    /// Turns the highlight off until SetupEffectMaterial shows it again.
+    /// </summary>
+    public void Hide()
+    {
+        _visible = false;
+        _animating = false;
+        FCUtils.SafeSetStatus(_go, false);
+    }
 }

@@ -117,7 +117,7 @@ public class WinAreaAnimator : MonoBehaviour
 					CreditBalance instanceLastWin = CreditBalance.instanceLastWin;
 					if ((bool)instanceLastWin)
 					{
-						instanceLastWin.SetPreText(LAST_WIN_PRE_TEXT, soft: false);
+						instanceLastWin.SetPreText(LAST_WIN_PRE_TEXT, updateText: true);
 						instanceLastWin.SetText(string.Empty);
 					}
 					CreditBalance instanceFreeSpin = CreditBalance.instanceFreeSpin;
@@ -164,12 +164,12 @@ public class WinAreaAnimator : MonoBehaviour
 			CreditBalance instanceLastWin = CreditBalance.instanceLastWin;
 			if ((bool)instanceLastWin)
 			{
-				instanceLastWin.SetPreText(string.Empty, soft: false);
+				instanceLastWin.SetPreText(string.Empty, updateText: true);
 			}
 			CreditBalance instanceFreeSpin = CreditBalance.instanceFreeSpin;
 			if ((bool)instanceFreeSpin)
 			{
-				instanceFreeSpin.SetPreText(TOTAL_PRE_TEXT, soft: false);
+				instanceFreeSpin.SetPreText(TOTAL_PRE_TEXT, updateText: true);
 			}
 			if (_countingUpFS)
 			{

@@ -363,7 +363,7 @@ public class CustomFsIntoWildView : CustomMechanicsView
     {
         if (FCSoundClip.IsValid(_expandSfx))
         {
-            AudioPlayer.instance.PlaySoundEffect(_expandSfx, importance: AudioPlayer.SoundGroup.Important);
+            AudioPlayer.instance.PlaySoundEffect(_expandSfx, soundGroup: AudioPlayer.SoundGroup.Important);
         }
     }
 }

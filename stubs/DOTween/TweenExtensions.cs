@@ -36,9 +36,10 @@ namespace DG.Tweening
 			if (t != null && t.active) t.isPlaying = false;
 		}
 
-		public static void Play(this Tween t)
+		public static T Play<T>(this T t) where T : Tween
 		{
 			if (t != null && t.active && t.sequenceParent == null && !t.isComplete) t.isPlaying = true;
+			return t;
 		}
 
 		public static void Restart(this Tween t, bool includeDelay = true)

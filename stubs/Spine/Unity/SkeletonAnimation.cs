@@ -72,11 +72,20 @@ namespace Spine.Unity {
 			PlayAnimation(this, activate);
 		}
 
-		public static void PlayAnimation (SkeletonAnimation animation, bool activate, string animationName = null, int trackIndex = 0) {
+		/// <summary>
+		/// Activates the skeleton's object and plays AnimationName from its start after delay seconds;
+		/// onComplete is called when it completes (at once when there is nothing to play).
+		/// </summary>
+		public static void PlayAnimation (SkeletonAnimation animation, bool activate, System.Action onComplete = null, float delay = 0) {
 			if (activate) animation.gameObject.SetActive(true);
 			if (!animation.valid) animation.Reset();
-			string toPlay = string.IsNullOrEmpty(animationName) ? animation._animationName : animationName;
-			if (!string.IsNullOrEmpty(toPlay)) animation.state.SetAnimation(trackIndex, toPlay, animation.loop);
+			if (string.IsNullOrEmpty(animation._animationName)) {
+				if (onComplete != null) onComplete();
+				return;
+			}
+			TrackEntry entry = animation.state.SetAnimation(0, animation._animationName, animation.loop);
+			entry.Time = -delay;
+			if (onComplete != null) entry.Complete += (state, trackIndex, loopCount) => onComplete();
 		}
 	}
 }
