@@ -183,9 +183,9 @@ public class RemoteSaves : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Parses an answer, and checks its hash against the request's random id when it has one.
+	/// Parses an answer; null for a request that failed or an answer that can't be read.
 	/// </summary>
-	static T ParseAnswer<T>(Answer answer, int rid, string what) where T : class
+	static T ParseAnswer<T>(Answer answer, string what) where T : class
 	{
 		if (answer.error != null || answer.text.IsEmpty())
 		{
@@ -195,10 +195,17 @@ public class RemoteSaves : MonoBehaviour
 		if (result == null)
 		{
 			FC.Debug.LogError("RemoteSaves." + what + ": can't read the answer: " + answer.text);
-			return null;
 		}
-		ValidatingMessage message = result as ValidatingMessage;
-		if (message != null && !message.ValidateMessage(rid))
+		return result;
+	}
+
+	/// <summary>
+	/// Parses a hashed answer, and checks it against the request's random id.
+	/// </summary>
+	static T ParseValidatedAnswer<T>(Answer answer, int rid, string what) where T : ValidatingMessage
+	{
+		T result = ParseAnswer<T>(answer, what);
+		if (result != null && !result.ValidateMessage(rid))
 		{
 			FC.Debug.LogError("RemoteSaves." + what + ": the answer failed validation");
 			return null;
@@ -240,7 +247,7 @@ public class RemoteSaves : MonoBehaviour
 		yield return StartCoroutine(Post(SAVE_HOST + "/Save", form, answer));
 		_saving = false;
 
-		SaveResponse response = ParseAnswer<SaveResponse>(answer, 0, "Save");
+		SaveResponse response = ParseAnswer<SaveResponse>(answer, "Save");
 		if (response == null)
 		{
 			if (getGifts)
@@ -409,7 +416,7 @@ public class RemoteSaves : MonoBehaviour
 		yield return StartCoroutine(Post(SAVE_HOST + "/RegisterSocialNetwork", pd.HashMessageAndGetForm(), answer));
 
 		RegisterSocialNetworkResponse result = RegisterSocialNetworkResponse.Error;
-		GuidResponse gr = ParseAnswer<GuidResponse>(answer, pd.rid, "RegisterSocialNetworkId");
+		GuidResponse gr = ParseValidatedAnswer<GuidResponse>(answer, pd.rid, "RegisterSocialNetworkId");
 		if (gr != null && gr.guid.IsNotEmpty())
 		{
 			if (gr.guid == DataPersister.instance._data.guid)
@@ -658,7 +665,7 @@ public class RemoteSaves : MonoBehaviour
 			check.Error("receipt verification failed: " + answer.error);
 			yield break;
 		}
-		ReceiptVerificationResponse response = ParseAnswer<ReceiptVerificationResponse>(answer, pd.rid, "VerifyReceipt");
+		ReceiptVerificationResponse response = ParseValidatedAnswer<ReceiptVerificationResponse>(answer, pd.rid, "VerifyReceipt");
 		if (response == null
 			|| response.receiptId != orderId
 			|| response.guid != DataPersister.instance._data.guid
@@ -704,7 +711,7 @@ public class RemoteSaves : MonoBehaviour
 		pd.snId = playerGuid;
 		Answer answer = new Answer();
 		yield return StartCoroutine(Post(SAVE_HOST + "/ClaimActionLink", pd.HashMessageAndGetForm(), answer));
-		FreeGiftResponse gifts = ParseAnswer<FreeGiftResponse>(answer, 0, "ClaimActionLink");
+		FreeGiftResponse gifts = ParseAnswer<FreeGiftResponse>(answer, "ClaimActionLink");
 		if (gifts != null && FreeGiftManager.instance != null)
 		{
 			FreeGiftManager.instance.GiftsReceived(gifts);
@@ -728,7 +735,7 @@ public class RemoteSaves : MonoBehaviour
 	{
 		Answer answer = new Answer();
 		yield return StartCoroutine(Post(url, form, answer));
-		T[] list = ParseAnswer<T[]>(answer, 0, url);
+		T[] list = ParseAnswer<T[]>(answer, url);
 		if (cb != null)
 		{
 			cb(list);
@@ -813,7 +820,7 @@ public class RemoteSaves : MonoBehaviour
 		Answer answer = new Answer();
 		yield return StartCoroutine(Post(TOURNAMENTS_URL + "/PostScore", form, answer));
 
-		LeaderboardResponse response = ParseAnswer<LeaderboardResponse>(answer, ls.rid, "PostTournamentScore");
+		LeaderboardResponse response = ParseAnswer<LeaderboardResponse>(answer, "PostTournamentScore");
 		if (response != null)
 		{
 			response.Setup();
@@ -827,7 +834,7 @@ public class RemoteSaves : MonoBehaviour
 		{
 			Answer progressive = new Answer();
 			yield return StartCoroutine(Post(TOURNAMENTS_URL + "/PostProgressiveScore", form, progressive));
-			ProgressiveTournamentResponse pr = ParseAnswer<ProgressiveTournamentResponse>(progressive, ls.rid, "PostTournamentScore");
+			ProgressiveTournamentResponse pr = ParseValidatedAnswer<ProgressiveTournamentResponse>(progressive, ls.rid, "PostTournamentScore");
 			if (pr != null)
 			{
 				progressiveCb(pr);
@@ -843,7 +850,7 @@ public class RemoteSaves : MonoBehaviour
 		Answer answer = new Answer();
 		yield return StartCoroutine(Post(TOURNAMENTS_URL + "/PostScore", form, answer));
 
-		TournamentUserScore result = ParseAnswer<TournamentUserScore>(answer, ls.rid, "PostTournamentScoreFinal");
+		TournamentUserScore result = ParseValidatedAnswer<TournamentUserScore>(answer, ls.rid, "PostTournamentScoreFinal");
 		if (cb != null && result != null)
 		{
 			cb(result);
