@@ -317,6 +317,9 @@ public class RemoteSaves : MonoBehaviour
 			QuestManager.instance.GotQuestData(response.ql);
 		}
 
+		// A new player's guid has just come: the server learns who plays on this device.
+		HelperMethods.LaunchedGameAndGuidHasBeenSet(DataPersister.instance._data.guid);
+
 	}
 
 	/// <summary>
@@ -354,7 +357,6 @@ public class RemoteSaves : MonoBehaviour
 
 		FC.Debug.Log("RemoteSaves: new guid " + gr.guid);
 		data.guid = gr.guid;
-		HelperMethods.LaunchedGameAndGuidHasBeenSet(gr.guid);
 		return true;
 	}
 
