@@ -604,7 +604,7 @@ public class Bonus : MonoBehaviour
         // NOTE: This download callback is persistent - there's a chance this callback can complete at some point after
         // coming back from the game. If we don't check for these conditions, the callback will instantiate a new Pinata
         // which could cause a full widget history reset, which is baaaad
-        bool can_init_new_pinata = (UiManager.instance._parentState == UiManager.ParentState.NONE);
+        bool can_init_new_pinata = (UiManager.instance._parentState == UiState.Lobby);
 
         if (_PinataWindow == null && _pinataBonusRequest == null && can_init_new_pinata)
         {
@@ -802,7 +802,7 @@ public class Bonus : MonoBehaviour
         SmallTooltipBox.SetupAndShow("pinata-unlock", "Unlocks at\nLEVEL " + _unlockLevel, go =>
         {
             go.transform.SetParent(this._tooltipParent, false);
-        });
+        }, null);
     }
 
     void AnimateLock()

@@ -60,7 +60,7 @@ public class BonusWheelBaseV2 : MonoBehaviour
             if (_sliceColors != null && _sliceColors.Length > 0 && prizes[i]._type != BonusWheelPrizeType.Jackpot) {
                 color = _sliceColors[i % _sliceColors.Length];
             }
-            double value = prizes[i]._type != BonusWheelPrizeType.Credits ? prizes[i]._value : prizes[i].GetCoinTotal(prizeBase);
+            double value = prizes[i]._type != BonusWheelPrizeType.CoinValue ? prizes[i]._value : prizes[i].GetCoinTotal(prizeBase);
             slice.SetData(i, color, value, prizes[i]._type, false);
         }
         if (_pegImages != null) {

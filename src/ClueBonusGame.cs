@@ -375,7 +375,7 @@ public partial class ClueBonusGame : MiniGameBase
             double num = _model._steps[0]._prizes[i] * 1000.0;
             ulong num2 = (ulong)(num * (double)_model.PrizeBase);
             double final = (double)num2 / 1000.0;
-            _panels[i].SetPrizeAmount(final);
+            _panels[i].SetPrizeAmount(final, false);
         }
         if (_introSource != null && _introSource.clip != null)
         {
@@ -654,7 +654,7 @@ public partial class ClueBonusGame : MiniGameBase
             }
             else
             {
-                panel.DarkenPremadePanel(_panelDarkenDelay);
+                panel.DarkenPremadePanel(_panelDarkenDelay, _panelPunchDelay);
             }
         }
         PlaySound(_panelFullSound, _panelPunchDelay);
@@ -768,6 +768,15 @@ public partial class ClueBonusGame : MiniGameBase
             return;
         }
         _hintLabel.text = text;
+    }
+
+    /// <summary>
+    /// This game has no middle label (ProgressivePickGame's level text), so ClueBonusGameHints'
+    /// middle texts show on the hint label.
+    /// </summary>
+    public void ShowMiddleText(string text)
+    {
+        SetHintText(text);
     }
 
     private void PlaySound(FCSoundClip sound, float delay = 0f)

@@ -56,7 +56,7 @@ public class CreditsFlow : FlowMechanics, IRequireSlotMachine {
     _slotMachine.EmitOnBeforeCreditsAssign();
     _slotMachine.EmitOnPayout();
     
-    SlotMachine.instance._spinTracking.AddSpinResult(_model._lastBetAmount, _model._currentSpinResultSummary);
+    SlotMachine.instance._spinTracking.AddSpinResult((float)(double)_model._lastBetAmount, _model._currentSpinResultSummary);
 
     double winAmount = _model._currentSpinResultSummary._totalPayout;
     // In the simulator the spin that triggers free spins is counted as a normal spin, so the

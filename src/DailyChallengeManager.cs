@@ -56,7 +56,7 @@ public static class DailyChallengeManager {
 
         Quest quest = _questDict[Quest.Type.PinataX];
         if (!quest.IsComplete()) {
-            quest.AddProgress(1, trackUpdate: false); // tracked as part of complete daily challenge (currently)
+            quest.AddProgress(1, double.MaxValue, includeBonus: false); // tracked as part of complete daily challenge (currently)
         }
     }
 
@@ -74,16 +74,16 @@ public static class DailyChallengeManager {
 
             switch (quest._type) {
                 case Quest.Type.SpinX:
-                    quest.AddProgress(1, trackUpdate: false); // tracked as part of complete daily challenge (currently)
+                    quest.AddProgress(1, double.MaxValue, includeBonus: false); // tracked as part of complete daily challenge (currently)
                     break;
                 case Quest.Type.BigWinX:
                     if (SlotMachine.instance._model._gotBigWin) {
-                        quest.AddProgress(1, trackUpdate: false); // tracked as part of complete daily challenge (currently)
+                        quest.AddProgress(1, double.MaxValue, includeBonus: false); // tracked as part of complete daily challenge (currently)
                     }
                     break;
                 case Quest.Type.FreeSpinXTriggers:
                     if (SlotMachine.instance._model._currentSpinResultSummary._freeSpins > 0) {
-                        quest.AddProgress(1, trackUpdate: false); // tracked as part of complete daily challenge (currently)
+                        quest.AddProgress(1, double.MaxValue, includeBonus: false); // tracked as part of complete daily challenge (currently)
                     }
                     break;
             }
@@ -244,7 +244,7 @@ public static class DailyChallengeManager {
                 if (kvp.Value._type != typeCompleteOthers && kvp.Value.IsComplete() && !IsCollected(kvp.Value)) {
                     coinsWon += kvp.Value.GetCoinWinnings();
                     if (_questDict.ContainsKey(typeCompleteOthers) && !_questDict[typeCompleteOthers].IsComplete()) {
-                        _questDict[typeCompleteOthers].AddProgress(1, trackUpdate: false); // tracked as part of complete daily challenge (currently)
+                        _questDict[typeCompleteOthers].AddProgress(1, double.MaxValue, includeBonus: false); // tracked as part of complete daily challenge (currently)
                     }
                 }
             }
@@ -354,13 +354,13 @@ public static class DailyChallengeManager {
 
         ZENLANIX.Debug.Log("DailyChallengeManager.GiveRewardForQuest: " + quest._type);
         // Coins are added without pushing to the server here.
-        Brain.instance._credits.AddCredits(quest.GetCoinWinnings(), false, CreditBalanceModel.Giver.SlotMachineWin, pushToServer: false);
+        Brain.instance._credits.AddCredits(quest.GetCoinWinnings(), false, CreditBalanceModel.Giver.SlotMachineWin);
         _pd._dailyChallengeCollected.Add(quest._type.ToString());
 
         Quest.Type typeCompleteOthers = Quest.Type.CompleteOthers;
         // Collecting any other quest advances CompleteOthers by one until it is complete.
         if (quest._type != typeCompleteOthers && _questDict.ContainsKey(typeCompleteOthers) && !_questDict[typeCompleteOthers].IsComplete()) {
-            _questDict[typeCompleteOthers].AddProgress(1, trackUpdate: false); // tracked as part of complete daily challenge (currently)
+            _questDict[typeCompleteOthers].AddProgress(1, double.MaxValue, includeBonus: false); // tracked as part of complete daily challenge (currently)
         }
 
         TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.collect, TrackingEventType.daily_challenge) {
@@ -458,7 +458,7 @@ public static class DailyChallengeManager {
 
             // A new bar is pooled only while no DailyCardEventBar instance exists, which keeps a
             // single bar.
-            AsynchronousLoadingManager._instance.RequestGameObjectLoad(barPath, true, shouldAddToPool: (obj) => { return DailyCardEventBar.instance == null; } );
+            AsynchronousLoadingManager._instance.RequestGameObjectLoad(barPath, true, instantiateCheck: (obj) => { return DailyCardEventBar.instance == null; } );
             OnDailyCardQuestUpdated.Invoke(quest);
             DailyCardEventBar.instance.Show();
         }
@@ -474,6 +474,6 @@ public static class DailyChallengeManager {
     }
 
     public static void DebugAddProgress(Quest.Type type, double progress) {
-        _questDict[type].AddProgress(progress, trackUpdate: false);
+        _questDict[type].AddProgress(progress, double.MaxValue, includeBonus: false);
     }
 }

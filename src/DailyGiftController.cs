@@ -461,7 +461,7 @@ public class DailyGiftController : MonoBehaviour
             {
                 ZENLANIX.Debug.Log("DailyGift.GetGift - SpewCoinsLoop flow");
                 Brain.instance._credits.AddCredits(totalBonus, false, CreditBalanceModel.Giver.SlotMachineWin);
-                SpewManager.instance.SpewCoinsLoop(2, effectSpawnLoc, Vector3.zero, CreditBalance.instanceTotalCredits, default(Vector3), totalBonus, _incrementCreditsText: true);
+                SpewManager.instance.SpewCoinsLoop(2, effectSpawnLoc, Vector3.zero, CreditBalance.instanceTotalCredits, default(Vector3), totalBonus);
                 HelperMethods.CallAfterDelay(new Action(GetBonus_Complete) + onSpewFinish, 2);
             }
 

@@ -62,7 +62,7 @@ public class DailyHourlyGiftController : MonoBehaviour
         {
             if (_bonus._IsBonusReady == true)
             {
-                _bonus.GetBonus(this.transform);
+                _bonus.GetBonus(this.transform, CoinSpewType.Normal);
             }
         }
     }

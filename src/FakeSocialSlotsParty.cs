@@ -140,7 +140,7 @@ public class FakeSocialSlotsParty : MonoBehaviour
 				                                       HelperMethods.CallAfterDelay(() =>
 				                                                                    {
 					                                                                    view.ShowBonusSkipToolTip();
-					                                                                    view._bonusProgressBar.UpdateViewInstant(0, false, skipSound: true);
+					                                                                    view._bonusProgressBar.UpdateViewInstant(0, false, reset: true);
 				                                                                    }, 0.2f);
 			                                       };
 
@@ -157,7 +157,7 @@ public class FakeSocialSlotsParty : MonoBehaviour
 							            })
 							   .OnHit(() => 	
 							          {
-							            	view._bonusProgressBar.UpdateViewInstant(1);
+							            	view._bonusProgressBar.UpdateViewInstant(1, true, false);
 											// The bonus game is only started after the last token
 											// lands, and only when this trigger completed the
 											// bonus.
@@ -313,7 +313,7 @@ public class FakeSocialSlotsParty : MonoBehaviour
 			banner.Fill(entry.message);
 			banner.transform.position = position;
 
-			banner.Show();
+			banner.Show(null);
 			
 			if (entry.tag == "win")
 			{

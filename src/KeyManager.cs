@@ -244,7 +244,7 @@ public sealed class KeyManager : MonoBehaviour
 		//     then if the user kills the process before the download is complete we
 		//     will be stuck thinking we have a lvl and wont have a theme.
 		//     saving after the unlock, prevents this from happening.
-		DataPersister.instance.SaveData(sendToServer: true, immediate: false);
+		DataPersister.instance.SaveData(forceUploadSave: true);
 
         if (UILobby.instance != null)
         {

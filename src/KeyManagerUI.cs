@@ -276,7 +276,7 @@ public class KeyManagerUI : MonoBehaviour
 			{
 				key.gameObject.SetActive(true);
 				HelperMethods.ChangeLayer(key.gameObject, "Treasure");
-			}).OnComplete(delegate
+			}).OnComplete(delegate()
 			{
 				AudioPlayer.instance.PlaySoundEffect(AudioPlayer.instance._globalAudio._unlockKeyHit);
 

@@ -147,7 +147,7 @@ public class MapProgressBonusView : CustomMechanicsView
                 && _mechanic._currentBonusWheelPrize.Value._type == BonusWheelPrizeType.FreeSpins)
             {
                 CustomFreeSpinsBanner fsbanner = _sm.GetMechanicsView<CustomFreeSpinsBanner>();
-                fsbanner.ShowBanner(_sm._model._numFreeSpins);
+                fsbanner.ShowBanner(_sm._model._numFreeSpins, false);
                 useFsButton = true;
             }
             else
@@ -223,7 +223,7 @@ public class MapProgressBonusView : CustomMechanicsView
         {
             // Add wheel coin win
             if (_mechanic._currentBonusWheelPrize.Value != null
-                 && _mechanic._currentBonusWheelPrize.Value._type == BonusWheelPrizeType.Coins)
+                 && _mechanic._currentBonusWheelPrize.Value._type == BonusWheelPrizeType.CoinValue)
             {
                 // Coins are added to both the credit view and the last-win balance, then the flow
                 // waits for the big win text to stop blocking.

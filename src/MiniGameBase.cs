@@ -193,7 +193,7 @@ public class MiniGameBase : MonoBehaviour, iWindow
         {
             // A bonus game cannot start while the lobby is showing or the UI is unloaded. The
             // start waits for a coroutine that loads a slot machine first.
-            if (UiManager.instance._state == UiManager.State.Lobby || !UiManager.instance._loaded)
+            if (UiManager.instance._state == UiState.Lobby || !UiManager.instance._loaded)
             {
                 _delayedStart = true;
                 StartCoroutine(DelayedStart());
@@ -636,7 +636,7 @@ public class MiniGameBase : MonoBehaviour, iWindow
         var audioClip = AudioPlayer.instance._globalAudio._menuSlideOpenIn;
         if (audioClip != null && audioClip._audioClip != null)
         {
-            AudioPlayer.instance.PlaySoundEffect(audioClip, volumeScale: 1, minGroupVolume:AudioPlayer.SoundGroup.Important);
+            AudioPlayer.instance.PlaySoundEffect(audioClip, volume: 1, soundGroup:AudioPlayer.SoundGroup.Important);
         }
     }
 
@@ -645,7 +645,7 @@ public class MiniGameBase : MonoBehaviour, iWindow
         var audioClip = AudioPlayer.instance._globalAudio._menuSlideClosedOut;
         if (audioClip != null && audioClip._audioClip != null)
         {
-            AudioPlayer.instance.PlaySoundEffect(audioClip, volumeScale: 1, minGroupVolume:AudioPlayer.SoundGroup.Important);
+            AudioPlayer.instance.PlaySoundEffect(audioClip, volume: 1, soundGroup:AudioPlayer.SoundGroup.Important);
         }
     }
 

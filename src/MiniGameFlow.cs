@@ -110,7 +110,7 @@ public class MiniGameFlow : FlowMechanics, IRequireSlotMachine, IRequireUiManage
       TreasurePrize prize = transform.GetOrAddComponent<TreasurePrize>();
       prize._quantity = minigameWin;
       prize._type = TreasurePrizeType.CoinVariableAmount;
-      SlotMachine.instance.RunOnEndMinigame(minigameStats: prize);
+      SlotMachine.instance.RunOnEndMinigame(null, prize, false);
       DebugGameplayTracker.instance._bonusIndex = -1;
       // In simulation the win is already credited here, so the visible step must not also run.
       return false;

@@ -39,7 +39,7 @@ public class OptionPickScreenButtonAnimator : MonoBehaviour
 
         if (_animation != null)
         {
-            _animation.Play();
+            _animation.Play(null, null);
         }
     }
 }

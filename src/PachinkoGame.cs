@@ -610,7 +610,7 @@ public class PachinkoGame : MiniGameBase
                 // EndGameManually.
                 if (_endGameManually == false)
                 {
-                    StartCoroutine(EndGame());
+                    StartCoroutine(EndGame(0f));
                 }
             };
         }
@@ -630,7 +630,7 @@ public class PachinkoGame : MiniGameBase
 
     public void EndGameManually()
     {
-        StartCoroutine(EndGame());
+        StartCoroutine(EndGame(0f));
     }
 
     protected override bool Advance()

@@ -104,7 +104,7 @@ public class PachinkoGameIntroOutro : MonoBehaviour
         CustomFreeSpinsTransitionAnimation fsTransition = _slotMachine.GetMechanicsView<CustomFreeSpinsTransitionAnimation>();
         if (fsTransition != null)
         {
-            fsTransition.AnimateReelSymbols(_reelsAnimTime);
+            fsTransition.AnimateReelSymbols(_reelsAnimTime, true);
         }
 
         yield return new WaitForSeconds(_reelsAnimTime);

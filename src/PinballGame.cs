@@ -409,7 +409,7 @@ public class PinballGame : MiniGameBase
             _resultsUi.transform.SetParent(transform);
             _resultsUi.Show(this, totalFS, ()=>
             {
-                StartCoroutine(EndGame(1, fadeScreen: true));
+                StartCoroutine(EndGame(1));
                 if(_debug)
                 {
                     Application.LoadLevel(Application.loadedLevel);

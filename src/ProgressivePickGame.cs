@@ -347,7 +347,7 @@ public class ProgressivePickGame : MiniGameBase
 
         _totalWinnings = _model._totalWinnings;
 
-        _genericCoinPrize.SetQuantity((double)_totalWinnings);
+        _genericCoinPrize.SetQuantity((double)_totalWinnings, true);
 
         HandlePrizes(SyncType.Model);
 
@@ -690,9 +690,9 @@ public class ProgressivePickGame : MiniGameBase
                     startTransform,
                     startPosMod,
                     creditBalance,
-                    amountToAdd: coinsToAddToBank,
-                    playCoinSound: false,
-                    coinPretext: coinPretext);
+                    coinsToAddToView: coinsToAddToBank,
+                    playSounds: false,
+                    preText: coinPretext);
             }
         }
     }
@@ -746,7 +746,7 @@ public class ProgressivePickGame : MiniGameBase
                         FCSoundClip clip = _badPickSounds[_livesInitial - livesRemaining];
                         if (FCSoundClip.IsValid(clip))
                         {
-                            AudioPlayer.instance.PlaySoundEffect(clip, 0, 1, audioGroup: AudioPlayer.SoundGroup.Important);
+                            AudioPlayer.instance.PlaySoundEffect(clip, 0, 1, soundGroup: AudioPlayer.SoundGroup.Important);
                         }
                     }
                     else
@@ -756,7 +756,7 @@ public class ProgressivePickGame : MiniGameBase
                 }
                 else if (FCSoundClip.IsValid(_badPick))
                 {
-                    AudioPlayer.instance.PlaySoundEffect(_badPick, 0, 1, audioGroup: AudioPlayer.SoundGroup.Important);
+                    AudioPlayer.instance.PlaySoundEffect(_badPick, 0, 1, soundGroup: AudioPlayer.SoundGroup.Important);
                 }
 
                 // Lives drop here but the life icon is updated later in ShowHiddenPrize via
@@ -904,7 +904,7 @@ public class ProgressivePickGame : MiniGameBase
                 {
                     // Sounds cycle by good-pick count: with 4 clips, the 5th good pick plays clip
                     // 0 again.
-                    AudioPlayer.instance.PlaySoundEffect(_goodPickSounds[Mathf.RoundToInt(_numberOfGoodChestsPicked) % _goodPickSounds.Length], 0, 1, audioGroup: AudioPlayer.SoundGroup.Important);
+                    AudioPlayer.instance.PlaySoundEffect(_goodPickSounds[Mathf.RoundToInt(_numberOfGoodChestsPicked) % _goodPickSounds.Length], 0, 1, soundGroup: AudioPlayer.SoundGroup.Important);
                 }
             }
             else if (_goodPickSounds.Length != 0 && _goodPickSounds.Length == 5)
@@ -928,12 +928,12 @@ public class ProgressivePickGame : MiniGameBase
                 FCSoundClip clip = _goodPickSounds[audioIndex];
                 if (FCSoundClip.IsValid(clip))
                 {
-                    AudioPlayer.instance.PlaySoundEffect(clip, 0, 1, audioGroup: AudioPlayer.SoundGroup.Important);
+                    AudioPlayer.instance.PlaySoundEffect(clip, 0, 1, soundGroup: AudioPlayer.SoundGroup.Important);
                 }
             }
             else if (FCSoundClip.IsValid(_goodPick))
             {
-                AudioPlayer.instance.PlaySoundEffect(_goodPick, 0, 1, audioGroup: AudioPlayer.SoundGroup.Important);
+                AudioPlayer.instance.PlaySoundEffect(_goodPick, 0, 1, soundGroup: AudioPlayer.SoundGroup.Important);
             }
             // Counted after the sound and step code above, which rely on the value before this
             // pick.
@@ -1137,14 +1137,14 @@ public class ProgressivePickGame : MiniGameBase
                 {
                     if (prizew._type == ProgressivePick.PrizeType.Coins)
                     {
-                        prizew._prizeSprite.sprite = TournamentDataManager.instance.GetDiamondSprite();
+                        prizew._prizeSprite.sprite = TournamentDataManager.instance.GetDiamondSprite(true);
 
                         prizew._prizeSprite.transform.localScale = new Vector3(0.65f, 0.65f, 1f);
                     }
 
                     if (prizew._extraTournamentSwap != null)
                     {
-                        prizew._extraTournamentSwap.sprite = TournamentDataManager.instance.GetDiamondSprite();
+                        prizew._extraTournamentSwap.sprite = TournamentDataManager.instance.GetDiamondSprite(true);
 
                         prizew._extraTournamentSwap.transform.localScale = new Vector3(0.65f, 0.65f, 1f);
                     }
@@ -1229,7 +1229,7 @@ public class ProgressivePickGame : MiniGameBase
                     }
                     if ((voClip != null) && (voClip._audioClip != null))
                     {
-                        AudioPlayer.instance.PlaySoundEffect(voClip, 0, 1, audioGroup: AudioPlayer.SoundGroup.Important);
+                        AudioPlayer.instance.PlaySoundEffect(voClip, 0, 1, soundGroup: AudioPlayer.SoundGroup.Important);
                     }
                 }
             }
@@ -1312,7 +1312,7 @@ public class ProgressivePickGame : MiniGameBase
 
         if (FCSoundClip.IsValid(_jackpotSound))
         {
-            AudioPlayer.instance.PlaySoundEffect(_jackpotSound, 0, 1, (source) => { _jackpotSoundAudioSource = source; }, audioGroup: AudioPlayer.SoundGroup.Important);
+            AudioPlayer.instance.PlaySoundEffect(_jackpotSound, 0, 1, (source) => { _jackpotSoundAudioSource = source; }, soundGroup: AudioPlayer.SoundGroup.Important);
         }
 
         if (_jackpotSpineBanner != null)
@@ -1376,7 +1376,7 @@ public class ProgressivePickGame : MiniGameBase
                 }
             }
 
-            Sequence seq = DOTween.Sequence();
+            DG.Tweening.Sequence seq = DOTween.Sequence();
             seq.Append(_jackpotLabel.DOScale(Vector3.one, 0.4f).SetEase(Ease.OutBack));
             seq.Play();
 

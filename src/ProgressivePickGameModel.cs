@@ -162,7 +162,7 @@ public class ProgressivePickGameModel
         double serverSpinRatio = 0;
         if (ServerSpinsManager.UseServerSpins && !runServerSpin)
         {
-            List<ServerSpin> bonusGameSpins = ServerSpinsManager.LoadSpinsForBonusGame(SlotMachine.instance._themeConfig, SlotMachine.instance._themeId + "_Bonus");
+            List<ServerSpin> bonusGameSpins = ServerSpinsManager.LoadSpinsForBonusGame(SlotMachine.instance._themeConfig, SlotMachine.instance._themeId + "_Bonus", 0);
             int spinCount = bonusGameSpins.Count;
             int setNumber = UnityEngine.Random.Range(0, spinCount);
             ServerSpin bandits = bonusGameSpins[setNumber];
@@ -170,7 +170,7 @@ public class ProgressivePickGameModel
             serverSpinRatio = bandits.GetRoundedWinRatio();
             for (int i = 0; i < bandits._symbolReplacements.Length; i++)
             {
-                replacementPicks.Enqueue(bandits._symbolReplacements[i]);
+                replacementPicks.Enqueue((int)bandits._symbolReplacements[i]);
             }
         }
 

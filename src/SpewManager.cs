@@ -602,7 +602,7 @@ public class SpewManager : MonoBehaviour, iWindow {
         var ss = SlotMachine.instance;
 
 		if (_starsAudioSource == null) {
-			if (UiManager.instance.GetCurrentGameState() == UiManager.GameStates.UI_SLOTS || (ss != null && ss._themeConfig != null && ss._themeConfig._playExperienceSound)) {
+			if (UiManager.instance.GetCurrentGameState() == GameState.SlotMachine || (ss != null && ss._themeConfig != null && ss._themeConfig._playExperienceSound)) {
 				AudioPlayer.instance.PlayRandomSoundEffect(AudioPlayer.instance._globalAudio._starAccent, 0, 1, (AudioSource audioSource) => {
                     _starsAudioSource = audioSource;
                 });
@@ -785,7 +785,7 @@ public class SpewManager : MonoBehaviour, iWindow {
 
 		coin._topT.position = startPos;
 
-		if (coin._visualStyle == TreasureCoin.CoinVisualStyle.Rotating) {
+		if (coin._visualStyle == TreasureCoin.VisualStyle.ThreeD) {
 			coin._middleT.LookAt(endPos);
 		}
 
@@ -979,7 +979,7 @@ public class SpewManager : MonoBehaviour, iWindow {
             onJackpotPrizeGiven();
         }
 
-        _xpView.ResetBar ();	
+        _xpView.ResetBar (false);	
 	}
 
 	private LevelUpAnimationBase CreateLevelUpAnimation(bool forcePopUpVersion = false) {

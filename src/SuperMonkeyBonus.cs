@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
+using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -186,7 +187,7 @@ public class SuperMonkeyBonus : MiniGameBase {
 
     // The despawn happens after scoring, so a despawn peg still awards its points.
     if (config._despawnPlayer) {
-      ball.Despawn();
+      ball.Despawn(false);
     }
   }
 

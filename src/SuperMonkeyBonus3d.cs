@@ -342,7 +342,7 @@ public class SuperMonkeyBonus3d : MiniGameBase {
         if (SlotMachine.instance != null) {
             // Trigger points are reset once the race has started.
             SuperMonkeyBonusTriggerView.instance._model.ResetCurrentPoints();
-            SuperMonkeyBonusTriggerView.instance._bonusProgressBar.UpdateViewInstant(SuperMonkeyBonusTrigger._currentPoints);
+            SuperMonkeyBonusTriggerView.instance._bonusProgressBar.UpdateViewInstant(SuperMonkeyBonusTrigger._currentPoints, false, true);
 
             // Hide cranequeen so it doesn't show up against certain backgrounds.
             SlotMachine.instance.SetChildRendering(false);

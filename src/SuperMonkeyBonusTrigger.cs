@@ -88,38 +88,38 @@ public class SuperMonkeyBonusTrigger : CustomMechanics
             h.ForceCustom(() =>
             {
                 return _cbp._lastPoints > 0;
-            }, close: false);
+            }, noHide: true);
         };
 
         buttons.Add(debug.AddButton("Bonus Game", () =>
         {
             forceBonus(true);
-        }, show: true));
+        }, hideWindow: false));
         buttons.Add(debug.AddButton("Bonus Game - no credits", () =>
         {
             forceBonus(false);
-        }, show: true));
+        }, hideWindow: false));
 
         buttons.Add(debug.AddButton("Bonus Game\nForce Goal", () =>
         {
             SuperMonkeyBonus3d._forceWin = true;
             forceBonus(true);
-        }, show: true));
+        }, hideWindow: false));
 
         buttons.Add(debug.AddButton("Bonus Game\nForce Goal All", () =>
         {
             SuperMonkeyBonus3d._forceWinAll = true;
             forceBonus(true);
-        }, show: true));
+        }, hideWindow: false));
 
         buttons.Add(debug.AddButton("Bonus Points", () =>
         {
             h.ForceCustom(() =>
             {
                 return _cbp._lastPoints > 0;
-            }, close: false);
+            }, noHide: true);
             DebugButtonsHandler.Hide();
-        }, show: true));
+        }, hideWindow: false));
 
         buttons.Add(debug.AddButton("Bonus Game - Idle", () =>
         {
@@ -133,7 +133,7 @@ public class SuperMonkeyBonusTrigger : CustomMechanics
                 // and asks for a popup.
                 OnGiveIdleSocialPoints(0, _pointsForTrigger - _currentPoints);
             }, 0.2f);
-        }, show: true));
+        }, hideWindow: false));
 
         buttons.Add(debug.AddButton("Bonus Game - Idle - no credits", () =>
         {
@@ -141,7 +141,7 @@ public class SuperMonkeyBonusTrigger : CustomMechanics
             {
                 OnGiveIdleSocialPoints(0, _pointsForTrigger - _currentPoints);
             }, 0.2f);
-        }, show: true));
+        }, hideWindow: false));
     }
 
     public float GetProgressPercent()

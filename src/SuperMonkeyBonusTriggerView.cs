@@ -411,7 +411,7 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
             // Banana projectiles start 70 units above the symbol; bubbles start at the symbol
             // itself.
             Vector3                     offset      = isBonusCreditsSymbol ? Vector3.zero : new Vector3(0, 70, 0);
-            Vector3                     spawnPos    = sym.GetPosition(isLocal:false) + offset;
+            Vector3                     spawnPos    = sym.GetPosition() + offset;
             // Bubbles are staggered by index (i = 2 with 0.5s anim and 0.2s spacing launches at
             // 0.9s); bananas all launch together after _bannanaDelay.
             float                       delay       = isBonusCreditsSymbol ? _bubbleAnimTime + i * _delayBetweenBubblePops : _bannanaDelay;
@@ -437,11 +437,11 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
                 // down.
                 double          bonusPoints = _sm._model._lastBetAmount * _bonusPoints._pointsPerSymbol[pos._position._reel];
 
-                _sm._regularWinMessages.ShowWinAmount(textObj:          textObj,
-                                                      payoutAmount:     bonusPoints,
-                                                      spawnPos:         sym._SymbolRoot.position + new Vector3(0f, -30f, -20f),
-                                                      destinationPos:   new Vector3(0f, 30f, 0f),
-                                                      animationTime:    1.5f + delay);
+                _sm._regularWinMessages.ShowWinAmount(text:            textObj,
+                                                      amount:           bonusPoints,
+                                                      spawnPosition:    sym._SymbolRoot.position + new Vector3(0f, -30f, -20f),
+                                                      delta:            new Vector3(0f, 30f, 0f),
+                                                      particleDestroyTime: 1.5f + delay);
 
                 HelperMethods.CallAfterDelay(
                     ()=>
@@ -510,7 +510,7 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
                                                     totalTime);
 
                                                   _bonusPointsCreditBalance.AddCredits(playerCredits,
-                                                                                       countUpTime: totalTime);
+                                                                                       timeOverride: totalTime);
                                               };
                 }
 
@@ -531,7 +531,7 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
                     // point total.
                     _bonusProgressBar.UpdateViewInstant(      1,
                                                             playSounds,
-                                                            turnPendingOff: false);
+                                                            reset: false);
 
                     if (_sm._model._currentSpinResultSummary._minigamePlays >= 1)
                     {
@@ -552,7 +552,7 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
                             ShowBonusSkipToolTip();
                             _bonusProgressBar.UpdateViewInstant(0,
                                                                 false,
-                                                                turnPendingOff: true);
+                                                                reset: true);
 
                         },0.2f);
                     }

@@ -146,7 +146,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
     void Start()
     {
         // Deferred to Start so the model's Init has already restored or randomised the points.
-        _bonusProgressBar.UpdateViewInstant(SurvivorsBonusTrigger._currentPoints);
+        _bonusProgressBar.UpdateViewInstant(SurvivorsBonusTrigger._currentPoints, false, true);
     }
 
     void OnDestroy()
@@ -159,7 +159,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
     void OnBonusEnd(MiniGameBase bonus, TreasurePrize prize, bool showCongrats)
     {
         _bonusPointsCreditBalance.Reset();
-        _bonusProgressBar.UpdateViewInstant(SurvivorsBonusTrigger._currentPoints);
+        _bonusProgressBar.UpdateViewInstant(SurvivorsBonusTrigger._currentPoints, false, true);
     }
 
     public void SetSelection(SymbolValue sv)
@@ -295,7 +295,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
                 sym.PlaySymbolAnim(null, new PaylineController.PaylineAnimationState
                 {
                     _phase = PaylineController.Phase.PreReelsStop
-                }, SlotMachine._paylineAnimTime, skipFirst: true);
+                }, SlotMachine._paylineAnimTime);
                 // End static special animations after post-payline animation has completed
                 DOVirtual.DelayedCall(SlotMachine._paylineAnimTime, () =>
                 {
@@ -365,7 +365,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
                         // Wait to move in the symbol, then revert progress bar
                         HelperMethods.CallAfterDelay(() =>
                         {
-                            _bonusProgressBar.UpdateViewInstant(0);
+                            _bonusProgressBar.UpdateViewInstant(0, false, true);
                         }, 0.2f);
                     }
                 };

@@ -97,7 +97,7 @@ public class SurvivorsBonusWheel : BonusWheelBaseV2
 
                 var slice = Instantiate(_jackpotSlicePrefab);
                 slice.SetData(i, Color.white, 0, BonusWheelPrizeType.Jackpot, false);
-                slice._t.SetParent(_spinRoot, false);
+                slice._t.SetParent(_spinRoot.transform, false);
                 slice._t.SetSiblingIndex(i);
                 slice._t.localPosition = Vector3.zero;
                 slice._t.localRotation = Quaternion.Euler(0, 0, _sliceDistance * i);

@@ -74,5 +74,10 @@ public enum TrackingEventType
 	click,
 
 	success,
-	fail
+	fail,
+
+	/// <summary>
+	/// A single-round pick game (ProgressivePickGame); excalibur_game is the multi-round one.
+	/// </summary>
+	boring_game
 }

@@ -87,7 +87,7 @@ public static class UITools
 	/// <summary>
 	/// Slides a text off the left of the screen.
 	/// </summary>
-	public static Tweener TweenTextOutLeft(Transform t, float time, float delay, Action onComplete = null, Action onStart = null)
+	public static Tweener TweenTextOutLeft(this Transform t, float time, float delay = 0f, Action onComplete = null, Action onStart = null)
 	{
 		return Slide(t.DOMoveX(_offScreenTextPosLeft.x, time), delay, onComplete, onStart);
 	}
@@ -95,7 +95,7 @@ public static class UITools
 	/// <summary>
 	/// Slides a text in from the right of the screen to where it stands now.
 	/// </summary>
-	public static Tweener TweenTextInFromRight(Transform t, float time, float delay, Action onComplete = null, Action onStart = null)
+	public static Tweener TweenTextInFromRight(this Transform t, float time, float delay = 0f, Action onComplete = null, Action onStart = null)
 	{
 		float x = t.position.x;
 		Vector3 start = t.position;

@@ -10,4 +10,13 @@ public static class VectorExtensions
         vector.y = y;
         return vector;
     }
+
+    /// <summary>
+    /// A copy of the vector with its z replaced, e.g. localPosition.SetZ(-10).
+    /// </summary>
+    public static Vector3 SetZ(this Vector3 vector, float z)
+    {
+        vector.z = z;
+        return vector;
+    }
 }

@@ -226,7 +226,7 @@ public static class WinnerBonusModel
 				TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.dialog, TrackingEventType.winner_bonus) 
 				{
 					success = true,
-					spins = (ulong)_pd.winnerBonusSpins,
+					spins = (ulong)(int)_pd.winnerBonusSpins,
 					val = CalculateTotalCoinsWon(),
 					sub3 = WinnerBonusLevel.ToString(),
 				});
@@ -245,7 +245,7 @@ public static class WinnerBonusModel
 		TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.dialog, TrackingEventType.winner_bonus) 
 		{
 			success = true,
-			spins = (ulong)_pd.winnerBonusSpins,
+			spins = (ulong)(int)_pd.winnerBonusSpins,
 			coin_source = (ulong)reward,
 			val = CalculateTotalCoinsWon(),
 			sub3 = WinnerBonusLevel.ToString(),

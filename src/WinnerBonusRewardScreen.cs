@@ -60,12 +60,12 @@ public class WinnerBonusRewardScreen : FullScreenWindow {
 			countUpTime = 2f;
 			if (winSound._audioClip != null) {
 				countUpTime = winSound._audioClip.length;
-				AudioPlayer.instance.PlaySoundEffect(winSound, onPlay: aSrc => { 
+				AudioPlayer.instance.PlaySoundEffect(winSound, sourceCb: aSrc => { 
 					_winTune = aSrc;
 				},
-				onDoneCallback: a => {
+				finishCb: a => {
 					_winTune = null;
-				}, onAlmostDone: a => {
+				}, almostFinishCb: a => {
 					// _winTune is cleared on completion or by Hide, so the accent only plays while
 					// the tune is still live.
 					if (_winTune != null) {
