@@ -82,13 +82,14 @@ public class SlotMachineFlow : MonoBehaviour, IRequireSlotMachine
 
     if (UiManager.instance != null)
     {
+      // On the next frame, on a delayed-call host that outlives the machine being left.
       HelperMethods.CallAfterDelay(() =>
       {
         if (UiManager.instance != null)
         {
           UiManager.instance.HideBackToLobbyLoading("UIManager: Normal Lobby Load");
         }
-      });
+      }, 0f, false);
     }
   }
 
