@@ -588,7 +588,7 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
                         }
                     }
                 )
-                ,curveEffect: curvedEffect);
+                ,animOvr: curvedEffect);
         }
 
         return containsBonusCreditSymbols;
