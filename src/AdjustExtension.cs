@@ -22,6 +22,7 @@ public static class AdjustExtension
 		level10 = 204,
 		level15 = 205,
 		level20 = 206,
+		level8 = 207,
 		betlevel1 = 300,
 		betlevel2 = 301,
 		betlevel3 = 302,

@@ -42,7 +42,7 @@ public class CardRecyclePrefab : MonoBehaviour {
 		Transform cardTransform = FCUtils.InstantiateAsChild(_cardPrefab, _cardRoot);
 
 		_card = cardTransform.GetComponent<CollectableCardPrefab>();
-		_card.Set(card, count);
+		_card.Set(card, count, false, false);
 
 		if( amountChangeCb != null) {
 			_onCardAmountChanged += amountChangeCb;

@@ -326,7 +326,7 @@ public class CollectableCardTrophyWindow : WindowV2
     {
         base.OnDestroy();
         // Releases UI assets once this window is destroyed.
-        UiManager.instance.UnloadAssets();
+        UiManager.instance.UnloadAssets(0f);
     }
 
     public void DebugGetCards()

@@ -48,9 +48,9 @@ public class GoldPassDialog : WindowV2 {
 		tData.interaction = "purchase";
 		tData.sku = packageToPurchase.baseSku;
 		tData.usd = packageToPurchase.dollarPrice;
-		tData.coin_source = packageToPurchase.finalCreditAmount;
-		tData.gem_source = packageToPurchase.gemAmount;
-		tData.vip_exp_source = packageToPurchase.vipPoints;
+		tData.coin_source = (ulong)packageToPurchase.finalCreditAmount;
+		tData.gem_source = (ulong)packageToPurchase.gemAmount;
+		tData.vip_exp_source = (ulong)packageToPurchase.vipPoints;
 		tData.secs = (float)DateTime.UtcNow.Subtract(_showTime).TotalSeconds;
 		tData.val = 1;
 		tData.mmpName = "IAP";

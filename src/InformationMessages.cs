@@ -283,10 +283,10 @@ public class InformationMessages : MonoBehaviour
             {
                 // Win amount is payout per unit bet times the last bet, e.g. 2.5 x 40 = 100,
                 // further scaled by the tournament points ratio in free spins.
-                if (TournamentDataManager.instance.PrivivoStyleTournamentPoints() && _slotMachine._model._isFreeSpinningOrWonFreeSpins)
+                if (TournamentDataManager.instance.GuamStyleTournamentPoints() && _slotMachine._model._isFreeSpinningOrWonFreeSpins)
                 {
                     input = input.Replace("%WIN_AMOUNT%",
-                        HelperMethods.FixRounding(result._payOut * (double)_slotMachine._model._lastBetAmount * TournamentDataManager.instance.GetTournamentPointsRatioPrivivo()));
+                        HelperMethods.FixRounding(result._payOut * (double)_slotMachine._model._lastBetAmount * TournamentDataManager.instance.GetTournamentPointsRatioGuam()));
                 }
                 else
                 {
@@ -634,7 +634,7 @@ public class InformationMessages : MonoBehaviour
                         return false;
 
                     // A NULL symbol argument accepts any symbol.
-                    if ((int)msg._arg2 == (int)SymbolValue.NULL)
+                    if ((int)msg._arg2 == (int)SymbolValue.None)
                         return true;
 
                     return msg._arg2 == result._symbol;
@@ -651,7 +651,7 @@ public class InformationMessages : MonoBehaviour
                     if (result._multiplier == 1)
                         return false;
 
-                    if ((int)msg._arg2 == (int)SymbolValue.NULL)
+                    if ((int)msg._arg2 == (int)SymbolValue.None)
                         return true;
 
                     return msg._arg2 == result._symbol;
@@ -666,7 +666,7 @@ public class InformationMessages : MonoBehaviour
                     if (result._match != PaylineResultMatchType.Scatter)
                         return false;
 
-                    if ((int)msg._arg2 == (int)SymbolValue.NULL)
+                    if ((int)msg._arg2 == (int)SymbolValue.None)
                         return true;
 
                     return msg._arg2 == result._symbol;

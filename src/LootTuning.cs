@@ -69,15 +69,15 @@ public class LootTuning
 		int dif = _minRare - probabilities[CollectableCardOLD.Rarity.Rare];
 		if (dif > 0)
 		{
-			// The shortfall is taken from Uncommon, so the card total stays at _numCards.
-			probabilities[CollectableCardOLD.Rarity.Uncommon] -= dif;
+			// The shortfall is taken from Common, so the card total stays at _numCards.
+			probabilities[CollectableCardOLD.Rarity.Common] -= dif;
 			probabilities[CollectableCardOLD.Rarity.Rare] += dif;
 		}
 
 		dif = _minEpic - probabilities[CollectableCardOLD.Rarity.Epic];
 		if (dif > 0)
 		{
-			probabilities[CollectableCardOLD.Rarity.Uncommon] -= dif;
+			probabilities[CollectableCardOLD.Rarity.Common] -= dif;
 			probabilities[CollectableCardOLD.Rarity.Epic] += dif;
 		}
 

@@ -90,7 +90,7 @@ public class NewVersionAvailableDialog: FullScreenWindow
 		TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.debug)
 		                               {
 			sub1 = TrackingEventSub1.download_update,
-			sub2 = _required ? TrackingEventSub2.download__update__required_dialog : TrackingEventSub2.download__update__optional_dialog,
+			sub2 = _required ? TrackingEventSub2.required : TrackingEventSub2.optional,
 			sub3 = _required ? RemoteSaves.instance._versionRequired.ToString() : RemoteSaves.instance._versionOptional.ToString(),
 			sub6 = TrackingEventSub6.feedback_click.ToString(),
 			val = AppVersion.buildDateInt,
@@ -110,7 +110,7 @@ public class NewVersionAvailableDialog: FullScreenWindow
 		TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.debug)
 		                               {
 			sub1 = TrackingEventSub1.download_update,
-			sub2 = _required ? TrackingEventSub2.download__update__required_dialog : TrackingEventSub2.download__update__optional_dialog,
+			sub2 = _required ? TrackingEventSub2.required : TrackingEventSub2.optional,
 			sub3 = _required ? RemoteSaves.instance._versionRequired.ToString() : RemoteSaves.instance._versionOptional.ToString(),
 			sub6 = TrackingEventSub6.close.ToString(),
 			val = AppVersion.buildDateInt,
@@ -127,7 +127,7 @@ public class NewVersionAvailableDialog: FullScreenWindow
 		TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.debug)
 		                               {
 			sub1 = TrackingEventSub1.download_update,
-			sub2 = _required ? TrackingEventSub2.download__update__required_dialog : TrackingEventSub2.download__update__optional_dialog,
+			sub2 = _required ? TrackingEventSub2.required : TrackingEventSub2.optional,
 			sub3 = _required ? RemoteSaves.instance._versionRequired.ToString() : RemoteSaves.instance._versionOptional.ToString(),
 			sub6 = TrackingEventSub6.click.ToString(),
 			val = AppVersion.buildDateInt,
@@ -168,7 +168,7 @@ public class NewVersionAvailableDialog: FullScreenWindow
 		TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.debug)
 		                               {
 			sub1 = TrackingEventSub1.download_update,
-			sub2 = _required ? TrackingEventSub2.download__update__required_dialog : TrackingEventSub2.download__update__optional_dialog,
+			sub2 = _required ? TrackingEventSub2.required : TrackingEventSub2.optional,
 			sub3 = _required ? RemoteSaves.instance._versionRequired.ToString() : RemoteSaves.instance._versionOptional.ToString(),
 			sub6 = TrackingEventSub6.alternate_download.ToString(),
 			val = AppVersion.buildDateInt,

@@ -46,7 +46,7 @@ public class NotificationReceiver : MonoBehaviour {
 		}
 
 		double finalCoinAmount = (Brain.instance._vipManagerModel.GetCurrentCoinPackageMultiplier() + 1.0f) * coinReward;
-		Brain.instance._credits.AddCredits(finalCoinAmount, includeMultipliers:false, giver: CreditBalanceModel.Giver.SlotMachineWin);
+		Brain.instance._credits.AddCredits(finalCoinAmount, giver: CreditBalanceModel.Giver.SlotMachineWin);
 		
 		UiManager.instance.ShowRewardDialog("Notification Gift", finalCoinAmount);
 	}

@@ -257,9 +257,9 @@ public class PiggyBankWindow : WindowV2 {
             
         Brain.instance._credits.AddCredits(coins, false, CreditBalanceModel.Giver.Other, GameSettings.instance._isClassic ? ((double)_model.PiggyBankCoinTotal / 17f) : 0D);
 
-        UiManager.instance.ShowIAPPostPurchase(coins, vipPoints);
+        UiManager.instance.ShowIAPPostPurchase(coins, vipPoints, 0, 0, 0, 0);
         _doingPurchase = false;
-        DataPersister.instance.SaveToServer(true);
+        DataPersister.instance.SaveToServer(true, true, false);
         _cancelShowingCoinstore = true;
         TryHide(false);
     }

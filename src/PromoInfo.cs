@@ -667,7 +667,7 @@ public class PromoInfo
       {
         foreach (PromoAction action in _promoActions)
         {
-          if (action._type == (int)PromoAction.ActionType.Gift && action._gift == (int)buffType)
+          if (action._type == (int)PromoAction.ActionType.Buff && action._gift == (int)buffType)
           {
             return action._minutes;
           }

@@ -488,7 +488,7 @@ public static class PromoManager {
     public static bool IsThemeUnlocked(string themeId) {
         foreach (PromoInfo promo in _activePromos) {
             if (promo._promoType == PromoInfo.PromoType.Event && promo.IsActive()) {
-                List<PromoAction> actions = promo.GetActionsOfType(PromoAction.ActionType.TryEnterMachine);
+                PromoAction[] actions = promo.GetActionsOfType(PromoAction.ActionType.TryEnterMachine);
                 foreach (PromoAction pa in actions) {
                     if (pa.ContainsTheme(themeId)) {
                         return true;
@@ -591,10 +591,10 @@ public static class PromoManager {
 
 		WindowManager.instance.TryShowWindow(
             new WindowRequest(
-                gameObjectRequest: promo.gameObject,
-                windowType: info._id,
-                controllerIndex: 0,
-                callback: delegate(WindowV2 window) {
+                prefab: promo.gameObject,
+                windowQueueKey: info._id,
+                priority: 0,
+                onCreated: delegate(WindowV2 window) {
                     PromoV2 newPromo = window.GetComponent<PromoV2>();
                     newPromo.Init(info, request, refer);
                     // Closing the window removes the promo from the queue and shows the next one,

@@ -71,7 +71,7 @@ public class PromoTile : MonoBehaviour
     public int GetCustomIndex()
     {
         foreach (var action in _actions) {
-            if (action._type == (int)PromoAction.ActionType.CustomIndex) {
+            if (action._type == (int)PromoAction.ActionType.LobbyTileIndex) {
                 return action._intData;
             }
         }

@@ -332,7 +332,7 @@ public class PromoV2 : WindowV2
             data.loyaltyStars = (ObscuredInt)((int) data.loyaltyStars + package.loyaltyStars);
         }
 
-        result._vipPoints = Brain.instance._vipManagerModel.AddPointsNoMult(package.GetFinalVIPPointsAmount(), TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow(false));
+        result._vipPoints = Brain.instance._vipManagerModel.AddPointsNoMult(package.GetFinalVIPPointsAmount(), TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow(false), true);
         return result;
     }
 
@@ -378,7 +378,7 @@ public class PromoV2 : WindowV2
         }
 
         FC.Debug.Log("Promo: found owed or unconsumed sku: " + sku);
-        Brain.instance.ShowGenericInfoMessage("There was an error with your last purchase. We've given you your coins.", null, "OK", name: "DORBETOR Slots");
+        Brain.instance.ShowGenericInfoMessage("There was an error with your last purchase. We've given you your coins.", null, "OK", customTitle: "DORBETOR Slots");
 
         DynamicPromoText dpt = null;
         foreach (var child in GetComponentsInChildren<DynamicPromoText>(true)) {

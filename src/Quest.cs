@@ -889,7 +889,7 @@ public class Quest {
         var minBetIndex = SlotMachine.instance._model.GetBetIndexForAmount(GetMinBet());
         var currBetIndex = SlotMachine.instance._model._currentBetAmountIndex;
         var progress = QuestManager.instance.GetBonusProgressLevel();
-        var bonusPercent = progress.GetBonusPercent(minBetIndex, currBetIndex);
+        double bonusPercent = progress.GetBonusPercent(minBetIndex, currBetIndex);
         bonusPercent *= PromoAction.GetPassiveBuffMod(PromoAction.GiftType.QuestExp);
         return Math.Ceiling(_quantity / bonusPercent);
     }

@@ -330,7 +330,7 @@ public class QuestManager : MonoBehaviour
 		WindowManager.instance.TryShowWindow(GameSettings.instance._footprint.questOverviewScreen, (WindowV2 window) => 
 		{
 			QuestOverviewScreen overviewScreen = (QuestOverviewScreen)window;
-			overviewScreen.Init(_currentQuest);
+			overviewScreen.Init(_currentQuest, false);
 		});
 	}
 

@@ -38,6 +38,6 @@ public class RestorePurchaseDialog : FullScreenWindow
 	protected void SetButtonsInteractable(bool isInteractable = true)
 	{
 		// Only Button components on this object itself, not its children.
-		CollectionExtensions.ToList(GetComponents<Button>()).ForEach(i => i.interactable = isInteractable);
+		System.Linq.Enumerable.ToList(GetComponents<Button>()).ForEach(i => i.interactable = isInteractable);
 	}
 }

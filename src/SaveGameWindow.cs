@@ -154,7 +154,7 @@ public class SaveGameWindow : MonoBehaviour
 		// slot folder.
 		File.WriteAllText(Path.Combine(SAVE_PATH, "data.exe"), JsonFx.Json.JsonWriter.Serialize(list));
 		DataPersister.instance.SaveData();
-		DataPersister.instance.CopySaves(path, loadSave: false);
+		DataPersister.instance.CopySaves(path, load: false);
 		ReloadData();
 	}
 
@@ -174,7 +174,7 @@ public class SaveGameWindow : MonoBehaviour
 		string sourceFolder = Path.Combine(SAVE_PATH, slot.ToString());
 		// Only after a successful copy are saves blocked and the app quit, so the running session
 		// cannot overwrite the restored files.
-		if (DataPersister.instance.CopySaves(sourceFolder, loadSave: true))
+		if (DataPersister.instance.CopySaves(sourceFolder, load: true))
 		{
 			DataPersister.instance._allowSaves = false;
 			Application.Quit();

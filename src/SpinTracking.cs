@@ -263,9 +263,9 @@ public class SpinTracking
 			FC.Debug.LogFormat("SpinTracking.SendAndReset: {10}-{0}: betPerSpin({1:N0}) betCnt({2}) betAmt({3:N0}) winCnt({4}) winAmt({5:N0}) xpAmt({6:N0}) tourney({7}) gems({8:N0}) forced({9})",
 							why, _betPerSpin, _betCnt, _betAmt, _winCnt, _winAmt, _xpAmt, _tourneyKey, _tournamentPoints, _forcedResult, featureWinType);
 
-			// Any type other than spin is sent as feature_spin, with the type name placed in
+			// Any type other than spin is sent as feature_win, with the type name placed in
 			// feature.
-			TrackingEvent tEvent = new TrackingEvent(TrackingEventCategory.play, (TrackingEventType)(featureWinType == TrackingEventType.spin ? TrackingEventType.spin : TrackingEventType.feature_spin))
+			TrackingEvent tEvent = new TrackingEvent(TrackingEventCategory.play, (TrackingEventType)(featureWinType == TrackingEventType.spin ? TrackingEventType.spin : TrackingEventType.feature_win))
 			{
 				feature                     = featureWinType.ToString(),
 				bet                         = (ulong)_betPerSpin,                  // amount of coins bet per spin

@@ -249,7 +249,7 @@ public static class SubscriptionManager
 				ret = iapData.GetFinalVIPPointsAmount();
 				// Granted without the tier multiplier, with the time in UTC, while the stored
 				// collect date uses server-local time.
-				Brain.instance._vipManagerModel.AddPointsNoMult((float)ret, TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow());
+				Brain.instance._vipManagerModel.AddPointsNoMult((float)ret, TrackingEventSub2.purchase, ServerTimeManager.instance.GetServerTimeUtcNow(), true);
 				TrackingEngine.UploadEvent(GetTrackingEvent(vipKey, iapData.sku, 0ul, (ulong)ret));
 			}
 		}

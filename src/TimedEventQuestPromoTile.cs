@@ -140,7 +140,7 @@ public class TimedEventQuestPromoTile : MonoBehaviour
 	{
 		// The enter promo only opens if the player is still in the lobby with no window showing
 		// when the download ends.
-		if (UiManager.instance._parentState == UiManager.ParentState.Lobby && !WindowManager.instance.IsShowingWindow())
+		if (UiManager.instance._parentState == UiState.Lobby && !WindowManager.instance.IsShowingWindow())
 		{
 			TimedEventQuestsManager.instance.ShowEnterPromo(eventName);
 		}

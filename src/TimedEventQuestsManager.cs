@@ -432,7 +432,7 @@ public class TimedEventQuestsManager : MonoBehaviour
         CompleteQuests();
         // The save runs before the level is increased. The saved data holds the cleared progress
         // with the old level, and the new level is saved only by a later save.
-        DataPersister.instance.SaveData(appIsQuitting: true, immediate: true);
+        DataPersister.instance.SaveData(forceUploadSave: true);
         
         // Levels are 0 indexed so get the value as the current level since it was increased
         // and use that to restart a new set of missions if possible
@@ -509,7 +509,7 @@ public class TimedEventQuestsManager : MonoBehaviour
         
         // Load the reward which should be assigned to the first completed quest
         Reward = new TimedEventQuestMissionReward(_currentQuests[0]);
-        // Auto-spin is turned off before the dialog is forced (Clobber), so no further spins run
+        // Auto-spin is turned off before the dialog is forced (ForceShow), so no further spins run
         // while the reward is pending.
         _slotMachine._isAutoSpinning = false;
         ShowDialog(_currentEvent, v2 =>
@@ -520,7 +520,7 @@ public class TimedEventQuestsManager : MonoBehaviour
                 () =>
                 {
                     // Send player back to the lobby
-                    UiManager.instance.GoBack(playvoice: false);
+                    UiManager.instance.GoBack();
                 }, true);
         });
     }
@@ -744,8 +744,8 @@ public class TimedEventQuestsManager : MonoBehaviour
         for (int i = 0, count = _currentQuests.Count; i < count; i++)
         {
             Quest currentQuest = _currentQuests[i];
-            // Count-type quests are left out of spin-start checks.
-            if (currentQuest._type != Quest.Type.Count && !currentQuest.IsComplete())
+            // Quests with no type are left out of spin-start checks.
+            if (currentQuest._type != Quest.Type.None && !currentQuest.IsComplete())
             {
                 currentQuest.CheckSpinStartProgress();
 
@@ -797,7 +797,7 @@ public class TimedEventQuestsManager : MonoBehaviour
             // These quests update their own progress elsewhere. This only refreshes bars for
             // quests that are not updated at spin start and are not BigWinX, which OnEndBigWin
             // handles.
-            if (currentQuest._type != Quest.Type.Count 
+            if (currentQuest._type != Quest.Type.None 
                 && !currentQuest.UpdateAtSpinStart() 
                 && currentQuest._type != Quest.Type.BigWinX)
             {
@@ -817,7 +817,7 @@ public class TimedEventQuestsManager : MonoBehaviour
         for (int i = 0, count = _currentQuests.Count; i < count; i++)
         {
             // This checks _type twice; only the BigWinX test matters.
-            if (_currentQuests[i]._type != Quest.Type.Count && _currentQuests[i]._type == Quest.Type.BigWinX)
+            if (_currentQuests[i]._type != Quest.Type.None && _currentQuests[i]._type == Quest.Type.BigWinX)
             {
                 UpdateProgress(i);
             }
@@ -843,7 +843,7 @@ public class TimedEventQuestsManager : MonoBehaviour
         GameObject dialogObj = _eventAssetBundles[IN_GAME_ASSET_BUNDLE_PREFIX + eventId]._assetBundle.LoadAsset<GameObject>(DIALOG_PREFIX + eventId);
         WindowManager.instance.TryShowWindow(
             new WindowRequest(dialogObj, DIALOG_PREFIX + eventId, 0, onCreatedCb),
-            force ? BusyBehaviour.Clobber : BusyBehaviour.CancelIfBusy);
+            force ? BusyBehaviour.ForceShow : BusyBehaviour.ThrowAway);
     }
     
     public void ShowRewardPopup(string eventId, Action<WindowV2> onCreatedCb, bool force = false)
@@ -851,7 +851,7 @@ public class TimedEventQuestsManager : MonoBehaviour
         GameObject dialogObj = _eventAssetBundles[ASSET_BUNDLE_PREFIX  + eventId]._assetBundle.LoadAsset<GameObject>(REWARD_PREFIX + eventId);
         WindowManager.instance.TryShowWindow(
             new WindowRequest(dialogObj, REWARD_PREFIX + eventId, 0, onCreatedCb),
-            force ? BusyBehaviour.Clobber : BusyBehaviour.CancelIfBusy);
+            force ? BusyBehaviour.ForceShow : BusyBehaviour.ThrowAway);
     }
     
     public void ShowMapCompletePopup(string eventId, Action<WindowV2> onCreatedCb, bool force = false)
@@ -859,7 +859,7 @@ public class TimedEventQuestsManager : MonoBehaviour
         GameObject dialogObj = _eventAssetBundles[ASSET_BUNDLE_PREFIX + eventId]._assetBundle.LoadAsset<GameObject>(MAP_COMPLETE_PREFIX + eventId);
         WindowManager.instance.TryShowWindow(
             new WindowRequest(dialogObj, MAP_COMPLETE_PREFIX + eventId, 0, onCreatedCb),
-            force ? BusyBehaviour.Clobber : BusyBehaviour.CancelIfBusy);
+            force ? BusyBehaviour.ForceShow : BusyBehaviour.ThrowAway);
     }
 
     public void LoadEventAssetBundles(UITileNew tile, string eventId, Action<DownloadRequest> errorCb, Action completeCb)
@@ -918,7 +918,7 @@ public class TimedEventQuestsManager : MonoBehaviour
         bool hasNamespace = download._theme.Contains(ASSET_BUNDLE_PREFIX);
         // If the promo bundle arrives when the lobby cannot show it, it is released at once. The
         // in-game bundle for that event is unloaded too, so nothing is left half-loaded.
-        if (!QuestsInProgress && hasNamespace && (WindowManager.instance.IsBlocked() || UiManager.instance._inStateTransition || UiManager.instance._state != State.Lobby))
+        if (!QuestsInProgress && hasNamespace && (WindowManager.instance.IsBlocked() || UiManager.instance._inStateTransition || UiManager.instance._state != UiState.Lobby))
         {
             // The call back group completed, but this burdgens the next request
             // Get rid of the actual download request and just unload the asset bundle since

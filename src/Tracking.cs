@@ -53,19 +53,19 @@ public class Tracking {
 
         var spins = new TrackingItem();
         AddIntObjective(spins, TrackingObjective.Spin1, 1, () => {
-            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event1);
+            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.spin1);
 
             var trackingEvent = new TrackingEvent(TrackingEventCategory.ftue) {cnt = 1, mmpName = "spin_001"};
             TrackingEngine.UploadEvent(trackingEvent, false);
         });
-        AddIntObjective(spins, TrackingObjective.Spin10, 10, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event2); });
+        AddIntObjective(spins, TrackingObjective.Spin10, 10, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.spin10); });
         AddIntObjective(spins, TrackingObjective.Spin20, 20, () => {
             TryUploadAppsFlyerEvent("af_tutorial_complete");
 
-            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event21_20Spins);
+            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.spin20);
         });
-        AddIntObjective(spins, TrackingObjective.Spin50, 50, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event3); });
-        AddIntObjective(spins, TrackingObjective.Spin100, 100, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event10); });
+        AddIntObjective(spins, TrackingObjective.Spin50, 50, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.spin50); });
+        AddIntObjective(spins, TrackingObjective.Spin100, 100, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.spin100); });
         AddIntObjective(spins, TrackingObjective.Spin200, 200);
         AddIntObjective(spins, TrackingObjective.Spin300, 300);
 
@@ -83,7 +83,7 @@ public class Tracking {
 
         var levelUps = new TrackingItem();
         AddIntObjective(levelUps, TrackingObjective.Level2, 2, () => {
-            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event5_Level2);
+            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level2);
 
             var tEvent = new TrackingEvent(TrackingEventCategory.ftue) {cnt = 1, mmpName = "level_002"};
             TrackingEngine.UploadEvent(tEvent, false);
@@ -91,30 +91,30 @@ public class Tracking {
         AddIntObjective(levelUps, TrackingObjective.Level3, 3, () => {
             TryUploadAppsFlyerEvent("level_3");
 
-            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event22_level3);
+            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level3);
         });
         AddIntObjective(levelUps, TrackingObjective.Level5, 5, () => {
             TryUploadAppsFlyerEvent("level_5");
 
-            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event23_level5);
+            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level5);
         });
         AddIntObjective(levelUps, TrackingObjective.Level6, 6);
-        AddIntObjective(levelUps, TrackingObjective.Level7, 7, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event8_Level7); });
+        AddIntObjective(levelUps, TrackingObjective.Level7, 7, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level7); });
         AddIntObjective(levelUps, TrackingObjective.Level8, 8, () => {
             TryUploadAppsFlyerEvent("level_8");
 
-            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event24_level8);
+            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level8);
         });
         AddIntObjective(levelUps, TrackingObjective.Level9, 9);
         AddIntObjective(levelUps, TrackingObjective.Level10, 10, () => {
             TryUploadAppsFlyerEvent("level_10");
 
-            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event25_level10);
+            TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level10);
         });
         // Thresholds must be added in ascending order; Track only compares against the head of the
         // queue.
-        AddIntObjective(levelUps, TrackingObjective.Level15, 15, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event9_Level20); });
-        AddIntObjective(levelUps, TrackingObjective.Level20, 20, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.Event14_Level30); });
+        AddIntObjective(levelUps, TrackingObjective.Level15, 15, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level15); });
+        AddIntObjective(levelUps, TrackingObjective.Level20, 20, () => { TryUploadAdjustEvent(AdjustExtension.EventTokenIndex.level20); });
         if (levelUps.ObjectivesLeft > 0) {
             levelUps.SetReady(() => { _brain._xp._onLevelIncreased -= levelUps.Track; });
             _brain._xp._onLevelIncreased += levelUps.Track;

@@ -489,16 +489,16 @@ public class TrophyCardGrantWindow : WindowV2
 
     public void ShowCardWindow()
     {
-        if (_busyBehaviour == BusyBehaviour.DontShowOtherWindow)
+        if (_busyBehaviour == BusyBehaviour.ForceShow)
         {
             UiManager.instance.ShowCollectableCardWindow(_busyBehaviour);
         }
 
-        // With DontShowOtherWindow the card window opens at once. Otherwise it opens after this
+        // With ForceShow the card window opens at once. Otherwise it opens after this
         // window has hidden. Any open GiftBoxWindow is hidden as well.
         AddOnHideCallback(v2 =>
         {
-            if (_busyBehaviour != BusyBehaviour.DontShowOtherWindow)
+            if (_busyBehaviour != BusyBehaviour.ForceShow)
             {
                 UiManager.instance.ShowCollectableCardWindow(_busyBehaviour);
             }

@@ -37,7 +37,7 @@ public class TrophyCardTutorialWindow : WindowV2 {
 		int totalCards = _cards.Length;
 
 		for (int i = 0; i < totalCards; i++) {
-			_cards[i].Set(allCards[_cardNums[i]], 0);
+			_cards[i].Set(allCards[_cardNums[i]], 0, true, false);
 		}
 
 		_currentPage = 0;

@@ -14,11 +14,11 @@ public class TrophyCardsFlow : FlowMechanics
   {
     if (CardManagerModel.GotTutorialCards)
     {
-      UiManager.instance.ShowTrophyCardTutorialWindow(logEvent: false, teamUp: true, teamUpMsg: string.Empty, teamUpDelta: -1);
+      UiManager.instance.ShowTrophyCardTutorialWindow(force: false, giveCardPack: true, overrideBlackLayerName: string.Empty, overrideBlackLayerOrder: -1);
     }
     else
     {
-      UiManager.instance.ShowTrophyCardGrantWindow(CardManagerModel.GotRandomSpinCards ? TrophyCardGrantWindow.GrantType.Spin : TrophyCardGrantWindow.GrantType.MiniGame, false, false);
+      UiManager.instance.ShowTrophyCardGrantWindow(CardManagerModel.GotRandomSpinCards ? TrophyCardGrantWindow.GrantType.SpinCards : TrophyCardGrantWindow.GrantType.Event, false, false);
     }
 
     // Waits until no window at all is showing, not only this one.

@@ -96,7 +96,7 @@ public class UEQuestsBetHint : MonoBehaviour
 
         if (_hint != null)
         {
-            _hint.Show();
+            _hint.Show(null);
         }
     }
 
@@ -104,12 +104,12 @@ public class UEQuestsBetHint : MonoBehaviour
     {
         if (_hint != null)
         {
-            _hint.Hide();
+            _hint.Hide(null);
         }
     }
 
     /// <summary>
-    /// False with no quest, with a NoQuest type, or when the bet already satisfies the quest.
+    /// False with no quest, with a None type, or when the bet already satisfies the quest.
     /// </summary>
     private bool ShouldShow()
     {

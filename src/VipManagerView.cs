@@ -286,7 +286,7 @@ public class VipManagerView : MonoBehaviour
             // created.
             int pointsToAdd = 100;
             popUp.SetVipPopUp(VipPopUpWindow.VipPopUpType.GAIN_POINTS, pointsToAdd);
-    		_model.AddPointsNoMult(pointsToAdd, TrackingEventSub2.level_up, ServerTimeManager.instance.GetServerTimeUtcNow());
+    		_model.AddPointsNoMult(pointsToAdd, TrackingEventSub2.level_up, ServerTimeManager.instance.GetServerTimeUtcNow(), false);
 		});
     }
 

@@ -92,7 +92,7 @@ public class VipPromoRewardDialog : WindowV2
 				break;
 				case TreasurePrizeType.VIPPoints:
 				{
-					var pointsAdded = Brain.instance._vipManagerModel.AddPointsNoMult((float) r._amount, TrackingEventSub2.vippromo, ServerTimeManager.instance.GetServerTimeUtcNow());
+					var pointsAdded = Brain.instance._vipManagerModel.AddPointsNoMult((float) r._amount, TrackingEventSub2.vippromo, ServerTimeManager.instance.GetServerTimeUtcNow(), true);
 				}
 				break;
 				// Other reward types are logged and not credited, but they are still animated and

@@ -18,7 +18,7 @@ public class VipSubscriptionInfoPopUp : MonoBehaviour
 
     public void Init(VipLevelInfo vipInfo)
     {
-        if (vipInfo._name == _currentVipInfo?._name)
+        if (vipInfo._name == _currentVipInfo._name)
         {
             return;
         }

@@ -39,7 +39,7 @@ public class VipSubscriptionPurchasePopup : MonoBehaviour
         _monthlyVipText.text = packageData.GetFinalVIPPointsAmount().ToString("N0");
         _priceText.text = IAPManager.instance.GetPriceForSku(packageData.sku) + " per month";
 
-        IAPManager.instance.AddCallbacks(PurchaseComplete, PurchaseError);
+        IAPManager.instance.AddCallbacks(PurchaseComplete, PurchaseError, null);
 
         _windowRoot.localScale = new Vector3(0.85f, 0.85f, 1);
         _windowRoot.DOScale(Vector3.one, 0.08f);
@@ -47,7 +47,7 @@ public class VipSubscriptionPurchasePopup : MonoBehaviour
 
     private void OnDestroy()
     {
-        IAPManager.instance.RemoveCallbacks(PurchaseComplete, PurchaseError);
+        IAPManager.instance.RemoveCallbacks(PurchaseComplete, PurchaseError, null);
     }
 
     public void DoPurchase()
