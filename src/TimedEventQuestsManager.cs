@@ -1006,7 +1006,7 @@ public class TimedEventQuestsManager : MonoBehaviour
             {
                 _eventAssetBundles[ASSET_BUNDLE_PREFIX + eventId].DoneWithAssetBundle(DownloadRequestSource.TimedQuest, true);
                 _eventAssetBundles[ASSET_BUNDLE_PREFIX + eventId] = null;
-                UiManager.instance.UnloadAssets(unloadingMiniGame: true);
+                UiManager.instance.UnloadAssets(0f);
                 if (cb != null)
                 {
                     cb();
@@ -1032,7 +1032,7 @@ public class TimedEventQuestsManager : MonoBehaviour
             {
                 _eventAssetBundles[IN_GAME_ASSET_BUNDLE_PREFIX + eventId].DoneWithAssetBundle(DownloadRequestSource.TimedQuest, true);
                 _eventAssetBundles[IN_GAME_ASSET_BUNDLE_PREFIX + eventId] = null;
-                UiManager.instance.UnloadAssets(unloadingMiniGame: true);
+                UiManager.instance.UnloadAssets(0f);
             }, 0.05f, false);
         }
     }
