@@ -7,6 +7,14 @@ using System.Text;
 public static class StringExtensions
 {
     /// <summary>
+    /// The string cut to at most maxLength characters, e.g. a long answer shortened for the log.
+    /// </summary>
+    public static string MaxLength(this string value, int maxLength)
+    {
+        return value.Length <= maxLength ? value : value.Substring(0, maxLength);
+    }
+
+    /// <summary>
     /// The first pass only scans; if every character is a digit, ASCII letter, '.', '_', ' ' or
     /// '-', the original string is returned without allocating. Otherwise the second pass rebuilds
     /// it with each other character replaced by '?', e.g. "a/b" becomes "a?b".
