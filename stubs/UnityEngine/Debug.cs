@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug and LogType: log lines go to the console and to Application.logMessageReceived.
+// Stand-in for UnityEngine.Debug, StackTraceUtility and LogType: log lines go to the console and to Application.logMessageReceived.
 using System;
 
 namespace UnityEngine
@@ -47,5 +47,11 @@ namespace UnityEngine
             else Console.Error.WriteLine(type + ": " + text + (stackTrace.Length > 0 ? "\n" + stackTrace : ""));
             Application.OnLog(text, stackTrace, type);
         }
+    }
+
+    public static class StackTraceUtility
+    {
+        // The managed stack of the caller.
+        public static string ExtractStackTrace() { return new System.Diagnostics.StackTrace(1, true).ToString(); }
     }
 }
