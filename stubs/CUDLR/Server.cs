@@ -55,7 +55,10 @@ namespace CUDLR
 
 			_running = this;
 			Enabled = true;
+			// The game's logger writes to Unity's log only in development builds and raises its
+			// own event otherwise, so the console listens to both to hear each message once.
 			Application.logMessageReceived += OnLogMessage;
+			ZENLANIX.Debug._handleLogCallback += OnLogMessage;
 			new Thread(Listen) { IsBackground = true, Name = "CUDLR" }.Start();
 		}
 
@@ -68,6 +71,7 @@ namespace CUDLR
 			_running = null;
 			Enabled = false;
 			Application.logMessageReceived -= OnLogMessage;
+			ZENLANIX.Debug._handleLogCallback -= OnLogMessage;
 			_listener.Close();
 			lock (_mainThreadQueue)
 			{

@@ -17,6 +17,20 @@ namespace Prime31
         public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
         public static event Action<string> consumePurchaseFailedEvent;
 
+        // The stand-in's reset: the store forgets who listened.
+        internal static void RemoveListeners()
+        {
+            billingSupportedEvent = null;
+            billingNotSupportedEvent = null;
+            queryInventorySucceededEvent = null;
+            queryInventoryFailedEvent = null;
+            purchaseCompleteAwaitingVerificationEvent = null;
+            purchaseSucceededEvent = null;
+            purchaseFailedEvent = null;
+            consumePurchaseSucceededEvent = null;
+            consumePurchaseFailedEvent = null;
+        }
+
         internal static void BillingSupported()
         {
             if (billingSupportedEvent != null) billingSupportedEvent();

@@ -26,8 +26,12 @@ namespace Prime31
             _payNext = true;
         }
 
+        /// <summary>
+        /// Between tests: an empty catalog, nothing owned, no listeners.
+        /// </summary>
         public static void Reset()
         {
+            GoogleIABManager.RemoveListeners();
             catalog.Clear();
             owned.Clear();
             _payNext = false;

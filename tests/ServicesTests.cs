@@ -1,0 +1,103 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests
+{
+    static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    // The console answers once the main thread has run the command, so frames run meanwhile.
+    static string Type(HttpClient http, string line)
+    {
+        var answer = http.GetStringAsync("http://127.0.0.1:" + CUDLR.Server.Port + "/console/run?command=" + Uri.EscapeDataString(line));
+        var deadline = DateTime.UtcNow.AddSeconds(10);
+        while (!answer.IsCompleted && DateTime.UtcNow < deadline)
+        {
+            Host.Frame();
+            Thread.Sleep(1);
+        }
+        return answer.Result;
+    }
+
+    [Fact]
+    public void ConsoleStartedAsBrainDoesRunsTypedCommands()
+    {
+        Host.Reset();
+        CUDLR.Server.Port = FreePort();
+        var brain = new GameObject("Brain").AddComponent<Brain>();
+        brain._fakeBrain = true;
+        brain.StartCoroutine(Brain.SetupCudlr(0f, brain.gameObject));
+        Host.RunUntil(() => CUDLR.Server.Enabled, 5f);
+        Assert.True(CUDLR.Server.Enabled);
+
+        using (var http = new HttpClient())
+        {
+            Assert.Contains("fps set to 45", Type(http, "set fps 45"));
+            Assert.Equal(45, Application.targetFrameRate);
+            Assert.Equal(45, Brain.CURRENT_TARGET_FPS);
+
+            float timeScale = Time.timeScale;
+            Assert.Contains("set timescale requires a float argument", Type(http, "set timescale"));
+            Assert.Equal(timeScale, Time.timeScale);
+        }
+
+        Brain.CURRENT_TARGET_FPS = 30;
+        Host.Reset();
+        Assert.False(CUDLR.Server.Enabled);
+    }
+
+    // The store knows the product and the player taps buy; with no one paying, the billing
+    // stand-in cancels, and IAPManager ends the purchase unpaid: the fail callback gets the
+    // cancel (shown as no error), nothing is owed or counted as bought.
+    [Fact]
+    public void PurchaseThroughIapManagerEndsUnpaid()
+    {
+        Host.Reset();
+        GoogleIABStandIn.Reset();
+        GoogleIABStandIn.AddProduct("coins_099", "$0.99", "USD");
+
+        var brain = new GameObject("Brain").AddComponent<Brain>();
+        brain._fakeBrain = true;
+        new DataPersister { _data = new PersistedData { guid = "player-guid" }, _log = new PersistedDataLog() };
+        // The scene's UiManager; the purchase only reads its newer-save flag.
+        var ui = new GameObject("UiManager");
+        ui.SetActive(false);
+        UiManager.instance = ui.AddComponent<UiManager>();
+        var tuning = new GameObject("TuningDataManager").AddComponent<TuningDataManager>();
+        TuningDataManager._data = new TuningData { skus = "coins_099\t0.99" };
+        tuning._tuningDataDownloaded = true;
+
+        var iap = new IAPManager();
+        iap.AfterLoaded();
+        Host.Frame();
+        Assert.Equal("$0.99", iap.GetPriceForSku("coins_099"));
+
+        IAPManager.GenericStoreProduct paid = null;
+        string failed = null;
+        iap.AddCallbacks(p => paid = p, error => failed = error, null);
+        iap.Purchase(new PurchaseRequest("coins_099", TreasurePrizeType.None, 0), new TrackingEvent(TrackingEventCategory.purchase, TrackingEventType.piggy_bank) { sku = "coins_099" });
+        Host.Run(1f);
+
+        Assert.Equal(string.Empty, failed);
+        Assert.Null(paid);
+        Assert.False(iap.HasOwedSku("coins_099"));
+        Assert.Null(iap.HasOwedOrUnconsumedSku());
+        Assert.Equal(0, DataPersister.instance._data.numPurchases);
+
+        GoogleIABStandIn.Reset();
+        TuningDataManager._data = null;
+        Host.Reset();
+    }
+}
