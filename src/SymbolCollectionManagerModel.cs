@@ -311,7 +311,9 @@ public class SymbolCollectionManagerModel
 	private void SetupForcedWins(TuningData tuning)
 	{
 		// Hooks and queues are cleared first, so repeated tuning callbacks do not stack duplicate
-		// subscriptions or entries.
+		// subscriptions or entries. Tuning data can come before the lobby has made the manager.
+		if (DynamicTuningManager.instance == null)
+			_brain._dtm = new DynamicTuningManager(_brain);
 		DynamicTuningManager.instance._onSlotMachineSpin[(int)DynamicTuningItems.ForceWin] = null;
 		_slotMachineModel._onSlotMachineWinRegular -= GotRegularWin;
 		_slotMachineModel._onBonusGamePlayed -= GotBonusGame;

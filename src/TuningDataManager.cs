@@ -36,16 +36,21 @@ public class TuningDataManager : MonoBehaviour
 
     public void GotTuningData(TuningData data)
     {
-        _tuningDataDownloaded = true;
         StartCoroutine(GotTuningDataCor(data));
     }
 
     /// <summary>
     /// This waits until a spin has finished and the IAP screen is closed before applying any
-    /// settings that can change the UI.
+    /// settings that can change the UI. Data that comes while the game is still loading waits for
+    /// the loading chain (GameLoadingManager) to have made the lobby and the machine.
     /// </summary>
     IEnumerator GotTuningDataCor(TuningData data)
     {
+        while (!GameLoadingManager._loaded)
+        {
+            yield return 1;
+        }
+        _tuningDataDownloaded = true;
         Brain.instance._tuningData = data;
         _data = data;
 

@@ -17,6 +17,7 @@ namespace UnityEngine
         internal Transform m_Transform;
         internal bool m_Active = true;
         internal bool m_DontDestroyOnLoad;
+        readonly HashSet<Type> m_Adding = new HashSet<Type>();
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
@@ -65,9 +66,18 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             if (m_Destroyed) return null;
-            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+            // Two components may require each other: the one being added counts as there.
+            m_Adding.Add(componentType);
+            try
+            {
+                foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                        if (t != null && !t.IsAbstract && GetComponent(t) == null && !m_Adding.Contains(t)) AddComponent(t);
+            }
+            finally
+            {
+                m_Adding.Remove(componentType);
+            }
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
                 if (componentType.IsInstanceOfType(m_Transform)) return m_Transform;

@@ -1,0 +1,382 @@
+// The host's part of the start (the Player and the boot test share it): the game's two scenes as
+// Unity would load them, built in code, and the prefabs that the game loads by name through
+// Resources, built as templates (kept under an inactive holder, so that only their copies wake)
+// holding the game's own components with the inspector fields that the boot reads. Art is left
+// out: a sprite or texture that nothing set is a blank placeholder.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Audio;
+using TMPro;
+
+namespace GamePlayer
+{
+	public static class Scenes
+	{
+		static GameObject _templates;
+
+		/// <summary>
+		/// Starts the stand-in game server on this machine with the tuning data it hands out, and
+		/// points the game's GAME_SERVER_URL setting at it.
+		/// </summary>
+		public static GameServer.Server StartServer()
+		{
+			GameServer.Server server = GameServer.Server.Start();
+			server.TuningJson = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "tuning.json"));
+			Environment.SetEnvironmentVariable(RemoteSaves.SERVER_URL_SETTING, server.Url);
+			return server;
+		}
+
+		/// <summary>
+		/// Registers the resources and builds the first scene; its objects start the game. Scene 1
+		/// is built when the game loads it.
+		/// </summary>
+		public static void Boot()
+		{
+			_templates = new GameObject("Prefabs");
+			_templates.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(_templates);
+			RegisterResources();
+			Serialized.Fill(_templates);
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.buildIndex == 1)
+				{
+					BuildGameScene();
+				}
+			};
+			BuildLoadingScene();
+		}
+
+		/// <summary>
+		/// The host loop: frames at the game's frame rate in real time, as the engine runs them, so
+		/// that the game's requests are answered between frames as on a device. Runs until done()
+		/// or the given seconds have passed; says whether done.
+		/// </summary>
+		public static bool Run(Func<bool> done, float seconds)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			float start = Time.unscaledTime;
+			while (!done())
+			{
+				if (Time.unscaledTime - start >= seconds)
+				{
+					return false;
+				}
+				Host.Frame();
+				double ahead = Time.unscaledTime - start - clock.Elapsed.TotalSeconds;
+				if (ahead > 0)
+				{
+					Thread.Sleep(TimeSpan.FromSeconds(ahead));
+				}
+			}
+			return true;
+		}
+
+		#region Scene 0: the loading screen
+
+		static void BuildLoadingScene()
+		{
+			GameObject root = SceneObject("LoadingBackground");
+			root.AddComponent<RectTransform>();
+			root.AddComponent<Canvas>();
+			LoadingBackgroundController loading = root.AddComponent<LoadingBackgroundController>();
+			loading._fadeCanvasGroup = root.AddComponent<CanvasGroup>();
+			loading._black = Child(root, "Black", typeof(Image));
+			loading._logo = Child(root, "Logo", typeof(Image));
+			loading._logoImage = loading._logo.GetComponent<Image>();
+			loading._sliderRoot = Child(root, "SliderRoot").GetComponent<RectTransform>();
+			GameObject message = Child(root, "LoadingMessage", typeof(TextMeshProUGUI));
+			message.SetActive(false);
+			loading._loadingMessage = message.AddComponent<TextBoxProxy>();
+			loading._dontDestroyOnLoad = new GameObject("LoadingCamera", typeof(Camera));
+			Activate(root);
+		}
+
+		#endregion
+
+		#region Scene 1: the game
+
+		static void BuildGameScene()
+		{
+			GameObject brain = SceneObject("Brain");
+			brain.AddComponent<Brain>();
+			brain.AddComponent<BrainForPausing>();
+			brain.AddComponent<RemoteSaves>();
+			brain.AddComponent<MusicController>();
+
+			GameObject cameras = SceneObject("Cameras");
+			CameraLocator locator = cameras.AddComponent<CameraLocator>();
+			locator._root = cameras.transform;
+			locator._bigText = Child(cameras, "BigTextCamera", typeof(Camera)).GetComponent<Camera>();
+			locator._ui = Child(cameras, "UiCamera", typeof(Camera)).GetComponent<Camera>();
+			locator._symbols = Child(cameras, "SymbolsCamera", typeof(Camera)).GetComponent<Camera>();
+			locator._reels = Tk2dCamera(cameras, "ReelsCamera");
+			locator._reelsUnderlay = Tk2dCamera(cameras, "ReelsUnderlayCamera");
+			locator._reelsOverlay = Tk2dCamera(cameras, "ReelsOverlayCamera");
+			locator._symbolsTk2d = Tk2dCamera(cameras, "SymbolsTk2dCamera");
+			locator._uiTk2d = Tk2dCamera(cameras, "UiTk2dCamera");
+			locator._3DAspectRatioAdjustment = Child(cameras, "3DAspectRatioAdjustment").transform;
+
+			GameObject canvas = SceneObject("UiCanvas");
+			canvas.AddComponent<RectTransform>();
+			canvas.AddComponent<Canvas>();
+
+			GameObject loading = SceneObject("GameLoadingManager");
+			GameLoadingManager manager = loading.AddComponent<GameLoadingManager>();
+			manager._uiCanvas = canvas.transform;
+			manager._prizeDef = loading.AddComponent<TreasurePrizeDefinitions>();
+			manager._prizeDef._prizeDefinitions = new TreasurePrize[0];
+			manager._importantStuff = ImportantStuffPrefab();
+			manager._reelSpinManager = ReelSpinManagerPrefab();
+			manager._spewManager = SpewManagerPrefab();
+			manager._uiManager = UiManagerPrefab();
+
+			Serialized.Fill(_templates);
+			Activate(brain);
+			Activate(cameras);
+			Activate(canvas);
+			Activate(loading);
+		}
+
+		static tk2dCamera Tk2dCamera(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(Camera), typeof(tk2dCamera)).GetComponent<tk2dCamera>();
+		}
+
+		/// <summary>
+		/// What the loading chain instantiates first: the managers the rest of the game finds
+		/// through their instances.
+		/// </summary>
+		static GameObject ImportantStuffPrefab()
+		{
+			return Template("ImportantStuff", typeof(TuningDataManager), typeof(ConsoleLog), typeof(WindowManager), typeof(FreeGiftManager), typeof(UaTrackerWrapper));
+		}
+
+		static ReelSpinManager ReelSpinManagerPrefab()
+		{
+			return Template("ReelSpinManager", typeof(ReelSpinManager)).GetComponent<ReelSpinManager>();
+		}
+
+		static GameObject SpewManagerPrefab()
+		{
+			GameObject go = Template("SpewManager");
+			SpewManager spew = go.AddComponent<SpewManager>();
+			spew._coinParent = Child(go, "Coins").transform;
+			spew._coinPrefab = Template("Coin");
+			TreasureCoin coin = spew._coinPrefab.AddComponent<TreasureCoin>();
+			coin._topT = Child(spew._coinPrefab, "Top").transform;
+			coin._middleT = Child(spew._coinPrefab, "Middle").transform;
+			coin._bottomT = Child(spew._coinPrefab, "Bottom").transform;
+			spew._coinHitFxPrefab = Template("CoinHit", typeof(CoinHitAnimation)).GetComponent<CoinHitAnimation>();
+			spew._coinHitFxPrefabTablet = spew._coinHitFxPrefab;
+			return go;
+		}
+
+		static GameObject UiManagerPrefab()
+		{
+			GameObject go = Template("UiManager", typeof(RectTransform), typeof(Canvas));
+			UiManager ui = go.AddComponent<UiManager>();
+			ui._canvas = go.GetComponent<Canvas>();
+			ui._debugText = Child(go, "DebugText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			ui._backToLobbyLoadingScreen = Child(go, "BackToLobbyLoading", typeof(CanvasGroup));
+			ui._backToLobbyLoadingScreen.SetActive(false);
+			ui._backToLobbyLoadingBg = ui._backToLobbyLoadingScreen.GetComponent<CanvasGroup>();
+			return go;
+		}
+
+		#endregion
+
+		#region Resources
+
+		static void RegisterResources()
+		{
+			Register(GameSettingsPrefab());
+			Register(AudioPlayerPrefab());
+			Register(Template("global-audio", typeof(AudioPlayerGlobalAudio)));
+			Register(TopBarPrefab());
+			Register(BottomBarPrefab());
+			Register(LobbyPrefab());
+			Register(Template("AppsFlyerTrackerCallbacks", typeof(AppsFlyerTrackerCallbacks)));
+			Register(BigTextsPrefab());
+			Register(SlotMachinePrefab());
+		}
+
+		static GameObject GameSettingsPrefab()
+		{
+			GameObject go = Template("game-settings");
+			GameSettingsAsset asset = go.AddComponent<GameSettingsAsset>();
+			PrefabFootprintConfig footprint = ScriptableObject.CreateInstance<PrefabFootprintConfig>();
+			asset._lobbyConfig._value = new LobbyConfig();
+			// The lobby's one theme: the game's default.
+			SlotMachineLobbyConfig theme = Template("theme-" + ThemeManager.defaultTheme).AddComponent<SlotMachineLobbyConfig>();
+			theme._id = ThemeManager.defaultTheme;
+			theme._name = ThemeManager.defaultTheme;
+			asset._themes._value = new[] { theme };
+			asset._footprint._value = footprint;
+			footprint.topBar = "LobbyTopBar";
+			footprint.bottomBar = "LobbyBottomBar";
+			footprint.tiledLobby = "UILobby";
+			footprint.slotMachine = "SlotMachine";
+			footprint.bigTexts = "BigTexts";
+			Serialized.Fill(footprint);
+			go.AddComponent<GameSettings>()._asset = asset;
+			return go;
+		}
+
+		static GameObject AudioPlayerPrefab()
+		{
+			GameObject go = Template("AudioPlayer");
+			AudioPlayer audio = go.AddComponent<AudioPlayer>();
+			// The mixer asset's exposed levels, at 0 dB.
+			audio._masterMixer = new AudioMixer();
+			audio._masterMixer.SetFloat("musicVolume", 0f);
+			audio._masterMixer.SetFloat("sfxVolume", 0f);
+			return go;
+		}
+
+		static GameObject TopBarPrefab()
+		{
+			GameObject go = Template("LobbyTopBar", typeof(RectTransform), typeof(Canvas), typeof(uGUICanvasAutoScaler));
+			LobbyTopBar bar = go.AddComponent<LobbyTopBar>();
+			bar._mainScreenTop = Child(go, "Top", typeof(UIComponent)).GetComponent<UIComponent>();
+			Child(go, "ExpBar", typeof(ExpManager));
+			bar._creditBalance = Balance(go, "Coins", CreditBalance.CreditBalanceType.TotalCredits);
+			Balance(go, "Gems", CreditBalance.CreditBalanceType.Gems);
+			return go;
+		}
+
+		static CreditBalance Balance(GameObject parent, string name, CreditBalance.CreditBalanceType type)
+		{
+			GameObject go = Child(parent, name, typeof(TextMeshProUGUI));
+			CreditBalance balance = go.AddComponent<CreditBalance>();
+			balance._type = type;
+			balance._textBox = go.AddComponent<TextBoxProxy>();
+			return balance;
+		}
+
+		static GameObject BottomBarPrefab()
+		{
+			GameObject go = Template("LobbyBottomBar", typeof(RectTransform), typeof(Canvas), typeof(uGUICanvasAutoScaler));
+			LobbyBottomBar bar = go.AddComponent<LobbyBottomBar>();
+			bar._goldPassRoot = Child(go, "GoldPass");
+			return go;
+		}
+
+		static GameObject LobbyPrefab()
+		{
+			GameObject go = Template("UILobby", typeof(RectTransform));
+			UILobby lobby = go.AddComponent<UILobby>();
+			lobby._backgroundImage = Child(go, "Background", typeof(Image)).GetComponent<Image>();
+			lobby._loadingPanel = Child(go, "Loading");
+			lobby._dockedTilesParent = Child(go, "DockedTiles").GetComponent<RectTransform>();
+			lobby._scrollRect = Child(go, "Scroll", typeof(ScrollRect), typeof(CanvasGroup)).GetComponent<ScrollRect>();
+			GameObject grid = Child(lobby._scrollRect.gameObject, "Tiles", typeof(GridLayoutGroup), typeof(ContentSizeFitter));
+			lobby._scrollRect.content = grid.GetComponent<RectTransform>();
+			lobby._tilesGrid = grid.GetComponent<GridLayoutGroup>();
+			lobby._loadingTrigger = Child(go, "LoadingTrigger", typeof(TileLoadingTrigger)).GetComponent<TileLoadingTrigger>();
+			lobby._secondaryLoadingTrigger = Child(go, "SecondaryLoadingTrigger", typeof(TileLoadingTrigger)).GetComponent<TileLoadingTrigger>();
+			lobby._loadingTrigger.gameObject.SetActive(false);
+			lobby._secondaryLoadingTrigger.gameObject.SetActive(false);
+			lobby._animateLobbyCardTrigger = Child(go, "AnimateCardTrigger", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+			lobby._tagsProviderPrefab = Template("TagsProvider", typeof(ThemeTagsArtProvider));
+			lobby._tilePrefab = LobbyTilePrefab();
+			return go;
+		}
+
+		static UITileNew LobbyTilePrefab()
+		{
+			GameObject go = Template("LobbyTile", typeof(RectTransform));
+			UITileNew tile = go.AddComponent<UITileNew>();
+			tile._animationRoot = Child(go, "Animation").GetComponent<RectTransform>();
+			tile._button = Child(tile._animationRoot.gameObject, "Button", typeof(Image), typeof(Button)).GetComponent<Button>();
+			return tile;
+		}
+
+		static GameObject BigTextsPrefab()
+		{
+			GameObject go = Template("BigTexts");
+			BigWinText bigWin = go.AddComponent<BigWinText>();
+			bigWin._collectButton = Child(go, "Collect", typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			bigWin._customBigWin = new BigWinText.CustomBigWin();
+			bigWin._customBigWin._t = Child(go, "CustomBigWin").transform;
+			return go;
+		}
+
+		static GameObject SlotMachinePrefab()
+		{
+			GameObject go = Template("SlotMachine", typeof(RectTransform));
+			SlotMachine machine = go.AddComponent<SlotMachine>();
+			// The prefab lists the machine above the UiManagerSlotMachine it requires, whose Awake
+			// reads SlotMachine.instance.
+			UnityEngine.Object.DestroyImmediate(go.GetComponent<UiManagerSlotMachine>());
+			UiManagerSlotMachine ui = go.AddComponent<UiManagerSlotMachine>();
+			ui._blackLayers = Child(go, "BlackLayers", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			machine._reelsHolder = Child(go, "Reels").transform;
+			machine._symbolCollectionManagerPrefab = Template("SymbolCollectionManager", typeof(SymbolCollectionManager)).GetComponent<SymbolCollectionManager>();
+			return go;
+		}
+
+		#endregion
+
+		#region Building
+
+		/// <summary>
+		/// A scene object, built inactive: it wakes when its fields are set (Activate).
+		/// </summary>
+		static GameObject SceneObject(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			return go;
+		}
+
+		static void Activate(GameObject go)
+		{
+			Serialized.Fill(go);
+			go.SetActive(true);
+		}
+
+		/// <summary>
+		/// A prefab: a root object under the inactive holder, copied when the game instantiates it.
+		/// </summary>
+		static GameObject Template(string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(_templates.transform, false);
+			Add(go, components);
+			return go;
+		}
+
+		static void Register(GameObject template)
+		{
+			Host.RegisterResource(template.name, template);
+		}
+
+		static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			if (parent.GetComponent<RectTransform>() != null)
+			{
+				go.AddComponent<RectTransform>();
+			}
+			go.transform.SetParent(parent.transform, false);
+			Add(go, components);
+			return go;
+		}
+
+		static void Add(GameObject go, Type[] components)
+		{
+			foreach (Type type in components)
+			{
+				go.AddComponent(type);
+			}
+		}
+
+		#endregion
+	}
+}
