@@ -51,9 +51,6 @@ public class BonusTests
         settingsGo.AddComponent<GameSettings>()._asset = asset;
         settingsGo.SetActive(true);
 
-        // The build's version file, which tracking events read their app version from.
-        Host.RegisterResource("AppVersion/build_info", new TextAsset("20240101|1.0.0|146"));
-
         var brain = new GameObject("Brain").AddComponent<Brain>();
         brain._gameConsts = new GameConsts();
         pd = new PersistedData { unlockedMachines = new HashSet<string>() };
