@@ -45,7 +45,14 @@ public class SpinTests
         var machineGo = new GameObject("SlotMachine");
         machineGo.SetActive(false);
         SlotMachine machine = machineGo.AddComponent<SlotMachine>();
+        // The machine's symbol collection (its prefab holds the XP star), as SlotMachine.Awake instantiates it.
+        var collection = new GameObject("SymbolCollectionManager").AddComponent<SymbolCollectionManager>();
+        collection._starSymbol = collection.gameObject.AddComponent<Symbol>();
+        collection._starSymbol._value = SymbolValue.Xp_Star;
+        machine._symbolCollectionManager = collection;
         var model = new SlotMachineModel(brain, machine);
+        SlotMachine.instance = machine;
+        machine._model = model;
 
         var themeGo = new GameObject("slot machine - classic");
         themeGo.SetActive(false);
@@ -61,7 +68,8 @@ public class SpinTests
             theme._symbols[i]._value = values[i];
         }
 
-        model.SetupForTheme(theme);
+        // internal, as UiManager (same assembly) calls it when the theme opens
+        typeof(SlotMachineModel).GetMethod("SetupForTheme", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, new object[] { theme });
         model._symbolCollectionManagerModel.SetupForTheme(theme);
         model._symbolCollectionManagerModel.LoadSymbols(theme.GetSymbols(false));
         model._lastBetAmount = BET;
