@@ -458,9 +458,7 @@ public static class PromoManager {
                     }
                 } else {
                     FC.Debug.Log(string.Format("PromoManager: {0} no longer valid, removing from queue", info._id));
-                    // This removes index 0, not i, so it matches the entry being checked only when
-                    // i is 0.
-                    _validPromoQueue.RemoveAt(0);
+                    _validPromoQueue.RemoveAt(i);
                     i--;
                 }
             }
