@@ -14,8 +14,8 @@ public class MusicController : MonoBehaviour
 	/// The regular (not bonus) music played last, which PlaySavedMusic brings back.
 	/// </summary>
 	public FCMusicClip _savedMusic;
-	public FCMusicClip _currentMusic;
 
+	FCMusicClip _currentMusic;
 	SlotMachine _slotMachine;
 	FCMusicClip _freeSpinsMusic;
 

@@ -4,11 +4,6 @@
 /// </summary>
 public class PersistedDataChangeInfoSetAppVersion : PersistedDataChangeInfoBase
 {
-    public PersistedDataChangeInfoSetAppVersion()
-    {
-        _isAsync = false;
-    }
-
     public static void Commit(PersistedData data)
     {
         string version = AppVersion._VersionNumber.ToString();

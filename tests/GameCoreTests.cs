@@ -60,3 +60,87 @@ public class GameCoreTests
         Assert.False(vfx.activeSelf);
     }
 }
+
+// The save job: DataPersister uploads through RemoteSaves to the game's server (the stand-in on
+// 127.0.0.1), and the answer's callbacks.
+public class SaveTests : System.IDisposable
+{
+    // What a save changes in the game's statics goes back to how a start finds it.
+    public void Dispose()
+    {
+        RemoteSaves._firstSave = true;
+        TuningDataManager._data = null;
+        TuningDataManager._nextTuningDataCheck = 0;
+        System.Environment.SetEnvironmentVariable(RemoteSaves.SERVER_URL_SETTING, null);
+    }
+
+    // Frames run while the request is under way on another thread.
+    static bool RunUntil(System.Func<bool> done, double seconds = 10)
+    {
+        var deadline = System.DateTime.UtcNow.AddSeconds(seconds);
+        while (!done() && System.DateTime.UtcNow < deadline)
+        {
+            Host.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    // What the first scene holds for a save: the server client, and a persister with the data.
+    static DataPersister NewPersister(GameServer.Server server)
+    {
+        System.Environment.SetEnvironmentVariable(RemoteSaves.SERVER_URL_SETTING, server.Url);
+        RemoteSaves._firstSave = true;
+        new GameObject("RemoteSaves").AddComponent<RemoteSaves>();
+        var persister = new DataPersister();
+        persister._data = new PersistedData();
+        persister._log = new PersistedDataLog();
+        return persister;
+    }
+
+    [Fact]
+    public void FirstSaveGetsAGuidAndTheServerKeepsTheSave()
+    {
+        Host.Reset();
+        using (var server = GameServer.Server.Start())
+        {
+            DataPersister persister = NewPersister(server);
+            persister._data.numCoins = 12345;
+            persister.SaveToServer(true, false, false);
+
+            Assert.True(RunUntil(() => !RemoteSaves._firstSave));
+            string guid = persister._data.guid;
+            Assert.False(string.IsNullOrEmpty(guid));
+            Assert.Equal(1, persister._data.versionNumber);
+
+            // Kept as sent: the checksum, then the save's json, encrypted.
+            string kept = EncryptedMessage.StaticGetDecryptedMessage(server.GetSave(guid));
+            string json = kept.Substring(12);
+            Assert.True(ValidatingMessage.ValidateMessage(json, kept.Substring(0, 12)));
+            Assert.Equal(12345d, (double)JsonFx.Json.JsonReader.Deserialize<PersistedData>(json).numCoins);
+        }
+    }
+
+    // A receipt the server does not accept: IAPManager's check of a purchase ends in its fail
+    // callback, not in its success one.
+    [Fact]
+    public void ARefusedReceiptEndsInTheFailCallback()
+    {
+        Host.Reset();
+        using (var server = GameServer.Server.Start())
+        {
+            DataPersister persister = NewPersister(server);
+            persister._data.guid = "player-1";
+            var check = new IapSignatureCheck(new TrackingEvent(TrackingEventCategory.purchase, TrackingEventType.None));
+            check.AddSignature("{\"orderId\":\"GPA.1\"}", "signature");
+            check.AddGooglePurchase(new Prime31.GooglePurchase { orderId = "GPA.1", productId = "coins_1", purchaseToken = "token" });
+
+            string failure = null;
+            bool succeeded = false;
+            Assert.True(check.Verify(c => succeeded = true, (message, code) => failure = message));
+            Assert.True(RunUntil(() => failure != null || succeeded));
+            Assert.False(succeeded);
+            Assert.Contains("not valid", failure);
+        }
+    }
+}
