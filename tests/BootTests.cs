@@ -12,6 +12,11 @@ public class BootTests
     public void TheGameBootsToTheLobbyWithItsSaveOnTheServer()
     {
         Host.Reset();
+        // A first start's state of the game's statics that earlier tests may have left set.
+        Core.ClearRaw();
+        RemoteSaves._firstSave = true;
+        TuningDataManager._data = null;
+        TuningDataManager.ResetCheckTime();
         int exceptions = 0;
         Application.LogCallback count = (message, stackTrace, type) =>
         {
@@ -41,6 +46,14 @@ public class BootTests
         finally
         {
             ZENLANIX.Debug._handleLogCallback -= count.Invoke;
+            // Back to a game that has not loaded, as the other tests expect.
+            Core.ClearRaw();
+            TuningDataManager._data = null;
+            Brain._loaded = false;
+            Brain._fullyLoaded = false;
+            GameLoadingManager._loaded = false;
+            GameLoadingManager._allLoadingDone = false;
+            Host.Reset();
         }
     }
 }
