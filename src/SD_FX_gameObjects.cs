@@ -113,10 +113,9 @@ public class SD_FX_gameObjects : MonoBehaviour
     {
       Vector3 comeBackScale;
 
-      // This reads this object's own transform rather than _t.
-      comeBackScale.x = Mathf.SmoothStep(transform.localScale.x, _originalScale.x, t);
-      comeBackScale.y = Mathf.SmoothStep(transform.localScale.y, _originalScale.y, t);
-      comeBackScale.z = Mathf.SmoothStep(transform.localScale.z, _originalScale.z, t);
+      comeBackScale.x = Mathf.SmoothStep(_t.localScale.x, _originalScale.x, t);
+      comeBackScale.y = Mathf.SmoothStep(_t.localScale.y, _originalScale.y, t);
+      comeBackScale.z = Mathf.SmoothStep(_t.localScale.z, _originalScale.z, t);
 
       _t.localScale = comeBackScale;
       yield return null;

@@ -766,11 +766,9 @@ public class TimedEventQuestsManager : MonoBehaviour
 
         for (int i = 0, count = _currentQuests.Count; i < count; i++)
         {
-            // This returns, rather than skipping to the next quest. Once a completed quest is
-            // reached, the quests after it get no bonus-game progress and no bar update.
             if (_currentQuests[i].IsComplete())
             {
-                return;
+                continue;
             }
             
             // For WinX quests, the bonus prize counts as progress together with the current bet.
