@@ -83,13 +83,8 @@ namespace GamePlayer
 		{
 			GameObject root = SceneObject("LoadingBackground");
 			root.AddComponent<RectTransform>();
-			root.AddComponent<Canvas>();
 			LoadingBackgroundController loading = root.AddComponent<LoadingBackgroundController>();
 			loading._fadeCanvasGroup = root.AddComponent<CanvasGroup>();
-			loading._black = Child(root, "Black", typeof(Image));
-			loading._logo = Child(root, "Logo", typeof(Image));
-			loading._logoImage = loading._logo.GetComponent<Image>();
-			loading._sliderRoot = Child(root, "SliderRoot").GetComponent<RectTransform>();
 			GameObject message = Child(root, "LoadingMessage", typeof(TextMeshProUGUI));
 			message.SetActive(false);
 			loading._loadingMessage = message.AddComponent<TextBoxProxy>();
@@ -115,22 +110,15 @@ namespace GamePlayer
 			locator._bigText = Child(cameras, "BigTextCamera", typeof(Camera)).GetComponent<Camera>();
 			locator._ui = Child(cameras, "UiCamera", typeof(Camera)).GetComponent<Camera>();
 			locator._symbols = Child(cameras, "SymbolsCamera", typeof(Camera)).GetComponent<Camera>();
-			locator._reels = Tk2dCamera(cameras, "ReelsCamera");
-			locator._reelsUnderlay = Tk2dCamera(cameras, "ReelsUnderlayCamera");
-			locator._reelsOverlay = Tk2dCamera(cameras, "ReelsOverlayCamera");
-			locator._symbolsTk2d = Tk2dCamera(cameras, "SymbolsTk2dCamera");
 			locator._uiTk2d = Tk2dCamera(cameras, "UiTk2dCamera");
-			locator._3DAspectRatioAdjustment = Child(cameras, "3DAspectRatioAdjustment").transform;
 
 			GameObject canvas = SceneObject("UiCanvas");
 			canvas.AddComponent<RectTransform>();
-			canvas.AddComponent<Canvas>();
 
 			GameObject loading = SceneObject("GameLoadingManager");
 			GameLoadingManager manager = loading.AddComponent<GameLoadingManager>();
 			manager._uiCanvas = canvas.transform;
 			manager._prizeDef = loading.AddComponent<TreasurePrizeDefinitions>();
-			manager._prizeDef._prizeDefinitions = new TreasurePrize[0];
 			manager._importantStuff = ImportantStuffPrefab();
 			manager._reelSpinManager = ReelSpinManagerPrefab();
 			manager._spewManager = SpewManagerPrefab();
@@ -173,7 +161,6 @@ namespace GamePlayer
 			coin._middleT = Child(spew._coinPrefab, "Middle").transform;
 			coin._bottomT = Child(spew._coinPrefab, "Bottom").transform;
 			spew._coinHitFxPrefab = Template("CoinHit", typeof(CoinHitAnimation)).GetComponent<CoinHitAnimation>();
-			spew._coinHitFxPrefabTablet = spew._coinHitFxPrefab;
 			return go;
 		}
 
@@ -185,7 +172,6 @@ namespace GamePlayer
 			ui._debugText = Child(go, "DebugText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 			ui._backToLobbyLoadingScreen = Child(go, "BackToLobbyLoading", typeof(CanvasGroup));
 			ui._backToLobbyLoadingScreen.SetActive(false);
-			ui._backToLobbyLoadingBg = ui._backToLobbyLoadingScreen.GetComponent<CanvasGroup>();
 			return go;
 		}
 
@@ -241,7 +227,7 @@ namespace GamePlayer
 
 		static GameObject TopBarPrefab()
 		{
-			GameObject go = Template("LobbyTopBar", typeof(RectTransform), typeof(Canvas), typeof(uGUICanvasAutoScaler));
+			GameObject go = Template("LobbyTopBar", typeof(RectTransform), typeof(uGUICanvasAutoScaler));
 			LobbyTopBar bar = go.AddComponent<LobbyTopBar>();
 			bar._mainScreenTop = Child(go, "Top", typeof(UIComponent)).GetComponent<UIComponent>();
 			Child(go, "ExpBar", typeof(ExpManager));
@@ -261,7 +247,7 @@ namespace GamePlayer
 
 		static GameObject BottomBarPrefab()
 		{
-			GameObject go = Template("LobbyBottomBar", typeof(RectTransform), typeof(Canvas), typeof(uGUICanvasAutoScaler));
+			GameObject go = Template("LobbyBottomBar", typeof(RectTransform), typeof(uGUICanvasAutoScaler));
 			LobbyBottomBar bar = go.AddComponent<LobbyBottomBar>();
 			bar._goldPassRoot = Child(go, "GoldPass");
 			return go;
@@ -293,7 +279,6 @@ namespace GamePlayer
 			GameObject go = Template("LobbyTile", typeof(RectTransform));
 			UITileNew tile = go.AddComponent<UITileNew>();
 			tile._animationRoot = Child(go, "Animation").GetComponent<RectTransform>();
-			tile._button = Child(tile._animationRoot.gameObject, "Button", typeof(Image), typeof(Button)).GetComponent<Button>();
 			return tile;
 		}
 
