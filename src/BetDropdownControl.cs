@@ -125,6 +125,7 @@ public class BetDropdownControl : MonoBehaviour
 
     private void Hide()
     {
+        _shown = false;
         DOTween.Kill(GetInstanceID(), false);
         // The delay lets the chosen toggle be seen before the panel closes.
         _mainPanel.DOScale(new Vector3(1f, 0f, 1f), 0.2f).SetEase(Ease.InBack).SetDelay(0.2f).SetId(GetInstanceID()).OnComplete(() => { _mainPanel.gameObject.SetActive(false); });
@@ -141,8 +142,6 @@ public class BetDropdownControl : MonoBehaviour
 
     private void HideIfClickedOutside(RectTransform panel)
     {
-        // Held button outside the panel hides it every frame, but _shown stays true, so the next
-        // OnShow call hides rather than opens.
         if (Input.GetMouseButton(0) && _shown && !RectTransformUtility.RectangleContainsScreenPoint(panel, Input.mousePosition, CameraLocator.instance._ui))
         {
             Hide();

@@ -52,15 +52,11 @@ public class ClueBonusGameModel
             }
         }
 
-        /// <summary>
-        /// The append branch never runs because the condition is off by one, so counts longer than
-        /// the list throw instead of growing it.
-        /// </summary>
         public void SetCounts(int[] counts)
         {
             for (int i = 0; i < counts.Length; i++)
             {
-                if (_prizeCount.Count < i)
+                if (i >= _prizeCount.Count)
                 {
                     _prizeCount.Add(counts[i]);
                 }

@@ -181,8 +181,7 @@ public class CoinPileController : MonoBehaviour
         // The fallback point is used only when no default position is assigned.
         Vector3 position = _defaultExplosionPos != null ? _defaultExplosionPos.position : new Vector3(512, 384 + 2, 0);
 
-        // The layer argument is not passed on, so this overload always uses the Default layer.
-        Explode(power, position,"Default", int.MaxValue);
+        Explode(power, position, layer, int.MaxValue);
     }
 
     public void EmitTop(float power, float duration = 0.1f)

@@ -35,7 +35,7 @@ public class GenericBigWinSounds : MonoBehaviour
     public float _timeInBigWinToPlaySpecialWinSound;
 
     /// <summary>
-    /// Only index 2 is read, and it sets how many big-win voice lines play.
+    /// How many big-win voice lines play, indexed by big-win type.
     /// </summary>
     public int[] _numSoundPerBigWinType;
 
@@ -405,8 +405,7 @@ public class GenericBigWinSounds : MonoBehaviour
     IEnumerator PlayBigWinVoiceOvers(BigWinText.BigWinType type)
     {
         List<FCSoundClip> _randomVoiceOvers = new List<FCSoundClip>();
-        // Gets the big-win type but always uses the count at index 2.
-        int voiceOverNum = _numSoundPerBigWinType[2];
+        int voiceOverNum = _numSoundPerBigWinType[(int)type];
 
         for (int i = 0; i < voiceOverNum; i++)
         {

@@ -1,0 +1,152 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+// Plain slips mended in src/ files A to O, each checked through the job that showed the wrong result.
+public class SlipsATests
+{
+    // The slot machine with its model, as Brain and the machine's Awake leave them.
+    static SlotMachine NewMachine(double bet)
+    {
+        new DataPersister();
+        var brainGo = new GameObject("Brain");
+        brainGo.SetActive(false);
+        Brain brain = brainGo.AddComponent<Brain>();
+        Brain.instance = brain;
+        brain._xp = new ExpManagerModel(null);
+
+        var machineGo = new GameObject("SlotMachine");
+        machineGo.SetActive(false);
+        SlotMachine machine = machineGo.AddComponent<SlotMachine>();
+        SlotMachine.instance = machine;
+        machine._model = new SlotMachineModel(brain, machine);
+        machine._model._lastBetAmount = bet;
+        return machine;
+    }
+
+    // The audio player with its mixer, as the boot scene holds it, with sound effects switched on.
+    static AudioPlayer NewAudioPlayer()
+    {
+        var go = new GameObject("AudioPlayer");
+        go.SetActive(false);
+        AudioPlayer player = go.AddComponent<AudioPlayer>();
+        player._masterMixer = new AudioMixer();
+        player._secondaryMusicMixerGroup = new AudioMixerGroup { name = "Secondary Music" };
+        go.SetActive(true);
+        player.SetGroupEnabled(AudioPlayer.SoundGroup.Important, true);
+        return player;
+    }
+
+    static FCSoundClip Clip(string name)
+    {
+        return new FCSoundClip { _audioClip = AudioClip.Create(name, 44100, 1, 44100, false) };
+    }
+
+    // A big win plays as many voice lines as the machine sets for its big-win type: a plain Big win
+    // (no ReelSpinManager tiers) plays the Big count, not the Epic one.
+    [Fact]
+    public void BigWinPlaysTheVoiceLineCountOfItsOwnType()
+    {
+        Host.Reset();
+        Core.ClearRaw();
+        NewMachine(100);
+        AudioPlayer player = NewAudioPlayer();
+        var bigWinGo = new GameObject("BigWinText");
+        bigWinGo.SetActive(false);
+        Core.Register(bigWinGo.AddComponent<BigWinText>());
+
+        var soundsGo = new GameObject("GenericBigWinSounds");
+        soundsGo.SetActive(false);
+        var sounds = soundsGo.AddComponent<GenericBigWinSounds>();
+        var noTune = new[] { new GenericBigWinSounds.RangedSound() };
+        sounds._machineSpecialBigWinSounds = noTune;
+        sounds._machineSpecialSmallWinSounds = noTune;
+        sounds._machineSpecialRanged5OAKSounds = new GenericBigWinSounds.RangedSound[0];
+        FCSoundClip[] vos = { Clip("vo big"), Clip("vo mega"), Clip("vo epic") };
+        sounds._bigWinVos = vos;
+        sounds._numSoundPerBigWinType = new[] { 1, 2, 3 };
+        sounds._timeInBigWinToPlaySpecialWinSound = 0.2f;
+        soundsGo.SetActive(true);
+
+        Assert.Equal(BigWinText.BigWinType.Big, BigWinText.GetBigWinType(1000.0 / 100));
+        sounds.PlayBigWinSound(1000);
+        Host.Run(1f);
+
+        int played = player.GetComponentsInChildren<AudioSource>().Count(s => vos.Any(vo => vo._audioClip == s.clip));
+        Assert.Equal(1, played);
+    }
+
+    // The machine's bet list as UiManager loads it for the theme: the bet tuning for the player's
+    // level (small bets on, so the quest minimum is not needed).
+    static SlotMachine MachineWithBets()
+    {
+        SlotMachine machine = NewMachine(100);
+        Brain.instance._pd = new PersistedData { xpLevel = 1 };
+        BetAmountManager.LoadTuningData(new TuningData { betAmounts = "1-99:100,200,500", _flags = new[] { BetAmountManager.SMALL_BETS_FLAG } });
+        var quests = new GameObject("QuestManager");
+        quests.SetActive(false);
+        QuestManager.instance = quests.AddComponent<QuestManager>();
+        machine._model._themeConfig = new GameObject("theme").AddComponent<SlotMachineThemeConfig>();
+        machine._model._themeConfig._id = "classic";
+        machine._model.UpdateBetAmounts();
+        return machine;
+    }
+
+    // The bet dropdown, as its prefab holds it: a panel with a scroll list of entries and an arrow.
+    static BetDropdownControl NewBetDropdown(out RectTransform panel)
+    {
+        var go = new GameObject("BetDropdown");
+        go.SetActive(false);
+        var dropdown = go.AddComponent<BetDropdownControl>();
+        panel = new GameObject("Panel").AddComponent<RectTransform>();
+        panel.SetParent(go.transform, false);
+        panel.sizeDelta = new Vector2(2, 3);
+        panel.gameObject.SetActive(false);
+        dropdown._mainPanel = panel;
+        dropdown._scrollRect = panel.gameObject.AddComponent<ScrollRect>();
+        dropdown._contentPanel = new GameObject("Content").AddComponent<RectTransform>();
+        dropdown._contentPanel.SetParent(panel, false);
+        dropdown._arrow = new GameObject("Arrow").AddComponent<RectTransform>();
+        dropdown._betAmount = go.AddComponent<TextBoxProxy>();
+        var entryGo = new GameObject("Entry");
+        entryGo.SetActive(false);
+        var entry = entryGo.AddComponent<BetDropdownEntry>();
+        entry._rt = entryGo.AddComponent<RectTransform>();
+        entry._toggle = entryGo.AddComponent<Toggle>();
+        entry._text = entryGo.AddComponent<TextBoxProxy>();
+        dropdown._entryPrefab = entry;
+        go.SetActive(true);
+        return dropdown;
+    }
+
+    // A click outside the open bet list closes it, and the bet button then opens it again at the
+    // first press.
+    [Fact]
+    public void BetListClosedByAClickOutsideOpensAgainOnTheNextPress()
+    {
+        Host.Reset();
+        MachineWithBets();
+        var cameras = new GameObject("Cameras").AddComponent<CameraLocator>();
+        cameras._ui = new GameObject("UiCamera").AddComponent<Camera>();
+        RectTransform panel;
+        BetDropdownControl dropdown = NewBetDropdown(out panel);
+        Host.Frame();
+
+        dropdown.OnShow();
+        Host.Run(0.5f);
+        Assert.True(panel.gameObject.activeSelf);
+
+        Input.mousePosition = Vector3.zero;
+        Input.SetMouseButton(0, true);
+        Host.Frame();
+        Input.SetMouseButton(0, false);
+        Host.Run(0.5f);
+        Assert.False(panel.gameObject.activeSelf);
+
+        dropdown.OnShow();
+        Host.Run(0.5f);
+        Assert.True(panel.gameObject.activeSelf);
+    }
+}
