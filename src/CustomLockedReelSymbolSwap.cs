@@ -72,9 +72,7 @@ public class CustomLockedReelSymbolSwap : CustomMechanics
 			List<PaylineResult> results = _model.GetSpinResults(board);
 			SpinResultSummary summary = _model.GenerateSpinResultsSummary(spinType, results, board);
 			bool doingSonic = _model.GetCustomMechanics<CustomSonicSpins>()._triggered;
-			// True when no free spins remain, which makes the stack roll below impossible whenever
-			// the count is zero.
-			bool doingFreespins = _model._numFreeSpins == 0;
+			bool doingFreespins = _model._numFreeSpins > 0;
 			if (_numReelsLocked < tuning._totalLockedReelsAllowed && summary._freeSpins == 0 && !doingSonic && !doingFreespins)
 			{
 				for (int i = 0, amount = board.Length; i < amount; i++)

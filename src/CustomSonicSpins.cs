@@ -20,10 +20,7 @@ public sealed class CustomSonicSpins : CustomMechanics
 
 	protected override void Init()
 	{
-		if (_tuning == null)
-		{
-			_tuning = SonicTuning.instance;
-		}
+		SonicTuning.instance = _tuning;
 		_capturedAnimals = new AnimalData[_numCapsules];
 		ResetAnimals();
 		_model.OnPostProcessSpinResults += OnPostProcessSpinResults;
