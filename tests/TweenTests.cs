@@ -38,6 +38,7 @@ public class TweenTests
     public void RaysTweenTheirAlphaAndScaleAgainAndAgain()
     {
         Host.Reset();
+        Random.InitState(7);
         GameObject go = new GameObject("rays");
         go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
         ZeusRaysScrips rays = go.AddComponent<ZeusRaysScrips>();
