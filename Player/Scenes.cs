@@ -15,7 +15,7 @@ using TMPro;
 
 namespace GamePlayer
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		static GameObject _templates;
 
@@ -198,10 +198,10 @@ namespace GamePlayer
 			GameSettingsAsset asset = go.AddComponent<GameSettingsAsset>();
 			PrefabFootprintConfig footprint = ScriptableObject.CreateInstance<PrefabFootprintConfig>();
 			asset._lobbyConfig._value = new LobbyConfig();
-			// The lobby's one theme: the game's default.
-			SlotMachineLobbyConfig theme = Template("theme-" + ThemeManager.defaultTheme).AddComponent<SlotMachineLobbyConfig>();
-			theme._id = ThemeManager.defaultTheme;
-			theme._name = ThemeManager.defaultTheme;
+			// The lobby's one theme: the classic machine.
+			SlotMachineLobbyConfig theme = Template("theme-" + ClassicMachine.ID).AddComponent<SlotMachineLobbyConfig>();
+			theme._id = ClassicMachine.ID;
+			theme._name = ClassicMachine.ID;
 			asset._themes._value = new[] { theme };
 			asset._footprint._value = footprint;
 			footprint.topBar = "LobbyTopBar";
@@ -209,6 +209,7 @@ namespace GamePlayer
 			footprint.tiledLobby = "UILobby";
 			footprint.slotMachine = "SlotMachine";
 			footprint.bigTexts = "BigTexts";
+			RegisterClassicMachine(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
@@ -231,6 +232,7 @@ namespace GamePlayer
 			LobbyTopBar bar = go.AddComponent<LobbyTopBar>();
 			bar._mainScreenTop = Child(go, "Top", typeof(UIComponent)).GetComponent<UIComponent>();
 			Child(go, "ExpBar", typeof(ExpManager));
+			Child(go, "Keys", typeof(KeyManager));
 			bar._creditBalance = Balance(go, "Coins", CreditBalance.CreditBalanceType.TotalCredits);
 			Balance(go, "Gems", CreditBalance.CreditBalanceType.Gems);
 			return go;
@@ -264,8 +266,8 @@ namespace GamePlayer
 			GameObject grid = Child(lobby._scrollRect.gameObject, "Tiles", typeof(GridLayoutGroup), typeof(ContentSizeFitter));
 			lobby._scrollRect.content = grid.GetComponent<RectTransform>();
 			lobby._tilesGrid = grid.GetComponent<GridLayoutGroup>();
-			lobby._loadingTrigger = Child(go, "LoadingTrigger", typeof(TileLoadingTrigger)).GetComponent<TileLoadingTrigger>();
-			lobby._secondaryLoadingTrigger = Child(go, "SecondaryLoadingTrigger", typeof(TileLoadingTrigger)).GetComponent<TileLoadingTrigger>();
+			lobby._loadingTrigger = LoadingTrigger(go, "LoadingTrigger");
+			lobby._secondaryLoadingTrigger = LoadingTrigger(go, "SecondaryLoadingTrigger");
 			lobby._loadingTrigger.gameObject.SetActive(false);
 			lobby._secondaryLoadingTrigger.gameObject.SetActive(false);
 			lobby._animateLobbyCardTrigger = Child(go, "AnimateCardTrigger", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
@@ -274,11 +276,21 @@ namespace GamePlayer
 			return go;
 		}
 
+		// A trigger area: the tiles it touches load their card art.
+		static TileLoadingTrigger LoadingTrigger(GameObject lobby, string name)
+		{
+			GameObject go = Child(lobby, name, typeof(TileLoadingTrigger), typeof(Rigidbody2D));
+			go.GetComponent<BoxCollider2D>().isTrigger = true;
+			go.GetComponent<Rigidbody2D>().isKinematic = true;
+			return go.GetComponent<TileLoadingTrigger>();
+		}
+
 		static UITileNew LobbyTilePrefab()
 		{
-			GameObject go = Template("LobbyTile", typeof(RectTransform));
+			GameObject go = Template("LobbyTile", typeof(RectTransform), typeof(BoxCollider2D));
 			UITileNew tile = go.AddComponent<UITileNew>();
 			tile._animationRoot = Child(go, "Animation").GetComponent<RectTransform>();
+			tile._button = go.AddComponent<Button>();
 			return tile;
 		}
 
@@ -302,7 +314,8 @@ namespace GamePlayer
 			UiManagerSlotMachine ui = go.AddComponent<UiManagerSlotMachine>();
 			ui._blackLayers = Child(go, "BlackLayers", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			machine._reelsHolder = Child(go, "Reels").transform;
-			machine._symbolCollectionManagerPrefab = Template("SymbolCollectionManager", typeof(SymbolCollectionManager)).GetComponent<SymbolCollectionManager>();
+			machine._symbolCollectionManagerPrefab = SymbolCollectionManagerPrefab();
+			ui._spinButton = Button(go, "Spin");
 			return go;
 		}
 
