@@ -1,15 +1,11 @@
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Jobs of the reels' effects: a score that pops up in a 3D scene, and a scripted move of an effect.
 public class ReelsTests
 {
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
 
     // A score as the pinball bonus shows it (PinballGame.ShowScore): the prefab is instantiated at
     // the hit and animated with the overlay camera; it fades in, rises, faces that camera and goes.

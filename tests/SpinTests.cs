@@ -1,6 +1,6 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // A spin's payout: the "classic" theme's tuning (Resources/tuning - classic.txt) is loaded into the
 // slot machine model as UiManager does when a theme opens, a board is made from its base reel strips
@@ -8,75 +8,6 @@ using Xunit;
 // (SymbolCollectionManagerModel.GetSpinResultSummaryForIndexes).
 public class SpinTests
 {
-    const double BET = 100;
-
-    // The prefabs' serialized private fields, set as the asset loader would.
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
-
-    static ReelsConfig FiveReelsOfThree()
-    {
-        var reels = new ReelsConfig.Reel[5];
-        for (int i = 0; i < reels.Length; i++)
-        {
-            reels[i] = new ReelsConfig.Reel();
-            SetField(reels[i], "_numSymbolsVisible", 3);
-        }
-        var config = new ReelsConfig();
-        SetField(config, "_reels", reels);
-        config.Init();
-        return config;
-    }
-
-    static SlotMachineModel LoadClassicTheme()
-    {
-        new DataPersister();
-        var brainGo = new GameObject("Brain");
-        brainGo.SetActive(false);
-        Brain brain = brainGo.AddComponent<Brain>();
-        Brain.instance = brain;
-        brain._xp = new ExpManagerModel(null);
-        var tdmGo = new GameObject("TournamentDataManager");
-        tdmGo.SetActive(false);
-        TournamentDataManager.instance = tdmGo.AddComponent<TournamentDataManager>();
-
-        var machineGo = new GameObject("SlotMachine");
-        machineGo.SetActive(false);
-        SlotMachine machine = machineGo.AddComponent<SlotMachine>();
-        // The machine's symbol collection (its prefab holds the XP star), as SlotMachine.Awake instantiates it.
-        var collection = new GameObject("SymbolCollectionManager").AddComponent<SymbolCollectionManager>();
-        collection._starSymbol = collection.gameObject.AddComponent<Symbol>();
-        collection._starSymbol._value = SymbolValue.Xp_Star;
-        machine._symbolCollectionManager = collection;
-        var model = new SlotMachineModel(brain, machine);
-        SlotMachine.instance = machine;
-        machine._model = model;
-
-        var themeGo = new GameObject("slot machine - classic");
-        themeGo.SetActive(false);
-        SlotMachineThemeConfig theme = themeGo.AddComponent<SlotMachineThemeConfig>();
-        theme._id = "classic";
-        theme._tuningConfig = Resources.Load<TextAsset>("tuning - classic");
-        SetField(theme, "__reelsConfig", FiveReelsOfThree());
-        SymbolValue[] values = { SymbolValue.Low1, SymbolValue.Low2, SymbolValue.Low3, SymbolValue.Low4, SymbolValue.Mid1, SymbolValue.Mid2, SymbolValue.Mid3, SymbolValue.Hi_Wild, SymbolValue.Hi_Scatter, SymbolValue.Hi_Bonus };
-        theme._symbols = new Symbol[values.Length];
-        for (int i = 0; i < values.Length; i++)
-        {
-            theme._symbols[i] = themeGo.AddComponent<Symbol>();
-            theme._symbols[i]._value = values[i];
-        }
-
-        // internal, as UiManager (same assembly) calls it when the theme opens
-        typeof(SlotMachineModel).GetMethod("SetupForTheme", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, new object[] { theme });
-        model._symbolCollectionManagerModel.SetupForTheme(theme);
-        model._symbolCollectionManagerModel.LoadSymbols(theme.GetSymbols(false));
-        model._lastBetAmount = BET;
-        model._spinType = SlotMachineModel.SpinType.Paid;
-        return model;
-    }
-
     [Fact]
     public void BoardFromTheReelsPaysWhatThePaytableSays()
     {

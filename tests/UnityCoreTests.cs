@@ -1,16 +1,11 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Jobs of small game components that run on the engine stand-in's core alone.
 public class UnityCoreTests
 {
-    // A scene's serialized value for a private [SerializeField] field.
-    static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
 
     [Fact]
     public void DelayedDestructionDestroysItsObjectAndTheListedOnesAfterTheDelay()

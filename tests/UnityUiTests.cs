@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Reflection;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -8,15 +7,11 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestScene;
 
 // Jobs of game components that run on the engine stand-in's UI, particles, networking and Android parts.
 public class UnityUiTests
 {
-    // A scene's serialized value for a private [SerializeField] field.
-    static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
 
     // A label as the scene builds it: a TextMesh Pro text with the proxy the game writes through.
     static TextBoxProxy Label(string name, Transform parent)
