@@ -189,11 +189,11 @@ public class CustomRandomSymbolClusters : CustomMechanics {
     }
 
     private SymbolSpriteData[][] GetClusterPlacements(SymbolValue replacementSymbol, List<int> clusterSizes, SymbolSpriteData[][] oldBoard) {
-        // The outer array is new but the reel arrays are shared with oldBoard, so writes into
-        // newBoard cells also change oldBoard's reels.
+        // The reel arrays are copied, so a placement that fails the post condition leaves
+        // oldBoard as it was.
         SymbolSpriteData[][] newBoard = new SymbolSpriteData[oldBoard.Length][];
         for (int i = 0, end = oldBoard.Length; i < end; i++) {
-            newBoard[i] = oldBoard[i];
+            newBoard[i] = (SymbolSpriteData[])oldBoard[i].Clone();
         }
 
         // First we gotta find the correct positions (sorted by cluster) if we do this simultaneously with placing symbols, the found positions won't be as varied

@@ -73,4 +73,18 @@ static class TestScene
         model._spinType = SlotMachineModel.SpinType.Paid;
         return model;
     }
+
+    // The theme prefab's mechanics (the components on container), loaded as
+    // SlotMachineModel.LoadSlotMachine loads them: instantiated under the machine, which is active
+    // in the game by then. The machine's own Awake has run in the game; here it is marked so and the
+    // machine stays disabled, so that nothing of the view runs.
+    public static void LoadMechanics(SlotMachineModel model, GameObject container)
+    {
+        SlotMachine machine = model._view;
+        machine.m_Awoken = true;
+        machine.enabled = false;
+        machine.gameObject.SetActive(true);
+        model._themeConfig._customMechanicsContainer = container;
+        model.CustomMechanicsLoad();
+    }
 }
