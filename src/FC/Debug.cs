@@ -23,11 +23,6 @@ namespace FC
 			ZENLANIX.Debug.LogWarning(message);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			ZENLANIX.Debug.LogWarning(message, context);
-		}
-
 		public static void LogError(object message)
 		{
 			ZENLANIX.Debug.LogError(message);

@@ -56,11 +56,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return Decrypt().ToString();
         }
 
-        public string ToString(string format)
-        {
-            return Decrypt().ToString(format);
-        }
-
         public string ToString(string format, IFormatProvider provider)
         {
             return Decrypt().ToString(format, provider);

@@ -22,11 +22,9 @@ namespace DG.Tweening
 
 	public enum LoopType { Restart, Yoyo, Incremental }
 
-	public enum UpdateType { Normal, Late, Fixed }
-
 	public enum RotateMode { Fast, FastBeyond360 }
 
 	public enum PathType { Linear, CatmullRom }
 
-	public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+	public enum PathMode { Ignore, Full3D }
 }

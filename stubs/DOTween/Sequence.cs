@@ -53,13 +53,6 @@ namespace DG.Tweening
 			if (at > duration) duration = at;
 		}
 
-		internal void DoPrependInterval(float interval)
-		{
-			foreach (Item item in items) item.at += interval;
-			lastTweenInsertTime += interval;
-			duration += interval;
-		}
-
 		internal override bool Startup()
 		{
 			return true;

@@ -107,11 +107,6 @@ namespace DG.Tweening
 			return DOTween.Punch(() => target.localEulerAngles, x => target.localRotation = Quaternion.Euler(x), punch, duration, vibrato, elasticity).SetTarget(target);
 		}
 
-		public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
-		{
-			return target.DOShakePosition(duration, new Vector3(strength, strength, strength), vibrato, randomness, snapping, fadeOut);
-		}
-
 		public static Tweener DOShakePosition(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
 		{
 			return Shake(() => target.localPosition, x => target.localPosition = Snap(x, snapping), duration, strength, vibrato, fadeOut).SetTarget(target);

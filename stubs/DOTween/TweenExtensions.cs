@@ -49,13 +49,6 @@ namespace DG.Tweening
 			t.isPlaying = true;
 		}
 
-		public static void Rewind(this Tween t, bool includeDelay = true)
-		{
-			if (t == null || !t.active || t.sequenceParent != null) return;
-			t.RewindToStart(includeDelay);
-			t.isPlaying = false;
-		}
-
 		public static bool IsActive(this Tween t)
 		{
 			return t != null && t.active;

@@ -142,12 +142,6 @@ namespace DG.Tweening
 			return s;
 		}
 
-		public static Sequence PrependInterval(this Sequence s, float interval)
-		{
-			s.DoPrependInterval(interval);
-			return s;
-		}
-
 		public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
 		{
 			s.DoInsertCallback(s.duration, callback);

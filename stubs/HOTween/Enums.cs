@@ -4,16 +4,14 @@ namespace Holoville.HOTween
 	public enum EaseType
 	{
 		Linear,
-		EaseInSine, EaseOutSine, EaseInOutSine,
+		EaseInSine, EaseInOutSine,
 		EaseInQuad, EaseOutQuad, EaseInOutQuad,
-		EaseInCubic, EaseOutCubic, EaseInOutCubic,
-		EaseInQuart, EaseOutQuart, EaseInOutQuart,
-		EaseInQuint, EaseOutQuint, EaseInOutQuint,
-		EaseInExpo, EaseOutExpo, EaseInOutExpo,
-		EaseInCirc, EaseOutCirc, EaseInOutCirc,
-		EaseInElastic, EaseOutElastic, EaseInOutElastic,
-		EaseInBack, EaseOutBack, EaseInOutBack,
-		EaseInBounce, EaseOutBounce, EaseInOutBounce
+		EaseOutCubic, EaseInOutCubic,
+		EaseOutQuart,
+		EaseInQuint, EaseOutQuint,
+		EaseOutCirc,
+		EaseInBack, EaseOutBack,
+		EaseOutBounce
 	}
 
 	public enum LoopType { Restart, Yoyo, Incremental }

@@ -56,12 +56,6 @@ namespace Holoville.HOTween
 			return this;
 		}
 
-		public TweenParms Loops(int p_loops)
-		{
-			loops = p_loops;
-			return this;
-		}
-
 		public TweenParms Loops(int p_loops, LoopType p_loopType)
 		{
 			loops = p_loops;

@@ -6,13 +6,6 @@ public class IronSourcePlacement
     readonly string _rewardName;
     readonly int _rewardAmount;
 
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        _placementName = placementName;
-        _rewardName = rewardName;
-        _rewardAmount = rewardAmount;
-    }
-
     public string getPlacementName()
     {
         return _placementName;

@@ -13,7 +13,6 @@ namespace Spine {
 		}
 
 		public string Name { get { return name; } }
-		public float Duration { get { return duration; } set { duration = value; } }
 
 		/// <summary>
 		/// Applies every timeline between lastTime and time; a looping animation wraps both into

@@ -7,7 +7,5 @@ namespace Spine {
 		public AnimationStateData (SkeletonData skeletonData) {
 			this.skeletonData = skeletonData;
 		}
-
-		public SkeletonData SkeletonData { get { return skeletonData; } }
 	}
 }

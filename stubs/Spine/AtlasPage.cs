@@ -3,8 +3,5 @@
 namespace Spine {
 
 	public class AtlasPage {
-		public string name;
-		public object rendererObject;
-		public int width, height;
 	}
 }

@@ -12,18 +12,11 @@ namespace Spine {
 			this.data = data;
 		}
 
-		public SkeletonData Data { get { return data; } }
-		public Skin Skin { get { return skin; } set { skin = value; } }
-
 		/// <summary>
 		/// An empty name takes the skin off.
 		/// </summary>
 		public void SetSkin (string skinName) {
 			skin = data.FindSkin(skinName);
-		}
-
-		public void SetSkin (Skin newSkin) {
-			skin = newSkin;
 		}
 
 		public void Update (float delta) {

@@ -7,7 +7,5 @@ namespace Spine {
 		public Skin (string name) {
 			this.name = name;
 		}
-
-		public string Name { get { return name; } }
 	}
 }

@@ -25,9 +25,6 @@ namespace Spine {
 				if (value < endTime) completed = false;
 			}
 		}
-		public float EndTime { get { return endTime; } set { endTime = value; } }
-		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
-		public bool Loop { get { return loop; } set { loop = value; } }
 
 		internal void OnStart (AnimationState state, int index) { if (Start != null) Start(state, index); }
 		internal void OnEnd (AnimationState state, int index) { if (End != null) End(state, index); }

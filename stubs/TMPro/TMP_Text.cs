@@ -17,11 +17,8 @@ namespace TMPro
 
         public float fontSizeMax = 72;
         public bool enableAutoSizing;
-        public bool enableWordWrapping = true;
         public float lineSpacing;
         public Color32 outlineColor = new Color32(0, 0, 0, 255);
-        public float outlineWidth;
-        public FontStyles fontStyle;
         public TextRenderFlags renderMode = TextRenderFlags.Render;
         public Material fontSharedMaterial;
         private Material m_fontMaterial;

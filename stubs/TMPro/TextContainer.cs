@@ -6,6 +6,5 @@ namespace TMPro
     public class TextContainer : MonoBehaviour
     {
         public float width;
-        public float height;
     }
 }

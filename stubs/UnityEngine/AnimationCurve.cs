@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum WrapMode
     {
-        Once = 1,
         Loop = 2,
         PingPong = 4,
         Default = 0,
@@ -39,7 +38,6 @@ namespace UnityEngine
         public AnimationCurve() { }
 
         public int length { get { return keys.Length; } }
-        public Keyframe this[int index] { get { return keys[index]; } }
 
         void SortKeys() { Array.Sort(keys, (a, b) => a.time.CompareTo(b.time)); }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutine types: YieldInstruction, Coroutine, WaitForSeconds, WaitForSecondsRealtime,
-// WaitForEndOfFrame, WaitForFixedUpdate, WaitUntil, WaitWhile, CustomYieldInstruction, AsyncOperation, ResourceRequest.
+// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, AsyncOperation, ResourceRequest.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,24 +69,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
     // An operation that finishes later (scene load, resource load, web request); a coroutine waits until isDone.
     public class AsyncOperation : YieldInstruction
     {
@@ -95,27 +77,12 @@ namespace UnityEngine
 
         public virtual bool isDone { get { return m_IsDone; } }
         public virtual float progress { get { return m_Progress; } }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value(this);
-                else m_Completed += value;
-            }
-            remove { m_Completed -= value; }
-        }
-        Action<AsyncOperation> m_Completed;
 
         internal void Complete()
         {
             m_Progress = 1f;
             m_IsDone = true;
-            Action<AsyncOperation> done = m_Completed;
-            m_Completed = null;
-            if (done != null) done(this);
         }
     }
 

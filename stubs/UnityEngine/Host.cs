@@ -1,5 +1,5 @@
 // The engine stand-in's own host loop (not a Unity API): it keeps every live object, calls the lifecycle
-// messages in Unity's order, runs coroutines, Invoke and end-of-frame destroys, and advances Time.
+// messages in Unity's order, runs coroutines and end-of-frame destroys, and advances Time.
 // Frame() is one frame; Run/RunUntil run frames; Reset() clears the whole engine for the next test or run.
 using System;
 using System.Collections;
@@ -15,26 +15,16 @@ namespace UnityEngine
             public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
         }
 
-        sealed class Invocation
-        {
-            public MonoBehaviour target;
-            public string method;
-            public float due;
-            public float repeat;
-            public bool cancelled;
-        }
-
         static readonly List<GameObject> gameObjects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
         static readonly List<ScriptableObject> scriptableObjects = new List<ScriptableObject>();
         static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         static readonly Dictionary<Type, Messages> messageCache = new Dictionary<Type, Messages>();
 
-        // One frame: pending Starts, FixedUpdate steps, Invokes, Update, coroutines, LateUpdate,
+        // One frame: pending Starts, FixedUpdate steps, Update, coroutines, LateUpdate,
         // end-of-frame coroutines, destroys, then a requested scene load.
         public static void Frame()
         {
@@ -49,7 +39,6 @@ namespace UnityEngine
                 RunCoroutines(typeof(WaitForFixedUpdate));
                 Time.m_InFixedTimeStep = false;
             }
-            RunInvokes();
             CallAll(m => m.Update);
             RunCoroutines(null);
             CallAll(m => m.LateUpdate);
@@ -60,7 +49,6 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.m_Destroyed);
             gameObjects.RemoveAll(g => g.m_Destroyed);
             coroutines.RemoveAll(c => c.m_Done);
-            invokes.RemoveAll(i => i.cancelled);
         }
 
         // Runs frames until the given game time (unscaled) has passed.
@@ -98,7 +86,6 @@ namespace UnityEngine
             behaviours.Clear();
             pendingStarts.Clear();
             coroutines.Clear();
-            invokes.Clear();
             destroys.Clear();
             resources.Clear();
             Resources.ClearCache();
@@ -352,7 +339,6 @@ namespace UnityEngine
             if (mb != null)
             {
                 StopCoroutines(mb, x => true);
-                CancelInvokes(mb, null);
                 Messages m = MessagesOf(mb.GetType());
                 if (mb.m_EnabledCalled)
                 {
@@ -361,7 +347,6 @@ namespace UnityEngine
                 }
                 if (mb.m_Awoken) Call(mb, m.OnDestroy);
                 StopCoroutines(mb, x => true);
-                CancelInvokes(mb, null);
             }
             c.m_Destroyed = true;
         }
@@ -476,49 +461,6 @@ namespace UnityEngine
             var other = w as Coroutine;
             if (other != null) return other.m_Done;
             return true;
-        }
-
-        // Invoke by method name.
-
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
-        {
-            invokes.Add(new Invocation { target = target, method = method, due = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour target, string method)
-        {
-            foreach (Invocation i in invokes)
-                if (i.target == (object)target && (method == null || i.method == method)) i.cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            foreach (Invocation i in invokes)
-                if (!i.cancelled && i.target == (object)target && (method == null || i.method == method)) return true;
-            return false;
-        }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation i in invokes.ToArray())
-            {
-                if (i.cancelled) continue;
-                if (!Object.IsAlive(i.target))
-                {
-                    i.cancelled = true;
-                    continue;
-                }
-                if (Time.time < i.due) continue;
-                if (i.repeat < 0f) i.cancelled = true;
-                else i.due = i.repeat > 0f ? i.due + i.repeat : Time.time;
-                MethodInfo m = FindMethod(i.target.GetType(), i.method, null);
-                if (m == null || m.GetParameters().Length != 0)
-                {
-                    Debug.LogError("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called.");
-                    continue;
-                }
-                Call(i.target, m);
-            }
         }
 
         // Messages by name.

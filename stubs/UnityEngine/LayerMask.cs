@@ -6,8 +6,6 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        int m_Mask;
-
         // Unity's built-in layers; a project's own layers get the free slots by name as they are asked for.
         static readonly string[] names = new string[32];
 
@@ -19,11 +17,6 @@ namespace UnityEngine
             names[4] = "Water";
             names[5] = "UI";
         }
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
         public static string LayerToName(int layer)
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.MonoBehaviour: scripts whose Awake/OnEnable/Start/Update/... the Host calls,
-// with coroutines and Invoke by method name.
+// with coroutines (also started by method name).
 using System;
 using System.Collections;
 using System.Reflection;
@@ -47,10 +47,5 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c.m_Routine == routine); }
         public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.m_MethodName == methodName); }
         public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Host.CancelInvokes(this, null); }
-        public void CancelInvoke(string methodName) { Host.CancelInvokes(this, methodName); }
     }
 }

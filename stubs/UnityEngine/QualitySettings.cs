@@ -4,9 +4,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int level;
-
-        public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index) { level = index; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
     }
 }

@@ -37,19 +37,11 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             var request = new ResourceRequest { m_Asset = Load(path, type) };
             request.Complete();
             return request;
-        }
-
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (Object o in FindObjectsOfTypeAll(typeof(T))) list.Add((T)o);
-            return list.ToArray();
         }
         public static Object[] FindObjectsOfTypeAll(Type type)
         {

@@ -14,16 +14,6 @@ namespace UnityEngine
         public static string processorType { get { return RuntimeInformation.ProcessArchitecture.ToString(); } }
         public static int processorCount { get { return Environment.ProcessorCount; } }
 
-        // A stable id of this machine (a hash of its name), as Unity hashes the device's identifiers.
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName));
-                return Convert.ToHexString(hash).ToLowerInvariant();
-            }
-        }
-
         // No graphics device: the lowest values Unity reports.
         public static int graphicsShaderLevel { get { return 0; } }
         public static string graphicsDeviceVersion { get { return "Null Device"; } }

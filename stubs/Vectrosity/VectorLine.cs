@@ -5,9 +5,9 @@ using UnityEngine;
 
 namespace Vectrosity
 {
-	public enum LineType { Continuous, Discrete }
+	public enum LineType { Continuous }
 
-	public enum Joins { Weld, None }
+	public enum Joins { Weld }
 
 	public class VectorLine
 	{

@@ -11,7 +11,6 @@ public class tk2dTextMesh : MonoBehaviour
 		UpdateNone = 0,
 		UpdateText = 1,
 		UpdateColors = 2,
-		UpdateBuffers = 4,
 	}
 
 	[SerializeField] private string _text = string.Empty;

@@ -10,7 +10,6 @@ namespace DG.Tweening.Core
 	public class TweenerCore<T1, T2, TPlugOptions> : Tweener
 	{
 		public T2 startValue, endValue;
-		public TPlugOptions plugOptions;
 
 		internal readonly DOGetter<T1> getter;
 		internal readonly DOSetter<T1> setter;

@@ -5,7 +5,6 @@ using UnityEngine;
 namespace Spine.Unity {
 
 	public class SkeletonDataAsset : ScriptableObject {
-		public TextAsset skeletonJSON;
 		private SkeletonData skeletonData;
 		private AnimationStateData stateData;
 

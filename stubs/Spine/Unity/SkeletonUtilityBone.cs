@@ -5,7 +5,6 @@ using UnityEngine;
 namespace Spine.Unity {
 
 	public class SkeletonUtilityBone : MonoBehaviour {
-		public string boneName;
 
 		/// <summary>
 		/// Looks the bone up again; there are no bones to find, so the transform stays as it is.

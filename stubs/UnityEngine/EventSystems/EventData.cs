@@ -3,9 +3,6 @@ namespace UnityEngine.EventSystems
 {
 	public class BaseEventData
 	{
-		public BaseEventData(EventSystem eventSystem)
-		{
-		}
 	}
 
 	public class PointerEventData : BaseEventData
@@ -13,12 +10,7 @@ namespace UnityEngine.EventSystems
 		public enum InputButton
 		{
 			Left = 0,
-			Right = 1,
-			Middle = 2
-		}
-
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-		{
+			Right = 1
 		}
 
 		public InputButton button { get; set; }

@@ -13,11 +13,6 @@ namespace UnityEngine.EventSystems
 			get { return _selected; }
 		}
 
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			_selected = selected;
-		}
-
 		void OnEnable()
 		{
 			current = this;

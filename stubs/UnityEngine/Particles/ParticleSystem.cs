@@ -9,8 +9,7 @@ namespace UnityEngine
 	public enum ParticleSystemSimulationSpace
 	{
 		Local = 0,
-		World = 1,
-		Custom = 2
+		World = 1
 	}
 
 	public class ParticleSystem : Component

@@ -16,8 +16,7 @@ namespace UnityEngine
 	public enum DepthTextureMode
 	{
 		None = 0,
-		Depth = 1,
-		DepthNormals = 2
+		Depth = 1
 	}
 
 	public class Camera : Behaviour
@@ -97,8 +96,6 @@ namespace UnityEngine
 
 	public enum FogMode
 	{
-		Linear = 1,
-		Exponential = 2,
 		ExponentialSquared = 3
 	}
 }
@@ -108,15 +105,11 @@ namespace UnityEngine.Rendering
 	public enum OpaqueSortMode
 	{
 		Default = 0,
-		FrontToBack = 1,
-		NoDistanceSort = 2
+		FrontToBack = 1
 	}
 
 	public enum AmbientMode
 	{
-		Skybox = 0,
-		Trilight = 1,
-		Flat = 3,
-		Custom = 4
+		Skybox = 0
 	}
 }

@@ -35,8 +35,6 @@ namespace UnityEngine
 		public void SetFloat(int id, float value) { _values[id] = value; }
 		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public float GetFloat(int id) { return Get(id, 0f); }
-
-		public void SetInt(string name, int value) { SetFloat(name, value); }
 		public void SetInt(int id, int value) { SetFloat(id, value); }
 
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }

@@ -15,8 +15,7 @@ namespace UnityEngine
 
 	public enum TextureWrapMode
 	{
-		Repeat,
-		Clamp
+		Repeat
 	}
 
 	public class Texture : Object

@@ -19,8 +19,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_Name ?? ""; } }
         public int buildIndex { get { return m_BuildIndex; } }
-        public bool isLoaded { get { return SceneManager.IsLoaded(this); } }
-        public bool IsValid() { return m_Name != null; }
     }
 
     public static class SceneManager
@@ -45,9 +43,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Request(new Scene { m_Name = sceneName, m_BuildIndex = -1 }, mode); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Request(new Scene { m_Name = "", m_BuildIndex = sceneBuildIndex }, mode); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Request(new Scene { m_Name = sceneName, m_BuildIndex = -1 }, mode); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Request(new Scene { m_Name = "", m_BuildIndex = sceneBuildIndex }, mode); }
 
@@ -61,11 +56,6 @@ namespace UnityEngine.SceneManagement
             Action<Scene> handler = sceneUnloaded;
             if (handler != null) handler(scene);
             return true;
-        }
-
-        internal static bool IsLoaded(Scene scene)
-        {
-            return loaded.Exists(s => s.m_Name == scene.m_Name && s.m_BuildIndex == scene.m_BuildIndex);
         }
 
         static AsyncOperation Request(Scene scene, LoadSceneMode mode)

@@ -4,9 +4,6 @@ namespace UnityEngine
 	[System.Serializable]
 	public class RectOffset
 	{
-		public int left { get; set; }
-		public int right { get; set; }
 		public int top { get; set; }
-		public int bottom { get; set; }
 	}
 }

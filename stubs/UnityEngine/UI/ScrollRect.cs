@@ -9,8 +9,7 @@ namespace UnityEngine.UI
 		public enum MovementType
 		{
 			Unrestricted,
-			Elastic,
-			Clamped
+			Elastic
 		}
 
 		public RectTransform content { get; set; }

@@ -7,12 +7,6 @@ namespace UnityEngine.UI
 		float _minValue;
 		float _maxValue = 1f;
 
-		public float minValue
-		{
-			get { return _minValue; }
-			set { _minValue = value; this.value = _value; }
-		}
-
 		public float maxValue
 		{
 			get { return _maxValue; }
