@@ -3,11 +3,8 @@
 /// </summary>
 public class BonusModel
 {
-	private Brain _brain;
-
 	public BonusModel(Brain brain)
 	{
-		_brain = brain;
 	}
 
 	/// <summary>

@@ -19,7 +19,6 @@ public class BonusWheelSlice : MonoBehaviour
 	public GameObject _jackpotVFX;
 
 	public bool _isJackpotSlice { get; private set; }
-	public int _index { get; private set; }
 	public double _value { get; private set; }
 	public BonusWheelPrizeType _type { get; private set; }
 	public bool _gold { get; private set; }
@@ -36,7 +35,6 @@ public class BonusWheelSlice : MonoBehaviour
 
 	public void SetData(int index, Color color, double value, BonusWheelPrizeType type, bool gold)
 	{
-		_index = index;
 		_type = type;
 		_gold = gold;
 		if (_background != null)

@@ -9,9 +9,6 @@ public class FCSymbolMask : MonoBehaviour
 	private static int _stencilRefId;
 	private static int _stencilReadMaskId;
 
-	public int _uniqueId { get; private set; }
-	public int _maskBits { get; private set; } = 255;
-
 	/// <summary>
 	/// Looks up the stencil properties of the mask shaders once, at start-up.
 	/// </summary>
@@ -23,8 +20,6 @@ public class FCSymbolMask : MonoBehaviour
 
 	public void SetUniqueId(int uniqueId, int maskBits)
 	{
-		_uniqueId = uniqueId;
-		_maskBits = maskBits;
 		foreach (Renderer r in GetComponentsInChildren<Renderer>(true))
 		{
 			foreach (Material material in r.sharedMaterials)

@@ -23,11 +23,8 @@ public class NewGameUnlockedScreen : WindowV2
 	public string _tournamentsTitle = "TOURNAMENTS UNLOCKED!";
 	public string _freeMaxBetTitle = "FREE MAX BET EARNED!";
 
-	public string _themeId { get; private set; }
-
 	public void Set(string themeId, bool removeButtons, string description, bool showDescriptions)
 	{
-		_themeId = themeId;
 		Show(_newGameTitle, showDescriptions ? description : string.Empty, removeButtons);
 		if (_themeTitle != null)
 		{

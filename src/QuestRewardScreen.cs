@@ -11,13 +11,8 @@ public class QuestRewardScreen : WindowV2
 	public TextBoxProxy _coins;
 	public TextBoxProxy _gems;
 
-	public Quest _quest { get; private set; }
-	public bool _popup { get; private set; }
-
 	public void Init(Quest quest, bool popup)
 	{
-		_quest = quest;
-		_popup = popup;
 		if (_title != null)
 		{
 			_title.text = quest.GetTitleText();

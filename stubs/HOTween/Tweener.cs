@@ -80,7 +80,7 @@ namespace Holoville.HOTween
 				t.onComplete = () =>
 				{
 					if (onComplete != null) onComplete();
-					if (onCompleteWParms != null) onCompleteWParms(new TweenEvent(this, onCompleteParms));
+					if (onCompleteWParms != null) onCompleteWParms(new TweenEvent(onCompleteParms));
 				};
 			}
 			if (isFrom)

@@ -7,11 +7,8 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
     public class HideIfAttribute : Attribute
     {
-        public string Condition;
-
         public HideIfAttribute(string condition)
         {
-            Condition = condition;
         }
     }
 }

@@ -71,7 +71,7 @@ namespace UnityEngine
             try
             {
                 foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
                         if (t != null && !t.IsAbstract && GetComponent(t) == null && !m_Adding.Contains(t)) AddComponent(t);
             }
             finally

@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine.QualitySettings: the chosen quality level, kept as a value.
+// Stand-in for UnityEngine.QualitySettings: choosing a quality level changes nothing, as nothing is drawn.
 namespace UnityEngine
 {
     public static class QualitySettings
     {
-        static int level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
     }
 }

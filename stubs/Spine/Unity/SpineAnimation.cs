@@ -5,10 +5,7 @@ using UnityEngine;
 namespace Spine.Unity {
 
 	public class SpineAnimation : PropertyAttribute {
-		public string dataField;
-
 		public SpineAnimation (string dataField = "") {
-			this.dataField = dataField;
 		}
 	}
 }
