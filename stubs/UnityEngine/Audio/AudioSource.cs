@@ -13,6 +13,15 @@ namespace UnityEngine
 		{
 			get { return frequency > 0 ? (float)samples / frequency : 0f; }
 		}
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			var clip = new AudioClip();
+			clip.name = name;
+			clip.samples = lengthSamples;
+			clip.frequency = frequency;
+			return clip;
+		}
 	}
 
 	public class AudioSource : Behaviour
