@@ -5,6 +5,8 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
 
+        public static void InitState(int seed) { rng = new System.Random(seed); }
+
         // Called by Host.Reset: a fresh, unseeded generator.
         internal static void Reset() { rng = new System.Random(); }
 
