@@ -868,10 +868,22 @@ public class Brain : MonoBehaviour
 
     public void CancelIapStoreWaiter()
     {
+        if (_iapStoreWaiter != null)
+        {
+            StopCoroutine(_iapStoreWaiter);
+        }
     }
 
     public void RunIapStoreWaiter()
     {
+        CancelIapStoreWaiter();
+        _iapStoreWaiter = StartCoroutine(IapStoreWaiter());
+    }
+
+    IEnumerator IapStoreWaiter()
+    {
+        yield return new WaitForSeconds(30f);
+        IAPManager.instance.PurchaseFailedEvent("Store timeout.");
     }
 
     IEnumerator PendingIapTrackingEventsTick()

@@ -12,8 +12,12 @@ public class GenericAnimationSoundEvent: MonoBehaviour {
 	public AudioSource _soundSource { get; private set; }
 
 	void Awake() {
+		if (_eventListener != null)
+			_eventListener.OnEventReceived += HandleEvent;
 	}
 	
 	public void HandleEvent(string s) {
+		if (s == _eventName && !_dontPlaySound && FCSoundClip.IsValid(_sound))
+			AudioPlayer.instance.PlaySoundEffect(_sound, 0f, 1f, source => _soundSource = source);
 	}
 }

@@ -468,7 +468,7 @@ public class SymbolAnimation : MonoBehaviour
 
 	public void SetBlurredStatic(bool status)
 	{
-
+		FCUtils.SafeSetStatus(_blurredStatic, status);
 	}
 	
 	public void Play(ReelSymbol symbol, PaylineController.PaylineAnimationState state)

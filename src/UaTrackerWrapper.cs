@@ -68,6 +68,7 @@ public class UaTrackerWrapper : MonoBehaviour
 	public void DidReceiveConversionData(string conversionData)
 	{
 		TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.attribution, TrackingEventType.received) { success = true, val = Time.time, txt_val = conversionData }, true);
+		ProcessConversionData(conversionData);
 	}
 
 	[Conditional("UNITY_EDITOR")]
