@@ -288,20 +288,17 @@ namespace GameServer
 
 		static JObject GuidResponse(string guid, bool hasData, string deviceId, string pdJson, int rid)
 		{
-			string message = guid + "," + (hasData ? "True" : "False") + "," + deviceId + "," + MessageHash.Date(default(DateTime));
-			if (!string.IsNullOrEmpty(pdJson))
-			{
-				message += "," + pdJson;
-			}
-			return new JObject
-			{
-				["guid"] = guid,
-				["hasData"] = hasData,
-				["deviceId"] = deviceId,
-				["pdJson"] = pdJson,
-				["rid"] = rid,
-				["hash"] = MessageHash.Hash(message, rid),
-			};
+			return Hashed(new global::GuidResponse { guid = guid, hasData = hasData, deviceId = deviceId, pdJson = pdJson, rid = rid });
+		}
+
+		/// <summary>
+		/// A hashed answer is the game's own message, hashed and written as its client hashes and
+		/// reads it.
+		/// </summary>
+		static JObject Hashed(ValidatingMessage message)
+		{
+			message.SetHash();
+			return JObject.Parse(JsonFx.Json.JsonWriter.Serialize(message));
 		}
 
 		/// <summary>
@@ -345,17 +342,7 @@ namespace GameServer
 			string guid = Decode(form, "_guid");
 			string deviceId = Decode(form, "_deviceId");
 			int rid = Int(form, "rid");
-			bool valid = AcceptReceipts;
-			string message = receiptId + "," + (valid ? "True" : "False") + "," + guid + "," + deviceId;
-			return Json(new JObject
-			{
-				["guid"] = guid,
-				["valid"] = valid,
-				["deviceId"] = deviceId,
-				["receiptId"] = receiptId,
-				["rid"] = rid,
-				["hash"] = MessageHash.Hash(message, rid),
-			});
+			return Json(Hashed(new ReceiptVerificationResponse { guid = guid, valid = AcceptReceipts, deviceId = deviceId, receiptId = receiptId, rid = rid }));
 		}
 
 		#region Tournaments
@@ -415,35 +402,12 @@ namespace GameServer
 				});
 			}
 
-			int rid = Int(form, "rid");
-			string theme = Field(form, "t");
-			string message = string.Join(",", guid, key, score.score.ToString("r"), rank.ToString("d"), "True",
-				MessageHash.Date(default(DateTime)), "0", "0", "", theme, "", rid.ToString("d"));
-			return Json(new JObject
-			{
-				["guid"] = guid,
-				["key"] = key,
-				["score"] = score.score,
-				["rank"] = rank,
-				["final"] = true,
-				["machine"] = theme,
-				["rid"] = rid,
-				["hash"] = MessageHash.Hash(message, rid),
-			});
+			return Json(Hashed(new TournamentUserScore { guid = guid, key = key, score = score.score, rank = rank, final = true, machine = Field(form, "t"), rid = Int(form, "rid") }));
 		}
 
 		string PostProgressiveScore(Dictionary<string, string> form)
 		{
-			int rid = Int(form, "rid");
-			double pool = Scores(Field(form, "k")).Sum(s => s.bet);
-			ulong p = (ulong)pool;
-			string message = string.Join(",", p.ToString(), "", "0", "", "", "0", "False");
-			return Json(new JObject
-			{
-				["p"] = p,
-				["rid"] = rid,
-				["hash"] = MessageHash.Hash(message, rid),
-			});
+			return Json(Hashed(new ProgressiveTournamentResponse { p = (ulong)Scores(Field(form, "k")).Sum(s => s.bet), rid = Int(form, "rid") }));
 		}
 
 		#endregion
