@@ -142,7 +142,7 @@ namespace GamePlayer
 		/// </summary>
 		static GameObject ImportantStuffPrefab()
 		{
-			return Template("ImportantStuff", typeof(TuningDataManager), typeof(ConsoleLog), typeof(WindowManager), typeof(FreeGiftManager), typeof(UaTrackerWrapper));
+			return WindowBackClick(Template("ImportantStuff", typeof(TuningDataManager), typeof(ConsoleLog), typeof(WindowManager), typeof(FreeGiftManager), typeof(UaTrackerWrapper)));
 		}
 
 		static ReelSpinManager ReelSpinManagerPrefab()
@@ -209,6 +209,7 @@ namespace GamePlayer
 			footprint.tiledLobby = "UILobby";
 			footprint.slotMachine = "SlotMachine";
 			footprint.bigTexts = "BigTexts";
+			RegisterLobbyWindows(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
@@ -304,6 +305,72 @@ namespace GamePlayer
 			machine._reelsHolder = Child(go, "Reels").transform;
 			machine._symbolCollectionManagerPrefab = Template("SymbolCollectionManager", typeof(SymbolCollectionManager)).GetComponent<SymbolCollectionManager>();
 			return go;
+		}
+
+		#endregion
+
+		#region The lobby's windows
+
+		/// <summary>
+		/// The windows that the lobby's jobs open by their footprint names, as placeholders holding
+		/// the game's own components and the fields those jobs read.
+		/// </summary>
+		static void RegisterLobbyWindows(PrefabFootprintConfig footprint)
+		{
+			footprint.options = Window(OptionsPrefab());
+		}
+
+		/// <summary>
+		/// The options: the music and sound switches.
+		/// </summary>
+		static GameObject OptionsPrefab()
+		{
+			GameObject go = Template("Options", typeof(RectTransform));
+			OptionsScreen options = go.AddComponent<OptionsScreen>();
+			options._musicToggle = Child(go, "Music", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
+			options._soundEffectToggle = Child(go, "Sound", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
+			return go;
+		}
+
+		/// <summary>
+		/// The window manager's full-screen block under the open windows: a click on it closes the
+		/// top window.
+		/// </summary>
+		static GameObject WindowBackClick(GameObject importantStuff)
+		{
+			WindowManager windows = importantStuff.GetComponent<WindowManager>();
+			windows._backClickButton = UiButton(importantStuff, "BackClick");
+			windows._backClickBlock = windows._backClickButton.GetComponent<Image>();
+			windows._backClickBlock.gameObject.SetActive(false);
+			return importantStuff;
+		}
+
+		/// <summary>
+		/// Registers a window's prefab under its name, which the footprint holds.
+		/// </summary>
+		static string Window(GameObject template)
+		{
+			Host.RegisterResource(template.name, template);
+			return template.name;
+		}
+
+		/// <summary>
+		/// A uGUI button with its image as the graphic it tints.
+		/// </summary>
+		static Button UiButton(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name, typeof(Image), typeof(Button));
+			Button button = go.GetComponent<Button>();
+			button.targetGraphic = go.GetComponent<Image>();
+			return button;
+		}
+
+		/// <summary>
+		/// A private [SerializeField] field, as the prefab's inspector sets it.
+		/// </summary>
+		static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		#endregion
