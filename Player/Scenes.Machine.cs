@@ -3,7 +3,6 @@
 // prefabs, holding the game's own components and the fields the machine's load and spin read. Its
 // tuning (reel strips, paytable, paylines) is Resources/tuning - classic.txt.
 using System;
-using System.Reflection;
 using UnityEngine;
 
 namespace GamePlayer
@@ -136,7 +135,7 @@ namespace GamePlayer
 		{
 			GameObject go = Template("SlotMachineUi", typeof(RectTransform));
 			UiManagerSlotMachine ui = go.AddComponent<UiManagerSlotMachine>();
-			ui._spinButton = Button(go, "Spin");
+			ui._spinButton = ButtonWrapper(go, "Spin");
 			ui._blackLayers = Child(go, "BlackLayers", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			Balance(go, "Bet", CreditBalance.CreditBalanceType.BetAmount);
 			Balance(go, "LastWin", CreditBalance.CreditBalanceType.LastWin);
@@ -144,17 +143,9 @@ namespace GamePlayer
 			return go;
 		}
 
-		static tk2dFcButtonWrapper Button(GameObject parent, string name)
+		static tk2dFcButtonWrapper ButtonWrapper(GameObject parent, string name)
 		{
 			return Child(parent, name, typeof(UnityEngine.UI.Button), typeof(tk2dFcButtonWrapper)).GetComponent<tk2dFcButtonWrapper>();
-		}
-
-		/// <summary>
-		/// A serialized private field, set as the asset loader sets it.
-		/// </summary>
-		static void Set(object target, string field, object value)
-		{
-			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 		}
 
 		#endregion
