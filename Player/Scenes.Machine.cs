@@ -21,12 +21,15 @@ namespace GamePlayer
 	{
 		#region The classic machine
 
-		static void RegisterClassicMachine(PrefabFootprintConfig footprint)
+		static void RegisterClassicMachine(GameSettingsAsset settings, PrefabFootprintConfig footprint)
 		{
+			// Reels move by the spin sequence that the spin's outcome names, else the theme's plain one.
+			settings._reelSpinManagerMode._value = ReelSpinManager.ReelSpinManagerMode.SetModeBasedOnServerSpins;
 			footprint.reelsConfigData = "ReelsConfigData";
 			footprint.genericBigWin = Template("BigWin - generic", typeof(BigWinTextSkin)).GetComponent<BigWinTextSkin>();
 			Register(ReelsConfigDataPrefab());
-			Host.RegisterResource("reels config - 3x5", ReelsConfig3x5());
+			ReelsConfigAsset reels = ReelsConfig3x5();
+			Host.RegisterResource("reels config - 3x5", reels);
 
 			GameObject go = Template("slot machine - " + ClassicMachine.ID);
 			SlotMachineThemeConfig theme = go.AddComponent<SlotMachineThemeConfig>();
@@ -35,7 +38,13 @@ namespace GamePlayer
 			theme._reelConfigId = ClassicMachine.REELS;
 			theme._tuningConfig = Resources.Load<TextAsset>("tuning - " + ClassicMachine.ID);
 			theme._symbols = Array.ConvertAll(ClassicMachine.SYMBOLS, value => SymbolPrefab(go, value));
+			theme._reelSpinList = ReelSpinListPrefab();
+			theme._themeSpecificUIObjectPrefab = FlowPrefab();
+			// No voice-over pack: the theme's sounds are its own.
+			theme._voPack = AudioPlayerGlobalAudio.VoPack.None;
 			Register(go);
+			// The game's server draws this theme's spins.
+			_server.AddTheme(theme, reels._reelsConfig);
 			// Its lobby card: a tile enters its theme once the card is shown.
 			Register(Template(new LobbyConfig().GetLobbyCardResourceName(ClassicMachine.ID), typeof(RectTransform), typeof(ThemeSelectorCard)));
 		}
@@ -71,7 +80,7 @@ namespace GamePlayer
 			Set(config, "_reelPadding", 10f);
 			Set(config, "_maxSymbolsPerReel", 5);
 			Set(config, "_reelPrefab", ReelPrefab());
-			Set(config, "_symbolPrefab", Template("ReelSymbol", typeof(ReelSymbol2D)).GetComponent<ReelSymbol2D>());
+			Set(config, "_symbolPrefab", ReelSymbolPrefab());
 			Set(config, "_slotMachineExtras", SlotMachineExtrasPrefab());
 			ReelsConfigAsset asset = ScriptableObject.CreateInstance<ReelsConfigAsset>();
 			asset._reelsConfig = config;
@@ -97,6 +106,62 @@ namespace GamePlayer
 		}
 
 		/// <summary>
+		/// The theme's own object: the steps that run in turn after the reels stop (SlotMachineFlow),
+		/// which show the winning paylines, pay the win and make the machine ready again.
+		/// </summary>
+		static GameObject FlowPrefab()
+		{
+			GameObject go = Template("classic - flow", typeof(SlotMachineFlow));
+			Child(go, "Paylines", typeof(PaylinesFlow)).GetComponent<FlowMechanics>().executionOrder = 10;
+			Child(go, "Credits", typeof(CreditsFlow)).GetComponent<FlowMechanics>().executionOrder = 20;
+			Child(go, "AutoSpin", typeof(AutoSpinFlow)).GetComponent<FlowMechanics>().executionOrder = 100;
+			return go;
+		}
+
+		/// <summary>
+		/// A place for a symbol on a reel, holding the symbol's art.
+		/// </summary>
+		static ReelSymbol2D ReelSymbolPrefab()
+		{
+			GameObject go = Template("ReelSymbol");
+			ReelSymbol2D symbol = go.AddComponent<ReelSymbol2D>();
+			Set(symbol, "_symbolRoot", Child(go, "Symbol").transform);
+			return symbol;
+		}
+
+		/// <summary>
+		/// How the reels move: every reel spins forward at 20 symbols a second, the first for a
+		/// second and each next one a quarter second longer; halfway it cuts to the strip position
+		/// from which it lands on the outcome.
+		/// </summary>
+		static ReelSpinList ReelSpinListPrefab()
+		{
+			GameObject go = Template("ReelSpinList");
+			ReelSpinList list = go.AddComponent<ReelSpinList>();
+			ReelSpinMovementConfiguration normal = Child(go, "Normal", typeof(ReelSpinMovementConfiguration)).GetComponent<ReelSpinMovementConfiguration>();
+			normal._movement = ReelSpinMovement.Normal;
+			normal._symbolsPerSecond = 20f;
+			ReelSpinBlock block = Child(go, "NormalBlock", typeof(ReelSpinBlock)).GetComponent<ReelSpinBlock>();
+			block._movementConfig = normal;
+			ReelSpinSequence sequence = Child(go, "NormalSpin", typeof(ReelSpinSequence)).GetComponent<ReelSpinSequence>();
+			sequence._type = ReelSpinSequence.ReelSpinSequenceType.NormalSpin;
+			sequence._reelSequences = new System.Collections.Generic.List<SingleReelSequence>();
+			for (int reel = 0; reel < 5; reel++)
+			{
+				SingleReelSequence reelSequence = Child(sequence.gameObject, "Reel" + reel, typeof(SingleReelSequence)).GetComponent<SingleReelSequence>();
+				var timed = new SingleReelSequence.TimedReelSpinBlock();
+				timed._block = block;
+				timed._time = 1f + 0.25f * reel;
+				timed._cut = true;
+				timed._cutTime = 0.5f;
+				reelSequence._spinBlocks = new[] { timed };
+				sequence._reelSequences.Add(reelSequence);
+			}
+			list._normalSpinNoSuspense = sequence;
+			return list;
+		}
+
+		/// <summary>
 		/// One symbol of the theme, with its static art as an animation prefab.
 		/// </summary>
 		static Symbol SymbolPrefab(GameObject theme, SymbolValue value)
@@ -106,6 +171,22 @@ namespace GamePlayer
 			symbol._name = value.ToString();
 			symbol._symbolAnimation = Template("symbol - " + value, typeof(SymbolAnimation)).GetComponent<SymbolAnimation>();
 			return symbol;
+		}
+
+		/// <summary>
+		/// The machine's own parts that playing it reads: its symbol collection, the spin button of
+		/// the UiManagerSlotMachine it requires, the payline display and the off-screen cameras that
+		/// winning symbols animate in.
+		/// </summary>
+		static void MachineParts(SlotMachine machine, UiManagerSlotMachine ui)
+		{
+			machine._symbolCollectionManagerPrefab = SymbolCollectionManagerPrefab();
+			ui._spinButton = ButtonWrapper(machine.gameObject, "Spin");
+			Child(machine.gameObject, "Paylines", typeof(PaylineController));
+			OffScreenCameras cameras = Child(machine.gameObject, "OffScreenCameras", typeof(OffScreenCameras)).GetComponent<OffScreenCameras>();
+			cameras._animationsRoot = Child(cameras.gameObject, "Animations").transform;
+			cameras._camerasRoot = Child(cameras.gameObject, "Cameras").transform;
+			cameras._cameraPrefab = Template("OffScreenCamera", typeof(Camera), typeof(tk2dCamera)).GetComponent<tk2dCamera>();
 		}
 
 		/// <summary>
@@ -121,7 +202,7 @@ namespace GamePlayer
 
 		/// <summary>
 		/// What the layout adds to the machine: its bottom bar (UiManagerSlotMachine) with the spin
-		/// button and the bet, last win and free spins balances.
+		/// and bet buttons and the bet, last win and free spins balances.
 		/// </summary>
 		static SlotMachineExtras SlotMachineExtrasPrefab()
 		{
@@ -136,6 +217,9 @@ namespace GamePlayer
 			GameObject go = Template("SlotMachineUi", typeof(RectTransform));
 			UiManagerSlotMachine ui = go.AddComponent<UiManagerSlotMachine>();
 			ui._spinButton = ButtonWrapper(go, "Spin");
+			ui._betPlus = ButtonWrapper(go, "BetPlus");
+			ui._betMinus = ButtonWrapper(go, "BetMinus");
+			ui._maxBet = ButtonWrapper(go, "MaxBet");
 			ui._blackLayers = Child(go, "BlackLayers", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			Balance(go, "Bet", CreditBalance.CreditBalanceType.BetAmount);
 			Balance(go, "LastWin", CreditBalance.CreditBalanceType.LastWin);

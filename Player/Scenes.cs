@@ -18,15 +18,19 @@ namespace GamePlayer
 	public static partial class Scenes
 	{
 		static GameObject _templates;
+		static GameServer.Server _server;
 
 		/// <summary>
-		/// Starts the stand-in game server on this machine with the tuning data it hands out, and
-		/// points the game's GAME_SERVER_URL setting at it.
+		/// Starts the stand-in game server on this machine with the tuning data and quest list it
+		/// hands out (and, as the machines are built, the themes it draws spins for), and points the
+		/// game's GAME_SERVER_URL setting at it.
 		/// </summary>
 		public static GameServer.Server StartServer()
 		{
 			GameServer.Server server = GameServer.Server.Start();
 			server.TuningJson = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "tuning.json"));
+			server.QuestList = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "quests.txt"));
+			_server = server;
 			Environment.SetEnvironmentVariable(RemoteSaves.SERVER_URL_SETTING, server.Url);
 			return server;
 		}
@@ -147,7 +151,9 @@ namespace GamePlayer
 
 		static ReelSpinManager ReelSpinManagerPrefab()
 		{
-			return Template("ReelSpinManager", typeof(ReelSpinManager)).GetComponent<ReelSpinManager>();
+			ReelSpinManager spins = Template("ReelSpinManager", typeof(ReelSpinManager)).GetComponent<ReelSpinManager>();
+			spins._reelSpinManagerMode = ReelSpinManager.ReelSpinManagerMode.UseModeFromGameSettings;
+			return spins;
 		}
 
 		static GameObject SpewManagerPrefab()
@@ -210,7 +216,7 @@ namespace GamePlayer
 			footprint.slotMachine = "SlotMachine";
 			footprint.bigTexts = "BigTexts";
 			RegisterLobbyWindows(footprint);
-			RegisterClassicMachine(footprint);
+			RegisterClassicMachine(asset, footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
@@ -232,7 +238,8 @@ namespace GamePlayer
 			GameObject go = Template("LobbyTopBar", typeof(RectTransform), typeof(uGUICanvasAutoScaler));
 			LobbyTopBar bar = go.AddComponent<LobbyTopBar>();
 			bar._mainScreenTop = Child(go, "Top", typeof(UIComponent)).GetComponent<UIComponent>();
-			Child(go, "ExpBar", typeof(ExpManager));
+			ExpManager exp = Child(go, "ExpBar", typeof(ExpManager), typeof(ProgressBarControlBase)).GetComponent<ExpManager>();
+			exp._progressBar = exp.GetComponent<ProgressBarControlBase>();
 			Child(go, "Keys", typeof(KeyManager));
 			bar._creditBalance = Balance(go, "Coins", CreditBalance.CreditBalanceType.TotalCredits);
 			Balance(go, "Gems", CreditBalance.CreditBalanceType.Gems);
@@ -245,6 +252,7 @@ namespace GamePlayer
 			CreditBalance balance = go.AddComponent<CreditBalance>();
 			balance._type = type;
 			balance._textBox = go.AddComponent<TextBoxProxy>();
+			balance._coinTarget = go.transform;
 			return balance;
 		}
 
@@ -315,8 +323,7 @@ namespace GamePlayer
 			UiManagerSlotMachine ui = go.AddComponent<UiManagerSlotMachine>();
 			ui._blackLayers = Child(go, "BlackLayers", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			machine._reelsHolder = Child(go, "Reels").transform;
-			machine._symbolCollectionManagerPrefab = SymbolCollectionManagerPrefab();
-			ui._spinButton = ButtonWrapper(go, "Spin");
+			MachineParts(machine, ui);
 			return go;
 		}
 

@@ -325,12 +325,25 @@ public class RemoteSaves : MonoBehaviour
 		}
 		if (response.ql.IsNotEmpty() && QuestManager.instance != null)
 		{
-			QuestManager.instance.GotQuestData(response.ql);
+			StartCoroutine(GotQuestDataCor(response.ql));
 		}
 
 		// A new player's guid has just come: the server learns who plays on this device.
 		HelperMethods.LaunchedGameAndGuidHasBeenSet(DataPersister.instance._data.guid);
 
+	}
+
+	/// <summary>
+	/// The quest list hooks the slot machine's events, so a list that comes while the game is still
+	/// loading waits for the loading chain (GameLoadingManager) to have made the machine.
+	/// </summary>
+	IEnumerator GotQuestDataCor(string questList)
+	{
+		while (!GameLoadingManager._loaded)
+		{
+			yield return null;
+		}
+		QuestManager.instance.GotQuestData(questList);
 	}
 
 	/// <summary>

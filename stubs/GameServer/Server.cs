@@ -18,7 +18,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-	public class Server : IDisposable
+	public partial class Server : IDisposable
 	{
 		class Player
 		{
@@ -53,6 +53,10 @@ namespace GameServer
 		/// The tuning data (a JSON object) handed out with a save's answer; serverTime is set on it.
 		/// </summary>
 		public string TuningJson = "{}";
+		/// <summary>
+		/// The quest list (one quest a line) handed out with a save's answer that asks for it.
+		/// </summary>
+		public string QuestList;
 		public int RequiredVersion;
 		public int OptionalVersion;
 		/// <summary>
@@ -278,6 +282,14 @@ namespace GameServer
 				JObject tuning = JObject.Parse(string.IsNullOrEmpty(TuningJson) ? "{}" : TuningJson);
 				tuning["serverTime"] = DateTime.UtcNow.ToString("o");
 				response["t"] = tuning;
+			}
+			if (!string.IsNullOrEmpty(Field(form, "spins")))
+			{
+				response["s"] = Spins(Field(form, "spins"));
+			}
+			if (Field(form, "quests") == "1" && QuestList != null)
+			{
+				response["ql"] = QuestList;
 			}
 			if (Field(form, "gifts") == "1")
 			{
