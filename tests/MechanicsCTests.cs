@@ -11,10 +11,12 @@ using static TestScene;
 // (row r of a reel shows its strip at stop + r, Resources/tuning - classic.txt).
 public class MechanicsCTests : IDisposable
 {
-    // The statics the tests change, put back.
+    // The statics the tests change, put back: the server spins, and the count of the save's
+    // callbacks registered this frame (each model registers one), which the game's frame resets.
     public void Dispose()
     {
         ServerSpinsManager._useServerSpinsOverride = true;
+        DataPersister.instance.Update();
     }
 
     // The classic theme as its prefab holds it (one extra symbol below each reel, three symbols at
