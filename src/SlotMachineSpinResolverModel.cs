@@ -674,9 +674,9 @@ public class SlotMachineSpinResolverModel
 	}
 
 	/// <summary>
-	/// A win over a set of board cells (a way or an island), kept in reel order.
+	/// A win over a set of board cells (a way or an island), kept in reel order, as a line of its own.
 	/// </summary>
-	PaylineResult CreateBoardResult(PayoutTable.Entry entry, int id, SymbolSpriteData[][] board, List<List<SymbolPosition>> byReel, int count, int numWays)
+	void AddBoardResult(RawSpinResults rawSpinResults, PayoutTable.Entry entry, SymbolSpriteData[][] board, List<List<SymbolPosition>> byReel, int count, int numWays)
 	{
 		List<SymbolPosition> cells = new List<SymbolPosition>();
 		byReel.ForEach(cells.AddRange);
@@ -698,15 +698,34 @@ public class SlotMachineSpinResolverModel
 			}
 		}
 
-		ProcessPaylineData data = new ProcessPaylineData(id, symbols, reels, positions);
+		ProcessPaylineData data = new ProcessPaylineData(rawSpinResults._paylines.Count, symbols, reels, positions);
 		PaylineResult result = this.CreateResult(entry, data, matched, didSubstitution, count, 0, numWays);
 		if (result != null)
 		{
 			result._positionsByReel = byReel;
 			result.SetPositionsFromList(byReel);
 			result._realSymbolPositions = cells;
+			rawSpinResults._paylines.Add(new List<PaylineResult>() { result });
 		}
-		return result;
+	}
+
+	/// <summary>
+	/// One way of finding wins over the board, then the scatters; the best results are picked.
+	/// </summary>
+	List<PaylineResult> Resolve(SymbolSpriteData[][] board, Action<RawSpinResults> findWins)
+	{
+		this._isProcessingResults = true;
+		try
+		{
+			RawSpinResults rawSpinResults = new RawSpinResults();
+			findWins(rawSpinResults);
+			this.ProcessScatters(board, rawSpinResults);
+			return this.DetermineResults(board, rawSpinResults);
+		}
+		finally
+		{
+			this._isProcessingResults = false;
+		}
 	}
 
 	void ProcessScatters(SymbolSpriteData[][] board, RawSpinResults rawSpinResults)
@@ -797,10 +816,8 @@ public class SlotMachineSpinResolverModel
 	/// </summary>
 	public List<PaylineResult> ProcessSpinResult(SymbolSpriteData[][] board)
 	{
-		this._isProcessingResults = true;
-		try
+		return this.Resolve(board, rawSpinResults =>
 		{
-			RawSpinResults rawSpinResults = new RawSpinResults();
 			for (int id = 0; id < this._payLines.Count; id++)
 			{
 				int[] payline = this._payLines[id];
@@ -832,13 +849,7 @@ public class SlotMachineSpinResolverModel
 				}
 				rawSpinResults._paylines.Add(data._results);
 			}
-			this.ProcessScatters(board, rawSpinResults);
-			return this.DetermineResults(board, rawSpinResults);
-		}
-		finally
-		{
-			this._isProcessingResults = false;
-		}
+		});
 	}
 
 	/// <summary>
@@ -848,18 +859,10 @@ public class SlotMachineSpinResolverModel
 	/// </summary>
 	public List<PaylineResult> ProcessSpinResultWaysToPay(SymbolSpriteData[][] board)
 	{
-		this._isProcessingResults = true;
-		try
+		return this.Resolve(board, rawSpinResults =>
 		{
-			RawSpinResults rawSpinResults = new RawSpinResults();
-			List<PayoutTable.Entry> entries = this._payoutTable._payOuts;
-			for (int i = 0; i < entries.Count; i++)
+			foreach (PayoutTable.Entry entry in this._payoutTable._payOuts.FindAll(this.IsLineEntry))
 			{
-				PayoutTable.Entry entry = entries[i];
-				if (!this.IsLineEntry(entry))
-				{
-					continue;
-				}
 				List<List<SymbolPosition>> byReel = new List<List<SymbolPosition>>();
 				bool ownSymbol = false;
 				int numWays = 1;
@@ -886,23 +889,12 @@ public class SlotMachineSpinResolverModel
 					byReel.Add(onReel);
 					numWays *= onReel.Count;
 				}
-				if (!ownSymbol)
+				if (ownSymbol)
 				{
-					continue;
-				}
-				PaylineResult result = this.CreateBoardResult(entry, rawSpinResults._paylines.Count, board, byReel, byReel.Count, numWays);
-				if (result != null)
-				{
-					rawSpinResults._paylines.Add(new List<PaylineResult>() { result });
+					this.AddBoardResult(rawSpinResults, entry, board, byReel, byReel.Count, numWays);
 				}
 			}
-			this.ProcessScatters(board, rawSpinResults);
-			return this.DetermineResults(board, rawSpinResults);
-		}
-		finally
-		{
-			this._isProcessingResults = false;
-		}
+		});
 	}
 
 	/// <summary>
@@ -911,18 +903,10 @@ public class SlotMachineSpinResolverModel
 	/// </summary>
 	public List<PaylineResult> ProcessSpinResultIslandPays(SymbolSpriteData[][] board)
 	{
-		this._isProcessingResults = true;
-		try
+		return this.Resolve(board, rawSpinResults =>
 		{
-			RawSpinResults rawSpinResults = new RawSpinResults();
-			List<PayoutTable.Entry> entries = this._payoutTable._payOuts;
-			for (int i = 0; i < entries.Count; i++)
+			foreach (PayoutTable.Entry entry in this._payoutTable._payOuts.FindAll(this.IsLineEntry))
 			{
-				PayoutTable.Entry entry = entries[i];
-				if (!this.IsLineEntry(entry))
-				{
-					continue;
-				}
 				HashSet<SymbolPosition> visited = new HashSet<SymbolPosition>();
 				for (int reel = 0; reel < board.Length; reel++)
 				{
@@ -944,23 +928,12 @@ public class SlotMachineSpinResolverModel
 								byReel.Add(onReel);
 							}
 						}
-						PaylineResult result = this.CreateBoardResult(entry, rawSpinResults._paylines.Count, board, byReel, island.Count, 1);
-						if (result != null)
-						{
-							rawSpinResults._paylines.Add(new List<PaylineResult>() { result });
-						}
+						this.AddBoardResult(rawSpinResults, entry, board, byReel, island.Count, 1);
 					}
 				}
 			}
-			this.ProcessScatters(board, rawSpinResults);
-			return this.DetermineResults(board, rawSpinResults);
-		}
-		finally
-		{
-			this._isProcessingResults = false;
-		}
+		});
 	}
-
 	List<SymbolPosition> FindIsland(PayoutTable.Entry entry, SymbolSpriteData[][] board, SymbolPosition start, HashSet<SymbolPosition> visited)
 	{
 		List<SymbolPosition> island = new List<SymbolPosition>();
