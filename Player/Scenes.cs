@@ -234,6 +234,7 @@ namespace GamePlayer
 			Child(go, "ExpBar", typeof(ExpManager));
 			bar._creditBalance = Balance(go, "Coins", CreditBalance.CreditBalanceType.TotalCredits);
 			Balance(go, "Gems", CreditBalance.CreditBalanceType.Gems);
+			TopBarButtons(bar);
 			return go;
 		}
 
@@ -318,6 +319,40 @@ namespace GamePlayer
 		static void RegisterLobbyWindows(PrefabFootprintConfig footprint)
 		{
 			footprint.options = Window(OptionsPrefab());
+			footprint.coinStore = Window(CoinStorePrefab());
+		}
+
+		/// <summary>
+		/// The coin store: its coin page builds a package for each of the coin store promo's
+		/// packages, each with its coins and price.
+		/// </summary>
+		static GameObject CoinStorePrefab()
+		{
+			GameObject go = Template("CoinStore", typeof(RectTransform));
+			IAPScreenV2 store = go.AddComponent<IAPScreenV2>();
+			store._coinPackagesRoot = Child(go, "CoinPackages", typeof(IAPScreenPage)).transform;
+			store._spinner = Child(go, "Spinner");
+			store._spinner.SetActive(false);
+			GameObject package = Template("CoinPackage", typeof(RectTransform));
+			store._packagePrefab = package.AddComponent<IAPPackage>();
+			Set(store._packagePrefab, "_totalCreditsText", Text(package, "TotalCoins"));
+			Set(store._packagePrefab, "_dollarPriceText", Text(package, "Price"));
+			Set(store._packagePrefab, "_buyButton", UiButton(package, "Buy").transform);
+			return go;
+		}
+
+		static TextBoxProxy Text(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(TextMeshProUGUI), typeof(TextBoxProxy)).GetComponent<TextBoxProxy>();
+		}
+
+		/// <summary>
+		/// The top bar's buy button, shown as a single buy or, while a sale runs, as a deal.
+		/// </summary>
+		static void TopBarButtons(LobbyTopBar bar)
+		{
+			bar._buyButtonSingleRoot = Child(bar.gameObject, "Buy");
+			bar._buyButtonDealRoot = Child(bar.gameObject, "Deal");
 		}
 
 		/// <summary>

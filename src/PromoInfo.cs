@@ -419,7 +419,16 @@ public class PromoInfo
         return false;
     }
 
-    return ValidateComboData();
+    if (!ValidateComboData())
+    {
+      return false;
+    }
+    // A store's packages are its combos.
+    if (IsCoinStorePromo())
+    {
+      _iapPackageData = Enumerable.Range(0, _comboInfo.Length).Select(GetIAPPackageData).ToArray();
+    }
+    return true;
   }
 
   /// <summary>

@@ -1453,7 +1453,8 @@ public class UILobby : MonoBehaviour {
 	}
 
 	public bool AllPromoTilesLoaded() {
-		if (_promoTileOnlyPromos != null) {
+		// A lobby without a promo tile (its config's _hasPromo off) has made no tile list.
+		if (_promoTileOnlyPromos != null && _uiPromoTiles != null) {
 			// This is not ready until the expected number of promo tiles exist and none still has
 			// cleared art. With no promo list set, it always reports ready.
 			if (_uiPromoTiles.Count < _totalPromoTiles) {

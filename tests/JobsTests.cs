@@ -11,8 +11,9 @@ public class JobsTests : IDisposable
 {
     GameServer.Server _server;
 
-    // A first start, up to the lobby with the loading screen gone.
-    void Boot()
+    // A first start, up to the lobby with the loading screen gone. The server is given its data
+    // (tuning, promos) before the first save asks for it.
+    void Boot(Action<GameServer.Server> serverData = null)
     {
         Host.Reset();
         if (Environment.GetEnvironmentVariable("JOBS_LOG") != null) { Application.logMessageReceived += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", "U" + t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); ZENLANIX.Debug._handleLogCallback += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); }
@@ -21,6 +22,10 @@ public class JobsTests : IDisposable
         TuningDataManager._data = null;
         TuningDataManager.ResetCheckTime();
         _server = Scenes.StartServer();
+        if (serverData != null)
+        {
+            serverData(_server);
+        }
         Scenes.Boot();
         Assert.True(Scenes.Run(() => GameLoadingManager._allLoadingDone && LoadingBackgroundController._instance == null, 30f));
     }
@@ -34,6 +39,7 @@ public class JobsTests : IDisposable
         }
         Core.ClearRaw();
         TuningDataManager._data = null;
+        Prime31.GoogleIABStandIn.Reset();
         Brain._loaded = false;
         Brain._fullyLoaded = false;
         GameLoadingManager._loaded = false;
@@ -77,5 +83,50 @@ public class JobsTests : IDisposable
         Assert.True(AudioPlayer.instance._masterMixer.GetFloat("sfxVolume", out float level));
         Assert.Equal(-80f, level);
         Assert.True(AudioPlayer.instance.GetGroupEnabled(AudioPlayer.SoundGroup.Music));
+    }
+
+    // The store's coin packages and the gem store, as the server's promo data brings them, with
+    // the skus' prices and the VIP tiers in the tuning data, and the skus in the billing catalog.
+    static void Store(GameServer.Server server)
+    {
+        Prime31.GoogleIABStandIn.AddProduct("coins_199", "$1.99", "USD");
+        Prime31.GoogleIABStandIn.AddProduct("coins_499", "$4.99", "USD");
+        Prime31.GoogleIABStandIn.AddProduct("gems_199", "$1.99", "USD");
+        var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+        tuning["skus"] = "coins_199\t1.99\ncoins_499\t4.99\ngems_199\t1.99";
+        tuning["_vipRawData"] = "Bronze,0,0.0,1.0,1.0,\nSilver,1000,0.5,1.5,1.0,";
+        server.TuningJson = tuning.ToString();
+        string dates = "\"_startDateUTC\": \"2020-01-01T00:00:00Z\", \"_endDateUTC\": \"2099-01-01T00:00:00Z\"";
+        server.PromosJson = "[" +
+            "{\"_id\": \"coins\", \"_type\": \"coin_store\", \"_trigger\": \"manual\", " + dates + ", \"_comboInfo\": [" +
+            "{\"_sku\": \"coins_199\", \"_coinAmount\": 20000, \"_actions\": \"\"}, {\"_sku\": \"coins_499\", \"_coinAmount\": 60000, \"_actions\": \"\"}]}," +
+            "{\"_id\": \"gems\", \"_type\": \"gem_store\", \"_trigger\": \"manual\", " + dates + ", \"_comboInfo\": [{\"_sku\": \"gems_199\", \"_gemAmount\": 50, \"_actions\": \"\"}]}]";
+    }
+
+    // The top bar's coin button opens the coin store with a package for each of the server's coin
+    // packages; buying one goes to billing, which answers unpaid: no coins are added, and the
+    // store takes taps again.
+    [Fact]
+    public void CoinStoreShowsTheServersPackagesAndAnUnpaidPurchaseAddsNoCoins()
+    {
+        Boot(Store);
+        double coins = DataPersister.instance._data.numCoins;
+        Assert.True(Run(() => PromoManager.GetCoinStorePromo() != null));
+        LobbyTopBar.instance.AddCreditsButton();
+        IAPScreenV2 store = Shown<IAPScreenV2>();
+
+        IAPPackage[] packages = store.GetComponentsInChildren<IAPPackage>();
+        Assert.Equal(2, packages.Length);
+        Assert.Equal("coins_499", packages[1]._data.sku);
+        Assert.Equal("60,000", packages[1].transform.Find("TotalCoins").GetComponent<TextBoxProxy>().text);
+        Assert.Equal("$4.99", packages[1].transform.Find("Price").GetComponent<TextBoxProxy>().text);
+
+        packages[1].BuyButtonClicked();
+        Run(() => false, 1f);
+
+        Assert.False(store._spinner.activeSelf);
+        Assert.Equal(coins, (double)DataPersister.instance._data.numCoins);
+        Assert.Equal(0, DataPersister.instance._data.numPurchases);
+        Assert.True(store.TryHide());
     }
 }

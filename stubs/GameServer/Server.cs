@@ -53,6 +53,11 @@ namespace GameServer
 		/// The tuning data (a JSON object) handed out with a save's answer; serverTime is set on it.
 		/// </summary>
 		public string TuningJson = "{}";
+		/// <summary>
+		/// The promos (a JSON array: store packages, sales, subscriptions) handed out with the
+		/// tuning data; none while empty.
+		/// </summary>
+		public string PromosJson;
 		public int RequiredVersion;
 		public int OptionalVersion;
 		/// <summary>
@@ -278,6 +283,10 @@ namespace GameServer
 				JObject tuning = JObject.Parse(string.IsNullOrEmpty(TuningJson) ? "{}" : TuningJson);
 				tuning["serverTime"] = DateTime.UtcNow.ToString("o");
 				response["t"] = tuning;
+				if (!string.IsNullOrEmpty(PromosJson))
+				{
+					response["p"] = JArray.Parse(PromosJson);
+				}
 			}
 			if (Field(form, "gifts") == "1")
 			{
