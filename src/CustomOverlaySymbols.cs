@@ -137,11 +137,10 @@ public sealed class CustomOverlaySymbols : CustomMechanics {
       int attempts = 0;
       bool retry;
       do {
-        // Range is called with count minus one as the upper bound; whether the last reel or row
-        // can be chosen depends on Range being inclusive.
-        reelIndex = (int)_model._brain._secureRnd.Range( 0, numReels - 1 );
+        // Range's upper bound is exclusive, so every reel and row can be chosen.
+        reelIndex = (int)_model._brain._secureRnd.Range( 0, numReels );
         ReelsConfig.Reel reel2 = _model._reelsConfig._Reels[reelIndex];
-        symbolIndex = (int)_model._brain._secureRnd.Range( 0, reel2._NumSymbolsVisible - 1 );
+        symbolIndex = (int)_model._brain._secureRnd.Range( 0, reel2._NumSymbolsVisible );
         attempts++;
         // After 1000 tries the last random cell is used anyway, even if occupied or rejected.
         if ( attempts >= 1000 ) {

@@ -36,6 +36,11 @@ public class MechanicsBTests : IDisposable
         ServerSpinsManager._useServerSpinsOverride = true;
         SonicTuning.instance = null;
         ReelSpinManager.instance = null;
+        ReelManagerView.instance = null;
+        GameSettings.instance = null;
+        TuningDataManager.instance = null;
+        TuningDataManager._data = null;
+        ServerTimeManager.instance = null;
     }
 
     SlotMachineModel Machine(string extraTuning = null)
@@ -368,6 +373,75 @@ public class MechanicsBTests : IDisposable
         Spin(0, 0, 0, 3, 0);
         Assert.Equal(new[] { SymbolValue.Low1, SymbolValue.Low2, SymbolValue.Low3 }, Values(Board[0]));
         Assert.Equal(new[] { SymbolValue.Low3, SymbolValue.Low4, SymbolValue.Mid1 }, Values(Board[3]));
+    }
+
+    // CustomOverlaySymbols: after each spin a number of XP stars drawn from its weights is laid over
+    // the reels' free cells (not on special symbols, nor on a winning line while there is room),
+    // anywhere on the board, and the stars pay XP on the bet; with the setting off, none.
+    [Fact]
+    public void XpStarsLandOnFreeCellsAnywhereOnTheReelsAndPayXp()
+    {
+        Host.Reset();
+        Machine();
+        var settings = new GameObject("GameSettingsAsset").AddComponent<GameSettingsAsset>();
+        settings._useCustomOverlayExpStars._value = true;
+        new GameObject("GameSettings").AddComponent<GameSettings>()._asset = settings;
+        // The tuning's VIP levels, which the XP multiplier is read from.
+        var tuningGo = new GameObject("TuningDataManager");
+        tuningGo.SetActive(false);
+        TuningDataManager.instance = tuningGo.AddComponent<TuningDataManager>();
+        TuningDataManager.instance._tuningDataDownloaded = true;
+        TuningDataManager._data = new TuningData { _vipRawData = "Bronze,100,1.0,1.0,1.0," };
+        DataPersister.instance._log = new PersistedDataLog();
+        new ServerTimeManager().SetServerTime(new DateTime(2026, 1, 1, 12, 0, 0, DateTimeKind.Utc));
+        new VipManagerModel(_model._brain);
+        // The save's XP, as the XP bar hands it on when the save loads.
+        _model._xp.RestoreFromDataPersister(_model._brain._pd);
+        // The reels, as UiManager creates them when the theme opens.
+        ReelSpinManagerOfTheScene();
+        var reelsGo = new GameObject("ReelManagerView");
+        reelsGo.SetActive(false);
+        ReelManagerView.instance = reelsGo.AddComponent<ReelManagerView>();
+        var reelPrefab = new GameObject("Reel");
+        reelPrefab.SetActive(false);
+        SetField(_model._reelsConfig, "_reelPrefab", reelPrefab.AddComponent<ReelController>());
+        _model._reelsConfig.Init();
+        _model._themeConfig.Init();
+        ReelManagerView.instance.CreateReels(_model._view, _model._reelsConfig);
+        Load<CustomOverlaySymbols>(m => { });
+
+        // The middle line wins on reels 0-2; Hi_Bonus on reels 1 and 2 and Hi_Scatter on reel 4 are
+        // special.
+        var starred = new HashSet<(int, int)>();
+        for (int spin = 0; spin < 20; spin++)
+        {
+            Spin(2, 14, 13, 24, 6);
+            SymbolValue[][] overlays = ReelManagerView.instance._overlaySymbols;
+            int stars = 0;
+            for (int reel = 0; reel < 5; reel++)
+            {
+                for (int row = 0; row < 3; row++)
+                {
+                    if (overlays[reel][row] == SymbolValue.Xp_Star)
+                    {
+                        stars++;
+                        starred.Add((reel, row));
+                    }
+                }
+            }
+            Assert.Equal(stars, _model._amountStarsXp);
+            Assert.Equal(BET * 0.2 * stars, _model._lastBetAmountStarsXp, 6);
+        }
+        Assert.DoesNotContain((1, 0), starred);
+        Assert.DoesNotContain((4, 0), starred);
+        Assert.DoesNotContain((0, 1), starred);
+        Assert.Contains(starred, cell => cell.Item1 == 4);
+        Assert.Contains(starred, cell => cell.Item2 == 2);
+
+        settings._useCustomOverlayExpStars._value = false;
+        Spin(2, 14, 13, 24, 6);
+        Assert.Equal(0, _model._amountStarsXp);
+        Assert.All(ReelManagerView.instance._overlaySymbols, reel => Assert.All(reel, v => Assert.Equal(SymbolValue.None, v)));
     }
 
     // CustomPaylineRewards: each win of its symbol pays what the mechanic gives instead of the
