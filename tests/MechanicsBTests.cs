@@ -26,12 +26,18 @@ public class MechanicsBTests : IDisposable
     // don't hold), applied before the mechanics see the board.
     Action<SymbolSpriteData[][]> _landing;
 
-    // The static state the mechanics and these tests change, put back.
+    // The static state the mechanics and these tests change, put back; and a frame of the Brain
+    // passes (Brain.Update resets DataPersister's count of the callbacks registered in one frame,
+    // which each model adds to).
     public void Dispose()
     {
-        if (_model != null && _model._customMechanics != null)
+        if (_model != null)
         {
-            _model.CustomMechanicsUnload();
+            if (_model._customMechanics != null)
+            {
+                _model.CustomMechanicsUnload();
+            }
+            DataPersister.instance.Update();
         }
         ServerSpinsManager._useServerSpinsOverride = true;
         SonicTuning.instance = null;
@@ -52,6 +58,10 @@ public class MechanicsBTests : IDisposable
         // The reels land where the game's own random source stops them, not where a server's spin
         // list says.
         ServerSpinsManager._useServerSpinsOverride = false;
+        if (DataPersister.instance != null)
+        {
+            DataPersister.instance.Update();
+        }
         SlotMachineModel model = LoadClassicTheme();
         _model = model;
         model._brain._rnd = new UnityRandom(1);
