@@ -57,6 +57,11 @@ namespace GameServer
 		/// The quest list (one quest a line) handed out with a save's answer that asks for it.
 		/// </summary>
 		public string QuestList;
+		/// <summary>
+		/// The promos (a JSON array: store packages, sales, subscriptions) handed out with the
+		/// tuning data; none while empty.
+		/// </summary>
+		public string PromosJson;
 		public int RequiredVersion;
 		public int OptionalVersion;
 		/// <summary>
@@ -282,6 +287,10 @@ namespace GameServer
 				JObject tuning = JObject.Parse(string.IsNullOrEmpty(TuningJson) ? "{}" : TuningJson);
 				tuning["serverTime"] = DateTime.UtcNow.ToString("o");
 				response["t"] = tuning;
+				if (!string.IsNullOrEmpty(PromosJson))
+				{
+					response["p"] = JArray.Parse(PromosJson);
+				}
 			}
 			if (!string.IsNullOrEmpty(Field(form, "spins")))
 			{
