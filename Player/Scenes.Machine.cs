@@ -190,6 +190,14 @@ namespace GamePlayer
 		}
 
 		/// <summary>
+		/// What a spin's end reads in the top bar: the options button, usable again after the spin.
+		/// </summary>
+		static void TopBarMachineParts(LobbyTopBar bar)
+		{
+			bar._optionsButton = UiButton(bar.gameObject, "Options");
+		}
+
+		/// <summary>
 		/// The symbols every machine has: the XP star.
 		/// </summary>
 		static SymbolCollectionManager SymbolCollectionManagerPrefab()

@@ -21,15 +21,14 @@ namespace GamePlayer
 		static GameServer.Server _server;
 
 		/// <summary>
-		/// Starts the stand-in game server on this machine with the tuning data and quest list it
-		/// hands out (and, as the machines are built, the themes it draws spins for), and points the
-		/// game's GAME_SERVER_URL setting at it.
+		/// Starts the stand-in game server on this machine with the tuning data it hands out (and, as
+		/// the machines are built, the themes it draws spins for), and points the game's
+		/// GAME_SERVER_URL setting at it.
 		/// </summary>
 		public static GameServer.Server StartServer()
 		{
 			GameServer.Server server = GameServer.Server.Start();
 			server.TuningJson = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "tuning.json"));
-			server.QuestList = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "quests.txt"));
 			_server = server;
 			Environment.SetEnvironmentVariable(RemoteSaves.SERVER_URL_SETTING, server.Url);
 			return server;
@@ -244,6 +243,7 @@ namespace GamePlayer
 			bar._creditBalance = Balance(go, "Coins", CreditBalance.CreditBalanceType.TotalCredits);
 			Balance(go, "Gems", CreditBalance.CreditBalanceType.Gems);
 			TopBarButtons(bar);
+			TopBarMachineParts(bar);
 			return go;
 		}
 

@@ -1,37 +1,45 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
-// Playing a machine: the game boots as the Player starts it, enters the classic machine and spins.
+// Playing a machine: the game boots as the Player starts it, a new player is taken into the first
+// theme of the lobby (the classic machine, Resources/tuning - classic.txt), and spins with the
+// machine's spin button. Spin outcomes come from the stand-in server, drawn from a seeded source.
 public class PlayTests
 {
-    readonly ITestOutputHelper _out;
-
-    public PlayTests(ITestOutputHelper output)
-    {
-        _out = output;
-    }
-
-    [Fact]
-    public void Explore()
+    // Boots a first start with the server's draws seeded, runs until the game has entered the
+    // machine and it is ready to spin, runs the play, then leaves a game that has not loaded.
+    static void Play(int seed, Action play)
     {
         Host.Reset();
-        System.IO.Directory.Delete(Application.persistentDataPath, true);
+        // A first start: no save on the device, and the game's statics as a new process has them.
+        Directory.Delete(Application.persistentDataPath, true);
         Core.ClearRaw();
         RemoteSaves._firstSave = true;
         TuningDataManager._data = null;
         TuningDataManager.ResetCheckTime();
-        var log = new List<string>();
+        // Spins and quests are asked for with the first save, and no spins are held yet.
+        QuestManager.GetDataNextSave();
+        ServerSpinsManager.ResetNeedSpinsThemeId();
+        foreach (string held in new[] { "_downloadedSpins", "_loadedSpins" })
+        {
+            ((IDictionary)typeof(ServerSpinsManager).GetField(held, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        }
+        // No machine entry is under way (an earlier boot may have ended in the middle of one).
+        typeof(UITileNew).GetField("_playButtonClickedDownloadCor", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        var errors = new List<string>();
         Application.LogCallback count = (message, stackTrace, type) =>
         {
-            if (type != LogType.Log)
+            // An exception, or a spin whose win differs from what the server's outcome says.
+            if (type == LogType.Exception || message.Contains("Mismatch"))
             {
-                log.Add(type + ": " + message + "\n" + stackTrace);
+                errors.Add(message);
             }
-            else log.Add(message);
         };
         Application.logMessageReceived += count;
         ZENLANIX.Debug._handleLogCallback += count.Invoke;
@@ -39,29 +47,15 @@ public class PlayTests
         {
             using (GameServer.Server server = Scenes.StartServer())
             {
-                server.Draws = new System.Random(1);
+                server.Draws = new System.Random(seed);
                 Scenes.Boot();
-                Scenes.Run(() => GameLoadingManager._allLoadingDone && LoadingBackgroundController._instance == null, 30f);
-                Assert.True(Scenes.Run(() => SlotMachine.instance != null && SlotMachine.instance._themeLoaded && UiManager.instance._slotMachineUi != null && UiManager.instance._slotMachineUi._slotMachineButtonStatus, 20f));
-                _out.WriteLine("state " + UiManager.instance._state + " coins " + (double)DataPersister.instance._data.numCoins);
-                log.Add("=== SPIN ===");
-                UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
-                ui.Handle_spinButtonButtonDownEvent();
-                ui.Handle_spinButtonButtonUpEvent(null);
-                Scenes.Run(() => false, 0.2f);
-                _out.WriteLine("spinning " + SlotMachine.instance._isSpinning + " state " + SlotMachine.instance._state);
-                bool done = Scenes.Run(() => SlotMachine.instance._state == SlotMachine.State.Idle && !SlotMachine.instance._isHandlingEndOfSpin, 20f);
-                _out.WriteLine("done " + done + " state " + SlotMachine.instance._state + " coins " + (double)DataPersister.instance._data.numCoins + " win " + SlotMachine.instance._lastSpinResultSummary);
-                log.Add("=== AUTO ===");
-                SlotMachine.instance.SetAutoSpin(true);
-                SlotMachine.instance.SpinReels(false);
-                Scenes.Run(() => false, 120f);
-                _out.WriteLine("after auto: state " + SlotMachine.instance._state + " coins " + (double)DataPersister.instance._data.numCoins + " spins " + DataPersister.instance._data.numSpins);
+                Assert.True(Scenes.Run(() => SlotMachine.instance != null && SlotMachine.instance._themeLoaded && ReadyToSpin(), 40f));
+                play();
+                Assert.Empty(errors);
             }
         }
         finally
         {
-            foreach (var l in log) _out.WriteLine(l);
             ZENLANIX.Debug._handleLogCallback -= count.Invoke;
             Core.ClearRaw();
             TuningDataManager._data = null;
@@ -70,6 +64,109 @@ public class PlayTests
             GameLoadingManager._loaded = false;
             GameLoadingManager._allLoadingDone = false;
             Host.Reset();
+            Directory.Delete(Application.persistentDataPath, true);
         }
+    }
+
+    static bool ReadyToSpin()
+    {
+        SlotMachine machine = SlotMachine.instance;
+        return machine._state == SlotMachine.State.Idle && !machine._isHandlingEndOfSpin
+            && UiManager.instance._slotMachineUi._slotMachineButtonStatus;
+    }
+
+    static double Coins
+    {
+        get { return DataPersister.instance._data.numCoins; }
+    }
+
+    // A press and release of the machine's spin button, then frames until the spin's end has run.
+    static SpinResultSummary Spin()
+    {
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+        Assert.True(SlotMachine.instance._isSpinning);
+        Assert.True(Host.RunUntil(ReadyToSpin, 20f));
+        return SlotMachine.instance._lastSpinResultSummary;
+    }
+
+    // The new player's first spin: each reel stops showing the board the spin's outcome made, the
+    // win is what the paytable pays for that board (and what the server's outcome said), the
+    // balance loses the bet and gains the win, and the machine is ready for the next spin.
+    [Fact]
+    public void ANewPlayerEntersTheClassicMachineAndASpinPaysWhatThePaytableSaysForTheBoardShown()
+    {
+        Play(23, () =>
+        {
+            SlotMachine machine = SlotMachine.instance;
+            Assert.Equal(UiState.SlotMachine, UiManager.instance._state);
+            Assert.Equal(ClassicMachine.ID, machine._themeId);
+            double before = Coins;
+            double bet = machine._model.GetBetAmount();
+
+            SpinResultSummary summary = Spin();
+
+            SymbolSpriteData[][] board = machine._model._symbolCollectionManagerModel._finalBoard;
+            ReelController[] reels = ReelSpinManager.instance._reels;
+            Assert.Equal(5, reels.Length);
+            for (int reel = 0; reel < reels.Length; reel++)
+            {
+                Assert.Equal(3, reels[reel]._symbolsVisible.Length);
+                for (int row = 0; row < 3; row++)
+                {
+                    Assert.Equal(board[reel][row]._symbolValue, reels[reel]._symbolsVisible[row]._SymbolValue);
+                }
+            }
+            double lines = 0;
+            foreach (PaylineResult result in machine._spinResolver.ProcessSpinResult(board))
+            {
+                lines += result._payOut;
+            }
+            Assert.True(lines > 0);
+            Assert.Equal(lines * bet, summary._totalPayout, 6);
+            Assert.Equal(ServerSpinsManager.GetCurrentSpin().GetRoundedWinRatio() * bet, summary._totalPayout, 6);
+            Assert.Equal(before - bet + summary._totalPayout, Coins, 6);
+            // The top bar's balance counts up to it.
+            CreditBalance shown = CreditBalance.instanceTotalCredits;
+            Assert.True(Host.RunUntil(() => shown._actualCredits == Coins && shown._displayedCredits == Coins, 10f));
+            Assert.True(UiManager.instance._slotMachineUi._spinButton.Enabled);
+        });
+    }
+
+    // Scatters award free spins: three pay and give five, each one more gives one more. The free
+    // spins follow by themselves, cost no bet, and the spin after them is paid again.
+    [Fact]
+    public void ScattersAwardFreeSpinsOneMoreForEachScatterPastThreeAndTheyCostNoBet()
+    {
+        Play(22, () =>
+        {
+            SlotMachineModel model = SlotMachine.instance._model;
+            double bet = model.GetBetAmount();
+            double before = Coins;
+
+            SpinResultSummary trigger = Spin();
+            int scatters = SlotMachineSpinResolverModel.GetSymbolPositions(SymbolValue.Hi_Scatter, model._symbolCollectionManagerModel._finalBoard).Count;
+            Assert.True(scatters >= 4);
+            Assert.Equal(5 + scatters - 3, trigger._freeSpins);
+            // The scatter win of the spin that won them is carried into the free spins' total.
+            Assert.Equal(before - bet + trigger._freeSpinCarryOver, Coins, 6);
+
+            for (int left = trigger._freeSpins - 1; left >= 0; left--)
+            {
+                double coins = Coins;
+                Assert.True(Host.RunUntil(() => SlotMachine.instance._isSpinning, 10f));
+                Assert.Equal(SlotMachineModel.SpinType.FreeSpin, model._spinType);
+                Assert.Equal(left, model._numFreeSpins);
+                Assert.True(Host.RunUntil(() => ReadyToSpin() || model._numFreeSpins < left, 20f));
+                Assert.Equal(coins + model._currentSpinResultSummary._totalPayout, Coins, 6);
+            }
+            Assert.True(Host.RunUntil(ReadyToSpin, 20f));
+
+            double after = Coins;
+            Spin();
+            Assert.Equal(SlotMachineModel.SpinType.Paid, model._spinType);
+            Assert.Equal(after - bet + SlotMachine.instance._lastSpinResultSummary._totalPayout, Coins, 6);
+        });
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the game's own server (saves, tuning data, versions, receipts, gifts, tournaments):
+// Stand-in for the game's own server (saves, tuning data, versions, receipts, gifts, tournaments,
+// the quest list, spins drawn for each theme added to it, in Spins.cs):
 // a plain HTTP server on 127.0.0.1 that answers each request the game's RemoteSaves makes, in the
 // form RemoteSaves reads, and keeps in memory what is sent to it (saves, which device and social
 // id belong to which guid, tournament scores, log dumps, user errors). It makes no tuning of its
@@ -54,9 +55,10 @@ namespace GameServer
 		/// </summary>
 		public string TuningJson = "{}";
 		/// <summary>
-		/// The quest list (one quest a line) handed out with a save's answer that asks for it.
+		/// The quest list handed out with a save's answer that asks for it: one quest a line, as
+		/// Quest.ParseQuest reads it, # for a comment. This server has no quests.
 		/// </summary>
-		public string QuestList;
+		public string QuestList = "# no quests\n";
 		/// <summary>
 		/// The promos (a JSON array: store packages, sales, subscriptions) handed out with the
 		/// tuning data; none while empty.
