@@ -444,6 +444,13 @@ public class WheelSpinScreen : MiniGameBase
     private void DoneSpinning()
     {
         WheelSpinPrize wonPrize = _prizes[_sliceToStop];
+        // A coin prize goes into the game's balance, which EndGame pays, whether the win dialog
+        // shows it first or the game ends at once.
+        if(wonPrize._type == WheelSpinPrizeType.COINS)
+        {
+         double coins = _testMode ? wonPrize._amount * 1000 : SlotMachine.instance._model._lastBetAmount * wonPrize._amount;
+         AddCoins(coins);
+        }
         //Custom win dialog
         if (_useCustomWinDialog)
         {
@@ -487,11 +494,6 @@ public class WheelSpinScreen : MiniGameBase
         }
         else
         {
-           if(wonPrize._type == WheelSpinPrizeType.COINS)
-           {
-            double coins = _testMode ? wonPrize._amount * 1000 : SlotMachine.instance._model._lastBetAmount * wonPrize._amount;
-            AddCoins(coins);
-           }
            StartCoroutine(EndGame(0.5f, true));
         }
 

@@ -345,4 +345,81 @@ public class MiniGamesTests : System.IDisposable
         yield return job;
         done();
     }
+
+    // The prize wheel's prefab: slice texts and prize spots on the wheel, the flipper, the spin
+    // button and the win dialog with its close button. The wheel speeds up over a second, turns at
+    // least two full turns and eases into its slice over two seconds.
+    static WheelSpinScreen WheelSpinPrefab(string weights, int slices)
+    {
+        WheelSpinScreen game = BonusGamePrefab<WheelSpinScreen>("Wheel Spin Screen");
+        Transform root = game.transform;
+        game._prizeWeights = new TextAsset(weights);
+        game._numSlices = slices;
+        game._textOrientation = WheelSpinScreen.TextOrientation.Horizontal;
+        game._wheel = Part<Transform>("wheel", root);
+        game._flipper = Part<Transform>("flipper", root);
+        game._sliceTexts = new tk2dTextMesh[slices];
+        game._prizeLocations = new Transform[slices];
+        for (int i = 0; i < slices; i++)
+        {
+            game._sliceTexts[i] = Part<tk2dTextMesh>("slice text " + i, game._wheel);
+            game._prizeLocations[i] = Part<Transform>("prize spot " + i, game._wheel);
+        }
+        game._coinSprite = Part<tk2dSprite>("coin sprite");
+        game._cannonBallSprite = Part<tk2dSprite>("cannon ball sprite");
+        game._spinButton = Part<tk2dButton>("spin", root);
+        game._spinButtonArt = Part<tk2dSprite>("spin art", root);
+        game._spinButtonText = Part<TextBoxProxy>("spin text", root);
+        game._spinButtonFx = Part<ParticleSystem>("spin fx", root);
+        game._winDialogRoot = Part<Transform>("win dialog", root);
+        game._winDialog = game._winDialogRoot;
+        game._winAmountText = Part<TextBoxProxy>("win amount", game._winDialogRoot);
+        game._prizePosition = Part<Transform>("prize position", game._winDialogRoot);
+        game._winDialogCloseButton = Part<tk2dButton>("close", game._winDialogRoot);
+        game._sliceT = Part<Transform>("slice highlight", root);
+        game._sliceSprite = Part<tk2dSprite>("slice sprite", game._sliceT);
+        game._sliceGlowFx = Part<ParticleSystem>("glow", game._sliceT);
+        game._sliceExplodeFx = Part<ParticleSystem>("explode", game._sliceT);
+        game._accelerationCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+        game._spinCurveEnd = new AnimationCurve(new Keyframe(0, 0, 2, 2), new Keyframe(1, 1, 0, 0));
+        game._accelerationTime = 1;
+        game._angularVelocityInputMiddle = 720;
+        game._minAnglesToSpinMiddle = 720;
+        game._timeToSpinEnd = 2;
+        game._anglesToSpinEnd = 400;
+        return game;
+    }
+
+    // The prize wheel: its slices are drawn from the weighted prize table at the start, a press of
+    // the spin button turns the wheel onto a slice, and a coin slice pays that many bets. With the
+    // win dialog the player reads the amount and closes it; without one the game ends by itself.
+    [Fact]
+    public void PrizeWheelPaysTheCoinSliceItLandsOn()
+    {
+        Host.Reset();
+        BonusScene();
+        foreach (bool winDialog in new[] { true, false })
+        {
+            WheelSpinScreen prefab = WheelSpinPrefab("3,1,coins", 12);
+            prefab._useCustomWinDialog = winDialog;
+            prefab._totalCoinsCreditBalance = TopBar()._creditBalance;
+            WheelSpinScreen game = Object.Instantiate(prefab);
+            Host.Run(1f);
+            Assert.Equal((3 * BET).ToString("N0"), game._sliceTexts[5].text);
+            double before = Coins();
+
+            game.SpinButtonPressed();
+            Host.Run(6f);
+            if (winDialog)
+            {
+                Assert.True(game._winDialogRoot.gameObject.activeSelf);
+                Assert.Equal((3 * BET).ToString("N0"), game._winAmountText.text);
+                game.CloseButtonPressed();
+                Host.Run(3f);
+            }
+            Assert.True(game == null);
+            Assert.Equal(3 * BET, SlotMachine.instance._bonusGameWinnings);
+            Assert.Equal(3 * BET, Coins() - before);
+        }
+    }
 }
