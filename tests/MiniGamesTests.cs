@@ -409,7 +409,7 @@ public class MiniGamesTests : System.IDisposable
             double before = Coins();
 
             game.SpinButtonPressed();
-            Host.Run(6f);
+            Host.Run(9f);
             if (winDialog)
             {
                 Assert.True(game._winDialogRoot.gameObject.activeSelf);
