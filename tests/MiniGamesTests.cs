@@ -30,9 +30,6 @@ public class MiniGamesTests : System.IDisposable
     {
         Core.ClearRaw();
         SlotMachineModel model = LoadClassicTheme();
-        System.IO.File.WriteAllText("/tmp/mg.log", "");
-        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) System.IO.File.AppendAllText("/tmp/mg.log", t + ": " + m + "\n" + st + "\n"); };
-        ZENLANIX.Debug._handleLogCallback += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) System.IO.File.AppendAllText("/tmp/mg.log", "Z " + t + ": " + m + "\n" + st + "\n"); };
         Brain brain = Brain.instance;
         brain._rnd = new UnityRandom(7);
         brain._secureRnd = new UnityRandom(11);
@@ -72,7 +69,7 @@ public class MiniGamesTests : System.IDisposable
         var spewGo = new GameObject("SpewManager");
         spewGo.SetActive(false);
         SpewManager spew = spewGo.AddComponent<SpewManager>();
-        spew._coins = new TreasureCoin[4];
+        spew._coins = new TreasureCoin[20];
         for (int i = 0; i < spew._coins.Length; i++)
         {
             TreasureCoin coin = Part<TreasureCoin>("coin", spewGo.transform);
@@ -421,5 +418,44 @@ public class MiniGamesTests : System.IDisposable
             Assert.Equal(3 * BET, SlotMachine.instance._bonusGameWinnings);
             Assert.Equal(3 * BET, Coins() - before);
         }
+    }
+
+    // The bonus game chooser: a button per game; the chosen game opens over the chooser's hidden
+    // panel and pays as it does alone, and the chooser closes once that game has closed.
+    [Fact]
+    public void ChooserOpensTheChosenGameAndClosesAfterIt()
+    {
+        Host.Reset();
+        BonusScene();
+        MiniGameSelector prefab = BonusGamePrefab<MiniGameSelector>("Mini Game Selector");
+        prefab._mainPanel = new GameObject("panel");
+        prefab._mainPanel.transform.SetParent(prefab.transform, false);
+        var button = Part<MiniGameSelectorButton>("pick button", prefab._mainPanel.transform);
+        button._gameName = "Chests";
+        prefab._buttons = new List<MiniGameSelectorButton> { button };
+        prefab._minigames = new List<MiniGameSelector.MinigameEntry>
+        {
+            new MiniGameSelector.MinigameEntry { _name = "Chests", _game = ProgressivePickPrefab("round\nc 2 1\ns 0 5\n", 6, 1).gameObject },
+        };
+        MiniGameSelector chooser = Object.Instantiate(prefab);
+        Host.Run(1f);
+
+        chooser._buttons[0].OnClickEvent();
+        Host.Run(0.5f);
+        Assert.False(chooser._mainPanel.activeSelf);
+        var game = Object.FindObjectOfType<ProgressivePickGame>();
+        Assert.Equal(2 * BET, Coins());
+        // One game at a time.
+        chooser._buttons[0].OnClickEvent();
+        Assert.Single(Object.FindObjectsOfType<ProgressivePickGame>());
+
+        game.Chests[0].OnClickEvent();
+        Host.Run(1f);
+        game.Chests[1].OnClickEvent();
+        Host.Run(6f);
+        Assert.True(game == null);
+        Host.Run(2f);
+        Assert.True(chooser == null);
+        Assert.Equal(2 * BET, Coins());
     }
 }
