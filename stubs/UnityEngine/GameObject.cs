@@ -71,7 +71,7 @@ namespace UnityEngine
             try
             {
                 foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
                         if (t != null && !t.IsAbstract && GetComponent(t) == null && !m_Adding.Contains(t)) AddComponent(t);
             }
             finally
@@ -109,17 +109,9 @@ namespace UnityEngine
             foreach (Component c in m_Components)
                 if (c is T t && !c.m_Destroyed) results.Add(t);
         }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components)
-                if (type.IsInstanceOfType(c) && !c.m_Destroyed) list.Add(c);
-            return list.ToArray();
-        }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (includeInactive || activeInHierarchy)
@@ -142,7 +134,6 @@ namespace UnityEngine
             GetComponentsInChildren(includeInactive, list);
             return list.ToArray();
         }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -167,19 +158,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.m_Components)
-                    if (c is T x && !c.m_Destroyed) list.Add(x);
-            }
-            return list.ToArray();
         }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
