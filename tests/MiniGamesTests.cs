@@ -37,6 +37,9 @@ public class MiniGamesTests : System.IDisposable
         brain._pd = pd;
         DataPersister.instance._data = pd;
         DataPersister.instance._loadedData = true;
+        // The persister's per-frame tick (Brain runs it) clears its count of load-callback
+        // registrations, which is kept across persisters.
+        DataPersister.instance.Update();
         brain._credits = new CreditBalanceModel(CreditBalanceModel.CreditType.Coins);
         brain._slotMachineModel = model;
         SlotMachine.instance._lastSpinResultSummary = new SpinResultSummary();
