@@ -6,14 +6,16 @@ using UnityEngine;
 /// Bonus points and bonus credits from symbols. Each _bonusPointsSymbol on the final board is one
 /// point for the bonus meter (SMB_BONUS_POINTS); each bonus credit symbol adds the bet times its
 /// reel's _pointsPerSymbol to the credits the bonus game starts with. The symbols of a spin are
-/// handed to the views as SMB_BONUS_POINTS_S, keyed by board position. While the machine is idle,
-/// the other players of the party now and then give idle points (_onGiveIdleSocialPoints); the
-/// bonus trigger says how many it can take and whether the bonus is ready.
+/// handed to the views as SMB_BONUS_POINTS_S, keyed by board position, and the credits it added as
+/// SMB_BONUS_CREDITS. While the machine is idle, the other players of the party now and then give
+/// idle points (_onGiveIdleSocialPoints); the bonus trigger says how many it can take and whether
+/// the bonus is ready.
 /// </summary>
 public sealed class CustomBonusPoints : CustomMechanics
 {
 	public const string POINTS_KEY = "SMB_BONUS_POINTS";
 	public const string SYMBOLS_KEY = "SMB_BONUS_POINTS_S";
+	public const string CREDITS_KEY = "SMB_BONUS_CREDITS";
 
 	public event Action<int, int> _onGiveIdleSocialPoints;
 	public event Func<int> _MaxPointsToGive;
@@ -56,6 +58,7 @@ public sealed class CustomBonusPoints : CustomMechanics
 	{
 		_lastPoints = 0;
 		_triggered = false;
+		double credits = 0;
 		Dictionary<int, CustomBonusProgressSymbol> symbols = new Dictionary<int, CustomBonusProgressSymbol>();
 		for (int reel = 0; reel < board.Length; reel++)
 		{
@@ -71,7 +74,7 @@ public sealed class CustomBonusPoints : CustomMechanics
 				else if (_bonusCreditSymbols.Contains(value))
 				{
 					symbol._type = CustomBonusProgressSymbolType.BonusCredits;
-					_credits += (double)_model._lastBetAmount * _pointsPerSymbol[Mathf.Min(reel, _pointsPerSymbol.Length - 1)];
+					credits += (double)_model._lastBetAmount * _pointsPerSymbol[Mathf.Min(reel, _pointsPerSymbol.Length - 1)];
 				}
 				else
 				{
@@ -81,11 +84,13 @@ public sealed class CustomBonusPoints : CustomMechanics
 			}
 		}
 
+		_credits += credits;
 		if (symbols.Count > 0)
 		{
 			_triggered = true;
 			summary.SetMechanicData(POINTS_KEY, _lastPoints);
 			summary.SetMechanicData(SYMBOLS_KEY, symbols);
+			summary.SetMechanicData(CREDITS_KEY, credits);
 		}
 	}
 

@@ -73,4 +73,65 @@ static class TestScene
         model._spinType = SlotMachineModel.SpinType.Paid;
         return model;
     }
+
+    // The classic theme with a mechanics prefab loaded into the model, as UiManager does when a
+    // theme opens: a new player's save is loaded; the game's random sources are seeded (Brain.Awake,
+    // the tuning); the machine is active (the boot woke and started it, SlotMachine.Awake handed it
+    // to Brain, SlotMachine.Start left it inactive in the lobby); its reels show one symbol below
+    // the visible ones; the spins come from the theme's own reels (ServerSpinsManager.UseServerSpins
+    // is off in the reel edit mode: the server's spin blocks are out of scope). A tuning text
+    // replaces the classic theme's.
+    public static SlotMachineModel LoadMechanics(GameObject mechanics, string tuning = null)
+    {
+        if (tuning != null)
+        {
+            Host.RegisterResource("tuning - classic", new TextAsset(tuning));
+        }
+        SlotMachineModel model = LoadClassicTheme();
+        var save = new PersistedData { genericKeyValueCollection = new GenericKeyValueCollection() };
+        DataPersister.instance._data = save;
+        DataPersister.instance._log = new PersistedDataLog();
+        DataPersister.instance._loadedData = true;
+        model._brain._pd = save;
+        model._data = save;
+        model._brain._rnd = new UnityRandom(7);
+        model._brain._secureRnd = new UnityRandom(11);
+        foreach (ReelsConfig.Reel reel in model._reelsConfig._Reels)
+        {
+            SetField(reel, "_extraSymbolsBot", 1);
+            reel.Init();
+        }
+        model._symbolCollectionManagerModel.InitReels();
+        model._symbolCollectionManagerModel.LoadSymbols(model._themeConfig.GetSymbols(false));
+        model._brain._slotMachine = model._view;
+        foreach (MonoBehaviour part in model._view.GetComponents<MonoBehaviour>())
+        {
+            part.m_Awoken = true;
+            part.m_Started = true;
+        }
+        model._view.gameObject.SetActive(true);
+        model._inReelEditMode = true;
+        model._themeConfig._customMechanicsContainer = mechanics;
+        model.CustomMechanicsLoad();
+        return model;
+    }
+
+    // A spin whose reels stop at the given strip positions: the final board is generated
+    // (SlotMachineModel.GenerateFinalBoard) and evaluated as GenerateAndApplyFinalBoard does.
+    public static SpinResultSummary SpinAt(SlotMachineModel model, int[] stops)
+    {
+        System.Action<System.Collections.Generic.List<int>, BoardGenerationPhase> at = (overrides, phase) =>
+        {
+            for (int i = 0; i < stops.Length; i++)
+            {
+                overrides[i] = stops[i];
+            }
+        };
+        model._symbolCollectionManagerModel.OnBeforeBoardGeneration += at;
+        model.GenerateFinalBoard();
+        model._symbolCollectionManagerModel.OnBeforeBoardGeneration -= at;
+        SymbolSpriteData[][] board = model._symbolCollectionManagerModel._finalBoard;
+        model._currentPaylineResults = model.GetSpinResults(board);
+        return model.GetSpinResultSummary(model._spinType, model._currentPaylineResults, board);
+    }
 }
