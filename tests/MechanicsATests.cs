@@ -7,7 +7,7 @@ using static TestScene;
 
 // The reels' mechanics (part A): each is a CustomMechanics on the theme's mechanics prefab, which
 // SlotMachineModel.CustomMechanicsLoad instantiates under the machine and initialises
-// (TestScene.LoadMechanics); a spin's board is generated at given stops of the classic theme's reels
+// (TestScene.LoadClassicThemeAndMechanics); a spin's board is generated at given stops of the classic theme's reels
 // and evaluated as SlotMachineModel.GenerateAndApplyFinalBoard does (TestScene.SpinAt).
 // Boards used (reel by reel from reel 0, rows top to bottom):
 //   A = stops 2 14 13 24 6:  Mid1 Low3 Low4 | Hi_Bonus Low3 Mid2 | Hi_Bonus Low3 Mid3 | Low2 Low4 Low1 | Hi_Scatter Low1 Mid3
@@ -47,7 +47,7 @@ public class MechanicsATests
     public void AlteredBeastTransformsTheSymbolWhenTheTriggerLands()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<AlteredBeastMechanic>(m =>
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<AlteredBeastMechanic>(m =>
         {
             m._symbol = SymbolValue.Low3;
             m._replaceSymbol = SymbolValue.Mid3;
@@ -88,7 +88,7 @@ public class MechanicsATests
             m._scatterSymbol = SymbolValue.Hi_Scatter;
             m._scatterReel = 1;
         });
-        SlotMachineModel model = LoadMechanics(prefab.gameObject);
+        SlotMachineModel model = LoadClassicThemeAndMechanics(prefab.gameObject);
         var bonus = model.GetCustomMechanics<AlternatingBonusGame>();
 
         // Board A: two Hi_Bonus and, on reel 3, Low2 (bonus 2): its bonus game is played once,
@@ -148,7 +148,7 @@ public class MechanicsATests
         ReelSpinManager.instance = spinManagerGo.AddComponent<ReelSpinManager>();
         try
         {
-            SlotMachineModel model = LoadMechanics(prefab.gameObject);
+            SlotMachineModel model = LoadClassicThemeAndMechanics(prefab.gameObject);
             var replace = model.GetCustomMechanics<CustomAllSymbolTypeReplace>();
 
             // Board N wins nothing: every low symbol becomes one of them, and the bottom row (Low4
@@ -180,7 +180,7 @@ public class MechanicsATests
     public void AnimationsBoardStateMarksWinningAndSpecialCells()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomAnimationsBoardState>().gameObject);
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomAnimationsBoardState>().gameObject);
         var state = model.GetCustomMechanics<CustomAnimationsBoardState>();
 
         // Board S: the three Low3 of line 14 (the wild among them) are a win, the three scatters
@@ -202,7 +202,7 @@ public class MechanicsATests
     public void BetAnteChargesItsShareOfTheBetOnTopWhileOn()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomBetAnte>(m => m._betMultiplierForAnte = 0.5f).gameObject);
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomBetAnte>(m => m._betMultiplierForAnte = 0.5f).gameObject);
         var ante = model.GetCustomMechanics<CustomBetAnte>();
         // The player's coins, as the loading makes them; no quest runs; the game's settings leave
         // the winner bonus out.
@@ -246,7 +246,7 @@ public class MechanicsATests
     public void BonusFromSymbolsFillsItsMeterAndPotAndStartsTheBonusWhenFull()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomBonusFromSymbols>(m =>
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomBonusFromSymbols>(m =>
         {
             m._collectibleSymbol = SymbolValue.Hi_Bonus;
             m._pointsForTrigger = 3;
@@ -277,7 +277,7 @@ public class MechanicsATests
     public void BonusGamePlaysGivesThePlaysOfTheBonusSymbolCount()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomBonusGamePlays>(m => m._playsMap = new[]
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomBonusGamePlays>(m => m._playsMap = new[]
         {
             new CustomBonusGamePlays.ScatterPlaysPair { scatters = 3, plays = 2 },
             new CustomBonusGamePlays.ScatterPlaysPair { scatters = 4, plays = 3 },
@@ -304,7 +304,7 @@ public class MechanicsATests
         var meter = points.gameObject.AddComponent<SuperMonkeyBonusTrigger>();
         meter._cbp = points;
         meter._pointsForTrigger = 100;
-        SlotMachineModel model = LoadMechanics(points.gameObject);
+        SlotMachineModel model = LoadClassicThemeAndMechanics(points.gameObject);
         var bonusPoints = model.GetCustomMechanics<CustomBonusPoints>();
         meter = model.GetCustomMechanics<SuperMonkeyBonusTrigger>();
         // What the meter's view (SuperMonkeyBonusTriggerView) is told of idle points.
@@ -348,7 +348,7 @@ public class MechanicsATests
     public void CoinRewardsPayADrawnMultipleOfTheBetInFreeSpinsWhenEveryCoinReelShowsItsCoin()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomCoinRewards>(m =>
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomCoinRewards>(m =>
         {
             m._symbols = new List<CustomCoinRewards.SymbolEntry>
             {
@@ -377,7 +377,7 @@ public class MechanicsATests
     public void CombinationPayoutsPayTheirOwnLinesAndAndCombinations()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomCombinationPayouts>(m =>
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomCombinationPayouts>(m =>
         {
             m._combinations.Add(new CustomCombinationPayouts.Combination
             {
@@ -422,7 +422,7 @@ public class MechanicsATests
     public void FreeSpinSymbolRewardPaysItsSymbolsInFreeSpinsAndItsViewCountsThemUp()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomFreeSpinSymbolReward>(m => m._rewardSymbol = SymbolValue.Mid3).gameObject);
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomFreeSpinSymbolReward>(m => m._rewardSymbol = SymbolValue.Mid3).gameObject);
         var reward = model.GetCustomMechanics<CustomFreeSpinSymbolReward>();
         SlotMachine machine = model._view;
         // The reel spin manager, and the lobby's lights bar with its bonus area.
@@ -487,7 +487,7 @@ public class MechanicsATests
     public void CustomFreeSpinsAwardsItsAmountForTheScatterCount()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomFreeSpins>(m =>
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomFreeSpins>(m =>
         {
             m._on3Amount = 12;
             m._retriggerAmount = 4;
@@ -510,7 +510,7 @@ public class MechanicsATests
     public void FreeSpinsSimpleAwardsFromTheTableOfItsGame()
     {
         Host.Reset();
-        SlotMachineModel model = LoadMechanics(Prefab<CustomFreeSpinsSimple>(m =>
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomFreeSpinsSimple>(m =>
         {
             m._baseGame = new[] { new CustomFreeSpinsSimple.FreeSpinConfig { _scatterCount = 3, _freeSpins = 8 } };
             m._freeGame = new[] { new CustomFreeSpinsSimple.FreeSpinConfig { _scatterCount = 3, _freeSpins = 2 } };
@@ -548,7 +548,7 @@ public class MechanicsATests
         string strip = string.Join("\t", Enumerable.Repeat("Mid3", 8));
         string tuning = Resources.Load<TextAsset>("tuning - classic").text
             + "\n[special_reel_3]\n" + string.Join("\n", Enumerable.Repeat(strip, 5)) + "\n";
-        SlotMachineModel model = LoadMechanics(Prefab<CustomFreeSpinsReelStripPick>(m =>
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomFreeSpinsReelStripPick>(m =>
         {
             m._symbolWeights = new[] { new SymbolValueWeightPair { _symbolValue = SymbolValue.Mid5, _weight = 1 } };
         }).gameObject, tuning);

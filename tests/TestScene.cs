@@ -81,7 +81,7 @@ static class TestScene
     // the visible ones; the spins come from the theme's own reels (ServerSpinsManager.UseServerSpins
     // is off in the reel edit mode: the server's spin blocks are out of scope). A tuning text
     // replaces the classic theme's.
-    public static SlotMachineModel LoadMechanics(GameObject mechanics, string tuning = null)
+    public static SlotMachineModel LoadClassicThemeAndMechanics(GameObject mechanics, string tuning = null)
     {
         if (tuning != null)
         {
@@ -133,5 +133,19 @@ static class TestScene
         SymbolSpriteData[][] board = model._symbolCollectionManagerModel._finalBoard;
         model._currentPaylineResults = model.GetSpinResults(board);
         return model.GetSpinResultSummary(model._spinType, model._currentPaylineResults, board);
+    }
+
+    // The theme prefab's mechanics (the components on container), loaded as
+    // SlotMachineModel.LoadSlotMachine loads them: instantiated under the machine, which is active
+    // in the game by then. The machine's own Awake has run in the game; here it is marked so and the
+    // machine stays disabled, so that nothing of the view runs.
+    public static void LoadMechanics(SlotMachineModel model, GameObject container)
+    {
+        SlotMachine machine = model._view;
+        machine.m_Awoken = true;
+        machine.enabled = false;
+        machine.gameObject.SetActive(true);
+        model._themeConfig._customMechanicsContainer = container;
+        model.CustomMechanicsLoad();
     }
 }
