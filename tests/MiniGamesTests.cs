@@ -66,8 +66,14 @@ public class MiniGamesTests : System.IDisposable
         AudioPlayer audio = audioGo.AddComponent<AudioPlayer>();
         AudioPlayer.instance = audio;
         audio._globalAudio = audioGo.AddComponent<AudioPlayerGlobalAudio>();
-        audio._globalAudio._goodPickSounds = new FCSoundClip[0];
-        audio._globalAudio._badPickSounds = new FCSoundClip[0];
+        // A serialized asset holds empty lists, never none.
+        foreach (var field in typeof(AudioPlayerGlobalAudio).GetFields())
+        {
+            if (field.FieldType == typeof(FCSoundClip[]))
+            {
+                field.SetValue(audio._globalAudio, new FCSoundClip[0]);
+            }
+        }
         // The coin spew, with a few pooled coins, and the player's coin balance it flies to.
         var spewGo = new GameObject("SpewManager");
         spewGo.SetActive(false);
@@ -460,5 +466,100 @@ public class MiniGamesTests : System.IDisposable
         Host.Run(2f);
         Assert.True(chooser == null);
         Assert.Equal(2 * BET, Coins());
+    }
+
+    // A coin balance inside a bonus game's prefab.
+    static CreditBalance GameCoins(Transform root)
+    {
+        CreditBalance coins = Part<CreditBalance>("bonus coins", root);
+        coins._type = CreditBalance.CreditBalanceType.Other;
+        coins._coinTarget = coins.transform;
+        return coins;
+    }
+
+    // The pachinko board's prefab: a bucket per multiplier of the bet, each with the trigger that
+    // catches a ball, a floor trigger that catches a lost ball, and the ball.
+    static PachinkoGame PachinkoPrefab(params float[] buckets)
+    {
+        PachinkoGame game = BonusGamePrefab<PachinkoGame>("Pachinko");
+        Transform root = game.transform;
+        game._totalCoinsCreditBalance = GameCoins(root);
+        game._ballRoot = Part<Transform>("balls", root);
+        game._ballsRemainingText = Part<TextBoxProxy>("balls left", root);
+        game._pegs = new PachinkoPeg[0];
+        game._buckets = new PachinkoBucket[buckets.Length];
+        for (int i = 0; i < buckets.Length; i++)
+        {
+            PachinkoBucket bucket = Part<PachinkoBucket>("bucket " + i, root);
+            bucket._coinValue = buckets[i];
+            PachinkoTarget target = Part<PachinkoTarget>("catch", bucket.transform);
+            target._giveCoins = true;
+            target._bucket = bucket;
+            target.gameObject.AddComponent<BoxCollider>();
+            game._buckets[i] = bucket;
+        }
+        Part<PachinkoTarget>("floor", root).gameObject.AddComponent<BoxCollider>();
+        PachinkoBall ball = Part<PachinkoBall>("ball");
+        ball._t = ball.transform;
+        ball._rb = ball.gameObject.AddComponent<Rigidbody>();
+        Part<PachinkoBallCollider>("ball trigger", ball.transform)._ball = ball;
+        game._ballPrefab = ball;
+        game._ballInBucketParticlePrefab = Part<ParticleSystem>("ball in bucket fx").gameObject;
+        return game;
+    }
+
+    // A tap on the board, as the touch screen reports it: released this frame.
+    static void Tap()
+    {
+        Input.SetTouches(new Touch { position = new Vector2(Screen.width / 2f, Screen.height / 2f), phase = TouchPhase.Ended });
+        Host.Frame();
+        Input.SetTouches();
+        Host.Run(0.5f);
+    }
+
+    // A ball of the board meets a trigger, as the physics engine reports it to the ball's trigger.
+    static void Catch(PachinkoBall ball, Transform trigger)
+    {
+        ball.GetComponentInChildren<PachinkoBallCollider>().OnTriggerEnter(trigger.GetComponent<Collider>());
+    }
+
+    // Pachinko: each bucket pays its multiple of the bet (rounded to two places, at least one
+    // coin); each tap drops one of the balls the game gave; a ball lost off the board is given
+    // back; once the last ball is caught the game pays what its buckets caught. The balls' flight
+    // is the physics engine's (none here): the test reports where each ball lands.
+    [Fact]
+    public void PachinkoPaysTheBucketsItsBallsLandIn()
+    {
+        Host.Reset();
+        BonusScene();
+        UiManager.instance._cameraUi = new GameObject("ui camera").AddComponent<Camera>();
+        UiManager.instance._cameraUi.transform.position = new Vector3(512, 384, -1000);
+        PachinkoGame prefab = PachinkoPrefab(0.5f, 3f);
+        prefab._ballTotal = 2;
+        PachinkoGame game = Object.Instantiate(prefab);
+        Host.Run(3f);
+        Assert.Equal(0.5 * BET, (double)game._buckets[0]._coinValueAfterMultiplier);
+        Assert.Equal(3 * BET, (double)game._buckets[1]._coinValueAfterMultiplier);
+        // The board's intro (PachinkoGameIntroOutro, over the theme's animated background) lets
+        // the balls drop when it ends.
+        game._allowDrop = true;
+
+        Tap();
+        Tap();
+        Assert.Equal(0, game._ballsRemaining);
+        var balls = new List<PachinkoBall>(game._balls);
+        Assert.Equal(2, balls.Count);
+        Catch(balls[0], game._buckets[1].transform.Find("catch"));
+        Catch(balls[1], game.transform.Find("floor"));
+        Host.Run(0.5f);
+        Assert.Equal(1, game._ballsRemaining);
+
+        Tap();
+        var last = new List<PachinkoBall>(game._balls);
+        Catch(last[0], game._buckets[0].transform.Find("catch"));
+        Host.Run(3f);
+        Assert.True(game == null);
+        Assert.Equal(3.5 * BET, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(3.5 * BET, Coins());
     }
 }
