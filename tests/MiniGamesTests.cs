@@ -562,4 +562,86 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(3.5 * BET, SlotMachine.instance._bonusGameWinnings);
         Assert.Equal(3.5 * BET, Coins());
     }
+
+    // The roulette bonus's prefab: the wheel's slices (one tuning line each, round by round), the
+    // player's ball and where it starts, the round and instruction texts and the reward screen.
+    static RouletteBonus RoulettePrefab(string tuning, int rounds, int slices, Vector2 ballStart)
+    {
+        RouletteBonus game = BonusGamePrefab<RouletteBonus>("Roulette Bonus");
+        Transform root = game.transform;
+        game._totalCoinsCreditBalance = GameCoins(root);
+        game._tmpTuning = new TextAsset(tuning);
+        game._numBalls = 1;
+        game._numRounds = rounds;
+        game._numSlices = slices;
+        game._textRadius = 4;
+        game._ballRadius = 3;
+        game._ballStartSpeed = 0.5f;
+        game._ballStartMod = new[] { ballStart };
+        game._ballStartVelocityMod = new[] { new Vector2(-ballStart.y, ballStart.x) };
+        game._sliceRoot = Part<Transform>("slices", root);
+        game._ballRoot = Part<Transform>("balls", root);
+        game._roundText = Part<TextBoxProxy>("round", root);
+        game._instructionText = Part<TextBoxProxy>("tap to drop", root);
+        game._rewardScreen = new GameObject("reward screen");
+        game._rewardScreen.transform.SetParent(root, false);
+        game._rewardScreen.SetActive(false);
+        game._rewardScreenWinnings = Part<TextBoxProxy>("reward", game._rewardScreen.transform);
+        RouletteSlice slice = Part<RouletteSlice>("slice");
+        slice._prizeText = Part<TextBoxProxy>("prize", slice.transform);
+        slice._descriptionText = Part<TextBoxProxy>("description", slice.transform);
+        game._slicePrefab = slice;
+        RouletteBall ball = Part<RouletteBall>("ball");
+        ball.gameObject.AddComponent<Rigidbody>();
+        ball.gameObject.AddComponent<BoxCollider>();
+        ball.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        ball._colors = new[] { Color.white };
+        ball._playerTimeLimit = 2;
+        ball._groundFriction = 0.2f;
+        ball._collectEffect = new GameObject("collect");
+        ball._collectEffect.transform.SetParent(ball.transform, false);
+        game._ballPrefab = ball;
+        return game;
+    }
+
+    // The player's ball comes to rest in the wheel's well, as the physics engine reports its
+    // landing; resting, it stays where it dropped.
+    static void Land(RouletteBonus game)
+    {
+        var ground = new GameObject("well") { tag = "Ground" };
+        RouletteBall ball = game._ballRoot.GetComponentInChildren<RouletteBall>();
+        ball.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = ground });
+        Host.Run(2f);
+    }
+
+    // Roulette: each round the ball drops onto a slice of that round's wheel and wins its multiple
+    // of the bonus base (1000); a "Progress" slice keeps the ball for the next round, any other
+    // ends the game, which pays the rounds' sum. The ball's flight is the physics engine's: where
+    // it drops is where it was launched from.
+    [Fact]
+    public void RoulettePaysEachRoundsSliceUntilTheBallFallsOnOneThatEndsIt()
+    {
+        Host.Reset();
+        BonusScene();
+        string tuning = string.Join("\n",
+            "r1\ts0\t\t2\t1\tProgress", "r1\ts1\t\t1\t1\t", "r1\ts2\t\t1\t1\t", "r1\ts3\t\t1\t1\t",
+            "r2\ts0\t\t5\t1\t", "r2\ts1\t\t1\t1\tProgress", "r2\ts2\t\t1\t1\t", "r2\ts3\t\t1\t1\t");
+        // Launched at 45 degrees: the first quarter of the wheel, slice 0.
+        RouletteBonus game = Object.Instantiate(RoulettePrefab(tuning, 2, 4, new Vector2(0.7071f, 0.7071f)));
+        Host.Run(1f);
+        Assert.Equal("Round 1", game._roundText.text);
+
+        Land(game);
+        Assert.Equal(2000, game._totalCoinsCreditBalance.GetCredits());
+        Assert.Equal("Round 2", game._roundText.text);
+
+        Host.Run(1f);
+        Land(game);
+        Assert.True(game._rewardScreen.activeSelf);
+        Assert.Equal(7000.ToString("N0"), game._rewardScreenWinnings.text);
+        Host.Run(6f);
+        Assert.True(game == null);
+        Assert.Equal(7000, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(7000, Coins());
+    }
 }
