@@ -20,6 +20,7 @@ public class MiniGamesTests : System.IDisposable
     {
         ServerSpinsManager._useServerSpinsOverride = true;
         MiniGameBase._blockMinigame = false;
+        ReelSpinManager.instance = null;
         Core.ClearRaw();
     }
 
@@ -643,5 +644,108 @@ public class MiniGamesTests : System.IDisposable
         Assert.True(game == null);
         Assert.Equal(7000, SlotMachine.instance._bonusGameWinnings);
         Assert.Equal(7000, Coins());
+    }
+
+    // The survivors' wheel: its slices (one prize each), the survivors' portraits with their
+    // arrows, the counters, and the spin: a second's speed-up to full speed, then an eased stop
+    // over the last two slices.
+    static SurvivorsBonusWheel SurvivorsWheelPrefab()
+    {
+        SurvivorsBonusWheel wheel = Part<SurvivorsBonusWheel>("Survivors Bonus Wheel");
+        Transform root = wheel.transform;
+        wheel._animator = wheel.gameObject.AddComponent<Animator>();
+        wheel._spinRoot = Part<Rigidbody2D>("spin root", root);
+        BonusWheelSlice slice = Part<BonusWheelSlice>("slice");
+        slice._amountTextNormal = Part<TextBoxProxy>("amount", slice.transform);
+        wheel._slicePrefab = slice;
+        wheel._spinUpTime = new FloatRange(1, 1);
+        wheel._speed = 720;
+        wheel._minSpinTime = 1.5f;
+        wheel._spinUp = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+        // Eased from full speed to a stop over a quarter second: 720 x 0.125 = 90 degrees, the two
+        // slices of the spin-down offset.
+        wheel._spinDown = new AnimationCurve(new Keyframe(0, 1, -4, -4), new Keyframe(0.25f, 0, -4, -4));
+        wheel._spinDownOffset = 2;
+        foreach (string text in new[] { "_txtWinningsCount", "_txtSpinsCount", "_txtBonusCount" })
+        {
+            SetField(wheel, text, Part<TextBoxProxy>(text, root));
+        }
+        var survivors = new Image[4];
+        var arrows = new Image[4];
+        for (int i = 0; i < 4; i++)
+        {
+            survivors[i] = Part<Image>("survivor " + i, root);
+            arrows[i] = Part<Image>("arrow " + i, root);
+        }
+        SetField(wheel, "_imgSurvivors", survivors);
+        SetField(wheel, "_imgArrows", arrows);
+        return wheel;
+    }
+
+    // The survivors' bonus: when the spin that fills the bonus bar stops, the theme's wheel view
+    // opens the wheel with three spins; each result is drawn and paid as the spin before it lands
+    // (the bar's collected credits times the slice under each active survivor), the last spin
+    // hides the wheel and the view lets the machine go on.
+    [Fact]
+    public void SurvivorsWheelPaysEachSpinTheSliceUnderThePlayersSurvivor()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        GameObject container = Part<Transform>("survivors mechanics").gameObject;
+        CustomBonusPoints points = container.AddComponent<CustomBonusPoints>();
+        container.AddComponent<SurvivorsBonusTrigger>()._cbp = points;
+        SurvivorsBonusWheelMechanic mechanic = container.AddComponent<SurvivorsBonusWheelMechanic>();
+        mechanic._slices = new SurvivorsBonusWheelMechanic.WheelSliceInfo[8];
+        for (int i = 0; i < 8; i++)
+        {
+            mechanic._slices[i] = new SurvivorsBonusWheelMechanic.WheelSliceInfo { type = BonusWheelPrizeType.CoinValue, value = 2 };
+        }
+        LoadMechanics(model, container);
+        // The machine's big-win tiers, which each wheel payout is checked against.
+        var spinManagerGo = new GameObject("ReelSpinManager");
+        spinManagerGo.SetActive(false);
+        ReelSpinManager.instance = spinManagerGo.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spinManagerGo.AddComponent<ReelSpinList>();
+        ReelSpinManager.instance._reelSpinList._bigWinAmount = 10;
+        model._currentPaylineResults = new List<PaylineResult>();
+        // The bar's credits, as the bonus points collected them over the spins.
+        SurvivorsBonusTrigger.instance._cbp.GiveDebugCredits(1000);
+        var triggerView = new GameObject("survivors trigger view");
+        triggerView.SetActive(false);
+        SurvivorsBonusTriggerView.instance = triggerView.AddComponent<SurvivorsBonusTriggerView>();
+
+        var viewGo = new GameObject("survivors wheel view");
+        viewGo.SetActive(false);
+        SurvivorsBonusWheelMechanicView view = viewGo.AddComponent<SurvivorsBonusWheelMechanicView>();
+        view._wheelPrefab = SurvivorsWheelPrefab();
+        viewGo.SetActive(true);
+
+        model._currentSpinResultSummary._minigamePlays = 1;
+        Assert.True(view.ShouldRun());
+        bool done = false;
+        view.StartCoroutine(Run(view.RunView(), () => done = true));
+        Host.Frame();
+        var wheel = Object.FindObjectOfType<SurvivorsBonusWheel>();
+        Assert.Equal(2000, Coins());
+        Assert.Equal("3", wheel.transform.Find("_txtSpinsCount").GetComponent<TextBoxProxy>().text);
+
+        var button = new GameObject("spin").AddComponent<Button>();
+        var drawn = model.GetCustomMechanics<SurvivorsBonusWheelMechanic>();
+        for (int spin = 1; spin <= 3; spin++)
+        {
+            // The wheel stops on the slice the spin's result was drawn for.
+            int slice = drawn._currentDestination;
+            wheel.Spin(button);
+            Host.Run(8f);
+            Assert.True(button.interactable);
+            Assert.InRange(Mathf.DeltaAngle(wheel._spinRoot.rotation, -slice * 45f), -22.5f, 22.5f);
+        }
+        Assert.Equal(6000, Coins());
+        Assert.Equal(6000.ToString("N0"), wheel.transform.Find("_txtWinningsCount").GetComponent<TextBoxProxy>().text);
+        // The wheel's hide animation ends by calling DestroyAfterHide.
+        wheel.DestroyAfterHide();
+        Host.Frame();
+        Host.Frame();
+        Assert.True(done);
     }
 }
