@@ -108,14 +108,15 @@ public class CustomWildMultiplierBigBonus : CustomMechanics
             }
         }
 
-        // Every matching range overwrites the index, so the last threshold above the payout wins;
-        // payouts above all thresholds use the last range.
+        // The first threshold above the payout picks the range; payouts above all thresholds use
+        // the last range.
         var whichWinRangeIndex = _winRanges.Length - 1;
         for (int i = 0, c = _winRanges.Length; i < c; i++)
         {
             if (totalRawPayout < _winRanges[i])
             {
                 whichWinRangeIndex = i;
+                break;
             }
         }
         var weightsForWinRange = _weightsPerWinRange[whichWinRangeIndex];

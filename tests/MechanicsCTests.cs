@@ -11,10 +11,16 @@ using static TestScene;
 // (row r of a reel shows its strip at stop + r, Resources/tuning - classic.txt).
 public class MechanicsCTests : IDisposable
 {
-    // The statics the tests change, put back: the server spins, and the count of the save's
+    // The statics the tests change, put back: the mechanics' hooks (unloaded as the machine
+    // unloads them), the reels' view, the server spins, and the count of the save's
     // callbacks registered this frame (each model registers one), which the game's frame resets.
     public void Dispose()
     {
+        if (_model != null && _model._customMechanics != null)
+        {
+            _model.CustomMechanicsUnload();
+        }
+        ReelManagerView.instance = null;
         ServerSpinsManager._useServerSpinsOverride = true;
         DataPersister.instance.Update();
     }
@@ -23,9 +29,12 @@ public class MechanicsCTests : IDisposable
     // most on a reel), its tuning changed by tuning, its bonus symbol bonus, playing from its local tuning (server spins
     // off, as the game turns them off for a spin it decides itself), with a player's save and the
     // Brain's random generators, seeded.
-    static SlotMachineModel Theme(Func<string, string> tuning = null, SymbolValue bonus = SymbolValue.Hi_Bonus)
+    SlotMachineModel _model;
+
+    SlotMachineModel Theme(Func<string, string> tuning = null, SymbolValue bonus = SymbolValue.Hi_Bonus)
     {
         SlotMachineModel model = LoadClassicTheme();
+        _model = model;
         SlotMachineThemeConfig theme = model._themeConfig;
         SetField(theme._reelsConfig, "_maxSymbolsPerReel", 3);
         foreach (ReelsConfig.Reel reel in theme._reelsConfig._Reels)
@@ -48,6 +57,14 @@ public class MechanicsCTests : IDisposable
         model._data = pd;
         ServerSpinsManager._useServerSpinsOverride = false;
         return model;
+    }
+
+    // The reels' view of the machine (its reels are built only while a machine is shown).
+    static ReelManagerView NewReelsView()
+    {
+        var go = new GameObject("ReelManagerView");
+        go.SetActive(false);
+        return go.AddComponent<ReelManagerView>();
     }
 
     // A theme prefab's mechanics container: a prefab, not live in the scene.
@@ -87,6 +104,16 @@ public class MechanicsCTests : IDisposable
             int end = text.IndexOf("\n[", start + 1);
             end = end < 0 ? text.Length : end;
             return text.Substring(0, start) + text.Substring(start, end - start).Replace(from, to) + text.Substring(end);
+        };
+    }
+
+    // The tuning with a reel set of that name holding the base strips.
+    static Func<string, string> BaseStripsAs(string name)
+    {
+        return text =>
+        {
+            int start = text.IndexOf("[base_reel]") + "[base_reel]".Length;
+            return text + "\n[" + name + "]" + text.Substring(start, text.IndexOf("\n[", start) - start);
         };
     }
 
@@ -155,7 +182,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(200.0 / 20 * BET * 4, Evaluate(model, 11, 9, 2, 5, 5)._totalPayout, 6);
         model.GetCustomMechanics<CustomSubstitutionMultiplier>()._multipliers[0]._stack = false;
         Assert.Equal(200.0 / 20 * BET * 2, Evaluate(model, 11, 9, 2, 5, 5)._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // The theme's substitutions become Mid2 on every reel and Mid3 on reel 1 only; the wild no
@@ -175,7 +201,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(10.0 / 20 * BET, Evaluate(model, 7, 23, 24, 13, 0)._totalPayout, 6);
         // Payline 6 reads Low1 Mid2 Low1 Mid3 Mid2: three Low1 (5 line bets), Mid3 off reel 1.
         Assert.Equal(5.0 / 20 * BET, Evaluate(model, 10, 14, 16, 22, 14)._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // Each reel showing the symbol the required number of times gives its free spins, which
@@ -199,7 +224,6 @@ public class MechanicsCTests : IDisposable
 
         model.GetCustomMechanics<CustomSymbolFreeSpins>()._freeSpinsOnly = true;
         Assert.Equal(SlotMachineModel.FREE_SPINS, Evaluate(model, 16, 7, 17, 9, 4)._freeSpins);
-        model.CustomMechanicsUnload();
     }
 
     // Three wheel symbols spin the wheels: an upgrade moves to the next wheel, one on the last wheel
@@ -228,7 +252,6 @@ public class MechanicsCTests : IDisposable
         Evaluate(model, 2, 14, 13, 24, 6);
         Assert.Equal(0, wheel._prizeMultiplier);
         Assert.Empty(wheel._wheelPicks);
-        model.CustomMechanicsUnload();
     }
 
     // A reel landing an expanding symbol turns all of it into that symbol when the roll allows.
@@ -256,7 +279,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(SymbolValue.Low1, Reel(model, 2)[0]);
         Assert.False(expanding._symbolsToExpand[2][1]._willExpand);
         Assert.Equal(50.0 / 20 * BET, summary._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // In free spins each scatter turns its reel wild; on paid spins the board stays.
@@ -280,7 +302,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(new[] { 2 }, mechanic._swapReels);
         Assert.Equal(new[] { 2 }, mechanic._startSwapSymbols);
         Assert.Equal(10.0 / 20 * BET, summary._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // The jackpot scatter pays the multiplier of its count above the trigger, capped at the highest
@@ -309,7 +330,6 @@ public class MechanicsCTests : IDisposable
         summary = Evaluate(model, 11, 12, 12, 11, 11);
         Assert.Equal(1, jackpots._maxUnlocked);
         Assert.Equal(20 * BET, summary._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // During free spins the wilds' multiplier is the one drawn for the number of free spins left;
@@ -334,7 +354,6 @@ public class MechanicsCTests : IDisposable
         Assert.True(wilds._triggered);
         Assert.Single(wilds._wilds);
         Assert.Equal(3, wilds._wilds[0]._multiplier);
-        model.CustomMechanicsUnload();
     }
 
     // The chosen option fixes the wilds' multiplier key and the count of a retrigger.
@@ -357,7 +376,6 @@ public class MechanicsCTests : IDisposable
         SpinResultSummary summary = Spin(model, 6, 5, 0, 11, 6);
         Assert.Equal((3 * 10.0 + 40.0) / 20 * BET, summary._totalPayout, 6);
         Assert.Equal(20, summary._freeSpins);
-        model.CustomMechanicsUnload();
     }
 
     // The wilds' multiplier on every spin, and in free spins the extra multiplier on every win,
@@ -378,6 +396,166 @@ public class MechanicsCTests : IDisposable
 
         StartFreeSpins(model, 6);
         Assert.Equal((2 * 2 * 10.0 + 2 * 40.0) / 20 * BET, Spin(model, 6, 5, 0, 11, 6)._totalPayout, 6);
+    }
+
+    // In a big bonus (started by MapProgressBonus) the reels are the bonus reel set, one reel stays
+    // locked while free spins last, and wins with a wild take the multiplier drawn from the weights
+    // of the win's range; the bonus ends with the free spins.
+    [Fact]
+    public void WildMultiplierBigBonusMultipliesWildWinsByTheirRangesMultiplier()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(BaseStripsAs("special_reel"));
+        ReelManagerView.instance = NewReelsView();
+        GameObject prefab = Prefab();
+        var bonus = prefab.AddComponent<CustomWildMultiplierBigBonus>();
+        // Wins under 5 bets draw x2, others x3.
+        bonus._winRanges = new[] { 5f, 1000f };
+        bonus._weightsPerWinRangeRaw = new[] { "1\n0", "0\n1" };
+        bonus._multiplierValuesRaw = "2,3";
+        bonus._namedReel = SlotMachineSpinResolverModel.NamedReelsType.special_reel;
+        bonus._lockedReel = 4;
+        Load(model, prefab);
+        bonus = model.GetCustomMechanics<CustomWildMultiplierBigBonus>();
+
+        StartFreeSpins(model, 1);
+        bonus.StartBigBonus(0);
+        // Payline 11's three Low4 with a wild: 10 line bets (half a bet).
+        SpinResultSummary summary = Spin(model, 11, 9, 18, 17, 3);
+        Assert.Equal(2 * 10.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.Equal(2f, summary.GetMechanicData<float>(CustomWildMultiplierBigBonus.WILD_MULT));
+        Assert.True(model._symbolCollectionManagerModel.IsReelLocked(4));
+
+        summary = Spin(model, 11, 9, 18, 17, 3);
+        Assert.False(bonus._active);
+        Assert.False(model._symbolCollectionManagerModel.IsReelLocked(4));
+        Assert.Equal(10.0 / 20 * BET, summary._totalPayout, 6);
+    }
+
+    // In free spins the collectible symbols add up over the spins; from the first threshold reel
+    // 4 locks filled with the swap symbol, until the free spins end.
+    [Fact]
+    public void SymbolsLockingReelsLockTheLastReelOnceEnoughSymbolsAreCollected()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var locking = prefab.AddComponent<CustomSymbolsLockingReels>();
+        locking._collectibleSymbol = SymbolValue.Low1;
+        locking._symbolToSwapTo = SymbolValue.Hi_Wild;
+        locking._reel5LockSymbolCount = 2;
+        locking._reel4LockSymbolCount = 100;
+        locking._reel3LockSymbolCount = 200;
+        Load(model, prefab);
+        locking = model.GetCustomMechanics<CustomSymbolsLockingReels>();
+
+        // The free reels at their first stops show three Low1.
+        StartFreeSpins(model, 2);
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.Equal(3, locking._result._numSymbols);
+        Assert.True(locking._lockedReel5ThisSpin);
+        Assert.True(model._symbolCollectionManagerModel.IsReelLocked(4));
+
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.Equal(new[] { SymbolValue.Hi_Wild, SymbolValue.Hi_Wild, SymbolValue.Hi_Wild }, Reel(model, 4));
+        Assert.True(locking._result._lockReel5);
+        Assert.False(model._symbolCollectionManagerModel.IsReelLocked(4));
+    }
+
+    // From the second free spin a weighted set of reels stops at the wild position and stays
+    // locked; the locks go when the free spins are over.
+    [Fact]
+    public void StickyWildsLockTheirReelsOnTheWildsDuringFreeSpins()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        ReelManagerView.instance = NewReelsView();
+        GameObject prefab = Prefab();
+        var sticky = prefab.AddComponent<CustomStickyWildsFreeSpins>();
+        // Row 0 of free reels 1 and 3 holds a wild at stop 3; the first set (no reels) weighs nothing.
+        sticky._forcedReelPos = 3;
+        sticky._weightsMap = new[] { new CustomStickyWildsFreeSpins.Weights { weight = 0, reels = new int[0] }, new CustomStickyWildsFreeSpins.Weights { weight = 1, reels = new[] { 1, 3 } } };
+        Load(model, prefab);
+        SymbolCollectionManagerModel scmm = model._symbolCollectionManagerModel;
+
+        StartFreeSpins(model, 2);
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.False(scmm.HasLockedReels());
+
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.Equal(SymbolValue.Hi_Wild, Reel(model, 1)[0]);
+        Assert.Equal(SymbolValue.Hi_Wild, Reel(model, 3)[0]);
+        Assert.True(scmm.IsReelLocked(1) && scmm.IsReelLocked(3));
+
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.False(scmm.HasLockedReels());
+    }
+
+    // The reels' mystery symbols (SP1, here in place of the base strips' Low4) show what the
+    // replacement bags draw: one bag per mystery symbol, or a group that fills SP1, SP2, ...
+    [Fact]
+    public void SymbolReplacementShowsTheDrawnSymbolInPlaceOfTheMystery()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(InSection("base_reel", "Low4", "SP1"));
+        GameObject prefab = Prefab();
+        prefab.AddComponent<CustomSymbolReplacement>()._globalWeights = new[] { new CustomSymbolReplacement.SymbolReplacementWeight { _specialSymbolToReplace = SymbolValue.Hi_Special1, _replacementSymbol = SymbolValue.Mid1, _weight = 1 } };
+        Load(model, prefab);
+
+        // Reel 3 at stop 24 shows Low2 SP1 Low1.
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(new[] { SymbolValue.Low2, SymbolValue.Mid1, SymbolValue.Low1 }, Reel(model, 3));
+
         model.CustomMechanicsUnload();
+        var replacement = prefab.GetComponent<CustomSymbolReplacement>();
+        replacement._useGroupWeights = true;
+        replacement._groupWeights = new[] { new CustomSymbolReplacement.Weights { weight = 1, replacements = new[] { SymbolValue.Mid2 } } };
+        Load(model, prefab);
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(SymbolValue.Mid2, Reel(model, 3)[1]);
+    }
+
+    // The mystery's symbol is drawn for the reel set's game type (CustomGameTypeWeights).
+    [Fact]
+    public void SymbolReplacementByGameTypeShowsTheGameTypesSymbol()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(InSection("base_reel", "Low4", "SP1"));
+        GameObject prefab = Prefab();
+        var types = prefab.AddComponent<CustomGameTypeWeights>();
+        // The base reels always play game type 1.
+        types._usedReelTypes = new[] { SlotMachineSpinResolverModel.NamedReelsType.base_reel };
+        types._gameTypeWeights = "0\n1";
+        var replacement = prefab.AddComponent<CustomSymbolReplacementByGameType>();
+        replacement.executionOrder = 1;
+        replacement._gameModeReplacementData = new[] { new CustomSymbolReplacementByGameType.GameModeReplacementData { _gameMode = SlotMachineSpinResolverModel.NamedReelsType.base_reel, _mysterySymbols = new[] { SymbolValue.Hi_Special1 }, _oneValuePerGameType = true, _symbolValuePerGameTypeRaw = "Mid1\nMid2" } };
+        Load(model, prefab);
+
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(new[] { SymbolValue.Low2, SymbolValue.Mid2, SymbolValue.Low1 }, Reel(model, 3));
+    }
+
+    // One symbol for the mystery on every reel, unless a reel's own draw overrides it.
+    [Fact]
+    public void SymbolReplacementPerReelLetsAReelDrawItsOwnSymbol()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(InSection("base_reel", "Low4", "SP1"));
+        GameObject prefab = Prefab();
+        var replacement = prefab.AddComponent<CustomSymbolReplacementPerReel>();
+        replacement._globalWeights = new[] { new SymbolValueWeightPair { _symbolValue = SymbolValue.Mid1, _weight = 1 } };
+        replacement._weightsPerReel = new CustomSymbolReplacementPerReel.WeightsPerReel[5];
+        for (int i = 0; i < 5; i++)
+        {
+            replacement._weightsPerReel[i] = new CustomSymbolReplacementPerReel.WeightsPerReel { _weights = new SymbolValueWeightPair[0] };
+        }
+        replacement._weightsPerReel[3] = new CustomSymbolReplacementPerReel.WeightsPerReel { _chanceToOverride = 1, _weights = new[] { new SymbolValueWeightPair { _symbolValue = SymbolValue.Mid3, _weight = 1 } } };
+        replacement._multiReelOverrides = new CustomSymbolReplacementPerReel.MultiReelOverride[0];
+        Load(model, prefab);
+
+        // SP1 stands at the foot of reel 0 and in the middle of reel 3.
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(SymbolValue.Mid1, Reel(model, 0)[2]);
+        Assert.Equal(SymbolValue.Mid3, Reel(model, 3)[1]);
     }
 }
