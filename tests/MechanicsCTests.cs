@@ -12,7 +12,7 @@ using static TestScene;
 public class MechanicsCTests : IDisposable
 {
     // The statics the tests change, put back: the mechanics' hooks (unloaded as the machine
-    // unloads them), the reels' view, the server spins, and the count of the save's
+    // unloads them), the reels' view and spin manager, the server spins, and the count of the save's
     // callbacks registered this frame (each model registers one), which the game's frame resets.
     public void Dispose()
     {
@@ -21,14 +21,15 @@ public class MechanicsCTests : IDisposable
             _model.CustomMechanicsUnload();
         }
         ReelManagerView.instance = null;
+        ReelSpinManager.instance = null;
         ServerSpinsManager._useServerSpinsOverride = true;
         DataPersister.instance.Update();
     }
 
     // The classic theme as its prefab holds it (one extra symbol below each reel, three symbols at
     // most on a reel), its tuning changed by tuning, its bonus symbol bonus, playing from its local tuning (server spins
-    // off, as the game turns them off for a spin it decides itself), with a player's save and the
-    // Brain's random generators, seeded.
+    // off, as the game turns them off for a spin it decides itself), with a player's save, the
+    // Brain's coins and random generators (seeded).
     SlotMachineModel _model;
 
     SlotMachineModel Theme(Func<string, string> tuning = null, SymbolValue bonus = SymbolValue.Hi_Bonus)
@@ -54,7 +55,9 @@ public class MechanicsCTests : IDisposable
         var pd = new PersistedData();
         model._brain._pd = pd;
         DataPersister.instance._data = pd;
+        DataPersister.instance._loadedData = true;
         model._data = pd;
+        model._brain._credits = new CreditBalanceModel(CreditBalanceModel.CreditType.Coins);
         ServerSpinsManager._useServerSpinsOverride = false;
         return model;
     }
@@ -557,5 +560,135 @@ public class MechanicsCTests : IDisposable
         Spin(model, 2, 14, 13, 24, 6);
         Assert.Equal(SymbolValue.Mid1, Reel(model, 0)[2]);
         Assert.Equal(SymbolValue.Mid3, Reel(model, 3)[1]);
+    }
+
+    // Each progress symbol at the end of a spin fills the map's bar; a full bar moves the map a
+    // step and gives the step's feature: the wheel pays its coins at once. While free spins are on
+    // the bar keeps filling without a step.
+    [Fact]
+    public void MapProgressBonusStepsOnAndPaysTheWheelWhenTheBarFills()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var map = prefab.AddComponent<MapProgressBonus>();
+        map._progressBarSymbol = SymbolValue.Hi_Wild;
+        // Step 0 gives the wheel, step 1 nothing; two symbols fill each step's bar; the wheel's one
+        // slice is 3 line bets in coins.
+        map._featurePerMapStepRaw = "0\n5";
+        map._progressBarSymbolsForMapStepRaw = "2\t2\n2\t2";
+        map._wheelWeightsRaw = "0\t3\t1";
+        map._progressBarPointsKey = "map_points";
+        map._mapStepKey = "map_step";
+        map._allMapBetsKey = "map_bets";
+        map._allMapBetsCountKey = "map_bet_count";
+        map._prevStepBetsKey = "step_bets";
+        map._prevStepBetsCountKey = "step_bet_count";
+        Load(model, prefab);
+        map = model.GetCustomMechanics<MapProgressBonus>();
+
+        // Two wilds.
+        Spin(model, 11, 9, 2, 5, 5);
+        Assert.True(map._gotStepIncrease);
+        Assert.Equal(MapProgressBonus.MapProgressBonusType.Wheel, map._currentMapStepPrize);
+        Assert.Equal(1, map.MapStep);
+        Assert.Equal(0, map._currentPoints);
+        Assert.Equal(3 * BET / 20, model._data.numCoins, 6);
+        Assert.Equal(1, model._data.bonusGamesPlayed);
+
+        StartFreeSpins(model, 1);
+        Spin(model, 11, 9, 2, 5, 5);
+        Assert.False(map._gotStepIncrease);
+        Assert.Equal(2, map._currentPoints);
+        Assert.Equal(1, map.MapStep);
+    }
+
+    // The bonus points of a spin (CustomBonusPoints) fill the meter; a full meter plays the bonus
+    // game on that spin, or without bonus credits empties and skips it.
+    [Fact]
+    public void SuperMonkeyBonusTriggerStartsTheBonusGameWhenTheMeterFills()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var points = prefab.AddComponent<CustomBonusPoints>();
+        points._bonusPointsSymbol = SymbolValue.Hi_Scatter;
+        points._bonusCreditSymbols.Add(SymbolValue.Hi_Wild);
+        var trigger = prefab.AddComponent<SuperMonkeyBonusTrigger>();
+        trigger._cbp = points;
+        trigger._pointsForTrigger = 3;
+        Load(model, prefab);
+
+        // Three Hi_Scatter (three points, on a meter that starts below 5) and a wild's credits.
+        SpinResultSummary summary = Spin(model, 16, 7, 17, 9, 4);
+        Assert.Equal(1, summary._minigamePlays);
+        Assert.Equal(0, SuperMonkeyBonusTrigger._currentPoints);
+        Assert.False(SuperMonkeyBonusTrigger._skipBonus);
+
+        model.GetCustomMechanics<CustomBonusPoints>().ResetBonusCredits();
+        // Three Hi_Scatter, no wild.
+        summary = Spin(model, 5, 8, 9, 0, 4);
+        Assert.Equal(0, summary._minigamePlays);
+        Assert.Equal(0, SuperMonkeyBonusTrigger._currentPoints);
+        Assert.True(SuperMonkeyBonusTrigger._skipBonus);
+    }
+
+    [Fact]
+    public void SurvivorsBonusTriggerStartsTheBonusGameWhenTheMeterFills()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var points = prefab.AddComponent<CustomBonusPoints>();
+        points._bonusPointsSymbol = SymbolValue.Hi_Scatter;
+        points._bonusCreditSymbols.Add(SymbolValue.Hi_Wild);
+        var trigger = prefab.AddComponent<SurvivorsBonusTrigger>();
+        trigger._cbp = points;
+        trigger._pointsForTrigger = 3;
+        Load(model, prefab);
+
+        SpinResultSummary summary = Spin(model, 16, 7, 17, 9, 4);
+        Assert.Equal(1, summary._minigamePlays);
+        Assert.Equal(0, SurvivorsBonusTrigger._currentPoints);
+        Assert.Same(model.GetCustomMechanics<SurvivorsBonusTrigger>(), SurvivorsBonusTrigger.instance);
+    }
+
+    // Each wheel spin (as SurvivorsBonusWheelMechanicView runs it) pays the slice under each active
+    // survivor: coins are the slice's value times the bonus credits; a team-up brings in the next
+    // survivor.
+    [Fact]
+    public void SurvivorsBonusWheelPaysTheSlicesUnderTheActiveSurvivors()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var slice = new SurvivorsBonusWheelMechanic.WheelSliceInfo { type = BonusWheelPrizeType.CoinValue, value = 2 };
+        prefab.AddComponent<SurvivorsBonusWheelMechanic>()._slices = new[] { slice, slice, slice, slice };
+        Load(model, prefab);
+        var wheel = model.GetCustomMechanics<SurvivorsBonusWheelMechanic>();
+        // The machine's spin list: a big win is 20 bets.
+        var spins = new GameObject("ReelSpinManager");
+        spins.SetActive(false);
+        ReelSpinManager.instance = spins.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spins.AddComponent<ReelSpinList>();
+        ReelSpinManager.instance._reelSpinList._bigWinAmount = 20;
+        Spin(model, 2, 14, 13, 24, 6);
+
+        wheel._credits = 100;
+        wheel._survivorsActivated = new[] { true, false, false, false };
+        wheel.RandomizePrizes();
+        Assert.Single(wheel._winningPrizes);
+        Assert.Equal(200, wheel._winnings);
+        Assert.Equal(200, model._data.numCoins);
+        Assert.Equal(200, model._currentSpinResultSummary._totalPayout);
+
+        foreach (BonusWheelPrize prize in wheel._slicePrizes)
+        {
+            prize._type = BonusWheelPrizeType.Teamup;
+        }
+        wheel._playerSurvivorId = 1;
+        wheel.RandomizePrizes();
+        Assert.Equal(new[] { true, true, false, false }, wheel._survivorsActivated);
+        Assert.Equal(200, wheel._winnings);
     }
 }
