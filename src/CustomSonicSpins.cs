@@ -14,14 +14,13 @@ public sealed class CustomSonicSpins : CustomMechanics
 	public event Action<AnimalData> OnNewAnimalCaptured;
 
 	public SonicTuning _tuning;
-	public int _numCapsules = 3;
 
 	private AnimalData[] _capturedAnimals;
 
 	protected override void Init()
 	{
 		SonicTuning.instance = _tuning;
-		_capturedAnimals = new AnimalData[_numCapsules];
+		_capturedAnimals = new AnimalData[_tuning._animalsNeededForBonus];
 		ResetAnimals();
 		_model.OnPostProcessSpinResults += OnPostProcessSpinResults;
 		_model._onBonusGamePlayed += OnBonusGamePlayed;
@@ -91,6 +90,10 @@ public sealed class CustomSonicSpins : CustomMechanics
 			if (capsules == null)
 			{
 				continue;
+			}
+			if (UnityEngine.Random.value >= _tuning._captureAnimalChance)
+			{
+				return;
 			}
 
 			AnimalData animal = _capturedAnimals[free];

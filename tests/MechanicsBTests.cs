@@ -671,8 +671,8 @@ public class MechanicsBTests : IDisposable
 
     // CustomSonicSpins: three of an animal on the board fill the next capsule with it, worth the
     // bet times the tuning's mod, and tell the spin (quests read it) and the view; the last capsule
-    // wins the bonus game, after which they empty. An animal the tuning wants in one row is not
-    // caught across rows.
+    // wins the bonus game, after which they empty. An animal is caught at the tuning's chance, and
+    // one the tuning wants in one row is not caught across rows.
     [Fact]
     public void ThreeAnimalsFillACapsuleAndTheLastCapsuleWinsTheBonus()
     {
@@ -681,6 +681,7 @@ public class MechanicsBTests : IDisposable
         var tuning = ScriptableObject.CreateInstance<SonicTuning>();
         tuning._animalSymbols = new[] { SymbolValue.Mid1, SymbolValue.Low3 };
         tuning._animalBetMod = 2;
+        tuning._captureAnimalChance = 1;
         var sonic = Load<CustomSonicSpins>(m => m._tuning = tuning);
         Assert.Same(tuning, SonicTuning.instance);
         var shown = new List<AnimalData>();
@@ -703,6 +704,11 @@ public class MechanicsBTests : IDisposable
 
         _model.OnBonusGamePlayed();
         Assert.All(sonic.GetCapturedAnimals(), a => Assert.Equal(SymbolValue.None, a._symbolValue));
+
+        // Three Low3 that the capture chance lets go.
+        tuning._captureAnimalChance = 0;
+        Assert.False(Spin(2, 14, 13, 24, 6).HasMechanicData("animalValue"));
+        tuning._captureAnimalChance = 1;
 
         // Three Low3, each in another row.
         tuning._animalsMustBeSameRow = true;
