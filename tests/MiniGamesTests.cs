@@ -347,6 +347,42 @@ public class MiniGamesTests : System.IDisposable
         Assert.Null(Object.FindObjectOfType<ProgressivePickGame>());
     }
 
+    // The gameplay simulator (the debug tool that spins a machine many times) does not play a won
+    // bonus game: the flow step credits what the theme's bonus game works out it would win, once a
+    // play: the pick game draws a round as it would when shown, the wheel game lands on one of its
+    // prizes (multiples of the bet) per play.
+    [Fact]
+    public void GameplaySimulatorCreditsTheBonusGamesWinWithoutShowingIt()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        SlotMachine.instance._gameplaySimulator = true;
+        var trackerGo = new GameObject("DebugGameplayTracker");
+        trackerGo.SetActive(false);
+        DebugGameplayTracker.instance = trackerGo.AddComponent<DebugGameplayTracker>();
+        var flowGo = new GameObject("flow");
+        flowGo.SetActive(false);
+        flowGo.AddComponent<SlotMachineFlow>();
+        MiniGameFlow step = Part<MiniGameFlow>("bonus step", flowGo.transform);
+        flowGo.SetActive(true);
+        Host.Frame();
+        Host.Frame();
+
+        model._themeConfig._genericMiniGamePrefab = ProgressivePickPrefab("round\nc 2 1\ns 0 5\n", 6, 1).gameObject;
+        model._currentSpinResultSummary._minigamePlays = 1;
+        Assert.False(step.ShouldRun());
+        Assert.Equal(2 * BET, Coins());
+        Assert.Null(Object.FindObjectOfType<ProgressivePickGame>());
+
+        BonusWheelGame wheel = Part<BonusWheelGame>("wheel bonus game");
+        wheel._prizes = new double[] { 3 };
+        model._themeConfig._genericMiniGamePrefab = wheel.gameObject;
+        model._currentSpinResultSummary._minigamePlays = 2;
+        Assert.False(step.ShouldRun());
+        Assert.Equal((2 + 2 * 3) * BET, Coins());
+        Assert.Equal((2 + 2 * 3) * BET, CreditBalance.instanceTotalCredits.GetCredits());
+    }
+
     static System.Collections.IEnumerator Run(System.Collections.IEnumerator job, System.Action done)
     {
         yield return job;
@@ -747,5 +783,93 @@ public class MiniGamesTests : System.IDisposable
         Host.Frame();
         Host.Frame();
         Assert.True(done);
+    }
+
+    // The monkeys' pachinko prefab: two players' buckets, the spawn point, and the item prefabs
+    // the waves drop (each with its points).
+    static SuperMonkeyPachinko MonkeyPachinkoPrefab(params SuperMonkeyPachinko.ItemWave[] waves)
+    {
+        SuperMonkeyPachinko game = BonusGamePrefab<SuperMonkeyPachinko>("Super Monkey Pachinko");
+        Transform root = game.transform;
+        game._gameCamera = Part<Camera>("camera", root);
+        game._playerIndicator = Part<Transform>("you", root);
+        game._spawn = Part<Transform>("spawn", root);
+        game._collectVfx = new GameObject("collect fx");
+        game._collectVfx.transform.SetParent(root, false);
+        game._timerText = Part<TextBoxProxy>("timer", root);
+        game._tapText = Part<TextBoxProxy>("tap", root);
+        game._countdown = new GameObject[0];
+        game._players = new SuperMonkeyPachinkoPlayer[2];
+        for (int i = 0; i < 2; i++)
+        {
+            SuperMonkeyPachinkoPlayer player = Part<SuperMonkeyPachinkoPlayer>("bucket " + i, root);
+            player._bonus = game;
+            player._pointsText = Part<TextBoxProxy>("points", player.transform);
+            player._monkey = Part<Image>("monkey", player.transform);
+            player._bucket = Part<SpriteRenderer>("bucket", player.transform);
+            player.gameObject.AddComponent<BoxCollider2D>();
+            game._players[i] = player;
+        }
+        foreach (string sounds in new[] { "_hitsSounds", "_bucketCollects", "_bucketBombs", "_bucketRevives", "_onTapSounds" })
+        {
+            SetField(game, sounds, new FCSoundClip[0]);
+        }
+        game._waves = waves;
+        return game;
+    }
+
+    static SuperMonkeyPachinko.ItemWave Wave(SuperMonkeyPachinkoItem.Type type, int points, int count, int next)
+    {
+        SuperMonkeyPachinkoItem item = Part<SuperMonkeyPachinkoItem>(type.ToString());
+        item._type = type;
+        item.gameObject.AddComponent<Rigidbody2D>();
+        return new SuperMonkeyPachinko.ItemWave
+        {
+            _numStartingObjs = new Vector2(count, count),
+            _spawnIntervalRange = new Vector2(0.5f, 0.5f),
+            _duration = 1,
+            _waitForItems = true,
+            _nextWaveId = next,
+            _items = new[] { new SuperMonkeyPachinko.SpawnItem { _item = item, _weight = 1, _points = points } },
+        };
+    }
+
+    // An item of the board falls into a bucket, as the physics engine reports it to the item.
+    static void Drop(SuperMonkeyPachinkoItem item, SuperMonkeyPachinkoPlayer bucket)
+    {
+        item.gameObject.SendMessage("OnTriggerEnter2D", bucket.GetComponent<Collider2D>());
+        Host.Frame();
+    }
+
+    // The monkeys' pachinko: waves of items fall; whatever an active player's bucket catches scores
+    // its points for every player still in; a bomb knocks the catching player out, and when no
+    // player is left in the game pays the local player's points times 100. The items' fall is the
+    // physics engine's: the test reports which bucket each lands in.
+    [Fact]
+    public void MonkeyPachinkoPaysThePointsCaughtUntilBombsKnockEveryoneOut()
+    {
+        Host.Reset();
+        BonusScene();
+        SuperMonkeyPachinko game = Object.Instantiate(MonkeyPachinkoPrefab(
+            Wave(SuperMonkeyPachinkoItem.Type.Banana, 5, 2, 1),
+            Wave(SuperMonkeyPachinkoItem.Type.Bomb, 0, 2, -1)));
+        Host.Run(2f);
+        var bananas = Object.FindObjectsOfType<SuperMonkeyPachinkoItem>();
+        Assert.Equal(2, bananas.Length);
+        Drop(bananas[0], game._players[0]);
+        Drop(bananas[1], game._players[1]);
+        Assert.Equal(10, game._players[0]._points);
+        Assert.Equal(10, game._players[1]._points);
+
+        Host.Run(2f);
+        var bombs = Object.FindObjectsOfType<SuperMonkeyPachinkoItem>();
+        Assert.Equal(SuperMonkeyPachinkoItem.Type.Bomb, bombs[0]._type);
+        Drop(bombs[0], game._players[1]);
+        Assert.False(game._players[1]._active);
+        Drop(bombs[1], game._players[0]);
+        Host.Run(4f);
+        Assert.True(game == null);
+        Assert.Equal(10 * 100, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(10 * 100, Coins());
     }
 }
