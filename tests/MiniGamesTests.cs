@@ -872,4 +872,113 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(10 * 100, SlotMachine.instance._bonusGameWinnings);
         Assert.Equal(10 * 100, Coins());
     }
+
+    // A prefab component as the editor saves it: every view it names (objects, transforms, texts,
+    // sprites, images, effects) is a child of its own, and its lists and sound settings are
+    // empty rather than missing. Game components it names are left to the caller.
+    static T Filled<T>(T part) where T : Component
+    {
+        Fill(part, part.transform);
+        return part;
+    }
+
+    static void Fill(object part, Transform root)
+    {
+        for (System.Type type = part.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+                object value = field.GetValue(part);
+                System.Type t = field.FieldType;
+                if (serialized && value != null && t.IsClass && t.IsSerializable && t.Namespace == null && !typeof(Object).IsAssignableFrom(t))
+                {
+                    Fill(value, root);
+                }
+                if (!serialized || value != null)
+                {
+                    continue;
+                }
+                if (t == typeof(GameObject))
+                {
+                    field.SetValue(part, Part<Transform>(field.Name, root).gameObject);
+                }
+                else if (t == typeof(Transform))
+                {
+                    field.SetValue(part, Part<Transform>(field.Name, root));
+                }
+                else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Namespace != null || t == typeof(TextBoxProxy)))
+                {
+                    field.SetValue(part, Part<Transform>(field.Name, root).gameObject.AddComponent(t));
+                }
+                else if (t.IsArray)
+                {
+                    field.SetValue(part, System.Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (t == typeof(FCSoundClip) || t == typeof(FCMusicClip) || t == typeof(string))
+                {
+                    field.SetValue(part, t == typeof(string) ? "" : System.Activator.CreateInstance(t));
+                }
+            }
+        }
+    }
+
+    // The lights' bonus prize selection window: a prize view per position on the ring, the
+    // selection ray, the balance the won prizes fly into, the intro, spin and end texts.
+    static LightsWheelSelection LightsWheelPrefab(string weights, int positions)
+    {
+        LightsWheelSelection window = Filled(Part<LightsWheelSelection>("Lights Wheel Selection"));
+        Transform root = window.transform;
+        window._weights = new TextAsset(weights);
+        CreditBalance winnings = GameCoins(root);
+        SetField(window, "_winnings", winnings);
+        window._selectionRayParticle = Filled(Part<SelectionRayParticles>("selection ray"));
+        window._selectionPrizePositions = new Transform[positions];
+        for (int i = 0; i < positions; i++)
+        {
+            window._selectionPrizePositions[i] = Part<Transform>("position " + i, root);
+        }
+        foreach (string prize in new[] { "high", "medium", "low", "pink" })
+        {
+            SetField(window, "_" + prize + "PrizePrefab", Filled(Part<LightsSelectionPrize>(prize + " prize")));
+        }
+        return window;
+    }
+
+    // The lights' bonus prize selection: the free-spins start screen opens it when a spin wins the
+    // feature; the scatter count gives the number of selections, each selection lights around the
+    // ring of prizes and stops on a prize drawn from the weights (scaled from the theme's base bet
+    // to the player's bet), the prizes add up in the window's balance, and the total is reported to
+    // the start screen as soon as the window starts.
+    [Fact]
+    public void LightsSelectionCollectsEachDrawnPrize()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        model._themeConfig._usePaytableBet = true;
+        model._themeConfig._paytableBet = 50;
+        model._numFreeSpins = 7;
+        model._currentSpinResultSummary._freeSpinsPaylines.Add(new PaylineResult(model, PaylineResultMatchType.Scatter, SymbolValue.Hi_Scatter, 3, false));
+        AudioPlayer.instance._globalVo = Filled(Part<AudioVoPack>("vo", AudioPlayer.instance.transform));
+        var reelsGo = new GameObject("reels");
+        reelsGo.SetActive(false);
+        ReelManagerView.instance = reelsGo.AddComponent<ReelManagerView>();
+        SetField(ReelManagerView.instance, "_reelsRoot", Part<Transform>("reels root", reelsGo.transform));
+        var machineUiGo = new GameObject("machine ui");
+        machineUiGo.SetActive(false);
+        SlotMachine.instance._uiManagerSlotMachine = machineUiGo.AddComponent<UiManagerSlotMachine>();
+
+        // Three scatters give two selections; only the first prize (25 at the base bet of 50) has
+        // weight.
+        LightsWheelSelection window = Object.Instantiate(LightsWheelPrefab("25,50,75,100\n1,0,0,0\nhigh,medium,low,pink\n1,1,1,2\n", 4));
+        double reported = -1;
+        window.OnSpinResultsCalculated += total => reported = total;
+        window.Show();
+        Host.Frame();
+        Assert.Equal(2 * 50, reported);
+
+        Host.RunUntil(() => !window.gameObject.activeSelf, 120f);
+        Assert.False(window.gameObject.activeSelf);
+        Assert.Equal(2 * 50, ((CreditBalance)typeof(LightsWheelSelection).GetField("_winnings", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(window)).GetCredits());
+    }
 }
