@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestScene;
@@ -690,5 +691,112 @@ public class MechanicsCTests : IDisposable
         wheel.RandomizePrizes();
         Assert.Equal(new[] { true, true, false, false }, wheel._survivorsActivated);
         Assert.Equal(200, wheel._winnings);
+    }
+
+    // Three jackpot symbols start the respins: each respin adds symbols from its row of weights,
+    // and they go on until one adds none; each jackpot symbol's prize is paid as the jackpot
+    // scatter's payout, and a full board wins the grand.
+    [Fact]
+    public void JackpotRespinsAddJackpotSymbolsAndAFullBoardWinsTheGrand()
+    {
+        Host.Reset();
+        // The theme's bonus symbol is the jackpot symbol (a scatter from three); the respins fill
+        // the other cells from the jackpot reel set.
+        SlotMachineModel model = Theme(text => BaseStripsAs("jackpot_replace_grand")(text.Replace("Hi_Bonus", "Jackpot_Symbol")), SymbolValue.Jackpot_Symbol);
+        GameObject prefab = Prefab();
+        var respins = prefab.AddComponent<CustomSingleSymbolReelJackpotRespins>();
+        // Every jackpot symbol's prize is 50 line bets in coins.
+        respins._prizeData = "50\t1\t1\t1";
+        respins._jackpotBase = "1000\n500\n100";
+        respins._respinTriggerAmount = 3;
+        respins._respinResetAmount = 1;
+        // Row i weighs the count a respin ends with from 3 + i symbols, column j for 3 + j: from
+        // three a respin ends with five, from five with five.
+        respins._respinData = "0\t0\t1\n0\t0\t1\n0\t0\t1";
+        respins._respinDataBonus = "";
+        Load(model, prefab);
+        respins = model.GetCustomMechanics<CustomSingleSymbolReelJackpotRespins>();
+
+        // Row 0 of reels 0 to 2 holds the jackpot symbol.
+        SpinResultSummary summary = Spin(model, 11, 12, 12, 19, 0);
+        Assert.True(respins._triggered);
+        Assert.Equal(new[] { 2, 0 }, respins._respinResults);
+        Assert.Equal(2, respins._respinPositions.Count);
+        Assert.Equal(5, model._symbolCollectionManagerModel.NumFinalBoardSymbols(SymbolValue.Jackpot_Symbol, model._symbolCollectionManagerModel._finalBoard));
+        PaylineResult jackpot = model._currentPaylineResults.Find(r => r._symbol == SymbolValue.Jackpot_Symbol);
+        Assert.Equal(5 * 50.0 / 20, jackpot._payOut, 6);
+        Assert.False(summary.GetMechanicData<bool>("DP_JACKPOT"));
+
+        // Every respin ends with fifteen symbols: the board is full.
+        model.CustomMechanicsUnload();
+        prefab.GetComponent<CustomSingleSymbolReelJackpotRespins>()._respinData = string.Join("\n", Enumerable.Repeat(string.Concat(Enumerable.Repeat("0\t", 12)) + "1", 13));
+        Load(model, prefab);
+        summary = Spin(model, 11, 12, 12, 19, 0);
+        Assert.True(summary.GetMechanicData<bool>("DP_JACKPOT"));
+        Assert.Equal(15, model._symbolCollectionManagerModel.NumFinalBoardSymbols(SymbolValue.Jackpot_Symbol, model._symbolCollectionManagerModel._finalBoard));
+    }
+
+    // Outside respins, wins with a wild take the multiplier of their payout's band: in free spins
+    // always, on paid spins by the band's chance (none for wins under one bet).
+    [Fact]
+    public void DragonsPearlMultipliesWildWinsInFreeSpins()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var pearl = prefab.AddComponent<DragonsPearlMechanic>();
+        pearl._prizeData = "50\t1\t1\t1\t1\t1";
+        pearl._multiplierData = "2\t1\t1";
+        pearl._respinData = "1";
+        pearl._respinDataBonus = "1";
+        // One wild multiplier, x2, in every band.
+        pearl._wildMultiplierData = "2\t1\t1\t1\t1\t1";
+        Load(model, prefab);
+
+        // Payline 11's three Low4 with a wild: 10 line bets.
+        SpinResultSummary summary = Spin(model, 11, 9, 18, 17, 3);
+        Assert.Equal(10.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.False(summary.HasMechanicData(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+
+        // The free reels: payline 18's two Mid3 with a wild, 5 line bets.
+        StartFreeSpins(model, 2);
+        summary = Spin(model, 0, 13, 4, 5, 11);
+        Assert.Equal(2 * 5.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.Equal(2f, summary.GetMechanicData<float>(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+    }
+
+    // The win streak starts on reel 4: landing its wild stack position is a free first step, then
+    // each paying spin with the streak's reel on the stack locks it and moves one reel left, where
+    // the bonus reels land the wild stack; a spin that doesn't go on resets the streak.
+    [Fact]
+    public void WinStreakMovesLeftOnEachWinAndResetsOnALoss()
+    {
+        Host.Reset();
+        const string strip = "Hi_Wild\tHi_Wild\tHi_Wild\tLow1\tLow2\tLow3\tMid1\tMid2\tMid3\n";
+        SlotMachineModel model = Theme(text => text + "\n[special_reel]\n" + string.Concat(Enumerable.Repeat(strip, 5)));
+        GameObject prefab = Prefab();
+        prefab.AddComponent<CustomWinStreak>();
+        Load(model, prefab);
+        var streak = model.GetCustomMechanics<CustomWinStreak>();
+        bool reset = false;
+        streak.OnReset += () => reset = true;
+        SymbolCollectionManagerModel scmm = model._symbolCollectionManagerModel;
+
+        // Reel 4 stops at the wild stack's position (0): the free first step.
+        Spin(model, 8, 10, 6, 19, 0);
+        Assert.True(streak._freebie);
+        Assert.Equal(4, streak._currentReel);
+        Assert.True(scmm.IsReelLocked(4));
+
+        // The middle row's three Low3 pay.
+        Spin(model, 2, 14, 13, 24, 0);
+        Assert.Equal(3, streak._currentReel);
+
+        // The bonus reels: reel 3 lands its wild stack, the others pay nothing.
+        Spin(model, 3, 3, 6, 6, 6);
+        Assert.Equal(new[] { SymbolValue.Hi_Wild, SymbolValue.Hi_Wild, SymbolValue.Hi_Wild }, Reel(model, 3));
+        Assert.True(reset);
+        Assert.Equal(4, streak._currentReel);
+        Assert.False(scmm.HasLockedReels());
     }
 }
