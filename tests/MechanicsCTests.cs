@@ -13,7 +13,8 @@ using static TestScene;
 public class MechanicsCTests : IDisposable
 {
     // The statics the tests change, put back: the mechanics' hooks (unloaded as the machine
-    // unloads them), the reels' view and spin manager, the server spins, and the count of the save's
+    // unloads them), the reels' view and spin manager, the
+    // settings, the server spins, and the count of the save's
     // callbacks registered this frame (each model registers one), which the game's frame resets.
     public void Dispose()
     {
@@ -23,6 +24,7 @@ public class MechanicsCTests : IDisposable
         }
         ReelManagerView.instance = null;
         ReelSpinManager.instance = null;
+        GameSettings.instance = null;
         ServerSpinsManager._useServerSpinsOverride = true;
         DataPersister.instance.Update();
     }
@@ -59,6 +61,7 @@ public class MechanicsCTests : IDisposable
         DataPersister.instance._loadedData = true;
         model._data = pd;
         model._brain._credits = new CreditBalanceModel(CreditBalanceModel.CreditType.Coins);
+        model._creditBalance = model._brain._credits;
         ServerSpinsManager._useServerSpinsOverride = false;
         return model;
     }
@@ -798,5 +801,48 @@ public class MechanicsCTests : IDisposable
         Assert.True(reset);
         Assert.Equal(4, streak._currentReel);
         Assert.False(scmm.HasLockedReels());
+    }
+
+    // Each spin the theme's persistent jackpot tracks (SlotMachineModel.OnSpinReels) adds its bet
+    // to the jackpot and counts a trigger when a tracked symbol shows; enough triggers win it.
+    // Here free spins (their XP off, as the settings say), which it may leave untracked.
+    [Fact]
+    public void PersistentJackpotTracksTheSpinsAndTheirTriggers()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        var settings = new GameObject("GameSettings");
+        settings.SetActive(false);
+        GameSettings.instance = settings.AddComponent<GameSettings>();
+        GameSettings.instance._asset = settings.AddComponent<GameSettingsAsset>();
+        GameSettings.instance._asset._giveXpInFreeSpins = new BoolOvr(false);
+        var spins = new GameObject("ReelSpinManager");
+        spins.SetActive(false);
+        ReelSpinManager.instance = spins.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spins.AddComponent<ReelSpinList>();
+        GameObject prefab = Prefab();
+        prefab.AddComponent<PresistentJackpotMechanics>()._trackedSymbols.Add(SymbolValue.Hi_Scatter);
+        Load(model, prefab);
+        var jackpot = model.GetCustomMechanics<PresistentJackpotMechanics>();
+        PresistentJackpotModel.Data data = jackpot._data;
+        double start = data._jackpotValue;
+        data._maxTriggerCount = 1;
+        // The free reels at stop 6 of reel 0 show a Hi_Scatter.
+        model._symbolCollectionManagerModel.OnBeforeBoardGeneration += (overrides, phase) => overrides[0] = 6;
+
+        StartFreeSpins(model, 2);
+        model.PayCreditsToSpin();
+        model.GenerateAndApplyFinalBoard();
+        Assert.Equal(1, data._numSpins);
+        Assert.Equal(start + BET / 10, data._jackpotValue, 6);
+        Assert.Equal(1, data._triggerCount);
+        Assert.True(jackpot._triggered);
+        Assert.Equal(SymbolValue.Hi_Scatter, jackpot._symbolPositions[0]._symbolValue);
+
+        jackpot._trackSymbolsDuringFreeSpins = false;
+        model.PayCreditsToSpin();
+        model.GenerateAndApplyFinalBoard();
+        Assert.Equal(1, data._numSpins);
+        Assert.False(jackpot._triggered);
     }
 }
