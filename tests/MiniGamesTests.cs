@@ -20,6 +20,7 @@ public class MiniGamesTests : System.IDisposable
     {
         ServerSpinsManager._useServerSpinsOverride = true;
         MiniGameBase._blockMinigame = false;
+        ReelSpinManager.instance = null;
         Core.ClearRaw();
     }
 
@@ -66,8 +67,14 @@ public class MiniGamesTests : System.IDisposable
         AudioPlayer audio = audioGo.AddComponent<AudioPlayer>();
         AudioPlayer.instance = audio;
         audio._globalAudio = audioGo.AddComponent<AudioPlayerGlobalAudio>();
-        audio._globalAudio._goodPickSounds = new FCSoundClip[0];
-        audio._globalAudio._badPickSounds = new FCSoundClip[0];
+        // A serialized asset holds empty lists, never none.
+        foreach (var field in typeof(AudioPlayerGlobalAudio).GetFields())
+        {
+            if (field.FieldType == typeof(FCSoundClip[]))
+            {
+                field.SetValue(audio._globalAudio, new FCSoundClip[0]);
+            }
+        }
         // The coin spew, with a few pooled coins, and the player's coin balance it flies to.
         var spewGo = new GameObject("SpewManager");
         spewGo.SetActive(false);
@@ -460,5 +467,285 @@ public class MiniGamesTests : System.IDisposable
         Host.Run(2f);
         Assert.True(chooser == null);
         Assert.Equal(2 * BET, Coins());
+    }
+
+    // A coin balance inside a bonus game's prefab.
+    static CreditBalance GameCoins(Transform root)
+    {
+        CreditBalance coins = Part<CreditBalance>("bonus coins", root);
+        coins._type = CreditBalance.CreditBalanceType.Other;
+        coins._coinTarget = coins.transform;
+        return coins;
+    }
+
+    // The pachinko board's prefab: a bucket per multiplier of the bet, each with the trigger that
+    // catches a ball, a floor trigger that catches a lost ball, and the ball.
+    static PachinkoGame PachinkoPrefab(params float[] buckets)
+    {
+        PachinkoGame game = BonusGamePrefab<PachinkoGame>("Pachinko");
+        Transform root = game.transform;
+        game._totalCoinsCreditBalance = GameCoins(root);
+        game._ballRoot = Part<Transform>("balls", root);
+        game._ballsRemainingText = Part<TextBoxProxy>("balls left", root);
+        game._pegs = new PachinkoPeg[0];
+        game._buckets = new PachinkoBucket[buckets.Length];
+        for (int i = 0; i < buckets.Length; i++)
+        {
+            PachinkoBucket bucket = Part<PachinkoBucket>("bucket " + i, root);
+            bucket._coinValue = buckets[i];
+            PachinkoTarget target = Part<PachinkoTarget>("catch", bucket.transform);
+            target._giveCoins = true;
+            target._bucket = bucket;
+            target.gameObject.AddComponent<BoxCollider>();
+            game._buckets[i] = bucket;
+        }
+        Part<PachinkoTarget>("floor", root).gameObject.AddComponent<BoxCollider>();
+        PachinkoBall ball = Part<PachinkoBall>("ball");
+        ball._t = ball.transform;
+        ball._rb = ball.gameObject.AddComponent<Rigidbody>();
+        Part<PachinkoBallCollider>("ball trigger", ball.transform)._ball = ball;
+        game._ballPrefab = ball;
+        game._ballInBucketParticlePrefab = Part<ParticleSystem>("ball in bucket fx").gameObject;
+        return game;
+    }
+
+    // A tap on the board, as the touch screen reports it: released this frame.
+    static void Tap()
+    {
+        Input.SetTouches(new Touch { position = new Vector2(Screen.width / 2f, Screen.height / 2f), phase = TouchPhase.Ended });
+        Host.Frame();
+        Input.SetTouches();
+        Host.Run(0.5f);
+    }
+
+    // A ball of the board meets a trigger, as the physics engine reports it to the ball's trigger.
+    static void Catch(PachinkoBall ball, Transform trigger)
+    {
+        ball.GetComponentInChildren<PachinkoBallCollider>().OnTriggerEnter(trigger.GetComponent<Collider>());
+    }
+
+    // Pachinko: each bucket pays its multiple of the bet (rounded to two places, at least one
+    // coin); each tap drops one of the balls the game gave; a ball lost off the board is given
+    // back; once the last ball is caught the game pays what its buckets caught. The balls' flight
+    // is the physics engine's (none here): the test reports where each ball lands.
+    [Fact]
+    public void PachinkoPaysTheBucketsItsBallsLandIn()
+    {
+        Host.Reset();
+        BonusScene();
+        UiManager.instance._cameraUi = new GameObject("ui camera").AddComponent<Camera>();
+        UiManager.instance._cameraUi.transform.position = new Vector3(512, 384, -1000);
+        PachinkoGame prefab = PachinkoPrefab(0.5f, 3f);
+        prefab._ballTotal = 2;
+        PachinkoGame game = Object.Instantiate(prefab);
+        Host.Run(3f);
+        Assert.Equal(0.5 * BET, (double)game._buckets[0]._coinValueAfterMultiplier);
+        Assert.Equal(3 * BET, (double)game._buckets[1]._coinValueAfterMultiplier);
+        // The board's intro (PachinkoGameIntroOutro, over the theme's animated background) lets
+        // the balls drop when it ends.
+        game._allowDrop = true;
+
+        Tap();
+        Tap();
+        Assert.Equal(0, game._ballsRemaining);
+        var balls = new List<PachinkoBall>(game._balls);
+        Assert.Equal(2, balls.Count);
+        Catch(balls[0], game._buckets[1].transform.Find("catch"));
+        Catch(balls[1], game.transform.Find("floor"));
+        Host.Run(0.5f);
+        Assert.Equal(1, game._ballsRemaining);
+
+        Tap();
+        var last = new List<PachinkoBall>(game._balls);
+        Catch(last[0], game._buckets[0].transform.Find("catch"));
+        Host.Run(3f);
+        Assert.True(game == null);
+        Assert.Equal(3.5 * BET, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(3.5 * BET, Coins());
+    }
+
+    // The roulette bonus's prefab: the wheel's slices (one tuning line each, round by round), the
+    // player's ball and where it starts, the round and instruction texts and the reward screen.
+    static RouletteBonus RoulettePrefab(string tuning, int rounds, int slices, Vector2 ballStart)
+    {
+        RouletteBonus game = BonusGamePrefab<RouletteBonus>("Roulette Bonus");
+        Transform root = game.transform;
+        game._totalCoinsCreditBalance = GameCoins(root);
+        game._tmpTuning = new TextAsset(tuning);
+        game._numBalls = 1;
+        game._numRounds = rounds;
+        game._numSlices = slices;
+        game._textRadius = 4;
+        game._ballRadius = 3;
+        game._ballStartSpeed = 0.5f;
+        game._ballStartMod = new[] { ballStart };
+        game._ballStartVelocityMod = new[] { new Vector2(-ballStart.y, ballStart.x) };
+        game._sliceRoot = Part<Transform>("slices", root);
+        game._ballRoot = Part<Transform>("balls", root);
+        game._roundText = Part<TextBoxProxy>("round", root);
+        game._instructionText = Part<TextBoxProxy>("tap to drop", root);
+        game._rewardScreen = new GameObject("reward screen");
+        game._rewardScreen.transform.SetParent(root, false);
+        game._rewardScreen.SetActive(false);
+        game._rewardScreenWinnings = Part<TextBoxProxy>("reward", game._rewardScreen.transform);
+        RouletteSlice slice = Part<RouletteSlice>("slice");
+        slice._prizeText = Part<TextBoxProxy>("prize", slice.transform);
+        slice._descriptionText = Part<TextBoxProxy>("description", slice.transform);
+        game._slicePrefab = slice;
+        RouletteBall ball = Part<RouletteBall>("ball");
+        ball.gameObject.AddComponent<Rigidbody>();
+        ball.gameObject.AddComponent<BoxCollider>();
+        ball.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        ball._colors = new[] { Color.white };
+        ball._playerTimeLimit = 2;
+        ball._groundFriction = 0.2f;
+        ball._collectEffect = new GameObject("collect");
+        ball._collectEffect.transform.SetParent(ball.transform, false);
+        game._ballPrefab = ball;
+        return game;
+    }
+
+    // The player's ball comes to rest in the wheel's well, as the physics engine reports its
+    // landing; resting, it stays where it dropped.
+    static void Land(RouletteBonus game)
+    {
+        var ground = new GameObject("well") { tag = "Ground" };
+        RouletteBall ball = game._ballRoot.GetComponentInChildren<RouletteBall>();
+        ball.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = ground });
+        Host.Run(2f);
+    }
+
+    // Roulette: each round the ball drops onto a slice of that round's wheel and wins its multiple
+    // of the bonus base (1000); a "Progress" slice keeps the ball for the next round, any other
+    // ends the game, which pays the rounds' sum. The ball's flight is the physics engine's: where
+    // it drops is where it was launched from.
+    [Fact]
+    public void RoulettePaysEachRoundsSliceUntilTheBallFallsOnOneThatEndsIt()
+    {
+        Host.Reset();
+        BonusScene();
+        string tuning = string.Join("\n",
+            "r1\ts0\t\t2\t1\tProgress", "r1\ts1\t\t1\t1\t", "r1\ts2\t\t1\t1\t", "r1\ts3\t\t1\t1\t",
+            "r2\ts0\t\t5\t1\t", "r2\ts1\t\t1\t1\tProgress", "r2\ts2\t\t1\t1\t", "r2\ts3\t\t1\t1\t");
+        // Launched at 45 degrees: the first quarter of the wheel, slice 0.
+        RouletteBonus game = Object.Instantiate(RoulettePrefab(tuning, 2, 4, new Vector2(0.7071f, 0.7071f)));
+        Host.Run(1f);
+        Assert.Equal("Round 1", game._roundText.text);
+
+        Land(game);
+        Assert.Equal(2000, game._totalCoinsCreditBalance.GetCredits());
+        Assert.Equal("Round 2", game._roundText.text);
+
+        Host.Run(1f);
+        Land(game);
+        Assert.True(game._rewardScreen.activeSelf);
+        Assert.Equal(7000.ToString("N0"), game._rewardScreenWinnings.text);
+        Host.Run(6f);
+        Assert.True(game == null);
+        Assert.Equal(7000, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(7000, Coins());
+    }
+
+    // The survivors' wheel: its slices (one prize each), the survivors' portraits with their
+    // arrows, the counters, and the spin: a second's speed-up to full speed, then an eased stop
+    // over the last two slices.
+    static SurvivorsBonusWheel SurvivorsWheelPrefab()
+    {
+        SurvivorsBonusWheel wheel = Part<SurvivorsBonusWheel>("Survivors Bonus Wheel");
+        Transform root = wheel.transform;
+        wheel._animator = wheel.gameObject.AddComponent<Animator>();
+        wheel._spinRoot = Part<Rigidbody2D>("spin root", root);
+        BonusWheelSlice slice = Part<BonusWheelSlice>("slice");
+        slice._amountTextNormal = Part<TextBoxProxy>("amount", slice.transform);
+        wheel._slicePrefab = slice;
+        wheel._spinUpTime = new FloatRange(1, 1);
+        wheel._speed = 720;
+        wheel._minSpinTime = 1.5f;
+        wheel._spinUp = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+        // Eased from full speed to a stop over a quarter second: 720 x 0.125 = 90 degrees, the two
+        // slices of the spin-down offset.
+        wheel._spinDown = new AnimationCurve(new Keyframe(0, 1, -4, -4), new Keyframe(0.25f, 0, -4, -4));
+        wheel._spinDownOffset = 2;
+        foreach (string text in new[] { "_txtWinningsCount", "_txtSpinsCount", "_txtBonusCount" })
+        {
+            SetField(wheel, text, Part<TextBoxProxy>(text, root));
+        }
+        var survivors = new Image[4];
+        var arrows = new Image[4];
+        for (int i = 0; i < 4; i++)
+        {
+            survivors[i] = Part<Image>("survivor " + i, root);
+            arrows[i] = Part<Image>("arrow " + i, root);
+        }
+        SetField(wheel, "_imgSurvivors", survivors);
+        SetField(wheel, "_imgArrows", arrows);
+        return wheel;
+    }
+
+    // The survivors' bonus: when the spin that fills the bonus bar stops, the theme's wheel view
+    // opens the wheel with three spins; each result is drawn and paid as the spin before it lands
+    // (the bar's collected credits times the slice under each active survivor), the last spin
+    // hides the wheel and the view lets the machine go on.
+    [Fact]
+    public void SurvivorsWheelPaysEachSpinTheSliceUnderThePlayersSurvivor()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        GameObject container = Part<Transform>("survivors mechanics").gameObject;
+        CustomBonusPoints points = container.AddComponent<CustomBonusPoints>();
+        container.AddComponent<SurvivorsBonusTrigger>()._cbp = points;
+        SurvivorsBonusWheelMechanic mechanic = container.AddComponent<SurvivorsBonusWheelMechanic>();
+        mechanic._slices = new SurvivorsBonusWheelMechanic.WheelSliceInfo[8];
+        for (int i = 0; i < 8; i++)
+        {
+            mechanic._slices[i] = new SurvivorsBonusWheelMechanic.WheelSliceInfo { type = BonusWheelPrizeType.CoinValue, value = 2 };
+        }
+        LoadMechanics(model, container);
+        // The machine's big-win tiers, which each wheel payout is checked against.
+        var spinManagerGo = new GameObject("ReelSpinManager");
+        spinManagerGo.SetActive(false);
+        ReelSpinManager.instance = spinManagerGo.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spinManagerGo.AddComponent<ReelSpinList>();
+        ReelSpinManager.instance._reelSpinList._bigWinAmount = 10;
+        model._currentPaylineResults = new List<PaylineResult>();
+        // The bar's credits, as the bonus points collected them over the spins.
+        SurvivorsBonusTrigger.instance._cbp.GiveDebugCredits(1000);
+        var triggerView = new GameObject("survivors trigger view");
+        triggerView.SetActive(false);
+        SurvivorsBonusTriggerView.instance = triggerView.AddComponent<SurvivorsBonusTriggerView>();
+
+        var viewGo = new GameObject("survivors wheel view");
+        viewGo.SetActive(false);
+        SurvivorsBonusWheelMechanicView view = viewGo.AddComponent<SurvivorsBonusWheelMechanicView>();
+        view._wheelPrefab = SurvivorsWheelPrefab();
+        viewGo.SetActive(true);
+
+        model._currentSpinResultSummary._minigamePlays = 1;
+        Assert.True(view.ShouldRun());
+        bool done = false;
+        view.StartCoroutine(Run(view.RunView(), () => done = true));
+        Host.Frame();
+        var wheel = Object.FindObjectOfType<SurvivorsBonusWheel>();
+        Assert.Equal(2000, Coins());
+        Assert.Equal("3", wheel.transform.Find("_txtSpinsCount").GetComponent<TextBoxProxy>().text);
+
+        var button = new GameObject("spin").AddComponent<Button>();
+        var drawn = model.GetCustomMechanics<SurvivorsBonusWheelMechanic>();
+        for (int spin = 1; spin <= 3; spin++)
+        {
+            // The wheel stops on the slice the spin's result was drawn for.
+            int slice = drawn._currentDestination;
+            wheel.Spin(button);
+            Host.Run(8f);
+            Assert.True(button.interactable);
+            Assert.InRange(Mathf.DeltaAngle(wheel._spinRoot.rotation, -slice * 45f), -22.5f, 22.5f);
+        }
+        Assert.Equal(6000, Coins());
+        Assert.Equal(6000.ToString("N0"), wheel.transform.Find("_txtWinningsCount").GetComponent<TextBoxProxy>().text);
+        // The wheel's hide animation ends by calling DestroyAfterHide.
+        wheel.DestroyAfterHide();
+        Host.Frame();
+        Host.Frame();
+        Assert.True(done);
     }
 }
