@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestScene;
@@ -12,7 +13,8 @@ using static TestScene;
 public class MechanicsCTests : IDisposable
 {
     // The statics the tests change, put back: the mechanics' hooks (unloaded as the machine
-    // unloads them), the reels' view and spin manager, the server spins, and the count of the save's
+    // unloads them), the reels' view and spin manager, the
+    // settings, the server spins, and the count of the save's
     // callbacks registered this frame (each model registers one), which the game's frame resets.
     public void Dispose()
     {
@@ -22,6 +24,7 @@ public class MechanicsCTests : IDisposable
         }
         ReelManagerView.instance = null;
         ReelSpinManager.instance = null;
+        GameSettings.instance = null;
         ServerSpinsManager._useServerSpinsOverride = true;
         DataPersister.instance.Update();
     }
@@ -58,6 +61,7 @@ public class MechanicsCTests : IDisposable
         DataPersister.instance._loadedData = true;
         model._data = pd;
         model._brain._credits = new CreditBalanceModel(CreditBalanceModel.CreditType.Coins);
+        model._creditBalance = model._brain._credits;
         ServerSpinsManager._useServerSpinsOverride = false;
         return model;
     }
@@ -690,5 +694,155 @@ public class MechanicsCTests : IDisposable
         wheel.RandomizePrizes();
         Assert.Equal(new[] { true, true, false, false }, wheel._survivorsActivated);
         Assert.Equal(200, wheel._winnings);
+    }
+
+    // Three jackpot symbols start the respins: each respin adds symbols from its row of weights,
+    // and they go on until one adds none; each jackpot symbol's prize is paid as the jackpot
+    // scatter's payout, and a full board wins the grand.
+    [Fact]
+    public void JackpotRespinsAddJackpotSymbolsAndAFullBoardWinsTheGrand()
+    {
+        Host.Reset();
+        // The theme's bonus symbol is the jackpot symbol (a scatter from three); the respins fill
+        // the other cells from the jackpot reel set.
+        SlotMachineModel model = Theme(text => BaseStripsAs("jackpot_replace_grand")(text.Replace("Hi_Bonus", "Jackpot_Symbol")), SymbolValue.Jackpot_Symbol);
+        GameObject prefab = Prefab();
+        var respins = prefab.AddComponent<CustomSingleSymbolReelJackpotRespins>();
+        // Every jackpot symbol's prize is 50 line bets in coins.
+        respins._prizeData = "50\t1\t1\t1";
+        respins._jackpotBase = "1000\n500\n100";
+        respins._respinTriggerAmount = 3;
+        respins._respinResetAmount = 1;
+        // Row i weighs the count a respin ends with from 3 + i symbols, column j for 3 + j: from
+        // three a respin ends with five, from five with five.
+        respins._respinData = "0\t0\t1\n0\t0\t1\n0\t0\t1";
+        respins._respinDataBonus = "";
+        Load(model, prefab);
+        respins = model.GetCustomMechanics<CustomSingleSymbolReelJackpotRespins>();
+
+        // Row 0 of reels 0 to 2 holds the jackpot symbol.
+        SpinResultSummary summary = Spin(model, 11, 12, 12, 19, 0);
+        Assert.True(respins._triggered);
+        Assert.Equal(new[] { 2, 0 }, respins._respinResults);
+        Assert.Equal(2, respins._respinPositions.Count);
+        Assert.Equal(5, model._symbolCollectionManagerModel.NumFinalBoardSymbols(SymbolValue.Jackpot_Symbol, model._symbolCollectionManagerModel._finalBoard));
+        PaylineResult jackpot = model._currentPaylineResults.Find(r => r._symbol == SymbolValue.Jackpot_Symbol);
+        Assert.Equal(5 * 50.0 / 20, jackpot._payOut, 6);
+        Assert.False(summary.GetMechanicData<bool>("DP_JACKPOT"));
+
+        // Every respin ends with fifteen symbols: the board is full.
+        model.CustomMechanicsUnload();
+        prefab.GetComponent<CustomSingleSymbolReelJackpotRespins>()._respinData = string.Join("\n", Enumerable.Repeat(string.Concat(Enumerable.Repeat("0\t", 12)) + "1", 13));
+        Load(model, prefab);
+        summary = Spin(model, 11, 12, 12, 19, 0);
+        Assert.True(summary.GetMechanicData<bool>("DP_JACKPOT"));
+        Assert.Equal(15, model._symbolCollectionManagerModel.NumFinalBoardSymbols(SymbolValue.Jackpot_Symbol, model._symbolCollectionManagerModel._finalBoard));
+    }
+
+    // Outside respins, wins with a wild take the multiplier of their payout's band: in free spins
+    // always, on paid spins by the band's chance (none for wins under one bet).
+    [Fact]
+    public void DragonsPearlMultipliesWildWinsInFreeSpins()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var pearl = prefab.AddComponent<DragonsPearlMechanic>();
+        pearl._prizeData = "50\t1\t1\t1\t1\t1";
+        pearl._multiplierData = "2\t1\t1";
+        pearl._respinData = "1";
+        pearl._respinDataBonus = "1";
+        // One wild multiplier, x2, in every band.
+        pearl._wildMultiplierData = "2\t1\t1\t1\t1\t1";
+        Load(model, prefab);
+
+        // Payline 11's three Low4 with a wild: 10 line bets.
+        SpinResultSummary summary = Spin(model, 11, 9, 18, 17, 3);
+        Assert.Equal(10.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.False(summary.HasMechanicData(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+
+        // The free reels: payline 18's two Mid3 with a wild, 5 line bets.
+        StartFreeSpins(model, 2);
+        summary = Spin(model, 0, 13, 4, 5, 11);
+        Assert.Equal(2 * 5.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.Equal(2f, summary.GetMechanicData<float>(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+    }
+
+    // The win streak starts on reel 4: landing its wild stack position is a free first step, then
+    // each paying spin with the streak's reel on the stack locks it and moves one reel left, where
+    // the bonus reels land the wild stack; a spin that doesn't go on resets the streak.
+    [Fact]
+    public void WinStreakMovesLeftOnEachWinAndResetsOnALoss()
+    {
+        Host.Reset();
+        const string strip = "Hi_Wild\tHi_Wild\tHi_Wild\tLow1\tLow2\tLow3\tMid1\tMid2\tMid3\n";
+        SlotMachineModel model = Theme(text => text + "\n[special_reel]\n" + string.Concat(Enumerable.Repeat(strip, 5)));
+        GameObject prefab = Prefab();
+        prefab.AddComponent<CustomWinStreak>();
+        Load(model, prefab);
+        var streak = model.GetCustomMechanics<CustomWinStreak>();
+        bool reset = false;
+        streak.OnReset += () => reset = true;
+        SymbolCollectionManagerModel scmm = model._symbolCollectionManagerModel;
+
+        // Reel 4 stops at the wild stack's position (0): the free first step.
+        Spin(model, 8, 10, 6, 19, 0);
+        Assert.True(streak._freebie);
+        Assert.Equal(4, streak._currentReel);
+        Assert.True(scmm.IsReelLocked(4));
+
+        // The middle row's three Low3 pay.
+        Spin(model, 2, 14, 13, 24, 0);
+        Assert.Equal(3, streak._currentReel);
+
+        // The bonus reels: reel 3 lands its wild stack, the others pay nothing.
+        Spin(model, 3, 3, 6, 6, 6);
+        Assert.Equal(new[] { SymbolValue.Hi_Wild, SymbolValue.Hi_Wild, SymbolValue.Hi_Wild }, Reel(model, 3));
+        Assert.True(reset);
+        Assert.Equal(4, streak._currentReel);
+        Assert.False(scmm.HasLockedReels());
+    }
+
+    // Each spin the theme's persistent jackpot tracks (SlotMachineModel.OnSpinReels) adds its bet
+    // to the jackpot and counts a trigger when a tracked symbol shows; enough triggers win it.
+    // Here free spins (their XP off, as the settings say), which it may leave untracked.
+    [Fact]
+    public void PersistentJackpotTracksTheSpinsAndTheirTriggers()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        var settings = new GameObject("GameSettings");
+        settings.SetActive(false);
+        GameSettings.instance = settings.AddComponent<GameSettings>();
+        GameSettings.instance._asset = settings.AddComponent<GameSettingsAsset>();
+        GameSettings.instance._asset._giveXpInFreeSpins = new BoolOvr(false);
+        var spins = new GameObject("ReelSpinManager");
+        spins.SetActive(false);
+        ReelSpinManager.instance = spins.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spins.AddComponent<ReelSpinList>();
+        GameObject prefab = Prefab();
+        prefab.AddComponent<PresistentJackpotMechanics>()._trackedSymbols.Add(SymbolValue.Hi_Scatter);
+        Load(model, prefab);
+        var jackpot = model.GetCustomMechanics<PresistentJackpotMechanics>();
+        PresistentJackpotModel.Data data = jackpot._data;
+        double start = data._jackpotValue;
+        data._maxTriggerCount = 1;
+        // The free reels at stop 6 of reel 0 show a Hi_Scatter.
+        model._symbolCollectionManagerModel.OnBeforeBoardGeneration += (overrides, phase) => overrides[0] = 6;
+
+        StartFreeSpins(model, 2);
+        model.PayCreditsToSpin();
+        model.GenerateAndApplyFinalBoard();
+        Assert.Equal(1, data._numSpins);
+        Assert.Equal(start + BET / 10, data._jackpotValue, 6);
+        Assert.Equal(1, data._triggerCount);
+        Assert.True(jackpot._triggered);
+        Assert.Equal(SymbolValue.Hi_Scatter, jackpot._symbolPositions[0]._symbolValue);
+
+        jackpot._trackSymbolsDuringFreeSpins = false;
+        model.PayCreditsToSpin();
+        model.GenerateAndApplyFinalBoard();
+        Assert.Equal(1, data._numSpins);
+        Assert.False(jackpot._triggered);
     }
 }
