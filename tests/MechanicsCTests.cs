@@ -12,10 +12,12 @@ using static TestScene;
 // (row r of a reel shows its strip at stop + r, Resources/tuning - classic.txt).
 public class MechanicsCTests : IDisposable
 {
+    SlotMachineModel _model;
+
     // The statics the tests change, put back: the mechanics' hooks (unloaded as the machine
-    // unloads them), the reels' view and spin manager, the
-    // settings, the server spins, and the count of the save's
-    // callbacks registered this frame (each model registers one), which the game's frame resets.
+    // unloads them), the reels' view and spin manager, the settings, the server spins, and the
+    // count of the save's callbacks registered this frame (each model registers one), which the
+    // game's frame resets.
     public void Dispose()
     {
         if (_model != null && _model._customMechanics != null)
@@ -30,11 +32,9 @@ public class MechanicsCTests : IDisposable
     }
 
     // The classic theme as its prefab holds it (one extra symbol below each reel, three symbols at
-    // most on a reel), its tuning changed by tuning, its bonus symbol bonus, playing from its local tuning (server spins
-    // off, as the game turns them off for a spin it decides itself), with a player's save, the
-    // Brain's coins and random generators (seeded).
-    SlotMachineModel _model;
-
+    // most on a reel), its tuning changed by tuning, its bonus symbol bonus, playing from its local
+    // tuning (server spins off, as the game turns them off for a spin it decides itself), with a
+    // player's save, the Brain's coins and random generators (seeded).
     SlotMachineModel Theme(Func<string, string> tuning = null, SymbolValue bonus = SymbolValue.Hi_Bonus)
     {
         SlotMachineModel model = LoadClassicTheme();
@@ -125,8 +125,8 @@ public class MechanicsCTests : IDisposable
     }
 
     // A spin's model part as SlotMachine.SpinReelsCor and SlotMachineModel.GenerateAndApplyFinalBoard
-    // run it (a paid spin's payment, the XP and the coins won aside), the reels stopping where the test bench forces them
-    // (the overrides of SymbolCollectionManagerModel.OnBeforeBoardGeneration).
+    // run it (a paid spin's payment, the XP and the coins won aside), the reels stopping where the
+    // test bench forces them (the overrides of SymbolCollectionManagerModel.OnBeforeBoardGeneration).
     static SpinResultSummary Spin(SlotMachineModel model, params int[] stops)
     {
         SymbolCollectionManagerModel scmm = model._symbolCollectionManagerModel;
@@ -637,6 +637,8 @@ public class MechanicsCTests : IDisposable
         Assert.True(SuperMonkeyBonusTrigger._skipBonus);
     }
 
+    // Survivors' meter: a full meter with bonus credits plays the bonus game, and the trigger is the
+    // one its wheel reads the credits through.
     [Fact]
     public void SurvivorsBonusTriggerStartsTheBonusGameWhenTheMeterFills()
     {
