@@ -31,6 +31,8 @@ static class TestScene
     public static SlotMachineModel LoadClassicTheme()
     {
         new DataPersister();
+        // Brain.Update clears the persister's per-frame registration count; these models are built with no frame.
+        DataPersister.instance.Update();
         var brainGo = new GameObject("Brain");
         brainGo.SetActive(false);
         Brain brain = brainGo.AddComponent<Brain>();
