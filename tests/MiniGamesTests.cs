@@ -981,4 +981,69 @@ public class MiniGamesTests : System.IDisposable
         Assert.False(window.gameObject.activeSelf);
         Assert.Equal(2 * 50, ((CreditBalance)typeof(LightsWheelSelection).GetField("_winnings", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(window)).GetCredits());
     }
+
+    // A prize of the pinball table: tagged as one, with what it pays.
+    static PinballPrize TablePrize(Transform table, TreasurePrizeType type, float value)
+    {
+        PinballPrize prize = Part<PinballPrize>(type.ToString(), table);
+        prize._prizeType = type;
+        prize._value = value;
+        prize.gameObject.AddComponent<CustomTag>()._tag = PinballGame.TAG_PRIZE;
+        prize.gameObject.AddComponent<BoxCollider>();
+        return prize;
+    }
+
+    // Pinball: the theme's pinball environment takes the machine's reels into its table and the
+    // game puts a ball on the plunger; each prize the ball hits pays: coins (multiples of the
+    // bet) into the game's balance, free spins and multipliers into its result. When the ball
+    // drains, the machine gets the base free spins plus the won ones times the multiplier, the
+    // results show, and closing them pays the coins. The ball's flight is the physics engine's:
+    // the test reports what it hits and where it falls.
+    [Fact]
+    public void PinballPaysItsCoinsAndGivesItsFreeSpinsWhenTheBallDrains()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        SlotMachine.instance._reelsHolder = new GameObject("reels holder").transform;
+        PinballObjects table = Filled(Part<PinballObjects>("table"));
+        table._plunger = Part<PinballPlunger>("plunger", table.transform);
+        table._trigger = Part<PinballPlungerTrigger>("plunger trigger", table.transform);
+        table._groups = new List<PinballObjects.PrizeGroup>();
+        TablePrize(table.transform, TreasurePrizeType.CoinVariableAmount, 2);
+        TablePrize(table.transform, TreasurePrizeType.FreeSpins, 3);
+        TablePrize(table.transform, TreasurePrizeType.Multiplier, 1);
+        PinballEnvironment environment = Filled(Part<PinballEnvironment>("pinball environment"));
+        SetField(environment, "_pinballPrefab", table.transform);
+        SetField(environment, "_cam", Filled(Part<PinballCameraController>("cameras", environment.transform)));
+        Object.Instantiate(environment);
+
+        PinballGame prefab = BonusGamePrefab<PinballGame>("Pinball");
+        PinballBall ball = Part<PinballBall>("ball");
+        ball.gameObject.AddComponent<Rigidbody>();
+        SetField(prefab, "_ballPrefab", ball.transform);
+        PinballUI ui = Filled(Part<PinballUI>("pinball ui"));
+        ui._creditBalance = GameCoins(ui.transform);
+        SetField(prefab, "_uiPrefab", ui);
+        SetField(prefab, "_resultsUiPrefab", Filled(Part<PinballResultsUI>("results")));
+        SetField(prefab, "_scorePrefab", Filled(Part<ScoreAnimator>("score")));
+        prefab._power = new FloatRange(1, 10);
+        PinballGame game = Object.Instantiate(prefab);
+        Host.Run(2f);
+
+        PinballBall played = Object.FindObjectOfType<PinballBall>();
+        foreach (PinballPrize prize in Object.FindObjectsOfType<PinballPrize>())
+        {
+            played.gameObject.SendMessage("OnTriggerEnter", prize.GetComponent<Collider>());
+        }
+        Assert.Equal(2 * BET, game._totalCoinsCreditBalance.GetCredits());
+        played.transform.position = new Vector3(0, -30, 0);
+        Host.Run(4f);
+        Assert.Equal(game._baseFreeSpinsAmount + 3 * 2, model._numFreeSpins);
+
+        game.GetComponentInChildren<PinballResultsUI>().transform.Find("_closeButton").GetComponent<Button>().onClick.Invoke();
+        Host.Run(3f);
+        Assert.True(game == null);
+        Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(2 * BET, Coins());
+    }
 }
