@@ -1046,4 +1046,84 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
         Assert.Equal(2 * BET, Coins());
     }
+
+    // The monkeys' peg board bonus prefab: its tuning (one round, on board 2), four boards (board
+    // 2 holding one peg worth team and individual points), two balls with their cannons (the first
+    // is the player's when no trigger view picks one), the texts and the end screen.
+    static SuperMonkeyBonus MonkeyBonusPrefab(float teamPoints, float individualPoints)
+    {
+        SuperMonkeyBonus game = Filled(BonusGamePrefab<SuperMonkeyBonus>("Super Monkey Bonus"));
+        Transform root = game.transform;
+        game._tuning = ScriptableObject.CreateInstance<SuperMonkeyBallTuning>();
+        game._tuning._numRounds = 1;
+        game._tuning._pegTeamMod = 1;
+        game._tuning._pegIndividualMod = 1;
+        game._tuning._roundInfo = new[] { new SuperMonkeyBonusPeg.RoundInfo { _boardIndex = 2, _pegTeamMod = 1, _pegIndividualMod = 1 } };
+        Part<TMPro.TextMeshProUGUI>("label", game._debugButton.transform);
+        for (int i = 0; i < 4; i++)
+        {
+            Part<Transform>("board " + i, game._boardRoot);
+        }
+        SuperMonkeyBonusPeg peg = Filled(Part<SuperMonkeyBonusPeg>("peg", game._boardRoot.GetChild(2)));
+        peg.gameObject.AddComponent<BoxCollider2D>();
+        SuperMonkeyBonusPegConfig config = peg.gameObject.AddComponent<SuperMonkeyBonusPegConfig>();
+        config._numHits = new[] { 1 };
+        config._onHitTeamPoints = teamPoints;
+        config._onHitIndiviualPoints = individualPoints;
+        SetField(peg, "_baseConfig", config);
+        SetField(peg, "_baseView", Filled(peg.gameObject.AddComponent<SuperMonkeyBonusPegView>()));
+        game._balls = new SuperMonkeyBonusBall[2];
+        for (int i = 0; i < 2; i++)
+        {
+            SuperMonkeyBonusBall ball = Filled(Part<SuperMonkeyBonusBall>("ball " + i, root));
+            ball.gameObject.AddComponent<Rigidbody2D>();
+            ball.gameObject.AddComponent<BoxCollider2D>();
+            ball._despawnY = -10;
+            game._balls[i] = ball;
+        }
+        game._endScreen = Filled(Part<SuperMonkeyBonusEndScreen>("end screen", root));
+        game._endScreen.gameObject.SetActive(false);
+        return game;
+    }
+
+    // The monkeys' peg board: after the round starts each ball is fired from its cannon (the
+    // player's after five seconds unless tapped); a peg a ball hits adds its team points to the
+    // team multiplier and its individual points to that ball; a ball that falls off the board is
+    // out, and with every ball out the end screen shows; its click pays the player's ball
+    // multiplier times the team multiplier times the credits the theme's bonus bar collected. The
+    // balls' flight is the physics engine's: the test reports the peg hit and the falls.
+    [Fact]
+    public void MonkeyPegBoardPaysThePlayersMultiplierTimesTheTeams()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        // The theme's bonus bar, holding the credits the bonus points collected over the spins.
+        GameObject container = Part<Transform>("monkey mechanics").gameObject;
+        container.AddComponent<CustomBonusPoints>();
+        LoadMechanics(model, container);
+        model.GetCustomMechanics<CustomBonusPoints>().GiveDebugCredits(500);
+        SuperMonkeyBonus game = Object.Instantiate(MonkeyBonusPrefab(1, 2));
+        Host.Run(9f);
+        SuperMonkeyBonusBall player = game._balls[0];
+        Assert.True(player._isPlayer);
+        Assert.True(player._isAlive);
+
+        SuperMonkeyBonusPeg peg = Object.FindObjectOfType<SuperMonkeyBonusPeg>();
+        peg.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = player.gameObject });
+        Assert.Equal(2, player.GetMultiplier());
+        Assert.Equal("2.0", game._teamMultiplierText.text);
+
+        foreach (SuperMonkeyBonusBall ball in game._balls)
+        {
+            ball.GetComponent<Rigidbody2D>().position = new Vector2(0, -20);
+        }
+        Host.Run(1f);
+        Assert.True(game._endScreen.gameObject.activeSelf);
+
+        game.EndScreenClicked();
+        Host.Run(3f);
+        Assert.True(game == null);
+        Assert.Equal(2 * 2 * 500, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(2 * 2 * 500, Coins());
+    }
 }
