@@ -304,6 +304,12 @@ public class Bonus : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            // Elsewhere the bonus is ready once the time to the next one has run out; until then
+            // the off state below counts it down (UpdateOffTimeFormat).
+            isBonusReady = TimeToNextBonus() <= TimeSpan.Zero;
+        }
 
         // Set our flag
         _isBonusReady = isBonusReady;
@@ -730,7 +736,40 @@ public class Bonus : MonoBehaviour
 
     public bool GetBonus(Transform _effectSpawnLoc, CoinSpewType _spewType, Action onSpewFinish = null)
     {
-        return false;
+        // As DailyGiftController.GetGift: only a ready bonus, and one collection at a time;
+        // _isCollectingBonus is cleared by GetBonus_Complete when the spew is done.
+        if (!_IsBonusReady || _isCollectingBonus)
+        {
+            return false;
+        }
+        _isCollectingBonus = true;
+        _isBonusReady = false;
+
+        // The hourly bonus is the tuning's hourly base, as the daily gift is its daily base.
+        float amount = (float)TuningDataManager._data.hourlyBase;
+        Brain.instance._credits.AddCredits(amount, false, CreditBalanceModel.Giver.SlotMachineWin);
+
+        // The next bonus is hourlyCollectTime from now; the cached end time follows the new start.
+        DataPersister.instance._data.cardCollectStartTime = HelperMethods.ConvertToUnixTimestamp(ServerTimeManager.instance.GetServerTimeUtcNow());
+        CacheCollectEndTime();
+
+        // The coins fly to the balance, which counts them as they land (as ReviewScreen's gift),
+        // while the timer counts the amount up in ten coin sounds, as the daily gift's classic
+        // count-up (its bet a tenth of the bonus).
+        SpewManager.instance.SpewFakeCoins(amount, 0.25f, _effectSpawnLoc, Vector3.zero, CreditBalance.instanceTotalCredits, 0.3f, false, new Action(GetBonus_Complete) + onSpewFinish, _spewType);
+        StartCoroutine(ShowBonusCor(amount, 10f));
+
+        TrackingEvent trackingEvent = new TrackingEvent(TrackingEventCategory.collect, TrackingEventType.hourly_bonus);
+        trackingEvent.coin_source = (ulong)amount;
+        TrackingEngine.UploadEvent(trackingEvent);
+        SpinTracking.AddedCoinsToBankEvent(amount, TrackingEventType.hourly_bonus.ToString());
+        AppsFlyerExtension.AppsFlyerTrackingEvent afEvent = new AppsFlyerExtension.AppsFlyerTrackingEvent("af_collect_hourly");
+        afEvent.Add("coins", trackingEvent.coin_source.ToString());
+        afEvent.Send();
+
+        // Saved at once so the new collect time persists.
+        DataPersister.instance.SaveData(true);
+        return true;
     }
 
     IEnumerator ShowBonusCor(float amount, float steps)
