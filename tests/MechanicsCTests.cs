@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestScene;
@@ -11,21 +12,33 @@ using static TestScene;
 // (row r of a reel shows its strip at stop + r, Resources/tuning - classic.txt).
 public class MechanicsCTests : IDisposable
 {
-    // The statics the tests change, put back: the server spins, and the count of the save's
+    // The statics the tests change, put back: the mechanics' hooks (unloaded as the machine
+    // unloads them), the reels' view and spin manager, the
+    // settings, the server spins, and the count of the save's
     // callbacks registered this frame (each model registers one), which the game's frame resets.
     public void Dispose()
     {
+        if (_model != null && _model._customMechanics != null)
+        {
+            _model.CustomMechanicsUnload();
+        }
+        ReelManagerView.instance = null;
+        ReelSpinManager.instance = null;
+        GameSettings.instance = null;
         ServerSpinsManager._useServerSpinsOverride = true;
         DataPersister.instance.Update();
     }
 
     // The classic theme as its prefab holds it (one extra symbol below each reel, three symbols at
     // most on a reel), its tuning changed by tuning, its bonus symbol bonus, playing from its local tuning (server spins
-    // off, as the game turns them off for a spin it decides itself), with a player's save and the
-    // Brain's random generators, seeded.
-    static SlotMachineModel Theme(Func<string, string> tuning = null, SymbolValue bonus = SymbolValue.Hi_Bonus)
+    // off, as the game turns them off for a spin it decides itself), with a player's save, the
+    // Brain's coins and random generators (seeded).
+    SlotMachineModel _model;
+
+    SlotMachineModel Theme(Func<string, string> tuning = null, SymbolValue bonus = SymbolValue.Hi_Bonus)
     {
         SlotMachineModel model = LoadClassicTheme();
+        _model = model;
         SlotMachineThemeConfig theme = model._themeConfig;
         SetField(theme._reelsConfig, "_maxSymbolsPerReel", 3);
         foreach (ReelsConfig.Reel reel in theme._reelsConfig._Reels)
@@ -45,9 +58,20 @@ public class MechanicsCTests : IDisposable
         var pd = new PersistedData();
         model._brain._pd = pd;
         DataPersister.instance._data = pd;
+        DataPersister.instance._loadedData = true;
         model._data = pd;
+        model._brain._credits = new CreditBalanceModel(CreditBalanceModel.CreditType.Coins);
+        model._creditBalance = model._brain._credits;
         ServerSpinsManager._useServerSpinsOverride = false;
         return model;
+    }
+
+    // The reels' view of the machine (its reels are built only while a machine is shown).
+    static ReelManagerView NewReelsView()
+    {
+        var go = new GameObject("ReelManagerView");
+        go.SetActive(false);
+        return go.AddComponent<ReelManagerView>();
     }
 
     // A theme prefab's mechanics container: a prefab, not live in the scene.
@@ -87,6 +111,16 @@ public class MechanicsCTests : IDisposable
             int end = text.IndexOf("\n[", start + 1);
             end = end < 0 ? text.Length : end;
             return text.Substring(0, start) + text.Substring(start, end - start).Replace(from, to) + text.Substring(end);
+        };
+    }
+
+    // The tuning with a reel set of that name holding the base strips.
+    static Func<string, string> BaseStripsAs(string name)
+    {
+        return text =>
+        {
+            int start = text.IndexOf("[base_reel]") + "[base_reel]".Length;
+            return text + "\n[" + name + "]" + text.Substring(start, text.IndexOf("\n[", start) - start);
         };
     }
 
@@ -155,7 +189,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(200.0 / 20 * BET * 4, Evaluate(model, 11, 9, 2, 5, 5)._totalPayout, 6);
         model.GetCustomMechanics<CustomSubstitutionMultiplier>()._multipliers[0]._stack = false;
         Assert.Equal(200.0 / 20 * BET * 2, Evaluate(model, 11, 9, 2, 5, 5)._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // The theme's substitutions become Mid2 on every reel and Mid3 on reel 1 only; the wild no
@@ -175,7 +208,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(10.0 / 20 * BET, Evaluate(model, 7, 23, 24, 13, 0)._totalPayout, 6);
         // Payline 6 reads Low1 Mid2 Low1 Mid3 Mid2: three Low1 (5 line bets), Mid3 off reel 1.
         Assert.Equal(5.0 / 20 * BET, Evaluate(model, 10, 14, 16, 22, 14)._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // Each reel showing the symbol the required number of times gives its free spins, which
@@ -199,7 +231,6 @@ public class MechanicsCTests : IDisposable
 
         model.GetCustomMechanics<CustomSymbolFreeSpins>()._freeSpinsOnly = true;
         Assert.Equal(SlotMachineModel.FREE_SPINS, Evaluate(model, 16, 7, 17, 9, 4)._freeSpins);
-        model.CustomMechanicsUnload();
     }
 
     // Three wheel symbols spin the wheels: an upgrade moves to the next wheel, one on the last wheel
@@ -228,7 +259,6 @@ public class MechanicsCTests : IDisposable
         Evaluate(model, 2, 14, 13, 24, 6);
         Assert.Equal(0, wheel._prizeMultiplier);
         Assert.Empty(wheel._wheelPicks);
-        model.CustomMechanicsUnload();
     }
 
     // A reel landing an expanding symbol turns all of it into that symbol when the roll allows.
@@ -256,7 +286,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(SymbolValue.Low1, Reel(model, 2)[0]);
         Assert.False(expanding._symbolsToExpand[2][1]._willExpand);
         Assert.Equal(50.0 / 20 * BET, summary._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // In free spins each scatter turns its reel wild; on paid spins the board stays.
@@ -280,7 +309,6 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(new[] { 2 }, mechanic._swapReels);
         Assert.Equal(new[] { 2 }, mechanic._startSwapSymbols);
         Assert.Equal(10.0 / 20 * BET, summary._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // The jackpot scatter pays the multiplier of its count above the trigger, capped at the highest
@@ -309,7 +337,6 @@ public class MechanicsCTests : IDisposable
         summary = Evaluate(model, 11, 12, 12, 11, 11);
         Assert.Equal(1, jackpots._maxUnlocked);
         Assert.Equal(20 * BET, summary._totalPayout, 6);
-        model.CustomMechanicsUnload();
     }
 
     // During free spins the wilds' multiplier is the one drawn for the number of free spins left;
@@ -334,7 +361,6 @@ public class MechanicsCTests : IDisposable
         Assert.True(wilds._triggered);
         Assert.Single(wilds._wilds);
         Assert.Equal(3, wilds._wilds[0]._multiplier);
-        model.CustomMechanicsUnload();
     }
 
     // The chosen option fixes the wilds' multiplier key and the count of a retrigger.
@@ -357,7 +383,6 @@ public class MechanicsCTests : IDisposable
         SpinResultSummary summary = Spin(model, 6, 5, 0, 11, 6);
         Assert.Equal((3 * 10.0 + 40.0) / 20 * BET, summary._totalPayout, 6);
         Assert.Equal(20, summary._freeSpins);
-        model.CustomMechanicsUnload();
     }
 
     // The wilds' multiplier on every spin, and in free spins the extra multiplier on every win,
@@ -378,6 +403,446 @@ public class MechanicsCTests : IDisposable
 
         StartFreeSpins(model, 6);
         Assert.Equal((2 * 2 * 10.0 + 2 * 40.0) / 20 * BET, Spin(model, 6, 5, 0, 11, 6)._totalPayout, 6);
+    }
+
+    // In a big bonus (started by MapProgressBonus) the reels are the bonus reel set, one reel stays
+    // locked while free spins last, and wins with a wild take the multiplier drawn from the weights
+    // of the win's range; the bonus ends with the free spins.
+    [Fact]
+    public void WildMultiplierBigBonusMultipliesWildWinsByTheirRangesMultiplier()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(BaseStripsAs("special_reel"));
+        ReelManagerView.instance = NewReelsView();
+        GameObject prefab = Prefab();
+        var bonus = prefab.AddComponent<CustomWildMultiplierBigBonus>();
+        // Wins under 5 bets draw x2, others x3.
+        bonus._winRanges = new[] { 5f, 1000f };
+        bonus._weightsPerWinRangeRaw = new[] { "1\n0", "0\n1" };
+        bonus._multiplierValuesRaw = "2,3";
+        bonus._namedReel = SlotMachineSpinResolverModel.NamedReelsType.special_reel;
+        bonus._lockedReel = 4;
+        Load(model, prefab);
+        bonus = model.GetCustomMechanics<CustomWildMultiplierBigBonus>();
+
+        StartFreeSpins(model, 1);
+        bonus.StartBigBonus(0);
+        // Payline 11's three Low4 with a wild: 10 line bets (half a bet).
+        SpinResultSummary summary = Spin(model, 11, 9, 18, 17, 3);
+        Assert.Equal(2 * 10.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.Equal(2f, summary.GetMechanicData<float>(CustomWildMultiplierBigBonus.WILD_MULT));
+        Assert.True(model._symbolCollectionManagerModel.IsReelLocked(4));
+
+        summary = Spin(model, 11, 9, 18, 17, 3);
+        Assert.False(bonus._active);
+        Assert.False(model._symbolCollectionManagerModel.IsReelLocked(4));
+        Assert.Equal(10.0 / 20 * BET, summary._totalPayout, 6);
+    }
+
+    // In free spins the collectible symbols add up over the spins; from the first threshold reel
+    // 4 locks filled with the swap symbol, until the free spins end.
+    [Fact]
+    public void SymbolsLockingReelsLockTheLastReelOnceEnoughSymbolsAreCollected()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var locking = prefab.AddComponent<CustomSymbolsLockingReels>();
+        locking._collectibleSymbol = SymbolValue.Low1;
+        locking._symbolToSwapTo = SymbolValue.Hi_Wild;
+        locking._reel5LockSymbolCount = 2;
+        locking._reel4LockSymbolCount = 100;
+        locking._reel3LockSymbolCount = 200;
+        Load(model, prefab);
+        locking = model.GetCustomMechanics<CustomSymbolsLockingReels>();
+
+        // The free reels at their first stops show three Low1.
+        StartFreeSpins(model, 2);
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.Equal(3, locking._result._numSymbols);
+        Assert.True(locking._lockedReel5ThisSpin);
+        Assert.True(model._symbolCollectionManagerModel.IsReelLocked(4));
+
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.Equal(new[] { SymbolValue.Hi_Wild, SymbolValue.Hi_Wild, SymbolValue.Hi_Wild }, Reel(model, 4));
+        Assert.True(locking._result._lockReel5);
+        Assert.False(model._symbolCollectionManagerModel.IsReelLocked(4));
+    }
+
+    // From the second free spin a weighted set of reels stops at the wild position and stays
+    // locked; the locks go when the free spins are over.
+    [Fact]
+    public void StickyWildsLockTheirReelsOnTheWildsDuringFreeSpins()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        ReelManagerView.instance = NewReelsView();
+        GameObject prefab = Prefab();
+        var sticky = prefab.AddComponent<CustomStickyWildsFreeSpins>();
+        // Row 0 of free reels 1 and 3 holds a wild at stop 3; the first set (no reels) weighs nothing.
+        sticky._forcedReelPos = 3;
+        sticky._weightsMap = new[] { new CustomStickyWildsFreeSpins.Weights { weight = 0, reels = new int[0] }, new CustomStickyWildsFreeSpins.Weights { weight = 1, reels = new[] { 1, 3 } } };
+        Load(model, prefab);
+        SymbolCollectionManagerModel scmm = model._symbolCollectionManagerModel;
+
+        StartFreeSpins(model, 2);
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.False(scmm.HasLockedReels());
+
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.Equal(SymbolValue.Hi_Wild, Reel(model, 1)[0]);
+        Assert.Equal(SymbolValue.Hi_Wild, Reel(model, 3)[0]);
+        Assert.True(scmm.IsReelLocked(1) && scmm.IsReelLocked(3));
+
+        Spin(model, 0, 0, 0, 0, 0);
+        Assert.False(scmm.HasLockedReels());
+    }
+
+    // The reels' mystery symbols (SP1, here in place of the base strips' Low4) show what the
+    // replacement bags draw: one bag per mystery symbol, or a group that fills SP1, SP2, ...
+    [Fact]
+    public void SymbolReplacementShowsTheDrawnSymbolInPlaceOfTheMystery()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(InSection("base_reel", "Low4", "SP1"));
+        GameObject prefab = Prefab();
+        prefab.AddComponent<CustomSymbolReplacement>()._globalWeights = new[] { new CustomSymbolReplacement.SymbolReplacementWeight { _specialSymbolToReplace = SymbolValue.Hi_Special1, _replacementSymbol = SymbolValue.Mid1, _weight = 1 } };
+        Load(model, prefab);
+
+        // Reel 3 at stop 24 shows Low2 SP1 Low1.
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(new[] { SymbolValue.Low2, SymbolValue.Mid1, SymbolValue.Low1 }, Reel(model, 3));
+
         model.CustomMechanicsUnload();
+        var replacement = prefab.GetComponent<CustomSymbolReplacement>();
+        replacement._useGroupWeights = true;
+        replacement._groupWeights = new[] { new CustomSymbolReplacement.Weights { weight = 1, replacements = new[] { SymbolValue.Mid2 } } };
+        Load(model, prefab);
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(SymbolValue.Mid2, Reel(model, 3)[1]);
+    }
+
+    // The mystery's symbol is drawn for the reel set's game type (CustomGameTypeWeights).
+    [Fact]
+    public void SymbolReplacementByGameTypeShowsTheGameTypesSymbol()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(InSection("base_reel", "Low4", "SP1"));
+        GameObject prefab = Prefab();
+        var types = prefab.AddComponent<CustomGameTypeWeights>();
+        // The base reels always play game type 1.
+        types._usedReelTypes = new[] { SlotMachineSpinResolverModel.NamedReelsType.base_reel };
+        types._gameTypeWeights = "0\n1";
+        var replacement = prefab.AddComponent<CustomSymbolReplacementByGameType>();
+        replacement.executionOrder = 1;
+        replacement._gameModeReplacementData = new[] { new CustomSymbolReplacementByGameType.GameModeReplacementData { _gameMode = SlotMachineSpinResolverModel.NamedReelsType.base_reel, _mysterySymbols = new[] { SymbolValue.Hi_Special1 }, _oneValuePerGameType = true, _symbolValuePerGameTypeRaw = "Mid1\nMid2" } };
+        Load(model, prefab);
+
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(new[] { SymbolValue.Low2, SymbolValue.Mid2, SymbolValue.Low1 }, Reel(model, 3));
+    }
+
+    // One symbol for the mystery on every reel, unless a reel's own draw overrides it.
+    [Fact]
+    public void SymbolReplacementPerReelLetsAReelDrawItsOwnSymbol()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(InSection("base_reel", "Low4", "SP1"));
+        GameObject prefab = Prefab();
+        var replacement = prefab.AddComponent<CustomSymbolReplacementPerReel>();
+        replacement._globalWeights = new[] { new SymbolValueWeightPair { _symbolValue = SymbolValue.Mid1, _weight = 1 } };
+        replacement._weightsPerReel = new CustomSymbolReplacementPerReel.WeightsPerReel[5];
+        for (int i = 0; i < 5; i++)
+        {
+            replacement._weightsPerReel[i] = new CustomSymbolReplacementPerReel.WeightsPerReel { _weights = new SymbolValueWeightPair[0] };
+        }
+        replacement._weightsPerReel[3] = new CustomSymbolReplacementPerReel.WeightsPerReel { _chanceToOverride = 1, _weights = new[] { new SymbolValueWeightPair { _symbolValue = SymbolValue.Mid3, _weight = 1 } } };
+        replacement._multiReelOverrides = new CustomSymbolReplacementPerReel.MultiReelOverride[0];
+        Load(model, prefab);
+
+        // SP1 stands at the foot of reel 0 and in the middle of reel 3.
+        Spin(model, 2, 14, 13, 24, 6);
+        Assert.Equal(SymbolValue.Mid1, Reel(model, 0)[2]);
+        Assert.Equal(SymbolValue.Mid3, Reel(model, 3)[1]);
+    }
+
+    // Each progress symbol at the end of a spin fills the map's bar; a full bar moves the map a
+    // step and gives the step's feature: the wheel pays its coins at once. While free spins are on
+    // the bar keeps filling without a step.
+    [Fact]
+    public void MapProgressBonusStepsOnAndPaysTheWheelWhenTheBarFills()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var map = prefab.AddComponent<MapProgressBonus>();
+        map._progressBarSymbol = SymbolValue.Hi_Wild;
+        // Step 0 gives the wheel, step 1 nothing; two symbols fill each step's bar; the wheel's one
+        // slice is 3 line bets in coins.
+        map._featurePerMapStepRaw = "0\n5";
+        map._progressBarSymbolsForMapStepRaw = "2\t2\n2\t2";
+        map._wheelWeightsRaw = "0\t3\t1";
+        map._progressBarPointsKey = "map_points";
+        map._mapStepKey = "map_step";
+        map._allMapBetsKey = "map_bets";
+        map._allMapBetsCountKey = "map_bet_count";
+        map._prevStepBetsKey = "step_bets";
+        map._prevStepBetsCountKey = "step_bet_count";
+        Load(model, prefab);
+        map = model.GetCustomMechanics<MapProgressBonus>();
+
+        // Two wilds.
+        Spin(model, 11, 9, 2, 5, 5);
+        Assert.True(map._gotStepIncrease);
+        Assert.Equal(MapProgressBonus.MapProgressBonusType.Wheel, map._currentMapStepPrize);
+        Assert.Equal(1, map.MapStep);
+        Assert.Equal(0, map._currentPoints);
+        Assert.Equal(3 * BET / 20, model._data.numCoins, 6);
+        Assert.Equal(1, model._data.bonusGamesPlayed);
+
+        StartFreeSpins(model, 1);
+        Spin(model, 11, 9, 2, 5, 5);
+        Assert.False(map._gotStepIncrease);
+        Assert.Equal(2, map._currentPoints);
+        Assert.Equal(1, map.MapStep);
+    }
+
+    // The bonus points of a spin (CustomBonusPoints) fill the meter; a full meter plays the bonus
+    // game on that spin, or without bonus credits empties and skips it.
+    [Fact]
+    public void SuperMonkeyBonusTriggerStartsTheBonusGameWhenTheMeterFills()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var points = prefab.AddComponent<CustomBonusPoints>();
+        points._bonusPointsSymbol = SymbolValue.Hi_Scatter;
+        points._bonusCreditSymbols.Add(SymbolValue.Hi_Wild);
+        var trigger = prefab.AddComponent<SuperMonkeyBonusTrigger>();
+        trigger._cbp = points;
+        trigger._pointsForTrigger = 3;
+        Load(model, prefab);
+
+        // Three Hi_Scatter (three points, on a meter that starts below 5) and a wild's credits.
+        SpinResultSummary summary = Spin(model, 16, 7, 17, 9, 4);
+        Assert.Equal(1, summary._minigamePlays);
+        Assert.Equal(0, SuperMonkeyBonusTrigger._currentPoints);
+        Assert.False(SuperMonkeyBonusTrigger._skipBonus);
+
+        model.GetCustomMechanics<CustomBonusPoints>().ResetBonusCredits();
+        // Three Hi_Scatter, no wild.
+        summary = Spin(model, 5, 8, 9, 0, 4);
+        Assert.Equal(0, summary._minigamePlays);
+        Assert.Equal(0, SuperMonkeyBonusTrigger._currentPoints);
+        Assert.True(SuperMonkeyBonusTrigger._skipBonus);
+    }
+
+    [Fact]
+    public void SurvivorsBonusTriggerStartsTheBonusGameWhenTheMeterFills()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var points = prefab.AddComponent<CustomBonusPoints>();
+        points._bonusPointsSymbol = SymbolValue.Hi_Scatter;
+        points._bonusCreditSymbols.Add(SymbolValue.Hi_Wild);
+        var trigger = prefab.AddComponent<SurvivorsBonusTrigger>();
+        trigger._cbp = points;
+        trigger._pointsForTrigger = 3;
+        Load(model, prefab);
+
+        SpinResultSummary summary = Spin(model, 16, 7, 17, 9, 4);
+        Assert.Equal(1, summary._minigamePlays);
+        Assert.Equal(0, SurvivorsBonusTrigger._currentPoints);
+        Assert.Same(model.GetCustomMechanics<SurvivorsBonusTrigger>(), SurvivorsBonusTrigger.instance);
+    }
+
+    // Each wheel spin (as SurvivorsBonusWheelMechanicView runs it) pays the slice under each active
+    // survivor: coins are the slice's value times the bonus credits; a team-up brings in the next
+    // survivor.
+    [Fact]
+    public void SurvivorsBonusWheelPaysTheSlicesUnderTheActiveSurvivors()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var slice = new SurvivorsBonusWheelMechanic.WheelSliceInfo { type = BonusWheelPrizeType.CoinValue, value = 2 };
+        prefab.AddComponent<SurvivorsBonusWheelMechanic>()._slices = new[] { slice, slice, slice, slice };
+        Load(model, prefab);
+        var wheel = model.GetCustomMechanics<SurvivorsBonusWheelMechanic>();
+        // The machine's spin list: a big win is 20 bets.
+        var spins = new GameObject("ReelSpinManager");
+        spins.SetActive(false);
+        ReelSpinManager.instance = spins.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spins.AddComponent<ReelSpinList>();
+        ReelSpinManager.instance._reelSpinList._bigWinAmount = 20;
+        Spin(model, 2, 14, 13, 24, 6);
+
+        wheel._credits = 100;
+        wheel._survivorsActivated = new[] { true, false, false, false };
+        wheel.RandomizePrizes();
+        Assert.Single(wheel._winningPrizes);
+        Assert.Equal(200, wheel._winnings);
+        Assert.Equal(200, model._data.numCoins);
+        Assert.Equal(200, model._currentSpinResultSummary._totalPayout);
+
+        foreach (BonusWheelPrize prize in wheel._slicePrizes)
+        {
+            prize._type = BonusWheelPrizeType.Teamup;
+        }
+        wheel._playerSurvivorId = 1;
+        wheel.RandomizePrizes();
+        Assert.Equal(new[] { true, true, false, false }, wheel._survivorsActivated);
+        Assert.Equal(200, wheel._winnings);
+    }
+
+    // Three jackpot symbols start the respins: each respin adds symbols from its row of weights,
+    // and they go on until one adds none; each jackpot symbol's prize is paid as the jackpot
+    // scatter's payout, and a full board wins the grand.
+    [Fact]
+    public void JackpotRespinsAddJackpotSymbolsAndAFullBoardWinsTheGrand()
+    {
+        Host.Reset();
+        // The theme's bonus symbol is the jackpot symbol (a scatter from three); the respins fill
+        // the other cells from the jackpot reel set.
+        SlotMachineModel model = Theme(text => BaseStripsAs("jackpot_replace_grand")(text.Replace("Hi_Bonus", "Jackpot_Symbol")), SymbolValue.Jackpot_Symbol);
+        GameObject prefab = Prefab();
+        var respins = prefab.AddComponent<CustomSingleSymbolReelJackpotRespins>();
+        // Every jackpot symbol's prize is 50 line bets in coins.
+        respins._prizeData = "50\t1\t1\t1";
+        respins._jackpotBase = "1000\n500\n100";
+        respins._respinTriggerAmount = 3;
+        respins._respinResetAmount = 1;
+        // Row i weighs the count a respin ends with from 3 + i symbols, column j for 3 + j: from
+        // three a respin ends with five, from five with five.
+        respins._respinData = "0\t0\t1\n0\t0\t1\n0\t0\t1";
+        respins._respinDataBonus = "";
+        Load(model, prefab);
+        respins = model.GetCustomMechanics<CustomSingleSymbolReelJackpotRespins>();
+
+        // Row 0 of reels 0 to 2 holds the jackpot symbol.
+        SpinResultSummary summary = Spin(model, 11, 12, 12, 19, 0);
+        Assert.True(respins._triggered);
+        Assert.Equal(new[] { 2, 0 }, respins._respinResults);
+        Assert.Equal(2, respins._respinPositions.Count);
+        Assert.Equal(5, model._symbolCollectionManagerModel.NumFinalBoardSymbols(SymbolValue.Jackpot_Symbol, model._symbolCollectionManagerModel._finalBoard));
+        PaylineResult jackpot = model._currentPaylineResults.Find(r => r._symbol == SymbolValue.Jackpot_Symbol);
+        Assert.Equal(5 * 50.0 / 20, jackpot._payOut, 6);
+        Assert.False(summary.GetMechanicData<bool>("DP_JACKPOT"));
+
+        // Every respin ends with fifteen symbols: the board is full.
+        model.CustomMechanicsUnload();
+        prefab.GetComponent<CustomSingleSymbolReelJackpotRespins>()._respinData = string.Join("\n", Enumerable.Repeat(string.Concat(Enumerable.Repeat("0\t", 12)) + "1", 13));
+        Load(model, prefab);
+        summary = Spin(model, 11, 12, 12, 19, 0);
+        Assert.True(summary.GetMechanicData<bool>("DP_JACKPOT"));
+        Assert.Equal(15, model._symbolCollectionManagerModel.NumFinalBoardSymbols(SymbolValue.Jackpot_Symbol, model._symbolCollectionManagerModel._finalBoard));
+    }
+
+    // Outside respins, wins with a wild take the multiplier of their payout's band: in free spins
+    // always, on paid spins by the band's chance (none for wins under one bet).
+    [Fact]
+    public void DragonsPearlMultipliesWildWinsInFreeSpins()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        GameObject prefab = Prefab();
+        var pearl = prefab.AddComponent<DragonsPearlMechanic>();
+        pearl._prizeData = "50\t1\t1\t1\t1\t1";
+        pearl._multiplierData = "2\t1\t1";
+        pearl._respinData = "1";
+        pearl._respinDataBonus = "1";
+        // One wild multiplier, x2, in every band.
+        pearl._wildMultiplierData = "2\t1\t1\t1\t1\t1";
+        Load(model, prefab);
+
+        // Payline 11's three Low4 with a wild: 10 line bets.
+        SpinResultSummary summary = Spin(model, 11, 9, 18, 17, 3);
+        Assert.Equal(10.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.False(summary.HasMechanicData(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+
+        // The free reels: payline 18's two Mid3 with a wild, 5 line bets.
+        StartFreeSpins(model, 2);
+        summary = Spin(model, 0, 13, 4, 5, 11);
+        Assert.Equal(2 * 5.0 / 20 * BET, summary._totalPayout, 6);
+        Assert.Equal(2f, summary.GetMechanicData<float>(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+    }
+
+    // The win streak starts on reel 4: landing its wild stack position is a free first step, then
+    // each paying spin with the streak's reel on the stack locks it and moves one reel left, where
+    // the bonus reels land the wild stack; a spin that doesn't go on resets the streak.
+    [Fact]
+    public void WinStreakMovesLeftOnEachWinAndResetsOnALoss()
+    {
+        Host.Reset();
+        const string strip = "Hi_Wild\tHi_Wild\tHi_Wild\tLow1\tLow2\tLow3\tMid1\tMid2\tMid3\n";
+        SlotMachineModel model = Theme(text => text + "\n[special_reel]\n" + string.Concat(Enumerable.Repeat(strip, 5)));
+        GameObject prefab = Prefab();
+        prefab.AddComponent<CustomWinStreak>();
+        Load(model, prefab);
+        var streak = model.GetCustomMechanics<CustomWinStreak>();
+        bool reset = false;
+        streak.OnReset += () => reset = true;
+        SymbolCollectionManagerModel scmm = model._symbolCollectionManagerModel;
+
+        // Reel 4 stops at the wild stack's position (0): the free first step.
+        Spin(model, 8, 10, 6, 19, 0);
+        Assert.True(streak._freebie);
+        Assert.Equal(4, streak._currentReel);
+        Assert.True(scmm.IsReelLocked(4));
+
+        // The middle row's three Low3 pay.
+        Spin(model, 2, 14, 13, 24, 0);
+        Assert.Equal(3, streak._currentReel);
+
+        // The bonus reels: reel 3 lands its wild stack, the others pay nothing.
+        Spin(model, 3, 3, 6, 6, 6);
+        Assert.Equal(new[] { SymbolValue.Hi_Wild, SymbolValue.Hi_Wild, SymbolValue.Hi_Wild }, Reel(model, 3));
+        Assert.True(reset);
+        Assert.Equal(4, streak._currentReel);
+        Assert.False(scmm.HasLockedReels());
+    }
+
+    // Each spin the theme's persistent jackpot tracks (SlotMachineModel.OnSpinReels) adds its bet
+    // to the jackpot and counts a trigger when a tracked symbol shows; enough triggers win it.
+    // Here free spins (their XP off, as the settings say), which it may leave untracked.
+    [Fact]
+    public void PersistentJackpotTracksTheSpinsAndTheirTriggers()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme();
+        var settings = new GameObject("GameSettings");
+        settings.SetActive(false);
+        GameSettings.instance = settings.AddComponent<GameSettings>();
+        GameSettings.instance._asset = settings.AddComponent<GameSettingsAsset>();
+        GameSettings.instance._asset._giveXpInFreeSpins = new BoolOvr(false);
+        var spins = new GameObject("ReelSpinManager");
+        spins.SetActive(false);
+        ReelSpinManager.instance = spins.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spins.AddComponent<ReelSpinList>();
+        GameObject prefab = Prefab();
+        prefab.AddComponent<PresistentJackpotMechanics>()._trackedSymbols.Add(SymbolValue.Hi_Scatter);
+        Load(model, prefab);
+        var jackpot = model.GetCustomMechanics<PresistentJackpotMechanics>();
+        PresistentJackpotModel.Data data = jackpot._data;
+        double start = data._jackpotValue;
+        data._maxTriggerCount = 1;
+        // The free reels at stop 6 of reel 0 show a Hi_Scatter.
+        model._symbolCollectionManagerModel.OnBeforeBoardGeneration += (overrides, phase) => overrides[0] = 6;
+
+        StartFreeSpins(model, 2);
+        model.PayCreditsToSpin();
+        model.GenerateAndApplyFinalBoard();
+        Assert.Equal(1, data._numSpins);
+        Assert.Equal(start + BET / 10, data._jackpotValue, 6);
+        Assert.Equal(1, data._triggerCount);
+        Assert.True(jackpot._triggered);
+        Assert.Equal(SymbolValue.Hi_Scatter, jackpot._symbolPositions[0]._symbolValue);
+
+        jackpot._trackSymbolsDuringFreeSpins = false;
+        model.PayCreditsToSpin();
+        model.GenerateAndApplyFinalBoard();
+        Assert.Equal(1, data._numSpins);
+        Assert.False(jackpot._triggered);
     }
 }
