@@ -320,6 +320,56 @@ namespace GamePlayer
 		{
 			footprint.options = Window(OptionsPrefab());
 			footprint.coinStore = Window(CoinStorePrefab());
+			footprint._vipLevelSettings = new PrefabFootprintConfig.VipLevelSettings[VIP_LEVELS];
+			footprint.vipSubscriptionWindow = Window(VipSubscriptionPrefab());
+		}
+
+		// The VIP tiers that the footprint and the VIP window hold art for.
+		const int VIP_LEVELS = 8;
+
+		/// <summary>
+		/// The VIP window: a node for each VIP tier with its subscription, price and state.
+		/// </summary>
+		static GameObject VipSubscriptionPrefab()
+		{
+			GameObject go = Template("VipSubscription", typeof(RectTransform));
+			VipSubscriptionWindow window = go.AddComponent<VipSubscriptionWindow>();
+			window._vipAssets = new VipSubscriptionWindow.VipLevelAssets[VIP_LEVELS];
+			window._nodeRoot = Child(go, "Nodes").transform;
+			window._spinner = Child(go, "Spinner");
+			window._spinner.SetActive(false);
+			window._totalDailyCoins = Text(go, "TotalDailyCoins");
+			window._totalMonthlyVip = Text(go, "TotalMonthlyVip");
+			window._tooltipRoot = Child(go, "Tooltip").GetComponent<RectTransform>();
+			window._tooltipRoot.gameObject.SetActive(false);
+			window._tooltipText = Text(window._tooltipRoot.gameObject, "Text");
+
+			GameObject node = Template("VipSubscriptionNode", typeof(RectTransform));
+			VipSubscriptionNode n = node.AddComponent<VipSubscriptionNode>();
+			window._nodePrefab = n;
+			n._bgLeft = Child(node, "BgLeft", typeof(Image)).GetComponent<Image>();
+			n._bgRight = Child(node, "BgRight", typeof(Image)).GetComponent<Image>();
+			n._badge = Child(node, "Badge", typeof(Image)).GetComponent<Image>();
+			n._subBannerLeft = Child(node, "BannerLeft", typeof(Image)).GetComponent<Image>();
+			n._subBannerRight = Child(node, "BannerRight", typeof(Image)).GetComponent<Image>();
+			n._subMachineImage = Child(node, "Machine", typeof(Image)).GetComponent<Image>();
+			n._spinnerRoot = Child(node, "SpinnerRoot").transform;
+			n._titleText = Text(node, "Title");
+			n._bonusCoinText = Text(node, "BonusCoins");
+			n._bonusVipText = Text(node, "BonusVip");
+			n._dailyBonusText = Text(node, "DailyBonus");
+			n._unlockText = Text(node, "Unlock");
+			n._vipRequiredText = Text(node, "VipRequired");
+			n._subTitle = Text(node, "SubTitle");
+			n._machineText = Text(node, "MachineText");
+			n._dailyCointsText = Text(node, "DailyCoins");
+			n._monthlyVipText = Text(node, "MonthlyVip");
+			n._priceText = Text(node, "Price");
+			// One root for each state: coming soon, locked, unlocked, active.
+			n._stateRoots = new[] { Child(node, "ComingSoon"), Child(node, "Locked"), Child(node, "Unlocked"), Child(node, "Active") };
+			n._infoRoot = Child(node, "Info");
+			n._infoButtonRoot = Child(node, "InfoButton");
+			return go;
 		}
 
 		/// <summary>
