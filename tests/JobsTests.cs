@@ -10,13 +10,15 @@ using Xunit;
 public class JobsTests : IDisposable
 {
     GameServer.Server _server;
+    static int _logged;
 
     // A first start, up to the lobby with the loading screen gone. The server is given its data
     // (tuning, promos) before the first save asks for it.
     void Boot(Action<GameServer.Server> serverData = null)
     {
         Host.Reset();
-        if (Environment.GetEnvironmentVariable("JOBS_LOG") != null) { Application.logMessageReceived += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", "U" + t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); ZENLANIX.Debug._handleLogCallback += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); }
+        if (Environment.GetEnvironmentVariable("JOBS_LOG") != null && _logged++ == 0) { Application.logMessageReceived += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", "U" + t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); ZENLANIX.Debug._handleLogCallback += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); }
+        ClearSaves();
         Core.ClearRaw();
         RemoteSaves._firstSave = true;
         TuningDataManager._data = null;
@@ -40,11 +42,21 @@ public class JobsTests : IDisposable
         Core.ClearRaw();
         TuningDataManager._data = null;
         Prime31.GoogleIABStandIn.Reset();
+        ClearSaves();
         Brain._loaded = false;
         Brain._fullyLoaded = false;
         GameLoadingManager._loaded = false;
         GameLoadingManager._allLoadingDone = false;
         Host.Reset();
+    }
+
+    // The save files a boot writes on the device: without them the next boot is a first start.
+    static void ClearSaves()
+    {
+        if (System.IO.Directory.Exists(Application.persistentDataPath))
+        {
+            System.IO.Directory.Delete(Application.persistentDataPath, true);
+        }
     }
 
     static bool Run(Func<bool> done, float seconds = 5f)
