@@ -1,0 +1,751 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static TestScene;
+
+// The bonus games, started the way their trigger starts them, played through their picks and spins,
+// and paid the way the game pays: the model's coins when the game starts (HandlePrizes(Model)), the
+// machine's bonus winnings when it ends (MiniGameBase.EndGame).
+public class MiniGamesTests : System.IDisposable
+{
+    // The bonus games here draw from the game's own random source: the server's precomputed bonus
+    // rounds (ServerSpinsManager) are the server's logic, out of reach here.
+    public MiniGamesTests()
+    {
+        ServerSpinsManager._useServerSpinsOverride = false;
+    }
+
+    public void Dispose()
+    {
+        ServerSpinsManager._useServerSpinsOverride = true;
+        MiniGameBase._blockMinigame = false;
+        ReelSpinManager.instance = null;
+        Core.ClearRaw();
+    }
+
+    // The machine scene a bonus game opens over: the classic theme in its machine, the player's
+    // saved coins, and the scene's managers the bonus game calls (windows, UI, music, audio, coin
+    // spews, quests, big-win banner, the coin balance view).
+    static SlotMachineModel BonusScene()
+    {
+        Core.ClearRaw();
+        SlotMachineModel model = LoadClassicTheme();
+        Brain brain = Brain.instance;
+        brain._rnd = new UnityRandom(7);
+        brain._secureRnd = new UnityRandom(11);
+        var pd = new PersistedData { numCoins = 0 };
+        brain._pd = pd;
+        DataPersister.instance._data = pd;
+        DataPersister.instance._loadedData = true;
+        // The persister's per-frame tick (Brain runs it) clears its count of load-callback
+        // registrations, which is kept across persisters.
+        DataPersister.instance.Update();
+        brain._credits = new CreditBalanceModel(CreditBalanceModel.CreditType.Coins);
+        brain._slotMachineModel = model;
+        SlotMachine.instance._lastSpinResultSummary = new SpinResultSummary();
+        model._currentSpinResultSummary = new SpinResultSummary();
+
+        var asset = new GameObject("GameSettingsAsset").AddComponent<GameSettingsAsset>();
+        asset._animationSettings._value._hasCreditBalanceAnimations = false;
+        var settingsGo = new GameObject("GameSettings");
+        settingsGo.SetActive(false);
+        settingsGo.AddComponent<GameSettings>()._asset = asset;
+        settingsGo.SetActive(true);
+
+        new GameObject("WindowManager").AddComponent<WindowManager>();
+        var uiGo = new GameObject("UiManager");
+        uiGo.SetActive(false);
+        UiManager.instance = uiGo.AddComponent<UiManager>();
+        UiManager.instance._state = UiState.SlotMachine;
+        UiManager.instance._loaded = true;
+        UiManager.instance._uiButtons = new List<tk2dFcButtonWrapper>();
+        new GameObject("BrainForPausing").AddComponent<BrainForPausing>();
+        new GameObject("MusicController").AddComponent<MusicController>();
+        var audioGo = new GameObject("AudioPlayer");
+        audioGo.SetActive(false);
+        AudioPlayer audio = audioGo.AddComponent<AudioPlayer>();
+        AudioPlayer.instance = audio;
+        audio._globalAudio = audioGo.AddComponent<AudioPlayerGlobalAudio>();
+        // A serialized asset holds empty lists, never none.
+        foreach (var field in typeof(AudioPlayerGlobalAudio).GetFields())
+        {
+            if (field.FieldType == typeof(FCSoundClip[]))
+            {
+                field.SetValue(audio._globalAudio, new FCSoundClip[0]);
+            }
+        }
+        // The coin spew, with a few pooled coins, and the player's coin balance it flies to.
+        var spewGo = new GameObject("SpewManager");
+        spewGo.SetActive(false);
+        SpewManager spew = spewGo.AddComponent<SpewManager>();
+        spew._coins = new TreasureCoin[20];
+        for (int i = 0; i < spew._coins.Length; i++)
+        {
+            TreasureCoin coin = Part<TreasureCoin>("coin", spewGo.transform);
+            coin._visualStyle = TreasureCoin.VisualStyle.Sprite;
+            coin._topT = coin.transform;
+            coin._art = Part<SpriteRenderer>("art", coin.transform);
+            coin._sprites = new Sprite[1];
+            spew._coins[i] = coin;
+        }
+        spew._stars = new TreasureCoin[0];
+        spew._tournamentSymbols = new TreasureCoin[0];
+        spewGo.SetActive(true);
+        var totalGo = new GameObject("Total Credits");
+        totalGo.SetActive(false);
+        CreditBalance total = totalGo.AddComponent<CreditBalance>();
+        total._type = CreditBalance.CreditBalanceType.TotalCredits;
+        total._coinTarget = totalGo.transform;
+        totalGo.SetActive(true);
+
+        var bigWinGo = new GameObject("BigWinText");
+        bigWinGo.SetActive(false);
+        Core.Register(bigWinGo.AddComponent<BigWinText>());
+        return model;
+    }
+
+    static double Coins()
+    {
+        return DataPersister.instance._data.numCoins;
+    }
+
+    // A part of a prefab: a prefab's own parts never wake (they sit under an inactive holder); the
+    // game's copies of them do.
+    static Transform _prefabs;
+
+    static T Part<T>(string name, Transform parent = null) where T : Component
+    {
+        if (parent == null)
+        {
+            if (_prefabs == null)
+            {
+                _prefabs = new GameObject("prefabs").transform;
+                _prefabs.gameObject.SetActive(false);
+            }
+            parent = _prefabs;
+        }
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    // A bonus game prefab's root: the coin prize it pays through, and no congratulations banner of
+    // its own (the banner is the big-win view's job).
+    static T BonusGamePrefab<T>(string name) where T : MiniGameBase
+    {
+        T game = Part<T>(name);
+        GameObject go = game.gameObject;
+        game._genericCoinPrize = Part<TreasurePrize>("coin prize", go.transform);
+        game._genericCoinPrize._type = TreasurePrizeType.CoinVariableAmount;
+        game._showCongratsDialog = false;
+        return game;
+    }
+
+    // The mini game top bar: the bonus game's own coin balance and hint line.
+    static MiniGameTopBar TopBar()
+    {
+        var bar = Part<MiniGameTopBar>("top bar");
+        bar._creditBalance = Part<CreditBalance>("bonus coins", bar.transform);
+        bar._creditBalance._type = CreditBalance.CreditBalanceType.Other;
+        bar._creditBalance._coinTarget = bar._creditBalance.transform;
+        bar._hintText = Part<TextBoxProxy>("hint", bar.transform);
+        return bar;
+    }
+
+    // The clue game's prefab: a panel per prize (four light positions each), a chest per pick
+    // button, the bump sprite and the end screen with its collect button.
+    static ClueBonusGame CluePrefab(string weights, int chests)
+    {
+        ClueBonusGame game = BonusGamePrefab<ClueBonusGame>("Clue Bonus Game");
+        GameObject go = game.gameObject;
+        game._configWeights = new TextAsset(weights);
+        game._panelsRoot = Part<RectTransform>("panels", go.transform);
+        var panel = Part<ClueBonusGamePanel>("panel prefab");
+        panel._text = Part<TextBoxProxy>("text", panel.transform);
+        panel._bumpPos = Part<Transform>("bump", panel.transform);
+        panel._positions = new Transform[4];
+        for (int i = 0; i < 4; i++)
+        {
+            panel._positions[i] = Part<Transform>("light " + i, panel.transform);
+        }
+        game._panelPrefab = panel;
+        game._panelsSprite = new Sprite[5];
+        game._panelsColors = new Color[5];
+        game._trailVFX = new ParticleSystem[5];
+        game._landVFX = new ParticleSystem[5];
+        game._winVFX = new ParticleSystem[5];
+        for (int i = 0; i < 5; i++)
+        {
+            game._trailVFX[i] = Part<ParticleSystem>("trail " + i);
+            game._landVFX[i] = Part<ParticleSystem>("land " + i);
+        }
+        game._pickSVX = new FCSoundClip[5];
+        game._bumpSprite = Part<Transform>("bump sprite", go.transform);
+        var chest = Part<ProgressivePickChest>("chest prefab");
+        chest._randomViews = new GameObject[0];
+        game._chestPrefab = chest;
+        game._pickButtons = new PickGameButton[chests];
+        for (int i = 0; i < chests; i++)
+        {
+            var buttonGo = new GameObject("pick " + i);
+            buttonGo.transform.SetParent(go.transform, false);
+            buttonGo.AddComponent<Button>();
+            game._pickButtons[i] = buttonGo.AddComponent<PickGameButton>();
+        }
+        game._pickButtonsTablet = new PickGameButton[0];
+        game._prizeViewsRoot = Part<Transform>("prizes", go.transform);
+        game._gameAreaRoot = Part<Transform>("game area", go.transform);
+        game._introRoot = Part<Transform>("intro", go.transform);
+        game._endScreenRoot = Part<Transform>("end screen", go.transform);
+        game._endScreenRoot.gameObject.SetActive(false);
+        game._endScreenCoins = Part<TextBoxProxy>("end coins", game._endScreenRoot);
+        game._endScreenButton = new GameObject("collect");
+        game._endScreenSound = new FCSoundClip();
+        game._endScreenLongTune = new FCSoundClip();
+        return game;
+    }
+
+    // The clue game: each pick lights one clue on its panel; the first panel to fill all its clues
+    // pays its prize times the bet. The whole round is drawn when the game wakes, and the coins
+    // reach the player's bank when it starts.
+    [Fact]
+    public void ClueGamePaysTheFirstPanelFilledTimesTheBet()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        ClueBonusGame game = Object.Instantiate(CluePrefab("weights 40 20 10 5\nnum_to_complete 3\nsecondprize 3\n", 6));
+        Host.Run(1f);
+        Assert.Equal(20 * BET, Coins());
+
+        for (int i = 0; i < 3; i++)
+        {
+            game._pickButtons[i]._button.onClick.Invoke();
+            Host.Run(0.5f);
+        }
+        Host.Run(5f);
+        Assert.True(game._endScreenButton.activeSelf);
+        Assert.Equal((20 * BET).ToString("N0"), game._endScreenCoins.text);
+
+        game.CollectButtonPressed();
+        Host.Run(5f);
+        Assert.True(game == null);
+        Assert.Equal(20 * BET, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(20 * BET, Coins());
+    }
+
+    // The pick-a-chest game's prefab: chest positions, a chest and a prize view (coins and skull),
+    // one progress step per good pick, the top bar it opens under its UI root.
+    static ProgressivePickGame ProgressivePickPrefab(string weights, int chests, int lives)
+    {
+        ProgressivePickGame game = BonusGamePrefab<ProgressivePickGame>("Progressive Pick Game");
+        Transform root = game.transform;
+        game._configWeights = new TextAsset(weights);
+        game._livesInitial = lives;
+        game._uiRoot = Part<RectTransform>("ui", root);
+        game._topBarPrefab = TopBar();
+        game._chestPositions = new Transform[chests];
+        game._steps = new GameObject[chests];
+        for (int i = 0; i < chests; i++)
+        {
+            game._chestPositions[i] = Part<Transform>("chest position " + i, root);
+            game._steps[i] = new GameObject("step " + i);
+            game._steps[i].transform.SetParent(root, false);
+        }
+        var chest = Part<ProgressivePickChest>("chest prefab");
+        chest._randomViews = new GameObject[0];
+        game._chestPrefab = chest;
+        var prize = Part<ProgressivePickPrize>("prize prefab");
+        foreach (ProgressivePick.PrizeType type in new[] { ProgressivePick.PrizeType.Coins, ProgressivePick.PrizeType.Skull })
+        {
+            prize._prizes.Add(new ProgressivePickPrize.PrizeEntry { _type = type, _prizeT = Part<Transform>(type.ToString(), prize.transform), _randomViews = new SpriteRenderer[0], _multipliers = new ProgressivePickPrize.MultiplierArtEntry[0] });
+        }
+        game._prizePrefab = prize;
+        var stepVfx = Part<ProgressivePickStepVfx>("step vfx");
+        stepVfx._t = stepVfx.transform;
+        stepVfx._stepVfx = new GameObject[0];
+        game._stepVfx = stepVfx;
+        game._stepVfxRoot = Part<Transform>("step vfx root", root);
+        game._livesViews = new Transform[0];
+        game._multiplierViews = new Transform[0];
+        game._uiToHide = new GameObject[0];
+        return game;
+    }
+
+    // The pick-a-chest game: the whole round (prizes and the order they come out) is drawn when
+    // the game wakes and its total reaches the bank at the start; each chest click reveals the next
+    // prize, coins add to the game's balance, and a skull that takes the last life ends the game,
+    // which then pays the total. The first pick never shows a skull.
+    [Fact]
+    public void PickGamePaysItsCoinsUntilASkullTakesTheLastLife()
+    {
+        Host.Reset();
+        BonusScene();
+        // One coin chest worth two bets among five skulls: the first pick must be the coins, the
+        // second a skull.
+        ProgressivePickGame game = Object.Instantiate(ProgressivePickPrefab("round\nc 2 1\ns 0 5\n", 6, 1));
+        Host.Run(1f);
+        Assert.Equal(2 * BET, Coins());
+        Assert.Equal(6, game.Chests.Count);
+
+        game.Chests[3].OnClickEvent();
+        Host.Run(2f);
+        Assert.Equal(2 * BET, game._totalCoinsCreditBalance.GetCredits());
+        Assert.False(game._endingGame);
+
+        game.Chests[0].OnClickEvent();
+        Host.Run(6f);
+        Assert.True(game == null);
+        Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(2 * BET, Coins());
+    }
+
+    // A spin that wins the bonus game: the machine's end-of-spin flow (SlotMachineFlow, with the
+    // theme's MiniGameFlow step) opens the theme's bonus game, holds the machine in its bonus state
+    // while the game plays and hands it back when the game closes.
+    [Fact]
+    public void WinningSpinOpensTheThemesBonusGameAndResumesWhenItCloses()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        model._themeConfig._genericMiniGamePrefab = ProgressivePickPrefab("round\nc 2 1\ns 0 5\n", 6, 1).gameObject;
+        var flowGo = new GameObject("flow");
+        flowGo.SetActive(false);
+        SlotMachineFlow flow = flowGo.AddComponent<SlotMachineFlow>();
+        var stepGo = new GameObject("bonus step");
+        stepGo.transform.SetParent(flowGo.transform, false);
+        MiniGameFlow step = stepGo.AddComponent<MiniGameFlow>();
+        SetField(step, "_settings", new MiniGameFlow.Settings { _showPaylines = false });
+        flowGo.SetActive(true);
+        Host.Frame();
+        Host.Frame();
+
+        model._currentSpinResultSummary._minigamePlays = 1;
+        bool done = false;
+        flow.StartCoroutine(Run(flow.ReelsHaveStopped(), () => done = true));
+        Host.Run(2f);
+        var game = Object.FindObjectOfType<ProgressivePickGame>();
+        Assert.NotNull(game);
+        Assert.Equal(SlotMachine.State.MinigGame, SlotMachine.instance._state);
+        Assert.Equal(2 * BET, Coins());
+
+        game.Chests[0].OnClickEvent();
+        Host.Run(1f);
+        game.Chests[1].OnClickEvent();
+        Host.Run(6f);
+        Assert.True(done);
+        Assert.True(game == null);
+        Assert.Equal(SlotMachine.State.HandlingResults, SlotMachine.instance._state);
+        Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
+
+        // A spin with no bonus plays opens nothing.
+        model._currentSpinResultSummary._minigamePlays = 0;
+        done = false;
+        flow.StartCoroutine(Run(flow.ReelsHaveStopped(), () => done = true));
+        Host.Run(0.5f);
+        Assert.True(done);
+        Assert.Null(Object.FindObjectOfType<ProgressivePickGame>());
+    }
+
+    static System.Collections.IEnumerator Run(System.Collections.IEnumerator job, System.Action done)
+    {
+        yield return job;
+        done();
+    }
+
+    // The prize wheel's prefab: slice texts and prize spots on the wheel, the flipper, the spin
+    // button and the win dialog with its close button. The wheel speeds up over a second, turns at
+    // least two full turns and eases into its slice over two seconds.
+    static WheelSpinScreen WheelSpinPrefab(string weights, int slices)
+    {
+        WheelSpinScreen game = BonusGamePrefab<WheelSpinScreen>("Wheel Spin Screen");
+        Transform root = game.transform;
+        game._prizeWeights = new TextAsset(weights);
+        game._numSlices = slices;
+        game._textOrientation = WheelSpinScreen.TextOrientation.Horizontal;
+        game._wheel = Part<Transform>("wheel", root);
+        game._flipper = Part<Transform>("flipper", root);
+        game._sliceTexts = new tk2dTextMesh[slices];
+        game._prizeLocations = new Transform[slices];
+        for (int i = 0; i < slices; i++)
+        {
+            game._sliceTexts[i] = Part<tk2dTextMesh>("slice text " + i, game._wheel);
+            game._prizeLocations[i] = Part<Transform>("prize spot " + i, game._wheel);
+        }
+        game._coinSprite = Part<tk2dSprite>("coin sprite");
+        game._cannonBallSprite = Part<tk2dSprite>("cannon ball sprite");
+        game._spinButton = Part<tk2dButton>("spin", root);
+        game._spinButtonArt = Part<tk2dSprite>("spin art", root);
+        game._spinButtonText = Part<TextBoxProxy>("spin text", root);
+        game._spinButtonFx = Part<ParticleSystem>("spin fx", root);
+        game._winDialogRoot = Part<Transform>("win dialog", root);
+        game._winDialog = game._winDialogRoot;
+        game._winAmountText = Part<TextBoxProxy>("win amount", game._winDialogRoot);
+        game._prizePosition = Part<Transform>("prize position", game._winDialogRoot);
+        game._winDialogCloseButton = Part<tk2dButton>("close", game._winDialogRoot);
+        game._sliceT = Part<Transform>("slice highlight", root);
+        game._sliceSprite = Part<tk2dSprite>("slice sprite", game._sliceT);
+        game._sliceGlowFx = Part<ParticleSystem>("glow", game._sliceT);
+        game._sliceExplodeFx = Part<ParticleSystem>("explode", game._sliceT);
+        game._accelerationCurve = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+        game._spinCurveEnd = new AnimationCurve(new Keyframe(0, 0, 2, 2), new Keyframe(1, 1, 0, 0));
+        game._accelerationTime = 1;
+        game._angularVelocityInputMiddle = 720;
+        game._minAnglesToSpinMiddle = 720;
+        game._timeToSpinEnd = 2;
+        game._anglesToSpinEnd = 400;
+        return game;
+    }
+
+    // The prize wheel: its slices are drawn from the weighted prize table at the start, a press of
+    // the spin button turns the wheel onto a slice, and a coin slice pays that many bets. With the
+    // win dialog the player reads the amount and closes it; without one the game ends by itself.
+    [Fact]
+    public void PrizeWheelPaysTheCoinSliceItLandsOn()
+    {
+        Host.Reset();
+        BonusScene();
+        foreach (bool winDialog in new[] { true, false })
+        {
+            WheelSpinScreen prefab = WheelSpinPrefab("3,1,coins", 12);
+            prefab._useCustomWinDialog = winDialog;
+            prefab._totalCoinsCreditBalance = TopBar()._creditBalance;
+            WheelSpinScreen game = Object.Instantiate(prefab);
+            Host.Run(1f);
+            Assert.Equal((3 * BET).ToString("N0"), game._sliceTexts[5].text);
+            double before = Coins();
+
+            game.SpinButtonPressed();
+            Host.Run(9f);
+            if (winDialog)
+            {
+                Assert.True(game._winDialogRoot.gameObject.activeSelf);
+                Assert.Equal((3 * BET).ToString("N0"), game._winAmountText.text);
+                game.CloseButtonPressed();
+                Host.Run(3f);
+            }
+            Assert.True(game == null);
+            Assert.Equal(3 * BET, SlotMachine.instance._bonusGameWinnings);
+            Assert.Equal(3 * BET, Coins() - before);
+        }
+    }
+
+    // The bonus game chooser: a button per game; the chosen game opens over the chooser's hidden
+    // panel and pays as it does alone, and the chooser closes once that game has closed.
+    [Fact]
+    public void ChooserOpensTheChosenGameAndClosesAfterIt()
+    {
+        Host.Reset();
+        BonusScene();
+        MiniGameSelector prefab = BonusGamePrefab<MiniGameSelector>("Mini Game Selector");
+        prefab._mainPanel = new GameObject("panel");
+        prefab._mainPanel.transform.SetParent(prefab.transform, false);
+        var button = Part<MiniGameSelectorButton>("pick button", prefab._mainPanel.transform);
+        button._gameName = "Chests";
+        prefab._buttons = new List<MiniGameSelectorButton> { button };
+        prefab._minigames = new List<MiniGameSelector.MinigameEntry>
+        {
+            new MiniGameSelector.MinigameEntry { _name = "Chests", _game = ProgressivePickPrefab("round\nc 2 1\ns 0 5\n", 6, 1).gameObject },
+        };
+        MiniGameSelector chooser = Object.Instantiate(prefab);
+        Host.Run(1f);
+
+        chooser._buttons[0].OnClickEvent();
+        Host.Run(0.5f);
+        Assert.False(chooser._mainPanel.activeSelf);
+        var game = Object.FindObjectOfType<ProgressivePickGame>();
+        Assert.Equal(2 * BET, Coins());
+        // One game at a time.
+        chooser._buttons[0].OnClickEvent();
+        Assert.Single(Object.FindObjectsOfType<ProgressivePickGame>());
+
+        game.Chests[0].OnClickEvent();
+        Host.Run(1f);
+        game.Chests[1].OnClickEvent();
+        Host.Run(6f);
+        Assert.True(game == null);
+        Host.Run(2f);
+        Assert.True(chooser == null);
+        Assert.Equal(2 * BET, Coins());
+    }
+
+    // A coin balance inside a bonus game's prefab.
+    static CreditBalance GameCoins(Transform root)
+    {
+        CreditBalance coins = Part<CreditBalance>("bonus coins", root);
+        coins._type = CreditBalance.CreditBalanceType.Other;
+        coins._coinTarget = coins.transform;
+        return coins;
+    }
+
+    // The pachinko board's prefab: a bucket per multiplier of the bet, each with the trigger that
+    // catches a ball, a floor trigger that catches a lost ball, and the ball.
+    static PachinkoGame PachinkoPrefab(params float[] buckets)
+    {
+        PachinkoGame game = BonusGamePrefab<PachinkoGame>("Pachinko");
+        Transform root = game.transform;
+        game._totalCoinsCreditBalance = GameCoins(root);
+        game._ballRoot = Part<Transform>("balls", root);
+        game._ballsRemainingText = Part<TextBoxProxy>("balls left", root);
+        game._pegs = new PachinkoPeg[0];
+        game._buckets = new PachinkoBucket[buckets.Length];
+        for (int i = 0; i < buckets.Length; i++)
+        {
+            PachinkoBucket bucket = Part<PachinkoBucket>("bucket " + i, root);
+            bucket._coinValue = buckets[i];
+            PachinkoTarget target = Part<PachinkoTarget>("catch", bucket.transform);
+            target._giveCoins = true;
+            target._bucket = bucket;
+            target.gameObject.AddComponent<BoxCollider>();
+            game._buckets[i] = bucket;
+        }
+        Part<PachinkoTarget>("floor", root).gameObject.AddComponent<BoxCollider>();
+        PachinkoBall ball = Part<PachinkoBall>("ball");
+        ball._t = ball.transform;
+        ball._rb = ball.gameObject.AddComponent<Rigidbody>();
+        Part<PachinkoBallCollider>("ball trigger", ball.transform)._ball = ball;
+        game._ballPrefab = ball;
+        game._ballInBucketParticlePrefab = Part<ParticleSystem>("ball in bucket fx").gameObject;
+        return game;
+    }
+
+    // A tap on the board, as the touch screen reports it: released this frame.
+    static void Tap()
+    {
+        Input.SetTouches(new Touch { position = new Vector2(Screen.width / 2f, Screen.height / 2f), phase = TouchPhase.Ended });
+        Host.Frame();
+        Input.SetTouches();
+        Host.Run(0.5f);
+    }
+
+    // A ball of the board meets a trigger, as the physics engine reports it to the ball's trigger.
+    static void Catch(PachinkoBall ball, Transform trigger)
+    {
+        ball.GetComponentInChildren<PachinkoBallCollider>().OnTriggerEnter(trigger.GetComponent<Collider>());
+    }
+
+    // Pachinko: each bucket pays its multiple of the bet (rounded to two places, at least one
+    // coin); each tap drops one of the balls the game gave; a ball lost off the board is given
+    // back; once the last ball is caught the game pays what its buckets caught. The balls' flight
+    // is the physics engine's (none here): the test reports where each ball lands.
+    [Fact]
+    public void PachinkoPaysTheBucketsItsBallsLandIn()
+    {
+        Host.Reset();
+        BonusScene();
+        UiManager.instance._cameraUi = new GameObject("ui camera").AddComponent<Camera>();
+        UiManager.instance._cameraUi.transform.position = new Vector3(512, 384, -1000);
+        PachinkoGame prefab = PachinkoPrefab(0.5f, 3f);
+        prefab._ballTotal = 2;
+        PachinkoGame game = Object.Instantiate(prefab);
+        Host.Run(3f);
+        Assert.Equal(0.5 * BET, (double)game._buckets[0]._coinValueAfterMultiplier);
+        Assert.Equal(3 * BET, (double)game._buckets[1]._coinValueAfterMultiplier);
+        // The board's intro (PachinkoGameIntroOutro, over the theme's animated background) lets
+        // the balls drop when it ends.
+        game._allowDrop = true;
+
+        Tap();
+        Tap();
+        Assert.Equal(0, game._ballsRemaining);
+        var balls = new List<PachinkoBall>(game._balls);
+        Assert.Equal(2, balls.Count);
+        Catch(balls[0], game._buckets[1].transform.Find("catch"));
+        Catch(balls[1], game.transform.Find("floor"));
+        Host.Run(0.5f);
+        Assert.Equal(1, game._ballsRemaining);
+
+        Tap();
+        var last = new List<PachinkoBall>(game._balls);
+        Catch(last[0], game._buckets[0].transform.Find("catch"));
+        Host.Run(3f);
+        Assert.True(game == null);
+        Assert.Equal(3.5 * BET, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(3.5 * BET, Coins());
+    }
+
+    // The roulette bonus's prefab: the wheel's slices (one tuning line each, round by round), the
+    // player's ball and where it starts, the round and instruction texts and the reward screen.
+    static RouletteBonus RoulettePrefab(string tuning, int rounds, int slices, Vector2 ballStart)
+    {
+        RouletteBonus game = BonusGamePrefab<RouletteBonus>("Roulette Bonus");
+        Transform root = game.transform;
+        game._totalCoinsCreditBalance = GameCoins(root);
+        game._tmpTuning = new TextAsset(tuning);
+        game._numBalls = 1;
+        game._numRounds = rounds;
+        game._numSlices = slices;
+        game._textRadius = 4;
+        game._ballRadius = 3;
+        game._ballStartSpeed = 0.5f;
+        game._ballStartMod = new[] { ballStart };
+        game._ballStartVelocityMod = new[] { new Vector2(-ballStart.y, ballStart.x) };
+        game._sliceRoot = Part<Transform>("slices", root);
+        game._ballRoot = Part<Transform>("balls", root);
+        game._roundText = Part<TextBoxProxy>("round", root);
+        game._instructionText = Part<TextBoxProxy>("tap to drop", root);
+        game._rewardScreen = new GameObject("reward screen");
+        game._rewardScreen.transform.SetParent(root, false);
+        game._rewardScreen.SetActive(false);
+        game._rewardScreenWinnings = Part<TextBoxProxy>("reward", game._rewardScreen.transform);
+        RouletteSlice slice = Part<RouletteSlice>("slice");
+        slice._prizeText = Part<TextBoxProxy>("prize", slice.transform);
+        slice._descriptionText = Part<TextBoxProxy>("description", slice.transform);
+        game._slicePrefab = slice;
+        RouletteBall ball = Part<RouletteBall>("ball");
+        ball.gameObject.AddComponent<Rigidbody>();
+        ball.gameObject.AddComponent<BoxCollider>();
+        ball.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        ball._colors = new[] { Color.white };
+        ball._playerTimeLimit = 2;
+        ball._groundFriction = 0.2f;
+        ball._collectEffect = new GameObject("collect");
+        ball._collectEffect.transform.SetParent(ball.transform, false);
+        game._ballPrefab = ball;
+        return game;
+    }
+
+    // The player's ball comes to rest in the wheel's well, as the physics engine reports its
+    // landing; resting, it stays where it dropped.
+    static void Land(RouletteBonus game)
+    {
+        var ground = new GameObject("well") { tag = "Ground" };
+        RouletteBall ball = game._ballRoot.GetComponentInChildren<RouletteBall>();
+        ball.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = ground });
+        Host.Run(2f);
+    }
+
+    // Roulette: each round the ball drops onto a slice of that round's wheel and wins its multiple
+    // of the bonus base (1000); a "Progress" slice keeps the ball for the next round, any other
+    // ends the game, which pays the rounds' sum. The ball's flight is the physics engine's: where
+    // it drops is where it was launched from.
+    [Fact]
+    public void RoulettePaysEachRoundsSliceUntilTheBallFallsOnOneThatEndsIt()
+    {
+        Host.Reset();
+        BonusScene();
+        string tuning = string.Join("\n",
+            "r1\ts0\t\t2\t1\tProgress", "r1\ts1\t\t1\t1\t", "r1\ts2\t\t1\t1\t", "r1\ts3\t\t1\t1\t",
+            "r2\ts0\t\t5\t1\t", "r2\ts1\t\t1\t1\tProgress", "r2\ts2\t\t1\t1\t", "r2\ts3\t\t1\t1\t");
+        // Launched at 45 degrees: the first quarter of the wheel, slice 0.
+        RouletteBonus game = Object.Instantiate(RoulettePrefab(tuning, 2, 4, new Vector2(0.7071f, 0.7071f)));
+        Host.Run(1f);
+        Assert.Equal("Round 1", game._roundText.text);
+
+        Land(game);
+        Assert.Equal(2000, game._totalCoinsCreditBalance.GetCredits());
+        Assert.Equal("Round 2", game._roundText.text);
+
+        Host.Run(1f);
+        Land(game);
+        Assert.True(game._rewardScreen.activeSelf);
+        Assert.Equal(7000.ToString("N0"), game._rewardScreenWinnings.text);
+        Host.Run(6f);
+        Assert.True(game == null);
+        Assert.Equal(7000, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(7000, Coins());
+    }
+
+    // The survivors' wheel: its slices (one prize each), the survivors' portraits with their
+    // arrows, the counters, and the spin: a second's speed-up to full speed, then an eased stop
+    // over the last two slices.
+    static SurvivorsBonusWheel SurvivorsWheelPrefab()
+    {
+        SurvivorsBonusWheel wheel = Part<SurvivorsBonusWheel>("Survivors Bonus Wheel");
+        Transform root = wheel.transform;
+        wheel._animator = wheel.gameObject.AddComponent<Animator>();
+        wheel._spinRoot = Part<Rigidbody2D>("spin root", root);
+        BonusWheelSlice slice = Part<BonusWheelSlice>("slice");
+        slice._amountTextNormal = Part<TextBoxProxy>("amount", slice.transform);
+        wheel._slicePrefab = slice;
+        wheel._spinUpTime = new FloatRange(1, 1);
+        wheel._speed = 720;
+        wheel._minSpinTime = 1.5f;
+        wheel._spinUp = new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+        // Eased from full speed to a stop over a quarter second: 720 x 0.125 = 90 degrees, the two
+        // slices of the spin-down offset.
+        wheel._spinDown = new AnimationCurve(new Keyframe(0, 1, -4, -4), new Keyframe(0.25f, 0, -4, -4));
+        wheel._spinDownOffset = 2;
+        foreach (string text in new[] { "_txtWinningsCount", "_txtSpinsCount", "_txtBonusCount" })
+        {
+            SetField(wheel, text, Part<TextBoxProxy>(text, root));
+        }
+        var survivors = new Image[4];
+        var arrows = new Image[4];
+        for (int i = 0; i < 4; i++)
+        {
+            survivors[i] = Part<Image>("survivor " + i, root);
+            arrows[i] = Part<Image>("arrow " + i, root);
+        }
+        SetField(wheel, "_imgSurvivors", survivors);
+        SetField(wheel, "_imgArrows", arrows);
+        return wheel;
+    }
+
+    // The survivors' bonus: when the spin that fills the bonus bar stops, the theme's wheel view
+    // opens the wheel with three spins; each result is drawn and paid as the spin before it lands
+    // (the bar's collected credits times the slice under each active survivor), the last spin
+    // hides the wheel and the view lets the machine go on.
+    [Fact]
+    public void SurvivorsWheelPaysEachSpinTheSliceUnderThePlayersSurvivor()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        GameObject container = Part<Transform>("survivors mechanics").gameObject;
+        CustomBonusPoints points = container.AddComponent<CustomBonusPoints>();
+        container.AddComponent<SurvivorsBonusTrigger>()._cbp = points;
+        SurvivorsBonusWheelMechanic mechanic = container.AddComponent<SurvivorsBonusWheelMechanic>();
+        mechanic._slices = new SurvivorsBonusWheelMechanic.WheelSliceInfo[8];
+        for (int i = 0; i < 8; i++)
+        {
+            mechanic._slices[i] = new SurvivorsBonusWheelMechanic.WheelSliceInfo { type = BonusWheelPrizeType.CoinValue, value = 2 };
+        }
+        LoadMechanics(model, container);
+        // The machine's big-win tiers, which each wheel payout is checked against.
+        var spinManagerGo = new GameObject("ReelSpinManager");
+        spinManagerGo.SetActive(false);
+        ReelSpinManager.instance = spinManagerGo.AddComponent<ReelSpinManager>();
+        ReelSpinManager.instance._reelSpinList = spinManagerGo.AddComponent<ReelSpinList>();
+        ReelSpinManager.instance._reelSpinList._bigWinAmount = 10;
+        model._currentPaylineResults = new List<PaylineResult>();
+        // The bar's credits, as the bonus points collected them over the spins.
+        SurvivorsBonusTrigger.instance._cbp.GiveDebugCredits(1000);
+        var triggerView = new GameObject("survivors trigger view");
+        triggerView.SetActive(false);
+        SurvivorsBonusTriggerView.instance = triggerView.AddComponent<SurvivorsBonusTriggerView>();
+
+        var viewGo = new GameObject("survivors wheel view");
+        viewGo.SetActive(false);
+        SurvivorsBonusWheelMechanicView view = viewGo.AddComponent<SurvivorsBonusWheelMechanicView>();
+        view._wheelPrefab = SurvivorsWheelPrefab();
+        viewGo.SetActive(true);
+
+        model._currentSpinResultSummary._minigamePlays = 1;
+        Assert.True(view.ShouldRun());
+        bool done = false;
+        view.StartCoroutine(Run(view.RunView(), () => done = true));
+        Host.Frame();
+        var wheel = Object.FindObjectOfType<SurvivorsBonusWheel>();
+        Assert.Equal(2000, Coins());
+        Assert.Equal("3", wheel.transform.Find("_txtSpinsCount").GetComponent<TextBoxProxy>().text);
+
+        var button = new GameObject("spin").AddComponent<Button>();
+        var drawn = model.GetCustomMechanics<SurvivorsBonusWheelMechanic>();
+        for (int spin = 1; spin <= 3; spin++)
+        {
+            // The wheel stops on the slice the spin's result was drawn for.
+            int slice = drawn._currentDestination;
+            wheel.Spin(button);
+            Host.Run(8f);
+            Assert.True(button.interactable);
+            Assert.InRange(Mathf.DeltaAngle(wheel._spinRoot.rotation, -slice * 45f), -22.5f, 22.5f);
+        }
+        Assert.Equal(6000, Coins());
+        Assert.Equal(6000.ToString("N0"), wheel.transform.Find("_txtWinningsCount").GetComponent<TextBoxProxy>().text);
+        // The wheel's hide animation ends by calling DestroyAfterHide.
+        wheel.DestroyAfterHide();
+        Host.Frame();
+        Host.Frame();
+        Assert.True(done);
+    }
+}
