@@ -347,6 +347,42 @@ public class MiniGamesTests : System.IDisposable
         Assert.Null(Object.FindObjectOfType<ProgressivePickGame>());
     }
 
+    // The gameplay simulator (the debug tool that spins a machine many times) does not play a won
+    // bonus game: the flow step credits what the theme's bonus game works out it would win, once a
+    // play: the pick game draws a round as it would when shown, the wheel game lands on one of its
+    // prizes (multiples of the bet) per play.
+    [Fact]
+    public void GameplaySimulatorCreditsTheBonusGamesWinWithoutShowingIt()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        SlotMachine.instance._gameplaySimulator = true;
+        var trackerGo = new GameObject("DebugGameplayTracker");
+        trackerGo.SetActive(false);
+        DebugGameplayTracker.instance = trackerGo.AddComponent<DebugGameplayTracker>();
+        var flowGo = new GameObject("flow");
+        flowGo.SetActive(false);
+        flowGo.AddComponent<SlotMachineFlow>();
+        MiniGameFlow step = Part<MiniGameFlow>("bonus step", flowGo.transform);
+        flowGo.SetActive(true);
+        Host.Frame();
+        Host.Frame();
+
+        model._themeConfig._genericMiniGamePrefab = ProgressivePickPrefab("round\nc 2 1\ns 0 5\n", 6, 1).gameObject;
+        model._currentSpinResultSummary._minigamePlays = 1;
+        Assert.False(step.ShouldRun());
+        Assert.Equal(2 * BET, Coins());
+        Assert.Null(Object.FindObjectOfType<ProgressivePickGame>());
+
+        BonusWheelGame wheel = Part<BonusWheelGame>("wheel bonus game");
+        wheel._prizes = new double[] { 3 };
+        model._themeConfig._genericMiniGamePrefab = wheel.gameObject;
+        model._currentSpinResultSummary._minigamePlays = 2;
+        Assert.False(step.ShouldRun());
+        Assert.Equal((2 + 2 * 3) * BET, Coins());
+        Assert.Equal((2 + 2 * 3) * BET, CreditBalance.instanceTotalCredits.GetCredits());
+    }
+
     static System.Collections.IEnumerator Run(System.Collections.IEnumerator job, System.Action done)
     {
         yield return job;
@@ -747,5 +783,202 @@ public class MiniGamesTests : System.IDisposable
         Host.Frame();
         Host.Frame();
         Assert.True(done);
+    }
+
+    // The monkeys' pachinko prefab: two players' buckets, the spawn point, and the item prefabs
+    // the waves drop (each with its points).
+    static SuperMonkeyPachinko MonkeyPachinkoPrefab(params SuperMonkeyPachinko.ItemWave[] waves)
+    {
+        SuperMonkeyPachinko game = BonusGamePrefab<SuperMonkeyPachinko>("Super Monkey Pachinko");
+        Transform root = game.transform;
+        game._gameCamera = Part<Camera>("camera", root);
+        game._playerIndicator = Part<Transform>("you", root);
+        game._spawn = Part<Transform>("spawn", root);
+        game._collectVfx = new GameObject("collect fx");
+        game._collectVfx.transform.SetParent(root, false);
+        game._timerText = Part<TextBoxProxy>("timer", root);
+        game._tapText = Part<TextBoxProxy>("tap", root);
+        game._countdown = new GameObject[0];
+        game._players = new SuperMonkeyPachinkoPlayer[2];
+        for (int i = 0; i < 2; i++)
+        {
+            SuperMonkeyPachinkoPlayer player = Part<SuperMonkeyPachinkoPlayer>("bucket " + i, root);
+            player._bonus = game;
+            player._pointsText = Part<TextBoxProxy>("points", player.transform);
+            player._monkey = Part<Image>("monkey", player.transform);
+            player._bucket = Part<SpriteRenderer>("bucket", player.transform);
+            player.gameObject.AddComponent<BoxCollider2D>();
+            game._players[i] = player;
+        }
+        foreach (string sounds in new[] { "_hitsSounds", "_bucketCollects", "_bucketBombs", "_bucketRevives", "_onTapSounds" })
+        {
+            SetField(game, sounds, new FCSoundClip[0]);
+        }
+        game._waves = waves;
+        return game;
+    }
+
+    static SuperMonkeyPachinko.ItemWave Wave(SuperMonkeyPachinkoItem.Type type, int points, int count, int next)
+    {
+        SuperMonkeyPachinkoItem item = Part<SuperMonkeyPachinkoItem>(type.ToString());
+        item._type = type;
+        item.gameObject.AddComponent<Rigidbody2D>();
+        return new SuperMonkeyPachinko.ItemWave
+        {
+            _numStartingObjs = new Vector2(count, count),
+            _spawnIntervalRange = new Vector2(0.5f, 0.5f),
+            _duration = 1,
+            _waitForItems = true,
+            _nextWaveId = next,
+            _items = new[] { new SuperMonkeyPachinko.SpawnItem { _item = item, _weight = 1, _points = points } },
+        };
+    }
+
+    // An item of the board falls into a bucket, as the physics engine reports it to the item.
+    static void Drop(SuperMonkeyPachinkoItem item, SuperMonkeyPachinkoPlayer bucket)
+    {
+        item.gameObject.SendMessage("OnTriggerEnter2D", bucket.GetComponent<Collider2D>());
+        Host.Frame();
+    }
+
+    // The monkeys' pachinko: waves of items fall; whatever an active player's bucket catches scores
+    // its points for every player still in; a bomb knocks the catching player out, and when no
+    // player is left in the game pays the local player's points times 100. The items' fall is the
+    // physics engine's: the test reports which bucket each lands in.
+    [Fact]
+    public void MonkeyPachinkoPaysThePointsCaughtUntilBombsKnockEveryoneOut()
+    {
+        Host.Reset();
+        BonusScene();
+        SuperMonkeyPachinko game = Object.Instantiate(MonkeyPachinkoPrefab(
+            Wave(SuperMonkeyPachinkoItem.Type.Banana, 5, 2, 1),
+            Wave(SuperMonkeyPachinkoItem.Type.Bomb, 0, 2, -1)));
+        Host.Run(2f);
+        var bananas = Object.FindObjectsOfType<SuperMonkeyPachinkoItem>();
+        Assert.Equal(2, bananas.Length);
+        Drop(bananas[0], game._players[0]);
+        Drop(bananas[1], game._players[1]);
+        Assert.Equal(10, game._players[0]._points);
+        Assert.Equal(10, game._players[1]._points);
+
+        Host.Run(2f);
+        var bombs = Object.FindObjectsOfType<SuperMonkeyPachinkoItem>();
+        Assert.Equal(SuperMonkeyPachinkoItem.Type.Bomb, bombs[0]._type);
+        Drop(bombs[0], game._players[1]);
+        Assert.False(game._players[1]._active);
+        Drop(bombs[1], game._players[0]);
+        Host.Run(4f);
+        Assert.True(game == null);
+        Assert.Equal(10 * 100, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(10 * 100, Coins());
+    }
+
+    // A prefab component as the editor saves it: every view it names (objects, transforms, texts,
+    // sprites, images, effects) is a child of its own, and its lists and sound settings are
+    // empty rather than missing. Game components it names are left to the caller.
+    static T Filled<T>(T part) where T : Component
+    {
+        Fill(part, part.transform);
+        return part;
+    }
+
+    static void Fill(object part, Transform root)
+    {
+        for (System.Type type = part.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+                object value = field.GetValue(part);
+                System.Type t = field.FieldType;
+                if (serialized && value != null && t.IsClass && t.IsSerializable && t.Namespace == null && !typeof(Object).IsAssignableFrom(t))
+                {
+                    Fill(value, root);
+                }
+                if (!serialized || value != null)
+                {
+                    continue;
+                }
+                if (t == typeof(GameObject))
+                {
+                    field.SetValue(part, Part<Transform>(field.Name, root).gameObject);
+                }
+                else if (t == typeof(Transform))
+                {
+                    field.SetValue(part, Part<Transform>(field.Name, root));
+                }
+                else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (t.Namespace != null || t == typeof(TextBoxProxy)))
+                {
+                    field.SetValue(part, Part<Transform>(field.Name, root).gameObject.AddComponent(t));
+                }
+                else if (t.IsArray)
+                {
+                    field.SetValue(part, System.Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (t == typeof(FCSoundClip) || t == typeof(FCMusicClip) || t == typeof(string))
+                {
+                    field.SetValue(part, t == typeof(string) ? "" : System.Activator.CreateInstance(t));
+                }
+            }
+        }
+    }
+
+    // The lights' bonus prize selection window: a prize view per position on the ring, the
+    // selection ray, the balance the won prizes fly into, the intro, spin and end texts.
+    static LightsWheelSelection LightsWheelPrefab(string weights, int positions)
+    {
+        LightsWheelSelection window = Filled(Part<LightsWheelSelection>("Lights Wheel Selection"));
+        Transform root = window.transform;
+        window._weights = new TextAsset(weights);
+        CreditBalance winnings = GameCoins(root);
+        SetField(window, "_winnings", winnings);
+        window._selectionRayParticle = Filled(Part<SelectionRayParticles>("selection ray"));
+        window._selectionPrizePositions = new Transform[positions];
+        for (int i = 0; i < positions; i++)
+        {
+            window._selectionPrizePositions[i] = Part<Transform>("position " + i, root);
+        }
+        foreach (string prize in new[] { "high", "medium", "low", "pink" })
+        {
+            SetField(window, "_" + prize + "PrizePrefab", Filled(Part<LightsSelectionPrize>(prize + " prize")));
+        }
+        return window;
+    }
+
+    // The lights' bonus prize selection: the free-spins start screen opens it when a spin wins the
+    // feature; the scatter count gives the number of selections, each selection lights around the
+    // ring of prizes and stops on a prize drawn from the weights (scaled from the theme's base bet
+    // to the player's bet), the prizes add up in the window's balance, and the total is reported to
+    // the start screen as soon as the window starts.
+    [Fact]
+    public void LightsSelectionCollectsEachDrawnPrize()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        model._themeConfig._usePaytableBet = true;
+        model._themeConfig._paytableBet = 50;
+        model._numFreeSpins = 7;
+        model._currentSpinResultSummary._freeSpinsPaylines.Add(new PaylineResult(model, PaylineResultMatchType.Scatter, SymbolValue.Hi_Scatter, 3, false));
+        AudioPlayer.instance._globalVo = Filled(Part<AudioVoPack>("vo", AudioPlayer.instance.transform));
+        var reelsGo = new GameObject("reels");
+        reelsGo.SetActive(false);
+        ReelManagerView.instance = reelsGo.AddComponent<ReelManagerView>();
+        SetField(ReelManagerView.instance, "_reelsRoot", Part<Transform>("reels root", reelsGo.transform));
+        var machineUiGo = new GameObject("machine ui");
+        machineUiGo.SetActive(false);
+        SlotMachine.instance._uiManagerSlotMachine = machineUiGo.AddComponent<UiManagerSlotMachine>();
+
+        // Three scatters give two selections; only the first prize (25 at the base bet of 50) has
+        // weight.
+        LightsWheelSelection window = Object.Instantiate(LightsWheelPrefab("25,50,75,100\n1,0,0,0\nhigh,medium,low,pink\n1,1,1,2\n", 4));
+        double reported = -1;
+        window.OnSpinResultsCalculated += total => reported = total;
+        window.Show();
+        Host.Frame();
+        Assert.Equal(2 * 50, reported);
+
+        Host.RunUntil(() => !window.gameObject.activeSelf, 120f);
+        Assert.False(window.gameObject.activeSelf);
+        Assert.Equal(2 * 50, ((CreditBalance)typeof(LightsWheelSelection).GetField("_winnings", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(window)).GetCredits());
     }
 }
