@@ -10,14 +10,12 @@ using Xunit;
 public class JobsTests : IDisposable
 {
     GameServer.Server _server;
-    static int _logged;
 
     // A first start, up to the lobby with the loading screen gone. The server is given its data
     // (tuning, promos) before the first save asks for it.
     void Boot(Action<GameServer.Server> serverData = null)
     {
         Host.Reset();
-        if (Environment.GetEnvironmentVariable("JOBS_LOG") != null && _logged++ == 0) { Application.logMessageReceived += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", "U" + t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); ZENLANIX.Debug._handleLogCallback += (m, st, t) => System.IO.File.AppendAllText("/tmp/jobs-test.log", t + ": " + m + (t == LogType.Exception ? st : "") + "\n"); }
         ClearSaves();
         Core.ClearRaw();
         RemoteSaves._firstSave = true;
