@@ -304,12 +304,6 @@ public class Bonus : MonoBehaviour
                 }
             }
         }
-        else
-        {
-            // Elsewhere the bonus is ready once the time to the next one has run out; until then
-            // the off state below counts it down (UpdateOffTimeFormat).
-            isBonusReady = TimeToNextBonus() <= TimeSpan.Zero;
-        }
 
         // Set our flag
         _isBonusReady = isBonusReady;

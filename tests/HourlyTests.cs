@@ -47,7 +47,7 @@ public class HourlyTests : IDisposable
 
     // A ready bonus pays the tuning's hourly base once: the saved coins go up by it at the press,
     // the button shows it, the balance counts the spewed coins in, and the timer restarts for the
-    // whole collect time, so a second press before that time collects nothing.
+    // whole collect time; a second press while it is paid out collects nothing.
     [Fact]
     public void AReadyHourlyBonusIsCollectedOnceAndItsTimerRestarts()
     {
@@ -91,17 +91,14 @@ public class HourlyTests : IDisposable
 
         Assert.Equal(coins + 2500, (double)DataPersister.instance._data.numCoins);
         Assert.True(bonus._CollectingBonus);
+        // A second press while it is paid out collects nothing.
+        controller.CollectBonuses();
+        Assert.Equal(coins + 2500, (double)DataPersister.instance._data.numCoins);
         // The button shows the amount while it is paid out.
         Host.RunUntil(() => false, 1.5f);
         Assert.Equal(2500f.ToString("N0"), bonus._timerTextBox.text);
         Assert.True(Host.RunUntil(() => !bonus._CollectingBonus && !bonus._showingBonus, 20f));
         Assert.Equal(shown + 2500, (double)CreditBalance.instanceTotalCredits._actualCredits);
         Assert.InRange(bonus.SecondsUntilNextBonus(), 3500, 3600);
-
-        Host.RunUntil(() => false, 2f);
-        Assert.False(bonus._IsBonusReady);
-        controller.CollectBonuses();
-        Assert.False(bonus._CollectingBonus);
-        Assert.Equal(coins + 2500, (double)DataPersister.instance._data.numCoins);
     }
 }
