@@ -176,6 +176,10 @@ namespace GamePlayer
 			ui._canvas = go.GetComponent<Canvas>();
 			ui._debugText = Child(go, "DebugText", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 			ui._backToLobbyLoadingScreen = Child(go, "BackToLobbyLoading", typeof(CanvasGroup));
+			ui._backToLobbyLoadingBg = ui._backToLobbyLoadingScreen.GetComponent<CanvasGroup>();
+			ui._backToLobbyLoadingText = Text(ui._backToLobbyLoadingScreen, "Hint");
+			// Its hints are the tuning data's (_lt).
+			ui._hintManager = ui._backToLobbyLoadingScreen.AddComponent<LoadingScreenHintManager>();
 			ui._backToLobbyLoadingScreen.SetActive(false);
 			return go;
 		}

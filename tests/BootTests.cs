@@ -12,11 +12,6 @@ public class BootTests
     public void TheGameBootsToTheLobbyWithItsSaveOnTheServer()
     {
         Host.Reset();
-        // A first start's state of the game's statics that earlier tests may have left set.
-        Core.ClearRaw();
-        RemoteSaves._firstSave = true;
-        TuningDataManager._data = null;
-        TuningDataManager.ResetCheckTime();
         int exceptions = 0;
         Application.LogCallback count = (message, stackTrace, type) =>
         {
@@ -27,33 +22,24 @@ public class BootTests
         };
         Application.logMessageReceived += count;
         ZENLANIX.Debug._handleLogCallback += count.Invoke;
+        GameServer.Server server = null;
         try
         {
-            using (GameServer.Server server = Scenes.StartServer())
-            {
-                Scenes.Boot();
-                Assert.True(Scenes.Run(() => GameLoadingManager._allLoadingDone && LoadingBackgroundController._instance == null, 30f));
+            server = TestScene.FirstStart();
+            Assert.True(Scenes.Run(() => GameLoadingManager._allLoadingDone && LoadingBackgroundController._instance == null, 30f));
 
-                Assert.True(Brain._fullyLoaded);
-                Assert.Equal(UiState.Lobby, UiManager.instance._state);
-                Assert.True(UILobby.instance.gameObject.activeInHierarchy);
-                string guid = DataPersister.instance._data.guid;
-                Assert.False(string.IsNullOrEmpty(guid));
-                Assert.NotNull(server.GetSave(guid));
-                Assert.Equal(0, exceptions);
-            }
+            Assert.True(Brain._fullyLoaded);
+            Assert.Equal(UiState.Lobby, UiManager.instance._state);
+            Assert.True(UILobby.instance.gameObject.activeInHierarchy);
+            string guid = DataPersister.instance._data.guid;
+            Assert.False(string.IsNullOrEmpty(guid));
+            Assert.NotNull(server.GetSave(guid));
+            Assert.Equal(0, exceptions);
         }
         finally
         {
             ZENLANIX.Debug._handleLogCallback -= count.Invoke;
-            // Back to a game that has not loaded, as the other tests expect.
-            Core.ClearRaw();
-            TuningDataManager._data = null;
-            Brain._loaded = false;
-            Brain._fullyLoaded = false;
-            GameLoadingManager._loaded = false;
-            GameLoadingManager._allLoadingDone = false;
-            Host.Reset();
+            TestScene.Unload(server);
         }
     }
 }

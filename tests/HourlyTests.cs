@@ -14,17 +14,7 @@ public class HourlyTests : IDisposable
 
     public void Dispose()
     {
-        if (_server != null)
-        {
-            _server.Dispose();
-        }
-        Core.ClearRaw();
-        TuningDataManager._data = null;
-        Brain._loaded = false;
-        Brain._fullyLoaded = false;
-        GameLoadingManager._loaded = false;
-        GameLoadingManager._allLoadingDone = false;
-        Host.Reset();
+        TestScene.Unload(_server);
     }
 
     static Button UiButton(GameObject parent, string name)
@@ -52,13 +42,8 @@ public class HourlyTests : IDisposable
     public void AReadyHourlyBonusIsCollectedOnceAndItsTimerRestarts()
     {
         Host.Reset();
-        Core.ClearRaw();
-        RemoteSaves._firstSave = true;
-        TuningDataManager._data = null;
-        TuningDataManager.ResetCheckTime();
-        _server = Scenes.StartServer();
-        Scenes.Boot();
-        Assert.True(Scenes.Run(() => GameLoadingManager._allLoadingDone && LoadingBackgroundController._instance == null, 30f));
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
 
         TuningDataManager._data.hourlyBase = 2500f;
         TuningDataManager._data.hourlyCollectTime = 3600f;

@@ -11,50 +11,20 @@ public class JobsTests : IDisposable
 {
     GameServer.Server _server;
 
-    // A first start, up to the lobby with the loading screen gone. The server is given its data
-    // (tuning, promos) before the first save asks for it.
+    // A first start: the loading ends in the lobby's first machine, and the player goes back to
+    // the lobby. The server is given its data (tuning, promos) before the first save asks for it.
     void Boot(Action<GameServer.Server> serverData = null)
     {
         Host.Reset();
-        ClearSaves();
-        Core.ClearRaw();
-        RemoteSaves._firstSave = true;
-        TuningDataManager._data = null;
-        TuningDataManager.ResetCheckTime();
-        _server = Scenes.StartServer();
-        if (serverData != null)
-        {
-            serverData(_server);
-        }
-        Scenes.Boot();
-        Assert.True(Scenes.Run(() => GameLoadingManager._allLoadingDone && LoadingBackgroundController._instance == null, 30f));
+        _server = TestScene.FirstStart(serverData);
+        Assert.True(TestScene.BackToLobby());
     }
 
     // Back to a game that has not loaded, as the other tests expect.
     public void Dispose()
     {
-        if (_server != null)
-        {
-            _server.Dispose();
-        }
-        Core.ClearRaw();
-        TuningDataManager._data = null;
         Prime31.GoogleIABStandIn.Reset();
-        ClearSaves();
-        Brain._loaded = false;
-        Brain._fullyLoaded = false;
-        GameLoadingManager._loaded = false;
-        GameLoadingManager._allLoadingDone = false;
-        Host.Reset();
-    }
-
-    // The save files a boot writes on the device: without them the next boot is a first start.
-    static void ClearSaves()
-    {
-        if (System.IO.Directory.Exists(Application.persistentDataPath))
-        {
-            System.IO.Directory.Delete(Application.persistentDataPath, true);
-        }
+        TestScene.Unload(_server);
     }
 
     static bool Run(Func<bool> done, float seconds = 5f)

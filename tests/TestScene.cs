@@ -1,4 +1,8 @@
+using System;
+using System.Collections;
+using System.IO;
 using System.Reflection;
+using GamePlayer;
 using UnityEngine;
 
 // What the tests build as the scene or the asset loader would: serialized private fields set by
@@ -149,5 +153,79 @@ static class TestScene
         machine.gameObject.SetActive(true);
         model._themeConfig._customMechanicsContainer = container;
         model.CustomMechanicsLoad();
+    }
+
+    // A first start as the Player makes it, with the game's statics as a new process has them
+    // (earlier boots in this process leave them set): no save on the device, the quest list and the
+    // spins asked for with the first save, no spins held and no machine entry under way. The
+    // server is given its data before the first save asks for it. It follows the test's Host.Reset.
+    public static GameServer.Server FirstStart(Action<GameServer.Server> serverData = null)
+    {
+        ClearSaves();
+        Core.ClearRaw();
+        RemoteSaves._firstSave = true;
+        TuningDataManager._data = null;
+        TuningDataManager.ResetCheckTime();
+        QuestManager.GetDataNextSave();
+        ServerSpinsManager.ResetNeedSpinsThemeId();
+        foreach (string held in new[] { "_downloadedSpins", "_loadedSpins" })
+        {
+            ((IDictionary)typeof(ServerSpinsManager).GetField(held, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        }
+        typeof(UITileNew).GetField("_playButtonClickedDownloadCor", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        GameServer.Server server = Scenes.StartServer();
+        if (serverData != null)
+        {
+            serverData(server);
+        }
+        Scenes.Boot();
+        return server;
+    }
+
+    // A new player is taken into the lobby's first machine once the lobby has loaded: true when it
+    // is in, the lobby's hiding has ended (a press during a transition waits for its end) and it is
+    // ready to spin.
+    public static bool InFirstMachine()
+    {
+        SlotMachine machine = SlotMachine.instance;
+        return machine != null && machine._themeLoaded && machine._state == SlotMachine.State.Idle
+            && !machine._isHandlingEndOfSpin && UiManager.instance._slotMachineUi._slotMachineButtonStatus
+            && !UiManager.instance._inStateTransition;
+    }
+
+    // After a first start, the player leaves the first machine with the back button for the lobby.
+    public static bool BackToLobby()
+    {
+        if (!Scenes.Run(InFirstMachine, 40f))
+        {
+            return false;
+        }
+        UiManager.instance.GoBack();
+        return Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition && !WindowManager.instance.IsBlocked(), 20f);
+    }
+
+    // Back to a game that has not loaded, with no save on the device, as the other tests expect.
+    public static void Unload(GameServer.Server server)
+    {
+        if (server != null)
+        {
+            server.Dispose();
+        }
+        Core.ClearRaw();
+        TuningDataManager._data = null;
+        Brain._loaded = false;
+        Brain._fullyLoaded = false;
+        GameLoadingManager._loaded = false;
+        GameLoadingManager._allLoadingDone = false;
+        Host.Reset();
+        ClearSaves();
+    }
+
+    static void ClearSaves()
+    {
+        if (Directory.Exists(Application.persistentDataPath))
+        {
+            Directory.Delete(Application.persistentDataPath, true);
+        }
     }
 }

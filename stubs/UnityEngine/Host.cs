@@ -36,6 +36,7 @@ namespace UnityEngine
                 Time.m_FixedTime += Time.fixedDeltaTime;
                 Time.m_InFixedTimeStep = true;
                 CallAll(m => m.FixedUpdate);
+                Triggers2D.Step(gameObjects);
                 RunCoroutines(typeof(WaitForFixedUpdate));
                 Time.m_InFixedTimeStep = false;
             }
@@ -92,6 +93,7 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.Reset();
             Random.Reset();
+            Triggers2D.Reset();
             Input.Reset();
             Screen.Reset();
             Application.Reset();
