@@ -145,7 +145,7 @@ namespace GamePlayer
 		/// </summary>
 		static GameObject ImportantStuffPrefab()
 		{
-			return WindowBackClick(Template("ImportantStuff", typeof(TuningDataManager), typeof(ConsoleLog), typeof(WindowManager), typeof(FreeGiftManager), typeof(UaTrackerWrapper)));
+			return WindowBackClick(Template("ImportantStuff", typeof(TuningDataManager), typeof(ConsoleLog), typeof(WindowManager), typeof(FreeGiftManager), typeof(UaTrackerWrapper), typeof(DownloadManager), typeof(FCDownloadManagerSimple)));
 		}
 
 		static ReelSpinManager ReelSpinManagerPrefab()
@@ -219,6 +219,7 @@ namespace GamePlayer
 			footprint.slotMachine = "SlotMachine";
 			footprint.bigTexts = "BigTexts";
 			RegisterLobbyWindows(footprint);
+			RegisterTournaments(asset, footprint);
 			RegisterClassicMachine(asset, footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;

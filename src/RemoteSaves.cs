@@ -313,7 +313,7 @@ public class RemoteSaves : MonoBehaviour
 		}
 		if (response.tl != null && TournamentDataManager.instance != null)
 		{
-			TournamentDataManager.instance.GotTournaments(response.tl);
+			TournamentDataManager.instance.GotTournaments(SetupTournaments(response.tl));
 		}
 		if (response.gi != null && FreeGiftManager.instance != null)
 		{
@@ -776,7 +776,24 @@ public class RemoteSaves : MonoBehaviour
 	{
 		WWWForm form = NewPostData().HashMessageAndGetForm();
 		form.AddField("first", firstLoad ? 1 : 0);
-		StartCoroutine(GetListCor(TOURNAMENTS_URL + "/List", form, cb));
+		StartCoroutine(GetListCor<Tournament>(TOURNAMENTS_URL + "/List", form, list => cb(list == null ? null : SetupTournaments(list))));
+	}
+
+	/// <summary>
+	/// The listed tournaments that pass their hash check, each set up once (Tournament.SetupData).
+	/// </summary>
+	static Tournament[] SetupTournaments(Tournament[] list)
+	{
+		List<Tournament> valid = new List<Tournament>();
+		foreach (Tournament tournament in list)
+		{
+			if (tournament != null && tournament.ValidateMessage())
+			{
+				tournament.SetupData();
+				valid.Add(tournament);
+			}
+		}
+		return valid.ToArray();
 	}
 
 	public void GetPayoutWithKeyForTournament(Action<TournamentPayoutLevel[]> cb, string key)

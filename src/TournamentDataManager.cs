@@ -1141,6 +1141,7 @@ public class TournamentDataManager : MonoBehaviour
 			ZENLANIX.Debug.Log("TournamentDataManager.GotTournaments: null tournaments, returning");
 			return;
 		}
+		_dataLoaded = true;
 		// Cleared up front; set again below if no tournament for this game survives the filter.
 		_needTournamentsRefresh = false;
 

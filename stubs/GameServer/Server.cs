@@ -32,20 +32,11 @@ namespace GameServer
 			public readonly HashSet<string> claimedGifts = new HashSet<string>();
 		}
 
-		class Score
-		{
-			public string guid;
-			public double score;
-			public double bet;
-			public bool final;
-		}
-
 		readonly HttpListener _listener = new HttpListener();
 		readonly object _lock = new object();
 		readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
 		readonly Dictionary<string, string> _deviceGuids = new Dictionary<string, string>();
 		readonly Dictionary<string, string> _socialGuids = new Dictionary<string, string>();
-		readonly Dictionary<string, List<Score>> _scores = new Dictionary<string, List<Score>>();
 		double _promoHoursOffset;
 
 		public string Url { get; private set; }
@@ -221,15 +212,13 @@ namespace GameServer
 				case "ClaimActionLink":
 					return Json(new JObject { ["freeGifts"] = new JArray() });
 				case "WinNotifications":
+					return "[]";
 				case "Tournaments/List":
 				case "Tournaments/Payouts":
-					return "[]";
 				case "Tournaments/Results":
-					return Ranks(Field(form, "k"), Decode(form, "_guid"), Int(form, "before"), Int(form, "after")).ToString(Formatting.None);
 				case "Tournaments/PostScore":
-					return PostScore(form);
 				case "Tournaments/PostProgressiveScore":
-					return PostProgressiveScore(form);
+					return Tournaments(route, form);
 				case "VerifyReceipt":
 					return VerifyReceipt(form);
 				case "PersonalPromo/AddDateHourOffset":
@@ -367,73 +356,6 @@ namespace GameServer
 			int rid = Int(form, "rid");
 			return Json(Hashed(new ReceiptVerificationResponse { guid = guid, valid = AcceptReceipts, deviceId = deviceId, receiptId = receiptId, rid = rid }));
 		}
-
-		#region Tournaments
-
-		List<Score> Scores(string key)
-		{
-			List<Score> scores;
-			if (!_scores.TryGetValue(key ?? "", out scores))
-			{
-				scores = new List<Score>();
-				_scores[key ?? ""] = scores;
-			}
-			return scores;
-		}
-
-		/// <summary>
-		/// Ranks (from 1) around the guid's: before above it and after below it.
-		/// </summary>
-		JArray Ranks(string key, string guid, int before, int after)
-		{
-			List<Score> ordered = Scores(key).OrderByDescending(s => s.score).ToList();
-			int index = Math.Max(0, ordered.FindIndex(s => s.guid == guid));
-			var ranks = new JArray();
-			for (int i = Math.Max(0, index - before); i < ordered.Count && i <= index + after; i++)
-			{
-				ranks.Add(new JObject { ["g"] = ordered[i].guid, ["s"] = ordered[i].score, ["r"] = i + 1 });
-			}
-			return ranks;
-		}
-
-		string PostScore(Dictionary<string, string> form)
-		{
-			string key = Field(form, "k");
-			string guid = Field(form, "g");
-			List<Score> scores = Scores(key);
-			Score score = scores.FirstOrDefault(s => s.guid == guid);
-			if (score == null)
-			{
-				score = new Score { guid = guid };
-				scores.Add(score);
-			}
-			score.score = double.Parse(Field(form, "s"));
-			score.bet = double.Parse(Field(form, "b"));
-			score.final = Field(form, "final") == "1";
-			long rank = scores.OrderByDescending(s => s.score).ToList().IndexOf(score) + 1;
-
-			if (!score.final)
-			{
-				return Json(new JObject
-				{
-					["r"] = Ranks(key, guid, 3, 3),
-					["p"] = 0,
-					["c"] = scores.Count,
-					["e"] = 0,
-					["k"] = key,
-					["w"] = 0,
-				});
-			}
-
-			return Json(Hashed(new TournamentUserScore { guid = guid, key = key, score = score.score, rank = rank, final = true, machine = Field(form, "t"), rid = Int(form, "rid") }));
-		}
-
-		string PostProgressiveScore(Dictionary<string, string> form)
-		{
-			return Json(Hashed(new ProgressiveTournamentResponse { p = (ulong)Scores(Field(form, "k")).Sum(s => s.bet), rid = Int(form, "rid") }));
-		}
-
-		#endregion
 
 		#region Http
 

@@ -1,0 +1,105 @@
+// The host's part for the tournaments: the game settings turn them on, and the prefabs that the
+// lobby and the game load by their footprint names are built as templates: the lobby's tournament
+// side bar (a node for each listed tournament, collapsed and expanded, whose enter button takes
+// the player into the tournament's machine: its EnterButtonClicked) and the tournament results
+// window (its collect button: ClaimRewards).
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace GamePlayer
+{
+	public static partial class Scenes
+	{
+		static void RegisterTournaments(GameSettingsAsset asset, PrefabFootprintConfig footprint)
+		{
+			asset._hasTournaments._value = true;
+			footprint.sideBar = Window(SideBarPrefab());
+			footprint.resultsScreen = Window(TournamentResultsPrefab());
+		}
+
+		/// <summary>
+		/// The side bar: its panel holds a collapsed and an expanded view, each with a title and a
+		/// content panel for the nodes.
+		/// </summary>
+		static GameObject SideBarPrefab()
+		{
+			GameObject go = Template("TournamentSideBar", typeof(RectTransform));
+			TournamentLobbySideBar bar = go.AddComponent<TournamentLobbySideBar>();
+			GameObject panel = Child(go, "Panel");
+			bar._panel = panel.GetComponent<RectTransform>();
+			bar._clickBlock = Child(go, "ClickBlock", typeof(Image)).GetComponent<RectTransform>();
+			bar._collapsed = Child(panel, "Collapsed", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			bar._expanded = Child(panel, "Expanded", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			bar._collapsedTitle = Child(bar._collapsed.gameObject, "Title").GetComponent<RectTransform>();
+			bar._expandedTitle = Child(bar._expanded.gameObject, "Title").GetComponent<RectTransform>();
+			bar._collapsedContentPanel = Child(bar._collapsed.gameObject, "Content", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
+			bar._expandedContentPanel = Child(bar._expanded.gameObject, "Content", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
+			bar._animTimeExpanded = 0.5f;
+			bar._animTimeCollapsed = 0.5f;
+			bar._xHidden = -400f;
+			bar._collapsedPrefab = SideBarNodePrefab("TournamentNodeCollapsed");
+			bar._expandedPrefab = SideBarNodePrefab("TournamentNodeExpanded");
+			return go;
+		}
+
+		/// <summary>
+		/// A tournament's node: its theme, prize pool, players, time left and lock level, and the
+		/// enter button.
+		/// </summary>
+		static TournamentSideBarNode SideBarNodePrefab(string name)
+		{
+			GameObject go = Template(name, typeof(RectTransform));
+			TournamentSideBarNode node = go.AddComponent<TournamentSideBarNode>();
+			node._themeName = Text(go, "ThemeName");
+			node._prizePool = Text(go, "PrizePool");
+			node._timeLeftText = Text(go, "TimeLeft");
+			node._userCount = Text(go, "Players");
+			node._unlockLevel = Text(go, "UnlockLevel");
+			node._justStartedTag = Child(go, "JustStarted").GetComponent<RectTransform>();
+			node._justStartedTag.gameObject.SetActive(false);
+			node._bgImage = Child(go, "Background", typeof(Image)).GetComponent<Image>();
+			node._themeImage = Child(go, "ThemeImage", typeof(RawImage)).GetComponent<RawImage>();
+			node._lockedArea = Child(go, "Locked").GetComponent<RectTransform>();
+			node._enterButton = UiButton(go, "Enter");
+			node._enterButtonImage = node._enterButton.GetComponent<Image>();
+			return node;
+		}
+
+		/// <summary>
+		/// The results window: a loading part while the final score is awaited, then the player's
+		/// rank, points and prize, and the button that collects it.
+		/// </summary>
+		static GameObject TournamentResultsPrefab()
+		{
+			GameObject go = Template("TournamentResults", typeof(RectTransform));
+			TournamentResultsScreenFCE screen = go.AddComponent<TournamentResultsScreenFCE>();
+			screen._debugText = Text(go, "Debug");
+			screen._dataLoadingSection = Child(go, "Loading", typeof(CanvasGroup));
+			screen._dataLoadingCg = screen._dataLoadingSection.GetComponent<CanvasGroup>();
+			screen._calculatingResultsText = Child(screen._dataLoadingSection, "Calculating");
+			screen._checkLaterText = Child(screen._dataLoadingSection, "CheckLater");
+			screen._checkLaterText.SetActive(false);
+			screen._waitingForResults = Child(screen._dataLoadingSection, "Waiting", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			screen._waitingForResultsText = Text(screen._waitingForResults.gameObject, "Seconds");
+			screen._closeButton = UiButton(go, "Close").gameObject;
+			GameObject loaded = Child(go, "Loaded");
+			screen._dataLoadedSection = loaded;
+			screen._playerName = Text(loaded, "PlayerName");
+			screen._coinWinnings = Text(loaded, "CoinWinnings");
+			screen._coinWinningsDescription = Text(loaded, "CoinWinningsDescription");
+			screen._pointsText = Text(loaded, "Points");
+			screen._trophies = Text(loaded, "Trophies");
+			screen._rankText = Text(loaded, "Rank");
+			screen._themeImage = Child(loaded, "ThemeImage", typeof(RawImage)).GetComponent<RawImage>();
+			screen._themeName = Text(loaded, "ThemeName");
+			screen._guestImage = Child(loaded, "GuestImage", typeof(Image)).GetComponent<Image>();
+			screen._fbImage = Child(loaded, "FacebookImage", typeof(RawImage)).GetComponent<RawImage>();
+			Button collect = UiButton(loaded, "Collect");
+			screen._continueButtonText = Text(collect.gameObject, "Text");
+			Button ranking = UiButton(loaded, "Ranking");
+			screen._rankingButtonText = Text(ranking.gameObject, "Text");
+			return go;
+		}
+	}
+}

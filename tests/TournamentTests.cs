@@ -1,0 +1,78 @@
+using System;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+// A tournament as a player meets it: the game boots as the Player starts it with a tournament
+// running on the classic machine on the stand-in server, the lobby's tournament side bar lists it,
+// its node's enter button takes the player into the machine and the tournament, the machine's wins
+// are posted as the player's score, and once it has ended the final score brings the results
+// window, whose collect pays the prize.
+public class TournamentTests : IDisposable
+{
+    const string KEY = "0001-classic";
+    const ulong PRIZE = 5000;
+
+    GameServer.Server _server;
+
+    public void Dispose()
+    {
+        TestScene.Unload(_server);
+    }
+
+    [Fact]
+    public void ATournamentEnteredFromTheSideBarScoresTheMachinesWinsAndItsResultsPayThePrize()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(5));
+        // The lobby's side bar slides away as the first start enters the machine.
+        Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentLobbySideBar.instance == null, 40f));
+        Assert.True(TestScene.BackToLobby());
+
+        // A tournament starts on the classic machine; the lobby's refresh lists it in the side bar.
+        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddSeconds(30), 1, 1, 100000,
+            new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 });
+
+        // The side bar lists the tournament; once it has slid in, the node's enter button takes the
+        // player in.
+        Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
+        TournamentSideBarNode node = TournamentLobbySideBar.instance._collapsedList[KEY];
+        Assert.Equal(100000.ToString("N0"), node._prizePool.text);
+        node.EnterButtonClicked();
+        Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentDataManager.instance.TournamentActive(), 40f));
+        Assert.Equal(KEY, TournamentDataManager._data.key);
+
+        // Spins until one wins; each is scored in the tournament.
+        double points = 0;
+        double bets = 0;
+        for (int i = 0; i < 30 && points == 0; i++)
+        {
+            UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+            ui.Handle_spinButtonButtonDownEvent();
+            ui.Handle_spinButtonButtonUpEvent(null);
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+            SpinResultSummary summary = SlotMachine.instance._lastSpinResultSummary;
+            Assert.Equal(KEY, summary._tournamentKey);
+            points += summary._totalPayout;
+            bets += SlotMachine.instance._model._lastBetAmount;
+        }
+        Assert.True(points > 0);
+        string guid = DataPersister.instance._data.guid;
+        Assert.True(Scenes.Run(() => { double[] kept = _server.GetScore(KEY, guid); return kept != null && kept[0] == points; }, 10f));
+        Assert.Equal(bets, _server.GetScore(KEY, guid)[1]);
+
+        // Back in the lobby, the ended tournament's results come with the final score.
+        UiManager.instance.GoBack();
+        Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition, 20f));
+        double coins = DataPersister.instance._data.numCoins;
+        Assert.True(Scenes.Run(() => TournamentResultsScreenFCE.instance != null && TournamentResultsScreenFCE.instance._dataLoadedSection.activeSelf, 60f));
+        TournamentResultsScreenFCE screen = TournamentResultsScreenFCE.instance;
+        Assert.Equal("#1", screen._rankText.text);
+        Assert.Equal(points.ToString("N0"), screen._pointsText.text);
+        Assert.Equal(PRIZE.ToString("N0"), screen._coinWinnings.text);
+
+        screen.ClaimRewards();
+        Assert.True(Scenes.Run(() => DataPersister.instance._data.numCoins == coins + PRIZE, 10f));
+        Assert.Contains(Tournament.GetCoinGiftGuid(KEY), DataPersister.instance._data.claimedGifts);
+    }
+}
