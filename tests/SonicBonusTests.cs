@@ -1,6 +1,5 @@
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static TestScene;
 
@@ -10,16 +9,27 @@ using static TestScene;
 // and played through the calls its animators' events make.
 public class SonicBonusTests : System.IDisposable
 {
+    readonly TuningData _tuning = TuningDataManager._data;
+
     public SonicBonusTests()
     {
         ServerSpinsManager._useServerSpinsOverride = false;
     }
 
+    // The machines' scene parts set here are gone with the test.
     public void Dispose()
     {
         ServerSpinsManager._useServerSpinsOverride = true;
         MiniGameBase._blockMinigame = false;
         Core.ClearRaw();
+        TuningDataManager._data = _tuning;
+        RunningAnimationController.instance = null;
+        Camera3DController.instance = null;
+        CameraLocator.instance = null;
+        ReelHolderSonicMachine.instance = null;
+        LobbyTopBar.instance = null;
+        SuperMonkeyBonusTriggerView.instance = null;
+        FakeSocialSlotsParty._instance = null;
     }
 
     // MiniGamesTests' scene and prefab builders.
@@ -42,6 +52,14 @@ public class SonicBonusTests : System.IDisposable
     static T BonusGamePrefab<T>(string name) where T : MiniGameBase => (T)Call("BonusGamePrefab", typeof(T), name);
 
     static CreditBalance GameCoins(Transform root) => (CreditBalance)Call("GameCoins", null, root);
+
+    // The machine's own UI part, awake since the machine opened (the mechanics wake the machine).
+    static void MachineUiAwake(SlotMachineModel model)
+    {
+        var machinePart = model._view.GetComponent<UiManagerSlotMachine>();
+        machinePart.m_Awoken = true;
+        machinePart.m_Started = true;
+    }
 
     static T Inactive<T>(string name) where T : Component
     {
@@ -160,10 +178,7 @@ public class SonicBonusTests : System.IDisposable
             },
         };
         tuning._shakeDuration = 0.2f;
-        // The machine's own UI part, awake since the machine opened.
-        var machinePart = model._view.GetComponent<UiManagerSlotMachine>();
-        machinePart.m_Awoken = true;
-        machinePart.m_Started = true;
+        MachineUiAwake(model);
         GameObject container = Part<Transform>("sonic mechanics").gameObject;
         container.AddComponent<CustomSonicSpins>()._tuning = tuning;
         LoadMechanics(model, container);
@@ -202,6 +217,176 @@ public class SonicBonusTests : System.IDisposable
         Assert.True(game == null);
         Assert.Equal(2 * 140 * 2, SlotMachine.instance._bonusGameWinnings);
         Assert.Equal(2 * 140 * 2, Coins());
+    }
+
+    // The prefab parts' value ranges, as the editor saves them (a missing one is an empty range).
+    static T Ranged<T>(T part) where T : Component
+    {
+        foreach (FieldInfo field in part.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if (field.FieldType == typeof(FloatRange) && field.GetValue(part) == null)
+            {
+                field.SetValue(part, new FloatRange());
+            }
+        }
+        return part;
+    }
+
+    // A block of the race course: a model ending in the point where the next block starts, a
+    // straight path per ball lane and one for the camera, each the given length.
+    static SuperMonkeyBonus3dLevelBlock CourseBlock(string name, float length, string model = "model")
+    {
+        SuperMonkeyBonus3dLevelBlock block = Ranged(Filled(Part<SuperMonkeyBonus3dLevelBlock>(name)));
+        Transform prefab = Part<Transform>(model);
+        Part<Transform>("endPoint", prefab).localPosition = new Vector3(0, 0, length);
+        if (model == "DiscoBall")
+        {
+            prefab.gameObject.AddComponent<Animator>();
+        }
+        block._models = new[] { new SuperMonkeyBonus3dLevelBlock.ModelInfo { _prefab = prefab.gameObject } };
+        var paths = new DG.Tweening.DOTweenPath[4];
+        for (int i = 0; i <= paths.Length; i++)
+        {
+            DG.Tweening.DOTweenPath path = Part<DG.Tweening.DOTweenPath>("path " + i, block.transform);
+            path.isLocal = true;
+            path.wps.Add(new Vector3(i - 2, 0, length));
+            if (i < paths.Length)
+            {
+                paths[i] = path;
+            }
+            else
+            {
+                SetField(block, "_cameraPath", path);
+            }
+        }
+        SetField(block, "_paths", paths);
+        return block;
+    }
+
+    // The monkeys' race prefab: four balls (one per lane, the monkey riding each), the course
+    // (start, one round of four blocks: plain, bananas, big bananas, hammers; the goal with its
+    // disco ball), the banana, the camera rig, the transitions in and out, the UI texts, panels
+    // and the end screen with a ribbon per player.
+    static SuperMonkeyBonus3d MonkeyRacePrefab(string tuning)
+    {
+        SuperMonkeyBonus3d game = Ranged(Filled(BonusGamePrefab<SuperMonkeyBonus3d>("Super Monkey Bonus 3d")));
+        Transform root = game.transform;
+        game._tuningFile = new TextAsset(tuning);
+        SuperMonkeyBonus3dTransitions transitions = Filled(game.gameObject.AddComponent<SuperMonkeyBonus3dTransitions>());
+        transitions._uiRoot = Part<RectTransform>("ui root", root).gameObject;
+        game._camera = Filled(Part<SuperMonkeyBonus3dCamera>("camera rig", root));
+        game._camera._speed = 10;
+        foreach (object panel in new object[] { new SuperMonkeyBonus3d.EndScreen(), new SuperMonkeyBonus3d.EndRoundPanel() })
+        {
+            Call("Fill", null, panel, root);
+            SetField(game, panel is SuperMonkeyBonus3d.EndScreen ? "_endScreenPanel" : "_endRoundPanel", panel);
+        }
+        game._endBgmIntro._audioClip = AudioClip.Create("end intro", 4410, 1, 44100, false);
+        game._floatingTextPictures = new FCQuadSpriteDownload[4];
+        for (int i = 0; i < 4; i++)
+        {
+            Transform frame = Part<Transform>("picture frame " + i, Part<Transform>("picture " + i, root));
+            game._floatingTextPictures[i] = Part<FCQuadSpriteDownload>("picture", frame);
+        }
+        game._banana = Filled(Part<SuperMonkeyBonus3dCollectable>("banana"));
+        game._banana._points = 1;
+
+        game._balls = new SuperMonkeyBonus3dBall[4];
+        for (int i = 0; i < 4; i++)
+        {
+            SuperMonkeyBonus3dBall ball = Ranged(Filled(Part<SuperMonkeyBonus3dBall>("ball " + i, game._ballRoot.transform)));
+            ball._id = i;
+            ball._speed = 20;
+            ball.gameObject.AddComponent<Rigidbody>();
+            ball._shadow.sharedMaterial = new Material((Shader)null);
+            ball._monkeyAnim = Filled(Part<HeroMonkeyController>("monkey " + i));
+            ball._bumpHitVo = new FCSoundClip[1];
+            game._balls[i] = ball;
+        }
+
+        SuperMonkeyBonus3dLevel level = Part<SuperMonkeyBonus3dLevel>("course", root);
+        level._startBlock = CourseBlock("start", 10);
+        level._endBlock = CourseBlock("goal", 10, "DiscoBall");
+        level._pattern = new[] { 0, 1, 2, 3 };
+        level._levelBlocks = new WeightedItems[4];
+        for (int i = 0; i < 4; i++)
+        {
+            SuperMonkeyBonus3dLevelBlock block = CourseBlock("block " + i, 10);
+            if (i == 3)
+            {
+                SuperMonkeyBonus3dHammer hammer = Ranged(Filled(Part<SuperMonkeyBonus3dHammer>("hammer", block.transform)));
+                hammer._curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+                hammer._safePositions = new[] { 0.25f };
+                hammer._animTime = new FloatRange(1, 1);
+                block._hammers = new[] { hammer };
+            }
+            level._levelBlocks[i] = new WeightedItems { _items = new[] { new WeightedItems.Item { _item = block.gameObject, _weight = 1 } } };
+        }
+        game._level = level;
+
+        game._endScreen = Filled(Part<SuperMonkeyBonusEndScreen>("end screen", root));
+        game._endScreen._endTotalBalance = GameCoins(game._endScreen.transform);
+        game._endScreen._ribbons = new SuperMonkeyBonusEndScreenMonkey[4];
+        for (int i = 0; i < 4; i++)
+        {
+            SuperMonkeyBonusEndScreenMonkey ribbon = Filled(Part<SuperMonkeyBonusEndScreenMonkey>("ribbon " + i, game._endScreen.transform));
+            ribbon._fbPic = Part<FCQuadSpriteDownload>("picture", ribbon.transform);
+            game._endScreen._ribbons[i] = ribbon;
+        }
+        return game;
+    }
+
+    // The monkeys' race: when the machine's banana bar fills, the player's monkey (picked on the
+    // machine's trigger view) and three others race on balls down a course of one block pattern
+    // per round. The whole race is drawn when the game starts and its coins reach the bank then:
+    // each ball's fall round is rolled against the rounds' death chances; the player's ball earns
+    // the survivor bonus of the last round it finishes, and every banana on the lane of a monkey
+    // still running in its round adds its points to the team; the bar's collected credits times
+    // the sum is the win. The balls run by themselves; the first to reach the goal ends the race,
+    // the end screen shows and its click takes the monkey back to the machine and pays.
+    [Fact]
+    public void MonkeyRacePaysTheSurvivorBonusAndTheTeamsBananasTimesTheBarsCredits()
+    {
+        Host.Reset();
+        SlotMachineModel model = BonusScene();
+        MachineUiAwake(model);
+        GameObject container = Part<Transform>("monkey mechanics").gameObject;
+        CustomBonusPoints points = container.AddComponent<CustomBonusPoints>();
+        container.AddComponent<SuperMonkeyBonusTrigger>()._cbp = points;
+        LoadMechanics(model, container);
+        model.GetCustomMechanics<CustomBonusPoints>().GiveDebugCredits(500);
+
+        // The machine's trigger view, with the player's monkey and the party of players on it. It
+        // stays asleep here: its waking and teardown are the machine's reels' (their scale and
+        // place, the respins, tournaments), so the hint it shows after the race is not started.
+        TuningDataManager._data = new TuningData { fst = new int[0] };
+        SuperMonkeyBonusTriggerView view = Filled(Inactive<SuperMonkeyBonusTriggerView>("trigger view"));
+        SetField(view, "<_model>k__BackingField", model.GetCustomMechanics<SuperMonkeyBonusTrigger>());
+        SetField(view, "_monkey", Filled(Part<HeroMonkeyController>("hero monkey", view.transform)));
+        view._bonusProgressBar = Filled(Part<ProgressBarWithGameObjects>("bonus bar", view.transform));
+        FakeSocialSlotsParty party = view.gameObject.AddComponent<FakeSocialSlotsParty>();
+        var players = new FakeSocialSlotsPartyModel();
+        for (int i = 0; i < 3; i++)
+        {
+            players.AddPlayer(new FakeSocialSlotsPartyModel.Player(new SocialSlotsPlayer(), true));
+        }
+        SetField(party, "<_model>k__BackingField", players);
+        SuperMonkeyBonusTriggerView.instance = view;
+        FakeSocialSlotsParty._instance = party;
+
+        // One round: no ball falls, the survivors earn 100, two bananas and no big ones.
+        SuperMonkeyBonus3d game = Object.Instantiate(MonkeyRacePrefab("r1\t0\tround 1\t100\t2\t2\t0\t0\n"));
+        Host.Run(1f);
+        Assert.Equal((100 + 2) * 500, Coins());
+
+        Host.RunUntil(() => game._endScreen.gameObject.activeSelf, 120f);
+        // The trigger view's first monkey rides the last ball.
+        Assert.True(game._balls[3]._reachedGoal);
+        game.EndScreenClicked();
+        Host.Run(10f);
+        Assert.True(game == null);
+        Assert.Equal((100 + 2) * 500, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal((100 + 2) * 500, Coins());
     }
 
     static double Coins()
