@@ -27,7 +27,7 @@ public class MiniGamesTests : System.IDisposable
     // The machine scene a bonus game opens over: the classic theme in its machine, the player's
     // saved coins, and the scene's managers the bonus game calls (windows, UI, music, audio, coin
     // spews, quests, big-win banner, the coin balance view).
-    static SlotMachineModel BonusScene()
+    internal static SlotMachineModel BonusScene()
     {
         Core.ClearRaw();
         SlotMachineModel model = LoadClassicTheme();
@@ -114,7 +114,7 @@ public class MiniGamesTests : System.IDisposable
     // game's copies of them do.
     static Transform _prefabs;
 
-    static T Part<T>(string name, Transform parent = null) where T : Component
+    internal static T Part<T>(string name, Transform parent = null) where T : Component
     {
         if (parent == null)
         {
@@ -132,7 +132,7 @@ public class MiniGamesTests : System.IDisposable
 
     // A bonus game prefab's root: the coin prize it pays through, and no congratulations banner of
     // its own (the banner is the big-win view's job).
-    static T BonusGamePrefab<T>(string name) where T : MiniGameBase
+    internal static T BonusGamePrefab<T>(string name) where T : MiniGameBase
     {
         T game = Part<T>(name);
         GameObject go = game.gameObject;
@@ -506,7 +506,7 @@ public class MiniGamesTests : System.IDisposable
     }
 
     // A coin balance inside a bonus game's prefab.
-    static CreditBalance GameCoins(Transform root)
+    internal static CreditBalance GameCoins(Transform root)
     {
         CreditBalance coins = Part<CreditBalance>("bonus coins", root);
         coins._type = CreditBalance.CreditBalanceType.Other;
@@ -876,13 +876,13 @@ public class MiniGamesTests : System.IDisposable
     // A prefab component as the editor saves it: every view it names (objects, transforms, texts,
     // sprites, images, effects) is a child of its own, and its lists and sound settings are
     // empty rather than missing. Game components it names are left to the caller.
-    static T Filled<T>(T part) where T : Component
+    internal static T Filled<T>(T part) where T : Component
     {
         Fill(part, part.transform);
         return part;
     }
 
-    static void Fill(object part, Transform root)
+    internal static void Fill(object part, Transform root)
     {
         for (System.Type type = part.GetType(); type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
         {

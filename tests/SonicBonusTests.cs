@@ -33,25 +33,15 @@ public class SonicBonusTests : System.IDisposable
     }
 
     // MiniGamesTests' scene and prefab builders.
-    static object Call(string name, System.Type part, params object[] args)
-    {
-        MethodInfo method = typeof(MiniGamesTests).GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic);
-        if (part != null)
-        {
-            method = method.MakeGenericMethod(part);
-        }
-        return method.Invoke(null, args);
-    }
+    static SlotMachineModel BonusScene() => MiniGamesTests.BonusScene();
 
-    static SlotMachineModel BonusScene() => (SlotMachineModel)Call("BonusScene", null);
+    static T Part<T>(string name, Transform parent = null) where T : Component => MiniGamesTests.Part<T>(name, parent);
 
-    static T Part<T>(string name, Transform parent = null) where T : Component => (T)Call("Part", typeof(T), name, parent);
+    static T Filled<T>(T part) where T : Component => MiniGamesTests.Filled(part);
 
-    static T Filled<T>(T part) where T : Component => (T)Call("Filled", typeof(T), part);
+    static T BonusGamePrefab<T>(string name) where T : MiniGameBase => MiniGamesTests.BonusGamePrefab<T>(name);
 
-    static T BonusGamePrefab<T>(string name) where T : MiniGameBase => (T)Call("BonusGamePrefab", typeof(T), name);
-
-    static CreditBalance GameCoins(Transform root) => (CreditBalance)Call("GameCoins", null, root);
+    static CreditBalance GameCoins(Transform root) => MiniGamesTests.GameCoins(root);
 
     // The machine's own UI part, awake since the machine opened (the mechanics wake the machine).
     static void MachineUiAwake(SlotMachineModel model)
@@ -278,7 +268,7 @@ public class SonicBonusTests : System.IDisposable
         game._camera._speed = 10;
         foreach (object panel in new object[] { new SuperMonkeyBonus3d.EndScreen(), new SuperMonkeyBonus3d.EndRoundPanel() })
         {
-            Call("Fill", null, panel, root);
+            MiniGamesTests.Fill(panel, root);
             SetField(game, panel is SuperMonkeyBonus3d.EndScreen ? "_endScreenPanel" : "_endRoundPanel", panel);
         }
         game._endBgmIntro._audioClip = AudioClip.Create("end intro", 4410, 1, 44100, false);
