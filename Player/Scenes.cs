@@ -220,6 +220,7 @@ namespace GamePlayer
 			footprint.bigTexts = "BigTexts";
 			RegisterLobbyWindows(footprint);
 			RegisterClassicMachine(asset, footprint);
+			RegisterQuests(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;

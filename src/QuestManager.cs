@@ -708,6 +708,9 @@ public class QuestManager : MonoBehaviour
 			{
 				yield return 1;
 			}
+			// The next level's quest starts, as CheckForCompleteBankroll starts it, so the completed
+			// one is not paid again.
+			StartNewQuest(GetQuest(_currentQuest._themeId, _levelIndex + 1));
 
 			// Puts back the bet that was saved when a FreeMaxBet quest forced max bet, and clears
 			// it so the next timed quest saves again.

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+// Quests: the server hands out the quest list with a save that asks for it (RemoteSaves), the
+// quest of the player's level for the machine's theme starts as the machine's intro completes,
+// its progress counts with spins, and the check after a spin (QuestsFlow) completes it: the player
+// levels up, is paid the quest's reward and is shown it.
+public class QuestTests
+{
+    // Level 1's quest in the classic machine: spin 2, 3 or 4 times (silver, gold, diamond) at a bet
+    // of 100 or more, for 1000, 5000 or 9000 coins. Level 2 has the next one.
+    const string QUESTS =
+        "# theme\tlevel\ttype\textra\tname\tquantities\t\t\tbets\t\t\trewards\t\t\t\tchests\n" +
+        "classic\t1\tSpinX\t\t\t2\t3\t4\t100\t100\t100\t1000\t5000\t9000\t\t1\n" +
+        "classic\t2\tSpinX\t\t\t5\t6\t7\t100\t100\t100\t1000\t5000\t9000\t\t1\n";
+
+    // The server's list and the tuning the quests read: the chests (name, collect time, gem cost,
+    // unlock level, coins, gems, pinata points), the bonus progress levels (base bet index, base
+    // percent, added percent), no pinatas, and the trophy cards a level-up looks at (one drop
+    // table, one card, a season; cards from level 99 and every 5th level).
+    static void QuestData(GameServer.Server server)
+    {
+        server.Draws = new System.Random(5);
+        server.QuestList = QUESTS;
+        var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+        tuning["ci"] = "Silver\t4\t10\t1\t1,000\t1\t3\nGold\t4\t10\t1\t5,000\t2\t5\nDiamond\t4\t10\t1\t9,000\t3\t7";
+        tuning["_bpl"] = "0,1,0";
+        foreach (string pinatas in new[] { "_pld", "_pud", "_pupd", "_pvc" })
+        {
+            tuning[pinatas] = "";
+        }
+        tuning["_dcd"] = "DropRarity\tcommon\n1\t1";
+        tuning["_ct"] = "";
+        tuning["_cc"] = "0\tcard0\t1\t1\t1\tCard";
+        tuning["_tsd"] = "1\t0\t0\tFalse\t2099-01-01";
+        tuning["_cgc"] = "99\t1\tcommon\t0\t5\t1\tcommon";
+        tuning["_scgc"] = "";
+        tuning["_scd"] = "";
+        server.TuningJson = tuning.ToString();
+    }
+
+    // A new player is taken into the classic machine and given its level 1 quest at the gold star
+    // (the single difficulty's); each spin counts one at its start; after the third the quest is
+    // complete: the player is level 2, has the spin's win and the quest's 5000 coins and the gold
+    // chest's 2 gems, and the reward screen shows them.
+    [Fact]
+    public void TheServersQuestStartsInTheMachineCountsSpinsAndItsCompletionPaysItsReward()
+    {
+        Host.Reset();
+        var errors = new List<string>();
+        Application.LogCallback count = (message, stackTrace, type) =>
+        {
+            if (type == LogType.Exception)
+            {
+                errors.Add(message);
+            }
+        };
+        Application.logMessageReceived += count;
+        GameServer.Server server = null;
+        try
+        {
+            server = TestScene.FirstStart(QuestData);
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            Quest quest = QuestManager.instance.GetCurrentQuest();
+            Assert.Equal(Quest.Type.SpinX, quest._type);
+            Assert.Equal(ClassicMachine.ID, quest._themeId);
+            Assert.Equal(1, quest._level);
+            Assert.Equal(3, quest._quantity);
+
+            PersistedData data = DataPersister.instance._data;
+            SlotMachineModel model = SlotMachine.instance._model;
+            UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+            double coins = 0;
+            double gems = data.numGems;
+            for (int spin = 1; spin <= 3; spin++)
+            {
+                coins = data.numCoins;
+                ui.Handle_spinButtonButtonDownEvent();
+                ui.Handle_spinButtonButtonUpEvent(null);
+                Assert.Equal(spin, quest._progress);
+                if (spin < 3)
+                {
+                    Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+                    Assert.Equal(1, (int)data.xpLevel);
+                }
+            }
+
+            QuestRewardScreen reward = null;
+            Assert.True(Scenes.Run(() => (reward = Object.FindObjectOfType<QuestRewardScreen>()) != null && reward._isShown, 20f));
+            Assert.Equal(0, model._currentSpinResultSummary._freeSpins);
+            Assert.Equal(2, (int)data.xpLevel);
+            Assert.Equal(coins - model.GetBetAmount() + model._currentSpinResultSummary._totalPayout + 5000, data.numCoins, 6);
+            Assert.Equal(gems + 2, data.numGems, 6);
+            Assert.Equal("5,000", reward._coins.text);
+            Assert.Equal("2", reward._gems.text);
+            Assert.Empty(errors);
+        }
+        finally
+        {
+            Application.logMessageReceived -= count;
+            TestScene.Unload(server);
+        }
+    }
+}
