@@ -63,6 +63,13 @@ public class QuestTests
         {
             server = TestScene.FirstStart(QuestData);
             Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            // The trophy cards take the save and the tuning through callbacks that their static
+            // constructor hooks once a process: after an earlier boot in this process they are
+            // given this boot's, as a new process has them.
+            foreach (var hook in new (string, object)[] { ("GotPersistedData", DataPersister.instance._data), ("GotTuningData", TuningDataManager._data) })
+            {
+                typeof(CardManagerModel).GetMethod(hook.Item1, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new[] { hook.Item2 });
+            }
             Quest quest = QuestManager.instance.GetCurrentQuest();
             Assert.Equal(Quest.Type.SpinX, quest._type);
             Assert.Equal(ClassicMachine.ID, quest._themeId);
@@ -100,6 +107,8 @@ public class QuestTests
         finally
         {
             Application.logMessageReceived -= count;
+            // The reward screen is left up: spins wait on it no more, as in a new process.
+            QuestRewardScreen._blocking = false;
             TestScene.Unload(server);
         }
     }
