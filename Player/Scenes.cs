@@ -199,6 +199,7 @@ namespace GamePlayer
 			Register(Template("AppsFlyerTrackerCallbacks", typeof(AppsFlyerTrackerCallbacks)));
 			Register(BigTextsPrefab());
 			Register(SlotMachinePrefab());
+			RegisterDailyWheel();
 		}
 
 		static GameObject GameSettingsPrefab()
@@ -266,6 +267,7 @@ namespace GamePlayer
 			GameObject go = Template("LobbyBottomBar", typeof(RectTransform), typeof(uGUICanvasAutoScaler));
 			LobbyBottomBar bar = go.AddComponent<LobbyBottomBar>();
 			bar._goldPassRoot = Child(go, "GoldPass");
+			DailyGiftButton(go);
 			return go;
 		}
 

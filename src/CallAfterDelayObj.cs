@@ -23,11 +23,12 @@ public class CallAfterDelayObj : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The machine's object while a machine exists (when asked for), else the hidden one.
+	/// The machine's object while the player is in a machine (when asked for), else the hidden
+	/// one: in the lobby the machine is inactive and its object runs no coroutine.
 	/// </summary>
 	internal static CallAfterDelayObj Get(bool machine)
 	{
-		if (machine && _machine != null)
+		if (machine && _machine != null && _machine.gameObject.activeInHierarchy)
 		{
 			return _machine;
 		}

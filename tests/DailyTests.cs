@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using GamePlayer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// The daily gift and the daily wheel, met in the lobby as the player meets them: the game boots as
+// the Player starts it, with the server's tuning holding the daily base, the returning multiplier
+// and the wheel's prizes; the lobby's daily gift button (DailyHourlyGiftController driving
+// DailyGiftController, on the bottom bar) is pressed as its prefab's buttons press it.
+public class DailyTests : IDisposable
+{
+    const float DAILY_BASE = 5000f;
+    const float RETURNING = 2f;
+    // The wheel's prizes (multiples of the daily base), their weights, and the low-level rule:
+    // players below level 100 only win a prize of 3x or more, and never the jackpot slice 0.
+    static readonly float[] WHEEL = { 1, 2, 3, 4, 5, 6, 8, 10 };
+    const string WHEEL_DATA = "1,2,3,4,5,6,8,10\n10,10,10,10,10,10,10,10\n100,3";
+
+    GameServer.Server _server;
+
+    public void Dispose()
+    {
+        TestScene.Unload(_server);
+    }
+
+    void StartInLobby()
+    {
+        _server = TestScene.FirstStart(server =>
+        {
+            JObject tuning = JObject.Parse(server.TuningJson);
+            tuning["dailyBase"] = DAILY_BASE;
+            tuning["dailyReturningMultiplier"] = RETURNING;
+            tuning["_dailyWheelData"] = WHEEL_DATA;
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(TestScene.BackToLobby());
+    }
+
+    // A new player back from the first machine finds the gift ready; the press pays the tuning's
+    // daily base at once, stamps today as the day played, moves the next gift to the next
+    // midnight and counts the day in the streak; a second press pays nothing; once the coins have
+    // spewed in, the button is off and counts down to the next gift.
+    [Fact]
+    public void TheDailyGiftPaysTheDailyBaseOnceAndWaitsForTheNextDay()
+    {
+        Host.Reset();
+        StartInLobby();
+        DailyGiftController gift = DailyGiftController.instance;
+        Assert.True(Scenes.Run(() => gift._currentState == DailyGiftController.State.On, 5f));
+        PersistedData pd = DataPersister.instance._data;
+        double coins = pd.numCoins;
+        double shown = CreditBalance.instanceTotalCredits._actualCredits;
+        int day = pd.daysPlayedInARow;
+
+        gift.ButtonClicked_On();
+
+        DateTime today = ServerTimeManager.instance.GetServerTimeLocal(false).Date;
+        Assert.Equal(coins + DAILY_BASE, (double)pd.numCoins);
+        Assert.Equal(today, pd.lastDayPlayed);
+        Assert.Equal(today.AddDays(1), gift._nextCollectionTime);
+        Assert.Equal(day + 1, pd.daysPlayedInARow);
+        Assert.False(gift.GetGift());
+        Assert.Equal(coins + DAILY_BASE, (double)pd.numCoins);
+
+        Assert.True(Scenes.Run(() => !gift._CollectingGift && gift._currentState == DailyGiftController.State.Off, 10f));
+        Assert.True(Scenes.Run(() => CreditBalance.instanceTotalCredits._actualCredits == shown + DAILY_BASE, 10f));
+        // The countdown is written once a second.
+        TimeSpan left = gift.TimeToNextGift();
+        Assert.InRange(left.TotalHours, 0, 24);
+        Assert.Contains(gift._offText.text, new[] { left, left + TimeSpan.FromSeconds(1) }.Select(DailyGiftController.TimeSpanToString));
+    }
+
+    // A player who played yesterday opens the daily wheel from the lobby's daily button: the
+    // prize drawn from the tuning's wheel is paid at once, doubled by the return bonus; the wheel
+    // shows the prizes, multiplies them by the return bonus before the spin and offers the spin
+    // with the winning slice showing what was paid. The gift is then taken for today: a second
+    // press opens nothing and pays nothing.
+    [Fact]
+    public void TheDailyWheelPaysTheDrawnPrizeWithTheReturnBonus()
+    {
+        Host.Reset();
+        StartInLobby();
+        // The wheel game's footprint names the wheel as its daily bonus.
+        GameSettings.instance._footprint.dailyBonus = Scenes.DAILY_WHEEL;
+        DailyGiftController gift = DailyGiftController.instance;
+        // Played yesterday, the gift ready now (as the gold pass purchase and the debug button
+        // make it).
+        gift.ResetCollectTime();
+        PersistedData pd = DataPersister.instance._data;
+        pd.daysPlayedInARow = 2;
+        double coins = pd.numCoins;
+
+        DailyHourlyGiftController._instance.OpenDailyWheel();
+
+        int index = gift._winningIndex;
+        Assert.True(WHEEL[index] >= 3);
+        double paid = WHEEL[index] * DAILY_BASE * RETURNING;
+        Assert.True(gift._gotReturnBonus);
+        Assert.Equal(paid, gift._totalBonus);
+        Assert.Equal(coins + paid, (double)pd.numCoins);
+        Assert.Equal(3, pd.daysPlayedInARow);
+        Assert.Equal(ServerTimeManager.instance.GetServerTimeLocal(false).Date, pd.lastDayPlayed);
+
+        DailyWheelWindow window = UnityEngine.Object.FindObjectOfType<DailyWheelWindow>();
+        Assert.NotNull(window);
+        BonusWheelSlice[] slices = window.GetComponentsInChildren<BonusWheelSlice>(true);
+        Assert.Equal(WHEEL.Select(p => (double)(p * DAILY_BASE)), slices.Select(s => s._value));
+        Assert.True(Scenes.Run(() => window._wheel._spinButtonShown && !window._multiplierTexts.gameObject.activeSelf, 20f));
+        Assert.Equal(paid, slices[index]._value);
+        Assert.Equal(paid.ToString("N0"), slices[index]._amountTextNormal.text);
+
+        DailyHourlyGiftController._instance.OpenDailyWheel();
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DailyWheelWindow>());
+        Assert.Equal(coins + paid, (double)pd.numCoins);
+    }
+}
