@@ -88,6 +88,7 @@ public class DailyTests : IDisposable
         // Played yesterday, the gift ready now (as the gold pass purchase and the debug button
         // make it).
         gift.ResetCollectTime();
+        Assert.True(Scenes.Run(() => gift._IsGiftReady, 5f));
         PersistedData pd = DataPersister.instance._data;
         pd.daysPlayedInARow = 2;
         double coins = pd.numCoins;
