@@ -183,14 +183,14 @@ static class TestScene
     }
 
     // A new player is taken into the lobby's first machine once the lobby has loaded: true when it
-    // is in, the lobby's hiding has ended (a press during a transition waits for its end) and it is
-    // ready to spin.
+    // is in, the lobby's hiding has ended (a press during a transition waits for its end), the
+    // server's spins for it are held and it is ready to spin.
     public static bool InFirstMachine()
     {
         SlotMachine machine = SlotMachine.instance;
         return machine != null && machine._themeLoaded && machine._state == SlotMachine.State.Idle
             && !machine._isHandlingEndOfSpin && UiManager.instance._slotMachineUi._slotMachineButtonStatus
-            && !UiManager.instance._inStateTransition;
+            && !UiManager.instance._inStateTransition && (!ServerSpinsManager.UseServerSpins || ServerSpinsManager.HasSpinsForTheme);
     }
 
     // After a first start, the player leaves the first machine with the back button for the lobby.
