@@ -408,7 +408,7 @@ public class DailyGiftController : MonoBehaviour
             trackingEvent.val = DataPersister.instance._data.daysPlayedInARow + 1;
             TrackingEngine.UploadEvent(trackingEvent);
 
-            SpinTracking.AddedCoinsToBankEvent(_totalBonus, TrackingEventType.daily_bonus.ToString());
+            SpinTracking.AddedCoinsToBankEvent(totalBonus, TrackingEventType.daily_bonus.ToString());
             AppsFlyerExtension.AppsFlyerTrackingEvent afEvent = new AppsFlyerExtension.AppsFlyerTrackingEvent("af_collect_daily");
             afEvent.Add("coins", trackingEvent.coin_source.ToString());
             afEvent.Add("consecutive_days_played", trackingEvent.val.ToString());
