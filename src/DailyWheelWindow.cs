@@ -472,21 +472,6 @@ public class DailyWheelWindow : MonoBehaviour, iWindow
     {
     }
 
-    public void HideOrHideImmediately(bool runPendingActions = true)
-    {
-        Hide();
-    }
-
-    public Vector3 GetPosition()
-    {
-        return transform.position;
-    }
-
-    public void SetPosition(Vector3 position)
-    {
-        transform.position = position;
-    }
-
     public bool CanCloseFromBlackClick()
     {
         return false;

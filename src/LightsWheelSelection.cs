@@ -1136,18 +1136,6 @@ public class LightsWheelSelection : MonoBehaviour, iWindow {
 	}
 	
 	public void HideImmediately() { }
-
-	public void HideOrHideImmediately(bool runPendingActions = true) {
-		Hide();
-	}
-
-	public Vector3 GetPosition() {
-		return transform.position;
-	}
-
-	public void SetPosition(Vector3 position) {
-		transform.position = position;
-	}
 	
 	public bool CanCloseFromBlackClick() {
 		return false;

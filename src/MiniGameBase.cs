@@ -281,21 +281,6 @@ public class MiniGameBase : MonoBehaviour, iWindow
         Hide();
     }
 
-    public void HideOrHideImmediately(bool runPendingActions = true)
-    {
-        Hide();
-    }
-
-    public Vector3 GetPosition()
-    {
-        return transform.position;
-    }
-
-    public void SetPosition(Vector3 position)
-    {
-        transform.position = position;
-    }
-
     // called externally to close win dialog as well
     public void HideWindow()
     {

@@ -203,21 +203,6 @@ public class OptionPickScreen : MonoBehaviour, iWindow
 	{
 	}
 
-	public void HideOrHideImmediately(bool runPendingActions = true)
-	{
-		Hide();
-	}
-
-	public Vector3 GetPosition()
-	{
-		return transform.position;
-	}
-
-	public void SetPosition(Vector3 position)
-	{
-		transform.position = position;
-	}
-
 	public bool Shown()
 	{
 		return this._isRunning;

@@ -238,18 +238,6 @@ public class SpewManager : MonoBehaviour, iWindow {
         Hide();
     }
 
-    public void HideOrHideImmediately(bool runPendingActions = true) {
-        Hide();
-    }
-
-    public Vector3 GetPosition() {
-        return transform.position;
-    }
-
-    public void SetPosition(Vector3 position) {
-        transform.position = position;
-    }
-
 	public void Hide() {
 		Advance();
 	}

@@ -15,9 +15,6 @@ public class StaticFeatureStartScreen : MonoBehaviour, iWindow {
 	public virtual void Show( bool autoDestroy = false ) {}
 	public virtual void Hide() {}
 	public virtual void HideImmediately() {}
-	public virtual void HideOrHideImmediately(bool runPendingActions = true) {}
-	public virtual Vector3 GetPosition() { return transform.position; }
-	public virtual void SetPosition(Vector3 position) { transform.position = position; }
 	public virtual bool CanCloseFromBlackClick() { return false; }
 	/// <summary>
 	/// Reports _shown, which this base class never sets, so subclasses must maintain it themselves.

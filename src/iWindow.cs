@@ -43,7 +43,8 @@ public interface iWindow
 	//Useful for things like coin stores where you don't want the message to replay too soon after closing the window
 	bool HasCustomPendingSkuMessage();
 
-	Vector3 GetPosition();
-	void SetPosition(Vector3 position);
-	void HideOrHideImmediately(bool runPendingActions = true);
+	// A window that is a plain component sits where its transform is, and hides with its Hide.
+	Vector3 GetPosition() { return ((Component)this).transform.position; }
+	void SetPosition(Vector3 position) { ((Component)this).transform.position = position; }
+	void HideOrHideImmediately(bool runPendingActions = true) { Hide(); }
 }
