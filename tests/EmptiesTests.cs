@@ -42,20 +42,7 @@ public class EmptiesTests
     public void APurchaseTheStoreNeverAnswersFailsAfterThirtySeconds()
     {
         Host.Reset();
-        GoogleIABStandIn.Reset();
-        GoogleIABStandIn.AddProduct("coins_099", "$0.99", "USD");
-        var brain = new GameObject("Brain").AddComponent<Brain>();
-        brain._fakeBrain = true;
-        new DataPersister { _data = new PersistedData { guid = "player-guid" }, _log = new PersistedDataLog() };
-        var ui = new GameObject("UiManager");
-        ui.SetActive(false);
-        UiManager.instance = ui.AddComponent<UiManager>();
-        var tuning = new GameObject("TuningDataManager").AddComponent<TuningDataManager>();
-        TuningDataManager._data = new TuningData { skus = "coins_099\t0.99" };
-        tuning._tuningDataDownloaded = true;
-        var iap = new IAPManager();
-        iap.AfterLoaded();
-        Host.Frame();
+        IAPManager iap = TestScene.StoreWithOneProduct();
 
         GoogleIABManager.purchaseFailedEvent -= iap.PurchaseFailedEvent;
         string failed = null;

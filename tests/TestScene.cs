@@ -221,6 +221,28 @@ static class TestScene
         ClearSaves();
     }
 
+    // What a purchase needs of the scene, with one product in the store: a (fake) Brain, the
+    // player's save, the UiManager (the purchase only reads its newer-save flag) and the tuning's
+    // skus; IAPManager loaded as Brain loads it.
+    public static IAPManager StoreWithOneProduct()
+    {
+        Prime31.GoogleIABStandIn.Reset();
+        Prime31.GoogleIABStandIn.AddProduct("coins_099", "$0.99", "USD");
+        var brain = new GameObject("Brain").AddComponent<Brain>();
+        brain._fakeBrain = true;
+        new DataPersister { _data = new PersistedData { guid = "player-guid" }, _log = new PersistedDataLog() };
+        var ui = new GameObject("UiManager");
+        ui.SetActive(false);
+        UiManager.instance = ui.AddComponent<UiManager>();
+        var tuning = new GameObject("TuningDataManager").AddComponent<TuningDataManager>();
+        TuningDataManager._data = new TuningData { skus = "coins_099\t0.99" };
+        tuning._tuningDataDownloaded = true;
+        var iap = new IAPManager();
+        iap.AfterLoaded();
+        Host.Frame();
+        return iap;
+    }
+
     static void ClearSaves()
     {
         if (Directory.Exists(Application.persistentDataPath))
