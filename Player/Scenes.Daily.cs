@@ -1,8 +1,8 @@
-// Part of the start: the lobby's daily gift button, on the bottom bar as its prefab holds it
-// (DailyHourlyGiftController driving a DailyGiftController with its loading, on, off and locked
-// states), and the daily wheel window's prefab (DailyWheelWindow with its BonusWheel and the
-// wheel's slice), which the lobby's daily button opens in a game whose footprint names it as its
-// daily bonus. Placeholders holding the game's own components and the fields those jobs read.
+// Part of the start: the lobby's daily gift and hourly bonus buttons, on the bottom bar as its
+// prefab holds them (DailyHourlyGiftController driving a DailyGiftController with its loading, on,
+// off and locked states, and the hourly Bonus), and the daily wheel window's prefab
+// (DailyWheelWindow with its BonusWheel and the wheel's slice), which the lobby's daily button opens
+// in a game whose footprint names it as its daily bonus. Placeholders holding the game's own components and the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -44,6 +44,26 @@ namespace GamePlayer
 			GameObject loading = Child(go, "Loading");
 			Set(gift, "_loadingButton", loading);
 			Set(gift, "_loadingText", Text(loading, "Text"));
+			Set(daily, "_bonus", HourlyBonus(go));
+		}
+
+		/// <summary>
+		/// The hourly bonus beside the daily gift, under the same controller: its on, additional
+		/// on and off buttons, the amount and timer texts, the locked state and the coin source.
+		/// </summary>
+		static Bonus HourlyBonus(GameObject parent)
+		{
+			GameObject go = Child(parent, "HourlyBonus");
+			Bonus bonus = go.AddComponent<Bonus>();
+			bonus._displayButton = UiButton(go, "On");
+			bonus._additionalOnButton = UiButton(go, "AdditionalOn");
+			bonus._offButton = UiButton(go, "Off");
+			bonus._displayTextBox = Text(go, "Display");
+			bonus._timerTextBox = Text(go, "Timer");
+			bonus._coinSource = Child(go, "CoinSource");
+			bonus._lockedRoot = Child(go, "Locked");
+			bonus._lockedText = Text(bonus._lockedRoot, "Text");
+			return bonus;
 		}
 
 		static DailyGiftAndMultiplier GiftAndMultiplier(GameObject parent)

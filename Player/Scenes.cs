@@ -196,6 +196,8 @@ namespace GamePlayer
 			Register(TopBarPrefab());
 			Register(BottomBarPrefab());
 			Register(LobbyPrefab());
+			// The card of the promo tile that the lobby puts first.
+			Register(Template("lobbycard-promos2", typeof(RectTransform), typeof(ThemeSelectorCard)));
 			Register(Template("AppsFlyerTrackerCallbacks", typeof(AppsFlyerTrackerCallbacks)));
 			Register(BigTextsPrefab());
 			Register(SlotMachinePrefab());
@@ -206,6 +208,8 @@ namespace GamePlayer
 		{
 			GameObject go = Template("game-settings");
 			GameSettingsAsset asset = go.AddComponent<GameSettingsAsset>();
+			// The product's own generation.
+			asset._generation._value = GameGeneration.Sega;
 			PrefabFootprintConfig footprint = ScriptableObject.CreateInstance<PrefabFootprintConfig>();
 			asset._lobbyConfig._value = new LobbyConfig();
 			// The lobby's one theme: the classic machine.
@@ -294,11 +298,12 @@ namespace GamePlayer
 			return go;
 		}
 
-		// A trigger area: the tiles it touches load their card art.
+		// A trigger area as wide as the screen: the tiles it touches load their card art.
 		static TileLoadingTrigger LoadingTrigger(GameObject lobby, string name)
 		{
 			GameObject go = Child(lobby, name, typeof(TileLoadingTrigger), typeof(Rigidbody2D));
 			go.GetComponent<BoxCollider2D>().isTrigger = true;
+			go.GetComponent<BoxCollider2D>().size = new Vector2(Screen.width, Screen.height);
 			go.GetComponent<Rigidbody2D>().isKinematic = true;
 			return go.GetComponent<TileLoadingTrigger>();
 		}
