@@ -227,6 +227,7 @@ namespace GamePlayer
 			RegisterTournaments(asset, footprint);
 			RegisterClassicMachine(asset, footprint);
 			RegisterQuests(footprint);
+			RegisterWinNotifications(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
