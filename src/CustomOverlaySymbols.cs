@@ -137,10 +137,11 @@ public sealed class CustomOverlaySymbols : CustomMechanics {
       int attempts = 0;
       bool retry;
       do {
-        // Range's upper bound is exclusive, so every reel and row can be chosen.
-        reelIndex = (int)_model._brain._secureRnd.Range( 0, numReels );
+        // Range is called with count minus one as the upper bound; whether the last reel or row
+        // can be chosen depends on Range being inclusive.
+        reelIndex = (int)_model._brain._secureRnd.Range( 0, numReels - 1 );
         ReelsConfig.Reel reel2 = _model._reelsConfig._Reels[reelIndex];
-        symbolIndex = (int)_model._brain._secureRnd.Range( 0, reel2._NumSymbolsVisible );
+        symbolIndex = (int)_model._brain._secureRnd.Range( 0, reel2._NumSymbolsVisible - 1 );
         attempts++;
         // After 1000 tries the last random cell is used anyway, even if occupied or rejected.
         if ( attempts >= 1000 ) {

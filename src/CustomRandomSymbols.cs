@@ -160,6 +160,6 @@ public class CustomRandomSymbols : CustomMechanics {
     }
 
     protected int NextRandomInRange(int start, int end) {
-        return (int)_brain._secureRnd.Range(start, end);
+        return (int)_brain._secureRnd.Range(start, end - 1);
     }
 }

@@ -523,8 +523,8 @@ public class CustomSingleSymbolReelJackpotRespins : SingleSymbolReelRespinsBase 
 		_respinWeights = new WeightedItems<int>[splitData.Length];
 		for (int i = 0; i < splitData.Length; i++) {
 			string[] data = splitData[i].Split(HelperMethods.SPLIT_TAB);
-			// Row i applies at i + _respinTriggerAmount symbols, and column j weights ending with
-			// j + _respinTriggerAmount symbols.
+			// Row i applies at i + _respinTriggerAmount symbols, and column j weights adding j
+			// symbols.
 			_respinWeights[i] = new WeightedItems<int>("Respin " + (i + _respinTriggerAmount));
 			for (int j = 0; j < data.Length; j++) {
 				_respinWeights[i].Add(j, Int32.Parse(data[j]));

@@ -564,16 +564,6 @@ public class FullScreenWindow : MonoBehaviour, iWindow
         }
     }
 
-    public Vector3 GetPosition()
-    {
-        return _t.position;
-    }
-
-    public void SetPosition(Vector3 position)
-    {
-        _t.position = position;
-    }
-
     public virtual void Hide(bool overrideAdvance)
     {
         Hide(overrideAdvance, true);

@@ -82,7 +82,6 @@ public class SlotMachineFlow : MonoBehaviour, IRequireSlotMachine
 
     if (UiManager.instance != null)
     {
-      // On the next frame, on a delayed-call host that outlives the machine being left.
       HelperMethods.CallAfterDelay(() =>
       {
         if (UiManager.instance != null)

@@ -607,24 +607,28 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(1, map.MapStep);
     }
 
+    // A machine whose bonus trigger T fills its meter of 3 from the bonus points of Hi_Scatter
+    // (CustomBonusPoints), with bonus credits from Hi_Wild; setTrigger hands T the points and its
+    // meter size. The spin lands three Hi_Scatter (a full meter) and a wild's credits.
+    SpinResultSummary SpinAFullMeter<T>(out SlotMachineModel model, Action<T, CustomBonusPoints> setTrigger) where T : CustomMechanics
+    {
+        Host.Reset();
+        model = Theme();
+        GameObject prefab = Prefab();
+        var points = prefab.AddComponent<CustomBonusPoints>();
+        points._bonusPointsSymbol = SymbolValue.Hi_Scatter;
+        points._bonusCreditSymbols.Add(SymbolValue.Hi_Wild);
+        setTrigger(prefab.AddComponent<T>(), points);
+        Load(model, prefab);
+        return Spin(model, 16, 7, 17, 9, 4);
+    }
+
     // The bonus points of a spin (CustomBonusPoints) fill the meter; a full meter plays the bonus
     // game on that spin, or without bonus credits empties and skips it.
     [Fact]
     public void SuperMonkeyBonusTriggerStartsTheBonusGameWhenTheMeterFills()
     {
-        Host.Reset();
-        SlotMachineModel model = Theme();
-        GameObject prefab = Prefab();
-        var points = prefab.AddComponent<CustomBonusPoints>();
-        points._bonusPointsSymbol = SymbolValue.Hi_Scatter;
-        points._bonusCreditSymbols.Add(SymbolValue.Hi_Wild);
-        var trigger = prefab.AddComponent<SuperMonkeyBonusTrigger>();
-        trigger._cbp = points;
-        trigger._pointsForTrigger = 3;
-        Load(model, prefab);
-
-        // Three Hi_Scatter (three points, on a meter that starts below 5) and a wild's credits.
-        SpinResultSummary summary = Spin(model, 16, 7, 17, 9, 4);
+        SpinResultSummary summary = SpinAFullMeter<SuperMonkeyBonusTrigger>(out SlotMachineModel model, (trigger, points) => { trigger._cbp = points; trigger._pointsForTrigger = 3; });
         Assert.Equal(1, summary._minigamePlays);
         Assert.Equal(0, SuperMonkeyBonusTrigger._currentPoints);
         Assert.False(SuperMonkeyBonusTrigger._skipBonus);
@@ -642,18 +646,7 @@ public class MechanicsCTests : IDisposable
     [Fact]
     public void SurvivorsBonusTriggerStartsTheBonusGameWhenTheMeterFills()
     {
-        Host.Reset();
-        SlotMachineModel model = Theme();
-        GameObject prefab = Prefab();
-        var points = prefab.AddComponent<CustomBonusPoints>();
-        points._bonusPointsSymbol = SymbolValue.Hi_Scatter;
-        points._bonusCreditSymbols.Add(SymbolValue.Hi_Wild);
-        var trigger = prefab.AddComponent<SurvivorsBonusTrigger>();
-        trigger._cbp = points;
-        trigger._pointsForTrigger = 3;
-        Load(model, prefab);
-
-        SpinResultSummary summary = Spin(model, 16, 7, 17, 9, 4);
+        SpinResultSummary summary = SpinAFullMeter<SurvivorsBonusTrigger>(out SlotMachineModel model, (trigger, points) => { trigger._cbp = points; trigger._pointsForTrigger = 3; });
         Assert.Equal(1, summary._minigamePlays);
         Assert.Equal(0, SurvivorsBonusTrigger._currentPoints);
         Assert.Same(model.GetCustomMechanics<SurvivorsBonusTrigger>(), SurvivorsBonusTrigger.instance);

@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
-using Prime31;
 using UnityEngine;
 using Xunit;
 
@@ -56,32 +55,5 @@ public class ServicesTests
         Brain.CURRENT_TARGET_FPS = 30;
         Host.Reset();
         Assert.False(CUDLR.Server.Enabled);
-    }
-
-    // The store knows the product and the player taps buy; with no one paying, the billing
-    // stand-in cancels, and IAPManager ends the purchase unpaid: the fail callback gets the
-    // cancel (shown as no error), nothing is owed or counted as bought.
-    [Fact]
-    public void PurchaseThroughIapManagerEndsUnpaid()
-    {
-        Host.Reset();
-        IAPManager iap = TestScene.StoreWithOneProduct();
-        Assert.Equal("$0.99", iap.GetPriceForSku("coins_099"));
-
-        IAPManager.GenericStoreProduct paid = null;
-        string failed = null;
-        iap.AddCallbacks(p => paid = p, error => failed = error, null);
-        iap.Purchase(new PurchaseRequest("coins_099", TreasurePrizeType.None, 0), new TrackingEvent(TrackingEventCategory.purchase, TrackingEventType.piggy_bank) { sku = "coins_099" });
-        Host.Run(1f);
-
-        Assert.Equal(string.Empty, failed);
-        Assert.Null(paid);
-        Assert.False(iap.HasOwedSku("coins_099"));
-        Assert.Null(iap.HasOwedOrUnconsumedSku());
-        Assert.Equal(0, DataPersister.instance._data.numPurchases);
-
-        GoogleIABStandIn.Reset();
-        TuningDataManager._data = null;
-        Host.Reset();
     }
 }

@@ -1,7 +1,6 @@
-// Stands in for the Anti-Cheat Toolkit's ObscuredInt (CodeStage.AntiCheat.ObscuredTypes): an int that is
-// kept in memory only XOR-ed with a crypto key, never as itself. SetNewCryptoKey sets the key
-// for values made from then on; each value keeps the key it was made with. It converts to and
-// from int implicitly, so the int operators apply to it, and it prints and compares as its value.
+// Stands in for the Anti-Cheat Toolkit's ObscuredInt (CodeStage.AntiCheat.ObscuredTypes): an int held
+// as an ObscuredValue (ObscuredValue.cs), XOR-ed with a crypto key. It converts to and from int
+// implicitly, so the int operators apply to it, and it prints and compares as its value.
 using System;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
@@ -9,61 +8,16 @@ namespace CodeStage.AntiCheat.ObscuredTypes
     [Serializable]
     public struct ObscuredInt : IFormattable
     {
-        static int cryptoKey = 444444;
+        ObscuredValue<int> hidden;
 
-        int currentCryptoKey;
-        int hiddenValue;
+        public static void SetNewCryptoKey(int newKey) { ObscuredValue<int>.cryptoKey = newKey; }
 
-        ObscuredInt(int value)
-        {
-            int key = cryptoKey;
-            currentCryptoKey = key;
-            hiddenValue = value ^ key;
-        }
+        public static implicit operator ObscuredInt(int value) { return new ObscuredInt { hidden = new ObscuredValue<int>(value) }; }
 
-        public static void SetNewCryptoKey(int newKey)
-        {
-            cryptoKey = newKey;
-        }
+        public static implicit operator int(ObscuredInt value) { return value.hidden.Value; }
 
-        int Decrypt()
-        {
-            return hiddenValue ^ currentCryptoKey;
-        }
+        public override string ToString() { return hidden.Value.ToString(); }
 
-        public static implicit operator ObscuredInt(int value)
-        {
-            return new ObscuredInt(value);
-        }
-
-        public static implicit operator int(ObscuredInt value)
-        {
-            return value.Decrypt();
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is ObscuredInt && Decrypt().Equals(((ObscuredInt)obj).Decrypt());
-        }
-
-        public override int GetHashCode()
-        {
-            return Decrypt().GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Decrypt().ToString();
-        }
-
-        public string ToString(string format)
-        {
-            return Decrypt().ToString(format);
-        }
-
-        public string ToString(string format, IFormatProvider provider)
-        {
-            return Decrypt().ToString(format, provider);
-        }
+        public string ToString(string format, IFormatProvider provider = null) { return hidden.Value.ToString(format, provider); }
     }
 }

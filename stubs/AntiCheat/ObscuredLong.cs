@@ -1,7 +1,6 @@
-// Stands in for the Anti-Cheat Toolkit's ObscuredLong (CodeStage.AntiCheat.ObscuredTypes): a long that is
-// kept in memory only XOR-ed with a crypto key, never as itself. SetNewCryptoKey sets the key
-// for values made from then on; each value keeps the key it was made with. It converts to and
-// from long implicitly, so the long operators apply to it, and it prints and compares as its value.
+// Stands in for the Anti-Cheat Toolkit's ObscuredLong (CodeStage.AntiCheat.ObscuredTypes): a long held
+// as an ObscuredValue (ObscuredValue.cs), XOR-ed with a crypto key. It converts to and from long
+// implicitly, so the long operators apply to it, and it prints and compares as its value.
 using System;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
@@ -9,56 +8,16 @@ namespace CodeStage.AntiCheat.ObscuredTypes
     [Serializable]
     public struct ObscuredLong : IFormattable
     {
-        static long cryptoKey = 444442L;
+        ObscuredValue<long> hidden;
 
-        long currentCryptoKey;
-        long hiddenValue;
+        public static void SetNewCryptoKey(long newKey) { ObscuredValue<long>.cryptoKey = newKey; }
 
-        ObscuredLong(long value)
-        {
-            long key = cryptoKey;
-            currentCryptoKey = key;
-            hiddenValue = value ^ key;
-        }
+        public static implicit operator ObscuredLong(long value) { return new ObscuredLong { hidden = new ObscuredValue<long>(value) }; }
 
-        public static void SetNewCryptoKey(long newKey)
-        {
-            cryptoKey = newKey;
-        }
+        public static implicit operator long(ObscuredLong value) { return value.hidden.Value; }
 
-        long Decrypt()
-        {
-            return hiddenValue ^ currentCryptoKey;
-        }
+        public override string ToString() { return hidden.Value.ToString(); }
 
-        public static implicit operator ObscuredLong(long value)
-        {
-            return new ObscuredLong(value);
-        }
-
-        public static implicit operator long(ObscuredLong value)
-        {
-            return value.Decrypt();
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is ObscuredLong && Decrypt().Equals(((ObscuredLong)obj).Decrypt());
-        }
-
-        public override int GetHashCode()
-        {
-            return Decrypt().GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Decrypt().ToString();
-        }
-
-        public string ToString(string format, IFormatProvider provider)
-        {
-            return Decrypt().ToString(format, provider);
-        }
+        public string ToString(string format, IFormatProvider provider = null) { return hidden.Value.ToString(format, provider); }
     }
 }

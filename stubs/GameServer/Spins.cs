@@ -35,7 +35,7 @@ namespace GameServer
 		/// <summary>
 		/// Paid spins in a block (each with the free spins it awards).
 		/// </summary>
-		public int PaidSpinsPerBlock = 500;
+		const int PaidSpinsPerBlock = 500;
 
 		/// <summary>
 		/// Adds a theme whose spins the server draws, from its tuning and its reels' layout (the

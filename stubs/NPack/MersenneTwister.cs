@@ -1,6 +1,6 @@
-// Stands in for NPack's MersenneTwister: the MT19937 generator of Matsumoto and Nishimura, seeded
-// with an int, with the draws the game calls (Next, Next(min, max), NextUInt32, NextDouble,
-// NextSingle). Upper bounds are exclusive, as the callers index arrays with them.
+// Stands in for NPack's MersenneTwister as the UnityRandom asset ships it: the MT19937 generator of
+// Matsumoto and Nishimura, seeded with an int, with the draws the game calls (Next, Next(min, max),
+// NextUInt32, NextDouble, NextSingle). As in that asset, Next(min, max) includes its upper bound.
 using System;
 
 namespace NPack
@@ -57,15 +57,18 @@ namespace NPack
             return (int)r;
         }
 
-        /// <summary>An int from minValue up to, but not including, maxValue; minValue when the range is empty.</summary>
+        /// <summary>
+        /// minValue plus a draw from 0 to maxValue - minValue, both included, as the asset's Next(n)
+        /// scales NextDouble by n + 1; that draw is 0 when n is 1 or less.
+        /// </summary>
         public int Next(int minValue, int maxValue)
         {
             long range = (long)maxValue - minValue;
-            if (range <= 0)
+            if (range <= 1)
             {
                 return minValue;
             }
-            return (int)(minValue + (long)(NextDouble() * range));
+            return (int)(minValue + (long)(NextDouble() * (range + 1)));
         }
 
         /// <summary>A uint from minValue up to, but not including, maxValue; minValue when the range is empty.</summary>

@@ -132,10 +132,13 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (m_Destroyed) return;
-            if (p != null && p.IsChildOf(this))
+            for (Transform t = p; t != null; t = t.m_Parent)
             {
-                Debug.LogError("Cannot make a transform its own parent or child.");
-                return;
+                if (t == this)
+                {
+                    Debug.LogError("Cannot make a transform its own parent or child.");
+                    return;
+                }
             }
             bool was = m_GameObject.activeInHierarchy;
             SetParentInternal(p, worldPositionStays);
@@ -178,13 +181,6 @@ namespace UnityEngine
         }
         [Obsolete("FindChild has been deprecated. Use Find instead (UnityUpgradable) -> Find([mscorlib] System.String)", false)]
         public Transform FindChild(string n) { return Find(n); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent)
-                if (t == p) return true;
-            return false;
-        }
 
         public int GetSiblingIndex() { return m_Parent == null ? Host.RootIndex(this) : m_Parent.m_Children.IndexOf(this); }
         public void SetSiblingIndex(int index)

@@ -53,7 +53,7 @@ namespace URandom
             {
                 _cursor = _data.Count - 1;
             }
-            int pos = _random.Next(0, _cursor + 1);
+            int pos = (int)(_random.NextDouble() * (_cursor + 1));
             T item = _data[pos];
             Swap(pos, _cursor);
             _cursor--;

@@ -1,6 +1,6 @@
 // Stands in for the UnityRandom asset's UnityRandom class: a seeded random source over NPack's
-// Mersenne Twister (_rand), with the draws the game calls. Range's upper bound is exclusive, like
-// UnityEngine.Random.Range for ints, as most of its callers index with it.
+// Mersenne Twister (_rand), with the draws the game calls. As in the asset, Range is the twister's
+// Next(min, max), which includes its upper bound.
 using NPack;
 
 public class UnityRandom
@@ -18,7 +18,7 @@ public class UnityRandom
         return _rand.NextSingle();
     }
 
-    /// <summary>A whole number from minValue up to, but not including, maxValue.</summary>
+    /// <summary>A whole number from minValue up to and including maxValue (minValue when they are at most one apart).</summary>
     public float Range(int minValue, int maxValue)
     {
         return _rand.Next(minValue, maxValue);

@@ -14,7 +14,6 @@ namespace Vectrosity
 		public string name;
 		public List<Vector3> points3;
 		public float lineWidth;
-		public LineType lineType;
 		public Joins joins;
 		public Color color = Color.white;
 		public Material material;
@@ -29,7 +28,6 @@ namespace Vectrosity
 			this.name = name;
 			points3 = points;
 			lineWidth = width;
-			this.lineType = lineType;
 			this.joins = joins;
 			go = new GameObject(name);
 			rectTransform = go.AddComponent<RectTransform>();

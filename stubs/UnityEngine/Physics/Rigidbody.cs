@@ -24,7 +24,6 @@ namespace UnityEngine
 		public Vector3 position { get; set; }
 		public bool isKinematic { get; set; }
 		public float sleepThreshold { get; set; } = 0.005f;
-		public float mass { get; set; } = 1f;
 
 		// A body sleeps while its energy of motion per unit of mass is under the threshold, as Unity's does.
 		public bool IsSleeping()
@@ -45,7 +44,7 @@ namespace UnityEngine
 			}
 			if (mode == ForceMode.Impulse)
 			{
-				velocity += force / mass;
+				velocity += force;
 			}
 			else if (mode == ForceMode.VelocityChange)
 			{
@@ -68,13 +67,12 @@ namespace UnityEngine
 		public float angularVelocity { get; set; }
 		public float gravityScale { get; set; } = 1f;
 		public bool isKinematic { get; set; }
-		public float mass { get; set; } = 1f;
 
 		public void AddForce(Vector2 force, ForceMode2D mode)
 		{
 			if (!isKinematic && mode == ForceMode2D.Impulse)
 			{
-				velocity += force / mass;
+				velocity += force;
 			}
 		}
 

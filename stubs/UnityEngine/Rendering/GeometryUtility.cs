@@ -13,11 +13,6 @@ namespace UnityEngine
 			normal = inNormal;
 			distance = d;
 		}
-
-		public float GetDistanceToPoint(Vector3 point)
-		{
-			return Vector3.Dot(normal, point) + distance;
-		}
 	}
 
 	public static class GeometryUtility
@@ -45,7 +40,7 @@ namespace UnityEngine
 			{
 				Vector3 n = plane.normal, e = bounds.extents;
 				float reach = Mathf.Abs(n.x) * e.x + Mathf.Abs(n.y) * e.y + Mathf.Abs(n.z) * e.z;
-				if (plane.GetDistanceToPoint(bounds.center) + reach < 0f)
+				if (Vector3.Dot(n, bounds.center) + plane.distance + reach < 0f)
 				{
 					return false;
 				}

@@ -35,7 +35,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<Load> pending = new List<Load>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         public static Scene GetActiveScene() { return active; }
 
@@ -51,10 +50,7 @@ namespace UnityEngine.SceneManagement
         {
             int i = loaded.FindIndex(s => s.name == sceneName);
             if (i < 0) return false;
-            Scene scene = loaded[i];
             loaded.RemoveAt(i);
-            Action<Scene> handler = sceneUnloaded;
-            if (handler != null) handler(scene);
             return true;
         }
 
@@ -77,11 +73,6 @@ namespace UnityEngine.SceneManagement
                 {
                     foreach (GameObject go in Host.AllGameObjects())
                         if (go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad) Host.DestroyNow(go);
-                    foreach (Scene old in loaded.ToArray())
-                    {
-                        Action<Scene> unloaded = sceneUnloaded;
-                        if (unloaded != null) unloaded(old);
-                    }
                     loaded.Clear();
                     active = load.scene;
                     Time.LevelLoaded();
@@ -100,7 +91,6 @@ namespace UnityEngine.SceneManagement
             loaded.Clear();
             loaded.Add(active);
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
     }
 }
