@@ -19,7 +19,6 @@ namespace Spine {
 		private readonly AnimationStateData data;
 		private readonly List<TrackEntry> tracks = new List<TrackEntry>();
 		private readonly ExposedList<Event> events = new ExposedList<Event>();
-		public float TimeScale = 1;
 
 		public AnimationState (AnimationStateData data) {
 			this.data = data;
@@ -28,7 +27,6 @@ namespace Spine {
 		public AnimationStateData Data { get { return data; } }
 
 		public void Update (float delta) {
-			delta *= TimeScale;
 			for (int i = 0; i < tracks.Count; i++) {
 				TrackEntry current = tracks[i];
 				if (current == null) continue;
