@@ -405,7 +405,7 @@ public class DataPersister
             FC.Debug.Log(errorMessage);
 
             //try loading back the working data
-            bool loaded = !workingJson.IsEmpty() && TryLoadingDataFile(-1, out _data, out errorMessage, workingJson, true, 0);
+            bool loaded = !workingJson.IsEmpty() && TryLoadingDataFile(-1, out _data, out errorMessage, workingJson.GetValidatingMessageHash() + workingJson, true, 0);
             if (!loaded)
             {
                 if (errorMessage != null)

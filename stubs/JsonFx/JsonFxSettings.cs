@@ -1,9 +1,12 @@
 // Part of the JsonFx stand-in (JsonFx.Json): the Newtonsoft.Json settings that make JsonReader and
 // JsonWriter work as JsonFx did. Public instance fields, and public properties that can be both
-// read and written, are kept, except those marked [JsonIgnore]; [JsonName] renames one; enums are
+// read and written, are kept, except those marked [JsonIgnore], and written properties first, then
+// fields, as JsonFx's writer goes through them; [JsonName] renames one; enums are
 // written by name; text that looks like a date stays text unless the target is a DateTime; and
 // the Anti-Cheat Obscured* values are written and read as the plain numbers they hold.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
@@ -23,6 +26,11 @@ namespace JsonFx.Json
 
         class Resolver : DefaultContractResolver
         {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                return base.GetSerializableMembers(objectType).OrderBy(member => member is FieldInfo).ToList();
+            }
+
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 JsonProperty property = base.CreateProperty(member, memberSerialization);
