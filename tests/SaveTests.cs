@@ -16,7 +16,8 @@ public class SaveLoadTests : IDisposable
         TestScene.Unload(_server);
     }
 
-    // The first start's save files, kept on the device: the newest slot's number of actions.
+    // A first start as the Player makes it, run until it has written two slots: the newest slot's
+    // file, and its number of actions.
     string NewestSlot(out int numActions)
     {
         _server = TestScene.FirstStart();
