@@ -16,15 +16,17 @@ public class SaveLoadTests : IDisposable
         TestScene.Unload(_server);
     }
 
-    // A first start as the Player makes it, run until it has written two slots: the newest slot's
-    // file, and its number of actions.
+    // A first start as the Player makes it, in the first machine once its first save is on the
+    // server; then the game goes to the background, which writes the next slot, as a device tells
+    // it: the newest slot's file, and its number of actions.
     string NewestSlot(out int numActions)
     {
         _server = TestScene.FirstStart();
-        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && !RemoteSaves._firstSave, 40f));
+        BrainForPausing.instance.gameObject.SendMessage("OnApplicationPause", true);
         DataPersister persister = DataPersister.instance;
-        Assert.True(Scenes.Run(() => persister._data.numActions >= 2, 20f));
         numActions = persister._data.numActions;
+        Assert.True(numActions >= 2);
         return string.Format("{0}/Save_{1}.exe", Application.persistentDataPath, persister._log.fileId);
     }
 
