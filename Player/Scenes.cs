@@ -92,6 +92,7 @@ namespace GamePlayer
 			message.SetActive(false);
 			loading._loadingMessage = message.AddComponent<TextBoxProxy>();
 			loading._dontDestroyOnLoad = new GameObject("LoadingCamera", typeof(Camera));
+			LoadingBarRoot(loading);
 			Activate(root);
 		}
 
@@ -228,6 +229,7 @@ namespace GamePlayer
 			RegisterClassicMachine(asset, footprint);
 			RegisterQuests(footprint);
 			RegisterWinNotifications(footprint);
+			RegisterSettings(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
@@ -440,7 +442,8 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The options: the music and sound switches.
+		/// The options: the music, sound and notifications switches, and the holder of the admin
+		/// panel that the window instantiates for an admin.
 		/// </summary>
 		static GameObject OptionsPrefab()
 		{
@@ -448,6 +451,11 @@ namespace GamePlayer
 			OptionsScreen options = go.AddComponent<OptionsScreen>();
 			options._musicToggle = Child(go, "Music", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
 			options._soundEffectToggle = Child(go, "Sound", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
+			options._notificationsToggle = Child(go, "Notifications", typeof(ToggleButton)).GetComponent<ToggleButton>();
+			options._notificationsToggle._onState = Child(options._notificationsToggle.gameObject, "On", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+			options._notificationsToggle._offState = Child(options._notificationsToggle.gameObject, "Off", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+			options._debugButtons = Child(go, "DebugButtons");
+			options._debugButtonsPrefab = DebugButtonsPrefab();
 			return go;
 		}
 

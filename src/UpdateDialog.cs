@@ -55,6 +55,14 @@ public class UpdateDialog : WindowV2
 		}
 	}
 
+	// Shown in a full-screen window's place (UiManager.ShowNewVersionAvailableDialog), it ends the
+	// state transition begun for it once it has shown, as a full-screen window does.
+	protected override void OnAfterShow()
+	{
+		base.OnAfterShow();
+		UiManager.instance._inStateTransition = false;
+	}
+
 	protected override bool CanHide()
 	{
 		return _mode == Mode.Optional;

@@ -1,0 +1,242 @@
+// Part of the start: the system dialogs (cloud sync, device guid conflict, downloading and error,
+// the version check's update dialog, the location gate, the loading screen's progress bar), the
+// options' screens (the age gate and its ranges form, the FAQ with its data, about), the review
+// questionnaire (rateUs) and the options window's admin panel (OptionsScreenDebugButtons with its
+// DebugButtonsHandler, pages and buttons). Placeholders holding the game's own components and the
+// fields their code reads; the game opens each by its footprint name.
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+namespace GamePlayer
+{
+	public static partial class Scenes
+	{
+		static void RegisterSettings(PrefabFootprintConfig footprint)
+		{
+			footprint.cloudSync = Window(CloudSyncPrefab());
+			footprint.deviceGuidConflict = Window(Template("DeviceGuidConflict", typeof(RectTransform), typeof(DeviceGuidConflictDialog)));
+			footprint.downloadingAndError = Window(DownloadingAndErrorPrefab());
+			footprint.update = Window(UpdateDialogPrefab());
+			footprint.locationGate = Window(LocationGatePrefab());
+			footprint.progressLoadingBar = Window(Template("ProgressLoadingBar", typeof(RectTransform), typeof(Slider)));
+			footprint.ageGate = Window(AgeGatePrefab("AgeGate", false));
+			footprint.ageGateRanges = Window(AgeGatePrefab("AgeGateRanges", true));
+			footprint.faq = Window(FaqPrefab());
+			footprint.faqData = FaqContents();
+			footprint.about = Window(Template("About", typeof(RectTransform), typeof(WindowV2)));
+			footprint.rateUs = Window(ReviewQuestionnairePrefab());
+		}
+
+		/// <summary>
+		/// The loading screen's holder of its progress bar.
+		/// </summary>
+		static void LoadingBarRoot(LoadingBackgroundController loading)
+		{
+			loading._sliderRoot = Child(loading.gameObject, "SliderRoot").GetComponent<RectTransform>();
+		}
+
+		static GameObject CloudSyncPrefab()
+		{
+			GameObject go = Template("CloudSync", typeof(RectTransform));
+			CloudSyncDialog dialog = go.AddComponent<CloudSyncDialog>();
+			dialog._bodyText1 = Child(go, "Body1", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			dialog._bodyText2 = Child(go, "Body2", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			return go;
+		}
+
+		/// <summary>
+		/// One dialog for downloading, no internet and errors: a progress bar, one or two buttons
+		/// and their texts; its root is a canvas that the loading screen puts on top.
+		/// </summary>
+		static GameObject DownloadingAndErrorPrefab()
+		{
+			GameObject go = Template("DownloadingAndError", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
+			DownloadingAndErrorDialog dialog = go.AddComponent<DownloadingAndErrorDialog>();
+			dialog._title = Text(go, "Title");
+			dialog._mainText = Text(go, "Main");
+			dialog._errorText = Text(go, "Error");
+			dialog._progressBar = Child(go, "Progress", typeof(Image)).GetComponent<Image>();
+			dialog._allButtons = Child(go, "Buttons");
+			dialog._oneButtons = Child(dialog._allButtons, "One");
+			dialog._oneButtonText = Text(UiButton(dialog._oneButtons, "Button").gameObject, "Text");
+			dialog._twoButtons = Child(dialog._allButtons, "Two");
+			dialog._twoButtonText1 = Text(UiButton(dialog._twoButtons, "Button1").gameObject, "Text");
+			dialog._twoButtonText2 = Text(UiButton(dialog._twoButtons, "Button2").gameObject, "Text");
+			dialog._closeButtonX = UiButton(go, "Close").gameObject;
+			return go;
+		}
+
+		static GameObject UpdateDialogPrefab()
+		{
+			GameObject go = Template("Update", typeof(RectTransform));
+			UpdateDialog dialog = go.AddComponent<UpdateDialog>();
+			dialog._bodyText = Text(go, "Body");
+			dialog._closeButton = UiButton(go, "Close").gameObject;
+			dialog._noThanksButton = UiButton(go, "NoThanks").gameObject;
+			UiButton(go, "Upgrade");
+			return go;
+		}
+
+		static GameObject LocationGatePrefab()
+		{
+			GameObject go = Template("LocationGate", typeof(RectTransform));
+			go.AddComponent<LocationGateScreen>()._guid = Text(go, "Guid");
+			return go;
+		}
+
+		/// <summary>
+		/// The age gate: a keypad of the ten digits with OK and clear, or, in its ranges form, a
+		/// button for each age range holding the range's lowest age; the close button that the
+		/// options' age button shows, and the error panel.
+		/// </summary>
+		static GameObject AgeGatePrefab(string name, bool ranges)
+		{
+			GameObject go = Template(name, typeof(RectTransform));
+			AgeGateScreen gate = go.AddComponent<AgeGateScreen>();
+			Set(gate, "_useAgeRanges", ranges);
+			Set(gate, "_ageText", Text(go, "Age"));
+			var digits = new System.Collections.Generic.List<AgeGateScreen.DigitButton>();
+			foreach (string digit in ranges ? new[] { "1", "13", "18" } : new[] { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" })
+			{
+				digits.Add(new AgeGateScreen.DigitButton { _digit = digit, _button = UiButton(go, "Digit" + digit) });
+			}
+			Set(gate, "_digitButtons", digits);
+			Set(gate, "_okButton", UiButton(go, "Ok"));
+			Set(gate, "_clearButton", UiButton(go, "Clear"));
+			Button close = UiButton(go, "Close");
+			close.gameObject.SetActive(false);
+			Set(gate, "_closeButton", close);
+			RectTransform error = Child(go, "Error").GetComponent<RectTransform>();
+			error.gameObject.SetActive(false);
+			Set(gate, "_errorPanel", error);
+			Set(gate, "_errorText", Text(error.gameObject, "Text"));
+			Set(gate, "_errorMessage", "Please enter your age.");
+			Set(gate, "_errorMessageUnderage", "Sorry, you are not old enough to play.");
+			return go;
+		}
+
+		/// <summary>
+		/// The FAQ: three panels side by side (categories, a category's questions, the answer with
+		/// its links), with the prefabs of the category and question buttons, the page and the
+		/// links.
+		/// </summary>
+		static GameObject FaqPrefab()
+		{
+			GameObject go = Template("Faq", typeof(RectTransform), typeof(WindowV2));
+			FaqWindow faq = go.AddComponent<FaqWindow>();
+			RectTransform list = Child(go, "ListView").GetComponent<RectTransform>();
+			list.sizeDelta = new Vector2(2400f, 0f);
+			Set(faq, "_listView", list);
+			Set(faq, "_faqHolder", go.GetComponent<RectTransform>());
+			Set(faq, "_buttonsRoot", Child(list.gameObject, "Categories").GetComponent<RectTransform>());
+			Set(faq, "_pagesRoot", Child(list.gameObject, "Pages").GetComponent<RectTransform>());
+			GameObject answer = Child(list.gameObject, "Answer");
+			Set(faq, "_quesitonTitle", Text(answer, "Title"));
+			Set(faq, "_questionBody", Text(answer, "Body"));
+			Set(faq, "_questionBodyCentered", Text(answer, "BodyCentered"));
+			Set(faq, "_linksRoot", Child(answer, "Links").GetComponent<RectTransform>());
+
+			GameObject page = Template("FaqPage", typeof(RectTransform));
+			FaqPage p = page.AddComponent<FaqPage>();
+			Set(p, "_title", Text(page, "Title"));
+			Set(p, "_backButton", UiButton(page, "Back"));
+			Set(p, "_buttonsRoot", Child(page, "Questions").GetComponent<RectTransform>());
+			Set(faq, "_faqPagePrefab", p);
+			faq._faqButtonPrefab = FaqButtonPrefab("FaqCategoryButton");
+			faq._questionButtonPrefab = FaqButtonPrefab("FaqQuestionButton");
+			Set(faq, "_linkButtonPrefab", LinkButtonPrefab("FaqLink"));
+			Set(faq, "_normalButtonPrefab", LinkButtonPrefab("FaqNormalLink"));
+			return go;
+		}
+
+		static FaqCategoryButton FaqButtonPrefab(string name)
+		{
+			GameObject go = Template(name, typeof(RectTransform));
+			FaqCategoryButton button = go.AddComponent<FaqCategoryButton>();
+			Set(button, "_button", go.AddComponent<Button>());
+			Set(button, "_text", Text(go, "Text"));
+			Set(button, "_description", Text(go, "Description"));
+			return button;
+		}
+
+		static LinkButton LinkButtonPrefab(string name)
+		{
+			GameObject go = Template(name, typeof(RectTransform), typeof(Image), typeof(Button));
+			LinkButton link = go.AddComponent<LinkButton>();
+			Set(link, "_text", Text(go, "Text"));
+			return link;
+		}
+
+		/// <summary>
+		/// The FAQ's data: one category whose question's link is the window's own contact handler.
+		/// </summary>
+		static FaqData FaqContents()
+		{
+			FaqData data = ScriptableObject.CreateInstance<FaqData>();
+			FaqData.SectionPart contact = new FaqData.SectionPart { _title = "How do I contact support?", _body = "Tap Contact Us to write to us." };
+			contact._links.Add(new LinkButton.Data { _caption = "Contact Us", _message = "Pressed_ContactUs", _style = LinkButton.Data.Style.Normal });
+			FaqData.Category support = new FaqData.Category { _title = "Support" };
+			support._parts.Add(contact);
+			data._categories.Add(support);
+			return data;
+		}
+
+		/// <summary>
+		/// The review questionnaire: a start page, the overall rating (the page whose rating under
+		/// five hides the store's review area) and the finish page that pays, each with its
+		/// progress arrow.
+		/// </summary>
+		static GameObject ReviewQuestionnairePrefab()
+		{
+			GameObject go = Template("RateUs", typeof(RectTransform));
+			ReviewQuestionnaireScreen screen = go.AddComponent<ReviewQuestionnaireScreen>();
+			screen._titleText = Text(go, "Title");
+			screen._coinReward = Text(go, "CoinReward");
+			screen._chest = Child(go, "Chest").transform;
+			var types = new[] { ReviewQuestionnaireScreen.QuestionnairePageType.Start, ReviewQuestionnaireScreen.QuestionnairePageType.Overall, ReviewQuestionnaireScreen.QuestionnairePageType.Finish };
+			screen._pages = new ReviewQuestionnaireScreen.QuestionnairePage[types.Length];
+			screen._arrows = new ReviewQuestionnaireProgressArrow[types.Length];
+			for (int i = 0; i < types.Length; i++)
+			{
+				GameObject root = Child(go, types[i].ToString(), typeof(CanvasGroup));
+				root.SetActive(i == 0);
+				screen._pages[i] = new ReviewQuestionnaireScreen.QuestionnairePage { _pageRoot = root, _type = types[i] };
+				GameObject arrow = Child(go, "Arrow" + i);
+				ReviewQuestionnaireProgressArrow a = arrow.AddComponent<ReviewQuestionnaireProgressArrow>();
+				a._number = Child(arrow, "Number");
+				a._checkmark = Child(arrow, "Checkmark");
+			}
+			screen._appStoreFilterPage = 1;
+			screen._appStoreReviewArea = Child(screen._pages[2]._pageRoot, "AppStoreReview");
+			return go;
+		}
+
+		/// <summary>
+		/// The options window's admin panel, which it instantiates under its debug buttons holder
+		/// for an admin: the buttons' handler, its pages and the button prefab.
+		/// </summary>
+		static GameObject DebugButtonsPrefab()
+		{
+			GameObject go = Template("OptionsScreenDebugButtons", typeof(RectTransform));
+			// Its Awake makes the buttons that the handler's Awake reads.
+			OptionsScreenDebugButtons buttons = go.AddComponent<OptionsScreenDebugButtons>();
+			go.AddComponent<DebugButtonsHandler>();
+			buttons._server = Text(go, "Server");
+			buttons._latestBoard = Text(go, "LatestBoard");
+			buttons._versionNumber = Text(go, "Version");
+
+			GameObject button = Template("DebugButton", typeof(RectTransform));
+			buttons._buttonPrefab = button.AddComponent<DebugButton>();
+			buttons._buttonPrefab._button = UiButton(button, "Button");
+			buttons._buttonPrefab._text = Text(button, "Text");
+
+			GameObject page = Template("DebugPage", typeof(RectTransform));
+			buttons._pagePrefab = page.AddComponent<DebugPage>();
+			buttons._pagePrefab._leftSide = Child(page, "Left").GetComponent<RectTransform>();
+			buttons._pagePrefab._rightSide = Child(page, "Right").GetComponent<RectTransform>();
+			buttons._pagePrefab._mid = Child(page, "Mid").GetComponent<RectTransform>();
+			return go;
+		}
+	}
+}
