@@ -15,6 +15,7 @@ public class SettingsTests : IDisposable
     public void Dispose()
     {
         DataPersister.IsAdmin = false;
+        TestScene.AgeGateAnswer = "25";
         TestScene.Unload(_server);
     }
 
@@ -39,12 +40,6 @@ public class SettingsTests : IDisposable
         Scenes.Run(() => false, 0.5f);
     }
 
-    static AgeGateScreen AgeGate()
-    {
-        Assert.True(Scenes.Run(() => Shown(AgeGateScreen.instance), 40f));
-        return AgeGateScreen.instance;
-    }
-
     // A new player is asked for their age: an age under 13 is refused, a second one locks the gate
     // for four hours, in which even an age over the limit is refused; once the lock has passed
     // (the server's clock moved on through the game's own time command) an age over it is taken
@@ -53,8 +48,10 @@ public class SettingsTests : IDisposable
     public void TheAgeGateRefusesAnAgeUnderTheLimitAndAcceptsOneOverItOnceTheLockHasPassed()
     {
         Host.Reset();
+        TestScene.AgeGateAnswer = null;
         _server = TestScene.FirstStart();
-        AgeGateScreen gate = AgeGate();
+        Assert.True(Scenes.Run(() => Shown(AgeGateScreen.instance), 40f));
+        AgeGateScreen gate = AgeGateScreen.instance;
         PersistedDataLog log = DataPersister.instance._log;
 
         EnterAge(gate, "12");
@@ -71,15 +68,14 @@ public class SettingsTests : IDisposable
         Assert.True(Scenes.Run(() => AgeGateScreen.instance == null, 5f));
     }
 
-    // A version that the server requires is above the app's: once the player is past the age gate
-    // the update dialog says so with no close or no-thanks button, and closing it is refused.
+    // A version that the server requires is above the app's: once the player has answered the age
+    // gate the update dialog says so with no close or no-thanks button, and closing it is refused.
     [Fact]
     public void TheRequiredUpdateDialogCannotBeClosed()
     {
         Host.Reset();
         _server = TestScene.FirstStart(server => server.RequiredVersion = AppVersion._VersionNumber + 1);
-        EnterAge(AgeGate(), "25");
-        Assert.True(Scenes.Run(() => Shown(UpdateDialog.instance), 20f));
+        Assert.True(Scenes.Run(() => Shown(UpdateDialog.instance), 40f));
         UpdateDialog dialog = UpdateDialog.instance;
         Assert.Equal(UpdateDialog.Mode.Required, dialog._mode);
         Assert.False(dialog._closeButton.activeSelf);
@@ -98,7 +94,6 @@ public class SettingsTests : IDisposable
     {
         Host.Reset();
         _server = TestScene.FirstStart();
-        EnterAge(AgeGate(), "25");
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
 
         OptionsScreen options = OpenOptions();
