@@ -203,7 +203,7 @@ namespace GamePlayer
 				root.SetActive(i == 0);
 				screen._pages[i] = new ReviewQuestionnaireScreen.QuestionnairePage { _pageRoot = root, _type = types[i] };
 				GameObject arrow = Child(go, "Arrow" + i);
-				ReviewQuestionnaireProgressArrow a = arrow.AddComponent<ReviewQuestionnaireProgressArrow>();
+				ReviewQuestionnaireProgressArrow a = screen._arrows[i] = arrow.AddComponent<ReviewQuestionnaireProgressArrow>();
 				a._number = Child(arrow, "Number");
 				a._checkmark = Child(arrow, "Checkmark");
 			}
