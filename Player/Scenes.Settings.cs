@@ -1,9 +1,10 @@
 // Part of the start: the system dialogs (cloud sync, device guid conflict, downloading and error,
 // the version check's update dialog, the location gate, the loading screen's progress bar), the
 // options' screens (the age gate and its ranges form, the FAQ with its data, about), the review
-// questionnaire (rateUs) and the options window's admin panel (OptionsScreenDebugButtons with its
-// DebugButtonsHandler, pages and buttons). Placeholders holding the game's own components and the
-// fields their code reads; the game opens each by its footprint name.
+// questionnaire (rateUs) with the classic machine's step that asks for it (ReviewPopupFlow), and
+// the options window's admin panel (OptionsScreenDebugButtons with its DebugButtonsHandler, pages
+// and buttons). Placeholders holding the game's own components and the fields their code reads;
+// the game opens each by its footprint name.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -26,6 +27,9 @@ namespace GamePlayer
 			footprint.faqData = FaqContents();
 			footprint.about = Window(Template("About", typeof(RectTransform), typeof(WindowV2)));
 			footprint.rateUs = Window(ReviewQuestionnairePrefab());
+			// The classic machine's step that asks for the review after a big win, after the quests'.
+			GameObject flow = Resources.Load<GameObject>("slot machine - " + ClassicMachine.ID).GetComponent<SlotMachineThemeConfig>()._themeSpecificUIObjectPrefab;
+			Child(flow, "Review", typeof(ReviewPopupFlow)).GetComponent<FlowMechanics>().executionOrder = 40;
 		}
 
 		/// <summary>
