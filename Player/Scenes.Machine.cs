@@ -4,6 +4,7 @@
 // tuning (reel strips, paytable, paylines) is Resources/tuning - classic.txt.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace GamePlayer
 {
@@ -107,14 +108,22 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The theme's own object: the steps that run in turn after the reels stop (SlotMachineFlow),
-		/// which show the winning paylines, pay the win and make the machine ready again.
+		/// which show the winning paylines, pay the win, show a big win, start and end free spins
+		/// and make the machine ready again.
 		/// </summary>
 		static GameObject FlowPrefab()
 		{
 			GameObject go = Template("classic - flow", typeof(SlotMachineFlow));
 			Child(go, "Paylines", typeof(PaylinesFlow)).GetComponent<FlowMechanics>().executionOrder = 10;
 			Child(go, "Credits", typeof(CreditsFlow)).GetComponent<FlowMechanics>().executionOrder = 20;
+			Child(go, "BigWin", typeof(BigWinFlow)).GetComponent<FlowMechanics>().executionOrder = 25;
+			Child(go, "FreeSpinsStart", typeof(FreeSpinsStartFlow)).GetComponent<FlowMechanics>().executionOrder = 40;
+			Child(go, "FreeSpinsEnd", typeof(FreeSpinsEndFlow)).GetComponent<FlowMechanics>().executionOrder = 50;
 			Child(go, "AutoSpin", typeof(AutoSpinFlow)).GetComponent<FlowMechanics>().executionOrder = 100;
+			// The views the steps find on the theme's object: the big-win sounds and the banner
+			// that free spins start with.
+			go.AddComponent<GenericBigWinSounds>();
+			go.AddComponent<CustomFreeSpinsBanner>();
 			return go;
 		}
 
@@ -132,7 +141,9 @@ namespace GamePlayer
 		/// <summary>
 		/// How the reels move: every reel spins forward at 20 symbols a second, the first for a
 		/// second and each next one a quarter second longer; halfway it cuts to the strip position
-		/// from which it lands on the outcome.
+		/// from which it lands on the outcome. A second press stops them in the same way, the
+		/// first after a quarter second and each next one a tenth later. A win of 10 times the
+		/// bet is big, of 25 mega, of 50 epic.
 		/// </summary>
 		static ReelSpinList ReelSpinListPrefab()
 		{
@@ -143,7 +154,18 @@ namespace GamePlayer
 			normal._symbolsPerSecond = 20f;
 			ReelSpinBlock block = Child(go, "NormalBlock", typeof(ReelSpinBlock)).GetComponent<ReelSpinBlock>();
 			block._movementConfig = normal;
-			ReelSpinSequence sequence = Child(go, "NormalSpin", typeof(ReelSpinSequence)).GetComponent<ReelSpinSequence>();
+			list._normalSpinNoSuspense = SpinSequence(go, "NormalSpin", block, 1f, 0.25f);
+			list._quickStop = SpinSequence(go, "QuickStop", block, 0.25f, 0.1f);
+			list._quickStopFreeSpins = list._quickStop;
+			list._bigWinAmount = 10f;
+			list._megaWinAmount = 25f;
+			list._epicWinAmount = 50f;
+			return list;
+		}
+
+		static ReelSpinSequence SpinSequence(GameObject list, string name, ReelSpinBlock block, float firstTime, float step)
+		{
+			ReelSpinSequence sequence = Child(list, name, typeof(ReelSpinSequence)).GetComponent<ReelSpinSequence>();
 			sequence._type = ReelSpinSequence.ReelSpinSequenceType.NormalSpin;
 			sequence._reelSequences = new System.Collections.Generic.List<SingleReelSequence>();
 			for (int reel = 0; reel < 5; reel++)
@@ -151,14 +173,13 @@ namespace GamePlayer
 				SingleReelSequence reelSequence = Child(sequence.gameObject, "Reel" + reel, typeof(SingleReelSequence)).GetComponent<SingleReelSequence>();
 				var timed = new SingleReelSequence.TimedReelSpinBlock();
 				timed._block = block;
-				timed._time = 1f + 0.25f * reel;
+				timed._time = firstTime + step * reel;
 				timed._cut = true;
 				timed._cutTime = 0.5f;
 				reelSequence._spinBlocks = new[] { timed };
 				sequence._reelSequences.Add(reelSequence);
 			}
-			list._normalSpinNoSuspense = sequence;
-			return list;
+			return sequence;
 		}
 
 		/// <summary>
@@ -232,7 +253,58 @@ namespace GamePlayer
 			Balance(go, "Bet", CreditBalance.CreditBalanceType.BetAmount);
 			Balance(go, "LastWin", CreditBalance.CreditBalanceType.LastWin);
 			Balance(go, "FreeSpins", CreditBalance.CreditBalanceType.FreeSpin);
+			ui._nextRewardSlider = NextRewardSlider(go);
+			// Where the information messages show.
+			ui._youWonX = Text(go, "YouWonX");
+			ui._xPaysY = Text(go, "XPaysY");
 			return go;
+		}
+
+		/// <summary>
+		/// The slider that tells what the next level unlocks: it slides in from the right with its
+		/// text and the reward's picture.
+		/// </summary>
+		static NextRewardSlider NextRewardSlider(GameObject ui)
+		{
+			GameObject go = Child(ui, "NextRewardSlider");
+			NextRewardSlider slider = go.AddComponent<NextRewardSlider>();
+			slider._root = Child(go, "Root").transform;
+			slider._offScreenPos = 600f;
+			slider._animInTime = 0.4f;
+			slider._animOutTime = 0.4f;
+			slider._holdTime = 3f;
+			slider._freeMaxBetImage = Child(slider._root.gameObject, "FreeMaxBet");
+			slider._pinataImage = Child(slider._root.gameObject, "Pinata", typeof(Image)).GetComponent<Image>();
+			slider._themeRoot = Child(slider._root.gameObject, "Theme");
+			slider._themeImage = Child(slider._themeRoot, "Image", typeof(RawImage)).GetComponent<RawImage>();
+			slider._themeLoadingSpinner = Child(slider._themeRoot, "Spinner");
+			slider._bottomText = Text(slider._root.gameObject, "Bottom");
+			slider._topText = Text(slider._root.gameObject, "Top");
+			slider._freeMaxBetUnlock = "LEVEL %LEVEL%: FREE MAX BET";
+			slider._pinataUnlock = "LEVEL %LEVEL%: %REWARD%";
+			slider._themeUnlock = "LEVEL %LEVEL%: %REWARD%";
+			return slider;
+		}
+
+		/// <summary>
+		/// What the big-win text shows and plays: the count-up and message texts, the faders, the
+		/// block that takes the click, and the coin fountains of a big, mega and epic win.
+		/// </summary>
+		static void BigWinTextParts(GameObject bigTexts)
+		{
+			BigWinText text = bigTexts.GetComponent<BigWinText>();
+			GameObject banner = text._customBigWin._t.gameObject;
+			text._customBigWin._text = Text(banner, "Amount");
+			text._customBigWin._messageBox = Text(banner, "Message");
+			text._customBigWin._extraText = Text(banner, "Extra");
+			text._customBigWin._fader = Child(banner, "Fader", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			text._customBigWin._customFader = Child(banner, "CustomFader", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			text._clickCaptureCanvas = Child(bigTexts, "ClickCapture", typeof(Canvas));
+			text._clickCaptureCanvas.SetActive(false);
+			PrefabFootprintConfig footprint = Resources.Load<GameObject>("game-settings").GetComponent<GameSettingsAsset>()._footprint._value;
+			footprint.coinFountain = Window(Template("coin fountain", typeof(ParticleSystem)));
+			footprint.coinFountainMega = Window(Template("coin fountain - mega", typeof(ParticleSystem)));
+			footprint.coinFountainEpic = Window(Template("coin fountain - epic", typeof(ParticleSystem)));
 		}
 
 		static tk2dFcButtonWrapper ButtonWrapper(GameObject parent, string name)

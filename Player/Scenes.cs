@@ -121,7 +121,7 @@ namespace GamePlayer
 			GameObject loading = SceneObject("GameLoadingManager");
 			GameLoadingManager manager = loading.AddComponent<GameLoadingManager>();
 			manager._uiCanvas = canvas.transform;
-			manager._prizeDef = loading.AddComponent<TreasurePrizeDefinitions>();
+			manager._prizeDef = PrizeDefinitions(loading);
 			manager._importantStuff = ImportantStuffPrefab();
 			manager._reelSpinManager = ReelSpinManagerPrefab();
 			manager._spewManager = SpewManagerPrefab();
@@ -166,6 +166,7 @@ namespace GamePlayer
 			coin._middleT = Child(spew._coinPrefab, "Middle").transform;
 			coin._bottomT = Child(spew._coinPrefab, "Bottom").transform;
 			spew._coinHitFxPrefab = Template("CoinHit", typeof(CoinHitAnimation)).GetComponent<CoinHitAnimation>();
+			CoinPile(go);
 			return go;
 		}
 
@@ -200,6 +201,7 @@ namespace GamePlayer
 			Register(Template("lobbycard-promos2", typeof(RectTransform), typeof(ThemeSelectorCard)));
 			Register(Template("AppsFlyerTrackerCallbacks", typeof(AppsFlyerTrackerCallbacks)));
 			Register(BigTextsPrefab());
+			BigWinTextParts(Resources.Load<GameObject>("BigTexts"));
 			Register(SlotMachinePrefab());
 			RegisterDailyWheel();
 		}
@@ -228,6 +230,7 @@ namespace GamePlayer
 			RegisterClassicMachine(asset, footprint);
 			RegisterQuests(footprint);
 			RegisterWinNotifications(footprint);
+			RegisterLevels(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
