@@ -122,7 +122,8 @@ namespace GamePlayer
 			Child(go, "AutoSpin", typeof(AutoSpinFlow)).GetComponent<FlowMechanics>().executionOrder = 100;
 			// The views the steps find on the theme's object: the big-win sounds and the banner
 			// that free spins start with.
-			go.AddComponent<GenericBigWinSounds>();
+			// A sound for each of a big, mega and epic win.
+			go.AddComponent<GenericBigWinSounds>()._machineSpecialBigWinSounds = new GenericBigWinSounds.RangedSound[3];
 			go.AddComponent<CustomFreeSpinsBanner>();
 			return go;
 		}

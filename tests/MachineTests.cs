@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using GamePlayer;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// The classic machine played whole from the Player's start: spins give XP and a level-up pays its
+// reward; a big win shows its text; scatters' free spins start, count down and end with their
+// screens; and back in the lobby the classic tile opens the machine again.
+public class MachineTests : IDisposable
+{
+    readonly List<string> _errors = new List<string>();
+    GameServer.Server _server;
+
+    public MachineTests()
+    {
+        Host.Reset();
+        Application.logMessageReceived += Count;
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= Count;
+        TestScene.Unload(_server);
+    }
+
+    void Count(string message, string stackTrace, LogType type)
+    {
+        if (type == LogType.Exception)
+        {
+            _errors.Add(message + "\n" + stackTrace);
+        }
+    }
+
+    // A new player in the classic machine, whose server draws spins from the given seed.
+    SlotMachineModel Start(int seed)
+    {
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(seed));
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        return SlotMachine.instance._model;
+    }
+
+    // The player presses the spin button and plays until done() or the machine is ready again.
+    static bool Spin(Func<bool> done = null)
+    {
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+        Scenes.Run(() => !TestScene.InFirstMachine(), 5f);
+        return Play(done);
+    }
+
+    // Frames until done() or the machine is ready for a spin; the player taps the big-win text
+    // whenever it waits for a tap.
+    static bool Play(Func<bool> done = null)
+    {
+        BigWinText bigWin = Core.Get<BigWinText>();
+        return Scenes.Run(() =>
+        {
+            if (done != null && done())
+            {
+                return true;
+            }
+            if (bigWin._isWaitingForInput)
+            {
+                bigWin.CustomBigWinOnClick();
+            }
+            return TestScene.InFirstMachine();
+        }, 30f);
+    }
+
+    // Each spin gives XP; once the XP reaches level 1's 4000 the level-up banner slides in and
+    // pays level 1's 1000 coins, and the player is level 2.
+    [Fact]
+    public void SpinsGiveXpUntilALevelUpPaysItsReward()
+    {
+        Start(1);
+        PersistedData data = DataPersister.instance._data;
+        Spin();
+        Assert.True(data.xpAmount > 0);
+        LevelUpAnimationSilent banner = null;
+        double coins = 0;
+        for (int spin = 0; spin < 10 && banner == null; spin++)
+        {
+            Spin(() => (banner = UnityEngine.Object.FindObjectOfType<LevelUpAnimationSilent>()) != null);
+            coins = data.numCoins;
+        }
+        Assert.NotNull(banner);
+        Assert.True(Scenes.Run(() => data.xpLevel == 2, 10f));
+        Assert.Equal(coins + 1000, data.numCoins, 6);
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
+    // The first spin wins more than ten times the bet: the big-win text counts up to the win.
+    [Fact]
+    public void ABigWinShowsItsText()
+    {
+        SlotMachineModel model = Start(29);
+        BigWinText bigWin = Core.Get<BigWinText>();
+        Assert.True(Spin(() => bigWin._isWaitingForInput));
+        Assert.True(model._gotBigWin);
+        Assert.True(bigWin._customBigWin._t.gameObject.activeSelf);
+        string win = model._currentSpinResultSummary._totalPayout.ToString("N0");
+        Assert.True(Scenes.Run(() => bigWin._customBigWin._text.text == win, 20f));
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
+    // The first spin's scatters win free spins: their start banner shows how many, each free spin
+    // counts one down at no bet, and the last one shows their summary and ends them.
+    [Fact]
+    public void ScattersFreeSpinsStartCountDownAndEnd()
+    {
+        SlotMachineModel model = Start(22);
+        BigWinText bigWin = Core.Get<BigWinText>();
+        Assert.True(Spin(() => SlotMachine.instance._state == SlotMachine.State.FreeSpinsStartScreen && bigWin._isBlockingFlow));
+        int won = model._numFreeSpins;
+        Assert.True(won > 0);
+        Assert.True(Scenes.Run(() => bigWin._customBigWin._messageBox.text == won + " FREE SPINS WON!", 5f));
+        Assert.True(Play());
+        double coins = DataPersister.instance._data.numCoins;
+        bool summary = false;
+        for (int left = won - 1; left >= 0; left--)
+        {
+            Spin(() => summary |= SlotMachine.instance._state == SlotMachine.State.FreeSpinsSummary);
+            Assert.Equal(left, model._numFreeSpins);
+        }
+        Assert.True(summary);
+        Assert.False(model._isFreeSpinningOrWonFreeSpins);
+        Assert.True(DataPersister.instance._data.numCoins >= coins);
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
+    // Back in the lobby, a tap on the classic tile opens the classic machine again.
+    [Fact]
+    public void BackInTheLobbyTheClassicTileOpensTheMachine()
+    {
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        UITileNew classic = Array.Find(UnityEngine.Object.FindObjectsOfType<UITileNew>(), tile => tile._theme != null && tile._theme._id == ClassicMachine.ID);
+        Assert.NotNull(classic);
+        classic.OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Left });
+        Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.SlotMachine && TestScene.InFirstMachine(), 30f));
+        Assert.Equal(ClassicMachine.ID, SlotMachine.instance._themeConfig._id);
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+}
