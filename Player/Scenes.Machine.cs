@@ -27,7 +27,7 @@ namespace GamePlayer
 			// Reels move by the spin sequence that the spin's outcome names, else the theme's plain one.
 			settings._reelSpinManagerMode._value = ReelSpinManager.ReelSpinManagerMode.SetModeBasedOnServerSpins;
 			footprint.reelsConfigData = "ReelsConfigData";
-			footprint.genericBigWin = Template("BigWin - generic", typeof(BigWinTextSkin)).GetComponent<BigWinTextSkin>();
+			footprint.genericBigWin = BigWinSkin();
 			Register(ReelsConfigDataPrefab());
 			ReelsConfigAsset reels = ReelsConfig3x5();
 			Host.RegisterResource("reels config - 3x5", reels);
@@ -285,6 +285,24 @@ namespace GamePlayer
 			slider._pinataUnlock = "LEVEL %LEVEL%: %REWARD%";
 			slider._themeUnlock = "LEVEL %LEVEL%: %REWARD%";
 			return slider;
+		}
+
+		/// <summary>
+		/// The big-win text's skin: the same label for a big, mega and epic win, for free spins'
+		/// summary and for a message (the free spins won), with the win's count-up and the message.
+		/// </summary>
+		static BigWinTextSkin BigWinSkin()
+		{
+			BigWinTextSkin skin = Template("BigWin - generic", typeof(BigWinTextSkin)).GetComponent<BigWinTextSkin>();
+			GameObject go = Template("BigWin - label", typeof(BigWinTextSkin));
+			BigWinTextSkin label = go.GetComponent<BigWinTextSkin>();
+			label._creditText = Text(go, "Amount");
+			label._messageBox = Text(go, "Message");
+			Func<BigWinTextSkin.RangedLabel> ranged = () => new BigWinTextSkin.RangedLabel { _instantiatedObjectPrefab = go.transform, _centerOnReels = false };
+			skin._labels = new[] { ranged(), ranged(), ranged() };
+			skin._freeSpinsLabels = new[] { ranged(), ranged(), ranged() };
+			skin._specificLabel = ranged();
+			return skin;
 		}
 
 		/// <summary>

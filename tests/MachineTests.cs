@@ -102,7 +102,8 @@ public class MachineTests : IDisposable
         Assert.True(model._gotBigWin);
         Assert.True(bigWin._customBigWin._t.gameObject.activeSelf);
         string win = model._currentSpinResultSummary._totalPayout.ToString("N0");
-        Assert.True(Scenes.Run(() => bigWin._customBigWin._text.text == win, 20f));
+        BigWinTextSkin label = bigWin._customBigWin._instantiatedObject.GetComponent<BigWinTextSkin>();
+        Assert.True(Scenes.Run(() => label._creditText.text == win, 20f));
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
@@ -116,17 +117,18 @@ public class MachineTests : IDisposable
         Assert.True(Spin(() => SlotMachine.instance._state == SlotMachine.State.FreeSpinsStartScreen && bigWin._isBlockingFlow));
         int won = model._numFreeSpins;
         Assert.True(won > 0);
-        Assert.True(Scenes.Run(() => bigWin._customBigWin._messageBox.text == won + " FREE SPINS WON!", 5f));
+        BigWinTextSkin label = bigWin._customBigWin._instantiatedObject.GetComponent<BigWinTextSkin>();
+        Assert.True(Scenes.Run(() => label._messageBox.text == won + " FREE SPINS WON!", 5f));
         Assert.True(Play());
         double coins = DataPersister.instance._data.numCoins;
         bool summary = false;
         for (int left = won - 1; left >= 0; left--)
         {
-            Spin(() => summary |= SlotMachine.instance._state == SlotMachine.State.FreeSpinsSummary);
+            Assert.True(Spin(() => (summary |= SlotMachine.instance._state == SlotMachine.State.FreeSpinsSummary) && false));
             Assert.Equal(left, model._numFreeSpins);
         }
         Assert.True(summary);
-        Assert.False(model._isFreeSpinningOrWonFreeSpins);
+        Assert.False(SlotMachine.instance._isFreeSpinningOrWonFreeSpins);
         Assert.True(DataPersister.instance._data.numCoins >= coins);
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
