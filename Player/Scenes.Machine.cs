@@ -29,6 +29,7 @@ namespace GamePlayer
 			footprint.reelsConfigData = "ReelsConfigData";
 			footprint.genericBigWin = BigWinSkin();
 			Register(ReelsConfigDataPrefab());
+			footprint.paytable = Window(PaytablePrefab());
 			ReelsConfigAsset reels = ReelsConfig3x5();
 			Host.RegisterResource("reels config - 3x5", reels);
 
@@ -285,6 +286,83 @@ namespace GamePlayer
 			slider._pinataUnlock = "LEVEL %LEVEL%: %REWARD%";
 			slider._themeUnlock = "LEVEL %LEVEL%: %REWARD%";
 			return slider;
+		}
+
+		/// <summary>
+		/// The paytable window: its pages of symbols with their pays, of the special symbols with
+		/// their rules and of the paylines, the caption, and the back and forward buttons.
+		/// </summary>
+		static GameObject PaytablePrefab()
+		{
+			GameObject go = Template("Paytable", typeof(RectTransform));
+			Paytable paytable = go.AddComponent<Paytable>();
+			paytable._rootPages = Child(go, "Pages").transform;
+			paytable._caption = Text(go, "Caption");
+			paytable._captionDetails = Text(go, "CaptionDetails");
+			paytable._backButton = UiButton(go, "Back").transform;
+			paytable._forwardButton = UiButton(go, "Forward").transform;
+
+			GameObject symbols = PaytablePageTemplate("paytable - symbols", PaytablePage.Layout.Symbols, typeof(LayoutSymbols));
+			LayoutSymbols symbolsPage = symbols.GetComponent<LayoutSymbols>();
+			symbolsPage._root = Child(symbols, "Symbols").transform;
+			symbolsPage._caption = Text(symbols, "Caption");
+			GameObject special = PaytablePageTemplate("paytable - symbol with description", PaytablePage.Layout.SymbolWithDescription, typeof(LayoutSymbolWithDescription));
+			LayoutSymbolWithDescription specialPage = special.GetComponent<LayoutSymbolWithDescription>();
+			specialPage._root = Child(special, "Symbol").transform;
+			specialPage._caption = Text(special, "Caption");
+			specialPage._text = Text(special, "Text");
+			GameObject paylines = PaytablePageTemplate("paytable - paylines", PaytablePage.Layout.Paylines, typeof(LayoutPaylines));
+			LayoutPaylines paylinesPage = paylines.GetComponent<LayoutPaylines>();
+			paylinesPage._root = Child(paylines, "Paylines").transform;
+			paylinesPage._caption = Text(paylines, "Caption");
+			paytable._pagePrefabs = new[] { symbols.GetComponent<PaytablePage>(), special.GetComponent<PaytablePage>(), paylines.GetComponent<PaytablePage>() };
+
+			GameObject symbol = Template("PaytableSymbol", typeof(RectTransform));
+			PaytableSymbol paytableSymbol = symbol.AddComponent<PaytableSymbol>();
+			paytableSymbol._symbolRoot = Child(symbol, "Root").transform;
+			paytableSymbol._symbolPosition = Child(symbol, "Position").transform;
+			paytableSymbol._background = Child(symbol, "Background", typeof(Image)).GetComponent<Image>();
+			paytableSymbol._panelPayouts = Child(symbol, "Payouts").transform;
+			paytableSymbol._payoutText = Text(paytableSymbol._panelPayouts.gameObject, "Text");
+			paytableSymbol._panelText = Child(symbol, "Description").transform;
+			paytableSymbol._descriptionText = Text(paytableSymbol._panelText.gameObject, "Text");
+			paytableSymbol._symbolNameTextRoot = Child(symbol, "Name").transform;
+			paytableSymbol._symbolNameText = Text(paytableSymbol._symbolNameTextRoot.gameObject, "Text");
+			paytable._symbolPrefab = paytableSymbol;
+			paytable._paylinePrefab = PaytablePaylinePrefab();
+			return go;
+		}
+
+		static GameObject PaytablePageTemplate(string name, PaytablePage.Layout layout, Type page)
+		{
+			GameObject go = Template(name, typeof(RectTransform), page);
+			PaytablePage paytablePage = go.GetComponent<PaytablePage>();
+			paytablePage._layout = layout;
+			paytablePage._page = go;
+			return go;
+		}
+
+		/// <summary>
+		/// A payline on the paytable: its number, and a cell for each row of each of the five
+		/// reels, lit where the line crosses.
+		/// </summary>
+		static PaytablePayline PaytablePaylinePrefab()
+		{
+			GameObject go = Template("PaytablePayline", typeof(RectTransform));
+			PaytablePayline payline = go.AddComponent<PaytablePayline>();
+			payline._bg = go.AddComponent<Image>();
+			payline._text = Text(go, "Number");
+			var layout = new PaytablePayline.Layout();
+			layout._config = ClassicMachine.REELS;
+			layout._root = Child(go, "Cells").transform;
+			layout._parts = new Image[15];
+			for (int i = 0; i < layout._parts.Length; i++)
+			{
+				layout._parts[i] = Child(layout._root.gameObject, "Cell" + i, typeof(Image)).GetComponent<Image>();
+			}
+			payline._layouts = new[] { layout };
+			payline._hideSlots = true;
+			return payline;
 		}
 
 		/// <summary>

@@ -176,7 +176,7 @@ public class Paytable : WindowV2
 				else
 					lowSymbols.Add(s);
 			}
-			else if (s._value <= SymbolValue.Mid2)
+			else if (s._value <= SymbolValue.Mid7)
 			{
 				if (s._paytableHints._isLowSymbol)
 					lowSymbols.Add(s);

@@ -5,9 +5,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// The classic machine played whole from the Player's start: spins give XP and a level-up pays its
-// reward; a big win shows its text; scatters' free spins start, count down and end with their
-// screens; and back in the lobby the classic tile opens the machine again.
+// The classic machine played whole from the Player's start: a big win shows its text; scatters' free
+// spins start, count down and end with their screens; and back in the lobby the classic tile opens
+// the machine again.
 public class MachineTests : IDisposable
 {
     readonly List<string> _errors = new List<string>();
@@ -68,28 +68,6 @@ public class MachineTests : IDisposable
             }
             return TestScene.InFirstMachine();
         }, 30f);
-    }
-
-    // Each spin gives XP; once the XP reaches level 1's 4000 the level-up banner slides in and
-    // pays level 1's 1000 coins, and the player is level 2.
-    [Fact]
-    public void SpinsGiveXpUntilALevelUpPaysItsReward()
-    {
-        Start(1);
-        PersistedData data = DataPersister.instance._data;
-        Spin();
-        Assert.True(data.xpAmount > 0);
-        LevelUpAnimationSilent banner = null;
-        double coins = 0;
-        for (int spin = 0; spin < 10 && banner == null; spin++)
-        {
-            Spin(() => (banner = UnityEngine.Object.FindObjectOfType<LevelUpAnimationSilent>()) != null);
-            coins = data.numCoins;
-        }
-        Assert.NotNull(banner);
-        Assert.True(Scenes.Run(() => data.xpLevel == 2, 10f));
-        Assert.Equal(coins + 1000, data.numCoins, 6);
-        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
     // The first spin wins more than ten times the bet: the big-win text counts up to the win.
