@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GamePlayer;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -47,16 +48,16 @@ public class MachineTests : IDisposable
         UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
         ui.Handle_spinButtonButtonDownEvent();
         ui.Handle_spinButtonButtonUpEvent(null);
-        Scenes.Run(() => !TestScene.InFirstMachine(), 5f);
+        Host.RunUntil(() => !TestScene.InFirstMachine(), 5f);
         return Play(done);
     }
 
-    // Frames until done() or the machine is ready for a spin; the player taps the big-win text
-    // whenever it waits for a tap.
-    static bool Play(Func<bool> done = null)
+    // Frames (in game time: the spins are held) until done() or, with none, until the machine is
+    // ready for a spin; the player taps the big-win text whenever it waits for a tap.
+    static bool Play(Func<bool> done = null, float seconds = 30f)
     {
         BigWinText bigWin = Core.Get<BigWinText>();
-        return Scenes.Run(() =>
+        return Host.RunUntil(() =>
         {
             if (done != null && done())
             {
@@ -66,8 +67,8 @@ public class MachineTests : IDisposable
             {
                 bigWin.CustomBigWinOnClick();
             }
-            return TestScene.InFirstMachine();
-        }, 30f);
+            return done == null && TestScene.InFirstMachine();
+        }, seconds);
     }
 
     // The first spin wins more than ten times the bet: the big-win text counts up to the win.
@@ -81,12 +82,12 @@ public class MachineTests : IDisposable
         Assert.True(bigWin._customBigWin._t.gameObject.activeSelf);
         string win = model._currentSpinResultSummary._totalPayout.ToString("N0");
         BigWinTextSkin label = bigWin._customBigWin._instantiatedObject.GetComponent<BigWinTextSkin>();
-        Assert.True(Scenes.Run(() => label._creditText.text == win, 20f));
+        Assert.True(Host.RunUntil(() => label._creditText.text == win, 20f));
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
-    // The first spin's scatters win free spins: their start banner shows how many, each free spin
-    // counts one down at no bet, and the last one shows their summary and ends them.
+    // The first spin's scatters win free spins: their start banner shows how many, they follow by
+    // themselves counting down, and the last one shows their summary and ends them.
     [Fact]
     public void ScattersFreeSpinsStartCountDownAndEnd()
     {
@@ -96,18 +97,20 @@ public class MachineTests : IDisposable
         int won = model._numFreeSpins;
         Assert.True(won > 0);
         BigWinTextSkin label = bigWin._customBigWin._instantiatedObject.GetComponent<BigWinTextSkin>();
-        Assert.True(Scenes.Run(() => label._messageBox.text == won + " FREE SPINS WON!", 5f));
-        Assert.True(Play());
-        double coins = DataPersister.instance._data.numCoins;
+        Assert.True(Host.RunUntil(() => label._messageBox.text == won + " FREE SPINS WON!", 5f));
+        // They follow by themselves, each one less, and the last shows their summary.
+        var left = new List<int> { won };
         bool summary = false;
-        for (int left = won - 1; left >= 0; left--)
+        Assert.True(Play(() =>
         {
-            Assert.True(Spin(() => (summary |= SlotMachine.instance._state == SlotMachine.State.FreeSpinsSummary) && false));
-            Assert.Equal(left, model._numFreeSpins);
-        }
-        Assert.True(summary);
-        Assert.False(SlotMachine.instance._isFreeSpinningOrWonFreeSpins);
-        Assert.True(DataPersister.instance._data.numCoins >= coins);
+            if (model._numFreeSpins != left[left.Count - 1])
+            {
+                left.Add(model._numFreeSpins);
+            }
+            summary |= SlotMachine.instance._state == SlotMachine.State.FreeSpinsSummary;
+            return summary && !SlotMachine.instance._isFreeSpinningOrWonFreeSpins && TestScene.InFirstMachine();
+        }, 60f));
+        Assert.Equal(Enumerable.Range(0, won + 1).Reverse(), left);
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 

@@ -52,8 +52,22 @@ public class PlayTests
         ui.Handle_spinButtonButtonDownEvent();
         ui.Handle_spinButtonButtonUpEvent(null);
         Assert.True(SlotMachine.instance._isSpinning);
-        Assert.True(Host.RunUntil(TestScene.InFirstMachine, 20f));
+        Assert.True(RunUntil(TestScene.InFirstMachine, 20f));
         return SlotMachine.instance._lastSpinResultSummary;
+    }
+
+    // Frames until done(); the player taps the big-win text whenever it waits for a tap.
+    static bool RunUntil(Func<bool> done, float seconds)
+    {
+        BigWinText bigWin = Core.Get<BigWinText>();
+        return Host.RunUntil(() =>
+        {
+            if (bigWin._isWaitingForInput)
+            {
+                bigWin.CustomBigWinOnClick();
+            }
+            return done();
+        }, seconds);
     }
 
     // The new player's first spin: each reel stops showing the board the spin's outcome made, the
@@ -120,13 +134,13 @@ public class PlayTests
             for (int left = trigger._freeSpins - 1; left >= 0; left--)
             {
                 double coins = Coins;
-                Assert.True(Host.RunUntil(() => SlotMachine.instance._isSpinning, 10f));
+                Assert.True(RunUntil(() => SlotMachine.instance._isSpinning, 10f));
                 Assert.Equal(SlotMachineModel.SpinType.FreeSpin, model._spinType);
                 Assert.Equal(left, model._numFreeSpins);
-                Assert.True(Host.RunUntil(() => TestScene.InFirstMachine() || model._numFreeSpins < left, 20f));
+                Assert.True(RunUntil(() => TestScene.InFirstMachine() || model._numFreeSpins < left, 20f));
                 Assert.Equal(coins + model._currentSpinResultSummary._totalPayout, Coins, 6);
             }
-            Assert.True(Host.RunUntil(TestScene.InFirstMachine, 20f));
+            Assert.True(RunUntil(TestScene.InFirstMachine, 20f));
 
             double after = Coins;
             Spin();

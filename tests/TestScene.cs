@@ -173,6 +173,8 @@ static class TestScene
             ((IDictionary)typeof(ServerSpinsManager).GetField(held, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
         typeof(UITileNew).GetField("_playButtonClickedDownloadCor", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        // The promos' listeners of earlier boots' (and tests') top bars.
+        typeof(PromoManager).GetField("_onCheckedForActivePromos", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         GameServer.Server server = Scenes.StartServer();
         if (serverData != null)
         {
