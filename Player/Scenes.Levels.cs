@@ -81,6 +81,13 @@ namespace GamePlayer
 			levelUp._acceptButtonLabel = Text(go, "Accept");
 			levelUp._chestsRoot = Child(go, "Chests");
 			levelUp._userInputListener = Child(go, "UserInput");
+			// A chest for each prize the player picks.
+			levelUp._chests = new TreasureChestButton[2];
+			for (int i = 0; i < levelUp._chests.Length; i++)
+			{
+				levelUp._chests[i] = Child(levelUp._chestsRoot, "Chest" + i, typeof(Image), typeof(Button), typeof(SpriteRenderer), typeof(TreasureChestButton)).GetComponent<TreasureChestButton>();
+				levelUp._chests[i]._sprite = levelUp._chests[i].GetComponent<SpriteRenderer>();
+			}
 			levelUp._prizeViewPrefabs = new System.Collections.Generic.List<TreasurePrizeAnimator> { PrizeView(TreasurePrizeType.CoinVariableAmount), PrizeView(TreasurePrizeType.MaxBet) };
 			return go;
 		}
