@@ -2,8 +2,10 @@
 // templates like the other prefabs. The level-up screens (footprint levelUp: the chests to pick;
 // levelUpSlider: the banner that slides in with the reward; levelUpPopup: the level-up popup of a
 // completed quest) and the prizes that a level-up gives (TreasurePrizeDefinitions); the generic
-// dialog (footprint generic); the billing catalog, which holds the tuning's skus at their prices;
-// the auto-spin and coin effects and the machine's default information messages.
+// dialog (footprint generic); the billing catalog, which holds the tuning's skus at their prices,
+// and the coin and gem stores' packages of them that the server hands out (unless the host gave it
+// its own); the auto-spin and coin effects, the spew manager's coin pile and the machine's default
+// information messages.
 using System;
 using System.Globalization;
 using UnityEngine;
