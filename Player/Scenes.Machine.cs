@@ -4,6 +4,7 @@
 // tuning (reel strips, paytable, paylines) is Resources/tuning - classic.txt.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace GamePlayer
 {
@@ -26,8 +27,9 @@ namespace GamePlayer
 			// Reels move by the spin sequence that the spin's outcome names, else the theme's plain one.
 			settings._reelSpinManagerMode._value = ReelSpinManager.ReelSpinManagerMode.SetModeBasedOnServerSpins;
 			footprint.reelsConfigData = "ReelsConfigData";
-			footprint.genericBigWin = Template("BigWin - generic", typeof(BigWinTextSkin)).GetComponent<BigWinTextSkin>();
+			footprint.genericBigWin = BigWinSkin();
 			Register(ReelsConfigDataPrefab());
+			footprint.paytable = Window(PaytablePrefab());
 			ReelsConfigAsset reels = ReelsConfig3x5();
 			Host.RegisterResource("reels config - 3x5", reels);
 
@@ -107,14 +109,23 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The theme's own object: the steps that run in turn after the reels stop (SlotMachineFlow),
-		/// which show the winning paylines, pay the win and make the machine ready again.
+		/// which show the winning paylines, pay the win, show a big win, start and end free spins
+		/// and make the machine ready again.
 		/// </summary>
 		static GameObject FlowPrefab()
 		{
 			GameObject go = Template("classic - flow", typeof(SlotMachineFlow));
 			Child(go, "Paylines", typeof(PaylinesFlow)).GetComponent<FlowMechanics>().executionOrder = 10;
 			Child(go, "Credits", typeof(CreditsFlow)).GetComponent<FlowMechanics>().executionOrder = 20;
+			Child(go, "BigWin", typeof(BigWinFlow)).GetComponent<FlowMechanics>().executionOrder = 25;
+			Child(go, "FreeSpinsStart", typeof(FreeSpinsStartFlow)).GetComponent<FlowMechanics>().executionOrder = 40;
+			Child(go, "FreeSpinsEnd", typeof(FreeSpinsEndFlow)).GetComponent<FlowMechanics>().executionOrder = 50;
 			Child(go, "AutoSpin", typeof(AutoSpinFlow)).GetComponent<FlowMechanics>().executionOrder = 100;
+			// The views the steps find on the theme's object: the big-win sounds and the banner
+			// that free spins start with.
+			// A sound for each of a big, mega and epic win.
+			go.AddComponent<GenericBigWinSounds>()._machineSpecialBigWinSounds = new GenericBigWinSounds.RangedSound[3];
+			go.AddComponent<CustomFreeSpinsBanner>();
 			return go;
 		}
 
@@ -132,7 +143,9 @@ namespace GamePlayer
 		/// <summary>
 		/// How the reels move: every reel spins forward at 20 symbols a second, the first for a
 		/// second and each next one a quarter second longer; halfway it cuts to the strip position
-		/// from which it lands on the outcome.
+		/// from which it lands on the outcome. A second press stops them in the same way, the
+		/// first after a quarter second and each next one a tenth later. A win of 10 times the
+		/// bet is big, of 25 mega, of 50 epic.
 		/// </summary>
 		static ReelSpinList ReelSpinListPrefab()
 		{
@@ -143,7 +156,18 @@ namespace GamePlayer
 			normal._symbolsPerSecond = 20f;
 			ReelSpinBlock block = Child(go, "NormalBlock", typeof(ReelSpinBlock)).GetComponent<ReelSpinBlock>();
 			block._movementConfig = normal;
-			ReelSpinSequence sequence = Child(go, "NormalSpin", typeof(ReelSpinSequence)).GetComponent<ReelSpinSequence>();
+			list._normalSpinNoSuspense = SpinSequence(go, "NormalSpin", block, 1f, 0.25f);
+			list._quickStop = SpinSequence(go, "QuickStop", block, 0.25f, 0.1f);
+			list._quickStopFreeSpins = list._quickStop;
+			list._bigWinAmount = 10f;
+			list._megaWinAmount = 25f;
+			list._epicWinAmount = 50f;
+			return list;
+		}
+
+		static ReelSpinSequence SpinSequence(GameObject list, string name, ReelSpinBlock block, float firstTime, float step)
+		{
+			ReelSpinSequence sequence = Child(list, name, typeof(ReelSpinSequence)).GetComponent<ReelSpinSequence>();
 			sequence._type = ReelSpinSequence.ReelSpinSequenceType.NormalSpin;
 			sequence._reelSequences = new System.Collections.Generic.List<SingleReelSequence>();
 			for (int reel = 0; reel < 5; reel++)
@@ -151,14 +175,13 @@ namespace GamePlayer
 				SingleReelSequence reelSequence = Child(sequence.gameObject, "Reel" + reel, typeof(SingleReelSequence)).GetComponent<SingleReelSequence>();
 				var timed = new SingleReelSequence.TimedReelSpinBlock();
 				timed._block = block;
-				timed._time = 1f + 0.25f * reel;
+				timed._time = firstTime + step * reel;
 				timed._cut = true;
 				timed._cutTime = 0.5f;
 				reelSequence._spinBlocks = new[] { timed };
 				sequence._reelSequences.Add(reelSequence);
 			}
-			list._normalSpinNoSuspense = sequence;
-			return list;
+			return sequence;
 		}
 
 		/// <summary>
@@ -232,7 +255,153 @@ namespace GamePlayer
 			Balance(go, "Bet", CreditBalance.CreditBalanceType.BetAmount);
 			Balance(go, "LastWin", CreditBalance.CreditBalanceType.LastWin);
 			Balance(go, "FreeSpins", CreditBalance.CreditBalanceType.FreeSpin);
+			ui._nextRewardSlider = NextRewardSlider(go);
+			// Where the information messages show.
+			ui._youWonX = Text(go, "YouWonX");
+			ui._xPaysY = Text(go, "XPaysY");
 			return go;
+		}
+
+		/// <summary>
+		/// The slider that tells what the next level unlocks: it slides in from the right with its
+		/// text and the reward's picture.
+		/// </summary>
+		static NextRewardSlider NextRewardSlider(GameObject ui)
+		{
+			GameObject go = Child(ui, "NextRewardSlider");
+			NextRewardSlider slider = go.AddComponent<NextRewardSlider>();
+			slider._root = Child(go, "Root").transform;
+			slider._offScreenPos = 600f;
+			slider._animInTime = 0.4f;
+			slider._animOutTime = 0.4f;
+			slider._holdTime = 3f;
+			slider._freeMaxBetImage = Child(slider._root.gameObject, "FreeMaxBet");
+			slider._pinataImage = Child(slider._root.gameObject, "Pinata", typeof(Image)).GetComponent<Image>();
+			slider._themeRoot = Child(slider._root.gameObject, "Theme");
+			slider._themeImage = Child(slider._themeRoot, "Image", typeof(RawImage)).GetComponent<RawImage>();
+			slider._themeLoadingSpinner = Child(slider._themeRoot, "Spinner");
+			slider._bottomText = Text(slider._root.gameObject, "Bottom");
+			slider._topText = Text(slider._root.gameObject, "Top");
+			slider._freeMaxBetUnlock = "LEVEL %LEVEL%: FREE MAX BET";
+			slider._pinataUnlock = "LEVEL %LEVEL%: %REWARD%";
+			slider._themeUnlock = "LEVEL %LEVEL%: %REWARD%";
+			return slider;
+		}
+
+		/// <summary>
+		/// The paytable window: its pages of symbols with their pays, of the special symbols with
+		/// their rules and of the paylines, the caption, and the back and forward buttons.
+		/// </summary>
+		static GameObject PaytablePrefab()
+		{
+			GameObject go = Template("Paytable", typeof(RectTransform));
+			Paytable paytable = go.AddComponent<Paytable>();
+			paytable._rootPages = Child(go, "Pages").transform;
+			paytable._caption = Text(go, "Caption");
+			paytable._captionDetails = Text(go, "CaptionDetails");
+			paytable._backButton = UiButton(go, "Back").transform;
+			paytable._forwardButton = UiButton(go, "Forward").transform;
+
+			GameObject symbols = PaytablePageTemplate("paytable - symbols", PaytablePage.Layout.Symbols, typeof(LayoutSymbols));
+			LayoutSymbols symbolsPage = symbols.GetComponent<LayoutSymbols>();
+			symbolsPage._root = Child(symbols, "Symbols").transform;
+			symbolsPage._caption = Text(symbols, "Caption");
+			GameObject special = PaytablePageTemplate("paytable - symbol with description", PaytablePage.Layout.SymbolWithDescription, typeof(LayoutSymbolWithDescription));
+			LayoutSymbolWithDescription specialPage = special.GetComponent<LayoutSymbolWithDescription>();
+			specialPage._root = Child(special, "Symbol").transform;
+			specialPage._caption = Text(special, "Caption");
+			specialPage._text = Text(special, "Text");
+			GameObject paylines = PaytablePageTemplate("paytable - paylines", PaytablePage.Layout.Paylines, typeof(LayoutPaylines));
+			LayoutPaylines paylinesPage = paylines.GetComponent<LayoutPaylines>();
+			paylinesPage._root = Child(paylines, "Paylines").transform;
+			paylinesPage._caption = Text(paylines, "Caption");
+			paytable._pagePrefabs = new[] { symbols.GetComponent<PaytablePage>(), special.GetComponent<PaytablePage>(), paylines.GetComponent<PaytablePage>() };
+
+			GameObject symbol = Template("PaytableSymbol", typeof(RectTransform));
+			PaytableSymbol paytableSymbol = symbol.AddComponent<PaytableSymbol>();
+			paytableSymbol._symbolRoot = Child(symbol, "Root").transform;
+			paytableSymbol._symbolPosition = Child(symbol, "Position").transform;
+			paytableSymbol._background = Child(symbol, "Background", typeof(Image)).GetComponent<Image>();
+			paytableSymbol._panelPayouts = Child(symbol, "Payouts").transform;
+			paytableSymbol._payoutText = Text(paytableSymbol._panelPayouts.gameObject, "Text");
+			paytableSymbol._panelText = Child(symbol, "Description").transform;
+			paytableSymbol._descriptionText = Text(paytableSymbol._panelText.gameObject, "Text");
+			paytableSymbol._symbolNameTextRoot = Child(symbol, "Name").transform;
+			paytableSymbol._symbolNameText = Text(paytableSymbol._symbolNameTextRoot.gameObject, "Text");
+			paytable._symbolPrefab = paytableSymbol;
+			paytable._paylinePrefab = PaytablePaylinePrefab();
+			return go;
+		}
+
+		static GameObject PaytablePageTemplate(string name, PaytablePage.Layout layout, Type page)
+		{
+			GameObject go = Template(name, typeof(RectTransform), page);
+			PaytablePage paytablePage = go.GetComponent<PaytablePage>();
+			paytablePage._layout = layout;
+			paytablePage._page = go;
+			return go;
+		}
+
+		/// <summary>
+		/// A payline on the paytable: its number, and a cell for each row of each of the five
+		/// reels, lit where the line crosses.
+		/// </summary>
+		static PaytablePayline PaytablePaylinePrefab()
+		{
+			GameObject go = Template("PaytablePayline", typeof(RectTransform));
+			PaytablePayline payline = go.AddComponent<PaytablePayline>();
+			payline._bg = go.AddComponent<Image>();
+			payline._text = Text(go, "Number");
+			var layout = new PaytablePayline.Layout();
+			layout._config = ClassicMachine.REELS;
+			layout._root = Child(go, "Cells").transform;
+			layout._parts = new Image[15];
+			for (int i = 0; i < layout._parts.Length; i++)
+			{
+				layout._parts[i] = Child(layout._root.gameObject, "Cell" + i, typeof(Image)).GetComponent<Image>();
+			}
+			payline._layouts = new[] { layout };
+			payline._hideSlots = true;
+			return payline;
+		}
+
+		/// <summary>
+		/// The big-win text's skin: the same label for a big, mega and epic win, for free spins'
+		/// summary and for a message (the free spins won), with the win's count-up and the message.
+		/// </summary>
+		static BigWinTextSkin BigWinSkin()
+		{
+			BigWinTextSkin skin = Template("BigWin - generic", typeof(BigWinTextSkin)).GetComponent<BigWinTextSkin>();
+			GameObject go = Template("BigWin - label", typeof(BigWinTextSkin));
+			BigWinTextSkin label = go.GetComponent<BigWinTextSkin>();
+			label._creditText = Text(go, "Amount");
+			label._messageBox = Text(go, "Message");
+			Func<BigWinTextSkin.RangedLabel> ranged = () => new BigWinTextSkin.RangedLabel { _instantiatedObjectPrefab = go.transform, _centerOnReels = false };
+			skin._labels = new[] { ranged(), ranged(), ranged() };
+			skin._freeSpinsLabels = new[] { ranged(), ranged(), ranged() };
+			skin._specificLabel = ranged();
+			return skin;
+		}
+
+		/// <summary>
+		/// What the big-win text shows and plays: the count-up and message texts, the faders, the
+		/// block that takes the click, and the coin fountains of a big, mega and epic win.
+		/// </summary>
+		static void BigWinTextParts(GameObject bigTexts)
+		{
+			BigWinText text = bigTexts.GetComponent<BigWinText>();
+			GameObject banner = text._customBigWin._t.gameObject;
+			text._customBigWin._text = Text(banner, "Amount");
+			text._customBigWin._messageBox = Text(banner, "Message");
+			text._customBigWin._extraText = Text(banner, "Extra");
+			text._customBigWin._fader = Child(banner, "Fader", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			text._customBigWin._customFader = Child(banner, "CustomFader", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			text._clickCaptureCanvas = Child(bigTexts, "ClickCapture", typeof(Canvas));
+			text._clickCaptureCanvas.SetActive(false);
+			PrefabFootprintConfig footprint = Resources.Load<GameObject>("game-settings").GetComponent<GameSettingsAsset>()._footprint._value;
+			footprint.coinFountain = Window(Template("coin fountain", typeof(ParticleSystem)));
+			footprint.coinFountainMega = Window(Template("coin fountain - mega", typeof(ParticleSystem)));
+			footprint.coinFountainEpic = Window(Template("coin fountain - epic", typeof(ParticleSystem)));
 		}
 
 		static tk2dFcButtonWrapper ButtonWrapper(GameObject parent, string name)

@@ -122,7 +122,7 @@ namespace GamePlayer
 			GameObject loading = SceneObject("GameLoadingManager");
 			GameLoadingManager manager = loading.AddComponent<GameLoadingManager>();
 			manager._uiCanvas = canvas.transform;
-			manager._prizeDef = loading.AddComponent<TreasurePrizeDefinitions>();
+			manager._prizeDef = PrizeDefinitions(loading);
 			manager._importantStuff = ImportantStuffPrefab();
 			manager._reelSpinManager = ReelSpinManagerPrefab();
 			manager._spewManager = SpewManagerPrefab();
@@ -167,6 +167,7 @@ namespace GamePlayer
 			coin._middleT = Child(spew._coinPrefab, "Middle").transform;
 			coin._bottomT = Child(spew._coinPrefab, "Bottom").transform;
 			spew._coinHitFxPrefab = Template("CoinHit", typeof(CoinHitAnimation)).GetComponent<CoinHitAnimation>();
+			CoinPile(go);
 			return go;
 		}
 
@@ -201,6 +202,7 @@ namespace GamePlayer
 			Register(Template("lobbycard-promos2", typeof(RectTransform), typeof(ThemeSelectorCard)));
 			Register(Template("AppsFlyerTrackerCallbacks", typeof(AppsFlyerTrackerCallbacks)));
 			Register(BigTextsPrefab());
+			BigWinTextParts(Resources.Load<GameObject>("BigTexts"));
 			Register(SlotMachinePrefab());
 			RegisterDailyWheel();
 		}
@@ -230,6 +232,7 @@ namespace GamePlayer
 			RegisterQuests(footprint);
 			RegisterWinNotifications(footprint);
 			RegisterSettings(footprint);
+			RegisterLevels(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
