@@ -210,6 +210,7 @@ namespace GamePlayer
 			GameSettingsAsset asset = go.AddComponent<GameSettingsAsset>();
 			// The product's own generation.
 			asset._generation._value = GameGeneration.Sega;
+			asset._usePiggyBank._value = true;
 			PrefabFootprintConfig footprint = ScriptableObject.CreateInstance<PrefabFootprintConfig>();
 			asset._lobbyConfig._value = new LobbyConfig();
 			// The lobby's one theme: the classic machine.
@@ -356,6 +357,7 @@ namespace GamePlayer
 			footprint.coinStore = Window(CoinStorePrefab());
 			footprint._vipLevelSettings = new PrefabFootprintConfig.VipLevelSettings[VIP_LEVELS];
 			footprint.vipSubscriptionWindow = Window(VipSubscriptionPrefab());
+			RegisterStoreWindows(footprint);
 		}
 
 		// The VIP tiers that the footprint and the VIP window hold art for.

@@ -67,6 +67,9 @@ public class CreditsFlow : FlowMechanics, IRequireSlotMachine {
     }
     
     double payout = TournamentDataManager.instance.CheckPointsToCoinsGuam(winAmount);
+    WinnerBonusModel.UpdateWinnerBonus(payout);
+    MasteryStarsModel.CheckForMasteryStars(payout, _slotMachine._themeId);
+    WinnerBonusModel.PotentiallyShowRewardScreen();
     
     // The ratio is payout over bet, e.g. 500 won on a bet of 50 gives a ratio of 10 for the
     // big-win tier lookup.

@@ -684,6 +684,8 @@ public class QuestManager : MonoBehaviour
 				UiManager.instance.ShowChestUnlocked(chestUnlockInfo);
 			}
 
+			MysteryGiftWindow.TryShowForCollecting();
+
 			// _level is one-based, so passing it as an index looks up the quest one level above
 			// the one just finished.
 			Quest nextQuest = GetQuest(_currentQuest._themeId, _currentQuest._level);
@@ -780,6 +782,7 @@ public class QuestManager : MonoBehaviour
 
 		//trophy cards
 		CardManagerModel.CheckForLevelUpCards((int)persistedData.xpLevel);
+		Brain.instance._xp.OnLevelIncreased((int)persistedData.xpLevel);
 
 		if(OnQuestCompleteLevelUp != null)
 		{

@@ -94,6 +94,7 @@ public class TuningDataManager : MonoBehaviour
         if (!SocialNetworkFacebook._init)
         {
             SocialNetworkFacebook.FacebookInit();
+            IronSourceIncentVideo.Init();
         }
 
         DateTime today = ServerTimeManager.instance.GetServerTimeLocal(false).Date;

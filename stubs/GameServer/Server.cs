@@ -273,15 +273,21 @@ namespace GameServer
 			}
 
 			response["deviceId"] = deviceId;
+			JObject tuning = JObject.Parse(string.IsNullOrEmpty(TuningJson) ? "{}" : TuningJson);
 			if (Field(form, "tuning") == "1")
 			{
-				JObject tuning = JObject.Parse(string.IsNullOrEmpty(TuningJson) ? "{}" : TuningJson);
 				tuning["serverTime"] = DateTime.UtcNow.ToString("o");
 				response["t"] = tuning;
 				if (!string.IsNullOrEmpty(PromosJson))
 				{
 					response["p"] = JArray.Parse(PromosJson);
 				}
+			}
+			// The piggy bank's level (its price, VIP points, base and caps), which the game takes
+			// from each save's answer: the tuning data's b.
+			if (tuning["b"] != null)
+			{
+				response["b"] = tuning["b"];
 			}
 			if (!string.IsNullOrEmpty(Field(form, "spins")))
 			{

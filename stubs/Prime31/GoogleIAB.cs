@@ -1,7 +1,9 @@
 // Stand-in for Prime31's GoogleIAB (Google Play billing), a service that can't be had here. It
 // answers unpaid: billing is set up, the inventory owns nothing, and a purchase ends in
 // purchaseFailedEvent as cancelled. Only a test's own call (GoogleIABStandIn.PayNextPurchase)
-// makes the next purchase succeed. Answers come through GoogleIABManager's events.
+// makes the next purchase succeed: as the store does, it is first handed over for verification
+// (its original JSON and signature), then reported as succeeded. Answers come through
+// GoogleIABManager's events.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -58,6 +60,7 @@ namespace Prime31
             }
             Debug.Log("GoogleIAB stand-in: purchase of " + sku + " paid by the test: " + purchase.orderId);
             GoogleIABStandIn.owned.Add(purchase);
+            GoogleIABManager.PurchaseCompleteAwaitingVerification(purchase.originalJson, purchase.signature);
             GoogleIABManager.PurchaseSucceeded(purchase);
         }
 

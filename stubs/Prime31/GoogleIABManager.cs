@@ -41,6 +41,11 @@ namespace Prime31
             if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(purchases, skus);
         }
 
+        internal static void PurchaseCompleteAwaitingVerification(string purchaseData, string signature)
+        {
+            if (purchaseCompleteAwaitingVerificationEvent != null) purchaseCompleteAwaitingVerificationEvent(purchaseData, signature);
+        }
+
         internal static void PurchaseSucceeded(GooglePurchase purchase)
         {
             if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase);

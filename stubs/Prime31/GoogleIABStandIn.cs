@@ -60,6 +60,8 @@ namespace Prime31
                 { "developerPayload", developerPayload },
                 { "purchaseToken", purchase.purchaseToken }
             });
+            // The stand-in's own mark over the JSON, not Google's key: the server stand-in checks none.
+            purchase.signature = System.Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(purchase.originalJson)));
             return purchase;
         }
     }

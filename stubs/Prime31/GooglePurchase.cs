@@ -14,6 +14,7 @@ namespace Prime31
         public string purchaseToken;
         public GooglePurchaseState purchaseState;
         public string originalJson;
+        public string signature;
 
         public override string ToString()
         {
