@@ -2,9 +2,9 @@
 // names: the post-purchase and reward dialogs (PostPurchaseDialog), the VIP windows (the main
 // window with its tier boxes, the VIP pop-up, the subscription rewards, the subscription purchase
 // pop-up, the VIP promo reward), the trophy card windows (the collection and the card grant), the
-// winner bonus reward, the mystery gift, the mastery stars and the piggy bank; and the bottom
-// bar's VIP badge (VipManagerView), which opens the VIP window and the VIP pop-up. Placeholders
-// holding the game's own components and the fields those jobs read.
+// winner bonus reward, the mystery gift, the mastery stars and the piggy bank; and the top bar's
+// coin balance canvas that those dialogs raise. Placeholders holding the game's own components and
+// the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -19,13 +19,23 @@ namespace GamePlayer
 
 		static void RegisterStoreWindows(PrefabFootprintConfig footprint)
 		{
-			footprint.coinStorePostPurchase = Window(PostPurchasePrefab("CoinStorePostPurchase", true));
-			footprint.rewardDialog = Window(PostPurchasePrefab("RewardDialog", false));
+			footprint.coinStorePostPurchase = Window(PostPurchasePrefab("CoinStorePostPurchase"));
+			footprint.rewardDialog = Window(PostPurchasePrefab("RewardDialog"));
 			footprint.vipSubscriptionCoinReward = Window(VipSubscriptionRewardPrefab("VipSubscriptionCoinReward", true));
 			footprint.vipSubscriptionVipReward = Window(VipSubscriptionRewardPrefab("VipSubscriptionVipReward", false));
 			footprint.winnerBonusWindow = Window(WinnerBonusRewardPrefab());
 			footprint.mysteryGiftWindow = Window(MysteryGiftPrefab());
 			footprint.masteryStarsWindow = Window(MasteryStarsPrefab());
+		}
+
+		/// <summary>
+		/// The top bar's coin balance on its own canvas, which a purchase's or a gift's dialog raises
+		/// above itself while it shows.
+		/// </summary>
+		static void RegisterCreditsCanvas()
+		{
+			LobbyTopBar bar = Resources.Load<GameObject>("LobbyTopBar").GetComponent<LobbyTopBar>();
+			bar._creditBalanceCanvas = bar._creditBalance.gameObject.AddComponent<Canvas>();
 		}
 
 		static TextMeshProUGUI Tmp(GameObject parent, string name)
@@ -34,43 +44,22 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// A purchase's or a gift's dialog: its coins and gems, its OK button, and (after a purchase)
-		/// the VIP points it brought with the tier's progress bar.
+		/// A purchase's or a gift's dialog: its coins and gems, its OK and collect buttons.
 		/// </summary>
-		static GameObject PostPurchasePrefab(string name, bool showVipStatus)
+		static GameObject PostPurchasePrefab(string name)
 		{
 			GameObject go = Template(name, typeof(RectTransform), typeof(Canvas));
 			PostPurchaseDialog dialog = go.AddComponent<PostPurchaseDialog>();
 			dialog._title = Text(go, "Title");
-			Button ok = UiButton(go, "Ok");
-			ok.onClick.AddListener(dialog.OnButtonClicked);
-			ok.onClick.AddListener(dialog.CloseButton);
-			dialog._closeButton = ok.gameObject;
-			dialog._buttonLabel = Text(ok.gameObject, "Label");
+			// A gift's dialog hides its OK button and pays on its collect button.
+			dialog._closeButton = UiButton(go, "Ok").gameObject;
+			dialog._buttonLabel = Text(UiButton(go, "Collect").gameObject, "Label");
 			dialog._coinAmount = Text(go, "Coins");
 			dialog._gemAmount = Text(go, "Gems");
 			Set(dialog, "_vfx", Child(go, "Vfx"));
-			dialog._showVipStatus = showVipStatus;
-			GameObject vip = Child(go, "VipStatus");
-			dialog._awardedText = Text(vip, "Awarded");
-			dialog._toNextText = Text(vip, "ToNext");
-			GameObject bar = Child(vip, "ProgressBar");
-			dialog._progressBar = bar.AddComponent<ProgressBarControl>();
-			dialog._progressBar._track = bar.GetComponent<RectTransform>();
-			dialog._progressBar._fillBar = Child(bar, "Fill", typeof(Image)).GetComponent<RectTransform>();
-			dialog._progressBarMaxLevel = Child(vip, "MaxLevel");
-			dialog._progressBarMaxLevel.SetActive(false);
-			dialog._currentVIP = VipLevelView(vip, "CurrentVip");
-			dialog._nextVIP = VipLevelView(vip, "NextVip");
-			dialog._vipLevelUpHighlight = Child(vip, "LevelUpHighlight");
-			vip.SetActive(showVipStatus);
+			// The VIP status needs the lobby's VIP badge (VipManagerView), which the Player has not.
+			dialog._showVipStatus = false;
 			return go;
-		}
-
-		static PostPurchaseDialog.VIPLevelView VipLevelView(GameObject parent, string name)
-		{
-			GameObject go = Child(parent, name);
-			return new PostPurchaseDialog.VIPLevelView { _image = Child(go, "Badge", typeof(Image)).GetComponent<Image>(), _name = Text(go, "Name") };
 		}
 
 		/// <summary>
@@ -83,7 +72,7 @@ namespace GamePlayer
 			window._coins = coins;
 			window._preText = "+";
 			window._amountText = Text(go, "Amount");
-			UiButton(go, "Collect").onClick.AddListener(window.CloseButton);
+			UiButton(go, "Collect");
 			return go;
 		}
 
@@ -98,9 +87,7 @@ namespace GamePlayer
 			screen._coinAmountText = Tmp(go, "Coins");
 			screen._oldLevelText = Tmp(go, "OldLevel");
 			screen._newLevelText = Tmp(go, "NewLevel");
-			Button collect = UiButton(go, "Collect");
-			collect.onClick.AddListener(screen.Hide);
-			screen._collectButtonTransform = collect.transform;
+			screen._collectButtonTransform = UiButton(go, "Collect").transform;
 			return go;
 		}
 
@@ -119,9 +106,7 @@ namespace GamePlayer
 			window._mysteryStateGos = new[] { mystery };
 			GameObject collect = Child(go, "Collect");
 			window._coinAmtTxt = Tmp(collect, "Coins");
-			Button button = UiButton(collect, "CollectButton");
-			button.onClick.AddListener(window.CollectButtonPressed);
-			window._startCoinsTransform = button.transform;
+			window._startCoinsTransform = UiButton(collect, "CollectButton").transform;
 			window._collectStateGos = new[] { collect };
 			window._coinPrize = Child(go, "CoinPrize", typeof(TreasurePrize)).GetComponent<TreasurePrize>();
 			return go;
@@ -161,7 +146,7 @@ namespace GamePlayer
 			window._starsSpritePerLevel = new Sprite[MASTERY_LEVELS];
 			window._textColorForLevel = new[] { Color.white, Color.white, Color.white };
 			window._spriteAssetsPerLevel = new SpriteAsset[MASTERY_LEVELS];
-			UiButton(go, "Close").onClick.AddListener(window.Hide);
+			UiButton(go, "Close");
 			return go;
 		}
 	}

@@ -202,6 +202,7 @@ namespace GamePlayer
 			Register(BigTextsPrefab());
 			Register(SlotMachinePrefab());
 			RegisterDailyWheel();
+			RegisterCreditsCanvas();
 		}
 
 		static GameObject GameSettingsPrefab()

@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Facebook.Unity;
+using GamePlayer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The store's and the rewards' jobs from the Player's start: a paid purchase's receipt checked by
+// the server, a Facebook login's connect bonus, a rewarded video with none available, a win in the
+// winner bonus and the mastery stars, and a mystery gift reached on a level-up.
+public class RewardsTests : IDisposable
+{
+    GameServer.Server _server;
+    readonly List<string> _log = new List<string>();
+
+    public RewardsTests()
+    {
+        Host.Reset();
+        Application.logMessageReceived += Logged;
+        ZENLANIX.Debug._handleLogCallback += Logged;
+    }
+
+    void Logged(string message, string stackTrace, LogType type)
+    {
+        _log.Add(type == LogType.Exception ? message + "\n" + stackTrace : message);
+    }
+
+    public void Dispose()
+    {
+        Application.logMessageReceived -= Logged;
+        ZENLANIX.Debug._handleLogCallback -= Logged;
+        System.IO.File.WriteAllLines("/tmp/rt-" + System.Diagnostics.Stopwatch.GetTimestamp() + ".log", _log); // DEBUG
+        Prime31.GoogleIABStandIn.Reset();
+        if (FB.IsLoggedIn)
+        {
+            FB.LogOut();
+        }
+        // A reward window left up: spins wait on it no more, as in a new process.
+        QuestRewardScreen._blocking = false;
+        TestScene.Unload(_server);
+    }
+
+    static bool Run(Func<bool> done, float seconds = 10f)
+    {
+        return Scenes.Run(done, seconds);
+    }
+
+    static T Shown<T>() where T : Component
+    {
+        T window = null;
+        Run(() => (window = UnityEngine.Object.FindObjectOfType<T>()) != null
+            && (window is WindowV2 ? ((WindowV2)(Component)window)._isShown : ((FullScreenWindow)(Component)window)._shown && !((FullScreenWindow)(Component)window)._inStateTransition));
+        Assert.True(window != null, typeof(T).Name + " is not shown");
+        return window;
+    }
+
+    static PersistedData Save
+    {
+        get { return DataPersister.instance._data; }
+    }
+
+    // The static models (winner bonus, mastery stars, mystery gift) hook the save, the tuning and
+    // the level-up of the first boot of a process: after an earlier boot they are given this
+    // boot's, as a new process has them.
+    static void HookModelsToThisBoot()
+    {
+        const BindingFlags STATIC = BindingFlags.Static | BindingFlags.NonPublic;
+        foreach (Type model in new[] { typeof(WinnerBonusModel), typeof(MasteryStarsModel) })
+        {
+            model.GetMethod("OnPersistedDataLoaded", STATIC).Invoke(null, new object[] { Save });
+            model.GetMethod("OnTuningDataLoaded", STATIC).Invoke(null, new object[] { TuningDataManager._data });
+        }
+        typeof(MysteryGiftModel).GetMethod("GotTuningData", STATIC).Invoke(null, new object[] { TuningDataManager._data });
+        var onLevel = (Action<int>)Delegate.CreateDelegate(typeof(Action<int>), typeof(MysteryGiftModel).GetMethod("OnLevelIncreased", STATIC));
+        Brain.instance._xp._onLevelIncreased -= onLevel;
+        Brain.instance._xp._onLevelIncreased += onLevel;
+        foreach (var hook in new (string, object)[] { ("GotPersistedData", Save), ("GotTuningData", TuningDataManager._data) })
+        {
+            typeof(CardManagerModel).GetMethod(hook.Item1, STATIC).Invoke(null, new[] { hook.Item2 });
+        }
+    }
+
+    static void Spin()
+    {
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+        Assert.True(Run(TestScene.InFirstMachine, 20f));
+    }
+
+    // A player the game holds shady buys the coin store's package: billing pays and hands the
+    // purchase over for verification, the game has the server check its receipt before granting.
+    // Accepted, the package's coins are added and the post-purchase dialog shows them; refused,
+    // nothing is added.
+    [Fact]
+    public void AShadyPlayersPaidPurchaseIsGrantedOnlyWhenTheServerAcceptsItsReceipt()
+    {
+        _server = TestScene.FirstStart(server =>
+        {
+            Prime31.GoogleIABStandIn.AddProduct("coins_199", "$1.99", "USD");
+            Prime31.GoogleIABStandIn.AddProduct("gems_199", "$1.99", "USD");
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["skus"] = "coins_199\t1.99\ngems_199\t1.99";
+            server.TuningJson = tuning.ToString();
+            string dates = "\"_trigger\": \"manual\", \"_startDateUTC\": \"2020-01-01T00:00:00Z\", \"_endDateUTC\": \"2099-01-01T00:00:00Z\"";
+            server.PromosJson = "[{\"_id\": \"coins\", \"_type\": \"coin_store\", " + dates + ", \"_comboInfo\": [{\"_sku\": \"coins_199\", \"_coinAmount\": 20000, \"_actions\": \"\"}]}," +
+                "{\"_id\": \"gems\", \"_type\": \"gem_store\", " + dates + ", \"_comboInfo\": [{\"_sku\": \"gems_199\", \"_gemAmount\": 50, \"_actions\": \"\"}]}]";
+        });
+        Assert.True(TestScene.BackToLobby());
+        Assert.True(Run(() => PromoManager.GetCoinStorePromo() != null));
+        Save.shady = true;
+        LobbyTopBar.instance.AddCreditsButton();
+        IAPScreenV2 store = Shown<IAPScreenV2>();
+        IAPPackage package = store.GetComponentInChildren<IAPPackage>();
+        double coins = Save.numCoins;
+
+        _server.AcceptReceipts = false;
+        Prime31.GoogleIABStandIn.PayNextPurchase();
+        package.BuyButtonClicked();
+        Assert.True(Run(() => _log.Exists(line => line.Contains("receipt not valid"))));
+        Run(() => false, 1f);
+        Assert.Equal(coins, (double)Save.numCoins);
+
+        _server.AcceptReceipts = true;
+        Prime31.GoogleIABStandIn.PayNextPurchase();
+        package.BuyButtonClicked();
+        Assert.True(Run(() => Save.numCoins > coins));
+        Assert.Equal(package._data.FinalCoinAmount(), Save.numCoins - coins);
+        store.CloseButton();
+        PostPurchaseDialog dialog = Shown<PostPurchaseDialog>();
+        Assert.Equal(string.Format("<sprite=0> {0:N0}", package._data.FinalCoinAmount()), dialog._coinAmount.text);
+    }
+
+    // The options' Facebook button with a login answered: the game asks the Graph for the user,
+    // registers the Facebook id with the server and pays the connect bonus with its reward dialog.
+    // Connecting again pays nothing.
+    [Fact]
+    public void AnAnsweredFacebookLoginConnectsAndPaysTheConnectBonusOnce()
+    {
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        double coins = Save.numCoins;
+        LobbyTopBar.instance.OptionsButtonPressed();
+        OptionsScreen options = Shown<OptionsScreen>();
+
+        FacebookStandIn.AnswerNextLogin(new AccessToken("token-1", "fb-user-1"), "Ann");
+        options.FacebookButtonPressed();
+        PostPurchaseDialog dialog = Shown<PostPurchaseDialog>();
+        Assert.Equal("fb-user-1", Save.fbUserId);
+        Assert.Equal("Ann", DataPersister.instance._log.firstName);
+        Assert.Equal("Facebook Gift", dialog._title.text);
+        Assert.Equal(coins + 5000, (double)Save.numCoins);
+
+        dialog.OnButtonClicked();
+        Assert.True(Run(() => dialog == null));
+        FacebookStandIn.AnswerNextLogin(new AccessToken("token-2", "fb-user-1"), "Ann");
+        options.FacebookButtonPressed();
+        Assert.True(Run(() => _log.FindAll(line => line.Contains("OnFbConnected: registered our current guid")).Count == 2));
+        Run(() => false, 1f);
+        Assert.Equal(coins + 5000, (double)Save.numCoins);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<PostPurchaseDialog>());
+    }
+
+    // A watch-to-earn press as a screen's panel holds it, with no video available: the show
+    // fails, the game hears it (its show-failed handler logs the code) and pays nothing.
+    [Fact]
+    public void AWatchPressWithNoVideoAvailableEndsInTheGamesNoVideoPath()
+    {
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        double coins = Save.numCoins;
+        var go = new GameObject("WatchToEarn", typeof(RectTransform));
+        go.SetActive(false);
+        WatchToEarnPanel panel = go.AddComponent<WatchToEarnPanel>();
+        panel._watchToEarnRoot = go;
+        go.SetActive(true);
+
+        panel.WatchToEarnClicked();
+        Run(() => false, 1f);
+
+        Assert.Contains(_log, line => line.StartsWith("IronSourceAds.RewardedVideoAdShowFailedEvent: code=" + IronSource.ERROR_CODE_NO_ADS_TO_SHOW));
+        Assert.Equal(coins, (double)Save.numCoins);
+    }
+
+    // A new player's winning spin in the classic machine: its win fills the winner bonus (the
+    // coins toward the level's goal, or the levels passed) and is the machine's best win, with the
+    // mastery stars its amount reaches.
+    [Fact]
+    public void AWinFillsTheWinnerBonusAndRecordsTheMachinesMasteryStars()
+    {
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(23));
+        Assert.True(Run(TestScene.InFirstMachine, 40f));
+        HookModelsToThisBoot();
+        SlotMachine machine = SlotMachine.instance;
+        double won = 0;
+        for (int spin = 0; spin < 10 && won == 0; spin++)
+        {
+            Spin();
+            won = machine._lastSpinResultSummary._totalPayout;
+        }
+        Assert.True(won > 0);
+
+        Assert.Equal(won, WinnerBonusModel.CalculateTotalCoinsWon());
+        Assert.Equal(won, MasteryStarsModel.GetHighestWinForTheme(ClassicMachine.ID));
+        // The classic tuning's stars: 500, 2000, 5000 for the first level.
+        int stars = won >= 5000 ? 3 : won >= 2000 ? 2 : won >= 500 ? 1 : 0;
+        Assert.Equal(stars, MasteryStarsModel.GetStarsInLevelForTheme(ClassicMachine.ID) + 3 * MasteryStarsModel.GetLevelForTheme(ClassicMachine.ID));
+    }
+
+    // A quest's level-up reaches the mystery gift's level: once the quest's reward is seen, the
+    // gift opens to be collected and its collect button pays its coins; opened again, it shows
+    // the next gift's level and pays nothing.
+    [Fact]
+    public void AMysteryGiftReachedOnALevelUpPaysOnce()
+    {
+        _server = TestScene.FirstStart(server =>
+        {
+            server.Draws = new System.Random(5);
+            server.QuestList = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t1000\t1000\t1000\t\t1\n" +
+                "classic\t2\tSpinX\t\t\t5\t6\t7\t100\t100\t100\t1000\t5000\t9000\t\t1\n";
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["ci"] = "Silver\t4\t10\t1\t1,000\t1\t3\nGold\t4\t10\t1\t1,000\t1\t3\nDiamond\t4\t10\t1\t1,000\t1\t3";
+            tuning["_bpl"] = "0,1,0";
+            foreach (string pinatas in new[] { "_pld", "_pud", "_pupd", "_pvc" })
+            {
+                tuning[pinatas] = "";
+            }
+            tuning["_mysteryGift"] = "2,7000\n6,9000";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(Run(TestScene.InFirstMachine, 40f));
+        HookModelsToThisBoot();
+        UiManager.instance._slotMachineUi.Handle_spinButtonButtonDownEvent();
+        UiManager.instance._slotMachineUi.Handle_spinButtonButtonUpEvent(null);
+        QuestRewardScreen reward = Shown<QuestRewardScreen>();
+        Assert.Equal(2, (int)Save.xpLevel);
+        reward.CloseButton();
+
+        MysteryGiftWindow gift = Shown<MysteryGiftWindow>();
+        Assert.True(gift._collectStateGos[0].activeSelf);
+        double coins = Save.numCoins;
+        gift.CollectButtonPressed();
+        Assert.Equal(coins + 7000, (double)Save.numCoins);
+        Assert.True(Run(() => gift == null));
+
+        UiManager.instance.MysteryGiftButtonPressed();
+        gift = Shown<MysteryGiftWindow>();
+        Assert.False(gift._collectStateGos[0].activeSelf);
+        Assert.Equal("6", gift._giftLevelTxt.text);
+        gift.CollectButtonPressed();
+        Assert.Equal(coins + 7000, (double)Save.numCoins);
+    }
+}
