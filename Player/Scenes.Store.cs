@@ -99,6 +99,8 @@ namespace GamePlayer
 		{
 			GameObject go = Template("MysteryGift", typeof(RectTransform));
 			MysteryGiftWindow window = go.AddComponent<MysteryGiftWindow>();
+			// It shows once it has started: its code has no loading of its own to wait for.
+			window._autoShow = true;
 			window._titleText = Tmp(go, "Title");
 			GameObject mystery = Child(go, "Mystery");
 			window._giftLevelTxt = Tmp(mystery, "GiftLevel");

@@ -684,8 +684,6 @@ public class QuestManager : MonoBehaviour
 				UiManager.instance.ShowChestUnlocked(chestUnlockInfo);
 			}
 
-			MysteryGiftWindow.TryShowForCollecting();
-
 			// _level is one-based, so passing it as an index looks up the quest one level above
 			// the one just finished.
 			Quest nextQuest = GetQuest(_currentQuest._themeId, _currentQuest._level);
@@ -710,6 +708,7 @@ public class QuestManager : MonoBehaviour
 			{
 				yield return 1;
 			}
+			MysteryGiftWindow.TryShowForCollecting();
 			// The next level's quest starts, as CheckForCompleteBankroll starts it, so the completed
 			// one is not paid again.
 			StartNewQuest(GetQuest(_currentQuest._themeId, _levelIndex + 1));

@@ -50,9 +50,9 @@ public class RewardsTests : IDisposable
     static T Shown<T>() where T : Component
     {
         T window = null;
-        Run(() => (window = UnityEngine.Object.FindObjectOfType<T>()) != null
+        bool shown = Run(() => (window = UnityEngine.Object.FindObjectOfType<T>()) != null
             && (window is WindowV2 ? ((WindowV2)(Component)window)._isShown : ((FullScreenWindow)(Component)window)._shown && !((FullScreenWindow)(Component)window)._inStateTransition));
-        Assert.True(window != null, typeof(T).Name + " is not shown");
+        Assert.True(shown, typeof(T).Name + " is not shown");
         return window;
     }
 
@@ -241,12 +241,14 @@ public class RewardsTests : IDisposable
         MysteryGiftWindow gift = Shown<MysteryGiftWindow>();
         Assert.True(gift._collectStateGos[0].activeSelf);
         double coins = Save.numCoins;
+        Run(() => false, 1f);
         gift.CollectButtonPressed();
         Assert.Equal(coins + 7000, (double)Save.numCoins);
         Assert.True(Run(() => gift == null));
 
         UiManager.instance.MysteryGiftButtonPressed();
         gift = Shown<MysteryGiftWindow>();
+        Run(() => false, 1f);
         Assert.False(gift._collectStateGos[0].activeSelf);
         Assert.Equal("6", gift._giftLevelTxt.text);
         gift.CollectButtonPressed();
