@@ -16,6 +16,8 @@ namespace GamePlayer
 		// The mastery levels the tuning gives (its _masteryStarsData), with three stars each.
 		const int MASTERY_LEVELS = 3;
 		const int MASTERY_STARS = 3;
+		// A trophy card's most stars, and its rarities.
+		const int CARD_STARS = 5;
 
 		static void RegisterStoreWindows(PrefabFootprintConfig footprint)
 		{
@@ -26,6 +28,14 @@ namespace GamePlayer
 			footprint.winnerBonusWindow = Window(WinnerBonusRewardPrefab());
 			footprint.mysteryGiftWindow = Window(MysteryGiftPrefab());
 			footprint.masteryStarsWindow = Window(MasteryStarsPrefab());
+			footprint.vipPromoReward = Window(VipPromoRewardPrefab());
+			footprint.vipSubscriptionPurchasePopup = Window(VipSubscriptionPurchasePopupPrefab());
+			footprint.vipPopUp = Window(VipPopUpPrefab());
+			CollectableCardPrefab card = CollectableCardTemplate();
+			footprint.collectableCardWindow = Window(CollectableCardWindowPrefab(card));
+			footprint.trophyCardGrantWindow = Window(TrophyCardGrantPrefab(card));
+			// The game loads the piggy bank's window from its downloaded bundle under this name.
+			footprint.piggyBankWindow = Window(PiggyBankPrefab());
 		}
 
 		/// <summary>
@@ -149,6 +159,285 @@ namespace GamePlayer
 			window._textColorForLevel = new[] { Color.white, Color.white, Color.white };
 			window._spriteAssetsPerLevel = new SpriteAsset[MASTERY_LEVELS];
 			UiButton(go, "Close");
+			return go;
+		}
+
+		/// <summary>
+		/// The VIP promo's reward: a view for each kind of prize the promo gives (coins, VIP
+		/// points) with its amount, the days left and the claim button.
+		/// </summary>
+		static GameObject VipPromoRewardPrefab()
+		{
+			GameObject go = Template("VipPromoReward", typeof(RectTransform));
+			VipPromoRewardDialog dialog = go.AddComponent<VipPromoRewardDialog>();
+			dialog._claimReward = UiButton(go, "Claim");
+			dialog._daysLeft = Text(go, "DaysLeft");
+			foreach (TreasurePrizeType type in new[] { TreasurePrizeType.CoinVariableAmount, TreasurePrizeType.VIPPoints })
+			{
+				GameObject root = Child(go, type.ToString());
+				dialog._rewards.Add(new VipPromoRewardDialog.Reward
+				{
+					_type = type, _root = root, _amount = Text(root, "Amount"), _icon = Child(root, "Icon", typeof(Image)).GetComponent<Image>(),
+					_projectiles = Child(root, "Projectiles", typeof(Projectiles)).GetComponent<Projectiles>(), _diePrefab = Template(type + "Die").transform
+				});
+			}
+			return go;
+		}
+
+		/// <summary>
+		/// A VIP tier's subscription offer: its machine, daily coins, monthly VIP points and price,
+		/// with a spinner while the purchase runs.
+		/// </summary>
+		static GameObject VipSubscriptionPurchasePopupPrefab()
+		{
+			GameObject go = Template("VipSubscriptionPurchasePopup", typeof(RectTransform));
+			VipSubscriptionPurchasePopup popup = go.AddComponent<VipSubscriptionPurchasePopup>();
+			popup._windowRoot = Child(go, "Window").transform;
+			popup._subMachineImage = Child(popup._windowRoot.gameObject, "Machine", typeof(Image)).GetComponent<Image>();
+			popup._subTitle = Text(popup._windowRoot.gameObject, "Title");
+			popup._machineText = Text(popup._windowRoot.gameObject, "MachineText");
+			popup._dailyCointsText = Text(popup._windowRoot.gameObject, "DailyCoins");
+			popup._monthlyVipText = Text(popup._windowRoot.gameObject, "MonthlyVip");
+			popup._priceText = Text(popup._windowRoot.gameObject, "Price");
+			popup._spinner = Child(popup._windowRoot.gameObject, "Spinner");
+			popup._spinner.SetActive(false);
+			return go;
+		}
+
+		/// <summary>
+		/// The VIP pop-up: a tier reached (its name, badge and what it unlocks), or the information
+		/// of points gained, a Facebook connect or the tier's decay.
+		/// </summary>
+		static GameObject VipPopUpPrefab()
+		{
+			GameObject go = Template("VipPopUp", typeof(RectTransform));
+			VipPopUpWindow window = go.AddComponent<VipPopUpWindow>();
+			GameObject levelUp = Child(go, "LevelUp");
+			window._levelUpPanel = new VipPopUpWindow.LevelUpPanel
+			{
+				_root = levelUp, _title = Text(levelUp, "Title"), _description = Text(levelUp, "Description"), _details = Text(levelUp, "Details"),
+				_vipLevelName = Text(levelUp, "VipLevelName"), _unlockedForPanel = Child(levelUp, "UnlockedFor"), _vipImage = Child(levelUp, "Badge", typeof(Image)).GetComponent<Image>()
+			};
+			window._levelUpPanel._unlockedFor = Text(window._levelUpPanel._unlockedForPanel, "Text");
+			GameObject info = Child(go, "Info");
+			window._infoPanel = new VipPopUpWindow.InfoPanel
+			{
+				_root = info, _subText = Text(info, "SubText"), _mainText = Text(info, "MainText"), _mainImage = Child(info, "Image", typeof(Image)).GetComponent<Image>(), _acceptButton = UiButton(info, "Accept")
+			};
+			window._panelMain = Child(go, "Main").GetComponent<RectTransform>();
+			window._mainText = Tmp(window._panelMain.gameObject, "MainText");
+			window._subText = Tmp(window._panelMain.gameObject, "SubText");
+			window._mainImage = Child(window._panelMain.gameObject, "Image", typeof(Image)).GetComponent<Image>();
+			window._coins = new[] { Child(go, "Coins") };
+			window._box = Child(go, "VipPointsBox");
+			window._boxText = Text(window._box, "Text");
+			window._glowEffect = Child(go, "Glow");
+			window._keyImages = new[] { Child(go, "Key", typeof(Image)).GetComponent<Image>() };
+			window._congratsText = Child(go, "Congrats");
+			window._youWonText = Child(go, "YouWon");
+			window._facebookButton = UiButton(go, "Facebook");
+			window._greenButton = UiButton(go, "Green");
+			window._greenButtonText = Text(window._greenButton.gameObject, "Label");
+			return go;
+		}
+
+		/// <summary>
+		/// The piggy bank: the coins it holds, the VIP points and the price that break it open, its
+		/// value, and a spinner while the purchase runs.
+		/// </summary>
+		static GameObject PiggyBankPrefab()
+		{
+			GameObject go = Template("PiggyBankWindow - mobius", typeof(RectTransform));
+			PiggyBankWindow window = go.AddComponent<PiggyBankWindow>();
+			window._coinText = Text(go, "Coins");
+			window._vipPointsText = Text(go, "VipPoints");
+			window._breakOpenForSkuText = Text(UiButton(go, "Break").gameObject, "Label");
+			window._valueRoot = Child(go, "Value");
+			window._valueText = Text(window._valueRoot, "Text");
+			window._piggyImage = Child(go, "Piggy", typeof(Image)).transform;
+			window._coinParticleSystem = Child(window._piggyImage.gameObject, "Coins", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			window._waitTimeForIdleAnim = 5f;
+			window._piggyAnimTime = 0.5f;
+			window._piggyShakeStrength = 10f;
+			window._piggyShakeElasticity = 0.5f;
+			window._piggyShakeVibrato = 10;
+			window._purchaseSpinner = Child(go, "Spinner");
+			window._purchaseSpinner.SetActive(false);
+			return go;
+		}
+
+		/// <summary>
+		/// A trophy card: its name, stars and count, its art (loaded when shown) and its new tag.
+		/// </summary>
+		static CollectableCardPrefab CollectableCardTemplate()
+		{
+			GameObject go = Template("CollectableCard", typeof(RectTransform), typeof(CanvasGroup));
+			CollectableCardPrefab card = go.AddComponent<CollectableCardPrefab>();
+			card._t = go.transform;
+			card._canvasGroup = go.GetComponent<CanvasGroup>();
+			card._countRoot = Child(go, "Count");
+			card._countText = Text(card._countRoot, "Text");
+			card._nameBg = Child(go, "NameBackground", typeof(Image)).GetComponent<Image>();
+			card._nameText = Text(card._nameBg.gameObject, "Name");
+			card._bgImages = new[] { Child(go, "Background", typeof(Image)).GetComponent<Image>() };
+			card._stars = new Image[CARD_STARS];
+			for (int i = 0; i < CARD_STARS; i++)
+			{
+				card._stars[i] = Child(go, "Star" + i, typeof(Image)).GetComponent<Image>();
+			}
+			card._cardImage = Child(go, "Art", typeof(RawImage)).GetComponent<RawImage>();
+			card._cardLoadingSpinner = Child(go, "Spinner");
+			card._inactiveCardImage = Child(go, "Inactive");
+			card._glares = new[] { Child(go, "Glare") };
+			card._newTag = Child(go, "New");
+			card._backgroundSprites = new Sprite[CARD_STARS];
+			card._nameBackgroundInactiveSprites = new Sprite[CARD_STARS];
+			card._starSprites = new Sprite[CARD_STARS];
+			card._animator = go.AddComponent<Animator>();
+			return card;
+		}
+
+		static TrophyPrefab TrophyTemplate()
+		{
+			GameObject go = Template("Trophy", typeof(RectTransform));
+			TrophyPrefab trophy = go.AddComponent<TrophyPrefab>();
+			trophy._buttonRoot = Child(go, "ButtonRoot");
+			trophy._button = UiButton(trophy._buttonRoot, "Button");
+			trophy._trophyImage = Child(go, "Art", typeof(RawImage)).GetComponent<RawImage>();
+			trophy._loadingSpinner = Child(go, "Spinner");
+			trophy._completedObjects = new[] { Child(go, "Completed") };
+			trophy._incompletedObjects = new[] { Child(go, "Incomplete") };
+			trophy._countRoot = Child(go, "Count", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			trophy._countPosition = trophy._countRoot.transform;
+			trophy._completedCountText = Text(trophy._countRoot.gameObject, "Completed");
+			trophy._incompletedCountText = Text(trophy._countRoot.gameObject, "Incomplete");
+			trophy._vfxRoot = Child(go, "VfxRoot").transform;
+			trophy._vfx = Child(go, "Vfx").transform;
+			trophy._nameRoot = Child(go, "Name");
+			trophy._nameText = Text(trophy._nameRoot, "Text");
+			trophy._countRootScale = 1f;
+			trophy._countRootAnimTime = 0.3f;
+			return trophy;
+		}
+
+		/// <summary>
+		/// The trophy card collection: the season's trophies and prize, a trophy's needed cards and
+		/// reward, and the star chest's progress.
+		/// </summary>
+		static GameObject CollectableCardWindowPrefab(CollectableCardPrefab card)
+		{
+			GameObject go = Template("CollectableCardWindow", typeof(RectTransform));
+			CollectableCardTrophyWindow window = go.AddComponent<CollectableCardTrophyWindow>();
+			window._trophyPrefab = TrophyTemplate();
+			window._cardPrefab = card;
+			window._bgVfx = Template("CardsBackgroundVfx").transform;
+			window._bgVfxRoot = Child(go, "BackgroundVfx").transform;
+			window._allTrophiesRoot = Child(go, "AllTrophies");
+			window._starCount = Text(window._allTrophiesRoot, "Stars");
+			window._scrollRect = Child(window._allTrophiesRoot, "Scroll").GetComponent<RectTransform>();
+			window._trophiesRoot = Child(window._scrollRect.gameObject, "Trophies").transform;
+			window._seasonPrizeText = Text(window._allTrophiesRoot, "SeasonPrize");
+			window._timerRoot = Child(window._allTrophiesRoot, "Timer");
+			window._seasonTimerText = Text(window._timerRoot, "Text");
+			window._trophiesPanel = Child(go, "Trophy");
+			window._displayedTrophyRoot = Child(window._trophiesPanel, "Displayed").transform;
+			window._cardsNeededRoot = Child(window._trophiesPanel, "CardsNeeded").transform;
+			window._trophyIncompleteRoot = Child(window._trophiesPanel, "Incomplete");
+			window._trophyRewardText = Text(window._trophyIncompleteRoot, "Reward");
+			window._trophyNameText = Text(window._trophiesPanel, "Name");
+			window._trophyCompleteRoot = Child(window._trophiesPanel, "Complete");
+			window._leftArrow = Child(window._trophiesPanel, "Left");
+			window._rightArrow = Child(window._trophiesPanel, "Right");
+			window._swipeListener = window._trophiesPanel.AddComponent<SwipeListener>();
+			window._starChestRoot = Child(go, "StarChest");
+			GameObject bar = Child(window._starChestRoot, "ProgressBar");
+			window._progressBar = ProgressBar(bar);
+			window._progressBarText = Text(bar, "Text");
+			window._starChestPageDisabledObjects = new GameObject[0];
+			return go;
+		}
+
+		static ProgressBarControl ProgressBar(GameObject go)
+		{
+			ProgressBarControl bar = go.AddComponent<ProgressBarControl>();
+			bar._track = go.GetComponent<RectTransform>();
+			bar._fillBar = Child(go, "Fill", typeof(Image)).GetComponent<RectTransform>();
+			return bar;
+		}
+
+		/// <summary>
+		/// The cards granted (after a spin, a level-up, a purchase or a star chest) shown one by
+		/// one, then a trophy or the season they complete with its prize.
+		/// </summary>
+		static GameObject TrophyCardGrantPrefab(CollectableCardPrefab card)
+		{
+			GameObject go = Template("TrophyCardGrant", typeof(RectTransform));
+			TrophyCardGrantWindow window = go.AddComponent<TrophyCardGrantWindow>();
+			window._cardPrefab = card;
+			window._bgVfx = Template("CardGrantBackgroundVfx").transform;
+			window._bgVfxRoot = Child(go, "BackgroundVfx").transform;
+			window._explodeVfx = Child(go, "Explode", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			window._congratsRoot = Child(go, "Congrats").transform;
+			window._congratsText = Child(window._congratsRoot.gameObject, "Text");
+			window._congratsCanvasGroup = window._congratsRoot.gameObject.AddComponent<CanvasGroup>();
+			window._cardPanel = Child(go, "Cards");
+			window._cardsRoot = Child(window._cardPanel, "Root").GetComponent<RectTransform>();
+			window._cardGetText = Text(window._cardPanel, "CardGet");
+			window._buttonsCanvasGroup = Child(window._cardPanel, "Buttons", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._cardShowCaseButton = UiButton(window._buttonsCanvasGroup.gameObject, "ShowCase").gameObject;
+			window._cardPack = Child(window._cardPanel, "CardPack", typeof(Image)).GetComponent<Image>();
+			window._tapText = Child(window._cardPanel, "Tap");
+			window._howToWinText = Text(window._cardPanel, "HowToWin");
+			window._starChestRoot = Child(window._cardPanel, "StarChest").transform;
+			window._screenButton = UiButton(go, "Screen").gameObject;
+			window._continueText = Child(go, "Continue");
+			window._progressBarCanvasGroup = Child(window._cardPanel, "ProgressBar", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._progressBar = ProgressBar(window._progressBarCanvasGroup.gameObject);
+			window._progressBarText = Text(window._progressBarCanvasGroup.gameObject, "Text");
+			window._starChestCoins = Balance(window._cardPanel, "StarChestCoins", CreditBalance.CreditBalanceType.Other);
+			window._starChestCoinsCanvasGroup = window._starChestCoins.gameObject.AddComponent<CanvasGroup>();
+			window._trophyPanel = Child(go, "Trophy");
+			window._trophyRoot = Child(window._trophyPanel, "Root").transform;
+			window._trophyName = Text(window._trophyPanel, "Name");
+			window._prizeAmount = Balance(window._trophyPanel, "Prize", CreditBalance.CreditBalanceType.Other);
+			window._trophyShowCaseButton = UiButton(window._trophyPanel, "ShowCase").gameObject;
+			window._trophyAnimator = window._trophyPanel.AddComponent<Animator>();
+			window._follower = Child(window._trophyPanel, "Follower", typeof(FollowPosition)).GetComponent<FollowPosition>();
+			window._completeBackground = Child(window._trophyPanel, "CompleteBackground", typeof(Image)).GetComponent<Image>();
+			window._seasonPanel = Child(go, "Season");
+			window._trophiesRoot = Child(window._seasonPanel, "Trophies").transform;
+			window._megaPrizeAmount = Balance(window._seasonPanel, "MegaPrize", CreditBalance.CreditBalanceType.Other);
+			window._completeText = Child(window._seasonPanel, "Complete");
+			window._logoImage = Child(window._seasonPanel, "Logo", typeof(Image)).GetComponent<Image>();
+			window._checkmarkImage = Child(window._seasonPanel, "Checkmark", typeof(Image)).GetComponent<Image>();
+			window._prizeRoot = Child(window._seasonPanel, "Prize", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._buttons = Child(window._seasonPanel, "Buttons", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._confettiVfx = Child(window._seasonPanel, "Confetti");
+			window._lowerBackground = Child(go, "LowerBackground", typeof(Image)).GetComponent<Image>();
+			window._cardPanel.SetActive(false);
+			window._trophyPanel.SetActive(false);
+			window._seasonPanel.SetActive(false);
+			window._congratsTextAnim = 0.3f;
+			window._congratsTextHold = 1f;
+			window._cardSpacingX = 220f;
+			window._cardWidth = 200f;
+			window._cardShowTime = 0.3f;
+			window._vfxDelay = 0.1f;
+			window._cardHoldTime = 1f;
+			window._cardShiftTime = 0.3f;
+			window._creditsAnimTime = 1f;
+			window._logoShowTime = 0.3f;
+			window._logoHoldTime = 1f;
+			window._checkMarkShowTime = 0.3f;
+			window._checkMarkHoldTime = 1f;
+			window._trophySpacing = 220f;
+			window._firstTrophyShowTime = 0.3f;
+			window._trophyShiftTime = 0.3f;
+			window._trophyHoldTime = 1f;
+			window._lastTrophyHideTime = 0.3f;
+			window._prizeShowTime = 0.3f;
+			window._countUpTime = 1f;
+			window._cardGetTexts = new[] { "You got %NUM% cards!" };
 			return go;
 		}
 	}

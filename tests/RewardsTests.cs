@@ -31,7 +31,6 @@ public class RewardsTests : IDisposable
     {
         Application.logMessageReceived -= Logged;
         ZENLANIX.Debug._handleLogCallback -= Logged;
-        System.IO.File.WriteAllLines("/tmp/rt-" + System.Diagnostics.Stopwatch.GetTimestamp() + ".log", _log); // DEBUG
         Prime31.GoogleIABStandIn.Reset();
         if (FB.IsLoggedIn)
         {
@@ -71,6 +70,10 @@ public class RewardsTests : IDisposable
         {
             model.GetMethod("OnPersistedDataLoaded", STATIC).Invoke(null, new object[] { Save });
             model.GetMethod("OnTuningDataLoaded", STATIC).Invoke(null, new object[] { TuningDataManager._data });
+        }
+        foreach (string cache in new[] { "_cachedLevelForTheme", "_cachedStarsInLevelForTheme" })
+        {
+            ((Dictionary<string, int>)typeof(MasteryStarsModel).GetField(cache, STATIC).GetValue(null)).Clear();
         }
         typeof(MysteryGiftModel).GetMethod("GotTuningData", STATIC).Invoke(null, new object[] { TuningDataManager._data });
         var onLevel = (Action<int>)Delegate.CreateDelegate(typeof(Action<int>), typeof(MysteryGiftModel).GetMethod("OnLevelIncreased", STATIC));
@@ -126,7 +129,9 @@ public class RewardsTests : IDisposable
         _server.AcceptReceipts = true;
         Prime31.GoogleIABStandIn.PayNextPurchase();
         package.BuyButtonClicked();
-        Assert.True(Run(() => Save.numCoins > coins));
+        bool granted = Run(() => Save.numCoins > coins);
+        System.IO.File.WriteAllLines("/tmp/rt-shady.log", _log); // DEBUG
+        Assert.True(granted);
         Assert.Equal(package._data.FinalCoinAmount(), Save.numCoins - coins);
         store.CloseButton();
         PostPurchaseDialog dialog = Shown<PostPurchaseDialog>();
