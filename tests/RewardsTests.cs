@@ -15,9 +15,11 @@ public class RewardsTests : IDisposable
     GameServer.Server _server;
     readonly List<string> _log = new List<string>();
 
+    // The billing stand-in as a new process has it: earlier boots' stores listen no more.
     public RewardsTests()
     {
         Host.Reset();
+        Prime31.GoogleIABStandIn.Reset();
         Application.logMessageReceived += Logged;
         ZENLANIX.Debug._handleLogCallback += Logged;
     }
@@ -129,9 +131,7 @@ public class RewardsTests : IDisposable
         _server.AcceptReceipts = true;
         Prime31.GoogleIABStandIn.PayNextPurchase();
         package.BuyButtonClicked();
-        bool granted = Run(() => Save.numCoins > coins);
-        System.IO.File.WriteAllLines("/tmp/rt-shady.log", _log); // DEBUG
-        Assert.True(granted);
+        Assert.True(Run(() => Save.numCoins > coins));
         Assert.Equal(package._data.FinalCoinAmount(), Save.numCoins - coins);
         store.CloseButton();
         PostPurchaseDialog dialog = Shown<PostPurchaseDialog>();
