@@ -4,7 +4,6 @@ using System.Reflection;
 using Facebook.Unity;
 using GamePlayer;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // The store's and the rewards' jobs from the Player's start: a paid purchase's receipt checked by
@@ -97,8 +96,8 @@ public class RewardsTests : IDisposable
 
     // A player the game holds shady buys the coin store's package: billing pays and hands the
     // purchase over for verification, the game has the server check its receipt before granting.
-    // Accepted, the package's coins are added and the post-purchase dialog shows them; refused,
-    // nothing is added.
+    // Refused, nothing is added; accepted, the package's coins are added and the post-purchase
+    // dialog shows them.
     [Fact]
     public void AShadyPlayersPaidPurchaseIsGrantedOnlyWhenTheServerAcceptsItsReceipt()
     {
@@ -179,7 +178,8 @@ public class RewardsTests : IDisposable
         var go = new GameObject("WatchToEarn", typeof(RectTransform));
         go.SetActive(false);
         WatchToEarnPanel panel = go.AddComponent<WatchToEarnPanel>();
-        panel._watchToEarnRoot = go;
+        panel._watchToEarnRoot = new GameObject("Watch", typeof(RectTransform));
+        panel._watchToEarnRoot.transform.SetParent(go.transform, false);
         go.SetActive(true);
 
         panel.WatchToEarnClicked();
