@@ -708,6 +708,7 @@ public class QuestManager : MonoBehaviour
 			{
 				yield return 1;
 			}
+			MysteryGiftWindow.TryShowForCollecting();
 			// The next level's quest starts, as CheckForCompleteBankroll starts it, so the completed
 			// one is not paid again.
 			StartNewQuest(GetQuest(_currentQuest._themeId, _levelIndex + 1));
@@ -780,6 +781,7 @@ public class QuestManager : MonoBehaviour
 
 		//trophy cards
 		CardManagerModel.CheckForLevelUpCards((int)persistedData.xpLevel);
+		Brain.instance._xp.OnLevelIncreased((int)persistedData.xpLevel);
 
 		if(OnQuestCompleteLevelUp != null)
 		{
