@@ -2,7 +2,7 @@
 // the quest list, spins drawn for each theme added to it, in Spins.cs):
 // a plain HTTP server on 127.0.0.1 that answers each request the game's RemoteSaves makes, in the
 // form RemoteSaves reads, and keeps in memory what is sent to it (saves, which device and social
-// id belong to which guid, tournament scores, log dumps, user errors). It makes no tuning of its
+// id belong to which guid, tournament scores, user errors). It makes no tuning of its
 // own: it hands out the tuning data it is given, with the server time. Receipts are refused
 // unless the caller (a test) sets AcceptReceipts. The server's URL goes into the game's
 // GAME_SERVER_URL setting.
@@ -56,15 +56,12 @@ namespace GameServer
 		/// </summary>
 		public string PromosJson;
 		public int RequiredVersion;
-		public int OptionalVersion;
 		/// <summary>
 		/// Receipts are checked as not valid unless this is set.
 		/// </summary>
 		public bool AcceptReceipts;
 
-		public readonly List<string> LogDumps = new List<string>();
 		public readonly List<string> UserErrors = new List<string>();
-		public int DauReports;
 
 		Server()
 		{
@@ -178,7 +175,7 @@ namespace GameServer
 				case "Invite":
 					return "ok";
 				case "files/version":
-					return Json(new JObject { ["required"] = RequiredVersion, ["optional"] = OptionalVersion });
+					return Json(new JObject { ["required"] = RequiredVersion, ["optional"] = 0 });
 				case "Save":
 					return Save(form);
 				case "RegisterGuid":
@@ -194,10 +191,7 @@ namespace GameServer
 					GetPlayer(form, true).variant = Field(form, "forcePromo");
 					return "ok";
 				case "Dau":
-					DauReports++;
-					return "ok";
 				case "LogDump":
-					LogDumps.Add(Field(form, "isError") + ": " + Field(form, "forcePromo"));
 					return "ok";
 				case "UserErrors":
 					UserErrors.Add(Field(form, "_json"));
