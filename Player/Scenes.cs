@@ -461,6 +461,7 @@ namespace GamePlayer
 			windows._backClickButton = UiButton(importantStuff, "BackClick");
 			windows._backClickBlock = windows._backClickButton.GetComponent<Image>();
 			windows._backClickBlock.gameObject.SetActive(false);
+			windows._backClickButton.onClick.AddPersistentListener(windows.BlackLayerClicked);
 			return importantStuff;
 		}
 

@@ -248,14 +248,14 @@ public class TimedEventQuestsManager : MonoBehaviour
                 }
                 else
                 {
-                    // The first quest of an event starts set 0 whatever its level number. Its coin
-                    // reward is never added to _eventTotalPrizes, so the total for an event counts
-                    // the first set's reward only when a later line for level 1 also opens a set.
+                    // The first quest of an event starts set 0 whatever its level number, and its
+                    // coin reward starts the event's total.
                     questSets = new List<List<Quest>>();
                     var newSet = new List<Quest>();
                     newSet.Add(quest);
                     questSets.Add(newSet);
                     teqList.Add(quest._timedEventKey, questSets);
+                    _eventTotalPrizes.Add(quest._timedEventKey, quest._timedEventCoinReward);
                 }
             }
         }

@@ -22,6 +22,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
         static readonly List<ScriptableObject> scriptableObjects = new List<ScriptableObject>();
         static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Dictionary<string, Object>> bundles = new Dictionary<string, Dictionary<string, Object>>();
         static readonly Dictionary<Type, Messages> messageCache = new Dictionary<Type, Messages>();
 
         // One frame: pending Starts, FixedUpdate steps, Update, coroutines, LateUpdate,
@@ -71,7 +72,7 @@ namespace UnityEngine
             return true;
         }
 
-        // Destroys every object (also DontDestroyOnLoad ones) and clears time, PlayerPrefs and registered resources.
+        // Destroys every object (also DontDestroyOnLoad ones) and clears time, PlayerPrefs and registered resources and bundles.
         public static void Reset()
         {
             for (int pass = 0; pass < 4 && (gameObjects.Count > 0 || scriptableObjects.Count > 0); pass++)
@@ -89,6 +90,7 @@ namespace UnityEngine
             coroutines.Clear();
             destroys.Clear();
             resources.Clear();
+            bundles.Clear();
             Resources.ClearCache();
             Time.Reset();
             PlayerPrefs.Reset();
@@ -110,6 +112,25 @@ namespace UnityEngine
         }
 
         internal static IEnumerable<Object> RegisteredResources() { return resources.Values; }
+
+        // What the asset bundle of this name (its file's name up to the first dot, as
+        // "timedeventquest_x" in "bundles-3/timedeventquest_x/timedeventquest_x.2x.Android.0.unity3d")
+        // hands out for the asset's name, once the game has downloaded and loaded it.
+        public static void RegisterBundleAsset(string bundle, string name, Object asset)
+        {
+            Dictionary<string, Object> assets;
+            if (!bundles.TryGetValue(bundle, out assets))
+            {
+                bundles[bundle] = assets = new Dictionary<string, Object>();
+            }
+            assets[name] = asset;
+        }
+
+        internal static Dictionary<string, Object> RegisteredBundle(string bundle)
+        {
+            Dictionary<string, Object> assets;
+            return bundles.TryGetValue(bundle, out assets) ? assets : null;
+        }
 
         // Objects.
 

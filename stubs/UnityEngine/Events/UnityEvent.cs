@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
-// Invoke runs the listeners in the order they were added.
+// Invoke runs the persistent calls (set in the inspector; copied with the object), then the listeners
+// in the order they were added.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -17,14 +18,38 @@ namespace UnityEngine.Events
 		}
 	}
 
+	// A call set in the inspector: serialized with its event, so a copy of a prefab keeps it, aimed
+	// at the copy of its target.
+	[System.Serializable]
+	public class PersistentCall
+	{
+		public Object m_Target;
+		public string m_MethodName;
+	}
+
 	[System.Serializable]
 	public class UnityEvent : UnityEventBase
 	{
+		List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
 		public void AddListener(UnityAction call) { _listeners.Add(call); }
 		public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
 
+		/// <summary>
+		/// The stand-in's way for the host to set a call in the inspector: a public method of a
+		/// component, kept when the event's object is copied (Instantiate).
+		/// </summary>
+		public void AddPersistentListener(UnityAction call)
+		{
+			m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
+		}
+
 		public void Invoke()
 		{
+			foreach (PersistentCall call in m_PersistentCalls.ToArray())
+			{
+				call.m_Target.GetType().GetMethod(call.m_MethodName, System.Type.EmptyTypes).Invoke(call.m_Target, null);
+			}
 			foreach (UnityAction call in _listeners.ToArray())
 			{
 				call();

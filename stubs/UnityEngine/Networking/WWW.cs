@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.WWW: a real HTTP request (GET, or POST with a form or bytes) made
 // on a background task; file:// addresses are read from disk. A coroutine that yields it waits until
-// it is done. An asset bundle can't be loaded by the stand-in: assetBundle is null and says so.
+// it is done. An address whose file names a bundle that the host registered (Host.RegisterBundleAsset)
+// is done at once, without a request, with that bundle; any other assetBundle is null and says so.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -20,6 +21,7 @@ namespace UnityEngine
 		string _error;
 		long _bytesDownloaded;
 		long _length = -1;
+		AssetBundle _bundle;
 
 		public WWW(string url) : this(url, (byte[])null)
 		{
@@ -32,6 +34,14 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData)
 		{
 			_url = url;
+			_bundle = AssetBundle.ForFile(url);
+			if (_bundle != null)
+			{
+				// The file's bytes: its bundle's name.
+				_bytes = System.Text.Encoding.UTF8.GetBytes(_bundle.name);
+				_isDone = true;
+				return;
+			}
 			Task.Run(() => Fetch(postData));
 		}
 
@@ -106,8 +116,11 @@ namespace UnityEngine
 		{
 			get
 			{
-				Debug.LogWarning("WWW.assetBundle: the engine stand-in loads no asset bundles: " + _url);
-				return null;
+				if (_bundle == null)
+				{
+					Debug.LogWarning("WWW.assetBundle: no asset bundle is registered for " + _url);
+				}
+				return _bundle;
 			}
 		}
 
@@ -121,10 +134,10 @@ namespace UnityEngine
 			return System.Net.WebUtility.UrlEncode(s);
 		}
 
-		// No asset bundle can be had: the request ends at once with an error that says so.
+		// A registered bundle is had at once; any other request ends at once with an error that says so.
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{
-			return new WWW(url, "the engine stand-in loads no asset bundles: " + url);
+			return AssetBundle.ForFile(url) != null ? new WWW(url) : new WWW(url, "no asset bundle is registered for " + url);
 		}
 
 		async Task Fetch(byte[] postData)
