@@ -203,6 +203,7 @@ namespace GamePlayer
 			Register(BigTextsPrefab());
 			Register(SlotMachinePrefab());
 			RegisterDailyWheel();
+			RegisterPromos();
 		}
 
 		static GameObject GameSettingsPrefab()

@@ -1,0 +1,58 @@
+// The host's part of the promos: the stand-in server is handed the tuning file's promo list
+// ("promos"), which it sends with the tuning data as the game's promo data, and each promo's popup
+// (PromoV2), which the game loads from the promo's asset bundle, is registered for that bundle,
+// built as a template like the other prefabs.
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+
+namespace GamePlayer
+{
+	public static partial class Scenes
+	{
+		#region Promos
+
+		static void RegisterPromos()
+		{
+			JObject tuning = JObject.Parse(_server.TuningJson);
+			JArray promos = (JArray)tuning["promos"];
+			tuning.Remove("promos");
+			_server.TuningJson = tuning.ToString();
+			// After the promos that the server was already given.
+			JArray all = string.IsNullOrEmpty(_server.PromosJson) ? new JArray() : JArray.Parse(_server.PromosJson);
+			foreach (JToken promo in promos)
+			{
+				all.Add(promo);
+				// The bundle's popup is asked for by the bundle's name.
+				string bundle = (string)promo["_url"];
+				Host.RegisterBundleAsset(bundle, bundle, PromoPrefab(bundle));
+			}
+			_server.PromosJson = all.ToString();
+		}
+
+		/// <summary>
+		/// A sale's popup: its first package's coins and price, and the button that buys it.
+		/// </summary>
+		static GameObject PromoPrefab(string name)
+		{
+			GameObject go = Template(name, typeof(RectTransform), typeof(PromoV2));
+			DynamicPromoText package = Child(go, "Package", typeof(DynamicPromoText)).GetComponent<DynamicPromoText>();
+			package._coinAmount = PromoText(package.gameObject, "Coins", "%NUM_COMMA%");
+			package._price = PromoText(package.gameObject, "Price", "%NUM%");
+			UiButton(package.gameObject, "Buy").onClick.AddPersistentListener(package.DoPurchase);
+			return go;
+		}
+
+		/// <summary>
+		/// A text that the promo fills in: its inspector text holds where the value goes.
+		/// </summary>
+		static CustomFont PromoText(GameObject parent, string name, string text)
+		{
+			CustomFont font = Child(parent, name, typeof(TextMeshProUGUI), typeof(CustomFont)).GetComponent<CustomFont>();
+			Set(font, "_text", text);
+			return font;
+		}
+
+		#endregion
+	}
+}
