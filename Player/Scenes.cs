@@ -193,6 +193,7 @@ namespace GamePlayer
 		{
 			Register(GameSettingsPrefab());
 			Register(AudioPlayerPrefab());
+			RegisterPromos();
 			Register(Template("global-audio", typeof(AudioPlayerGlobalAudio)));
 			Register(TopBarPrefab());
 			Register(BottomBarPrefab());
@@ -203,7 +204,6 @@ namespace GamePlayer
 			Register(BigTextsPrefab());
 			Register(SlotMachinePrefab());
 			RegisterDailyWheel();
-			RegisterPromos();
 		}
 
 		static GameObject GameSettingsPrefab()
