@@ -194,6 +194,7 @@ namespace GamePlayer
 		{
 			Register(GameSettingsPrefab());
 			Register(AudioPlayerPrefab());
+			RegisterPromos();
 			Register(Template("global-audio", typeof(AudioPlayerGlobalAudio)));
 			Register(TopBarPrefab());
 			Register(BottomBarPrefab());
@@ -475,6 +476,7 @@ namespace GamePlayer
 			windows._backClickButton = UiButton(importantStuff, "BackClick");
 			windows._backClickBlock = windows._backClickButton.GetComponent<Image>();
 			windows._backClickBlock.gameObject.SetActive(false);
+			windows._backClickButton.onClick.AddPersistentListener(windows.BlackLayerClicked);
 			return importantStuff;
 		}
 
