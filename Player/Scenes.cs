@@ -228,6 +228,7 @@ namespace GamePlayer
 			RegisterClassicMachine(asset, footprint);
 			RegisterQuests(footprint);
 			RegisterWinNotifications(footprint);
+			RegisterLobbyScreens(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;

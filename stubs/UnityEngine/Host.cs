@@ -420,6 +420,9 @@ namespace UnityEngine
                 c.m_Wait = y;
                 var seconds = y as WaitForSeconds;
                 if (seconds != null) c.m_WaitUntil = Time.time + seconds.m_Seconds;
+                // A coroutine that has already ended is not waited for, as in Unity.
+                var ended = y as Coroutine;
+                if (ended != null && ended.m_Done) continue;
                 if (y is CustomYieldInstruction || y is AsyncOperation || y is YieldInstruction) return;
                 var nested = y as IEnumerator;
                 if (nested == null) return;
