@@ -20,9 +20,26 @@ namespace GamePlayer
 		static void RegisterLobbyScreens(PrefabFootprintConfig footprint)
 		{
 			footprint.lobbyMap = Window(LobbyMapPrefab());
+			footprint.dailyChallengeWindow = Window(DailyChallengeWindowPrefab());
+			footprint.dailyChallengePopup = Window(DailyChallengePopupPrefab());
 		}
 
 		#region The level map
+
+		/// <summary>
+		/// With the map, the tiled lobby opens over it as a window from the map's nodes: the
+		/// lobby's container, with its fader, panel and close button.
+		/// </summary>
+		static void LobbyContainer(GameObject lobby)
+		{
+			UILobbyContainer container = lobby.AddComponent<UILobbyContainer>();
+			container._fader = Child(lobby, "Fader", typeof(Image)).GetComponent<Image>();
+			container._fader.gameObject.SetActive(false);
+			container._mainPanel = Child(lobby, "MainPanel").GetComponent<RectTransform>();
+			container._tabletSizeDelta = new Vector2(Screen.width, Screen.height);
+			container._closeButton = UiButton(lobby, "Close").gameObject;
+			lobby.GetComponent<UILobby>()._container = container;
+		}
 
 		/// <summary>
 		/// The map: the node prefab its zones are filled with, the tooltips, and a zone prefab for
@@ -140,6 +157,93 @@ namespace GamePlayer
 			r._lockedObjects = new GameObject[0];
 			r._unlockedObjects = new GameObject[0];
 			return node;
+		}
+
+		#endregion
+	
+		#region Daily challenges
+
+		// The challenges that the tuning's daily challenge list (_dc) holds, each with a view in the
+		// window and an icon in the popup; CompleteOthers is the window's vault.
+		static readonly Quest.Type[] DAILY_CHALLENGES = { Quest.Type.SpinX, Quest.Type.BigWinX, Quest.Type.FreeSpinXTriggers };
+
+		/// <summary>
+		/// The daily challenges' window: a view for each challenge, the timer, the vault's prize,
+		/// chest and collect button, and a claimed marker for each challenge.
+		/// </summary>
+		static GameObject DailyChallengeWindowPrefab()
+		{
+			GameObject go = Template("DailyChallengeWindow", typeof(RectTransform), typeof(Canvas));
+			DailyChallengeWindow window = go.AddComponent<DailyChallengeWindow>();
+			window._views = new DailyChallengeView[DAILY_CHALLENGES.Length];
+			window._claimedPrizeImages = new GameObject[DAILY_CHALLENGES.Length];
+			for (int i = 0; i < DAILY_CHALLENGES.Length; i++)
+			{
+				window._views[i] = DailyChallengeViewChild(go, DAILY_CHALLENGES[i].ToString());
+				window._views[i]._questType = DAILY_CHALLENGES[i];
+				window._claimedPrizeImages[i] = Child(go, "Claimed" + (i + 1));
+				window._claimedPrizeImages[i].SetActive(false);
+			}
+			window._timerText = Text(go, "Timer");
+			window._vaultPrizeText = Text(go, "VaultPrize");
+			window._collectAllPrizeButton = UiButton(go, "CollectAll").gameObject;
+			window._collectAllPrizeButton.GetComponent<Button>().onClick.AddPersistentListener(window.CollectAllCompleteReward);
+			window._collectAllPrizeButton.SetActive(false);
+			window._closedChest = Child(go, "ClosedChest");
+			window._openedChest = Child(go, "OpenedChest");
+			window._openedChest.SetActive(false);
+			return go;
+		}
+
+		/// <summary>
+		/// A challenge's view: its description, progress bar and text, reward and collect button.
+		/// </summary>
+		static DailyChallengeView DailyChallengeViewChild(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name);
+			DailyChallengeView view = go.AddComponent<DailyChallengeView>();
+			view._descriptionText = Text(go, "Description");
+			view._progressBarFill = Child(go, "ProgressFill").GetComponent<RectTransform>();
+			view._progressBarFill.sizeDelta = new Vector2(200f, 20f);
+			view._progressBarText = Text(go, "Progress");
+			view._progressBarTextCollected = Text(go, "ProgressCollected");
+			view._rewardText = Text(go, "Reward");
+			view._rewardCollected = Child(go, "RewardCollected");
+			view._collectButton = UiButton(go, "Collect");
+			view._buttonText = Text(view._collectButton.gameObject, "Text");
+			view._spewStartT = view._collectButton.transform;
+			view._icon = Child(go, "Icon", typeof(Image)).GetComponent<Image>();
+			return view;
+		}
+
+		/// <summary>
+		/// The popup of a completed challenge: it slides in under the top bar with the challenge's
+		/// view and the count of completed challenges, closes by itself and pays the challenge
+		/// with the coins it emits.
+		/// </summary>
+		static GameObject DailyChallengePopupPrefab()
+		{
+			GameObject go = Template("DailyChallengePopup", typeof(RectTransform));
+			DailyChallengePopupWindow popup = go.AddComponent<DailyChallengePopupWindow>();
+			popup._root = Child(go, "Root").GetComponent<RectTransform>();
+			popup._view = DailyChallengeViewChild(popup._root.gameObject, "View");
+			popup._view._collectButton.gameObject.SetActive(false);
+			popup._questTypes = new DailyChallengePopupWindow.QuestTypes[DAILY_CHALLENGES.Length];
+			for (int i = 0; i < DAILY_CHALLENGES.Length; i++)
+			{
+				popup._questTypes[i] = new DailyChallengePopupWindow.QuestTypes { _questType = DAILY_CHALLENGES[i] };
+			}
+			popup._hideOffset = new Vector2(0f, 300f);
+			popup._animTime = 0.3f;
+			popup._autoCloseSeconds = 3f;
+			popup._coinEmit = Child(popup._root.gameObject, "CoinEmit").transform;
+			popup._coins = Child(go, "Coins", typeof(Projectiles)).GetComponent<Projectiles>();
+			popup._coins._projectileParams = new Projectiles.ProjectileParams { _prefab = Template("DailyChallengeCoin").transform };
+			popup._progressText = Text(popup._root.gameObject, "Progress");
+			popup._progressCompleteText = Text(popup._root.gameObject, "ProgressComplete");
+			Button open = UiButton(popup._root.gameObject, "Open");
+			open.onClick.AddPersistentListener(popup.ShowDailyChallengeWindow);
+			return go;
 		}
 
 		#endregion

@@ -196,6 +196,7 @@ namespace GamePlayer
 			Register(TopBarPrefab());
 			Register(BottomBarPrefab());
 			Register(LobbyPrefab());
+			LobbyContainer(Resources.Load<GameObject>("UILobby"));
 			// The card of the promo tile that the lobby puts first.
 			Register(Template("lobbycard-promos2", typeof(RectTransform), typeof(ThemeSelectorCard)));
 			Register(Template("AppsFlyerTrackerCallbacks", typeof(AppsFlyerTrackerCallbacks)));
