@@ -29,4 +29,36 @@ public class LobbyTests : IDisposable
         Assert.Equal(level.ToString(), node._levelText.text);
         Assert.True(node._activeState._spinButton.gameObject.activeInHierarchy);
     }
+
+    // A daily challenge of one spin: the first spin in the machine completes it and its popup
+    // slides in with the challenge done; the machine is ready for the next spin, which runs; the
+    // popup closes by itself and pays the challenge's 5000 coins once.
+    [Fact]
+    public void ACompletedDailyChallengeShowsItsPopupAndTheNextSpinRuns()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_dc"] = "all\t1\tSpinX\t\tSpin\t1\t1\t1\t0\t0\t0\t5000\t5000\t5000\t\t0";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+
+        DailyChallengePopupWindow popup = null;
+        Assert.True(Scenes.Run(() => (popup = UnityEngine.Object.FindObjectOfType<DailyChallengePopupWindow>()) != null, 20f));
+        PersistedData data = DataPersister.instance._data;
+        double coins = data.numCoins;
+        Assert.Equal("1/1", popup._progressCompleteText.text);
+        Assert.Equal("1/1", popup._view._progressBarText.text);
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+        int spins = SlotMachine.instance._model._numSpins;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+        Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == spins + 1 && TestScene.InFirstMachine() && popup == null, 20f));
+        Assert.Equal(coins - SlotMachine.instance._model.GetBetAmount() + SlotMachine.instance._model._currentSpinResultSummary._totalPayout + 5000, data.numCoins, 6);
+    }
 }
