@@ -22,6 +22,7 @@ namespace GamePlayer
 			footprint.lobbyMap = Window(LobbyMapPrefab());
 			footprint.dailyChallengeWindow = Window(DailyChallengeWindowPrefab());
 			footprint.dailyChallengePopup = Window(DailyChallengePopupPrefab());
+			footprint.giftBox = Window(GiftBoxPrefab());
 		}
 
 		#region The level map
@@ -243,6 +244,29 @@ namespace GamePlayer
 			popup._progressCompleteText = Text(popup._root.gameObject, "ProgressComplete");
 			Button open = UiButton(popup._root.gameObject, "Open");
 			open.onClick.AddPersistentListener(popup.ShowDailyChallengeWindow);
+			return go;
+		}
+
+		#endregion
+	
+		#region Gifts
+
+		/// <summary>
+		/// The gift box: a row for each gift the server handed out, with its title, description and
+		/// collect button.
+		/// </summary>
+		static GameObject GiftBoxPrefab()
+		{
+			GameObject go = Template("GiftBox", typeof(RectTransform));
+			GiftBoxWindow window = go.AddComponent<GiftBoxWindow>();
+			window._viewContent = Child(go, "Content", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
+			GameObject rowGo = Template("GiftBoxRow", typeof(RectTransform));
+			GiftBoxRow row = rowGo.AddComponent<GiftBoxRow>();
+			row._prizeImage = Child(rowGo, "Prize", typeof(Image)).GetComponent<Image>();
+			row._title = Text(rowGo, "Title");
+			row._description = Text(rowGo, "Description");
+			UiButton(rowGo, "Collect").onClick.AddPersistentListener(row.CollectOnClick);
+			window._rowPrefab = row;
 			return go;
 		}
 

@@ -61,4 +61,25 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == spins + 1 && TestScene.InFirstMachine() && popup == null, 20f));
         Assert.Equal(coins - SlotMachine.instance._model.GetBetAmount() + SlotMachine.instance._model._currentSpinResultSummary._totalPayout + 5000, data.numCoins, 6);
     }
+
+    // A gift of 25,000 coins that the server hands out opens the gift box by itself once no other
+    // window is up; its collect button pays it once, however often it is pressed, and the gift
+    // is claimed.
+    [Fact]
+    public void AGiftFromTheServerIsCollectedOnce()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server => server.AddGift("gift-1", TreasurePrizeType.CoinVariableAmount, 25000, "A gift"));
+        GiftBoxRow row = null;
+        Assert.True(Scenes.Run(() => GiftBoxWindow.instance != null && (row = GiftBoxWindow.instance.GetComponentInChildren<GiftBoxRow>()) != null, 40f));
+        Assert.Equal("25,000 coins", row._description.text);
+        PersistedData data = DataPersister.instance._data;
+        double coins = data.numCoins;
+        UnityEngine.UI.Button collect = row.transform.Find("Collect").GetComponent<UnityEngine.UI.Button>();
+        collect.onClick.Invoke();
+        collect.onClick.Invoke();
+        Assert.Equal(coins + 25000, (double)data.numCoins);
+        Assert.True(Scenes.Run(() => row == null, 5f));
+        Assert.Contains("gift-1", data.claimedGifts);
+    }
 }

@@ -293,7 +293,7 @@ namespace GameServer
 			}
 			if (Field(form, "gifts") == "1")
 			{
-				response["gi"] = new JObject { ["freeGifts"] = new JArray() };
+				response["gi"] = Gifts(player);
 			}
 			return Json(response);
 		}
