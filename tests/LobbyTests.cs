@@ -82,4 +82,22 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => row == null, 5f));
         Assert.Contains("gift-1", data.claimedGifts);
     }
+
+    // A timed event of two levels paying 7000 and 9000 coins: once the event's manager is added
+    // (as the event's promo adds it), its total counts both levels' rewards.
+    [Fact]
+    public void ATimedEventsTotalCountsEveryLevelsReward()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_teq"] = "classic\t1\tSpinX\t\t\t2\t2\t2\t100\t100\t100\t0\t0\t0\t\t0\tevent1\t7000\t\n" +
+                "classic\t2\tSpinX\t\t\t3\t3\t3\t100\t100\t100\t0\t0\t0\t\t0\tevent1\t9000\t";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        TimedEventQuestsManager manager = QuestManager.instance.gameObject.AddComponent<TimedEventQuestsManager>();
+        Assert.Equal(16000, manager.GetEventPrizeTotal("event1"));
+    }
 }
