@@ -23,6 +23,14 @@ namespace GamePlayer
 			footprint.dailyChallengeWindow = Window(DailyChallengeWindowPrefab());
 			footprint.dailyChallengePopup = Window(DailyChallengePopupPrefab());
 			footprint.giftBox = Window(GiftBoxPrefab());
+			footprint.newGameUnlockedScreen = Window(NewGameUnlockedPrefab());
+			footprint.workInProgress = Window(Template("WorkInProgress", typeof(RectTransform), typeof(WindowV2)));
+			footprint.tournamentIsntOverScreen = Window(TournamentIsntOverPrefab());
+			footprint.timedQuestStartScreen = Window(TimedQuestStartPrefab());
+			footprint.freeMaxBetCountUpScreen = Window(FreeMaxBetCountUpPrefab());
+			footprint.dailyStreakReward = Window(DailyStreakRewardPrefab());
+			footprint.mysteryGiftNotif = Window(MysteryGiftNotifPrefab());
+			footprint.tooltip = Window(TooltipPrefab());
 		}
 
 		#region The level map
@@ -267,6 +275,134 @@ namespace GamePlayer
 			row._description = Text(rowGo, "Description");
 			UiButton(rowGo, "Collect").onClick.AddPersistentListener(row.CollectOnClick);
 			window._rowPrefab = row;
+			return go;
+		}
+
+		#endregion
+	
+		#region Windows and notices
+
+		/// <summary>
+		/// What was unlocked (a game, a pinata, a chest, tournaments, a free max bet): its title,
+		/// description, the theme's title art, the chest's prizes and the buttons.
+		/// </summary>
+		static GameObject NewGameUnlockedPrefab()
+		{
+			GameObject go = Template("NewGameUnlocked", typeof(RectTransform));
+			NewGameUnlockedScreen screen = go.AddComponent<NewGameUnlockedScreen>();
+			screen._title = Text(go, "Title");
+			screen._description = Text(go, "Description");
+			screen._themeTitle = Child(go, "ThemeTitle", typeof(Image)).GetComponent<Image>();
+			screen._buttons = Child(go, "Buttons");
+			screen._chestRoot = Child(go, "Chest");
+			screen._chestView = new QuestChestInfo.View();
+			screen._chestView._coins = Text(screen._chestRoot, "Coins");
+			screen._chestView._gems = Text(screen._chestRoot, "Gems");
+			screen._chestView._cards = Text(screen._chestRoot, "Cards");
+			screen._chestView._extraText = Text(screen._chestRoot, "Extra");
+			screen._chestView._chests = new GameObject[0];
+			return go;
+		}
+
+		/// <summary>
+		/// The tournament's standing when the player leaves its machine early: rank and coins, and
+		/// the buttons to play on or go to the lobby.
+		/// </summary>
+		static GameObject TournamentIsntOverPrefab()
+		{
+			GameObject go = Template("TournamentIsntOver", typeof(RectTransform));
+			TournamentIsntOverScreen screen = go.AddComponent<TournamentIsntOverScreen>();
+			screen._rankText = Child(go, "Rank", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			screen._coinText = Child(go, "Coins", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			UiButton(go, "Play").onClick.AddPersistentListener(screen.PlayButtonClick);
+			UiButton(go, "Lobby").onClick.AddPersistentListener(screen.LobbyButtonClick);
+			return go;
+		}
+
+		/// <summary>
+		/// A timed quest's start: its seconds, and the countdown its continue button starts.
+		/// </summary>
+		static GameObject TimedQuestStartPrefab()
+		{
+			GameObject go = Template("TimedQuestStart", typeof(RectTransform));
+			TimedQuestStartScreen screen = go.AddComponent<TimedQuestStartScreen>();
+			screen._startTexts = Child(go, "StartTexts", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			screen._secondsText = Text(screen._startTexts.gameObject, "Seconds");
+			screen._threeText = Text(go, "Three");
+			screen._twoText = Text(go, "Two");
+			screen._oneText = Text(go, "One");
+			screen._spinText = Text(go, "Spin");
+			Button start = UiButton(go, "Continue");
+			start.onClick.AddPersistentListener(screen.StartCountdown);
+			screen._continueButton = start.gameObject;
+			return go;
+		}
+
+		/// <summary>
+		/// The free max bet's winnings counting up, and the screen-wide button that closes it.
+		/// </summary>
+		static GameObject FreeMaxBetCountUpPrefab()
+		{
+			GameObject go = Template("FreeMaxBetCountUp", typeof(RectTransform));
+			FreeMaxBetCountUpScreen screen = go.AddComponent<FreeMaxBetCountUpScreen>();
+			screen._congratsTexts = Child(go, "Congrats", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			GameObject countUp = Child(go, "CountUp", typeof(TextMeshProUGUI), typeof(TextBoxProxy));
+			screen._countUp = countUp.AddComponent<CreditBalance>();
+			screen._countUp._type = CreditBalance.CreditBalanceType.Other;
+			screen._countUp._textBox = countUp.GetComponent<TextBoxProxy>();
+			screen._screenButton = UiButton(go, "Screen").gameObject.AddComponent<WindowButton>();
+			screen._screenButton.GetComponent<Button>().onClick.AddPersistentListener(screen.ScreenClicked);
+			return go;
+		}
+
+		/// <summary>
+		/// The daily streak's reward: a prize for each of the day's prizes, and the streak's
+		/// progress.
+		/// </summary>
+		static GameObject DailyStreakRewardPrefab()
+		{
+			GameObject go = Template("DailyStreakReward", typeof(RectTransform));
+			DailyStreakReward reward = go.AddComponent<DailyStreakReward>();
+			reward._prizeRoot = Child(go, "Prizes", typeof(HorizontalLayoutGroup)).transform;
+			reward._progressText = Child(go, "Progress", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			reward._progressBar = Child(go, "ProgressBar").GetComponent<RectTransform>();
+			reward._progressBar.sizeDelta = new Vector2(400f, 20f);
+			UiButton(go, "Claim").onClick.AddPersistentListener(reward.ClaimPrizes);
+			GameObject prize = Template("DailyStreakPrize", typeof(RectTransform));
+			reward._prizePrefab = prize.AddComponent<TreasurePrizeUguiLayout>();
+			reward._prizePrefab._prizeAmount = Child(prize, "Amount", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			reward._prizePrefab._prizeImage = Child(prize, "Image", typeof(Image)).GetComponent<Image>();
+			return go;
+		}
+
+		/// <summary>
+		/// The notice of the level that gives the next mystery gift, sliding in from the side.
+		/// </summary>
+		static GameObject MysteryGiftNotifPrefab()
+		{
+			GameObject go = Template("MysteryGiftNotif", typeof(RectTransform));
+			MysteryGiftNotification notif = go.AddComponent<MysteryGiftNotification>();
+			notif._rootPanel = Child(go, "Panel").GetComponent<RectTransform>();
+			notif._lvlText = Child(notif._rootPanel.gameObject, "Level", typeof(TextMeshPro)).GetComponent<TextMeshPro>();
+			notif._mainText = Child(notif._rootPanel.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			notif._offScreenXPos = -600f;
+			notif._onScreenTime = 3f;
+			notif._showTime = 0.5f;
+			notif._hideTime = 0.5f;
+			UiButton(notif._rootPanel.gameObject, "Button").onClick.AddPersistentListener(notif.OnButtonPressed);
+			return go;
+		}
+
+		/// <summary>
+		/// A small tooltip box: its text, and a click that closes it.
+		/// </summary>
+		static GameObject TooltipPrefab()
+		{
+			GameObject go = Template("Tooltip", typeof(RectTransform));
+			SmallTooltipBox box = go.AddComponent<SmallTooltipBox>();
+			box._t = go.transform;
+			box._txt = Text(go, "Text");
+			UiButton(go, "Button").onClick.AddPersistentListener(box.OnClick);
 			return go;
 		}
 

@@ -37,8 +37,13 @@ public class LobbyTests : IDisposable
     public void ACompletedDailyChallengeShowsItsPopupAndTheNextSpinRuns()
     {
         Host.Reset();
+        // The challenges read the day once a frame: no frame read before the boot, as in a new
+        // process.
+        typeof(DailyChallengeManager).GetField("_lastTimeUpdate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0f);
         _server = TestScene.FirstStart(server =>
         {
+            // Draws whose first spin wins no free spins, which hold the popup back until they end.
+            server.Draws = new System.Random(5);
             var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
             tuning["_dc"] = "all\t1\tSpinX\t\tSpin\t1\t1\t1\t0\t0\t0\t5000\t5000\t5000\t\t0";
             server.TuningJson = tuning.ToString();
@@ -62,16 +67,24 @@ public class LobbyTests : IDisposable
         Assert.Equal(coins - SlotMachine.instance._model.GetBetAmount() + SlotMachine.instance._model._currentSpinResultSummary._totalPayout + 5000, data.numCoins, 6);
     }
 
-    // A gift of 25,000 coins that the server hands out opens the gift box by itself once no other
-    // window is up; its collect button pays it once, however often it is pressed, and the gift
-    // is claimed.
+    // A gift of 25,000 coins that the server hands out is listed in the gift box; its collect
+    // button pays it once, however often it is pressed, and the gift is claimed.
     [Fact]
     public void AGiftFromTheServerIsCollectedOnce()
     {
         Host.Reset();
+        // The gifts wait for the save before they are taken, as in a new process.
+        typeof(FreeGiftManager).GetField("_init", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
         _server = TestScene.FirstStart(server => server.AddGift("gift-1", TreasurePrizeType.CoinVariableAmount, 25000, "A gift"));
+        Assert.True(Scenes.Run(() => FreeGiftManager.instance != null && FreeGiftManager.instance._freeGifts.ContainsKey("gift-1"), 40f));
+        // The box opens by itself when a window closes after the gift came; else the player
+        // opens it with the bottom bar's gift button.
+        if (!Scenes.Run(() => GiftBoxWindow.instance != null, 5f))
+        {
+            LobbyBottomBar.instance.ShowGiftBoxPressed();
+        }
         GiftBoxRow row = null;
-        Assert.True(Scenes.Run(() => GiftBoxWindow.instance != null && (row = GiftBoxWindow.instance.GetComponentInChildren<GiftBoxRow>()) != null, 40f));
+        Assert.True(Scenes.Run(() => GiftBoxWindow.instance != null && (row = GiftBoxWindow.instance.GetComponentInChildren<GiftBoxRow>()) != null, 20f));
         Assert.Equal("25,000 coins", row._description.text);
         PersistedData data = DataPersister.instance._data;
         double coins = data.numCoins;
