@@ -31,6 +31,10 @@ namespace GamePlayer
 			footprint.dailyStreakReward = Window(DailyStreakRewardPrefab());
 			footprint.mysteryGiftNotif = Window(MysteryGiftNotifPrefab());
 			footprint.tooltip = Window(TooltipPrefab());
+			footprint.downloadingAnimation = Window(DownloadingAnimationPrefab());
+			footprint.themeLoadingAnimation = Window(Template("ThemeLoadingAnimation", typeof(RectTransform), typeof(ThemeSelectorAnimation)));
+			footprint.dailyWheelPostWinPopup = Window(DailyWheelPostWinPrefab());
+			footprint.questDifficultyWindow = Window(QuestDifficultyPrefab());
 		}
 
 		#region The level map
@@ -403,6 +407,84 @@ namespace GamePlayer
 			box._t = go.transform;
 			box._txt = Text(go, "Text");
 			UiButton(go, "Button").onClick.AddPersistentListener(box.OnClick);
+			return go;
+		}
+
+		/// <summary>
+		/// The download progress over a lobby tile: the key hole, the edge that rises with the
+		/// progress, the water and the shadow.
+		/// </summary>
+		static GameObject DownloadingAnimationPrefab()
+		{
+			GameObject go = Template("DownloadingAnimation", typeof(RectTransform));
+			DownloadAnimationController animation = go.AddComponent<DownloadAnimationController>();
+			animation._keyHole = Child(go, "KeyHole").transform;
+			animation._edge = Child(go, "Edge").transform;
+			animation._water1 = Child(go, "Water1").transform;
+			animation._water2 = Child(go, "Water2").transform;
+			animation._shadow = Child(go, "Shadow").transform;
+			return go;
+		}
+
+		/// <summary>
+		/// The daily wheel's win: the popup and congratulations that slide in, the coins, base
+		/// amount and multipliers, and the collect button, on its own input canvas.
+		/// </summary>
+		static GameObject DailyWheelPostWinPrefab()
+		{
+			GameObject go = Template("DailyWheelPostWin", typeof(RectTransform));
+			DailyWheelPopup popup = go.AddComponent<DailyWheelPopup>();
+			popup._inputCanvas = Child(go, "InputCanvas", typeof(Canvas)).GetComponent<Canvas>();
+			popup._blackHaze = Child(go, "BlackHaze", typeof(Image)).GetComponent<Image>();
+			popup._congratsTexts = Child(go, "Congrats").transform;
+			popup._popUp = Child(go, "Popup").transform;
+			GameObject panel = popup._popUp.gameObject;
+			popup._coinAmountText = Text(panel, "Coins");
+			popup._baseAmountText = Text(panel, "Base");
+			popup._vipMultplier = Text(panel, "VipMultiplier");
+			popup._returnMultplier = Text(panel, "ReturnMultiplier");
+			popup._vipMultplierTitle = Text(panel, "VipMultiplierTitle");
+			popup._returnMultplierTitle = Text(panel, "ReturnMultiplierTitle");
+			popup._collectButton = UiButton(panel, "Collect");
+			popup._collectButton.onClick.AddPersistentListener(popup.CollectButtonOnClick);
+			return go;
+		}
+
+		/// <summary>
+		/// The quest's difficulty: a choice for each star with its bet and state, the confirm popup
+		/// and the reward chest's popup.
+		/// </summary>
+		static GameObject QuestDifficultyPrefab()
+		{
+			GameObject go = Template("QuestDifficulty", typeof(RectTransform));
+			QuestDifficultyWindow window = go.AddComponent<QuestDifficultyWindow>();
+			window._questInfo = new QuestDifficultyWindow.QuestInfo[3];
+			for (int i = 0; i < window._questInfo.Length; i++)
+			{
+				GameObject star = Child(go, "Star" + (i + 1));
+				window._questInfo[i] = new QuestDifficultyWindow.QuestInfo
+				{
+					_diffictultyText = Text(star, "Difficulty"),
+					_betText = Text(star, "Bet"),
+					_selectable = Child(star, "Selectable"),
+					_selected = Child(star, "Selected"),
+					_locked = Child(star, "Locked"),
+				};
+			}
+			window._confirmPopup = Child(go, "Confirm");
+			UiButton(window._confirmPopup, "Yes").onClick.AddPersistentListener(window.ConfirmDifficultyChange);
+			window._rewardPopup = Child(go, "Reward");
+			window._rewardTitle = Text(window._rewardPopup, "Title");
+			window._rewardInfo = new QuestChestInfo.View
+			{
+				_coins = Text(window._rewardPopup, "Coins"),
+				_gems = Text(window._rewardPopup, "Gems"),
+				_cards = Text(window._rewardPopup, "Cards"),
+				_extraText = Text(window._rewardPopup, "Extra"),
+				_chests = new GameObject[0],
+			};
+			window._unlock2 = Text(go, "Unlock2");
+			window._unlock3 = Text(go, "Unlock3");
 			return go;
 		}
 
