@@ -199,6 +199,7 @@ namespace GamePlayer
 			Register(TopBarPrefab());
 			Register(BottomBarPrefab());
 			Register(LobbyPrefab());
+			LobbyContainer(Resources.Load<GameObject>("UILobby"));
 			// The card of the promo tile that the lobby puts first.
 			Register(Template("lobbycard-promos2", typeof(RectTransform), typeof(ThemeSelectorCard)));
 			Register(Template("AppsFlyerTrackerCallbacks", typeof(AppsFlyerTrackerCallbacks)));
@@ -236,6 +237,7 @@ namespace GamePlayer
 			RegisterWinNotifications(footprint);
 			RegisterSettings(footprint);
 			RegisterLevels(footprint);
+			RegisterLobbyScreens(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;

@@ -1,0 +1,117 @@
+using System;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+// The lobby's and events' screens, opened from the Player's start (TestScene.FirstStart) as a
+// player opens them.
+public class LobbyTests : IDisposable
+{
+    GameServer.Server _server;
+
+    public void Dispose()
+    {
+        TestScene.Unload(_server);
+    }
+
+    // Back in the lobby, the level map has loaded its zone and its node of the player's level is
+    // the active one, showing the level.
+    [Fact]
+    public void TheLevelMapOpensAtThePlayersLevel()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        Assert.True(Scenes.Run(() => UILobbyMap.instance != null && UILobbyMap.instance._loaded, 10f));
+
+        int level = (int)DataPersister.instance._data.xpLevel;
+        UILobbyMapEvent node = UILobbyMap.instance._currentZone._eventPositions[level - 1].GetComponentInChildren<UILobbyMapEvent>();
+        Assert.Equal(level.ToString(), node._levelText.text);
+        Assert.True(node._activeState._spinButton.gameObject.activeInHierarchy);
+    }
+
+    // A daily challenge of one spin: the first spin in the machine completes it and its popup
+    // slides in with the challenge done; the machine is ready for the next spin, which runs; the
+    // popup closes by itself and pays the challenge's 5000 coins once.
+    [Fact]
+    public void ACompletedDailyChallengeShowsItsPopupAndTheNextSpinRuns()
+    {
+        Host.Reset();
+        // The challenges read the day once a frame, and wait for a popup on its way: no frame
+        // read and no popup before the boot, as in a new process.
+        typeof(DailyChallengePopupWindow).GetProperty("_isBlocked").SetValue(null, false);
+        typeof(DailyChallengeManager).GetField("_lastTimeUpdate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0f);
+        _server = TestScene.FirstStart(server =>
+        {
+            // Draws whose first spin wins no free spins, which hold the popup back until they end.
+            server.Draws = new System.Random(5);
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_dc"] = "all\t1\tSpinX\t\tSpin\t1\t1\t1\t0\t0\t0\t5000\t5000\t5000\t\t0";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+
+        DailyChallengePopupWindow popup = null;
+        Assert.True(Scenes.Run(() => (popup = UnityEngine.Object.FindObjectOfType<DailyChallengePopupWindow>()) != null, 20f));
+        PersistedData data = DataPersister.instance._data;
+        double coins = data.numCoins;
+        Assert.Equal("1/1", popup._progressCompleteText.text);
+        Assert.Equal("1/1", popup._view._progressBarText.text);
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+        int spins = SlotMachine.instance._model._numSpins;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+        Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == spins + 1 && TestScene.InFirstMachine() && popup == null, 20f));
+        Assert.Equal(coins - SlotMachine.instance._model.GetBetAmount() + SlotMachine.instance._model._currentSpinResultSummary._totalPayout + 5000, data.numCoins, 6);
+    }
+
+    // A gift of 25,000 coins that the server hands out is listed in the gift box; its collect
+    // button pays it once, however often it is pressed, and the gift is claimed.
+    [Fact]
+    public void AGiftFromTheServerIsCollectedOnce()
+    {
+        Host.Reset();
+        // The gifts wait for the save before they are taken, as in a new process.
+        typeof(FreeGiftManager).GetField("_init", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+        _server = TestScene.FirstStart(server => server.AddGift("gift-1", TreasurePrizeType.CoinVariableAmount, 25000, "A gift"));
+        Assert.True(Scenes.Run(() => FreeGiftManager.instance != null && FreeGiftManager.instance._freeGifts.ContainsKey("gift-1"), 40f));
+        // The box opens by itself when a window closes after the gift came; else the player
+        // opens it with the bottom bar's gift button.
+        if (!Scenes.Run(() => GiftBoxWindow.instance != null, 5f))
+        {
+            LobbyBottomBar.instance.ShowGiftBoxPressed();
+        }
+        GiftBoxRow row = null;
+        Assert.True(Scenes.Run(() => GiftBoxWindow.instance != null && (row = GiftBoxWindow.instance.GetComponentInChildren<GiftBoxRow>()) != null, 20f));
+        Assert.Equal("25,000 coins", row._description.text);
+        PersistedData data = DataPersister.instance._data;
+        double coins = data.numCoins;
+        UnityEngine.UI.Button collect = row.transform.Find("Collect").GetComponent<UnityEngine.UI.Button>();
+        collect.onClick.Invoke();
+        collect.onClick.Invoke();
+        Assert.Equal(coins + 25000, (double)data.numCoins);
+        Assert.True(Scenes.Run(() => row == null, 5f));
+        Assert.Contains("gift-1", data.claimedGifts);
+    }
+
+    // A timed event of two levels paying 7000 and 9000 coins: once the event's manager is added
+    // (as the event's promo adds it), its total counts both levels' rewards.
+    [Fact]
+    public void ATimedEventsTotalCountsEveryLevelsReward()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_teq"] = "classic\t1\tSpinX\t\t\t2\t2\t2\t100\t100\t100\t0\t0\t0\t\t0\tevent1\t7000\t\n" +
+                "classic\t2\tSpinX\t\t\t3\t3\t3\t100\t100\t100\t0\t0\t0\t\t0\tevent1\t9000\t";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        TimedEventQuestsManager manager = QuestManager.instance.gameObject.AddComponent<TimedEventQuestsManager>();
+        Assert.Equal(16000, manager.GetEventPrizeTotal("event1"));
+    }
+}
