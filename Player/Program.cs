@@ -1,6 +1,7 @@
 // The start: does the host's part of booting the game in the engine stand-in, and no more. It
 // starts the stand-in game server on this machine, builds the first scene (Scenes), prints the
 // game's log and runs the host loop until the game quits or the time given with --seconds is up.
+// With --age, the player at the device gives that age when a first start asks for it.
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -17,6 +18,10 @@ namespace GamePlayer
 				if (args[i] == "--seconds" && i + 1 < args.Length)
 				{
 					seconds = float.Parse(args[++i], CultureInfo.InvariantCulture);
+				}
+				else if (args[i] == "--age" && i + 1 < args.Length)
+				{
+					Scenes.AgeGateAnswer = args[++i];
 				}
 			}
 

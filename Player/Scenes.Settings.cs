@@ -13,6 +13,36 @@ namespace GamePlayer
 {
 	public static partial class Scenes
 	{
+		/// <summary>
+		/// The age that the player at the device gives the age gate, which a first start asks for
+		/// (LobbyTopBar) before it goes on; null (the Player's default without --age) leaves the gate
+		/// waiting.
+		/// </summary>
+		public static string AgeGateAnswer;
+
+		// The player at the device: once the age gate has shown, types AgeGateAnswer on its keypad
+		// and presses OK.
+		class AgeGatePlayer : MonoBehaviour
+		{
+			static void Press(Component window, string button)
+			{
+				window.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+			}
+
+			void Update()
+			{
+				AgeGateScreen gate = AgeGateScreen.instance;
+				if (AgeGateAnswer != null && gate != null && gate._isShown && !DataPersister.instance._log.seenAgeGateScreen)
+				{
+					foreach (char digit in AgeGateAnswer)
+					{
+						Press(gate, "Digit" + digit);
+					}
+					Press(gate, "Ok");
+				}
+			}
+		}
+
 		static void RegisterSettings(PrefabFootprintConfig footprint)
 		{
 			footprint.cloudSync = Window(CloudSyncPrefab());

@@ -43,6 +43,7 @@ namespace GamePlayer
 			_templates = new GameObject("Prefabs");
 			_templates.SetActive(false);
 			UnityEngine.Object.DontDestroyOnLoad(_templates);
+			UnityEngine.Object.DontDestroyOnLoad(new GameObject("AgeGatePlayer", typeof(AgeGatePlayer)));
 			RegisterResources();
 			Serialized.Fill(_templates);
 			SceneManager.sceneLoaded += (scene, mode) =>

@@ -180,7 +180,7 @@ static class TestScene
         {
             serverData(server);
         }
-        UnityEngine.Object.DontDestroyOnLoad(new GameObject("AgeGatePlayer", typeof(AgeGatePlayer)));
+        Scenes.AgeGateAnswer = AgeGateAnswer;
         Scenes.Boot();
         return server;
     }
@@ -188,29 +188,6 @@ static class TestScene
     // The age that the new player gives the age gate, which the first start asks for (LobbyTopBar),
     // before anything else of the game goes on; null leaves the answer to the test.
     public static string AgeGateAnswer = "25";
-
-    // The new player at the device: once the age gate has shown, types AgeGateAnswer on its keypad
-    // and presses OK.
-    class AgeGatePlayer : MonoBehaviour
-    {
-        static void Press(Component window, string button)
-        {
-            window.transform.Find(button).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        }
-
-        void Update()
-        {
-            AgeGateScreen gate = AgeGateScreen.instance;
-            if (AgeGateAnswer != null && gate != null && gate._isShown && !DataPersister.instance._log.seenAgeGateScreen)
-            {
-                foreach (char digit in AgeGateAnswer)
-                {
-                    Press(gate, "Digit" + digit);
-                }
-                Press(gate, "Ok");
-            }
-        }
-    }
 
     // A new player is taken into the lobby's first machine once the lobby has loaded: true when it
     // is in, the lobby's hiding has ended (a press during a transition waits for its end), the
