@@ -20,7 +20,7 @@ public class QuestTests
     // unlock level, coins, gems, pinata points), the bonus progress levels (base bet index, base
     // percent, added percent), no pinatas, and the trophy cards a level-up looks at (one drop
     // table, one card, a season; cards from level 99 and every 5th level).
-    static void QuestData(GameServer.Server server)
+    internal static void QuestData(GameServer.Server server)
     {
         server.Draws = new System.Random(5);
         server.QuestList = QUESTS;

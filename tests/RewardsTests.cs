@@ -222,16 +222,10 @@ public class RewardsTests : IDisposable
     {
         _server = TestScene.FirstStart(server =>
         {
-            server.Draws = new System.Random(5);
+            QuestTests.QuestData(server);
             server.QuestList = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t1000\t1000\t1000\t\t1\n" +
                 "classic\t2\tSpinX\t\t\t5\t6\t7\t100\t100\t100\t1000\t5000\t9000\t\t1\n";
             var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
-            tuning["ci"] = "Silver\t4\t10\t1\t1,000\t1\t3\nGold\t4\t10\t1\t1,000\t1\t3\nDiamond\t4\t10\t1\t1,000\t1\t3";
-            tuning["_bpl"] = "0,1,0";
-            foreach (string pinatas in new[] { "_pld", "_pud", "_pupd", "_pvc" })
-            {
-                tuning[pinatas] = "";
-            }
             tuning["_mysteryGift"] = "2,7000\n6,9000";
             server.TuningJson = tuning.ToString();
         });
