@@ -2,10 +2,13 @@
 // prefab holds them (DailyHourlyGiftController driving a DailyGiftController with its loading, on,
 // off and locked states, and the hourly Bonus), and the daily wheel window's prefab
 // (DailyWheelWindow with its BonusWheel and the wheel's slice), which the lobby's daily button opens
-// in a game whose footprint names it as its daily bonus. Placeholders holding the game's own components and the fields those jobs read.
+// in a game whose footprint names it as its daily bonus, and the hourly bonus's pinata window
+// (HourlyBonusPinataWindow with its pinata, under the name Bonus loads it by when the footprint
+// names no hourly bonus window). Placeholders holding the game's own components and the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Spine.Unity;
 
 namespace GamePlayer
 {
@@ -13,6 +16,9 @@ namespace GamePlayer
 	{
 		// The daily wheel's prefab name, for a footprint's dailyBonus.
 		public const string DAILY_WHEEL = "DailyWheel";
+
+		// The name Bonus.ButtonClicked_On loads the pinata window by.
+		const string PINATA_WINDOW = "Hourly Bonus Pinata Window";
 
 		// The wheel's slices: its prefab is drawn for eight prizes.
 		const int DAILY_WHEEL_SLICES = 8;
@@ -63,6 +69,9 @@ namespace GamePlayer
 			bonus._coinSource = Child(go, "CoinSource");
 			bonus._lockedRoot = Child(go, "Locked");
 			bonus._lockedText = Text(bonus._lockedRoot, "Text");
+			bonus._displayButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
+			bonus._additionalOnButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
+			bonus._offButton.onClick.AddPersistentListener(bonus.ButtonClicked_Off);
 			return bonus;
 		}
 
@@ -143,6 +152,78 @@ namespace GamePlayer
 			slice._normalLandVFX = Child(go, "LandVfx");
 			slice._jackpotVFX = Child(go, "JackpotVfx");
 			return slice;
+		}
+
+		/// <summary>
+		/// The hourly bonus's pinata window: the pinata it drops in (tapped until it breaks), the
+		/// coin and gem balances, the win banner, the countdown to the next bonus with its gem
+		/// reset, the close button and the admin sliders its Awake reads.
+		/// </summary>
+		static void RegisterPinataWindow()
+		{
+			GameObject go = Template(PINATA_WINDOW, typeof(RectTransform));
+			HourlyBonusPinataWindow window = go.AddComponent<HourlyBonusPinataWindow>();
+			window._pinataTimeToBreak = 10f;
+			window._pinataTapDuration = 30f;
+			window._tapsNeededMaxMultiplier = 1f;
+			window._timeReductionMax = 0.3f;
+			window._pinataOffScreenYPos = -1000f;
+			window._coinTextPositionRangeX = new FloatRange { _min = -200f, _max = 200f };
+			window._coinTextPositionRangeY = new FloatRange { _min = -100f, _max = 100f };
+			window._pinataRoot = Child(go, "Pinatas").transform;
+			window._pinataPrefabs = new[] { PinataPrefab() };
+			window._epicExplosion = Child(go, "EpicExplosion", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			window._epicExplosionAnimName = "explode";
+			window._textRoot = Child(go, "Texts").transform;
+			window._floatingTextEpicBreakPrefab = Template("PinataEpicText", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(TextBoxProxy)).transform;
+			window._currencyExplosions = new[] { Child(go, "CoinExplosion", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+			window._currencyExplosions[0].gameObject.SetActive(false);
+			window._confettiVfx = Child(go, "Confetti").transform;
+			window._confettiVfx.gameObject.SetActive(false);
+			window._hitText = Child(go, "Hit", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._creditBalanceGroup = Child(go, "Balances").GetComponent<RectTransform>();
+			window._coinsBalance = Balance(window._creditBalanceGroup.gameObject, "Coins", CreditBalance.CreditBalanceType.Other);
+			window._gemsBalance = Balance(window._creditBalanceGroup.gameObject, "Gems", CreditBalance.CreditBalanceType.Other);
+			window._winBannerGroup = Child(go, "WinBanner", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._winBannerBalance = Balance(window._winBannerGroup.gameObject, "Win", CreditBalance.CreditBalanceType.Other);
+			window._winBannerGroup.gameObject.SetActive(false);
+			window._bonusCountdownGroup = Child(go, "Countdown", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._resetGemAmount = Text(window._bonusCountdownGroup.gameObject, "Gems");
+			UiButton(window._bonusCountdownGroup.gameObject, "Reset").onClick.AddPersistentListener(window.CompleteTimerForGems);
+			window._bonusCountdownGroup.gameObject.SetActive(false);
+			window._closeButtonGroup = Child(go, "Close", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._closeButton = UiButton(window._closeButtonGroup.gameObject, "Button");
+			window._closeButton.onClick.AddPersistentListener(window.CloseButton);
+			// Offered once the round is over.
+			window._closeButton.interactable = false;
+			window._debugRoot = Child(go, "Debug");
+			window._debugRoot.SetActive(false);
+			window._debugResetButton = Child(go, "DebugReset");
+			window._debugToggleButton = Child(go, "DebugToggle");
+			window._timeToBreakSlider = Child(window._debugRoot, "TimeToBreak", typeof(Slider)).GetComponent<Slider>();
+			window._bonusTimeSlider = Child(window._debugRoot, "BonusTime", typeof(Slider)).GetComponent<Slider>();
+			window._tapsNeedMultiplierSlider = Child(window._debugRoot, "TapsNeedMultiplier", typeof(Slider)).GetComponent<Slider>();
+			window._tapsNeedOverSlider = Child(window._debugRoot, "TapsNeedOver", typeof(Slider)).GetComponent<Slider>();
+			window._timeReductionSlider = Child(window._debugRoot, "TimeReduction", typeof(Slider)).GetComponent<Slider>();
+			window._maxTimeReductionSlider = Child(window._debugRoot, "MaxTimeReduction", typeof(Slider)).GetComponent<Slider>();
+			Register(go);
+		}
+
+		/// <summary>
+		/// A pinata: its skeleton with a tap and a break animation, tapped through its button.
+		/// </summary>
+		static Transform PinataPrefab()
+		{
+			GameObject go = Template("Pinata", typeof(RectTransform), typeof(Image), typeof(Button));
+			HourlyBonusPinata pinata = go.AddComponent<HourlyBonusPinata>();
+			pinata._pinata = Child(go, "Skeleton", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			pinata._tapEffects = new Transform[0];
+			pinata._explosionEffects = new Transform[0];
+			pinata._tapAnims = new[] { "tap" };
+			pinata._breakAnim = "break";
+			pinata._breakAnimEpic = "break_epic";
+			go.GetComponent<Button>().onClick.AddPersistentListener(pinata.OnTap);
+			return go.transform;
 		}
 	}
 }

@@ -207,6 +207,7 @@ namespace GamePlayer
 			BigWinTextParts(Resources.Load<GameObject>("BigTexts"));
 			Register(SlotMachinePrefab());
 			RegisterDailyWheel();
+			RegisterPinataWindow();
 			RegisterCreditsCanvas();
 		}
 

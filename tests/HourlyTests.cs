@@ -52,4 +52,37 @@ public class HourlyTests : IDisposable
         Assert.Equal(shown + 2500, (double)CreditBalance.instanceTotalCredits._actualCredits);
         Assert.InRange(bonus.SecondsUntilNextBonus(), 3500, 3600);
     }
+
+    // The game's own hourly bonus: the ready button's press opens the pinata window, whose pinata
+    // breaks on the third tap and pays the tuning's coin total for its rank once (the epic total
+    // for an epic pinata); the next bonus waits the collect time, so the closed window's button
+    // opens nothing more.
+    [Fact]
+    public void TheReadyHourlyBonusOpensThePinataWhichPaysOnce()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        Bonus bonus = Bonus.instance;
+        Assert.True(Scenes.Run(() => bonus._IsBonusReady, 3f));
+
+        bonus._displayButton.onClick.Invoke();
+        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
+        HourlyBonusPinataWindow window = HourlyBonusPinataWindow.instance;
+        HourlyBonusPinata pinata = window.GetComponentInChildren<HourlyBonusPinata>();
+        double coins = DataPersister.instance._data.numCoins;
+        for (int tap = 0; tap < 4; tap++)
+        {
+            pinata.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+
+        Assert.Equal(coins + (pinata.Epic ? 50000 : 25000), (double)DataPersister.instance._data.numCoins);
+        Assert.True(Scenes.Run(() => window._closeButton.interactable, 10f));
+        window._closeButton.onClick.Invoke();
+        Assert.True(Scenes.Run(() => window == null, 5f));
+        Assert.InRange(bonus.SecondsUntilNextBonus(), 3500, 3600);
+        bonus._displayButton.onClick.Invoke();
+        Assert.False(Scenes.Run(() => HourlyBonusPinataWindow.instance != null, 2f));
+        Assert.Equal(coins + (pinata.Epic ? 50000 : 25000), (double)DataPersister.instance._data.numCoins);
+    }
 }
