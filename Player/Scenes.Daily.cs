@@ -36,11 +36,13 @@ namespace GamePlayer
 			Set(gift, "_coinSource", Child(go, "CoinSource"));
 			Button on = UiButton(go, "On");
 			Set(gift, "_onButton", on);
+			on.onClick.AddPersistentListener(gift.ButtonClicked_On);
 			Set(gift, "_onGiftAndMultiplier", GiftAndMultiplier(on.gameObject));
 			Set(gift, "_onText", Text(on.gameObject, "Text"));
 			Button off = UiButton(go, "Off");
 			off.gameObject.AddComponent<CanvasGroup>();
 			Set(gift, "_offButton", off);
+			off.onClick.AddPersistentListener(gift.ButtonClicked_Off);
 			gift._offGiftCg = off.GetComponent<CanvasGroup>();
 			Set(gift, "_offGiftAndMultiplier", GiftAndMultiplier(off.gameObject));
 			gift._offText = Text(off.gameObject, "Text");
@@ -224,6 +226,59 @@ namespace GamePlayer
 			pinata._breakAnimEpic = "break_epic";
 			go.GetComponent<Button>().onClick.AddPersistentListener(pinata.OnTap);
 			return go.transform;
+		}
+
+		/// <summary>
+		/// The daily bonus dialog, the generation's daily bonus: the gift with its base coins, the
+		/// streak's multiplier and their total, the week's streak bar (a day for each multiplier),
+		/// the gift's skeletons closing over the coins, and the copy of the bar's gift that flies
+		/// back to it. Its timings are left at nought and its curves straight.
+		/// </summary>
+		static void RegisterDailyBonusDialog(PrefabFootprintConfig footprint)
+		{
+			GameObject go = Template("DailyBonusDialog", typeof(RectTransform), typeof(Canvas));
+			DailyBonusDialog dialog = go.AddComponent<DailyBonusDialog>();
+			AnimationCurve straight = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+			dialog._scaleUpOutOfBoxCurve = straight;
+			dialog._coinsHittingBankScaleCurve = straight;
+			dialog._progressionScaleUpCurve = straight;
+			dialog._progressionCompleteDayScaleUpCurve = straight;
+			dialog._progressionNextDayScaleUpCurve = straight;
+			dialog._progressionMultiplierMoveToGiftScaleUpCurve = straight;
+			dialog._progressionGiftMoveEase = straight;
+			dialog._progressionGiftMoveFinalScaleCurve = straight;
+			dialog._title = Child(go, "Title", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			dialog._coinBank = Text(go, "Bank");
+			dialog._giftBox = Child(go, "Gift");
+			dialog._giftBoxFallEndPos = Child(dialog._giftBox, "FallEnd").GetComponent<RectTransform>();
+			dialog._giftBoxBaseCoinsHolder = Child(dialog._giftBox, "BaseCoins").GetComponent<RectTransform>();
+			dialog._giftBoxBaseCoins = Text(dialog._giftBoxBaseCoinsHolder.gameObject, "Text");
+			dialog._giftBoxMultiplySymbol = Text(dialog._giftBox, "Times");
+			dialog._giftBoxMultiplier = Text(dialog._giftBox, "Multiplier");
+			dialog._giftBoxEqualsSymbol = Text(dialog._giftBox, "Equals");
+			dialog._giftBoxTotalCoinsCg = Child(dialog._giftBox, "Total", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			dialog._giftBoxTotalCoins = Text(dialog._giftBoxTotalCoinsCg.gameObject, "Text");
+			dialog._multiplierInGiftBox = Text(dialog._giftBox, "MultiplierInGift");
+			dialog._giftBack = Child(dialog._giftBox, "Back", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			dialog._giftFront = Child(dialog._giftBox, "Front", typeof(MeshRenderer), typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			dialog._coinExplosionSource = Child(dialog._giftBox, "CoinSource").transform;
+			dialog._coinExplosionTarget = Child(dialog._giftBox, "CoinTarget").transform;
+			dialog._dayProgression = Child(go, "Days", typeof(CanvasGroup), typeof(HorizontalLayoutGroup)).GetComponent<CanvasGroup>();
+			dialog._progressionDays = new DailyBonusProgressionDay[DailyBonusDialog._dayToMultplier.Length];
+			for (int i = 0; i < dialog._progressionDays.Length; i++)
+			{
+				GameObject dayGo = Child(dialog._dayProgression.gameObject, "Day" + (i + 1));
+				DailyBonusProgressionDay day = dialog._progressionDays[i] = dayGo.AddComponent<DailyBonusProgressionDay>();
+				day._circleCompleteImg = Child(dayGo, "Complete", typeof(Image)).GetComponent<Image>();
+				day._circleComplete = day._circleCompleteImg.GetComponent<RectTransform>();
+				day._circleIncompleteImg = Child(dayGo, "Incomplete", typeof(Image)).GetComponent<Image>();
+				day._circleIncomplete = day._circleIncompleteImg.GetComponent<RectTransform>();
+				day._multiplier = Text(dayGo, "Multiplier");
+				day._dayText = Text(dayGo, "Day");
+			}
+			dialog._giftBoxInLobby = GiftAndMultiplier(go);
+			dialog._giftHitDecor = new GameObject[0];
+			footprint.dailyBonus = Window(go);
 		}
 	}
 }

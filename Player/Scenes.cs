@@ -239,6 +239,7 @@ namespace GamePlayer
 			RegisterSettings(footprint);
 			RegisterLevels(footprint);
 			RegisterLobbyScreens(footprint);
+			RegisterDailyBonusDialog(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
