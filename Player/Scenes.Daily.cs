@@ -4,7 +4,8 @@
 // (DailyWheelWindow with its BonusWheel and the wheel's slice), which the lobby's daily button opens
 // in a game whose footprint names it as its daily bonus, and the hourly bonus's pinata window
 // (HourlyBonusPinataWindow with its pinata, under the name Bonus loads it by when the footprint
-// names no hourly bonus window). Placeholders holding the game's own components and the fields those jobs read.
+// names no hourly bonus window), and the daily bonus dialog (DailyBonusDialog, the footprint's
+// dailyBonus). Placeholders holding the game's own components and the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
