@@ -2,10 +2,14 @@
 // prefab holds them (DailyHourlyGiftController driving a DailyGiftController with its loading, on,
 // off and locked states, and the hourly Bonus), and the daily wheel window's prefab
 // (DailyWheelWindow with its BonusWheel and the wheel's slice), which the lobby's daily button opens
-// in a game whose footprint names it as its daily bonus. Placeholders holding the game's own components and the fields those jobs read.
+// in a game whose footprint names it as its daily bonus, and the hourly bonus's pinata window
+// (HourlyBonusPinataWindow with its pinata, under the name Bonus loads it by when the footprint
+// names no hourly bonus window), and the daily bonus dialog (DailyBonusDialog, the footprint's
+// dailyBonus). Placeholders holding the game's own components and the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Spine.Unity;
 
 namespace GamePlayer
 {
@@ -13,6 +17,9 @@ namespace GamePlayer
 	{
 		// The daily wheel's prefab name, for a footprint's dailyBonus.
 		public const string DAILY_WHEEL = "DailyWheel";
+
+		// The name Bonus.ButtonClicked_On loads the pinata window by.
+		const string PINATA_WINDOW = "Hourly Bonus Pinata Window";
 
 		// The wheel's slices: its prefab is drawn for eight prizes.
 		const int DAILY_WHEEL_SLICES = 8;
@@ -30,11 +37,13 @@ namespace GamePlayer
 			Set(gift, "_coinSource", Child(go, "CoinSource"));
 			Button on = UiButton(go, "On");
 			Set(gift, "_onButton", on);
+			on.onClick.AddPersistentListener(gift.ButtonClicked_On);
 			Set(gift, "_onGiftAndMultiplier", GiftAndMultiplier(on.gameObject));
 			Set(gift, "_onText", Text(on.gameObject, "Text"));
 			Button off = UiButton(go, "Off");
 			off.gameObject.AddComponent<CanvasGroup>();
 			Set(gift, "_offButton", off);
+			off.onClick.AddPersistentListener(gift.ButtonClicked_Off);
 			gift._offGiftCg = off.GetComponent<CanvasGroup>();
 			Set(gift, "_offGiftAndMultiplier", GiftAndMultiplier(off.gameObject));
 			gift._offText = Text(off.gameObject, "Text");
@@ -63,6 +72,9 @@ namespace GamePlayer
 			bonus._coinSource = Child(go, "CoinSource");
 			bonus._lockedRoot = Child(go, "Locked");
 			bonus._lockedText = Text(bonus._lockedRoot, "Text");
+			bonus._displayButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
+			bonus._additionalOnButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
+			bonus._offButton.onClick.AddPersistentListener(bonus.ButtonClicked_Off);
 			return bonus;
 		}
 
@@ -143,6 +155,131 @@ namespace GamePlayer
 			slice._normalLandVFX = Child(go, "LandVfx");
 			slice._jackpotVFX = Child(go, "JackpotVfx");
 			return slice;
+		}
+
+		/// <summary>
+		/// The hourly bonus's pinata window: the pinata it drops in (tapped until it breaks), the
+		/// coin and gem balances, the win banner, the countdown to the next bonus with its gem
+		/// reset, the close button and the admin sliders its Awake reads.
+		/// </summary>
+		static void RegisterPinataWindow()
+		{
+			GameObject go = Template(PINATA_WINDOW, typeof(RectTransform));
+			HourlyBonusPinataWindow window = go.AddComponent<HourlyBonusPinataWindow>();
+			window._pinataTimeToBreak = 10f;
+			window._pinataTapDuration = 30f;
+			window._tapsNeededMaxMultiplier = 1f;
+			window._timeReductionMax = 0.3f;
+			window._pinataOffScreenYPos = -1000f;
+			window._coinTextPositionRangeX = new FloatRange { _min = -200f, _max = 200f };
+			window._coinTextPositionRangeY = new FloatRange { _min = -100f, _max = 100f };
+			window._pinataRoot = Child(go, "Pinatas").transform;
+			window._pinataPrefabs = new[] { PinataPrefab() };
+			window._epicExplosion = Child(go, "EpicExplosion", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			window._epicExplosionAnimName = "explode";
+			window._textRoot = Child(go, "Texts").transform;
+			window._floatingTextEpicBreakPrefab = Template("PinataEpicText", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(TextBoxProxy)).transform;
+			window._currencyExplosions = new[] { Child(go, "CoinExplosion", typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+			window._currencyExplosions[0].gameObject.SetActive(false);
+			window._confettiVfx = Child(go, "Confetti").transform;
+			window._confettiVfx.gameObject.SetActive(false);
+			window._hitText = Child(go, "Hit", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._creditBalanceGroup = Child(go, "Balances").GetComponent<RectTransform>();
+			window._coinsBalance = Balance(window._creditBalanceGroup.gameObject, "Coins", CreditBalance.CreditBalanceType.Other);
+			window._gemsBalance = Balance(window._creditBalanceGroup.gameObject, "Gems", CreditBalance.CreditBalanceType.Other);
+			window._winBannerGroup = Child(go, "WinBanner", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._winBannerBalance = Balance(window._winBannerGroup.gameObject, "Win", CreditBalance.CreditBalanceType.Other);
+			window._winBannerGroup.gameObject.SetActive(false);
+			window._bonusCountdownGroup = Child(go, "Countdown", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._resetGemAmount = Text(window._bonusCountdownGroup.gameObject, "Gems");
+			UiButton(window._bonusCountdownGroup.gameObject, "Reset").onClick.AddPersistentListener(window.CompleteTimerForGems);
+			window._bonusCountdownGroup.gameObject.SetActive(false);
+			window._closeButtonGroup = Child(go, "Close", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			window._closeButton = UiButton(window._closeButtonGroup.gameObject, "Button");
+			window._closeButton.onClick.AddPersistentListener(window.CloseButton);
+			// Offered once the round is over.
+			window._closeButton.interactable = false;
+			window._debugRoot = Child(go, "Debug");
+			window._debugRoot.SetActive(false);
+			window._debugResetButton = Child(go, "DebugReset");
+			window._debugToggleButton = Child(go, "DebugToggle");
+			window._timeToBreakSlider = Child(window._debugRoot, "TimeToBreak", typeof(Slider)).GetComponent<Slider>();
+			window._bonusTimeSlider = Child(window._debugRoot, "BonusTime", typeof(Slider)).GetComponent<Slider>();
+			window._tapsNeedMultiplierSlider = Child(window._debugRoot, "TapsNeedMultiplier", typeof(Slider)).GetComponent<Slider>();
+			window._tapsNeedOverSlider = Child(window._debugRoot, "TapsNeedOver", typeof(Slider)).GetComponent<Slider>();
+			window._timeReductionSlider = Child(window._debugRoot, "TimeReduction", typeof(Slider)).GetComponent<Slider>();
+			window._maxTimeReductionSlider = Child(window._debugRoot, "MaxTimeReduction", typeof(Slider)).GetComponent<Slider>();
+			Register(go);
+		}
+
+		/// <summary>
+		/// A pinata: its skeleton with a tap and a break animation, tapped through its button.
+		/// </summary>
+		static Transform PinataPrefab()
+		{
+			GameObject go = Template("Pinata", typeof(RectTransform), typeof(Image), typeof(Button));
+			HourlyBonusPinata pinata = go.AddComponent<HourlyBonusPinata>();
+			pinata._pinata = Child(go, "Skeleton", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			pinata._tapEffects = new Transform[0];
+			pinata._explosionEffects = new Transform[0];
+			pinata._tapAnims = new[] { "tap" };
+			pinata._breakAnim = "break";
+			pinata._breakAnimEpic = "break_epic";
+			go.GetComponent<Button>().onClick.AddPersistentListener(pinata.OnTap);
+			return go.transform;
+		}
+
+		/// <summary>
+		/// The daily bonus dialog, the generation's daily bonus: the gift with its base coins, the
+		/// streak's multiplier and their total, the week's streak bar (a day for each multiplier),
+		/// the gift's skeletons closing over the coins, and the copy of the bar's gift that flies
+		/// back to it. Its timings are left at nought and its curves straight.
+		/// </summary>
+		static void RegisterDailyBonusDialog(PrefabFootprintConfig footprint)
+		{
+			GameObject go = Template("DailyBonusDialog", typeof(RectTransform), typeof(Canvas));
+			DailyBonusDialog dialog = go.AddComponent<DailyBonusDialog>();
+			AnimationCurve straight = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
+			dialog._scaleUpOutOfBoxCurve = straight;
+			dialog._coinsHittingBankScaleCurve = straight;
+			dialog._progressionScaleUpCurve = straight;
+			dialog._progressionCompleteDayScaleUpCurve = straight;
+			dialog._progressionNextDayScaleUpCurve = straight;
+			dialog._progressionMultiplierMoveToGiftScaleUpCurve = straight;
+			dialog._progressionGiftMoveEase = straight;
+			dialog._progressionGiftMoveFinalScaleCurve = straight;
+			dialog._title = Child(go, "Title", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			dialog._coinBank = Text(go, "Bank");
+			dialog._giftBox = Child(go, "Gift");
+			dialog._giftBoxFallEndPos = Child(dialog._giftBox, "FallEnd").GetComponent<RectTransform>();
+			dialog._giftBoxBaseCoinsHolder = Child(dialog._giftBox, "BaseCoins").GetComponent<RectTransform>();
+			dialog._giftBoxBaseCoins = Text(dialog._giftBoxBaseCoinsHolder.gameObject, "Text");
+			dialog._giftBoxMultiplySymbol = Text(dialog._giftBox, "Times");
+			dialog._giftBoxMultiplier = Text(dialog._giftBox, "Multiplier");
+			dialog._giftBoxEqualsSymbol = Text(dialog._giftBox, "Equals");
+			dialog._giftBoxTotalCoinsCg = Child(dialog._giftBox, "Total", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			dialog._giftBoxTotalCoins = Text(dialog._giftBoxTotalCoinsCg.gameObject, "Text");
+			dialog._multiplierInGiftBox = Text(dialog._giftBox, "MultiplierInGift");
+			dialog._giftBack = Child(dialog._giftBox, "Back", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			dialog._giftFront = Child(dialog._giftBox, "Front", typeof(MeshRenderer), typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			dialog._coinExplosionSource = Child(dialog._giftBox, "CoinSource").transform;
+			dialog._coinExplosionTarget = Child(dialog._giftBox, "CoinTarget").transform;
+			dialog._dayProgression = Child(go, "Days", typeof(CanvasGroup), typeof(HorizontalLayoutGroup)).GetComponent<CanvasGroup>();
+			dialog._progressionDays = new DailyBonusProgressionDay[DailyBonusDialog._dayToMultplier.Length];
+			for (int i = 0; i < dialog._progressionDays.Length; i++)
+			{
+				GameObject dayGo = Child(dialog._dayProgression.gameObject, "Day" + (i + 1));
+				DailyBonusProgressionDay day = dialog._progressionDays[i] = dayGo.AddComponent<DailyBonusProgressionDay>();
+				day._circleCompleteImg = Child(dayGo, "Complete", typeof(Image)).GetComponent<Image>();
+				day._circleComplete = day._circleCompleteImg.GetComponent<RectTransform>();
+				day._circleIncompleteImg = Child(dayGo, "Incomplete", typeof(Image)).GetComponent<Image>();
+				day._circleIncomplete = day._circleIncompleteImg.GetComponent<RectTransform>();
+				day._multiplier = Text(dayGo, "Multiplier");
+				day._dayText = Text(dayGo, "Day");
+			}
+			dialog._giftBoxInLobby = GiftAndMultiplier(go);
+			dialog._giftHitDecor = new GameObject[0];
+			footprint.dailyBonus = Window(go);
 		}
 	}
 }

@@ -208,6 +208,7 @@ namespace GamePlayer
 			BigWinTextParts(Resources.Load<GameObject>("BigTexts"));
 			Register(SlotMachinePrefab());
 			RegisterDailyWheel();
+			RegisterPinataWindow();
 			RegisterCreditsCanvas();
 		}
 
@@ -239,6 +240,7 @@ namespace GamePlayer
 			RegisterSettings(footprint);
 			RegisterLevels(footprint);
 			RegisterLobbyScreens(footprint);
+			RegisterDailyBonusDialog(footprint);
 			Serialized.Fill(footprint);
 			go.AddComponent<GameSettings>()._asset = asset;
 			return go;
