@@ -31,6 +31,8 @@ namespace GamePlayer
 			footprint.vipPromoReward = Window(VipPromoRewardPrefab());
 			footprint.vipSubscriptionPurchasePopup = Window(VipSubscriptionPurchasePopupPrefab());
 			footprint.vipPopUp = Window(VipPopUpPrefab());
+			footprint.vipMain = Window(VipMainPrefab());
+			footprint.vipLevelInfoPrefab = Window(VipLevelInfoTemplate());
 			CollectableCardPrefab card = CollectableCardTemplate();
 			footprint.collectableCardWindow = Window(CollectableCardWindowPrefab(card));
 			footprint.trophyCardGrantWindow = Window(TrophyCardGrantPrefab(card));
@@ -238,6 +240,52 @@ namespace GamePlayer
 			window._facebookButton = UiButton(go, "Facebook");
 			window._greenButton = UiButton(go, "Green");
 			window._greenButtonText = Text(window._greenButton.gameObject, "Label");
+			return go;
+		}
+
+		/// <summary>
+		/// The VIP main window: the player's tier (name, badge, points and the bar to the next tier)
+		/// above a row for each tier in a scroll list.
+		/// </summary>
+		static GameObject VipMainPrefab()
+		{
+			GameObject go = Template("VipMain", typeof(RectTransform));
+			VipMainWindow window = go.AddComponent<VipMainWindow>();
+			window._vipLevelName = Text(go, "LevelName");
+			window._vipBadge = Child(go, "Badge", typeof(Image)).GetComponent<Image>();
+			window._vipCurrentPoints = Text(go, "CurrentPoints");
+			window._vipPointsAmount = Text(go, "PointsToNext");
+			window._vipPointsPercent = Text(go, "Percent");
+			window._progressBarFill = Child(go, "ProgressBar", typeof(Image)).GetComponent<Image>();
+			window._vipLevelInfoScrollRect = Child(go, "Levels", typeof(ScrollRect)).GetComponent<ScrollRect>();
+			window._vipLevelInfoLayoutGroup = Child(window._vipLevelInfoScrollRect.gameObject, "Rows", typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>();
+			window._vipLevelInfoScrollRect.content = window._vipLevelInfoLayoutGroup.GetComponent<RectTransform>();
+			UiButton(go, "Close");
+			return go;
+		}
+
+		/// <summary>
+		/// A tier's row in the VIP main window: its crown, name and multipliers, and the current or
+		/// next tier's label and background.
+		/// </summary>
+		static GameObject VipLevelInfoTemplate()
+		{
+			GameObject go = Template("VipLevelInfo", typeof(RectTransform));
+			VipLevelInfoPrefab row = go.AddComponent<VipLevelInfoPrefab>();
+			row._crownImage = Child(go, "Crown", typeof(Image)).GetComponent<Image>();
+			row._levelNameText = Text(go, "Name");
+			row._coinPackageMultiplierText = Text(go, "CoinPackage");
+			row._dailyGiftMultiplierText = Text(go, "DailyGift");
+			row._vipPointMultiplierText = Text(go, "VipPoints");
+			row._xpPointMultiplierText = Text(go, "Xp");
+			row._bonusKeysUnlockedText = Text(go, "BonusKeys");
+			row._vipSupportText = Text(go, "Support");
+			row._currentOrNextVipLevelText = Text(go, "CurrentOrNext");
+			row._currentOrNextVipLevelText.gameObject.SetActive(false);
+			row._currentVipLevelBackground = Child(go, "CurrentBackground");
+			row._currentVipLevelBackground.SetActive(false);
+			row._nextVipLevelBackground = Child(go, "NextBackground");
+			row._nextVipLevelBackground.SetActive(false);
 			return go;
 		}
 
