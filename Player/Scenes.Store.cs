@@ -260,7 +260,7 @@ namespace GamePlayer
 			window._vipLevelInfoScrollRect = Child(go, "Levels", typeof(ScrollRect)).GetComponent<ScrollRect>();
 			window._vipLevelInfoLayoutGroup = Child(window._vipLevelInfoScrollRect.gameObject, "Rows", typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>();
 			window._vipLevelInfoScrollRect.content = window._vipLevelInfoLayoutGroup.GetComponent<RectTransform>();
-			UiButton(go, "Close");
+			UiButton(go, "Close").onClick.AddPersistentListener(window.Hide);
 			return go;
 		}
 
