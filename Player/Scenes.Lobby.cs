@@ -35,6 +35,36 @@ namespace GamePlayer
 			footprint.themeLoadingAnimation = Window(Template("ThemeLoadingAnimation", typeof(RectTransform), typeof(ThemeSelectorAnimation)));
 			footprint.dailyWheelPostWinPopup = Window(DailyWheelPostWinPrefab());
 			footprint.questDifficultyWindow = Window(QuestDifficultyPrefab());
+			footprint.globalSidebar = Window(SidebarPrefab());
+			footprint.questOverviewScreen = Window(QuestOverviewPrefab());
+		}
+
+		/// <summary>
+		/// The top bar's menu button, which opens the side bar.
+		/// </summary>
+		static void SidebarButton(GameObject topBar)
+		{
+			UiButton(topBar, "Menu").onClick.AddPersistentListener(topBar.GetComponent<LobbyTopBar>().SidebarButtonPressed);
+		}
+
+		/// <summary>
+		/// The side bar: its scroll view's height, the settings button in the lobby and the lobby
+		/// button in a machine.
+		/// </summary>
+		static GameObject SidebarPrefab()
+		{
+			GameObject go = Template("Sidebar", typeof(RectTransform));
+			Sidebar sidebar = go.AddComponent<Sidebar>();
+			sidebar._scrollRectHeight = Child(go, "Scroll", typeof(ScrollRect)).GetComponent<RectTransform>();
+			sidebar._lobbyHeight = 600f;
+			sidebar._inGameHeight = 700f;
+			Button settings = UiButton(sidebar._scrollRectHeight.gameObject, "Settings");
+			settings.onClick.AddPersistentListener(sidebar.SettingsButtonPressed);
+			sidebar._backButton = UiButton(sidebar._scrollRectHeight.gameObject, "Lobby");
+			sidebar._lobbyButtons.Add(settings);
+			sidebar._inGameButtons.Add(settings);
+			sidebar._inGameButtons.Add(sidebar._backButton);
+			return go;
 		}
 
 		#region The level map
@@ -485,6 +515,58 @@ namespace GamePlayer
 			};
 			window._unlock2 = Text(go, "Unlock2");
 			window._unlock3 = Text(go, "Unlock3");
+			return go;
+		}
+
+		/// <summary>
+		/// The quest's overview: the levels' timeline, the single difficulty's info with the
+		/// quest's description and minimum bet, its bet row, the bet buttons and the overlay that
+		/// closes it.
+		/// </summary>
+		static GameObject QuestOverviewPrefab()
+		{
+			GameObject go = Template("QuestOverview", typeof(RectTransform));
+			QuestOverviewScreen screen = go.AddComponent<QuestOverviewScreen>();
+			GenericAnimation animation = Child(go, "Animation", typeof(Animator)).AddComponent<GenericAnimation>();
+			animation._animator = animation.GetComponent<Animator>();
+			Set(screen, "_animator", animation);
+			Set(screen, "_levelsAlpha", Child(go, "Levels", typeof(CanvasGroup)).GetComponent<CanvasGroup>());
+			foreach (string level in new[] { "_prevPrevLevel", "_prevLevel", "_currLevel", "_nextLevel" })
+			{
+				GameObject root = Child(go, level.TrimStart('_'));
+				Set(screen, level, new QuestOverviewScreen.LevelButton { _root = root.transform, _level = Text(root, "Level") });
+			}
+			GameObject single = Child(go, "SingleInfo");
+			Set(screen, "_singleInfo", single);
+			Set(screen, "_title", Text(single, "Title"));
+			Set(screen, "_questDescription2", Text(single, "Description"));
+			Set(screen, "_minBet", Text(single, "MinBet"));
+			Set(screen, "_dividerImage", Child(single, "Divider"));
+			Set(screen, "_symbolImage", Child(single, "Symbol", typeof(Image)).GetComponent<Image>());
+			Set(screen, "_freeMaxBetImage", Child(single, "FreeMaxBet"));
+			GameObject bets = Child(single, "BetButtons");
+			Set(screen, "_betButtons", bets);
+			UiButton(bets, "Increase").onClick.AddPersistentListener(screen.IncreaseBetButton);
+			UiButton(bets, "Keep").onClick.AddPersistentListener(screen.KeepBetButton);
+			Button overlay = UiButton(go, "Overlay");
+			overlay.onClick.AddPersistentListener(screen.OnCloseClick);
+			Set(screen, "_overlayButton", overlay.gameObject);
+			// The multi-row layout: one row, at the player's bet or the quest's minimum.
+			GameObject multiRow = Child(go, "MultiRow");
+			Set(screen, "_multiRowBonusPercent", multiRow);
+			Set(screen, "_questDescriptionMultiRow", Text(multiRow, "Description"));
+			QuestSelectBets select = multiRow.AddComponent<QuestSelectBets>();
+			select._questLevel = Text(multiRow, "Level");
+			select._questTitle = Text(multiRow, "Title");
+			GameObject row = Child(multiRow, "Row");
+			select._rows = new[] { new QuestSelectBets.Row { _root = row, _quest = Text(row, "Quest"), _bonusPercent = Text(row, "BonusPercent"), _minBet = Text(row, "MinBet"), _symbolImage = Child(Child(row, "Symbol"), "Image", typeof(Image)).GetComponent<Image>() } };
+			Set(screen, "_questSelectBets", select);
+			Set(screen, "_multiRowChests", Child(go, "MultiRowChests"));
+			GameObject confirm = Child(go, "Confirm");
+			confirm.SetActive(false);
+			Set(screen, "_confirmPopupRoot", confirm);
+			Set(screen, "_confirmPopupText", Text(confirm, "Text"));
+			Set(screen, "_questDescription", Text(go, "Description"));
 			return go;
 		}
 
