@@ -37,14 +37,18 @@ namespace GamePlayer
 			footprint.questDifficultyWindow = Window(QuestDifficultyPrefab());
 			footprint.globalSidebar = Window(SidebarPrefab());
 			footprint.questOverviewScreen = Window(QuestOverviewPrefab());
+			RegisterTimedEvent();
 		}
 
 		/// <summary>
-		/// The top bar's menu button, which opens the side bar.
+		/// The top bar's menu button, which opens the side bar, and the root of a timed event's
+		/// quest bars in a machine.
 		/// </summary>
-		static void SidebarButton(GameObject topBar)
+		static void LobbyTopBarParts(GameObject topBar)
 		{
-			UiButton(topBar, "Menu").onClick.AddPersistentListener(topBar.GetComponent<LobbyTopBar>().SidebarButtonPressed);
+			LobbyTopBar bar = topBar.GetComponent<LobbyTopBar>();
+			UiButton(topBar, "Menu").onClick.AddPersistentListener(bar.SidebarButtonPressed);
+			bar._timedEventQuestViewRoot = Child(topBar, "TimedEventQuests").transform;
 		}
 
 		/// <summary>

@@ -197,7 +197,7 @@ namespace GamePlayer
 			RegisterPromos();
 			Register(Template("global-audio", typeof(AudioPlayerGlobalAudio)));
 			Register(TopBarPrefab());
-			SidebarButton(Resources.Load<GameObject>("LobbyTopBar"));
+			LobbyTopBarParts(Resources.Load<GameObject>("LobbyTopBar"));
 			Register(BottomBarPrefab());
 			Register(LobbyPrefab());
 			LobbyContainer(Resources.Load<GameObject>("UILobby"));

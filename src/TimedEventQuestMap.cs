@@ -192,7 +192,7 @@ public class TimedEventQuestMap : MonoBehaviour
 								GiveRewards(reward);
 							}
 						);
-				});
+				}, true);
 			}
 			else
 			{
@@ -216,7 +216,7 @@ public class TimedEventQuestMap : MonoBehaviour
 		TimedEventQuestsManager.instance.ShowRewardPopup(_enterPromo._eventId, (window) =>
 		{
 			window.GetComponent<PostPurchaseDialog>().Set(reward._coinReward, 0.0f, 0.0, 0.0, cardTotal);
-		});
+		}, true);
 
 		if (cardTotal > 0)
 		{
@@ -329,7 +329,7 @@ public class TimedEventQuestMap : MonoBehaviour
 			TimedEventQuestDialog dialog = v2.GetComponent<TimedEventQuestDialog>();
 			// The dialog shows the one-based level, hence the + 1.
 			dialog.Init(TimedEventQuestsManager.instance._currentQuests, TimedEventQuestsManager.instance.GetThemeIdForCurrentLevel(_enterPromo._eventId), TimedEventQuestsManager.instance.GetLevelInEvent(_enterPromo._eventId) + 1, EnterQuest, false);
-		});
+		}, true);
 	}
 
 	private void EnterQuest()
