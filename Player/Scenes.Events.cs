@@ -17,17 +17,29 @@ namespace GamePlayer
 		public const string TIMED_EVENT = "spring";
 		const int TIMED_EVENT_LEVELS = 2;
 
-		static void RegisterTimedEvent()
+		// The bundle of the event's lobby card.
+		const string TIMED_EVENT_TILE = "timedeventtile_" + TIMED_EVENT;
+
+		/// <summary>
+		/// Adds the event's lobby tile (a promo tile only) to the server's promo data. Not in the
+		/// Player's own data: while the lobby is hidden for the first start's machine, the tile's
+		/// bundle is unloaded and the machine's load waits on that unload, which does not end.
+		/// </summary>
+		public static void AddTimedEventTile(GameServer.Server server)
 		{
-			string tile = "timedeventtile_" + TIMED_EVENT;
-			JArray promos = string.IsNullOrEmpty(_server.PromosJson) ? new JArray() : JArray.Parse(_server.PromosJson);
+			JArray promos = string.IsNullOrEmpty(server.PromosJson) ? new JArray() : JArray.Parse(server.PromosJson);
 			promos.Add(JObject.FromObject(new
 			{
-				_id = TIMED_EVENT, _type = "promo_tile_only", _trigger = "manual", _url = tile, _tileUrl = tile, _segmentName = TIMED_EVENT,
+				_id = TIMED_EVENT, _type = "promo_tile_only", _trigger = "manual", _url = TIMED_EVENT_TILE, _tileUrl = TIMED_EVENT_TILE, _segmentName = TIMED_EVENT,
 				_startDateUTC = "2020-01-01T00:00:00Z", _endDateUTC = "2099-01-01T00:00:00Z", _eventVersion = 1,
 				_comboInfo = new[] { new { _actions = "" } },
 			}));
-			_server.PromosJson = promos.ToString();
+			server.PromosJson = promos.ToString();
+		}
+
+		static void RegisterTimedEvent()
+		{
+			string tile = TIMED_EVENT_TILE;
 			Host.RegisterBundleAsset(tile, tile, TimedEventTilePrefab(tile));
 			string bundle = "timedeventquest_" + TIMED_EVENT;
 			Host.RegisterBundleAsset(bundle, "TimedEventQuestEnterPromo-" + TIMED_EVENT, TimedEventEnterPromoPrefab());

@@ -114,4 +114,42 @@ public class LobbyTests : IDisposable
         TimedEventQuestsManager manager = QuestManager.instance.gameObject.AddComponent<TimedEventQuestsManager>();
         Assert.Equal(16000, manager.GetEventPrizeTotal("event1"));
     }
+
+    // The timed event of two levels: its lobby tile opens its window from the event's bundle; the
+    // map's node of level 1 opens its quests' dialog, whose button takes the player into the classic machine.
+    // A spin completes the level's one-spin quest: the end of the spin shows the completed dialog
+    // from the event's in-game bundle with the level's reward due, and the machine is ready.
+    [Fact]
+    public void ACompletedTimedQuestShowsItsDialogAndTheMachineIsReady()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            server.Draws = new System.Random(5);
+            Scenes.AddTimedEventTile(server);
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_teq"] = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t7000\t\n" +
+                "classic\t2\tSpinX\t\t\t3\t3\t3\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t9000\t";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(TestScene.BackToLobby());
+        UITileNew tile = null;
+        Assert.True(Scenes.Run(() => (tile = Array.Find(UnityEngine.Object.FindObjectsOfType<UITileNew>(), t => t._timedEventPromo != null)) != null, 20f));
+        tile.OnPointerClick(null);
+        TimedEventQuestEnterPromo promo = null;
+        Assert.True(Scenes.Run(() => (promo = UnityEngine.Object.FindObjectOfType<TimedEventQuestEnterPromo>()) != null && promo._isShown, 20f));
+        // What its enter button does.
+        promo.ShowMap();
+        promo.GetComponentInChildren<TimedEventQuestMapNode>()._button.onClick.Invoke();
+        Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._isShown, 10f));
+        TimedEventQuestDialog.instance.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+
+        Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._completeRoot.activeSelf, 20f));
+        Assert.True(Scenes.Run(() => SlotMachine.instance._state == SlotMachine.State.Idle && !SlotMachine.instance._isHandlingEndOfSpin, 5f));
+        Assert.Equal(7000, TimedEventQuestsManager.instance.Reward._coinReward);
+    }
 }
