@@ -1,6 +1,6 @@
-// Part of the start: the timed event (its quests are the tuning's _teq). The server's promo data
-// holds the event's lobby tile (a promo tile only, whose bundle holds its card with the
-// TimedEventQuestPromoTile); the event's two bundles hold its screens under the names that
+// Part of the start: the timed event (its quests are the tuning's _teq). Its lobby tile (a promo
+// tile only, whose bundle holds its card with the TimedEventQuestPromoTile) is added to the
+// server's promo data by AddTimedEventTile; the event's two bundles hold its screens under the names that
 // TimedEventQuestsManager asks for: the enter promo with its map, nodes and chests, the reward and
 // map complete popups ("timedeventquest_<id>"), and the quests' dialog and progress bar
 // ("timedeventquestingame_<id>"). Templates holding the game's own components, no art.
