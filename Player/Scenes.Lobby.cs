@@ -38,17 +38,59 @@ namespace GamePlayer
 			footprint.globalSidebar = Window(SidebarPrefab());
 			footprint.questOverviewScreen = Window(QuestOverviewPrefab());
 			RegisterTimedEvent();
+			footprint.winnerBonusProgressBar = Window(WinnerBonusBarPrefab());
 		}
 
 		/// <summary>
-		/// The top bar's menu button, which opens the side bar, and the root of a timed event's
-		/// quest bars in a machine.
+		/// The winner bonus's bar: its level, goal and spins, the progress bar with its sparkles
+		/// and fire, and the info and goal met boxes. Its content (the view's root) is hidden
+		/// until the winner bonus's data loads; the top bar holds it under its winner bonus root
+		/// in the lobby (hidden) and the machine's in-game anchor in a machine.
+		/// </summary>
+		static GameObject WinnerBonusBarPrefab()
+		{
+			GameObject go = Template("WinnerBonusBar", typeof(RectTransform));
+			WinnerBonusView view = go.AddComponent<WinnerBonusView>();
+			GameObject root = Child(go, "Root");
+			view._uiRoot = root.GetComponent<RectTransform>();
+			view._levelText = Child(root, "Level", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._goalText = Child(root, "Goal", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._spinsText = Child(root, "Spins", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._progressBarImage = Child(root, "Progress").GetComponent<RectTransform>();
+			view._progressBarImage.sizeDelta = new Vector2(400f, 20f);
+			view._progressBarSparkleVfx = Child(root, "Sparkle");
+			view._progressBarSparkleOnFireVfx = Child(root, "SparkleOnFire");
+			view._levelUpVfx = Child(root, "LevelUp", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			view._fireVfx = new ParticleSystem[0];
+			view._normalVfx = new GameObject[0];
+			view._infoBox = Child(root, "InfoBox").GetComponent<RectTransform>();
+			view._infoBoxText = Child(view._infoBox.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._goalMetBox = Child(root, "GoalMetBox").GetComponent<RectTransform>();
+			view._goalMetBoxlevelText = Child(view._goalMetBox.gameObject, "Level", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._goalMetInfoText = Child(view._goalMetBox.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._encourageSlider = Child(root, "Encourage").GetComponent<RectTransform>();
+			return go;
+		}
+
+		/// <summary>
+		/// The machine's anchor of the winner bonus's bar.
+		/// </summary>
+		static void WinnerBonusInGamePos(GameObject machine)
+		{
+			UiManagerSlotMachine ui = machine.GetComponent<UiManagerSlotMachine>();
+			ui._winnerBonusInGamePos = Child(machine, "WinnerBonus").transform;
+		}
+
+		/// <summary>
+		/// The top bar's menu button, which opens the side bar, the root of a timed event's quest
+		/// bars in a machine and the lobby's root of the winner bonus's bar.
 		/// </summary>
 		static void LobbyTopBarParts(GameObject topBar)
 		{
 			LobbyTopBar bar = topBar.GetComponent<LobbyTopBar>();
 			UiButton(topBar, "Menu").onClick.AddPersistentListener(bar.SidebarButtonPressed);
 			bar._timedEventQuestViewRoot = Child(topBar, "TimedEventQuests").transform;
+			bar._winnerBonusRoot = Child(topBar, "WinnerBonus").transform;
 		}
 
 		/// <summary>

@@ -207,6 +207,7 @@ namespace GamePlayer
 			Register(BigTextsPrefab());
 			BigWinTextParts(Resources.Load<GameObject>("BigTexts"));
 			Register(SlotMachinePrefab());
+			WinnerBonusInGamePos(Resources.Load<GameObject>("SlotMachine"));
 			RegisterDailyWheel();
 			RegisterCreditsCanvas();
 		}
