@@ -151,5 +151,7 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._completeRoot.activeSelf, 20f));
         Assert.True(Scenes.Run(() => SlotMachine.instance._state == SlotMachine.State.Idle && !SlotMachine.instance._isHandlingEndOfSpin, 5f));
         Assert.Equal(7000, TimedEventQuestsManager.instance.Reward._coinReward);
+        // The event's window blocked the other promos; unblocked, as a new process has them.
+        PromoManager.ToggleNoPromos(false);
     }
 }
