@@ -35,6 +35,82 @@ namespace GamePlayer
 			footprint.themeLoadingAnimation = Window(Template("ThemeLoadingAnimation", typeof(RectTransform), typeof(ThemeSelectorAnimation)));
 			footprint.dailyWheelPostWinPopup = Window(DailyWheelPostWinPrefab());
 			footprint.questDifficultyWindow = Window(QuestDifficultyPrefab());
+			footprint.globalSidebar = Window(SidebarPrefab());
+			footprint.questOverviewScreen = Window(QuestOverviewPrefab());
+			RegisterTimedEvent();
+			footprint.winnerBonusProgressBar = Window(WinnerBonusBarPrefab());
+		}
+
+		/// <summary>
+		/// The winner bonus's bar: its level, goal and spins, the progress bar with its sparkles
+		/// and fire, and the info and goal met boxes. Its content (the view's root) is hidden
+		/// until the winner bonus's data loads; the top bar holds it under its winner bonus root
+		/// in the lobby (hidden) and the machine's in-game anchor in a machine.
+		/// </summary>
+		static GameObject WinnerBonusBarPrefab()
+		{
+			GameObject go = Template("WinnerBonusBar", typeof(RectTransform));
+			WinnerBonusView view = go.AddComponent<WinnerBonusView>();
+			GameObject root = Child(go, "Root");
+			view._uiRoot = root.GetComponent<RectTransform>();
+			view._levelText = Child(root, "Level", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._goalText = Child(root, "Goal", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._spinsText = Child(root, "Spins", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._progressBarImage = Child(root, "Progress").GetComponent<RectTransform>();
+			view._progressBarImage.sizeDelta = new Vector2(400f, 20f);
+			view._progressBarSparkleVfx = Child(root, "Sparkle");
+			view._progressBarSparkleOnFireVfx = Child(root, "SparkleOnFire");
+			view._levelUpVfx = Child(root, "LevelUp", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			view._fireVfx = new ParticleSystem[0];
+			view._normalVfx = new GameObject[0];
+			view._infoBox = Child(root, "InfoBox").GetComponent<RectTransform>();
+			view._infoBoxText = Child(view._infoBox.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._goalMetBox = Child(root, "GoalMetBox").GetComponent<RectTransform>();
+			view._goalMetBoxlevelText = Child(view._goalMetBox.gameObject, "Level", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._goalMetInfoText = Child(view._goalMetBox.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._encourageSlider = Child(root, "Encourage").GetComponent<RectTransform>();
+			return go;
+		}
+
+		/// <summary>
+		/// The machine's anchor of the winner bonus's bar.
+		/// </summary>
+		static void WinnerBonusInGamePos(GameObject machine)
+		{
+			UiManagerSlotMachine ui = machine.GetComponent<UiManagerSlotMachine>();
+			ui._winnerBonusInGamePos = Child(machine, "WinnerBonus").transform;
+		}
+
+		/// <summary>
+		/// The top bar's menu button, which opens the side bar, the root of a timed event's quest
+		/// bars in a machine and the lobby's root of the winner bonus's bar.
+		/// </summary>
+		static void LobbyTopBarParts(GameObject topBar)
+		{
+			LobbyTopBar bar = topBar.GetComponent<LobbyTopBar>();
+			UiButton(topBar, "Menu").onClick.AddPersistentListener(bar.SidebarButtonPressed);
+			bar._timedEventQuestViewRoot = Child(topBar, "TimedEventQuests").transform;
+			bar._winnerBonusRoot = Child(topBar, "WinnerBonus").transform;
+		}
+
+		/// <summary>
+		/// The side bar: its scroll view's height, the settings button in the lobby and the lobby
+		/// button in a machine.
+		/// </summary>
+		static GameObject SidebarPrefab()
+		{
+			GameObject go = Template("Sidebar", typeof(RectTransform));
+			Sidebar sidebar = go.AddComponent<Sidebar>();
+			sidebar._scrollRectHeight = Child(go, "Scroll", typeof(ScrollRect)).GetComponent<RectTransform>();
+			sidebar._lobbyHeight = 600f;
+			sidebar._inGameHeight = 700f;
+			Button settings = UiButton(sidebar._scrollRectHeight.gameObject, "Settings");
+			settings.onClick.AddPersistentListener(sidebar.SettingsButtonPressed);
+			sidebar._backButton = UiButton(sidebar._scrollRectHeight.gameObject, "Lobby");
+			sidebar._lobbyButtons.Add(settings);
+			sidebar._inGameButtons.Add(settings);
+			sidebar._inGameButtons.Add(sidebar._backButton);
+			return go;
 		}
 
 		#region The level map
@@ -485,6 +561,58 @@ namespace GamePlayer
 			};
 			window._unlock2 = Text(go, "Unlock2");
 			window._unlock3 = Text(go, "Unlock3");
+			return go;
+		}
+
+		/// <summary>
+		/// The quest's overview: the levels' timeline, the single difficulty's info with the
+		/// quest's description and minimum bet, its bet row, the bet buttons and the overlay that
+		/// closes it.
+		/// </summary>
+		static GameObject QuestOverviewPrefab()
+		{
+			GameObject go = Template("QuestOverview", typeof(RectTransform));
+			QuestOverviewScreen screen = go.AddComponent<QuestOverviewScreen>();
+			GenericAnimation animation = Child(go, "Animation", typeof(Animator)).AddComponent<GenericAnimation>();
+			animation._animator = animation.GetComponent<Animator>();
+			Set(screen, "_animator", animation);
+			Set(screen, "_levelsAlpha", Child(go, "Levels", typeof(CanvasGroup)).GetComponent<CanvasGroup>());
+			foreach (string level in new[] { "_prevPrevLevel", "_prevLevel", "_currLevel", "_nextLevel" })
+			{
+				GameObject root = Child(go, level.TrimStart('_'));
+				Set(screen, level, new QuestOverviewScreen.LevelButton { _root = root.transform, _level = Text(root, "Level") });
+			}
+			GameObject single = Child(go, "SingleInfo");
+			Set(screen, "_singleInfo", single);
+			Set(screen, "_title", Text(single, "Title"));
+			Set(screen, "_questDescription2", Text(single, "Description"));
+			Set(screen, "_minBet", Text(single, "MinBet"));
+			Set(screen, "_dividerImage", Child(single, "Divider"));
+			Set(screen, "_symbolImage", Child(single, "Symbol", typeof(Image)).GetComponent<Image>());
+			Set(screen, "_freeMaxBetImage", Child(single, "FreeMaxBet"));
+			GameObject bets = Child(single, "BetButtons");
+			Set(screen, "_betButtons", bets);
+			UiButton(bets, "Increase").onClick.AddPersistentListener(screen.IncreaseBetButton);
+			UiButton(bets, "Keep").onClick.AddPersistentListener(screen.KeepBetButton);
+			Button overlay = UiButton(go, "Overlay");
+			overlay.onClick.AddPersistentListener(screen.OnCloseClick);
+			Set(screen, "_overlayButton", overlay.gameObject);
+			// The multi-row layout: one row, at the player's bet or the quest's minimum.
+			GameObject multiRow = Child(go, "MultiRow");
+			Set(screen, "_multiRowBonusPercent", multiRow);
+			Set(screen, "_questDescriptionMultiRow", Text(multiRow, "Description"));
+			QuestSelectBets select = multiRow.AddComponent<QuestSelectBets>();
+			select._questLevel = Text(multiRow, "Level");
+			select._questTitle = Text(multiRow, "Title");
+			GameObject row = Child(multiRow, "Row");
+			select._rows = new[] { new QuestSelectBets.Row { _root = row, _quest = Text(row, "Quest"), _bonusPercent = Text(row, "BonusPercent"), _minBet = Text(row, "MinBet"), _symbolImage = Child(Child(row, "Symbol"), "Image", typeof(Image)).GetComponent<Image>() } };
+			Set(screen, "_questSelectBets", select);
+			Set(screen, "_multiRowChests", Child(go, "MultiRowChests"));
+			GameObject confirm = Child(go, "Confirm");
+			confirm.SetActive(false);
+			Set(screen, "_confirmPopupRoot", confirm);
+			Set(screen, "_confirmPopupText", Text(confirm, "Text"));
+			Set(screen, "_questDescription", Text(go, "Description"));
 			return go;
 		}
 

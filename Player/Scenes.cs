@@ -198,6 +198,7 @@ namespace GamePlayer
 			RegisterPromos();
 			Register(Template("global-audio", typeof(AudioPlayerGlobalAudio)));
 			Register(TopBarPrefab());
+			LobbyTopBarParts(Resources.Load<GameObject>("LobbyTopBar"));
 			Register(BottomBarPrefab());
 			Register(LobbyPrefab());
 			LobbyContainer(Resources.Load<GameObject>("UILobby"));
@@ -207,6 +208,7 @@ namespace GamePlayer
 			Register(BigTextsPrefab());
 			BigWinTextParts(Resources.Load<GameObject>("BigTexts"));
 			Register(SlotMachinePrefab());
+			WinnerBonusInGamePos(Resources.Load<GameObject>("SlotMachine"));
 			RegisterDailyWheel();
 			RegisterPinataWindow();
 			RegisterCreditsCanvas();
