@@ -53,9 +53,9 @@ namespace GamePlayer
 			WinnerBonusView view = go.AddComponent<WinnerBonusView>();
 			GameObject root = Child(go, "Root");
 			view._uiRoot = root.GetComponent<RectTransform>();
-			view._levelText = Child(root, "Level", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-			view._goalText = Child(root, "Goal", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-			view._spinsText = Child(root, "Spins", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._levelText = Tmp(root, "Level");
+			view._goalText = Tmp(root, "Goal");
+			view._spinsText = Tmp(root, "Spins");
 			view._progressBarImage = Child(root, "Progress").GetComponent<RectTransform>();
 			view._progressBarImage.sizeDelta = new Vector2(400f, 20f);
 			view._progressBarSparkleVfx = Child(root, "Sparkle");
@@ -64,10 +64,10 @@ namespace GamePlayer
 			view._fireVfx = new ParticleSystem[0];
 			view._normalVfx = new GameObject[0];
 			view._infoBox = Child(root, "InfoBox").GetComponent<RectTransform>();
-			view._infoBoxText = Child(view._infoBox.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._infoBoxText = Tmp(view._infoBox.gameObject, "Text");
 			view._goalMetBox = Child(root, "GoalMetBox").GetComponent<RectTransform>();
-			view._goalMetBoxlevelText = Child(view._goalMetBox.gameObject, "Level", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-			view._goalMetInfoText = Child(view._goalMetBox.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			view._goalMetBoxlevelText = Tmp(view._goalMetBox.gameObject, "Level");
+			view._goalMetInfoText = Tmp(view._goalMetBox.gameObject, "Text");
 			view._encourageSlider = Child(root, "Encourage").GetComponent<RectTransform>();
 			return go;
 		}
@@ -392,8 +392,8 @@ namespace GamePlayer
 		{
 			GameObject go = Template("TournamentIsntOver", typeof(RectTransform));
 			TournamentIsntOverScreen screen = go.AddComponent<TournamentIsntOverScreen>();
-			screen._rankText = Child(go, "Rank", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-			screen._coinText = Child(go, "Coins", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			screen._rankText = Tmp(go, "Rank");
+			screen._coinText = Tmp(go, "Coins");
 			UiButton(go, "Play").onClick.AddPersistentListener(screen.PlayButtonClick);
 			UiButton(go, "Lobby").onClick.AddPersistentListener(screen.LobbyButtonClick);
 			return go;
@@ -444,13 +444,13 @@ namespace GamePlayer
 			GameObject go = Template("DailyStreakReward", typeof(RectTransform));
 			DailyStreakReward reward = go.AddComponent<DailyStreakReward>();
 			reward._prizeRoot = Child(go, "Prizes", typeof(HorizontalLayoutGroup)).transform;
-			reward._progressText = Child(go, "Progress", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			reward._progressText = Tmp(go, "Progress");
 			reward._progressBar = Child(go, "ProgressBar").GetComponent<RectTransform>();
 			reward._progressBar.sizeDelta = new Vector2(400f, 20f);
 			UiButton(go, "Claim").onClick.AddPersistentListener(reward.ClaimPrizes);
 			GameObject prize = Template("DailyStreakPrize", typeof(RectTransform));
 			reward._prizePrefab = prize.AddComponent<TreasurePrizeUguiLayout>();
-			reward._prizePrefab._prizeAmount = Child(prize, "Amount", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			reward._prizePrefab._prizeAmount = Tmp(prize, "Amount");
 			reward._prizePrefab._prizeImage = Child(prize, "Image", typeof(Image)).GetComponent<Image>();
 			return go;
 		}
@@ -464,7 +464,7 @@ namespace GamePlayer
 			MysteryGiftNotification notif = go.AddComponent<MysteryGiftNotification>();
 			notif._rootPanel = Child(go, "Panel").GetComponent<RectTransform>();
 			notif._lvlText = Child(notif._rootPanel.gameObject, "Level", typeof(TextMeshPro)).GetComponent<TextMeshPro>();
-			notif._mainText = Child(notif._rootPanel.gameObject, "Text", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			notif._mainText = Tmp(notif._rootPanel.gameObject, "Text");
 			notif._offScreenXPos = -600f;
 			notif._onScreenTime = 3f;
 			notif._showTime = 0.5f;

@@ -74,8 +74,8 @@ namespace GamePlayer
 		{
 			GameObject go = Template("CloudSync", typeof(RectTransform));
 			CloudSyncDialog dialog = go.AddComponent<CloudSyncDialog>();
-			dialog._bodyText1 = Child(go, "Body1", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-			dialog._bodyText2 = Child(go, "Body2", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			dialog._bodyText1 = Tmp(go, "Body1");
+			dialog._bodyText2 = Tmp(go, "Body2");
 			return go;
 		}
 

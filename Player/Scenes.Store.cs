@@ -50,11 +50,6 @@ namespace GamePlayer
 			bar._creditBalanceCanvas = bar._creditBalance.gameObject.AddComponent<Canvas>();
 		}
 
-		static TextMeshProUGUI Tmp(GameObject parent, string name)
-		{
-			return Child(parent, name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-		}
-
 		/// <summary>
 		/// A purchase's or a gift's dialog: its coins and gems, its OK and collect buttons.
 		/// </summary>

@@ -441,6 +441,11 @@ namespace GamePlayer
 			return go;
 		}
 
+		static TextMeshProUGUI Tmp(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+		}
+
 		static TextBoxProxy Text(GameObject parent, string name)
 		{
 			return Child(parent, name, typeof(TextMeshProUGUI), typeof(TextBoxProxy)).GetComponent<TextBoxProxy>();
