@@ -1,6 +1,6 @@
 // Part of the start: the timed event (its quests are the tuning's _teq). Its lobby tile (a promo
-// tile only, whose bundle holds its card with the TimedEventQuestPromoTile) is added to the
-// server's promo data by AddTimedEventTile; the event's two bundles hold its screens under the names that
+// tile only, whose bundle holds its card with the TimedEventQuestPromoTile) is in the server's
+// promo data, after the sales; the event's two bundles hold its screens under the names that
 // TimedEventQuestsManager asks for: the enter promo with its map, nodes and chests, the reward and
 // map complete popups ("timedeventquest_<id>"), and the quests' dialog and progress bar
 // ("timedeventquestingame_<id>"). Templates holding the game's own components, no art.
@@ -21,20 +21,18 @@ namespace GamePlayer
 		const string TIMED_EVENT_TILE = "timedeventtile_" + TIMED_EVENT;
 
 		/// <summary>
-		/// Adds the event's lobby tile (a promo tile only) to the server's promo data. Not in the
-		/// Player's own data: while the lobby is hidden for the first start's machine, the tile's
-		/// bundle is unloaded and the machine's load waits on that unload, which does not end.
+		/// Adds the event's lobby tile (a promo tile only) to the server's promo data.
 		/// </summary>
-		public static void AddTimedEventTile(GameServer.Server server)
+		static void AddTimedEventTile()
 		{
-			JArray promos = string.IsNullOrEmpty(server.PromosJson) ? new JArray() : JArray.Parse(server.PromosJson);
+			JArray promos = string.IsNullOrEmpty(_server.PromosJson) ? new JArray() : JArray.Parse(_server.PromosJson);
 			promos.Add(JObject.FromObject(new
 			{
 				_id = TIMED_EVENT, _type = "promo_tile_only", _trigger = "manual", _url = TIMED_EVENT_TILE, _tileUrl = TIMED_EVENT_TILE, _segmentName = TIMED_EVENT,
 				_startDateUTC = "2020-01-01T00:00:00Z", _endDateUTC = "2099-01-01T00:00:00Z", _eventVersion = 1,
 				_comboInfo = new[] { new { _actions = "" } },
 			}));
-			server.PromosJson = promos.ToString();
+			_server.PromosJson = promos.ToString();
 		}
 
 		static void RegisterTimedEvent()

@@ -28,6 +28,7 @@ namespace GamePlayer
 				Host.RegisterBundleAsset(bundle, bundle, PromoPrefab(bundle));
 			}
 			_server.PromosJson = all.ToString();
+			AddTimedEventTile();
 		}
 
 		/// <summary>

@@ -126,7 +126,6 @@ public class LobbyTests : IDisposable
         _server = TestScene.FirstStart(server =>
         {
             server.Draws = new System.Random(5);
-            Scenes.AddTimedEventTile(server);
             var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
             tuning["_teq"] = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t7000\t\n" +
                 "classic\t2\tSpinX\t\t\t3\t3\t3\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t9000\t";
