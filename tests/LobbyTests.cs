@@ -154,4 +154,20 @@ public class LobbyTests : IDisposable
         // The event's window blocked the other promos; unblocked, as a new process has them.
         PromoManager.ToggleNoPromos(false);
     }
+
+    // In the lobby, the top bar's menu button opens the side bar; once it has shown (its show
+    // transition over, as a player sees it), its settings button hides it and opens the options.
+    [Fact]
+    public void TheSidebarsSettingsButtonOpensTheOptions()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        LobbyTopBar.instance.transform.Find("Menu").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(Scenes.Run(() => Sidebar.instance != null && Sidebar.instance._isShown, 5f));
+
+        Sidebar.instance.transform.Find("Scroll/Settings").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(Scenes.Run(() => OptionsScreen.instance != null && OptionsScreen.instance._isShown, 5f));
+        Assert.Null(Sidebar.instance);
+    }
 }
