@@ -5,7 +5,7 @@
 // in a game whose footprint names it as its daily bonus, and the hourly bonus's pinata window
 // (HourlyBonusPinataWindow with its pinata, under the name Bonus loads it by when the footprint
 // names no hourly bonus window), and the daily bonus dialog (DailyBonusDialog, the footprint's
-// dailyBonus). Placeholders holding the game's own components and the fields those jobs read.
+// dailyBonus), which the daily gift opens. Placeholders holding the game's own components and the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -25,8 +25,8 @@ namespace GamePlayer
 		const int DAILY_WHEEL_SLICES = 8;
 
 		/// <summary>
-		/// The daily gift button: one root for each of its states, the gift and its streak
-		/// multiplier on the on and off states, and the coin source the coins spew from.
+		/// The daily gift button, which opens the daily bonus dialog: one root for each of its
+		/// states, the gift and its streak multiplier on the on and off states, and the coin source.
 		/// </summary>
 		static void DailyGiftButton(GameObject bar)
 		{
@@ -35,6 +35,8 @@ namespace GamePlayer
 			DailyHourlyGiftController daily = go.AddComponent<DailyHourlyGiftController>();
 			Set(daily, "_dailyGiftController", gift);
 			Set(gift, "_coinSource", Child(go, "CoinSource"));
+			// This game's gift opens the daily bonus dialog (the footprint's dailyBonus).
+			Set(gift, "_useDailyBonusWindow", true);
 			Button on = UiButton(go, "On");
 			Set(gift, "_onButton", on);
 			on.onClick.AddPersistentListener(gift.ButtonClicked_On);
@@ -233,7 +235,7 @@ namespace GamePlayer
 		/// The daily bonus dialog, the generation's daily bonus: the gift with its base coins, the
 		/// streak's multiplier and their total, the week's streak bar (a day for each multiplier),
 		/// the gift's skeletons closing over the coins, and the copy of the bar's gift that flies
-		/// back to it. Its timings are left at nought and its curves straight.
+		/// back to it, and its sounds. Its timings are left at nought and its curves straight.
 		/// </summary>
 		static void RegisterDailyBonusDialog(PrefabFootprintConfig footprint)
 		{
@@ -279,6 +281,10 @@ namespace GamePlayer
 			}
 			dialog._giftBoxInLobby = GiftAndMultiplier(go);
 			dialog._giftHitDecor = new GameObject[0];
+			// Its sounds, which it plays unchecked: a blank tenth of a second each.
+			foreach (System.Reflection.FieldInfo sound in typeof(DailyBonusDialog).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+				if (sound.FieldType == typeof(FCSoundClip))
+					sound.SetValue(dialog, new FCSoundClip { _audioClip = AudioClip.Create(sound.Name, 4410, 1, 44100, false) });
 			footprint.dailyBonus = Window(go);
 		}
 	}

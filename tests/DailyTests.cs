@@ -38,10 +38,11 @@ public class DailyTests : IDisposable
         Assert.True(TestScene.BackToLobby());
     }
 
-    // A new player back from the first machine finds the gift ready; the press pays the tuning's
-    // daily base at once, stamps today as the day played, moves the next gift to the next
-    // midnight and counts the day in the streak; a second press pays nothing; once the coins have
-    // spewed in, the button is off and counts down to the next gift.
+    // A new player back from the first machine finds the gift ready; the press of the bar's On
+    // button opens the daily bonus dialog, which pays the tuning's daily base times the streak
+    // day's multiplier at once, stamps today, moves the next gift to the next midnight and counts
+    // the day in the streak; a second press pays nothing; the dialog closes at its end, and the
+    // button is then off and counts down to the next gift.
     [Fact]
     public void TheDailyGiftPaysTheDailyBaseOnceAndWaitsForTheNextDay()
     {
@@ -53,19 +54,25 @@ public class DailyTests : IDisposable
         double coins = pd.numCoins;
         double shown = CreditBalance.instanceTotalCredits._actualCredits;
         int day = pd.daysPlayedInARow;
+        double paid = DAILY_BASE * DailyBonusDialog._dayToMultplier[day];
+        UnityEngine.UI.Button on = gift.transform.Find("On").GetComponent<UnityEngine.UI.Button>();
 
-        gift.ButtonClicked_On();
+        on.onClick.Invoke();
 
+        DailyBonusDialog dialog = DailyBonusDialog.instance;
+        Assert.NotNull(dialog);
+        Assert.Equal(paid, dialog.TotalBonus);
+        Assert.Equal(coins + paid, (double)pd.numCoins);
         DateTime today = ServerTimeManager.instance.GetServerTimeLocal(false).Date;
-        Assert.Equal(coins + DAILY_BASE, (double)pd.numCoins);
         Assert.Equal(today, pd.lastDayPlayed);
         Assert.Equal(today.AddDays(1), gift._nextCollectionTime);
         Assert.Equal(day + 1, pd.daysPlayedInARow);
-        Assert.False(gift.GetGift());
-        Assert.Equal(coins + DAILY_BASE, (double)pd.numCoins);
+        on.onClick.Invoke();
+        Assert.Equal(coins + paid, (double)pd.numCoins);
 
-        Assert.True(Scenes.Run(() => !gift._CollectingGift && gift._currentState == DailyGiftController.State.Off, 10f));
-        Assert.True(Scenes.Run(() => CreditBalance.instanceTotalCredits._actualCredits == shown + DAILY_BASE, 10f));
+        Assert.True(Scenes.Run(() => dialog == null, 20f));
+        Assert.True(Scenes.Run(() => !gift._CollectingGift && gift._currentState == DailyGiftController.State.Off, 5f));
+        Assert.Equal(shown + paid, (double)CreditBalance.instanceTotalCredits._actualCredits);
         // The countdown is written once a second.
         TimeSpan left = gift.TimeToNextGift();
         Assert.InRange(left.TotalHours, 0, 24);
