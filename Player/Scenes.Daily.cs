@@ -5,7 +5,8 @@
 // in a game whose footprint names it as its daily bonus, and the hourly bonus's pinata window
 // (HourlyBonusPinataWindow with its pinata, under the name Bonus loads it by when the footprint
 // names no hourly bonus window), and the daily bonus dialog (DailyBonusDialog, the footprint's
-// dailyBonus), which the daily gift opens. Placeholders holding the game's own components and the fields those jobs read.
+// dailyBonus), which the daily gift opens. Placeholders holding the game's own components and the
+// fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
