@@ -73,15 +73,6 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The machine's anchor of the winner bonus's bar.
-		/// </summary>
-		static void WinnerBonusInGamePos(GameObject machine)
-		{
-			UiManagerSlotMachine ui = machine.GetComponent<UiManagerSlotMachine>();
-			ui._winnerBonusInGamePos = Child(machine, "WinnerBonus").transform;
-		}
-
-		/// <summary>
 		/// The top bar's menu button, which opens the side bar, the root of a timed event's quest
 		/// bars in a machine and the lobby's root of the winner bonus's bar.
 		/// </summary>

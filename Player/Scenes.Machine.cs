@@ -259,6 +259,8 @@ namespace GamePlayer
 			// Where the information messages show.
 			ui._youWonX = Text(go, "YouWonX");
 			ui._xPaysY = Text(go, "XPaysY");
+			// The anchor of the winner bonus's bar in the machine.
+			ui._winnerBonusInGamePos = Child(go, "WinnerBonus").transform;
 			return go;
 		}
 

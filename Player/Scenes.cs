@@ -208,7 +208,6 @@ namespace GamePlayer
 			Register(BigTextsPrefab());
 			BigWinTextParts(Resources.Load<GameObject>("BigTexts"));
 			Register(SlotMachinePrefab());
-			WinnerBonusInGamePos(Resources.Load<GameObject>("SlotMachine"));
 			RegisterDailyWheel();
 			RegisterPinataWindow();
 			RegisterCreditsCanvas();

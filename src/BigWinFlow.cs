@@ -34,7 +34,13 @@ public class BigWinFlow : FlowMechanics, IRequireBigWin, IRequireGameSettings, I
 
 	public override bool ShouldRun()
 	{
-		return this.ShouldShowBanner();
+		// With no banner ReelsHaveStopped does not run, so the big-win sequence ends here.
+		bool show = this.ShouldShowBanner();
+		if (!show)
+		{
+			this._slotMachine.EmitOnBigWinSequenceDone();
+		}
+		return show;
 	}
 
 	public override IEnumerator ReelsHaveStopped()
@@ -84,6 +90,7 @@ public class BigWinFlow : FlowMechanics, IRequireBigWin, IRequireGameSettings, I
 				yield return null;
 			}
 		}
+		this._slotMachine.EmitOnBigWinSequenceDone();
 		yield break;
 	}
 

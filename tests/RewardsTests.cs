@@ -212,6 +212,15 @@ public class RewardsTests : IDisposable
         // The classic tuning's stars: 500, 2000, 5000 for the first level.
         int stars = won >= 5000 ? 3 : won >= 2000 ? 2 : won >= 500 ? 1 : 0;
         Assert.Equal(stars, MasteryStarsModel.GetStarsInLevelForTheme(ClassicMachine.ID) + 3 * MasteryStarsModel.GetLevelForTheme(ClassicMachine.ID));
+
+        // The winner bonus's bar sits on the machine's anchor, and once the big-win sequence ends
+        // its fill grows to the coins' share of the goal (the prefab's 400 is the full length).
+        WinnerBonusView bar = WinnerBonusView.instance;
+        Transform anchor = machine._uiManagerSlotMachine._winnerBonusInGamePos;
+        Assert.True(anchor != null && bar.transform.parent == anchor);
+        float fill = (float)(WinnerBonusModel.WinnerBonusCoins / WinnerBonusModel.WinnerBonusCurrentGoal * 400f);
+        Assert.True(fill > 0);
+        Assert.True(Run(() => Math.Abs(bar._progressBarImage.sizeDelta.x - fill) < 0.01f, 2f), "fill " + bar._progressBarImage.sizeDelta.x + " of " + fill);
     }
 
     // A quest's level-up reaches the mystery gift's level: once the quest's reward is seen, the
