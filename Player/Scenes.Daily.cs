@@ -61,7 +61,8 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The hourly bonus beside the daily gift, under the same controller: its on, additional
-		/// on and off buttons, the amount and timer texts, the locked state and the coin source.
+		/// on and off buttons, the amount and timer texts, the locked state with its lock, the
+		/// tooltip's place and the coin source.
 		/// </summary>
 		static Bonus HourlyBonus(GameObject parent)
 		{
@@ -75,6 +76,8 @@ namespace GamePlayer
 			bonus._coinSource = Child(go, "CoinSource");
 			bonus._lockedRoot = Child(go, "Locked");
 			bonus._lockedText = Text(bonus._lockedRoot, "Text");
+			Set(bonus, "_lockIcon", Child(bonus._lockedRoot, "Lock").transform);
+			Set(bonus, "_tooltipParent", Child(go, "Tooltip").transform);
 			bonus._displayButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
 			bonus._additionalOnButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
 			bonus._offButton.onClick.AddPersistentListener(bonus.ButtonClicked_Off);

@@ -287,7 +287,7 @@ public class Sidebar : WindowV2 {
 	}
 
 	public void LobbyButtonPressed() {
-		UiManager.instance.GoBack();
+		UiManager.instance.GoBack(true);
 	}
 
 	private void PaytableButtonPressed() {

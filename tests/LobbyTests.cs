@@ -169,4 +169,18 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => OptionsScreen.instance != null && OptionsScreen.instance._isShown, 5f));
         Assert.Null(Sidebar.instance);
     }
+
+    // In a machine, the side bar's lobby button takes the player back to the lobby.
+    [Fact]
+    public void TheSidebarsLobbyButtonLeavesTheMachine()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        LobbyTopBar.instance.transform.Find("Menu").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(Scenes.Run(() => Sidebar.instance != null && Sidebar.instance._isShown, 5f));
+
+        Sidebar.instance._backButton.onClick.Invoke();
+        Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition, 20f));
+    }
 }
