@@ -84,6 +84,14 @@ namespace GamePlayer
 			return bonus;
 		}
 
+		/// <summary>
+		/// A sound a window plays unchecked: a blank tenth of a second.
+		/// </summary>
+		static FCSoundClip BlankSound(string name)
+		{
+			return new FCSoundClip { _audioClip = AudioClip.Create(name, 4410, 1, 44100, false) };
+		}
+
 		static DailyGiftAndMultiplier GiftAndMultiplier(GameObject parent)
 		{
 			GameObject go = Child(parent, "Gift", typeof(CanvasGroup));
@@ -203,6 +211,8 @@ namespace GamePlayer
 			window._closeButtonGroup = Child(go, "Close", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			window._closeButton = UiButton(window._closeButtonGroup.gameObject, "Button");
 			window._closeButton.onClick.AddPersistentListener(window.CloseButton);
+			window._sfxBreak = BlankSound("PinataBreak");
+			window._sfxFanfare = BlankSound("PinataFanfare");
 			// Offered once the round is over.
 			window._closeButton.interactable = false;
 			window._debugRoot = Child(go, "Debug");
@@ -288,7 +298,7 @@ namespace GamePlayer
 			// Its sounds, which it plays unchecked: a blank tenth of a second each.
 			foreach (System.Reflection.FieldInfo sound in typeof(DailyBonusDialog).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
 				if (sound.FieldType == typeof(FCSoundClip))
-					sound.SetValue(dialog, new FCSoundClip { _audioClip = AudioClip.Create(sound.Name, 4410, 1, 44100, false) });
+					sound.SetValue(dialog, BlankSound(sound.Name));
 			footprint.dailyBonus = Window(go);
 		}
 	}

@@ -70,7 +70,7 @@ namespace GamePlayer
 			GameObject go = Template("TimedEventQuestEnterPromo-" + TIMED_EVENT, typeof(RectTransform));
 			TimedEventQuestEnterPromo promo = go.AddComponent<TimedEventQuestEnterPromo>();
 			promo._eventId = TIMED_EVENT;
-			promo._spritesForEvent = new[] { new TimedEventQuestEnterPromo.ThemeSprite { _themeId = ClassicMachine.ID } };
+			promo._spritesForEvent = new[] { TimedEventThemeSprite() };
 			promo._promoRoot = Child(go, "Promo");
 			promo._mainPromoTimer = Text(promo._promoRoot, "Timer");
 			promo._mainPromoTimerNumber = Text(promo._promoRoot, "TimerNumber");
@@ -162,7 +162,8 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The popup of a completed map: its reward and text.
+		/// The popup of a completed map: its reward and text, and the button that hands the reward
+		/// to the map and closes it.
 		/// </summary>
 		static GameObject TimedEventMapCompletePrefab()
 		{
@@ -173,7 +174,16 @@ namespace GamePlayer
 			popup._completeText = Text(popup._textCanvasGroup.gameObject, "Complete");
 			popup._rewardSprites = new Sprite[1];
 			popup._rewardTexts = new[] { "Map complete!" };
+			UiButton(go, "Button").onClick.AddPersistentListener(popup.StartRewardAnimation);
 			return go;
+		}
+
+		/// <summary>
+		/// The event's picture of its theme, a blank placeholder.
+		/// </summary>
+		static TimedEventQuestEnterPromo.ThemeSprite TimedEventThemeSprite()
+		{
+			return new TimedEventQuestEnterPromo.ThemeSprite { _themeId = ClassicMachine.ID, _image = Resources.Load<Sprite>("TimedEventTheme-" + ClassicMachine.ID) };
 		}
 
 		/// <summary>
@@ -185,7 +195,7 @@ namespace GamePlayer
 			GameObject go = Template("TimedEventQuestDialog-" + TIMED_EVENT, typeof(RectTransform));
 			TimedEventQuestDialog dialog = go.AddComponent<TimedEventQuestDialog>();
 			dialog._themeImage = Child(go, "Theme", typeof(Image)).GetComponent<Image>();
-			dialog._sprites = new[] { new TimedEventQuestEnterPromo.ThemeSprite { _themeId = ClassicMachine.ID } };
+			dialog._sprites = new[] { TimedEventThemeSprite() };
 			dialog._questNumber = Text(go, "Level");
 			dialog._completeRoot = Child(go, "Complete");
 			dialog._activeRoot = Child(go, "Active");

@@ -196,7 +196,10 @@ namespace GamePlayer
 			Register(GameSettingsPrefab());
 			Register(AudioPlayerPrefab());
 			RegisterPromos();
-			Register(Template("global-audio", typeof(AudioPlayerGlobalAudio)));
+			GameObject globalAudio = Template("global-audio", typeof(AudioPlayerGlobalAudio));
+			// The coin pile's burst, which the daily bonus dialog and a big prize play unchecked.
+			globalAudio.GetComponent<AudioPlayerGlobalAudio>()._coinBurstSound = BlankSound("CoinBurst");
+			Register(globalAudio);
 			Register(TopBarPrefab());
 			LobbyTopBarParts(Resources.Load<GameObject>("LobbyTopBar"));
 			Register(BottomBarPrefab());
@@ -283,11 +286,16 @@ namespace GamePlayer
 			return balance;
 		}
 
+		/// <summary>
+		/// The lobby's bottom bar: its gift box and daily challenges buttons and the daily gift.
+		/// </summary>
 		static GameObject BottomBarPrefab()
 		{
 			GameObject go = Template("LobbyBottomBar", typeof(RectTransform), typeof(uGUICanvasAutoScaler));
 			LobbyBottomBar bar = go.AddComponent<LobbyBottomBar>();
 			bar._goldPassRoot = Child(go, "GoldPass");
+			UiButton(go, "Gifts").onClick.AddPersistentListener(bar.ShowGiftBoxPressed);
+			UiButton(go, "DailyChallenges").onClick.AddPersistentListener(bar.ShowDailyChallenges);
 			DailyGiftButton(go);
 			return go;
 		}

@@ -82,7 +82,7 @@ public class LobbyTests : IDisposable
         // opens it with the bottom bar's gift button.
         if (!Scenes.Run(() => GiftBoxWindow.instance != null, 5f))
         {
-            LobbyBottomBar.instance.ShowGiftBoxPressed();
+            LobbyBottomBar.instance.transform.Find("Gifts").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
         GiftBoxRow row = null;
         Assert.True(Scenes.Run(() => GiftBoxWindow.instance != null && (row = GiftBoxWindow.instance.GetComponentInChildren<GiftBoxRow>()) != null, 20f));
