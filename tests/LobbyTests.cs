@@ -154,6 +154,57 @@ public class LobbyTests : IDisposable
         PromoManager.ToggleNoPromos(false);
     }
 
+    // The timed event's last level (the player at level 2 of 2, as the game stores it): its quest
+    // done and back in the lobby, the event's map opens; its chest shows the map-complete popup,
+    // whose button closes it, and then the level's reward popup shows, its 9000 coins paid once.
+    [Fact]
+    public void TheTimedEventsLastChestShowsTheMapCompleteThenTheReward()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            server.Draws = new System.Random(5);
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_teq"] = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t7000\t\n" +
+                "classic\t2\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t9000\t";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(TestScene.BackToLobby());
+        UITileNew tile = null;
+        Assert.True(Scenes.Run(() => (tile = Array.Find(UnityEngine.Object.FindObjectsOfType<UITileNew>(), t => t._timedEventPromo != null)) != null, 20f));
+        DataPersister.instance._data.timedEventQuestLevel[Scenes.TIMED_EVENT] = 1;
+        tile.OnPointerClick(null);
+        TimedEventQuestEnterPromo promo = null;
+        Assert.True(Scenes.Run(() => (promo = UnityEngine.Object.FindObjectOfType<TimedEventQuestEnterPromo>()) != null && promo._isShown, 20f));
+        promo.ShowMap();
+        promo.GetComponentsInChildren<TimedEventQuestMapNode>()[1]._button.onClick.Invoke();
+        Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._isShown, 10f));
+        TimedEventQuestDialog.instance.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+        Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._completeRoot.activeSelf && TimedEventQuestDialog.instance._isShown, 20f));
+        TimedEventQuestDialog.instance.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+        // Back in the lobby, the event's window opens at its map, the level's chest ready.
+        TimedEventQuestTreasureNode chest = null;
+        Assert.True(Scenes.Run(() => (promo = UnityEngine.Object.FindObjectOfType<TimedEventQuestEnterPromo>()) != null && promo._isShown
+            && (chest = promo.GetComponentsInChildren<TimedEventQuestTreasureNode>()[1])._button.interactable, 40f));
+        PersistedData data = DataPersister.instance._data;
+        double coins = data.numCoins;
+        chest._button.onClick.Invoke();
+        TimedEventQuestMapComplete complete = null;
+        Assert.True(Scenes.Run(() => (complete = UnityEngine.Object.FindObjectOfType<TimedEventQuestMapComplete>()) != null && complete._isShown, 10f));
+        complete.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        PostPurchaseDialog reward = null;
+        Assert.True(Scenes.Run(() => complete == null && (reward = UnityEngine.Object.FindObjectOfType<PostPurchaseDialog>()) != null && reward._isShown, 10f));
+        Assert.Equal("<sprite=0> 9,000", reward._coinAmount.text);
+        Assert.Equal(coins + 9000, (double)data.numCoins);
+        // The event's window blocked the other promos; unblocked, as a new process has them.
+        PromoManager.ToggleNoPromos(false);
+    }
+
     // In the lobby, the top bar's menu button opens the side bar; once it has shown (its show
     // transition over, as a player sees it), its settings button hides it and opens the options.
     [Fact]
