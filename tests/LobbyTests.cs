@@ -115,50 +115,15 @@ public class LobbyTests : IDisposable
         Assert.Equal(16000, manager.GetEventPrizeTotal("event1"));
     }
 
-    // The timed event of two levels: its lobby tile opens its window from the event's bundle; the
-    // map's node of level 1 opens its quests' dialog, whose button takes the player into the classic machine.
-    // A spin completes the level's one-spin quest: the end of the spin shows the completed dialog
-    // from the event's in-game bundle with the level's reward due, and the machine is ready.
+    // The timed event's last level (the player at level 2 of 2, as the game stores it): its lobby
+    // tile opens its window from the event's bundle; the map's node opens its quests' dialog, whose
+    // button takes the player into the classic machine. A spin completes the level's one-spin
+    // quest: the end of the spin shows the completed dialog from the event's in-game bundle, and
+    // the machine is ready. Back in the lobby the event's map opens; its chest shows the
+    // map-complete popup, whose button closes it, and then the level's reward popup shows, its
+    // 9000 coins paid once.
     [Fact]
-    public void ACompletedTimedQuestShowsItsDialogAndTheMachineIsReady()
-    {
-        Host.Reset();
-        _server = TestScene.FirstStart(server =>
-        {
-            server.Draws = new System.Random(5);
-            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
-            tuning["_teq"] = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t7000\t\n" +
-                "classic\t2\tSpinX\t\t\t3\t3\t3\t100\t100\t100\t0\t0\t0\t\t0\t" + Scenes.TIMED_EVENT + "\t9000\t";
-            server.TuningJson = tuning.ToString();
-        });
-        Assert.True(TestScene.BackToLobby());
-        UITileNew tile = null;
-        Assert.True(Scenes.Run(() => (tile = Array.Find(UnityEngine.Object.FindObjectsOfType<UITileNew>(), t => t._timedEventPromo != null)) != null, 20f));
-        tile.OnPointerClick(null);
-        TimedEventQuestEnterPromo promo = null;
-        Assert.True(Scenes.Run(() => (promo = UnityEngine.Object.FindObjectOfType<TimedEventQuestEnterPromo>()) != null && promo._isShown, 20f));
-        // What its enter button does.
-        promo.ShowMap();
-        promo.GetComponentInChildren<TimedEventQuestMapNode>()._button.onClick.Invoke();
-        Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._isShown, 10f));
-        TimedEventQuestDialog.instance.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
-        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
-        ui.Handle_spinButtonButtonDownEvent();
-        ui.Handle_spinButtonButtonUpEvent(null);
-
-        Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._completeRoot.activeSelf, 20f));
-        Assert.True(Scenes.Run(() => SlotMachine.instance._state == SlotMachine.State.Idle && !SlotMachine.instance._isHandlingEndOfSpin, 5f));
-        Assert.Equal(7000, TimedEventQuestsManager.instance.Reward._coinReward);
-        // The event's window blocked the other promos; unblocked, as a new process has them.
-        PromoManager.ToggleNoPromos(false);
-    }
-
-    // The timed event's last level (the player at level 2 of 2, as the game stores it): its quest
-    // done and back in the lobby, the event's map opens; its chest shows the map-complete popup,
-    // whose button closes it, and then the level's reward popup shows, its 9000 coins paid once.
-    [Fact]
-    public void TheTimedEventsLastChestShowsTheMapCompleteThenTheReward()
+    public void ACompletedTimedEventShowsItsDialogThenTheMapCompleteAndTheReward()
     {
         Host.Reset();
         _server = TestScene.FirstStart(server =>
@@ -185,6 +150,8 @@ public class LobbyTests : IDisposable
         ui.Handle_spinButtonButtonDownEvent();
         ui.Handle_spinButtonButtonUpEvent(null);
         Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._completeRoot.activeSelf && TimedEventQuestDialog.instance._isShown, 20f));
+        Assert.True(Scenes.Run(() => SlotMachine.instance._state == SlotMachine.State.Idle && !SlotMachine.instance._isHandlingEndOfSpin, 5f));
+        Assert.Equal(9000, TimedEventQuestsManager.instance.Reward._coinReward);
         TimedEventQuestDialog.instance.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
         // Back in the lobby, the event's window opens at its map, the level's chest ready.
