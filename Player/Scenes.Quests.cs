@@ -1,6 +1,10 @@
-// The host's part of the quests: the classic machine's step that checks, after each spin, whether
-// the quest is complete (QuestsFlow), and the window that shows what a completed quest pays, built
-// as templates like the other prefabs.
+// The host's part of the quests: the stand-in server is handed the tuning file's quest list ("ql",
+// one quest a line as Quest.ParseQuest reads it: the classic machine's first three levels, a SpinX
+// quest, a FreeMaxBet quest of 30 seconds and a larger SpinX quest, each with a chest of the
+// tuning's chest info "ci"), which it sends with a save's answer that asks for it; the classic
+// machine's step that checks, after each spin, whether the quest is complete (QuestsFlow), and the
+// window that shows what a completed quest pays, built as templates like the other prefabs.
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace GamePlayer
@@ -8,6 +12,18 @@ namespace GamePlayer
 	public static partial class Scenes
 	{
 		#region Quests
+
+		/// <summary>
+		/// Moves the tuning's quest list to the server as the server starts, before a test's server
+		/// data, which may replace it.
+		/// </summary>
+		static void RegisterQuestList()
+		{
+			JObject tuning = JObject.Parse(_server.TuningJson);
+			_server.QuestList = (string)tuning["ql"];
+			tuning.Remove("ql");
+			_server.TuningJson = tuning.ToString();
+		}
 
 		static void RegisterQuests(PrefabFootprintConfig footprint)
 		{

@@ -21,15 +21,16 @@ namespace GamePlayer
 		static GameServer.Server _server;
 
 		/// <summary>
-		/// Starts the stand-in game server on this machine with the tuning data it hands out (and, as
-		/// the machines are built, the themes it draws spins for), and points the game's
-		/// GAME_SERVER_URL setting at it.
+		/// Starts the stand-in game server on this machine with the tuning data and the quest list it
+		/// hands out (and, as the machines are built, the themes it draws spins for), and points the
+		/// game's GAME_SERVER_URL setting at it.
 		/// </summary>
 		public static GameServer.Server StartServer()
 		{
 			GameServer.Server server = GameServer.Server.Start();
 			server.TuningJson = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "tuning.json"));
 			_server = server;
+			RegisterQuestList();
 			Environment.SetEnvironmentVariable(RemoteSaves.SERVER_URL_SETTING, server.Url);
 			return server;
 		}

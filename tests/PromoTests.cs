@@ -11,6 +11,8 @@ public class PromoTests
     static void SaleProduct(GameServer.Server server)
     {
         server.Draws = new System.Random(5);
+        // No quests: 40 spins would complete the Player's first quest.
+        server.QuestList = "# no quests\n";
         Prime31.GoogleIABStandIn.AddProduct("coins_499", "$4.99", "USD");
         var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
         tuning["skus"] = "coins_499\t4.99";

@@ -112,4 +112,43 @@ public class QuestTests
             TestScene.Unload(server);
         }
     }
+
+    // The Player's own quest list (its tuning's "ql"): a new player spins the classic machine's
+    // level 1 quest to completion; the reward screen shows, the player is level 2 and, level 2's
+    // quest being a free max bet, the screen that says it is earned opens once the reward closes.
+    [Fact]
+    public void ThePlayersQuestListLevelsANewPlayerUpToItsFreeMaxBet()
+    {
+        Host.Reset();
+        GameServer.Server server = null;
+        try
+        {
+            server = TestScene.FirstStart(s => s.Draws = new System.Random(5));
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            Quest quest = QuestManager.instance.GetCurrentQuest();
+            Assert.Equal(1, quest._level);
+            UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+            for (int spin = 0; spin < quest._quantity; spin++)
+            {
+                ui.Handle_spinButtonButtonDownEvent();
+                ui.Handle_spinButtonButtonUpEvent(null);
+                Assert.True(Host.RunUntil(() => quest.IsComplete() || TestScene.InFirstMachine(), 20f));
+            }
+
+            QuestRewardScreen reward = null;
+            Assert.True(Scenes.Run(() => (reward = Object.FindObjectOfType<QuestRewardScreen>()) != null && reward._isShown, 20f));
+            Assert.Equal(2, (int)DataPersister.instance._data.xpLevel);
+            // The player taps beside the reward screen.
+            WindowManager.instance._backClickButton.onClick.Invoke();
+            NewGameUnlockedScreen earned = null;
+            Assert.True(Scenes.Run(() => (earned = Object.FindObjectOfType<NewGameUnlockedScreen>()) != null && earned._isShown, 20f));
+            Assert.Equal(earned._freeMaxBetTitle, earned._title.text);
+        }
+        finally
+        {
+            // Spins wait on the reward screen no more, as in a new process.
+            QuestRewardScreen._blocking = false;
+            TestScene.Unload(server);
+        }
+    }
 }
