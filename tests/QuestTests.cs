@@ -16,16 +16,15 @@ public class QuestTests
         "classic\t1\tSpinX\t\t\t2\t3\t4\t100\t100\t100\t1000\t5000\t9000\t\t1\n" +
         "classic\t2\tSpinX\t\t\t5\t6\t7\t100\t100\t100\t1000\t5000\t9000\t\t1\n";
 
-    // The server's list and the tuning the quests read: the chests (name, collect time, gem cost,
-    // unlock level, coins, gems, pinata points), the bonus progress levels (base bet index, base
-    // percent, added percent), no pinatas, and the trophy cards a level-up looks at (one drop
-    // table, one card, a season; cards from level 99 and every 5th level).
+    // The server's list and the tuning the quests read (their chests are the Player's): the bonus
+    // progress levels (base bet index, base percent, added percent), no pinatas, and the trophy
+    // cards a level-up looks at (one drop table, one card, a season; cards from level 99 and every
+    // 5th level).
     internal static void QuestData(GameServer.Server server)
     {
         server.Draws = new System.Random(5);
         server.QuestList = QUESTS;
         var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
-        tuning["ci"] = "Silver\t4\t10\t1\t1,000\t1\t3\nGold\t4\t10\t1\t5,000\t2\t5\nDiamond\t4\t10\t1\t9,000\t3\t7";
         tuning["_bpl"] = "0,1,0";
         foreach (string pinatas in new[] { "_pld", "_pud", "_pupd", "_pvc" })
         {

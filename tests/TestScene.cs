@@ -173,9 +173,11 @@ static class TestScene
             ((IDictionary)typeof(ServerSpinsManager).GetField(held, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
         typeof(UITileNew).GetField("_playButtonClickedDownloadCor", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        // An earlier boot's asset bundle unloads, ended with its host loop, and its dynamic tuning.
+        // An earlier boot's asset bundle unloads, ended with its host loop, its dynamic tuning and its
+        // quest reward screen.
         DownloadRequest._unloadRefCount = 0;
         DynamicTuningManager._tuning = null;
+        QuestRewardScreen._blocking = false;
         // The promos' listeners of earlier boots' (and tests') top bars.
         typeof(PromoManager).GetField("_onCheckedForActivePromos", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         GameServer.Server server = Scenes.StartServer();
