@@ -106,8 +106,6 @@ public class QuestTests
         finally
         {
             Application.logMessageReceived -= count;
-            // The reward screen is left up: spins wait on it no more, as in a new process.
-            QuestRewardScreen._blocking = false;
             TestScene.Unload(server);
         }
     }
@@ -145,8 +143,6 @@ public class QuestTests
         }
         finally
         {
-            // Spins wait on the reward screen no more, as in a new process.
-            QuestRewardScreen._blocking = false;
             TestScene.Unload(server);
         }
     }

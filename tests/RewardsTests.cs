@@ -37,8 +37,6 @@ public class RewardsTests : IDisposable
         {
             FB.LogOut();
         }
-        // A reward window left up: spins wait on it no more, as in a new process.
-        QuestRewardScreen._blocking = false;
         TestScene.Unload(_server);
     }
 
