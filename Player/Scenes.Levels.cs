@@ -137,19 +137,21 @@ namespace GamePlayer
 			return go;
 		}
 
-		// What the store's packages give: the coin store's coins, the gem store's gems.
-		static readonly (string sku, string type, string amount, int value)[] PACKAGES =
+		// What the store's packages give: the coin store's coins, the gem store's gems, and the VIP
+		// points of each; the VIP promo's data (vip_data), its daily coins and VIP points at its price.
+		static readonly (string sku, string type, string amount, int value, int vipPoints)[] PACKAGES =
 		{
-			("coins_199", "coin_store", "_coinAmount", 20000),
-			("coins_499", "coin_store", "_coinAmount", 60000),
-			("coins_999", "coin_store", "_coinAmount", 150000),
-			("gems_199", "gem_store", "_gemAmount", 50),
+			("coins_199", "coin_store", "_coinAmount", 20000, 200),
+			("coins_499", "coin_store", "_coinAmount", 60000, 500),
+			("coins_999", "coin_store", "_coinAmount", 150000, 1000),
+			("gems_199", "gem_store", "_gemAmount", 50, 200),
+			("coins_499", "vip_data", "_coinAmount", 10000, 100),
 		};
 
 		/// <summary>
 		/// The store's products, as the billing stand-in's catalog: each of the tuning's skus
 		/// ("sku&lt;tab&gt;US dollars" a line) at its price; and the coin and gem stores' packages
-		/// of them, as the server's promo data brings them.
+		/// of them and the VIP promo's data, as the server's promo data brings them.
 		/// </summary>
 		static void RegisterCatalog()
 		{
@@ -161,14 +163,14 @@ namespace GamePlayer
 				Prime31.GoogleIABStandIn.AddProduct(IAPManager.SKU_PREFIX + cells[0], "$" + usd.ToString("0.00", CultureInfo.InvariantCulture), "USD");
 			}
 			var promos = new Newtonsoft.Json.Linq.JArray();
-			foreach (string type in new[] { "coin_store", "gem_store" })
+			foreach (string type in new[] { "coin_store", "gem_store", "vip_data" })
 			{
 				var packages = new Newtonsoft.Json.Linq.JArray();
 				foreach (var package in PACKAGES)
 				{
 					if (package.type == type)
 					{
-						packages.Add(new Newtonsoft.Json.Linq.JObject { ["_sku"] = package.sku, [package.amount] = package.value, ["_actions"] = "" });
+						packages.Add(new Newtonsoft.Json.Linq.JObject { ["_sku"] = package.sku, [package.amount] = package.value, ["_vipPoints"] = package.vipPoints, ["_actions"] = "" });
 					}
 				}
 				promos.Add(new Newtonsoft.Json.Linq.JObject { ["_id"] = type, ["_type"] = type, ["_trigger"] = "manual", ["_startDateUTC"] = "2020-01-01T00:00:00Z", ["_endDateUTC"] = "2099-01-01T00:00:00Z", ["_comboInfo"] = packages });

@@ -1,7 +1,7 @@
 // The host's part of the promos: the stand-in server is handed the tuning file's promo list
 // ("promos"), which it sends with the tuning data as the game's promo data, and each promo's popup
 // (PromoV2), which the game loads from the promo's asset bundle, is registered for that bundle,
-// built as a template like the other prefabs.
+// built as a template like the other prefabs, with its loyalty card.
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -25,7 +25,7 @@ namespace GamePlayer
 				all.Add(promo);
 				// The bundle's popup is asked for by the bundle's name.
 				string bundle = (string)promo["_url"];
-				Host.RegisterBundleAsset(bundle, bundle, PromoPrefab(bundle));
+				Host.RegisterBundleAsset(bundle, bundle, LoyaltyCard(PromoPrefab(bundle), (int)tuning["_ls"], (int?)promo["_comboInfo"][0]["_stamps"] ?? 0));
 			}
 			_server.PromosJson = all.ToString();
 			AddTimedEventTile();
@@ -41,6 +41,34 @@ namespace GamePlayer
 			package._coinAmount = PromoText(package.gameObject, "Coins", "%NUM_COMMA%");
 			package._price = PromoText(package.gameObject, "Price", "%NUM%");
 			UiButton(package.gameObject, "Buy").onClick.AddPersistentListener(package.DoPurchase);
+			return go;
+		}
+
+		/// <summary>
+		/// A sale popup's loyalty card: a star for each of the card's stamps (the tuning's _ls), lit
+		/// as purchases stamp it, the reward's amount and the button that collects it once full;
+		/// and the package's stamps, which fly to the card when it is bought.
+		/// </summary>
+		static GameObject LoyaltyCard(GameObject go, int cardStamps, int packageStamps)
+		{
+			LoyaltyPanel panel = Child(go, "Loyalty", typeof(LoyaltyPanel)).GetComponent<LoyaltyPanel>();
+			Set(panel, "_loyalRewardAmountText", Text(panel.gameObject, "Reward"));
+			Set(panel, "_collectButton", UiButton(panel.gameObject, "Collect"));
+			var stars = new System.Collections.Generic.List<LoyaltyPanel.Star>();
+			for (int i = 0; i < cardStamps; i++)
+			{
+				GameObject star = Child(panel.gameObject, "Star" + i);
+				stars.Add(new LoyaltyPanel.Star { _empty = Child(star, "Empty", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>(), _fill = Child(star, "Fill", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>() });
+			}
+			Set(panel, "_stars", stars);
+			go.GetComponent<PromoV2>()._loyaltyPanel = panel;
+			DynamicPromoText package = go.GetComponentInChildren<DynamicPromoText>(true);
+			GameObject stamps = Child(package.gameObject, "Stamps");
+			for (int i = 0; i < packageStamps; i++)
+			{
+				Child(stamps, "Stamp" + i, typeof(UnityEngine.UI.Image));
+			}
+			package._loyaltyStars = new[] { new LoyaltyStar { _count = packageStamps, _root = stamps } };
 			return go;
 		}
 

@@ -2,9 +2,10 @@
 // names: the post-purchase and reward dialogs (PostPurchaseDialog), the VIP windows (the main
 // window with its tier boxes, the VIP pop-up, the subscription rewards, the subscription purchase
 // pop-up, the VIP promo reward), the trophy card windows (the collection and the card grant), the
-// winner bonus reward, the mystery gift, the mastery stars and the piggy bank; and the top bar's
-// coin balance canvas that those dialogs raise. Placeholders holding the game's own components and
-// the fields those jobs read.
+// winner bonus reward, the mystery gift, the mastery stars (and a lobby tile's) and the piggy bank;
+// the coin store's gem page and watch-to-earn panel; and the top bar's coin balance canvas that
+// those dialogs raise. Placeholders holding the game's own components and the fields those jobs
+// read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -36,8 +37,9 @@ namespace GamePlayer
 			CollectableCardPrefab card = CollectableCardTemplate();
 			footprint.collectableCardWindow = Window(CollectableCardWindowPrefab(card));
 			footprint.trophyCardGrantWindow = Window(TrophyCardGrantPrefab(card));
-			// The game loads the piggy bank's window from its downloaded bundle under this name.
-			footprint.piggyBankWindow = Window(PiggyBankPrefab());
+			// The game loads the piggy bank's window by its name from its downloaded bundle.
+			GameObject piggyBank = PiggyBankPrefab();
+			Host.RegisterBundleAsset("piggy-bank", piggyBank.name, piggyBank);
 		}
 
 		/// <summary>
@@ -156,6 +158,50 @@ namespace GamePlayer
 			window._textColorForLevel = new[] { Color.white, Color.white, Color.white };
 			window._spriteAssetsPerLevel = new SpriteAsset[MASTERY_LEVELS];
 			UiButton(go, "Close");
+			return go;
+		}
+
+		/// <summary>
+		/// A lobby tile's mastery stars: the stars that its machine's best win has reached, in the
+		/// level's sprite.
+		/// </summary>
+		static MasteryStarsView MasteryStarsTilePrefab()
+		{
+			GameObject go = Template("MasteryStarsTile", typeof(RectTransform));
+			MasteryStarsView view = go.AddComponent<MasteryStarsView>();
+			view._isLobbyCardVersion = true;
+			view._uiRoot = Child(go, "Root");
+			view._starImages = new Image[MASTERY_STARS];
+			for (int i = 0; i < MASTERY_STARS; i++)
+			{
+				view._starImages[i] = Child(view._uiRoot, "Star" + i, typeof(Image)).GetComponent<Image>();
+			}
+			view._starsSpritePerLevel = new Sprite[MASTERY_LEVELS];
+			return view;
+		}
+
+		/// <summary>
+		/// The coin store's gem page beside its coin page, its tabs showing the page the store was
+		/// opened for (coins or gems), a package's gems, and the store's watch-to-earn panel: the
+		/// rewarded video's button with the coins it pays.
+		/// </summary>
+		static GameObject CoinStorePages(GameObject go)
+		{
+			IAPScreenV2 store = go.GetComponent<IAPScreenV2>();
+			GameObject gems = Child(go, "GemPackages", typeof(IAPScreenPage));
+			gems.GetComponent<IAPScreenPage>()._pageType = IAPScreenPage.PageType.Gems;
+			store._gemPackagesRoot = gems.transform;
+			Set(store._packagePrefab, "_gemAmountText", Text(store._packagePrefab.gameObject, "Gems"));
+			go.AddComponent<IAPScreenTabs>()._pages = new[]
+			{
+				new IAPScreenTabs.Page { _root = store._coinPackagesRoot.gameObject, _buttonImage = Child(go, "CoinsTab", typeof(Image)).GetComponent<Image>() },
+				new IAPScreenTabs.Page { _root = gems, _buttonImage = Child(go, "GemsTab", typeof(Image)).GetComponent<Image>() },
+			};
+			WatchToEarnPanel video = Child(go, "WatchToEarn", typeof(WatchToEarnPanel)).GetComponent<WatchToEarnPanel>();
+			Button watch = UiButton(video.gameObject, "Watch");
+			watch.onClick.AddPersistentListener(video.WatchToEarnClicked);
+			video._watchToEarnRoot = watch.gameObject;
+			video._watchToEarnButtonText = Text(watch.gameObject, "Coins");
 			return go;
 		}
 

@@ -318,6 +318,7 @@ namespace GamePlayer
 			lobby._secondaryLoadingTrigger.gameObject.SetActive(false);
 			lobby._animateLobbyCardTrigger = Child(go, "AnimateCardTrigger", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
 			lobby._tagsProviderPrefab = Template("TagsProvider", typeof(ThemeTagsArtProvider));
+			lobby._tagsProviderPrefab.GetComponent<ThemeTagsArtProvider>()._masterStarsPrefab = MasteryStarsTilePrefab();
 			lobby._tilePrefab = LobbyTilePrefab();
 			return go;
 		}
@@ -376,7 +377,7 @@ namespace GamePlayer
 		static void RegisterLobbyWindows(PrefabFootprintConfig footprint)
 		{
 			footprint.options = Window(OptionsPrefab());
-			footprint.coinStore = Window(CoinStorePrefab());
+			footprint.coinStore = Window(CoinStorePages(CoinStorePrefab()));
 			footprint._vipLevelSettings = new PrefabFootprintConfig.VipLevelSettings[VIP_LEVELS];
 			footprint.vipSubscriptionWindow = Window(VipSubscriptionPrefab());
 			RegisterStoreWindows(footprint);

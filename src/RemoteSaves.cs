@@ -242,11 +242,15 @@ public class RemoteSaves : MonoBehaviour
 			_nextGiftCheckTime = Time.realtimeSinceStartup + GIFT_CHECK_INTERVAL;
 			form.AddField("gifts", 1);
 		}
-		// The save also asks for what the game waits on: the quest list, and spins for a theme
-		// ("all" for every theme); they come back in the answer's ql and s.
+		// The save also asks for what the game waits on: the quest list, the promos, and spins for
+		// a theme ("all" for every theme); they come back in the answer's ql, p and s.
 		if (QuestManager.ShouldGetQuestsWithSave())
 		{
 			form.AddField("quests", 1);
+		}
+		if (PromoManager.ShouldGetPromosWithSave())
+		{
+			form.AddField("promos", 1);
 		}
 		string spinsThemeId = ServerSpinsManager.RequestedThemeSpins();
 		if (spinsThemeId.IsNotEmpty())

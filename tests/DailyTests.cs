@@ -6,11 +6,13 @@ using UnityEngine;
 using Xunit;
 
 // The daily gift and the daily wheel, met in the lobby as the player meets them: the game boots as
-// the Player starts it, with the server's tuning holding the daily base, the returning multiplier
-// and the wheel's prizes; the lobby's daily gift button (DailyHourlyGiftController driving
-// DailyGiftController, on the bottom bar) is pressed as its prefab's buttons press it.
+// the Player starts it, with the Player's tuning holding the daily base and the test's the
+// returning multiplier and the wheel's prizes; the lobby's daily gift button
+// (DailyHourlyGiftController driving DailyGiftController, on the bottom bar) is pressed as its
+// prefab's buttons press it.
 public class DailyTests : IDisposable
 {
+    // The Player's tuning's dailyBase.
     const float DAILY_BASE = 5000f;
     const float RETURNING = 2f;
     // The wheel's prizes (multiples of the daily base), their weights, and the low-level rule:
@@ -30,7 +32,6 @@ public class DailyTests : IDisposable
         _server = TestScene.FirstStart(server =>
         {
             JObject tuning = JObject.Parse(server.TuningJson);
-            tuning["dailyBase"] = DAILY_BASE;
             tuning["dailyReturningMultiplier"] = RETURNING;
             tuning["_dailyWheelData"] = WHEEL_DATA;
             server.TuningJson = tuning.ToString();

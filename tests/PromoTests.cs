@@ -20,7 +20,7 @@ public class PromoTests
     }
 
     // A new player spins 40 times in the first machine and goes back to the lobby: the sale's
-    // popup opens with its package's price.
+    // popup opens with its package's price, and its purchase stamps the loyalty card.
     [Fact]
     public void TheSaleShowsInTheLobbyAfterTheSpinCount()
     {
@@ -43,6 +43,14 @@ public class PromoTests
             Assert.True(Scenes.Run(() => (promo = Object.FindObjectOfType<PromoV2>()) != null && promo._isShown, 20f));
             Assert.Equal("sale", promo._info._id);
             Assert.Equal("$4.99", promo.transform.Find("Package/Price").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            // Its package carries a stamp: a paid purchase stamps the popup's loyalty card.
+            GameObject stamp = promo._loyaltyPanel.transform.Find("Star0/Fill").gameObject;
+            Assert.False(stamp.activeSelf);
+            Prime31.GoogleIABStandIn.PayNextPurchase();
+            TestScene.Tap(promo.transform.Find("Package/Buy").GetComponent<UnityEngine.UI.Button>());
+            Assert.True(Scenes.Run(() => stamp.activeSelf, 10f));
+            Assert.Equal(1, (int)DataPersister.instance._data.loyaltyStars);
         }
         finally
         {

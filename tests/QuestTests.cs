@@ -111,8 +111,9 @@ public class QuestTests
     }
 
     // The Player's own quest list (its tuning's "ql"): a new player spins the classic machine's
-    // level 1 quest to completion; the reward screen shows, the player is level 2 and, level 2's
-    // quest being a free max bet, the screen that says it is earned opens once the reward closes.
+    // level 1 quest to completion; the reward screen shows, the player is level 2 and, after the
+    // level's card pack, level 2's quest being a free max bet, the screen that says it is earned
+    // opens once the reward closes; the level's mystery gift then pays once.
     [Fact]
     public void ThePlayersQuestListLevelsANewPlayerUpToItsFreeMaxBet()
     {
@@ -122,6 +123,7 @@ public class QuestTests
         {
             server = TestScene.FirstStart(s => s.Draws = new System.Random(5));
             Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            RewardsTests.HookModelsToThisBoot();
             Quest quest = QuestManager.instance.GetCurrentQuest();
             Assert.Equal(1, quest._level);
             UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
@@ -137,9 +139,29 @@ public class QuestTests
             Assert.Equal(2, (int)DataPersister.instance._data.xpLevel);
             // The player taps beside the reward screen.
             WindowManager.instance._backClickButton.onClick.Invoke();
+            // Level 2 gives a card pack (the tuning's _cgc: cards every 2nd level), tapped through.
+            TrophyCardGrantWindow cards = null;
+            Assert.True(Scenes.Run(() => (cards = Object.FindObjectOfType<TrophyCardGrantWindow>()) != null && cards._isShown, 20f));
+            Assert.Equal(TrophyCardGrantWindow.GrantType.LevelUp, cards._type);
+            Assert.Single(cards._cardsRoot.GetComponentsInChildren<CollectableCardPrefab>());
+            Assert.True(Scenes.Run(() => { cards.ScreenClicked(); return cards == null; }, 20f));
             NewGameUnlockedScreen earned = null;
             Assert.True(Scenes.Run(() => (earned = Object.FindObjectOfType<NewGameUnlockedScreen>()) != null && earned._isShown, 20f));
             Assert.Equal(earned._freeMaxBetTitle, earned._title.text);
+
+            // Level 2 reaches the first mystery gift (the tuning's _mysteryGift): once the screens
+            // are closed, the gift's button opens it to be collected, and it pays its coins once.
+            WindowManager.instance._backClickButton.onClick.Invoke();
+            Assert.True(Scenes.Run(() => earned == null, 20f));
+            double coins = DataPersister.instance._data.numCoins;
+            UiManager.instance.MysteryGiftButtonPressed();
+            MysteryGiftWindow gift = null;
+            Assert.True(Scenes.Run(() => (gift = Object.FindObjectOfType<MysteryGiftWindow>()) != null && gift._shown && !gift._inStateTransition, 20f));
+            Assert.True(gift._collectStateGos[0].activeSelf);
+            Scenes.Run(() => false, 1f);
+            gift.CollectButtonPressed();
+            gift.CollectButtonPressed();
+            Assert.Equal(coins + 50000, DataPersister.instance._data.numCoins, 6);
         }
         finally
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Facebook.Unity;
 using GamePlayer;
@@ -7,8 +8,9 @@ using UnityEngine;
 using Xunit;
 
 // The store's and the rewards' jobs from the Player's start: a paid purchase's receipt checked by
-// the server, a Facebook login's connect bonus, a rewarded video with none available, a win in the
-// winner bonus and the mastery stars, and a mystery gift reached on a level-up.
+// the server, its VIP points and the next tier's store, a gem package, the piggy bank, a Facebook
+// login's connect bonus, a rewarded video with none available, a win in the winner bonus and the
+// mastery stars, and a mystery gift reached on a level-up.
 public class RewardsTests : IDisposable
 {
     GameServer.Server _server;
@@ -59,10 +61,10 @@ public class RewardsTests : IDisposable
         get { return DataPersister.instance._data; }
     }
 
-    // The static models (winner bonus, mastery stars, mystery gift) hook the save, the tuning and
-    // the level-up of the first boot of a process: after an earlier boot they are given this
-    // boot's, as a new process has them.
-    static void HookModelsToThisBoot()
+    // The static models (winner bonus, mastery stars, mystery gift, trophy cards) hook the save,
+    // the tuning and the level-up of the first boot of a process: after an earlier boot they are
+    // given this boot's, as a new process has them.
+    internal static void HookModelsToThisBoot()
     {
         const BindingFlags STATIC = BindingFlags.Static | BindingFlags.NonPublic;
         foreach (Type model in new[] { typeof(WinnerBonusModel), typeof(MasteryStarsModel) })
@@ -135,6 +137,88 @@ public class RewardsTests : IDisposable
         Assert.Equal(string.Format("<sprite=0> {0:N0}", package._data.FinalCoinAmount()), dialog._coinAmount.text);
     }
 
+    // The coin store's package text of its coins.
+    static string Coins(IAPPackage package)
+    {
+        return package.transform.Find("TotalCoins").GetComponent<TextBoxProxy>().text;
+    }
+
+    // A new player's paid purchase of the coin store's largest package adds its VIP points
+    // (1,000), which reach the next VIP tier: the next save asks for the promos again, and the
+    // store, opened again, shows the new tier's coin amounts (a coin multiplier of 1.1, not 1.0).
+    [Fact]
+    public void APaidPurchaseAddsItsVipPointsAndTheStoreShowsTheNewTiersAmounts()
+    {
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        Assert.True(Run(() => PromoManager.GetCoinStorePromo() != null));
+        Assert.DoesNotContain(_log, line => line.Contains("missing important promo data"));
+        LobbyTopBar.instance.AddCreditsButton();
+        IAPScreenV2 store = Shown<IAPScreenV2>();
+        IAPPackage[] packages = store._coinPackagesRoot.GetComponentsInChildren<IAPPackage>();
+        Assert.Equal("40,000", Coins(packages[0]));
+        PromoInfo promos = PromoManager.GetCoinStorePromo();
+
+        Prime31.GoogleIABStandIn.PayNextPurchase();
+        packages[2].BuyButtonClicked();
+        Assert.True(Run(() => Save.vipPoints == 1000));
+        Assert.Equal(1, Brain.instance._vipManagerModel.GetCurrentLevel());
+        Assert.True(Run(() => PromoManager.GetCoinStorePromo() != promos));
+        store.CloseButton();
+        Shown<PostPurchaseDialog>();
+        // The player taps beside the post-purchase dialog.
+        WindowManager.instance._backClickButton.onClick.Invoke();
+        Assert.True(Run(() => IAPScreenV2.instance == null && !WindowManager.instance.IsShowingWindow()));
+
+        LobbyTopBar.instance.AddCreditsButton();
+        store = Shown<IAPScreenV2>();
+        Assert.Equal("42,000", Coins(store._coinPackagesRoot.GetComponentInChildren<IAPPackage>()));
+    }
+
+    // The top bar's gem button opens the coin store on its gem page, whose package a paid
+    // purchase buys: its gems are added.
+    [Fact]
+    public void TheGemButtonOpensTheGemPageWhosePaidPackageAddsItsGems()
+    {
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        Assert.True(Run(() => PromoManager.GetGemStorePromo() != null));
+        LobbyTopBar.instance.AddGemsButton();
+        IAPScreenV2 store = Shown<IAPScreenV2>();
+        Assert.False(store._coinPackagesRoot.gameObject.activeSelf);
+        IAPPackage package = store._gemPackagesRoot.GetComponentInChildren<IAPPackage>();
+        Assert.Equal("50", package.transform.Find("Gems").GetComponent<TextBoxProxy>().text);
+        double gems = Save.numGems;
+
+        Prime31.GoogleIABStandIn.PayNextPurchase();
+        package.BuyButtonClicked();
+        Assert.True(Run(() => Save.numGems == gems + 50));
+    }
+
+    // The piggy bank's window comes from its asset bundle (piggy-bank) with the coins it holds and
+    // its price; a paid purchase breaks it: its coins are paid and the window closes.
+    [Fact]
+    public void ThePiggyBankOpensFromItsBundleAndAPaidPurchaseBreaksIt()
+    {
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        PiggyBankModel bank = Brain.instance._piggyBankModel;
+        Assert.True(Run(() => bank.IsPiggyBankDataReady));
+        UiManager.instance.ShowPiggyBankWindow();
+        PiggyBankWindow piggy = Shown<PiggyBankWindow>();
+        // A new player's bank holds the tuning's base (its b).
+        double held = bank.PiggyBankCoinTotal;
+        Assert.Equal(50000, held);
+        Assert.Equal("50,000", piggy._coinText.text);
+        Assert.Equal("BREAK NOW FOR $4.99", piggy._breakOpenForSkuText.text);
+        double coins = Save.numCoins;
+
+        Prime31.GoogleIABStandIn.PayNextPurchase();
+        piggy.PurchaseToBreakPiggyBank();
+        Assert.True(Run(() => piggy == null));
+        Assert.Equal(coins + held, (double)Save.numCoins);
+    }
+
     // The options' Facebook button with a login answered: the game asks the Graph for the user,
     // registers the Facebook id with the server and pays the connect bonus with its reward dialog.
     // Connecting again pays nothing.
@@ -165,22 +249,22 @@ public class RewardsTests : IDisposable
         Assert.Null(UnityEngine.Object.FindObjectOfType<PostPurchaseDialog>());
     }
 
-    // A watch-to-earn press as a screen's panel holds it, with no video available: the show
-    // fails, the game hears it (its show-failed handler logs the code) and pays nothing.
+    // The coin store's watch-to-earn button, shown with the tuning's coins for a video (_w2e),
+    // pressed with no video available: the show fails, the game hears it (its show-failed handler
+    // logs the code) and pays nothing.
     [Fact]
     public void AWatchPressWithNoVideoAvailableEndsInTheGamesNoVideoPath()
     {
         _server = TestScene.FirstStart();
         Assert.True(TestScene.BackToLobby());
+        Assert.True(Run(() => PromoManager.GetCoinStorePromo() != null));
         double coins = Save.numCoins;
-        var go = new GameObject("WatchToEarn", typeof(RectTransform));
-        go.SetActive(false);
-        WatchToEarnPanel panel = go.AddComponent<WatchToEarnPanel>();
-        panel._watchToEarnRoot = new GameObject("Watch", typeof(RectTransform));
-        panel._watchToEarnRoot.transform.SetParent(go.transform, false);
-        go.SetActive(true);
+        LobbyTopBar.instance.AddCreditsButton();
+        WatchToEarnPanel panel = Shown<IAPScreenV2>().GetComponentInChildren<WatchToEarnPanel>();
+        Assert.True(panel._watchToEarnRoot.activeSelf);
+        Assert.Equal("1,000", panel._watchToEarnButtonText.text);
 
-        panel.WatchToEarnClicked();
+        TestScene.Tap(panel._watchToEarnRoot.GetComponent<UnityEngine.UI.Button>());
         Run(() => false, 1f);
 
         Assert.Contains(_log, line => line.StartsWith("IronSourceAds.RewardedVideoAdShowFailedEvent: code=" + IronSource.ERROR_CODE_NO_ADS_TO_SHOW));
@@ -189,11 +273,11 @@ public class RewardsTests : IDisposable
 
     // A new player's winning spin in the classic machine: its win fills the winner bonus (the
     // coins toward the level's goal, or the levels passed) and is the machine's best win, with the
-    // mastery stars its amount reaches.
+    // mastery stars its amount reaches, which its lobby tile shows.
     [Fact]
     public void AWinFillsTheWinnerBonusAndRecordsTheMachinesMasteryStars()
     {
-        _server = TestScene.FirstStart(server => server.Draws = new System.Random(23));
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(17));
         Assert.True(Run(TestScene.InFirstMachine, 40f));
         HookModelsToThisBoot();
         SlotMachine machine = SlotMachine.instance;
@@ -219,6 +303,12 @@ public class RewardsTests : IDisposable
         float fill = (float)(WinnerBonusModel.WinnerBonusCoins / WinnerBonusModel.WinnerBonusCurrentGoal * 400f);
         Assert.True(fill > 0);
         Assert.True(Run(() => Math.Abs(bar._progressBarImage.sizeDelta.x - fill) < 0.01f, 2f), "fill " + bar._progressBarImage.sizeDelta.x + " of " + fill);
+
+        // Back in the lobby, the machine's tile shows the stars won.
+        UiManager.instance.GoBack();
+        MasteryStarsView tile = null;
+        Assert.True(Run(() => (tile = UnityEngine.Object.FindObjectOfType<MasteryStarsView>()) != null && tile._uiRoot.activeSelf));
+        Assert.Equal(stars, tile._starImages.Count(star => star.gameObject.activeSelf));
     }
 
     // A quest's level-up reaches the mystery gift's level: once the quest's reward is seen, the

@@ -178,6 +178,8 @@ static class TestScene
         DownloadRequest._unloadRefCount = 0;
         DynamicTuningManager._tuning = null;
         QuestRewardScreen._blocking = false;
+        // The clicks an earlier boot cached for its last full-screen window's hiding.
+        FullScreenWindow._lastWindowHidingCallback = null;
         // The promos' listeners of earlier boots' (and tests') top bars.
         typeof(PromoManager).GetField("_onCheckedForActivePromos", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         GameServer.Server server = Scenes.StartServer();
@@ -214,6 +216,12 @@ static class TestScene
         }
         UiManager.instance.GoBack();
         return Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition && !WindowManager.instance.IsBlocked(), 20f);
+    }
+
+    // A tap on a button, as the event system hands it over.
+    public static void Tap(UnityEngine.UI.Button button)
+    {
+        button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
     }
 
     // Back to a game that has not loaded, with no save on the device, as the other tests expect.

@@ -52,7 +52,7 @@ namespace GameServer
 		public string QuestList = "# no quests\n";
 		/// <summary>
 		/// The promos (a JSON array: store packages, sales, subscriptions) handed out with the
-		/// tuning data; none while empty.
+		/// tuning data and with a save that asks for them; none while empty.
 		/// </summary>
 		public string PromosJson;
 		public int RequiredVersion;
@@ -272,10 +272,11 @@ namespace GameServer
 			{
 				tuning["serverTime"] = DateTime.UtcNow.ToString("o");
 				response["t"] = tuning;
-				if (!string.IsNullOrEmpty(PromosJson))
-				{
-					response["p"] = JArray.Parse(PromosJson);
-				}
+			}
+			// The promos come with the tuning data, and with a save that asks for them.
+			if ((Field(form, "tuning") == "1" || Field(form, "promos") == "1") && !string.IsNullOrEmpty(PromosJson))
+			{
+				response["p"] = JArray.Parse(PromosJson);
 			}
 			// The piggy bank's level (its price, VIP points, base and caps), which the game takes
 			// from each save's answer: the tuning data's b.
