@@ -173,7 +173,7 @@ public static partial class HelperMethods
     {
         for (int i = list.Count - 1; i > 0; i--)
         {
-            int j = Mathf.Min((int)rnd.Range(0, i + 1), i);
+            int j = (int)rnd.Range(0, i);
             T tmp = list[i];
             list[i] = list[j];
             list[j] = tmp;

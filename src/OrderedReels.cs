@@ -775,7 +775,7 @@ public  class OrderedReels
         }
         else
         {
-            int symbolIndex = (int)rnd.Range(0, this.SymbolsCount(reelId));
+            int symbolIndex = (int)rnd.Range(0, this.SymbolsCount(reelId) - 1);
             return symbolIndex;
         }
     }
@@ -801,7 +801,7 @@ public  class OrderedReels
 
         // Unweighted big symbol stops use the first reel's big strip length, which equals every
         // reel's length.
-        int randPos = (int)rnd.Range(0, _bigSymbols[0].Count);
+        int randPos = (int)rnd.Range(0, _bigSymbols[0].Count - 1);
         return randPos;
     }
 

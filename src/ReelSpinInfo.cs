@@ -139,7 +139,7 @@ public class ReelSpinInfo
 		if (timedBlock._reelPos != null && timedBlock._reelPos.Count > 0)
 		{
 			// Picks one of the listed reel positions at random from the shared game RNG.
-			this._reelPos = timedBlock._reelPos[Brain.instance._rnd._rand.Next(0, timedBlock._reelPos.Count - 1)];
+			this._reelPos = timedBlock._reelPos[Brain.instance._rnd._rand.Next(0, timedBlock._reelPos.Count)];
 		}
 		
 		this._sfxTime = this._totalTime;

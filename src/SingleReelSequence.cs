@@ -85,7 +85,7 @@ public class SingleReelSequence : MonoBehaviour
     /// </summary>
     public SingleReelSequence GetRandomSubSequence() {
         if (_multiSequence && _subSequences != null && _subSequences.Count > 0) {
-            return _subSequences[Brain.instance._rnd._rand.Next(0, _subSequences.Count - 1)];
+            return _subSequences[Brain.instance._rnd._rand.Next(0, _subSequences.Count)];
         }
         return null;
     }

@@ -549,6 +549,34 @@ public class MechanicsBTests : IDisposable
         Assert.Equal(1, Count(Board, SymbolValue.Hi_Wild));
     }
 
+    // The mechanics' draws from the game's generator, over many seeds: CustomRandomSymbols reaches
+    // both reels of each side, and CustomWinStreak rerolls each reel before its own that landed its
+    // wild stack's stop (0, where every reel stops here) to another stop on the 25-stop strip.
+    [Fact]
+    public void RandomSymbolsAndWinStreakRerollsDrawOverTheirWholeRange()
+    {
+        Host.Reset();
+        Machine();
+        UnityEngine.Random.InitState(5);
+        Add<CustomWinStreak>(m => m._useSpecialReelStrips = false);
+        var randomSymbols = Load<CustomRandomSymbols>(m => m._randomSymbol = SymbolValue.Hi_Wild);
+        var streak = _model.GetCustomMechanics<CustomWinStreak>();
+        _landing = board => Fill(board[2], SymbolValue.Hi_Wild);
+        var reached = new HashSet<int>();
+        for (int seed = 0; seed < 60; seed++)
+        {
+            _model._brain._secureRnd = new UnityRandom(seed);
+            int streakReel = streak._currentReel;
+            Spin(0, 0, 0, 0, 0);
+            for (int reel = 0; reel < streakReel; reel++)
+            {
+                Assert.InRange(_model._symbolCollectionManagerModel._lastFinalBoardPositions[reel], 1, 24);
+            }
+            reached.UnionWith(Enumerable.Range(0, 5).Where(reel => randomSymbols._changedSymbols[reel].Any(c => c != null)));
+        }
+        Assert.Equal(new[] { 0, 1, 3, 4 }, reached.OrderBy(reel => reel));
+    }
+
     // CustomReelReposition: in free spins, a reel that lands its symbol (a wild) is moved to the
     // mechanic's strip position; in paid spins it stays.
     [Fact]

@@ -1,6 +1,7 @@
-// Stands in for NPack's MersenneTwister as the UnityRandom asset ships it: the MT19937 generator of
-// Matsumoto and Nishimura, seeded with an int, with the draws the game calls (Next, Next(min, max),
-// NextUInt32, NextDouble, NextSingle). As in that asset, Next(min, max) includes its upper bound.
+// Stands in for NPack's MersenneTwister: the MT19937 generator of Matsumoto and Nishimura, seeded
+// with an int, with the draws the game calls (Next, Next(min, max), NextUInt32, NextDouble,
+// NextSingle). Upper bounds are left out, as System.Random's are: the callers index lists with
+// Next(0, Count).
 using System;
 
 namespace NPack
@@ -57,18 +58,15 @@ namespace NPack
             return (int)r;
         }
 
-        /// <summary>
-        /// minValue plus a draw from 0 to maxValue - minValue, both included, as the asset's Next(n)
-        /// scales NextDouble by n + 1; that draw is 0 when n is 1 or less.
-        /// </summary>
+        /// <summary>An int from minValue up to, but not including, maxValue; minValue when the range is empty.</summary>
         public int Next(int minValue, int maxValue)
         {
             long range = (long)maxValue - minValue;
-            if (range <= 1)
+            if (range <= 0)
             {
                 return minValue;
             }
-            return (int)(minValue + (long)(NextDouble() * (range + 1)));
+            return (int)(minValue + (long)(NextDouble() * range));
         }
 
         /// <summary>A uint from minValue up to, but not including, maxValue; minValue when the range is empty.</summary>

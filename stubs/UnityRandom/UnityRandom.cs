@@ -1,6 +1,6 @@
 // Stands in for the UnityRandom asset's UnityRandom class: a seeded random source over NPack's
-// Mersenne Twister (_rand), with the draws the game calls. As in the asset, Range is the twister's
-// Next(min, max), which includes its upper bound.
+// Mersenne Twister (_rand), with the draws the game calls. Range includes its upper bound, as its
+// callers that pick a list's entry pass Count - 1.
 using NPack;
 
 public class UnityRandom
@@ -18,9 +18,9 @@ public class UnityRandom
         return _rand.NextSingle();
     }
 
-    /// <summary>A whole number from minValue up to and including maxValue (minValue when they are at most one apart).</summary>
+    /// <summary>A whole number from minValue up to and including maxValue.</summary>
     public float Range(int minValue, int maxValue)
     {
-        return _rand.Next(minValue, maxValue);
+        return _rand.Next(minValue, maxValue + 1);
     }
 }
