@@ -24,7 +24,10 @@ public static class DailyChallengeManager {
 
     public static string _dailyCardEventRewardText { get; private set; }
 
+    // Init runs on every tuning load (Brain.GotTuningData): the handlers are removed before they
+    // are added, so that each is added once.
     public static void Init() {
+        RemoveHandlers();
         SlotMachine.instance.OnSpinStart += OnSpinStart;
         SlotMachine.instance.OnEndOfSpinSequenceDone += CheckForComplete;
         SlotMachine.instance.OnLoadUi += OnLoadSlotMachineUi;
@@ -34,6 +37,16 @@ public static class DailyChallengeManager {
 
         TuningDataManager.instance.AddOnGotTuningDataCallback(GotTuningData);
         PromoManager._onCheckedForActivePromos += GotActivePromos;
+    }
+
+    static void RemoveHandlers() {
+        SlotMachine.instance.OnSpinStart -= OnSpinStart;
+        SlotMachine.instance.OnEndOfSpinSequenceDone -= CheckForComplete;
+        SlotMachine.instance.OnLoadUi -= OnLoadSlotMachineUi;
+
+        HourlyBonusPinataWindow.OnPinataPlay -= OnPinataPlay;
+        HourlyBonusPinataWindow.OnPinataComplete -= CheckForComplete;
+        PromoManager._onCheckedForActivePromos -= GotActivePromos;
     }
 
     static PromoInfo _dailyCardPromo;
@@ -381,13 +394,7 @@ public static class DailyChallengeManager {
         // Empty challenge tuning unsubscribes every gameplay handler. Any existing quest and card
         // data is left as it was.
         if (string.IsNullOrEmpty(tuningData._dc)) {
-            SlotMachine.instance.OnSpinStart -= OnSpinStart;
-            SlotMachine.instance.OnEndOfSpinSequenceDone -= CheckForComplete;
-            SlotMachine.instance.OnLoadUi -= OnLoadSlotMachineUi;
-
-            HourlyBonusPinataWindow.OnPinataPlay -= OnPinataPlay;
-            HourlyBonusPinataWindow.OnPinataComplete -= CheckForComplete;
-            PromoManager._onCheckedForActivePromos -= GotActivePromos;
+            RemoveHandlers();
             return;
         }
 

@@ -123,4 +123,30 @@ public class DailyTests : IDisposable
         Assert.Single(UnityEngine.Object.FindObjectsOfType<DailyWheelWindow>());
         Assert.Equal(coins + paid, (double)pd.numCoins);
     }
+
+    // The daily challenges count a spin once, also after the tuning has come a second time: an
+    // hour on, the next save asks for the tuning again and the challenges are read from it anew;
+    // the next spin in the first machine moves the spin challenge by one.
+    [Fact]
+    public void ASpinMovesTheDailyChallengeByOneAfterTheTuningComesAgain()
+    {
+        Host.Reset();
+        // Draws whose first spin wins no free spins.
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(5));
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        var challenges = DailyChallengeManager._questDict;
+        TuningDataManager.ResetCheckTime();
+        DataPersister.instance.SaveData(true);
+        Assert.True(Scenes.Run(() => DailyChallengeManager._questDict != challenges && TestScene.InFirstMachine(), 20f));
+        Quest spinChallenge = DailyChallengeManager._questDict[Quest.Type.SpinX];
+        double progress = spinChallenge._progress;
+        int spins = SlotMachine.instance._model._numSpins;
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+
+        ui.Handle_spinButtonButtonDownEvent();
+        ui.Handle_spinButtonButtonUpEvent(null);
+
+        Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == spins + 1 && TestScene.InFirstMachine(), 20f));
+        Assert.Equal(progress + 1, spinChallenge._progress);
+    }
 }
