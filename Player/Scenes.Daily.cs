@@ -114,6 +114,7 @@ namespace GamePlayer
 			DailyWheelWindow window = go.AddComponent<DailyWheelWindow>();
 			window._inputCamera = Child(go, "InputCamera", typeof(Camera)).GetComponent<Camera>();
 			window._black = UiButton(go, "Black");
+			window._black.onClick.AddPersistentListener(window.GUIBlackOnClick);
 			window._multiplierArea = Child(go, "MultiplierArea").transform;
 			window._multiplierTexts = Child(go, "MultiplierTexts", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			GameObject texts = window._multiplierTexts.gameObject;
@@ -134,7 +135,9 @@ namespace GamePlayer
 			wheel._offscreenY = -1000f;
 			wheel._showTime = 0.5f;
 			wheel._spinRoot = Child(wheelGo, "SpinRoot", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>();
-			wheel._spinButton = UiButton(wheelGo, "Spin").GetComponent<RectTransform>();
+			Button spin = UiButton(wheelGo, "Spin");
+			spin.onClick.AddPersistentListener(wheel.Spin, spin);
+			wheel._spinButton = spin.GetComponent<RectTransform>();
 			wheel._spinButton.localPosition = new Vector3(0f, -300f, 0f);
 			wheel._spinButtonY = 0f;
 			// The window shows the spin button once its multipliers have been shown.

@@ -76,6 +76,8 @@ namespace GamePlayer
 			promo._mainPromoTimerNumber = Text(promo._promoRoot, "TimerNumber");
 			promo._enterButtonCanvasGroup = Child(promo._promoRoot, "Enter", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			promo._closeButtonCanvasGroup = Child(promo._promoRoot, "Close", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			UiButton(promo._enterButtonCanvasGroup.gameObject, "Button").onClick.AddPersistentListener(promo.ShowMap, -1);
+			UiButton(promo._closeButtonCanvasGroup.gameObject, "Button").onClick.AddPersistentListener(promo.Exit, false);
 			promo._incompleteObjects = Child(promo._promoRoot, "Incomplete", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			promo._completeObjects = Child(promo._promoRoot, "Complete", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			promo._completeObjects.gameObject.SetActive(false);

@@ -89,6 +89,7 @@ namespace GamePlayer
 			{
 				levelUp._chests[i] = Child(levelUp._chestsRoot, "Chest" + i, typeof(Image), typeof(Button), typeof(SpriteRenderer), typeof(TreasureChestButton)).GetComponent<TreasureChestButton>();
 				levelUp._chests[i]._sprite = levelUp._chests[i].GetComponent<SpriteRenderer>();
+				levelUp._chests[i].GetComponent<Button>().onClick.AddPersistentListener(levelUp._chests[i].OnClickEvent);
 			}
 			levelUp._prizeViewPrefabs = new System.Collections.Generic.List<TreasurePrizeAnimator> { PrizeView(TreasurePrizeType.CoinVariableAmount), PrizeView(TreasurePrizeType.MaxBet) };
 			return go;
@@ -119,6 +120,9 @@ namespace GamePlayer
 			dialog._yesButton = UiButton(go, "Yes").gameObject;
 			dialog._noButton = UiButton(go, "No").gameObject;
 			dialog._closeButton = UiButton(go, "Close").gameObject;
+			dialog._yesButton.GetComponent<Button>().onClick.AddPersistentListener(dialog.YesButtonClicked);
+			dialog._noButton.GetComponent<Button>().onClick.AddPersistentListener(dialog.NoButtonClicked);
+			dialog._closeButton.GetComponent<Button>().onClick.AddPersistentListener(dialog.CloseButton);
 			dialog._yesButtonText = Text(dialog._yesButton, "Text");
 			dialog._noButtonText = Text(dialog._noButton, "Text");
 			return go;

@@ -118,6 +118,7 @@ namespace GamePlayer
 			container._mainPanel = Child(lobby, "MainPanel").GetComponent<RectTransform>();
 			container._tabletSizeDelta = new Vector2(Screen.width, Screen.height);
 			container._closeButton = UiButton(lobby, "Close").gameObject;
+			container._closeButton.GetComponent<Button>().onClick.AddPersistentListener(lobby.GetComponent<UILobby>().Hide);
 			lobby.GetComponent<UILobby>()._container = container;
 		}
 
@@ -421,8 +422,8 @@ namespace GamePlayer
 			screen._countUp = countUp.AddComponent<CreditBalance>();
 			screen._countUp._type = CreditBalance.CreditBalanceType.Other;
 			screen._countUp._textBox = countUp.GetComponent<TextBoxProxy>();
-			screen._screenButton = UiButton(go, "Screen").gameObject.AddComponent<WindowButton>();
-			screen._screenButton.GetComponent<Button>().onClick.AddPersistentListener(screen.ScreenClicked);
+			screen._screenButton = WindowUiButton(go, "Screen");
+			screen._screenButton.onClick.AddPersistentListener(screen.ScreenClicked);
 			return go;
 		}
 

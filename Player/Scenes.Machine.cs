@@ -218,6 +218,7 @@ namespace GamePlayer
 		static void TopBarMachineParts(LobbyTopBar bar)
 		{
 			bar._optionsButton = UiButton(bar.gameObject, "Options");
+			bar._optionsButton.onClick.AddPersistentListener(bar.OptionsButtonPressed);
 		}
 
 		/// <summary>

@@ -40,7 +40,8 @@ namespace GamePlayer
 			DynamicPromoText package = Child(go, "Package", typeof(DynamicPromoText)).GetComponent<DynamicPromoText>();
 			package._coinAmount = PromoText(package.gameObject, "Coins", "%NUM_COMMA%");
 			package._price = PromoText(package.gameObject, "Price", "%NUM%");
-			UiButton(package.gameObject, "Buy").onClick.AddPersistentListener(package.DoPurchase);
+			// The game's WindowButton, which the popup holds back while a purchase runs.
+			WindowUiButton(package.gameObject, "Buy").onClick.AddPersistentListener(package.DoPurchase);
 			return go;
 		}
 

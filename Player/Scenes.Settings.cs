@@ -93,11 +93,18 @@ namespace GamePlayer
 			dialog._progressBar = Child(go, "Progress", typeof(Image)).GetComponent<Image>();
 			dialog._allButtons = Child(go, "Buttons");
 			dialog._oneButtons = Child(dialog._allButtons, "One");
-			dialog._oneButtonText = Text(UiButton(dialog._oneButtons, "Button").gameObject, "Text");
+			Button one = UiButton(dialog._oneButtons, "Button");
+			one.onClick.AddPersistentListener(dialog.OnPress1Button);
+			dialog._oneButtonText = Text(one.gameObject, "Text");
 			dialog._twoButtons = Child(dialog._allButtons, "Two");
-			dialog._twoButtonText1 = Text(UiButton(dialog._twoButtons, "Button1").gameObject, "Text");
-			dialog._twoButtonText2 = Text(UiButton(dialog._twoButtons, "Button2").gameObject, "Text");
+			Button two1 = UiButton(dialog._twoButtons, "Button1");
+			two1.onClick.AddPersistentListener(dialog.OnPress2Button1);
+			dialog._twoButtonText1 = Text(two1.gameObject, "Text");
+			Button two2 = UiButton(dialog._twoButtons, "Button2");
+			two2.onClick.AddPersistentListener(dialog.OnPress2Button2);
+			dialog._twoButtonText2 = Text(two2.gameObject, "Text");
 			dialog._closeButtonX = UiButton(go, "Close").gameObject;
+			dialog._closeButtonX.GetComponent<Button>().onClick.AddPersistentListener(dialog.HideImmediately);
 			return go;
 		}
 
@@ -140,6 +147,7 @@ namespace GamePlayer
 			Set(gate, "_clearButton", UiButton(go, "Clear"));
 			Button close = UiButton(go, "Close");
 			close.gameObject.SetActive(false);
+			close.onClick.AddPersistentListener(gate.CloseButton);
 			Set(gate, "_closeButton", close);
 			RectTransform error = Child(go, "Error").GetComponent<RectTransform>();
 			error.gameObject.SetActive(false);

@@ -60,7 +60,10 @@ namespace GamePlayer
 			dialog._title = Text(go, "Title");
 			// A gift's dialog hides its OK button and pays on its collect button.
 			dialog._closeButton = UiButton(go, "Ok").gameObject;
-			dialog._buttonLabel = Text(UiButton(go, "Collect").gameObject, "Label");
+			dialog._closeButton.GetComponent<Button>().onClick.AddPersistentListener(dialog.CloseButton);
+			Button collect = UiButton(go, "Collect");
+			collect.onClick.AddPersistentListener(dialog.OnButtonClicked);
+			dialog._buttonLabel = Text(collect.gameObject, "Label");
 			dialog._coinAmount = Text(go, "Coins");
 			dialog._gemAmount = Text(go, "Gems");
 			Set(dialog, "_vfx", Child(go, "Vfx"));
@@ -79,7 +82,7 @@ namespace GamePlayer
 			window._coins = coins;
 			window._preText = "+";
 			window._amountText = Text(go, "Amount");
-			UiButton(go, "Collect");
+			UiButton(go, "Collect").onClick.AddPersistentListener(window.CloseButton);
 			return go;
 		}
 
@@ -95,6 +98,7 @@ namespace GamePlayer
 			screen._oldLevelText = Tmp(go, "OldLevel");
 			screen._newLevelText = Tmp(go, "NewLevel");
 			screen._collectButtonTransform = UiButton(go, "Collect").transform;
+			screen._collectButtonTransform.GetComponent<Button>().onClick.AddPersistentListener(screen.Hide);
 			return go;
 		}
 
@@ -116,6 +120,7 @@ namespace GamePlayer
 			GameObject collect = Child(go, "Collect");
 			window._coinAmtTxt = Tmp(collect, "Coins");
 			window._startCoinsTransform = UiButton(collect, "CollectButton").transform;
+			window._startCoinsTransform.GetComponent<Button>().onClick.AddPersistentListener(window.CollectButtonPressed);
 			window._collectStateGos = new[] { collect };
 			window._coinPrize = Child(go, "CoinPrize", typeof(TreasurePrize)).GetComponent<TreasurePrize>();
 			return go;
@@ -155,7 +160,7 @@ namespace GamePlayer
 			window._starsSpritePerLevel = new Sprite[MASTERY_LEVELS];
 			window._textColorForLevel = new[] { Color.white, Color.white, Color.white };
 			window._spriteAssetsPerLevel = new SpriteAsset[MASTERY_LEVELS];
-			UiButton(go, "Close");
+			UiButton(go, "Close").onClick.AddPersistentListener(window.Hide);
 			return go;
 		}
 
@@ -221,6 +226,7 @@ namespace GamePlayer
 			{
 				_root = info, _subText = Text(info, "SubText"), _mainText = Text(info, "MainText"), _mainImage = Child(info, "Image", typeof(Image)).GetComponent<Image>(), _acceptButton = UiButton(info, "Accept")
 			};
+			window._infoPanel._acceptButton.onClick.AddPersistentListener(window.Hide);
 			window._panelMain = Child(go, "Main").GetComponent<RectTransform>();
 			window._mainText = Tmp(window._panelMain.gameObject, "MainText");
 			window._subText = Tmp(window._panelMain.gameObject, "SubText");
@@ -294,7 +300,9 @@ namespace GamePlayer
 			PiggyBankWindow window = go.AddComponent<PiggyBankWindow>();
 			window._coinText = Text(go, "Coins");
 			window._vipPointsText = Text(go, "VipPoints");
-			window._breakOpenForSkuText = Text(UiButton(go, "Break").gameObject, "Label");
+			Button breakOpen = UiButton(go, "Break");
+			breakOpen.onClick.AddPersistentListener(window.PurchaseToBreakPiggyBank);
+			window._breakOpenForSkuText = Text(breakOpen.gameObject, "Label");
 			window._valueRoot = Child(go, "Value");
 			window._valueText = Text(window._valueRoot, "Text");
 			window._piggyImage = Child(go, "Piggy", typeof(Image)).transform;
@@ -346,6 +354,7 @@ namespace GamePlayer
 			TrophyPrefab trophy = go.AddComponent<TrophyPrefab>();
 			trophy._buttonRoot = Child(go, "ButtonRoot");
 			trophy._button = UiButton(trophy._buttonRoot, "Button");
+			trophy._button.onClick.AddPersistentListener(trophy.TrophyClicked);
 			trophy._trophyImage = Child(go, "Art", typeof(RawImage)).GetComponent<RawImage>();
 			trophy._loadingSpinner = Child(go, "Spinner");
 			trophy._completedObjects = new[] { Child(go, "Completed") };
@@ -428,11 +437,13 @@ namespace GamePlayer
 			window._cardGetText = Text(window._cardPanel, "CardGet");
 			window._buttonsCanvasGroup = Child(window._cardPanel, "Buttons", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			window._cardShowCaseButton = UiButton(window._buttonsCanvasGroup.gameObject, "ShowCase").gameObject;
+			window._cardShowCaseButton.GetComponent<Button>().onClick.AddPersistentListener(window.ShowCardWindow);
 			window._cardPack = Child(window._cardPanel, "CardPack", typeof(Image)).GetComponent<Image>();
 			window._tapText = Child(window._cardPanel, "Tap");
 			window._howToWinText = Text(window._cardPanel, "HowToWin");
 			window._starChestRoot = Child(window._cardPanel, "StarChest").transform;
 			window._screenButton = UiButton(go, "Screen").gameObject;
+			window._screenButton.GetComponent<Button>().onClick.AddPersistentListener(window.ScreenClicked);
 			window._continueText = Child(go, "Continue");
 			window._progressBarCanvasGroup = Child(window._cardPanel, "ProgressBar", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			window._progressBar = ProgressBar(window._progressBarCanvasGroup.gameObject);
@@ -444,6 +455,7 @@ namespace GamePlayer
 			window._trophyName = Text(window._trophyPanel, "Name");
 			window._prizeAmount = Balance(window._trophyPanel, "Prize", CreditBalance.CreditBalanceType.Other);
 			window._trophyShowCaseButton = UiButton(window._trophyPanel, "ShowCase").gameObject;
+			window._trophyShowCaseButton.GetComponent<Button>().onClick.AddPersistentListener(window.ShowCardWindow);
 			window._trophyAnimator = window._trophyPanel.AddComponent<Animator>();
 			window._follower = Child(window._trophyPanel, "Follower", typeof(FollowPosition)).GetComponent<FollowPosition>();
 			window._completeBackground = Child(window._trophyPanel, "CompleteBackground", typeof(Image)).GetComponent<Image>();

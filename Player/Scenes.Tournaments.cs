@@ -63,6 +63,7 @@ namespace GamePlayer
 			node._lockedArea = Child(go, "Locked").GetComponent<RectTransform>();
 			node._enterButton = UiButton(go, "Enter");
 			node._enterButtonImage = node._enterButton.GetComponent<Image>();
+			node._enterButton.onClick.AddPersistentListener(node.EnterButtonClicked);
 			return node;
 		}
 
@@ -83,6 +84,7 @@ namespace GamePlayer
 			screen._waitingForResults = Child(screen._dataLoadingSection, "Waiting", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			screen._waitingForResultsText = Text(screen._waitingForResults.gameObject, "Seconds");
 			screen._closeButton = UiButton(go, "Close").gameObject;
+			screen._closeButton.GetComponent<Button>().onClick.AddPersistentListener(screen.CloseButton);
 			GameObject loaded = Child(go, "Loaded");
 			screen._dataLoadedSection = loaded;
 			screen._playerName = Text(loaded, "PlayerName");
@@ -96,6 +98,7 @@ namespace GamePlayer
 			screen._guestImage = Child(loaded, "GuestImage", typeof(Image)).GetComponent<Image>();
 			screen._fbImage = Child(loaded, "FacebookImage", typeof(RawImage)).GetComponent<RawImage>();
 			Button collect = UiButton(loaded, "Collect");
+			collect.onClick.AddPersistentListener(screen.ClaimRewards);
 			screen._continueButtonText = Text(collect.gameObject, "Text");
 			Button ranking = UiButton(loaded, "Ranking");
 			screen._rankingButtonText = Text(ranking.gameObject, "Text");

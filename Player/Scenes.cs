@@ -445,7 +445,9 @@ namespace GamePlayer
 			store._packagePrefab = package.AddComponent<IAPPackage>();
 			Set(store._packagePrefab, "_totalCreditsText", Text(package, "TotalCoins"));
 			Set(store._packagePrefab, "_dollarPriceText", Text(package, "Price"));
-			Set(store._packagePrefab, "_buyButton", UiButton(package, "Buy").transform);
+			Button buy = UiButton(package, "Buy");
+			buy.onClick.AddPersistentListener(store._packagePrefab.BuyButtonClicked);
+			Set(store._packagePrefab, "_buyButton", buy.transform);
 			return go;
 		}
 
@@ -460,12 +462,15 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The top bar's buy button, shown as a single buy or, while a sale runs, as a deal.
+		/// The top bar's buy button, shown as a single buy (it opens the coin store) or, while a sale
+		/// runs, as a deal (it shows the sale).
 		/// </summary>
 		static void TopBarButtons(LobbyTopBar bar)
 		{
 			bar._buyButtonSingleRoot = Child(bar.gameObject, "Buy");
 			bar._buyButtonDealRoot = Child(bar.gameObject, "Deal");
+			UiButton(bar._buyButtonSingleRoot, "Button").onClick.AddPersistentListener(bar.AddCreditsButton);
+			UiButton(bar._buyButtonDealRoot, "Button").onClick.AddPersistentListener(bar.DealButton);
 		}
 
 		/// <summary>
@@ -516,6 +521,18 @@ namespace GamePlayer
 		{
 			GameObject go = Child(parent, name, typeof(Image), typeof(Button));
 			Button button = go.GetComponent<Button>();
+			button.targetGraphic = go.GetComponent<Image>();
+			return button;
+		}
+
+		/// <summary>
+		/// A button of the game's WindowButton class, which its window holds back while the window
+		/// is blocked.
+		/// </summary>
+		static WindowButton WindowUiButton(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name, typeof(Image), typeof(WindowButton));
+			WindowButton button = go.GetComponent<WindowButton>();
 			button.targetGraphic = go.GetComponent<Image>();
 			return button;
 		}

@@ -15,7 +15,8 @@ public class LobbyTests : IDisposable
     }
 
     // Back in the lobby, the level map has loaded its zone and its node of the player's level is
-    // the active one, showing the level.
+    // the active one, showing the level. Its spin button opens the tiled lobby over the map, whose
+    // close button hides it again.
     [Fact]
     public void TheLevelMapOpensAtThePlayersLevel()
     {
@@ -28,6 +29,12 @@ public class LobbyTests : IDisposable
         UILobbyMapEvent node = UILobbyMap.instance._currentZone._eventPositions[level - 1].GetComponentInChildren<UILobbyMapEvent>();
         Assert.Equal(level.ToString(), node._levelText.text);
         Assert.True(node._activeState._spinButton.gameObject.activeInHierarchy);
+
+        TestScene.Tap(node._activeState._spinButton);
+        UILobbyContainer container = UILobby.instance._container;
+        Assert.True(Scenes.Run(() => container._fader.gameObject.activeSelf && UILobby.instance.gameObject.activeSelf, 5f));
+        TestScene.Tap(container, "Close");
+        Assert.True(Scenes.Run(() => !container._fader.gameObject.activeSelf && !UILobby.instance.gameObject.activeSelf && !WindowManager.instance.IsBlocked(), 5f));
     }
 
     // A daily challenge of one spin: the first spin in the machine completes it and its popup
@@ -141,7 +148,7 @@ public class LobbyTests : IDisposable
         tile.OnPointerClick(null);
         TimedEventQuestEnterPromo promo = null;
         Assert.True(Scenes.Run(() => (promo = UnityEngine.Object.FindObjectOfType<TimedEventQuestEnterPromo>()) != null && promo._isShown, 20f));
-        promo.ShowMap();
+        TestScene.Tap(promo, "Promo/Enter/Button");
         promo.GetComponentsInChildren<TimedEventQuestMapNode>()[1]._button.onClick.Invoke();
         Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._isShown, 10f));
         TimedEventQuestDialog.instance.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();

@@ -20,9 +20,10 @@ public class PromoTests
     }
 
     // A new player spins 40 times in the first machine and goes back to the lobby: the sale's
-    // popup opens with its package's price.
+    // popup opens with its package's price. A double tap on its buy button, paid once, buys and
+    // grants the package once: the popup holds its buttons while the purchase runs.
     [Fact]
-    public void TheSaleShowsInTheLobbyAfterTheSpinCount()
+    public void TheSaleShowsInTheLobbyAfterTheSpinCountAndADoubleTapBuysItOnce()
     {
         Host.Reset();
         GameServer.Server server = null;
@@ -43,6 +44,17 @@ public class PromoTests
             Assert.True(Scenes.Run(() => (promo = Object.FindObjectOfType<PromoV2>()) != null && promo._isShown, 20f));
             Assert.Equal("sale", promo._info._id);
             Assert.Equal("$4.99", promo.transform.Find("Package/Price").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            PersistedData data = DataPersister.instance._data;
+            double coins = data.numCoins;
+            double package = promo._info._comboInfo[0].GetIAPPackageData().FinalCoinAmount();
+            Prime31.GoogleIABStandIn.PayNextPurchase();
+            TestScene.Tap(promo, "Package/Buy");
+            Host.Frame();
+            TestScene.Tap(promo, "Package/Buy");
+            Assert.True(Scenes.Run(() => data.numCoins > coins, 10f));
+            Scenes.Run(() => false, 2f);
+            Assert.Equal(coins + package, (double)data.numCoins);
         }
         finally
         {

@@ -92,10 +92,10 @@ public class RewardsTests : IDisposable
         Assert.True(Run(TestScene.InFirstMachine, 20f));
     }
 
-    // A player the game holds shady buys the coin store's package: billing pays and hands the
-    // purchase over for verification, the game has the server check its receipt before granting.
-    // Refused, nothing is added; accepted, the package's coins are added and the post-purchase
-    // dialog shows them.
+    // A player the game holds shady opens the coin store with the top bar's buy button and buys
+    // its package: billing pays and hands the purchase over for verification, the game has the
+    // server check its receipt before granting. Refused, nothing is added; accepted, the package's
+    // coins are added and the post-purchase dialog shows them; its OK button closes it.
     [Fact]
     public void AShadyPlayersPaidPurchaseIsGrantedOnlyWhenTheServerAcceptsItsReceipt()
     {
@@ -113,30 +113,33 @@ public class RewardsTests : IDisposable
         Assert.True(TestScene.BackToLobby());
         Assert.True(Run(() => PromoManager.GetCoinStorePromo() != null));
         Save.shady = true;
-        LobbyTopBar.instance.AddCreditsButton();
+        TestScene.Tap(LobbyTopBar.instance, "Buy/Button");
         IAPScreenV2 store = Shown<IAPScreenV2>();
         IAPPackage package = store.GetComponentInChildren<IAPPackage>();
         double coins = Save.numCoins;
 
         _server.AcceptReceipts = false;
         Prime31.GoogleIABStandIn.PayNextPurchase();
-        package.BuyButtonClicked();
+        TestScene.Tap(package, "Buy");
         Assert.True(Run(() => _log.Exists(line => line.Contains("receipt not valid"))));
         Run(() => false, 1f);
         Assert.Equal(coins, (double)Save.numCoins);
 
         _server.AcceptReceipts = true;
         Prime31.GoogleIABStandIn.PayNextPurchase();
-        package.BuyButtonClicked();
+        TestScene.Tap(package, "Buy");
         Assert.True(Run(() => Save.numCoins > coins));
         Assert.Equal(package._data.FinalCoinAmount(), Save.numCoins - coins);
         store.CloseButton();
         PostPurchaseDialog dialog = Shown<PostPurchaseDialog>();
         Assert.Equal(string.Format("<sprite=0> {0:N0}", package._data.FinalCoinAmount()), dialog._coinAmount.text);
+        TestScene.Tap(dialog, "Ok");
+        Assert.True(Run(() => dialog == null));
     }
 
-    // The options' Facebook button with a login answered: the game asks the Graph for the user,
-    // registers the Facebook id with the server and pays the connect bonus with its reward dialog.
+    // The options' Facebook button (the options opened with the top bar's options button) with a
+    // login answered: the game asks the Graph for the user, registers the Facebook id with the
+    // server and pays the connect bonus with its reward dialog, which its collect button closes.
     // Connecting again pays nothing.
     [Fact]
     public void AnAnsweredFacebookLoginConnectsAndPaysTheConnectBonusOnce()
@@ -144,7 +147,7 @@ public class RewardsTests : IDisposable
         _server = TestScene.FirstStart();
         Assert.True(TestScene.BackToLobby());
         double coins = Save.numCoins;
-        LobbyTopBar.instance.OptionsButtonPressed();
+        TestScene.Tap(LobbyTopBar.instance, "Options");
         OptionsScreen options = Shown<OptionsScreen>();
 
         FacebookStandIn.AnswerNextLogin(new AccessToken("token-1", "fb-user-1"), "Ann");
@@ -155,7 +158,7 @@ public class RewardsTests : IDisposable
         Assert.Equal("Facebook Gift", dialog._title.text);
         Assert.Equal(coins + 5000, (double)Save.numCoins);
 
-        dialog.OnButtonClicked();
+        TestScene.Tap(dialog, "Collect");
         Assert.True(Run(() => dialog == null));
         FacebookStandIn.AnswerNextLogin(new AccessToken("token-2", "fb-user-1"), "Ann");
         options.FacebookButtonPressed();
@@ -221,6 +224,36 @@ public class RewardsTests : IDisposable
         Assert.True(Run(() => Math.Abs(bar._progressBarImage.sizeDelta.x - fill) < 0.01f, 2f), "fill " + bar._progressBarImage.sizeDelta.x + " of " + fill);
     }
 
+    // In the lobby, the winner bonus's reward window pays what its levels earned and closes on its
+    // collect button; the piggy bank's window (as the game hands it to the window manager once its
+    // bundle has loaded) is bought with its break button and pays the coins it holds.
+    [Fact]
+    public void TheWinnerBonusCollectAndThePiggyBankBreakButtonsPay()
+    {
+        _server = TestScene.FirstStart();
+        // Once the winner bonus's bar has loaded in the lobby's top bar.
+        Assert.True(TestScene.BackToLobby() && Run(() => WinnerBonusView.instance != null));
+        HookModelsToThisBoot();
+        double coins = Save.numCoins;
+        double reward = WinnerBonusModel.CalculateReward();
+        UiManager.instance.ShowWinnerBonusRewardScreen();
+        WinnerBonusRewardScreen screen = Shown<WinnerBonusRewardScreen>();
+        // Its show transition ends.
+        Run(() => false, 1f);
+        TestScene.Tap(screen, "Collect");
+        Assert.True(Run(() => screen == null));
+        Assert.Equal(coins + reward, (double)Save.numCoins);
+
+        WindowManager.instance.TryShowWindow(GameSettings.instance._footprint.piggyBankWindow);
+        PiggyBankWindow piggy = Shown<PiggyBankWindow>();
+        double held = Save.piggyBankTotal;
+        Assert.True(held > 0);
+        coins = Save.numCoins;
+        Prime31.GoogleIABStandIn.PayNextPurchase();
+        TestScene.Tap(piggy, "Break");
+        Assert.True(Run(() => Save.numCoins == coins + held));
+    }
+
     // A quest's level-up reaches the mystery gift's level: once the quest's reward is seen, the
     // gift opens to be collected and its collect button pays its coins; opened again, it shows
     // the next gift's level and pays nothing.
@@ -248,7 +281,7 @@ public class RewardsTests : IDisposable
         Assert.True(gift._collectStateGos[0].activeSelf);
         double coins = Save.numCoins;
         Run(() => false, 1f);
-        gift.CollectButtonPressed();
+        TestScene.Tap(gift, "Collect/CollectButton");
         Assert.Equal(coins + 7000, (double)Save.numCoins);
         Assert.True(Run(() => gift == null));
 
@@ -257,7 +290,7 @@ public class RewardsTests : IDisposable
         Run(() => false, 1f);
         Assert.False(gift._collectStateGos[0].activeSelf);
         Assert.Equal("6", gift._giftLevelTxt.text);
-        gift.CollectButtonPressed();
+        TestScene.Tap(gift, "Collect/CollectButton");
         Assert.Equal(coins + 7000, (double)Save.numCoins);
     }
 }

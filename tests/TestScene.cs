@@ -190,6 +190,14 @@ static class TestScene
         return server;
     }
 
+    // A player's tap on a button (the one at path under root, or root's own): its pointer click,
+    // which an inactive, non-interactable or blocked button ignores.
+    public static void Tap(Component root, string path = null)
+    {
+        Transform button = path == null ? root.transform : root.transform.Find(path);
+        button.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+    }
+
     // The age that the new player gives the age gate, which the first start asks for (LobbyTopBar),
     // before anything else of the game goes on; null leaves the answer to the test.
     public static string AgeGateAnswer = "25";

@@ -38,7 +38,7 @@ public class TournamentTests : IDisposable
         Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
         TournamentSideBarNode node = TournamentLobbySideBar.instance._collapsedList[KEY];
         Assert.Equal(100000.ToString("N0"), node._prizePool.text);
-        node.EnterButtonClicked();
+        TestScene.Tap(node._enterButton);
         Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentDataManager.instance.TournamentActive(), 40f));
         Assert.Equal(KEY, TournamentDataManager._data.key);
 
@@ -71,7 +71,7 @@ public class TournamentTests : IDisposable
         Assert.Equal(points.ToString("N0"), screen._pointsText.text);
         Assert.Equal(PRIZE.ToString("N0"), screen._coinWinnings.text);
 
-        screen.ClaimRewards();
+        TestScene.Tap(screen, "Loaded/Collect");
         Assert.True(Scenes.Run(() => DataPersister.instance._data.numCoins == coins + PRIZE, 10f));
         Assert.Contains(Tournament.GetCoinGiftGuid(KEY), DataPersister.instance._data.claimedGifts);
     }

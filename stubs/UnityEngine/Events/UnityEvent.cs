@@ -25,6 +25,24 @@ namespace UnityEngine.Events
 	{
 		public Object m_Target;
 		public string m_MethodName;
+		// A call to a method of one parameter holds the argument set with it (Unity's ArgumentCache):
+		// the parameter's type, and the object (aimed at the copy, as the target is), int or bool.
+		public string m_ArgumentType;
+		public Object m_ObjectArgument;
+		public int m_IntArgument;
+		public bool m_BoolArgument;
+
+		internal void Invoke()
+		{
+			if (string.IsNullOrEmpty(m_ArgumentType))
+			{
+				m_Target.GetType().GetMethod(m_MethodName, System.Type.EmptyTypes).Invoke(m_Target, null);
+				return;
+			}
+			System.Type type = System.Type.GetType(m_ArgumentType);
+			object argument = type == typeof(int) ? m_IntArgument : type == typeof(bool) ? m_BoolArgument : (object)m_ObjectArgument;
+			m_Target.GetType().GetMethod(m_MethodName, new[] { type }).Invoke(m_Target, new[] { argument });
+		}
 	}
 
 	[System.Serializable]
@@ -44,11 +62,34 @@ namespace UnityEngine.Events
 			m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
 		}
 
+		/// <summary>
+		/// An inspector call to a method of one parameter, with the argument set in the inspector:
+		/// an object, an int or a bool.
+		/// </summary>
+		public void AddPersistentListener<T>(UnityAction<T> call, T argument)
+		{
+			var persistent = new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name, m_ArgumentType = typeof(T).AssemblyQualifiedName };
+			object value = argument;
+			if (value is int)
+			{
+				persistent.m_IntArgument = (int)value;
+			}
+			else if (value is bool)
+			{
+				persistent.m_BoolArgument = (bool)value;
+			}
+			else
+			{
+				persistent.m_ObjectArgument = (Object)value;
+			}
+			m_PersistentCalls.Add(persistent);
+		}
+
 		public void Invoke()
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
 			{
-				call.m_Target.GetType().GetMethod(call.m_MethodName, System.Type.EmptyTypes).Invoke(call.m_Target, null);
+				call.Invoke();
 			}
 			foreach (UnityAction call in _listeners.ToArray())
 			{
