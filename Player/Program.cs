@@ -1,6 +1,7 @@
 // The start: does the host's part of booting the game in the engine stand-in, and no more. It
 // starts the stand-in game server on this machine, builds the first scene (Scenes), prints the
-// game's log and runs the host loop until the game quits or the time given with --seconds is up.
+// game's log and runs the host loop until the game quits or the time given with --seconds is up,
+// when the player leaves the game and quits it.
 // With --age, the player at the device gives that age when a first start asks for it.
 using System;
 using System.Globalization;
@@ -53,7 +54,12 @@ namespace GamePlayer
 			using (GameServer.Server server = Scenes.StartServer())
 			{
 				Scenes.Boot();
-				Scenes.Run(() => quit, seconds);
+				if (!Scenes.Run(() => quit, seconds))
+				{
+					// The time is up: the player leaves the game and quits it, as on the device.
+					Host.Pause(true);
+					Host.Quit();
+				}
 			}
 			Console.WriteLine("Player: stopped after " + Time.unscaledTime.ToString("N1") + " s, " + exceptions + " exception(s) in the log");
 			return exceptions == 0 ? 0 : 1;

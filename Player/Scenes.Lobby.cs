@@ -245,7 +245,7 @@ namespace GamePlayer
 
 		// The challenges that the tuning's daily challenge list (_dc) holds, each with a view in the
 		// window and an icon in the popup; CompleteOthers is the window's vault.
-		static readonly Quest.Type[] DAILY_CHALLENGES = { Quest.Type.SpinX, Quest.Type.BigWinX, Quest.Type.FreeSpinXTriggers };
+		static readonly Quest.Type[] DAILY_CHALLENGES = { Quest.Type.SpinX, Quest.Type.BigWinX, Quest.Type.FreeSpinXTriggers, Quest.Type.PinataX };
 
 		/// <summary>
 		/// The daily challenges' window: a view for each challenge, the timer, the vault's prize,

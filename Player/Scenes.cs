@@ -203,6 +203,7 @@ namespace GamePlayer
 			Register(globalAudio);
 			Register(TopBarPrefab());
 			LobbyTopBarParts(Resources.Load<GameObject>("LobbyTopBar"));
+			HudCanvasGroups();
 			Register(BottomBarPrefab());
 			Register(LobbyPrefab());
 			LobbyContainer(Resources.Load<GameObject>("UILobby"));

@@ -89,6 +89,8 @@ public class BrainForPausing : MonoBehaviour
 	void OnApplicationQuit()
 	{
 		_appIsQuitting = true;
+		// A clean exit: the next start finds no crash file.
+		DataPersister.instance.DeleteCrashFile();
 	}
 
 	public void AddBackFromPauseCallback(Action cb)

@@ -109,6 +109,7 @@ public class OptionsScreen : WindowV2
 
         if (_notificationsToggle != null)
         {
+            _notificationsToggle.UpdateState(DataPersister.instance._log.notifications);
             _notificationsToggle._onPressEvent -= NotificationsTogglePressed;
             _notificationsToggle._onPressEvent += NotificationsTogglePressed;
         }

@@ -37,10 +37,6 @@ public class LobbyTests : IDisposable
     public void ACompletedDailyChallengeShowsItsPopupAndTheNextSpinRuns()
     {
         Host.Reset();
-        // The challenges read the day once a frame, and wait for a popup on its way: no frame
-        // read and no popup before the boot, as in a new process.
-        typeof(DailyChallengePopupWindow).GetProperty("_isBlocked").SetValue(null, false);
-        typeof(DailyChallengeManager).GetField("_lastTimeUpdate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 0f);
         _server = TestScene.FirstStart(server =>
         {
             // Draws whose first spin wins no free spins, which hold the popup back until they end.

@@ -162,6 +162,13 @@ static class TestScene
     public static GameServer.Server FirstStart(Action<GameServer.Server> serverData = null)
     {
         ClearSaves();
+        return Start(serverData);
+    }
+
+    // A start as FirstStart's, on a device that keeps the saves of an earlier start.
+    public static GameServer.Server Start(Action<GameServer.Server> serverData = null)
+    {
+        BrainForPausing._appIsQuitting = false;
         Core.ClearRaw();
         RemoteSaves._firstSave = true;
         TuningDataManager._data = null;
@@ -178,6 +185,10 @@ static class TestScene
         DownloadRequest._unloadRefCount = 0;
         DynamicTuningManager._tuning = null;
         QuestRewardScreen._blocking = false;
+        // The daily challenges read the day once a frame, and wait for a popup on its way: no
+        // frame read and no popup before the boot.
+        typeof(DailyChallengePopupWindow).GetProperty("_isBlocked").SetValue(null, false);
+        typeof(DailyChallengeManager).GetField("_lastTimeUpdate", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
         // The promos' listeners of earlier boots' (and tests') top bars.
         typeof(PromoManager).GetField("_onCheckedForActivePromos", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         GameServer.Server server = Scenes.StartServer();

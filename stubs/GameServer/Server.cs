@@ -56,6 +56,7 @@ namespace GameServer
 		/// </summary>
 		public string PromosJson;
 		public int RequiredVersion;
+		public int OptionalVersion;
 		/// <summary>
 		/// Receipts are checked as not valid unless this is set.
 		/// </summary>
@@ -175,7 +176,7 @@ namespace GameServer
 				case "Invite":
 					return "ok";
 				case "files/version":
-					return Json(new JObject { ["required"] = RequiredVersion, ["optional"] = 0 });
+					return Json(new JObject { ["required"] = RequiredVersion, ["optional"] = OptionalVersion });
 				case "Save":
 					return Save(form);
 				case "RegisterGuid":

@@ -62,8 +62,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
-            Host.CallApplicationQuit();
-            PlayerPrefs.Save();
+            Host.Quit();
             Debug.Log("Application.Quit");
         }
 

@@ -1,6 +1,7 @@
 // The engine stand-in's own host loop (not a Unity API): it keeps every live object, calls the lifecycle
 // messages in Unity's order, runs coroutines and end-of-frame destroys, and advances Time.
 // Frame() is one frame; Run/RunUntil run frames; Reset() clears the whole engine for the next test or run.
+// Pause(paused) and Quit() are the device sending the app to the background and ending it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +13,7 @@ namespace UnityEngine
     {
         sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+            public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause;
         }
 
         static readonly List<GameObject> gameObjects = new List<GameObject>();
@@ -293,10 +294,19 @@ namespace UnityEngine
             }
         }
 
-        internal static void CallApplicationQuit()
+        // The device's own calls (the stand-in's API, not Unity's): the app goes to the background
+        // or comes back (OnApplicationPause), or ends (OnApplicationQuit, then PlayerPrefs are kept).
+        public static void Pause(bool paused)
+        {
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (!mb.m_Destroyed && mb.m_EnabledCalled) Call(mb, MessagesOf(mb.GetType()).OnApplicationPause, new object[] { paused });
+        }
+
+        public static void Quit()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (!mb.m_Destroyed && mb.m_EnabledCalled) Call(mb, MessagesOf(mb.GetType()).OnApplicationQuit);
+            PlayerPrefs.Save();
         }
 
         // Destroy.
@@ -538,17 +548,18 @@ namespace UnityEngine
                 OnDisable = Message(type, "OnDisable"),
                 OnDestroy = Message(type, "OnDestroy"),
                 OnApplicationQuit = Message(type, "OnApplicationQuit"),
+                OnApplicationPause = Message(type, "OnApplicationPause", typeof(bool)),
             };
             messageCache[type] = m;
             return m;
         }
 
-        static MethodInfo Message(Type type, string name)
+        static MethodInfo Message(Type type, string name, params Type[] parameters)
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
             {
                 MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                    null, Type.EmptyTypes, null);
+                    null, parameters, null);
                 if (m != null) return m;
             }
             return null;

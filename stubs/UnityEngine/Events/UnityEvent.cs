@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
-// Invoke runs the persistent calls (set in the inspector; copied with the object), then the listeners
-// in the order they were added.
+// Invoke runs the persistent calls (set in the inspector, with no argument or an int; copied with the
+// object), then the listeners in the order they were added.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -25,6 +25,9 @@ namespace UnityEngine.Events
 	{
 		public Object m_Target;
 		public string m_MethodName;
+		// The int the inspector passes, for a method that takes one.
+		public bool m_HasIntArgument;
+		public int m_IntArgument;
 	}
 
 	[System.Serializable]
@@ -44,11 +47,20 @@ namespace UnityEngine.Events
 			m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
 		}
 
+		/// <summary>
+		/// The same, for a method that takes the int the inspector gives it.
+		/// </summary>
+		public void AddPersistentListener(UnityAction<int> call, int argument)
+		{
+			m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name, m_HasIntArgument = true, m_IntArgument = argument });
+		}
+
 		public void Invoke()
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
 			{
-				call.m_Target.GetType().GetMethod(call.m_MethodName, System.Type.EmptyTypes).Invoke(call.m_Target, null);
+				bool withInt = call.m_HasIntArgument;
+				call.m_Target.GetType().GetMethod(call.m_MethodName, withInt ? new[] { typeof(int) } : System.Type.EmptyTypes).Invoke(call.m_Target, withInt ? new object[] { call.m_IntArgument } : null);
 			}
 			foreach (UnityAction call in _listeners.ToArray())
 			{
