@@ -2,9 +2,9 @@
 // the version check's update dialog, the location gate, the loading screen's progress bar), the
 // options' screens (the age gate and its ranges form, the FAQ with its data, about), the review
 // questionnaire (rateUs) with the classic machine's step that asks for it (ReviewPopupFlow), and
-// the options window's admin panel (OptionsScreenDebugButtons with its DebugButtonsHandler, pages
-// and buttons). Placeholders holding the game's own components and the fields their code reads;
-// the game opens each by its footprint name.
+// the options window's admin panel (OptionsScreenDebugButtons with its DebugButtonsHandler, pages,
+// buttons and page arrows, and the panels its buttons open). Placeholders holding the game's own
+// components and the fields their code reads; the game opens each by its footprint name.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -57,6 +57,7 @@ namespace GamePlayer
 			footprint.faqData = FaqContents();
 			footprint.about = Window(Template("About", typeof(RectTransform), typeof(WindowV2)));
 			footprint.rateUs = Window(ReviewQuestionnairePrefab());
+			Register(DebugUIPrefab());
 			// The classic machine's step that asks for the review after a big win, after the quests'.
 			GameObject flow = Resources.Load<GameObject>("slot machine - " + ClassicMachine.ID).GetComponent<SlotMachineThemeConfig>()._themeSpecificUIObjectPrefab;
 			Child(flow, "Review", typeof(ReviewPopupFlow)).GetComponent<FlowMechanics>().executionOrder = 40;
@@ -114,8 +115,10 @@ namespace GamePlayer
 			UpdateDialog dialog = go.AddComponent<UpdateDialog>();
 			dialog._bodyText = Text(go, "Body");
 			dialog._closeButton = UiButton(go, "Close").gameObject;
+			dialog._closeButton.GetComponent<Button>().onClick.AddPersistentListener(dialog.CloseButton);
 			dialog._noThanksButton = UiButton(go, "NoThanks").gameObject;
-			UiButton(go, "Upgrade");
+			dialog._noThanksButton.GetComponent<Button>().onClick.AddPersistentListener(dialog.NoThanksClicked);
+			UiButton(go, "Upgrade").onClick.AddPersistentListener(dialog.UpgradeClicked);
 			return go;
 		}
 
@@ -278,7 +281,95 @@ namespace GamePlayer
 			buttons._pagePrefab._leftSide = Child(page, "Left").GetComponent<RectTransform>();
 			buttons._pagePrefab._rightSide = Child(page, "Right").GetComponent<RectTransform>();
 			buttons._pagePrefab._mid = Child(page, "Mid").GetComponent<RectTransform>();
+			// The arrows that turn its pages.
+			UiButton(go, "PreviousPage").onClick.AddPersistentListener(buttons.ChangePage, -1);
+			UiButton(go, "NextPage").onClick.AddPersistentListener(buttons.ChangePage, 1);
+			buttons._saveGamePrefab = SaveGamePrefab();
+			buttons._finalBoardDebug = FinalBoardDebugPrefab();
+			buttons._gameplayTrackerPrefab = GameplayTrackerPrefab();
 			return go;
+		}
+
+		/// <summary>
+		/// The admin's save game manager: the player's guid, the saved games (a node for each with
+		/// its load button), and the buttons that save the game and close the window.
+		/// </summary>
+		static GameObject SaveGamePrefab()
+		{
+			GameObject go = Template("SaveGameWindow", typeof(RectTransform), typeof(Canvas));
+			SaveGameWindow window = go.AddComponent<SaveGameWindow>();
+			window._guid = Tmp(go, "Guid");
+			window._nodeRoot = Child(go, "Nodes").transform;
+			UiButton(go, "Save").onClick.AddPersistentListener(window.SaveGame);
+			UiButton(go, "Close").onClick.AddPersistentListener(window.Hide);
+			window._nodePrefab = Template("SaveGameNode", typeof(RectTransform));
+			SaveGameNode node = window._nodePrefab.AddComponent<SaveGameNode>();
+			node._guid = Tmp(window._nodePrefab, "Guid");
+			node._timestamp = Tmp(window._nodePrefab, "Timestamp");
+			node._credits = Tmp(window._nodePrefab, "Credits");
+			node._level = Tmp(window._nodePrefab, "Level");
+			node._slot = Tmp(window._nodePrefab, "Slot");
+			UiButton(window._nodePrefab, "Load").onClick.AddPersistentListener(node.LoadGame);
+			return go;
+		}
+
+		/// <summary>
+		/// The admin's final board panel: a column of symbol texts for each reel, and its close
+		/// button.
+		/// </summary>
+		static GameObject FinalBoardDebugPrefab()
+		{
+			GameObject go = Template("FinalBoardDebug", typeof(RectTransform), typeof(Canvas));
+			FinalBoardDebug board = go.AddComponent<FinalBoardDebug>();
+			board._contentRoot = Child(go, "Content").transform;
+			board._reelPrefab = Template("FinalBoardReel", typeof(RectTransform));
+			board._symbolPrefab = Template("FinalBoardSymbol", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(TextBoxProxy)).GetComponent<TextBoxProxy>();
+			UiButton(go, "Close").onClick.AddPersistentListener(board.Hide);
+			return go;
+		}
+
+		/// <summary>
+		/// The admin's gameplay tracker: its output, a button for each bankroll run (in the order
+		/// of the run types, which the buttons pass) and its close button.
+		/// </summary>
+		static RectTransform GameplayTrackerPrefab()
+		{
+			GameObject go = Template("GameplayTracker", typeof(RectTransform));
+			DebugGameplayTracker tracker = go.AddComponent<DebugGameplayTracker>();
+			tracker._outputText = Text(go, "Output");
+			string[] runs = System.Enum.GetNames(typeof(DebugGameplayTracker.BankrollType));
+			tracker._buttonImages = new Image[runs.Length];
+			for (int i = 0; i < runs.Length; i++)
+			{
+				Button run = UiButton(go, runs[i]);
+				run.onClick.AddPersistentListener(tracker.ButtonPressed, i);
+				tracker._buttonImages[i] = run.GetComponent<Image>();
+			}
+			UiButton(go, "Close").onClick.AddPersistentListener(tracker.Close);
+			return go.GetComponent<RectTransform>();
+		}
+
+		/// <summary>
+		/// The admin's memory panel (the DebugUI resource): its summary and its close button.
+		/// </summary>
+		static GameObject DebugUIPrefab()
+		{
+			GameObject go = Template("DebugUI", typeof(RectTransform), typeof(Canvas));
+			DebugUI ui = go.AddComponent<DebugUI>();
+			ui._infoText = Text(go, "Info");
+			UiButton(go, "Close").onClick.AddPersistentListener(ui.Close);
+			return go;
+		}
+
+		/// <summary>
+		/// What the admin's Hide HUD fades: the top bar's root and the machine's bottom bar.
+		/// </summary>
+		static void HudCanvasGroups()
+		{
+			LobbyTopBar bar = Resources.Load<GameObject>("LobbyTopBar").GetComponent<LobbyTopBar>();
+			bar._rootCanvasGroup = bar.gameObject.AddComponent<CanvasGroup>();
+			UiManagerSlotMachine ui = _templates.transform.Find("SlotMachineUi").GetComponent<UiManagerSlotMachine>();
+			ui._rootCanvasGroup = ui.gameObject.AddComponent<CanvasGroup>();
 		}
 	}
 }

@@ -484,7 +484,10 @@ namespace GamePlayer
 			OptionsScreen options = go.AddComponent<OptionsScreen>();
 			options._musicToggle = Child(go, "Music", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
 			options._soundEffectToggle = Child(go, "Sound", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
-			options._notificationsToggle = Child(go, "Notifications", typeof(ToggleButton)).GetComponent<ToggleButton>();
+			GameObject notifications = Child(go, "Notifications", typeof(ToggleButton), typeof(Image), typeof(Button));
+			options._notificationsToggle = notifications.GetComponent<ToggleButton>();
+			// The switch's press reaches its private handler by message, as an inspector call can send one.
+			notifications.GetComponent<Button>().onClick.AddPersistentListener<string>(notifications.SendMessage, "ButtonPressed");
 			options._notificationsToggle._onState = Child(options._notificationsToggle.gameObject, "On", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
 			options._notificationsToggle._offState = Child(options._notificationsToggle.gameObject, "Off", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
 			options._debugButtons = Child(go, "DebugButtons");

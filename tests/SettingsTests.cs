@@ -130,7 +130,7 @@ public class SettingsTests : IDisposable
         Assert.Contains(GCM.calls, call => call.Contains("We miss you!") && call.EndsWith(" in 172800 s"));
         Host.Pause(false);
 
-        BrainForPausing.instance.ToggleNotifications(false);
+        TestScene.Tap(options._notificationsToggle);
         options.CloseButton();
         Assert.True(Scenes.Run(() => OptionsScreen.instance == null, 5f));
         Assert.False(OpenOptions()._notificationsToggle._state);

@@ -26,11 +26,12 @@ namespace UnityEngine.Events
 		public Object m_Target;
 		public string m_MethodName;
 		// A call to a method of one parameter holds the argument set with it (Unity's ArgumentCache):
-		// the parameter's type, and the object (aimed at the copy, as the target is), int or bool.
+		// the parameter's type, and the object (aimed at the copy, as the target is), int, bool or string.
 		public string m_ArgumentType;
 		public Object m_ObjectArgument;
 		public int m_IntArgument;
 		public bool m_BoolArgument;
+		public string m_StringArgument;
 
 		internal void Invoke()
 		{
@@ -40,7 +41,7 @@ namespace UnityEngine.Events
 				return;
 			}
 			System.Type type = System.Type.GetType(m_ArgumentType);
-			object argument = type == typeof(int) ? m_IntArgument : type == typeof(bool) ? m_BoolArgument : (object)m_ObjectArgument;
+			object argument = type == typeof(int) ? m_IntArgument : type == typeof(bool) ? m_BoolArgument : type == typeof(string) ? m_StringArgument : (object)m_ObjectArgument;
 			m_Target.GetType().GetMethod(m_MethodName, new[] { type }).Invoke(m_Target, new[] { argument });
 		}
 	}
@@ -64,7 +65,7 @@ namespace UnityEngine.Events
 
 		/// <summary>
 		/// An inspector call to a method of one parameter, with the argument set in the inspector:
-		/// an object, an int or a bool.
+		/// an object, an int, a bool or a string (GameObject.SendMessage's method name, say).
 		/// </summary>
 		public void AddPersistentListener<T>(UnityAction<T> call, T argument)
 		{
@@ -77,6 +78,10 @@ namespace UnityEngine.Events
 			else if (value is bool)
 			{
 				persistent.m_BoolArgument = (bool)value;
+			}
+			else if (value is string)
+			{
+				persistent.m_StringArgument = (string)value;
 			}
 			else
 			{
