@@ -86,7 +86,7 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The side bar: its scroll view's height, the settings button in the lobby and the lobby
-		/// button in a machine.
+		/// and paytable buttons in a machine.
 		/// </summary>
 		static GameObject SidebarPrefab()
 		{
@@ -101,6 +101,8 @@ namespace GamePlayer
 			sidebar._lobbyButtons.Add(settings);
 			sidebar._inGameButtons.Add(settings);
 			sidebar._inGameButtons.Add(sidebar._backButton);
+			sidebar._paytableButton = UiButton(sidebar._scrollRectHeight.gameObject, "Paytable");
+			sidebar._inGameButtons.Add(sidebar._paytableButton);
 			return go;
 		}
 

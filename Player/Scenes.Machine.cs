@@ -144,7 +144,8 @@ namespace GamePlayer
 		/// How the reels move: every reel spins forward at 20 symbols a second, the first for a
 		/// second and each next one a quarter second longer; halfway it cuts to the strip position
 		/// from which it lands on the outcome. A second press stops them in the same way, the
-		/// first after a quarter second and each next one a tenth later. A win of 10 times the
+		/// first after a quarter second and each next one a tenth later, cutting at once, so that
+		/// every symbol the reel shows comes in after the cut. A win of 10 times the
 		/// bet is big, of 25 mega, of 50 epic.
 		/// </summary>
 		static ReelSpinList ReelSpinListPrefab()
@@ -156,8 +157,8 @@ namespace GamePlayer
 			normal._symbolsPerSecond = 20f;
 			ReelSpinBlock block = Child(go, "NormalBlock", typeof(ReelSpinBlock)).GetComponent<ReelSpinBlock>();
 			block._movementConfig = normal;
-			list._normalSpinNoSuspense = SpinSequence(go, "NormalSpin", block, 1f, 0.25f);
-			list._quickStop = SpinSequence(go, "QuickStop", block, 0.25f, 0.1f);
+			list._normalSpinNoSuspense = SpinSequence(go, "NormalSpin", block, 1f, 0.25f, 0.5f);
+			list._quickStop = SpinSequence(go, "QuickStop", block, 0.25f, 0.1f, 0f);
 			list._quickStopFreeSpins = list._quickStop;
 			list._bigWinAmount = 10f;
 			list._megaWinAmount = 25f;
@@ -165,7 +166,7 @@ namespace GamePlayer
 			return list;
 		}
 
-		static ReelSpinSequence SpinSequence(GameObject list, string name, ReelSpinBlock block, float firstTime, float step)
+		static ReelSpinSequence SpinSequence(GameObject list, string name, ReelSpinBlock block, float firstTime, float step, float cutTime)
 		{
 			ReelSpinSequence sequence = Child(list, name, typeof(ReelSpinSequence)).GetComponent<ReelSpinSequence>();
 			sequence._type = ReelSpinSequence.ReelSpinSequenceType.NormalSpin;
@@ -177,7 +178,7 @@ namespace GamePlayer
 				timed._block = block;
 				timed._time = firstTime + step * reel;
 				timed._cut = true;
-				timed._cutTime = 0.5f;
+				timed._cutTime = cutTime;
 				reelSequence._spinBlocks = new[] { timed };
 				sequence._reelSequences.Add(reelSequence);
 			}
@@ -213,12 +214,46 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// What a spin's end reads in the top bar: the options button, usable again after the spin.
+		/// What a spin's end reads in the top bar: the options button, usable again after the spin;
+		/// and the quest bar, shown in the lobby and in a machine beside the timed event's quest
+		/// bars, whose effects the bet buttons play.
 		/// </summary>
 		static void TopBarMachineParts(LobbyTopBar bar)
 		{
 			bar._optionsButton = UiButton(bar.gameObject, "Options");
 			bar._optionsButton.onClick.AddPersistentListener(bar.OptionsButtonPressed);
+			QuestBarParts(Child(bar.gameObject, "QuestBar").AddComponent<QuestBar>());
+		}
+
+		/// <summary>
+		/// The quest bar: the level, the progress bar with its fill and the fill's effects, the
+		/// quest's text, the text that asks for a higher bet, the bonus slider with its double XP
+		/// and the effects of a completed level and of a bet raised or lowered (disabled, copied
+		/// beside themselves).
+		/// </summary>
+		static void QuestBarParts(QuestBar questBar)
+		{
+			GameObject root = questBar._root = Child(questBar.gameObject, "Root");
+			questBar._levelText = Text(root, "Level");
+			questBar._normalBg = Child(root, "Background").GetComponent<RectTransform>();
+			questBar._progressBarFillSizeRef = Child(root, "Progress").GetComponent<RectTransform>();
+			questBar._progressBarFillSizeRef.sizeDelta = new Vector2(400f, 20f);
+			questBar._progressBarFill = Child(root, "Fill").GetComponent<RectTransform>();
+			questBar._progressBarFillFxScale = Child(questBar._progressBarFill.gameObject, "FillFx").transform;
+			questBar._progressBarFillFXTip = Child(questBar._progressBarFillFxScale.gameObject, "Tip", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			questBar._description = Text(root, "Description");
+			questBar._disabledOverlay = Child(root, "Disabled");
+			questBar._disabledDescription = Text(questBar._disabledOverlay, "Text");
+			questBar._debugText = Text(root, "Debug");
+			questBar._bonusPercentRoot = Child(root, "Bonus").GetComponent<RectTransform>();
+			questBar._bonusPercentText = Text(questBar._bonusPercentRoot.gameObject, "Text");
+			questBar._doubleXpRoot = Child(questBar._bonusPercentRoot.gameObject, "DoubleXp").GetComponent<RectTransform>();
+			foreach (string effect in new[] { "_levelCompletePrefab", "_betUpVfxPrefab", "_betUpVfxBigPrefab", "_betDownVfxPrefab", "_betDownVfxBigPrefab" })
+			{
+				GameObject fx = Child(root, effect.Substring(1));
+				fx.SetActive(false);
+				Set(questBar, effect, fx.transform);
+			}
 		}
 
 		/// <summary>
@@ -250,8 +285,11 @@ namespace GamePlayer
 			UiManagerSlotMachine ui = go.AddComponent<UiManagerSlotMachine>();
 			ui._spinButton = ButtonWrapper(go, "Spin");
 			ui._betPlus = ButtonWrapper(go, "BetPlus");
+			ui._betPlus.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonBetIncrease);
 			ui._betMinus = ButtonWrapper(go, "BetMinus");
+			ui._betMinus.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonBetDecrease);
 			ui._maxBet = ButtonWrapper(go, "MaxBet");
+			ui._maxBet.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonMaxBet);
 			ui._blackLayers = Child(go, "BlackLayers", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			Balance(go, "Bet", CreditBalance.CreditBalanceType.BetAmount);
 			Balance(go, "LastWin", CreditBalance.CreditBalanceType.LastWin);
@@ -302,8 +340,12 @@ namespace GamePlayer
 			paytable._rootPages = Child(go, "Pages").transform;
 			paytable._caption = Text(go, "Caption");
 			paytable._captionDetails = Text(go, "CaptionDetails");
-			paytable._backButton = UiButton(go, "Back").transform;
-			paytable._forwardButton = UiButton(go, "Forward").transform;
+			Button back = UiButton(go, "Back");
+			back.onClick.AddPersistentListener(paytable.BackOnClick);
+			paytable._backButton = back.transform;
+			Button forward = UiButton(go, "Forward");
+			forward.onClick.AddPersistentListener(paytable.ForwardOnClick);
+			paytable._forwardButton = forward.transform;
 
 			GameObject symbols = PaytablePageTemplate("paytable - symbols", PaytablePage.Layout.Symbols, typeof(LayoutSymbols));
 			LayoutSymbols symbolsPage = symbols.GetComponent<LayoutSymbols>();
@@ -399,7 +441,9 @@ namespace GamePlayer
 			text._customBigWin._extraText = Text(banner, "Extra");
 			text._customBigWin._fader = Child(banner, "Fader", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 			text._customBigWin._customFader = Child(banner, "CustomFader", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-			text._clickCaptureCanvas = Child(bigTexts, "ClickCapture", typeof(Canvas));
+			// A screen-wide button: a tap anywhere goes on from a banner that waits for it.
+			text._clickCaptureCanvas = Child(bigTexts, "ClickCapture", typeof(Canvas), typeof(Image), typeof(Button));
+			text._clickCaptureCanvas.GetComponent<Button>().onClick.AddPersistentListener(text.CustomBigWinOnClick);
 			text._clickCaptureCanvas.SetActive(false);
 			PrefabFootprintConfig footprint = Resources.Load<GameObject>("game-settings").GetComponent<GameSettingsAsset>()._footprint._value;
 			footprint.coinFountain = Window(Template("coin fountain", typeof(ParticleSystem)));

@@ -4,11 +4,13 @@ using System.Linq;
 using GamePlayer;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
-// The classic machine played whole from the Player's start: a big win shows its text; scatters' free
-// spins start, count down and end with their screens; and back in the lobby the classic tile opens
-// the machine again.
+// The classic machine played whole from the Player's start: a big win shows its text until a tap;
+// scatters' free spins start, count down and end with their screens; back in the lobby the classic
+// tile opens the machine again; the bet buttons move the bet; a quick stop lands on the paid board;
+// the side bar's paytable button opens the paytable, which pages.
 public class MachineTests : IDisposable
 {
     readonly List<string> _errors = new List<string>();
@@ -65,15 +67,16 @@ public class MachineTests : IDisposable
             }
             if (bigWin._isWaitingForInput)
             {
-                bigWin.CustomBigWinOnClick();
+                TestScene.Tap(bigWin._clickCaptureCanvas.GetComponent<Button>());
             }
             return done == null && TestScene.InFirstMachine();
         }, seconds);
     }
 
-    // The first spin wins more than ten times the bet: the big-win text counts up to the win.
+    // The first spin wins more than ten times the bet: the big-win text counts up to the win, and
+    // a tap on the screen ends it and the machine is ready again.
     [Fact]
-    public void ABigWinShowsItsText()
+    public void ABigWinShowsItsTextUntilATap()
     {
         SlotMachineModel model = Start(29);
         BigWinText bigWin = Core.Get<BigWinText>();
@@ -83,6 +86,9 @@ public class MachineTests : IDisposable
         string win = model._currentSpinResultSummary._totalPayout.ToString("N0");
         BigWinTextSkin label = bigWin._customBigWin._instantiatedObject.GetComponent<BigWinTextSkin>();
         Assert.True(Host.RunUntil(() => label._creditText.text == win, 20f));
+        Assert.False(Host.RunUntil(() => !bigWin._isBlockingFlow, 5f));
+        Assert.True(Play());
+        Assert.False(bigWin._isBlockingFlow);
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
@@ -125,6 +131,77 @@ public class MachineTests : IDisposable
         classic.OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Left });
         Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.SlotMachine && TestScene.InFirstMachine(), 30f));
         Assert.Equal(ClassicMachine.ID, SlotMachine.instance._themeConfig._id);
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
+    // The bet buttons, tapped in the machine: max bet raises the bet to the highest, bet - lowers
+    // it a step and bet + raises it again, with the quest bar playing their effects.
+    [Fact]
+    public void TheBetButtonsMoveTheBet()
+    {
+        SlotMachineModel model = Start(5);
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        double first = model._currentBetAmount;
+        TestScene.Tap(ui._maxBet.GetComponent<Button>());
+        double max = model._currentBetAmount;
+        Assert.True(max > first);
+        TestScene.Tap(ui._betMinus.GetComponent<Button>());
+        Assert.True(model._currentBetAmount < max);
+        TestScene.Tap(ui._betPlus.GetComponent<Button>());
+        Assert.Equal(max, model._currentBetAmount);
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
+    // A second press of the spin button, early or late in the spin, stops the reels on the board
+    // that was paid, spin after spin.
+    [Fact]
+    public void AQuickStopLandsOnThePaidBoard()
+    {
+        SlotMachineModel model = Start(7);
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        int quickStops = 0;
+        ReelSpinManager.instance.OnQuickStop += () => quickStops++;
+        for (int spin = 0; spin < 12; spin++)
+        {
+            ui.Handle_spinButtonButtonDownEvent();
+            ui.Handle_spinButtonButtonUpEvent(null);
+            Host.Run(spin % 2 == 0 ? 0.3f : 0.7f);
+            ui.Handle_spinButtonButtonDownEvent();
+            ui.Handle_spinButtonButtonUpEvent(null);
+            Assert.True(Play());
+            Assert.Equal(spin + 1, quickStops);
+            SymbolSpriteData[][] board = model._symbolCollectionManagerModel._finalBoard;
+            ReelController[] reels = ReelSpinManager.instance._reels;
+            for (int reel = 0; reel < reels.Length; reel++)
+            {
+                for (int row = 0; row < 3; row++)
+                {
+                    Assert.Equal(board[reel][row]._symbolValue, reels[reel]._symbolsVisible[row]._SymbolValue);
+                }
+            }
+        }
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
+    // In the machine, the side bar's paytable button opens the paytable on its first page; its
+    // forward and back buttons page through it.
+    [Fact]
+    public void TheSidebarsPaytableButtonOpensThePaytableWhichPages()
+    {
+        Start(5);
+        TestScene.Tap(LobbyTopBar.instance.transform.Find("Menu").GetComponent<Button>());
+        Assert.True(Scenes.Run(() => Sidebar.instance != null && Sidebar.instance._isShown, 5f));
+        TestScene.Tap(Sidebar.instance._paytableButton);
+        Paytable paytable = null;
+        Assert.True(Scenes.Run(() => (paytable = UnityEngine.Object.FindObjectOfType<Paytable>()) != null && paytable._isShown, 5f));
+        // The pages shown.
+        Transform pages = paytable._rootPages;
+        Func<int[]> shown = () => Enumerable.Range(0, pages.childCount).Where(page => pages.GetChild(page).gameObject.activeSelf).ToArray();
+        Assert.True(Host.RunUntil(() => pages.childCount > 1 && shown().SequenceEqual(new[] { 0 }), 5f));
+        TestScene.Tap(paytable._forwardButton.GetComponent<Button>());
+        Assert.Equal(new[] { 1 }, shown());
+        TestScene.Tap(paytable._backButton.GetComponent<Button>());
+        Assert.Equal(new[] { 0 }, shown());
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 }
