@@ -709,9 +709,6 @@ public class QuestManager : MonoBehaviour
 				yield return 1;
 			}
 			MysteryGiftWindow.TryShowForCollecting();
-			// The next level's quest starts, as CheckForCompleteBankroll starts it, so the completed
-			// one is not paid again.
-			StartNewQuest(GetQuest(_currentQuest._themeId, _levelIndex + 1));
 
 			// Puts back the bet that was saved when a FreeMaxBet quest forced max bet, and clears
 			// it so the next timed quest saves again.
@@ -719,6 +716,13 @@ public class QuestManager : MonoBehaviour
 			{
 				SlotMachine.instance.SetBetIndex(_savedBetIndex);
 				_savedBetIndex = -1;
+			}
+			// The next level's quest starts, as CheckForCompleteBankroll starts it, so the completed
+			// one is not paid again; a timed one shows its start screen, as after the machine's intro.
+			StartNewQuest(GetQuest(_currentQuest._themeId, _levelIndex + 1));
+			if(_currentQuest._type == Quest.Type.FreeMaxBet)
+			{
+				ShowTimedQuestScreen();
 			}
 			SlotMachine.instance._triedToSpin = false;
 			ZENLANIX.Debug.Log("QuestManager.CheckForComplete: done");

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using GamePlayer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Quests: the server hands out the quest list with a save that asks for it (RemoteSaves), the
@@ -113,18 +114,29 @@ public class QuestTests
     // The Player's own quest list (its tuning's "ql"): a new player spins the classic machine's
     // level 1 quest to completion; the reward screen shows, the player is level 2 and, level 2's
     // quest being a free max bet, the screen that says it is earned opens once the reward closes.
+    // Closed, the free max bet's start screen shows; past its countdown the player spins at the
+    // max bet for nothing for its 30 seconds; then its winnings count up, its reward shows and
+    // level 3's quest starts at the bet played before.
     [Fact]
-    public void ThePlayersQuestListLevelsANewPlayerUpToItsFreeMaxBet()
+    public void ThePlayersQuestListLevelsANewPlayerUpToItsFreeMaxBetWhichRunsItsTime()
     {
         Host.Reset();
         GameServer.Server server = null;
+        bool? winnerBonusOff = null;
         try
         {
             server = TestScene.FirstStart(s => s.Draws = new System.Random(5));
             Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            // The winner bonus is off, and no earlier boot's reward waits: its reward window would
+            // break into the free max bet's spins.
+            winnerBonusOff = WinnerBonusModel._bonusOff;
+            WinnerBonusModel._bonusOff = true;
+            WinnerBonusView._gotReward = false;
             Quest quest = QuestManager.instance.GetCurrentQuest();
             Assert.Equal(1, quest._level);
             UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+            SlotMachineModel model = SlotMachine.instance._model;
+            double bet = model._currentBetAmount;
             for (int spin = 0; spin < quest._quantity; spin++)
             {
                 ui.Handle_spinButtonButtonDownEvent();
@@ -136,13 +148,60 @@ public class QuestTests
             Assert.True(Scenes.Run(() => (reward = Object.FindObjectOfType<QuestRewardScreen>()) != null && reward._isShown, 20f));
             Assert.Equal(2, (int)DataPersister.instance._data.xpLevel);
             // The player taps beside the reward screen.
-            WindowManager.instance._backClickButton.onClick.Invoke();
+            Button beside = WindowManager.instance._backClickButton;
+            TestScene.Tap(beside);
             NewGameUnlockedScreen earned = null;
             Assert.True(Scenes.Run(() => (earned = Object.FindObjectOfType<NewGameUnlockedScreen>()) != null && earned._isShown, 20f));
             Assert.Equal(earned._freeMaxBetTitle, earned._title.text);
+
+            TestScene.Tap(beside);
+            TimedQuestStartScreen start = null;
+            Assert.True(Scenes.Run(() => (start = Object.FindObjectOfType<TimedQuestStartScreen>()) != null && start._isShown, 20f));
+            quest = QuestManager.instance.GetCurrentQuest();
+            Assert.Equal(Quest.Type.FreeMaxBet, quest._type);
+            Assert.Equal("30 seconds", start._secondsText.text);
+            TestScene.Tap(start._continueButton.GetComponent<Button>());
+            Assert.True(Host.RunUntil(() => start == null, 10f));
+            double max = model._betAmountsForLevel[model._betAmountsForLevel.Length - 1];
+            Assert.True(max > bet);
+            Assert.Equal(max, model._currentBetAmount);
+            // It spins until its time is up, each spin at the max bet and costing nothing.
+            PersistedData data = DataPersister.instance._data;
+            FreeMaxBetCountUpScreen countUp = null;
+            float ends = Time.time + 30f;
+            Assert.True(Host.RunUntil(() =>
+            {
+                BigWinText bigWin = Core.Get<BigWinText>();
+                if (bigWin._isWaitingForInput)
+                {
+                    TestScene.Tap(bigWin._clickCaptureCanvas.GetComponent<Button>());
+                }
+                if (!quest.IsComplete() && TestScene.InFirstMachine())
+                {
+                    double coins = data.numCoins;
+                    ui.Handle_spinButtonButtonDownEvent();
+                    ui.Handle_spinButtonButtonUpEvent(null);
+                    Assert.Equal(max, model.GetBetAmount());
+                    Assert.Equal(coins + model._currentSpinResultSummary._totalPayout, data.numCoins, 6);
+                }
+                return (countUp = Object.FindObjectOfType<FreeMaxBetCountUpScreen>()) != null && countUp._isShown;
+            }, 45f));
+            Assert.True(Time.time >= ends);
+            Assert.True(quest._coinsWonDuringQuest > 0);
+            Assert.True(Host.RunUntil(() => countUp._screenButton.gameObject.activeSelf, 10f));
+            TestScene.Tap(countUp._screenButton.GetComponent<Button>());
+            Assert.True(Host.RunUntil(() => (reward = Object.FindObjectOfType<QuestRewardScreen>()) != null && reward._isShown, 20f));
+            Assert.Equal(3, (int)data.xpLevel);
+            TestScene.Tap(beside);
+            Assert.True(Host.RunUntil(() => QuestManager.instance.GetCurrentQuest()._level == 3 && TestScene.InFirstMachine(), 20f));
+            Assert.Equal(bet, model._currentBetAmount);
         }
         finally
         {
+            if (winnerBonusOff.HasValue)
+            {
+                WinnerBonusModel._bonusOff = winnerBonusOff.Value;
+            }
             TestScene.Unload(server);
         }
     }
