@@ -86,7 +86,7 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The side bar: its scroll view's height, the settings button in the lobby and the lobby
-		/// button in a machine.
+		/// and paytable buttons in a machine.
 		/// </summary>
 		static GameObject SidebarPrefab()
 		{
@@ -101,6 +101,8 @@ namespace GamePlayer
 			sidebar._lobbyButtons.Add(settings);
 			sidebar._inGameButtons.Add(settings);
 			sidebar._inGameButtons.Add(sidebar._backButton);
+			sidebar._paytableButton = UiButton(sidebar._scrollRectHeight.gameObject, "Paytable");
+			sidebar._inGameButtons.Add(sidebar._paytableButton);
 			return go;
 		}
 
@@ -118,6 +120,7 @@ namespace GamePlayer
 			container._mainPanel = Child(lobby, "MainPanel").GetComponent<RectTransform>();
 			container._tabletSizeDelta = new Vector2(Screen.width, Screen.height);
 			container._closeButton = UiButton(lobby, "Close").gameObject;
+			container._closeButton.GetComponent<Button>().onClick.AddPersistentListener(lobby.GetComponent<UILobby>().Hide);
 			lobby.GetComponent<UILobby>()._container = container;
 		}
 
@@ -245,7 +248,7 @@ namespace GamePlayer
 
 		// The challenges that the tuning's daily challenge list (_dc) holds, each with a view in the
 		// window and an icon in the popup; CompleteOthers is the window's vault.
-		static readonly Quest.Type[] DAILY_CHALLENGES = { Quest.Type.SpinX, Quest.Type.BigWinX, Quest.Type.FreeSpinXTriggers };
+		static readonly Quest.Type[] DAILY_CHALLENGES = { Quest.Type.SpinX, Quest.Type.BigWinX, Quest.Type.FreeSpinXTriggers, Quest.Type.PinataX };
 
 		/// <summary>
 		/// The daily challenges' window: a view for each challenge, the timer, the vault's prize,
@@ -421,8 +424,8 @@ namespace GamePlayer
 			screen._countUp = countUp.AddComponent<CreditBalance>();
 			screen._countUp._type = CreditBalance.CreditBalanceType.Other;
 			screen._countUp._textBox = countUp.GetComponent<TextBoxProxy>();
-			screen._screenButton = UiButton(go, "Screen").gameObject.AddComponent<WindowButton>();
-			screen._screenButton.GetComponent<Button>().onClick.AddPersistentListener(screen.ScreenClicked);
+			screen._screenButton = WindowUiButton(go, "Screen");
+			screen._screenButton.onClick.AddPersistentListener(screen.ScreenClicked);
 			return go;
 		}
 

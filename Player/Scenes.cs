@@ -203,6 +203,7 @@ namespace GamePlayer
 			Register(globalAudio);
 			Register(TopBarPrefab());
 			LobbyTopBarParts(Resources.Load<GameObject>("LobbyTopBar"));
+			HudCanvasGroups();
 			Register(BottomBarPrefab());
 			Register(LobbyPrefab());
 			LobbyContainer(Resources.Load<GameObject>("UILobby"));
@@ -446,7 +447,9 @@ namespace GamePlayer
 			store._packagePrefab = package.AddComponent<IAPPackage>();
 			Set(store._packagePrefab, "_totalCreditsText", Text(package, "TotalCoins"));
 			Set(store._packagePrefab, "_dollarPriceText", Text(package, "Price"));
-			Set(store._packagePrefab, "_buyButton", UiButton(package, "Buy").transform);
+			Button buy = UiButton(package, "Buy");
+			buy.onClick.AddPersistentListener(store._packagePrefab.BuyButtonClicked);
+			Set(store._packagePrefab, "_buyButton", buy.transform);
 			return go;
 		}
 
@@ -461,12 +464,16 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The top bar's buy button, shown as a single buy or, while a sale runs, as a deal.
+		/// The top bar's buy button, shown as a single buy (it opens the coin store) or, while a sale
+		/// runs, as a deal (it shows the sale); and its gem button (the coin store's gem page).
 		/// </summary>
 		static void TopBarButtons(LobbyTopBar bar)
 		{
 			bar._buyButtonSingleRoot = Child(bar.gameObject, "Buy");
 			bar._buyButtonDealRoot = Child(bar.gameObject, "Deal");
+			UiButton(bar._buyButtonSingleRoot, "Button").onClick.AddPersistentListener(bar.AddCreditsButton);
+			UiButton(bar._buyButtonDealRoot, "Button").onClick.AddPersistentListener(bar.DealButton);
+			UiButton(bar.gameObject, "AddGems").onClick.AddPersistentListener(bar.AddGemsButton);
 		}
 
 		/// <summary>
@@ -479,7 +486,10 @@ namespace GamePlayer
 			OptionsScreen options = go.AddComponent<OptionsScreen>();
 			options._musicToggle = Child(go, "Music", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
 			options._soundEffectToggle = Child(go, "Sound", typeof(Image), typeof(Button), typeof(SlideToggleControl)).GetComponent<SlideToggleControl>();
-			options._notificationsToggle = Child(go, "Notifications", typeof(ToggleButton)).GetComponent<ToggleButton>();
+			GameObject notifications = Child(go, "Notifications", typeof(ToggleButton), typeof(Image), typeof(Button));
+			options._notificationsToggle = notifications.GetComponent<ToggleButton>();
+			// The switch's press reaches its private handler by message, as an inspector call can send one.
+			notifications.GetComponent<Button>().onClick.AddPersistentListener<string>(notifications.SendMessage, "ButtonPressed");
 			options._notificationsToggle._onState = Child(options._notificationsToggle.gameObject, "On", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
 			options._notificationsToggle._offState = Child(options._notificationsToggle.gameObject, "Off", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
 			options._debugButtons = Child(go, "DebugButtons");
@@ -517,6 +527,18 @@ namespace GamePlayer
 		{
 			GameObject go = Child(parent, name, typeof(Image), typeof(Button));
 			Button button = go.GetComponent<Button>();
+			button.targetGraphic = go.GetComponent<Image>();
+			return button;
+		}
+
+		/// <summary>
+		/// A button of the game's WindowButton class, which its window holds back while the window
+		/// is blocked.
+		/// </summary>
+		static WindowButton WindowUiButton(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name, typeof(Image), typeof(WindowButton));
+			WindowButton button = go.GetComponent<WindowButton>();
 			button.targetGraphic = go.GetComponent<Image>();
 			return button;
 		}

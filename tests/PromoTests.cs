@@ -20,9 +20,11 @@ public class PromoTests
     }
 
     // A new player spins 40 times in the first machine and goes back to the lobby: the sale's
-    // popup opens with its package's price, and its purchase stamps the loyalty card.
+    // popup opens with its package's price. A double tap on its buy button, paid once, buys and
+    // grants the package once: the popup holds its buttons while the purchase runs. The package's
+    // stamp goes on the popup's loyalty card.
     [Fact]
-    public void TheSaleShowsInTheLobbyAfterTheSpinCount()
+    public void TheSaleShowsInTheLobbyAfterTheSpinCountAndADoubleTapBuysItOnce()
     {
         Host.Reset();
         GameServer.Server server = null;
@@ -44,13 +46,21 @@ public class PromoTests
             Assert.Equal("sale", promo._info._id);
             Assert.Equal("$4.99", promo.transform.Find("Package/Price").GetComponent<TMPro.TextMeshProUGUI>().text);
 
-            // Its package carries a stamp: a paid purchase stamps the popup's loyalty card.
+            PersistedData data = DataPersister.instance._data;
+            double coins = data.numCoins;
+            double package = promo._info._comboInfo[0].GetIAPPackageData().FinalCoinAmount();
             GameObject stamp = promo._loyaltyPanel.transform.Find("Star0/Fill").gameObject;
             Assert.False(stamp.activeSelf);
             Prime31.GoogleIABStandIn.PayNextPurchase();
-            TestScene.Tap(promo.transform.Find("Package/Buy").GetComponent<UnityEngine.UI.Button>());
-            Assert.True(Scenes.Run(() => stamp.activeSelf, 10f));
-            Assert.Equal(1, (int)DataPersister.instance._data.loyaltyStars);
+            TestScene.Tap(promo, "Package/Buy");
+            Host.Frame();
+            TestScene.Tap(promo, "Package/Buy");
+            Assert.True(Scenes.Run(() => data.numCoins > coins, 10f));
+            bool stamped = false;
+            Scenes.Run(() => (stamped |= stamp.activeSelf) && false, 2f);
+            Assert.Equal(coins + package, (double)data.numCoins);
+            Assert.True(stamped);
+            Assert.Equal(1, (int)data.loyaltyStars);
         }
         finally
         {

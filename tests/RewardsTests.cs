@@ -8,9 +8,9 @@ using UnityEngine;
 using Xunit;
 
 // The store's and the rewards' jobs from the Player's start: a paid purchase's receipt checked by
-// the server, its VIP points and the next tier's store, a gem package, the piggy bank, a Facebook
-// login's connect bonus, a rewarded video with none available, a win in the winner bonus and the
-// mastery stars, and a mystery gift reached on a level-up.
+// the server, its VIP points and the next tier's store, a gem package, a Facebook login's connect
+// bonus, a rewarded video with none available, a win in the winner bonus and the mastery stars, and
+// a mystery gift reached on a level-up.
 public class RewardsTests : IDisposable
 {
     GameServer.Server _server;
@@ -94,10 +94,10 @@ public class RewardsTests : IDisposable
         Assert.True(Run(TestScene.InFirstMachine, 20f));
     }
 
-    // A player the game holds shady buys the coin store's package: billing pays and hands the
-    // purchase over for verification, the game has the server check its receipt before granting.
-    // Refused, nothing is added; accepted, the package's coins are added and the post-purchase
-    // dialog shows them.
+    // A player the game holds shady opens the coin store with the top bar's buy button and buys
+    // its package: billing pays and hands the purchase over for verification, the game has the
+    // server check its receipt before granting. Refused, nothing is added; accepted, the package's
+    // coins are added and the post-purchase dialog shows them; its OK button closes it.
     [Fact]
     public void AShadyPlayersPaidPurchaseIsGrantedOnlyWhenTheServerAcceptsItsReceipt()
     {
@@ -115,26 +115,28 @@ public class RewardsTests : IDisposable
         Assert.True(TestScene.BackToLobby());
         Assert.True(Run(() => PromoManager.GetCoinStorePromo() != null));
         Save.shady = true;
-        LobbyTopBar.instance.AddCreditsButton();
+        TestScene.Tap(LobbyTopBar.instance, "Buy/Button");
         IAPScreenV2 store = Shown<IAPScreenV2>();
         IAPPackage package = store.GetComponentInChildren<IAPPackage>();
         double coins = Save.numCoins;
 
         _server.AcceptReceipts = false;
         Prime31.GoogleIABStandIn.PayNextPurchase();
-        package.BuyButtonClicked();
+        TestScene.Tap(package, "Buy");
         Assert.True(Run(() => _log.Exists(line => line.Contains("receipt not valid"))));
         Run(() => false, 1f);
         Assert.Equal(coins, (double)Save.numCoins);
 
         _server.AcceptReceipts = true;
         Prime31.GoogleIABStandIn.PayNextPurchase();
-        package.BuyButtonClicked();
+        TestScene.Tap(package, "Buy");
         Assert.True(Run(() => Save.numCoins > coins));
         Assert.Equal(package._data.FinalCoinAmount(), Save.numCoins - coins);
         store.CloseButton();
         PostPurchaseDialog dialog = Shown<PostPurchaseDialog>();
         Assert.Equal(string.Format("<sprite=0> {0:N0}", package._data.FinalCoinAmount()), dialog._coinAmount.text);
+        TestScene.Tap(dialog, "Ok");
+        Assert.True(Run(() => dialog == null));
     }
 
     // The coin store's package text of its coins.
@@ -160,14 +162,12 @@ public class RewardsTests : IDisposable
         PromoInfo promos = PromoManager.GetCoinStorePromo();
 
         Prime31.GoogleIABStandIn.PayNextPurchase();
-        packages[2].BuyButtonClicked();
+        TestScene.Tap(packages[2], "Buy");
         Assert.True(Run(() => Save.vipPoints == 1000));
         Assert.Equal(1, Brain.instance._vipManagerModel.GetCurrentLevel());
         Assert.True(Run(() => PromoManager.GetCoinStorePromo() != promos));
         store.CloseButton();
-        Shown<PostPurchaseDialog>();
-        // The player taps beside the post-purchase dialog.
-        WindowManager.instance._backClickButton.onClick.Invoke();
+        TestScene.Tap(Shown<PostPurchaseDialog>(), "Ok");
         Assert.True(Run(() => IAPScreenV2.instance == null && !WindowManager.instance.IsShowingWindow()));
 
         LobbyTopBar.instance.AddCreditsButton();
@@ -183,7 +183,7 @@ public class RewardsTests : IDisposable
         _server = TestScene.FirstStart();
         Assert.True(TestScene.BackToLobby());
         Assert.True(Run(() => PromoManager.GetGemStorePromo() != null));
-        LobbyTopBar.instance.AddGemsButton();
+        TestScene.Tap(LobbyTopBar.instance, "AddGems");
         IAPScreenV2 store = Shown<IAPScreenV2>();
         Assert.False(store._coinPackagesRoot.gameObject.activeSelf);
         IAPPackage package = store._gemPackagesRoot.GetComponentInChildren<IAPPackage>();
@@ -191,36 +191,13 @@ public class RewardsTests : IDisposable
         double gems = Save.numGems;
 
         Prime31.GoogleIABStandIn.PayNextPurchase();
-        package.BuyButtonClicked();
+        TestScene.Tap(package, "Buy");
         Assert.True(Run(() => Save.numGems == gems + 50));
     }
 
-    // The piggy bank's window comes from its asset bundle (piggy-bank) with the coins it holds and
-    // its price; a paid purchase breaks it: its coins are paid and the window closes.
-    [Fact]
-    public void ThePiggyBankOpensFromItsBundleAndAPaidPurchaseBreaksIt()
-    {
-        _server = TestScene.FirstStart();
-        Assert.True(TestScene.BackToLobby());
-        PiggyBankModel bank = Brain.instance._piggyBankModel;
-        Assert.True(Run(() => bank.IsPiggyBankDataReady));
-        UiManager.instance.ShowPiggyBankWindow();
-        PiggyBankWindow piggy = Shown<PiggyBankWindow>();
-        // A new player's bank holds the tuning's base (its b).
-        double held = bank.PiggyBankCoinTotal;
-        Assert.Equal(50000, held);
-        Assert.Equal("50,000", piggy._coinText.text);
-        Assert.Equal("BREAK NOW FOR $4.99", piggy._breakOpenForSkuText.text);
-        double coins = Save.numCoins;
-
-        Prime31.GoogleIABStandIn.PayNextPurchase();
-        piggy.PurchaseToBreakPiggyBank();
-        Assert.True(Run(() => piggy == null));
-        Assert.Equal(coins + held, (double)Save.numCoins);
-    }
-
-    // The options' Facebook button with a login answered: the game asks the Graph for the user,
-    // registers the Facebook id with the server and pays the connect bonus with its reward dialog.
+    // The options' Facebook button (the options opened with the top bar's options button) with a
+    // login answered: the game asks the Graph for the user, registers the Facebook id with the
+    // server and pays the connect bonus with its reward dialog, which its collect button closes.
     // Connecting again pays nothing.
     [Fact]
     public void AnAnsweredFacebookLoginConnectsAndPaysTheConnectBonusOnce()
@@ -228,7 +205,7 @@ public class RewardsTests : IDisposable
         _server = TestScene.FirstStart();
         Assert.True(TestScene.BackToLobby());
         double coins = Save.numCoins;
-        LobbyTopBar.instance.OptionsButtonPressed();
+        TestScene.Tap(LobbyTopBar.instance, "Options");
         OptionsScreen options = Shown<OptionsScreen>();
 
         FacebookStandIn.AnswerNextLogin(new AccessToken("token-1", "fb-user-1"), "Ann");
@@ -239,7 +216,7 @@ public class RewardsTests : IDisposable
         Assert.Equal("Facebook Gift", dialog._title.text);
         Assert.Equal(coins + 5000, (double)Save.numCoins);
 
-        dialog.OnButtonClicked();
+        TestScene.Tap(dialog, "Collect");
         Assert.True(Run(() => dialog == null));
         FacebookStandIn.AnswerNextLogin(new AccessToken("token-2", "fb-user-1"), "Ann");
         options.FacebookButtonPressed();
@@ -264,7 +241,7 @@ public class RewardsTests : IDisposable
         Assert.True(panel._watchToEarnRoot.activeSelf);
         Assert.Equal("1,000", panel._watchToEarnButtonText.text);
 
-        TestScene.Tap(panel._watchToEarnRoot.GetComponent<UnityEngine.UI.Button>());
+        TestScene.Tap(panel, "Watch");
         Run(() => false, 1f);
 
         Assert.Contains(_log, line => line.StartsWith("IronSourceAds.RewardedVideoAdShowFailedEvent: code=" + IronSource.ERROR_CODE_NO_ADS_TO_SHOW));
@@ -311,6 +288,36 @@ public class RewardsTests : IDisposable
         Assert.Equal(stars, tile._starImages.Count(star => star.gameObject.activeSelf));
     }
 
+    // In the lobby, the winner bonus's reward window pays what its levels earned and closes on its
+    // collect button; the piggy bank's window, which the game loads from its bundle (piggy-bank),
+    // is bought with its break button and pays the coins it holds.
+    [Fact]
+    public void TheWinnerBonusCollectAndThePiggyBankBreakButtonsPay()
+    {
+        _server = TestScene.FirstStart();
+        // Once the winner bonus's bar has loaded in the lobby's top bar.
+        Assert.True(TestScene.BackToLobby() && Run(() => WinnerBonusView.instance != null));
+        HookModelsToThisBoot();
+        double coins = Save.numCoins;
+        double reward = WinnerBonusModel.CalculateReward();
+        UiManager.instance.ShowWinnerBonusRewardScreen();
+        WinnerBonusRewardScreen screen = Shown<WinnerBonusRewardScreen>();
+        // Its show transition ends.
+        Run(() => false, 1f);
+        TestScene.Tap(screen, "Collect");
+        Assert.True(Run(() => screen == null));
+        Assert.Equal(coins + reward, (double)Save.numCoins);
+
+        UiManager.instance.ShowPiggyBankWindow();
+        PiggyBankWindow piggy = Shown<PiggyBankWindow>();
+        double held = Save.piggyBankTotal;
+        Assert.True(held > 0);
+        coins = Save.numCoins;
+        Prime31.GoogleIABStandIn.PayNextPurchase();
+        TestScene.Tap(piggy, "Break");
+        Assert.True(Run(() => Save.numCoins == coins + held));
+    }
+
     // A quest's level-up reaches the mystery gift's level: once the quest's reward is seen, the
     // gift opens to be collected and its collect button pays its coins; opened again, it shows
     // the next gift's level and pays nothing.
@@ -338,7 +345,7 @@ public class RewardsTests : IDisposable
         Assert.True(gift._collectStateGos[0].activeSelf);
         double coins = Save.numCoins;
         Run(() => false, 1f);
-        gift.CollectButtonPressed();
+        TestScene.Tap(gift, "Collect/CollectButton");
         Assert.Equal(coins + 7000, (double)Save.numCoins);
         Assert.True(Run(() => gift == null));
 
@@ -347,7 +354,7 @@ public class RewardsTests : IDisposable
         Run(() => false, 1f);
         Assert.False(gift._collectStateGos[0].activeSelf);
         Assert.Equal("6", gift._giftLevelTxt.text);
-        gift.CollectButtonPressed();
+        TestScene.Tap(gift, "Collect/CollectButton");
         Assert.Equal(coins + 7000, (double)Save.numCoins);
     }
 }

@@ -162,6 +162,13 @@ static class TestScene
     public static GameServer.Server FirstStart(Action<GameServer.Server> serverData = null)
     {
         ClearSaves();
+        return Start(serverData);
+    }
+
+    // A start as FirstStart's, on a device that keeps the saves of an earlier start.
+    public static GameServer.Server Start(Action<GameServer.Server> serverData = null)
+    {
+        BrainForPausing._appIsQuitting = false;
         Core.ClearRaw();
         RemoteSaves._firstSave = true;
         TuningDataManager._data = null;
@@ -178,8 +185,14 @@ static class TestScene
         DownloadRequest._unloadRefCount = 0;
         DynamicTuningManager._tuning = null;
         QuestRewardScreen._blocking = false;
-        // The clicks an earlier boot cached for its last full-screen window's hiding.
+        // The clicks an earlier boot cached for its last full-screen window's hiding, and its
+        // store's billing listeners.
         FullScreenWindow._lastWindowHidingCallback = null;
+        Prime31.GoogleIABStandIn.Reset();
+        // The daily challenges read the day once a frame, and wait for a popup on its way: no
+        // frame read and no popup before the boot.
+        typeof(DailyChallengePopupWindow).GetProperty("_isBlocked").SetValue(null, false);
+        typeof(DailyChallengeManager).GetField("_lastTimeUpdate", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
         // The promos' listeners of earlier boots' (and tests') top bars.
         typeof(PromoManager).GetField("_onCheckedForActivePromos", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         GameServer.Server server = Scenes.StartServer();
@@ -190,6 +203,14 @@ static class TestScene
         Scenes.AgeGateAnswer = AgeGateAnswer;
         Scenes.Boot();
         return server;
+    }
+
+    // A player's tap on a button (the one at path under root, or root's own): its pointer click,
+    // which an inactive, non-interactable or blocked button ignores.
+    public static void Tap(Component root, string path = null)
+    {
+        Transform button = path == null ? root.transform : root.transform.Find(path);
+        button.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
     }
 
     // The age that the new player gives the age gate, which the first start asks for (LobbyTopBar),
@@ -216,12 +237,6 @@ static class TestScene
         }
         UiManager.instance.GoBack();
         return Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition && !WindowManager.instance.IsBlocked(), 20f);
-    }
-
-    // A tap on a button, as the event system hands it over.
-    public static void Tap(UnityEngine.UI.Button button)
-    {
-        button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
     }
 
     // Back to a game that has not loaded, with no save on the device, as the other tests expect.
