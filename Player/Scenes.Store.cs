@@ -197,11 +197,16 @@ namespace GamePlayer
 			gems.GetComponent<IAPScreenPage>()._pageType = IAPScreenPage.PageType.Gems;
 			store._gemPackagesRoot = gems.transform;
 			Set(store._packagePrefab, "_gemAmountText", Text(store._packagePrefab.gameObject, "Gems"));
-			go.AddComponent<IAPScreenTabs>()._pages = new[]
+			IAPScreenTabs tabs = go.AddComponent<IAPScreenTabs>();
+			tabs._pages = new[]
 			{
-				new IAPScreenTabs.Page { _root = store._coinPackagesRoot.gameObject, _buttonImage = Child(go, "CoinsTab", typeof(Image)).GetComponent<Image>() },
-				new IAPScreenTabs.Page { _root = gems, _buttonImage = Child(go, "GemsTab", typeof(Image)).GetComponent<Image>() },
+				new IAPScreenTabs.Page { _root = store._coinPackagesRoot.gameObject, _buttonImage = Child(go, "CoinsTab", typeof(Image), typeof(Button)).GetComponent<Image>() },
+				new IAPScreenTabs.Page { _root = gems, _buttonImage = Child(go, "GemsTab", typeof(Image), typeof(Button)).GetComponent<Image>() },
 			};
+			for (int i = 0; i < tabs._pages.Length; i++)
+			{
+				tabs._pages[i]._buttonImage.GetComponent<Button>().onClick.AddPersistentListener<int>(tabs.ShowTab, i);
+			}
 			WatchToEarnPanel video = Child(go, "WatchToEarn", typeof(WatchToEarnPanel)).GetComponent<WatchToEarnPanel>();
 			Button watch = UiButton(video.gameObject, "Watch");
 			watch.onClick.AddPersistentListener(video.WatchToEarnClicked);

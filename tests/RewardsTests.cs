@@ -176,7 +176,7 @@ public class RewardsTests : IDisposable
     }
 
     // The top bar's gem button opens the coin store on its gem page, whose package a paid
-    // purchase buys: its gems are added.
+    // purchase buys: its gems are added. The coins tab turns back to the coin page.
     [Fact]
     public void TheGemButtonOpensTheGemPageWhosePaidPackageAddsItsGems()
     {
@@ -193,6 +193,8 @@ public class RewardsTests : IDisposable
         Prime31.GoogleIABStandIn.PayNextPurchase();
         TestScene.Tap(package, "Buy");
         Assert.True(Run(() => Save.numGems == gems + 50));
+        TestScene.Tap(store, "CoinsTab");
+        Assert.True(store._coinPackagesRoot.gameObject.activeSelf && !store._gemPackagesRoot.gameObject.activeSelf);
     }
 
     // The options' Facebook button (the options opened with the top bar's options button) with a
