@@ -1,11 +1,13 @@
 // The host's part for the tournaments: the game settings turn them on, and the prefabs that the
 // lobby and the game load by their footprint names are built as templates: the lobby's tournament
 // side bar (a node for each listed tournament, collapsed and expanded, whose enter button takes
-// the player into the tournament's machine: its EnterButtonClicked) and the tournament results
-// window (its collect button: ClaimRewards).
+// the player into the tournament's machine: its EnterButtonClicked), the tournament results
+// window (its collect button: ClaimRewards; its ranking button: ShowRankingScreen), and the ranking
+// window that button opens (its close button: CloseButton).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using TMPro;
 
 namespace GamePlayer
 {
@@ -16,6 +18,7 @@ namespace GamePlayer
 			asset._hasTournaments._value = true;
 			footprint.sideBar = Window(SideBarPrefab());
 			footprint.resultsScreen = Window(TournamentResultsPrefab());
+			footprint.rankScreen = Window(TournamentRankingPrefab());
 		}
 
 		/// <summary>
@@ -101,8 +104,47 @@ namespace GamePlayer
 			collect.onClick.AddPersistentListener(screen.ClaimRewards);
 			screen._continueButtonText = Text(collect.gameObject, "Text");
 			Button ranking = UiButton(loaded, "Ranking");
+			ranking.onClick.AddPersistentListener(screen.ShowRankingScreen);
 			screen._rankingButtonText = Text(ranking.gameObject, "Text");
 			return go;
+		}
+
+		/// <summary>
+		/// The ranking window: a list that gets a title, then a row for each of the top ranks and
+		/// for each of the rest, with a divider between rows; and its close button.
+		/// </summary>
+		static GameObject TournamentRankingPrefab()
+		{
+			GameObject go = Template("TournamentRanking", typeof(RectTransform));
+			TournamentRankingScreenFCE screen = go.AddComponent<TournamentRankingScreenFCE>();
+			screen._contentPanel = Child(go, "Content", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
+			screen._titleSlot = Template("TournamentRankTitle", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(TextBoxProxy)).GetComponent<TextBoxProxy>();
+			screen._rankSlot = RankSlotPrefab();
+			screen._divider = Template("TournamentRankDivider", typeof(RectTransform), typeof(Image));
+			screen._numTopSlots = 3;
+			screen._numAllSlots = 7;
+			UiButton(go, "Close").onClick.AddPersistentListener(screen.CloseButton);
+			return go;
+		}
+
+		/// <summary>
+		/// A rank's row: its place, name, points, winnings and trophies, the guest's or Facebook
+		/// picture, and the background that marks the player's own row.
+		/// </summary>
+		static TournamentRankSlot RankSlotPrefab()
+		{
+			GameObject go = Template("TournamentRankSlot", typeof(RectTransform));
+			TournamentRankSlot slot = go.AddComponent<TournamentRankSlot>();
+			slot._playerBg = Child(go, "PlayerBackground", typeof(Image));
+			slot._playerBg.SetActive(false);
+			slot._rank = Text(go, "Rank");
+			slot._name = Text(go, "Name");
+			slot._points = Text(go, "Points");
+			slot._winnings = Text(go, "Winnings");
+			slot._trophies = Text(go, "Trophies");
+			slot._icon = Child(go, "GuestImage", typeof(Image)).GetComponent<Image>();
+			slot._fbImage = Child(go, "FacebookImage", typeof(RawImage)).GetComponent<RawImage>();
+			return slot;
 		}
 	}
 }

@@ -7,7 +7,7 @@ using Xunit;
 // running on the classic machine on the stand-in server, the lobby's tournament side bar lists it,
 // its node's enter button takes the player into the machine and the tournament, the machine's wins
 // are posted as the player's score, and once it has ended the final score brings the results
-// window, whose collect pays the prize.
+// window, whose ranking shows the player's rank and whose collect pays the prize.
 public class TournamentTests : IDisposable
 {
     const string KEY = "0001-classic";
@@ -70,6 +70,16 @@ public class TournamentTests : IDisposable
         Assert.Equal("#1", screen._rankText.text);
         Assert.Equal(points.ToString("N0"), screen._pointsText.text);
         Assert.Equal(PRIZE.ToString("N0"), screen._coinWinnings.text);
+
+        // Its ranking button opens the ranking window with the server's ranks: the player's row
+        // first; its close button closes it.
+        TestScene.Tap(screen, "Loaded/Ranking");
+        Assert.True(Scenes.Run(() => TournamentRankingScreenFCE.instance != null && TournamentRankingScreenFCE.instance._topSlots.Count == 1, 10f));
+        TournamentRankSlot row = TournamentRankingScreenFCE.instance._topSlots[0];
+        Assert.Equal(new[] { "#1", "YOU", HelperMethods.ConvertToShortNumberNotation3(points, false) }, new[] { row._rank.text, row._name.text, row._points.text });
+        Assert.True(row._playerBg.activeSelf);
+        TestScene.Tap(TournamentRankingScreenFCE.instance, "Close");
+        Assert.True(Scenes.Run(() => TournamentRankingScreenFCE.instance == null, 10f));
 
         TestScene.Tap(screen, "Loaded/Collect");
         Assert.True(Scenes.Run(() => DataPersister.instance._data.numCoins == coins + PRIZE, 10f));

@@ -86,7 +86,7 @@ namespace GameServer
 				case "Tournaments/Payouts":
 					return Json(JArray.FromObject(entry.payouts));
 				case "Tournaments/Results":
-					return Json(Ranks(entry, Decode(form, "_guid"), Int(form, "before"), Int(form, "after"), 1));
+					return Json(Ranks(entry, Decode(form, "_guid"), Int(form, "before"), Int(form, "after"), 0));
 				case "Tournaments/PostScore":
 					return PostScore(entry, form);
 				case "Tournaments/PostProgressiveScore":
