@@ -86,7 +86,7 @@ namespace GameServer
 				case "Tournaments/Payouts":
 					return Json(JArray.FromObject(entry.payouts));
 				case "Tournaments/Results":
-					return Json(Ranks(entry, Decode(form, "_guid"), Int(form, "before"), Int(form, "after"), 0));
+					return Json(Ranks(entry, Decode(form, "_guid"), Int(form, "before"), Int(form, "after")));
 				case "Tournaments/PostScore":
 					return PostScore(entry, form);
 				case "Tournaments/PostProgressiveScore":
@@ -126,16 +126,16 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Ranks around the guid's: before above it and after below it, numbered from first.
+		/// Ranks around the guid's: before above it and after below it, numbered from 0.
 		/// </summary>
-		static JArray Ranks(TournamentEntry entry, string guid, int before, int after, int first)
+		static JArray Ranks(TournamentEntry entry, string guid, int before, int after)
 		{
 			List<Score> ordered = Ordered(entry);
 			int index = Math.Max(0, ordered.FindIndex(s => s.guid == guid));
 			var ranks = new JArray();
 			for (int i = Math.Max(0, index - before); i < ordered.Count && i <= index + after; i++)
 			{
-				ranks.Add(new JObject { ["g"] = ordered[i].guid, ["s"] = ordered[i].score, ["r"] = i + first });
+				ranks.Add(new JObject { ["g"] = ordered[i].guid, ["s"] = ordered[i].score, ["r"] = i });
 			}
 			return ranks;
 		}
@@ -173,7 +173,7 @@ namespace GameServer
 			{
 				return Json(new JObject
 				{
-					["r"] = Ranks(entry, guid, 3, 3, 0),
+					["r"] = Ranks(entry, guid, 3, 3),
 					["p"] = entry.data.prizePool,
 					["c"] = entry.scores.Count,
 					["e"] = (entry.end - now).TotalSeconds,
