@@ -193,6 +193,9 @@ static class TestScene
         // frame read and no popup before the boot.
         typeof(DailyChallengePopupWindow).GetProperty("_isBlocked").SetValue(null, false);
         typeof(DailyChallengeManager).GetField("_lastTimeUpdate", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
+        // No challenges read before the boot: an earlier boot's, done there, are not collected in
+        // this save, and the new day would pay them as a gift in place of the server's.
+        typeof(DailyChallengeManager).GetProperty("_questDict").SetValue(null, null);
         // The promos' listeners of earlier boots' (and tests') top bars.
         typeof(PromoManager).GetField("_onCheckedForActivePromos", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         GameServer.Server server = Scenes.StartServer();
