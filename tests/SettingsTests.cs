@@ -103,7 +103,7 @@ public class SettingsTests : IDisposable
         UpdateDialog dialog = UpdateOffered(server => server.OptionalVersion = AppVersion._VersionNumber + 1);
         Assert.Equal(UpdateDialog.Mode.Optional, dialog._mode);
         Assert.True(dialog._closeButton.activeSelf);
-        Tap(dialog._noThanksButton.GetComponent<Button>());
+        TestScene.Tap(dialog._noThanksButton.transform);
         Assert.True(Scenes.Run(() => UpdateDialog.instance == null, 5f));
 
         RemoteSaves.instance.CheckVersion();
@@ -185,11 +185,6 @@ public class SettingsTests : IDisposable
         Assert.True(Scenes.Run(() => CUDLR.Server.Enabled, 5f));
     }
 
-    static void Tap(Button button)
-    {
-        button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
-    }
-
     // The options, opened unless they are open.
     static OptionsScreen Options()
     {
@@ -199,13 +194,13 @@ public class SettingsTests : IDisposable
     // The admin panel's page arrow of this name.
     static void TurnPage(string arrow)
     {
-        Tap(Options().GetComponentInChildren<OptionsScreenDebugButtons>().transform.Find(arrow).GetComponent<Button>());
+        TestScene.Tap(Options().GetComponentInChildren<OptionsScreenDebugButtons>(), arrow);
     }
 
     // The admin panel's button of this label, on the page shown.
     static void TapAdmin(string label)
     {
-        Tap(Array.Find(Options().GetComponentsInChildren<DebugButton>(), b => b._text.text == label)._button);
+        TestScene.Tap(Array.Find(Options().GetComponentsInChildren<DebugButton>(), b => b._text.text == label)._button);
         Scenes.Run(() => OptionsScreen.instance == null, 2f);
     }
 
@@ -237,9 +232,9 @@ public class SettingsTests : IDisposable
 
         TurnPage("PreviousPage");
         TapAdmin("Save Game\nManager");
-        Tap(SaveGameWindow.instance.transform.Find("Save").GetComponent<Button>());
+        TestScene.Tap(SaveGameWindow.instance, "Save");
         Assert.True(Scenes.Run(() => SaveGameWindow.instance.GetComponentInChildren<SaveGameNode>() != null, 2f));
-        Tap(SaveGameWindow.instance.transform.Find("Close").GetComponent<Button>());
+        TestScene.Tap(SaveGameWindow.instance, "Close");
         Assert.True(Scenes.Run(() => SaveGameWindow.instance == null, 2f));
         TapAdmin("Show Debug UI");
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<DebugUI>());
