@@ -218,17 +218,103 @@ namespace GamePlayer
 			window._sfxFanfare = BlankSound("PinataFanfare");
 			// Offered once the round is over.
 			window._closeButton.interactable = false;
+			PinataTools(go, window);
+			PinataUpgrades(go, window);
 			window._debugRoot = Child(go, "Debug");
 			window._debugRoot.SetActive(false);
-			window._debugResetButton = Child(go, "DebugReset");
-			window._debugToggleButton = Child(go, "DebugToggle");
-			window._timeToBreakSlider = Child(window._debugRoot, "TimeToBreak", typeof(Slider)).GetComponent<Slider>();
-			window._bonusTimeSlider = Child(window._debugRoot, "BonusTime", typeof(Slider)).GetComponent<Slider>();
-			window._tapsNeedMultiplierSlider = Child(window._debugRoot, "TapsNeedMultiplier", typeof(Slider)).GetComponent<Slider>();
-			window._tapsNeedOverSlider = Child(window._debugRoot, "TapsNeedOver", typeof(Slider)).GetComponent<Slider>();
-			window._timeReductionSlider = Child(window._debugRoot, "TimeReduction", typeof(Slider)).GetComponent<Slider>();
-			window._maxTimeReductionSlider = Child(window._debugRoot, "MaxTimeReduction", typeof(Slider)).GetComponent<Slider>();
+			window._debugResetButton = UiButton(go, "DebugReset").gameObject;
+			window._debugResetButton.GetComponent<Button>().onClick.AddPersistentListener(window.DebugResetTimer);
+			window._debugToggleButton = UiButton(go, "DebugToggle").gameObject;
+			window._debugToggleButton.GetComponent<Button>().onClick.AddPersistentListener(window.ToggleDebugButtons);
+			UiButton(window._debugRoot, "AddPoints").onClick.AddPersistentListener(window.DebugAddPoints);
+			// Each slider's range holds the value its Awake sets; a change writes its text.
+			window._timeToBreakSlider = PinataSlider(window._debugRoot, "TimeToBreak", 30f, window.OnBreakTimeSliderChange, out window._timeToBreakText);
+			window._bonusTimeSlider = PinataSlider(window._debugRoot, "BonusTime", 120f, window.OnBonusTimeSliderChange, out window._bonusTimeText);
+			window._tapsNeedMultiplierSlider = PinataSlider(window._debugRoot, "TapsNeedMultiplier", 5f, window.OnTapsNeededMultiplierChange, out window._tapsNeedMultiplierText);
+			window._tapsNeedOverSlider = PinataSlider(window._debugRoot, "TapsNeedOver", 100f, window.OnTapsNeededOverChange, out window._tapsNeedOverText);
+			window._timeReductionSlider = PinataSlider(window._debugRoot, "TimeReduction", 5f, window.OnTimeReductionAmountChange, out window._timeReductionText);
+			window._maxTimeReductionSlider = PinataSlider(window._debugRoot, "MaxTimeReduction", 100f, window.OnTimeReductionMaxAmountChange, out window._maxTimeReductionText);
 			Register(go);
+		}
+
+		/// <summary>
+		/// An admin slider of the pinata window, its change handler and the text that it writes.
+		/// </summary>
+		static Slider PinataSlider(GameObject parent, string name, float max, UnityEngine.Events.UnityAction<float> onChange, out UnityEngine.UI.Text text)
+		{
+			Slider slider = Child(parent, name, typeof(Slider)).GetComponent<Slider>();
+			slider.maxValue = max;
+			slider.onValueChanged.AddPersistentListener(onChange);
+			text = Child(slider.gameObject, "Text", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+			return slider;
+		}
+
+		/// <summary>
+		/// The pinata window's tools: the glove (unlocked by a Facebook login, which its press asks
+		/// for), the bat (unlocked by a purchase or the Gold Pass) with its unlock text, their
+		/// unlocked states, and the Facebook button.
+		/// </summary>
+		static void PinataTools(GameObject go, HourlyBonusPinataWindow window)
+		{
+			window._unlockGlove = UiButton(go, "Glove").gameObject;
+			window._unlockGlove.GetComponent<Button>().onClick.AddPersistentListener(window.GloveButtonPressed);
+			window._unlockGloveActive = UiButton(go, "GloveActive").gameObject;
+			window._unlockGloveActive.GetComponent<Button>().onClick.AddPersistentListener(window.GloveButtonPressed);
+			window._unlockGloveActive.SetActive(false);
+			window._unlockBat = UiButton(go, "Bat").gameObject;
+			window._unlockBat.GetComponent<Button>().onClick.AddPersistentListener(window.BatButtonPressed);
+			window._batUnlockText = Text(window._unlockBat, "Unlock");
+			window._unlockBatActive = UiButton(go, "BatActive").gameObject;
+			window._unlockBatActive.GetComponent<Button>().onClick.AddPersistentListener(window.BatButtonPressed);
+			window._unlockBatActive.SetActive(false);
+			UiButton(go, "Facebook").onClick.AddPersistentListener(window.FacebookButtonPressed);
+		}
+
+		/// <summary>
+		/// The pinata window's upgrades: the button that opens them, with the player's upgrade
+		/// points and the progress to the next; the upgrade window (a row for each unlocked pinata,
+		/// its points total and its close button) and the effects of a new upgrade point.
+		/// </summary>
+		static void PinataUpgrades(GameObject go, HourlyBonusPinataWindow window)
+		{
+			Button open = UiButton(go, "Upgrades");
+			open.onClick.AddPersistentListener(window.ShowPinataUpgradeWindow);
+			window._upgradesTotal = Text(open.gameObject, "Total");
+			window._pointsToNextUpgrade = Text(open.gameObject, "ToNext");
+			window._pointsToNextUpgradeProgressBar = ProgressBar(Child(open.gameObject, "Progress"));
+			window._upgradeImage = Child(open.gameObject, "Image").transform;
+			window._upgradeImageBottom = Child(open.gameObject, "ImageBottom").transform;
+			window._upgradeVFXPrefab = Template("PinataUpgradeVfx", typeof(RectTransform)).transform;
+			window._upgradeProjectilePrefab = Template("PinataUpgradeProjectile", typeof(RectTransform)).transform;
+			window._upgradeVFXButtonPrefab = Template("PinataUpgradeButtonVfx", typeof(RectTransform)).transform;
+			window._upgradeRoot = Child(go, "UpgradeWindow");
+			window._upgradeRoot.SetActive(false);
+			window._mainPanel = Child(window._upgradeRoot, "Panel").GetComponent<RectTransform>();
+			window._pinatasRoot = Child(window._mainPanel.gameObject, "Pinatas").GetComponent<RectTransform>();
+			window._pinataRootMinWidth = 800f;
+			window._pinataPrefabMinWidth = 200f;
+			window._upgradeTotalText = Text(window._mainPanel.gameObject, "Total");
+			UiButton(window._mainPanel.gameObject, "Close").onClick.AddPersistentListener(window.CloseUpgradeWindow);
+
+			GameObject row = Template("PinataUpgrade", typeof(RectTransform));
+			PinataUpgradePrefab upgrade = row.AddComponent<PinataUpgradePrefab>();
+			upgrade._pinataImage = Child(row, "Image", typeof(Image)).GetComponent<Image>();
+			upgrade._levelText = Text(row, "Level");
+			upgrade._progressText = Text(row, "Progress");
+			upgrade._coinMaxText = Text(row, "CoinMax");
+			upgrade._levelUpProgress = ProgressBar(Child(row, "ProgressBar"));
+			upgrade._upgradeButton = UiButton(row, "Upgrade");
+			upgrade._upgradeButton.onClick.AddPersistentListener(upgrade.AddPoint);
+			window._pinataUpgradePrefab = row.transform;
+			// The rows show each pinata's picture: one for each pinata the window drops in.
+			PrefabFootprintConfig footprint = Resources.Load<GameObject>("game-settings").GetComponent<GameSettings>()._asset._footprint._value;
+			footprint._pinataSprites = new Sprite[window._pinataPrefabs.Length];
+			for (int i = 0; i < footprint._pinataSprites.Length; i++)
+			{
+				footprint._pinataSprites[i] = Resources.Load<Sprite>("Pinata" + i);
+			}
+			// Paired with the pictures.
+			footprint._pinataNames = System.Array.ConvertAll(footprint._pinataSprites, sprite => "Pinata");
 		}
 
 		/// <summary>

@@ -1,11 +1,11 @@
 // Part of the start: the store's and the rewards' windows that the game opens by their footprint
 // names: the post-purchase and reward dialogs (PostPurchaseDialog), the VIP windows (the main
 // window with its tier boxes, the VIP pop-up, the subscription rewards, the subscription purchase
-// pop-up, the VIP promo reward), the trophy card windows (the collection and the card grant), the
-// winner bonus reward, the mystery gift, the mastery stars (and a lobby tile's) and the piggy bank;
-// the coin store's gem page and watch-to-earn panel; and the top bar's coin balance canvas that
-// those dialogs raise. Placeholders holding the game's own components and the fields those jobs
-// read.
+// pop-up, the VIP promo reward), the trophy card windows (the collection and the card grant; the
+// tutorial and the recycle in Scenes.Cards.cs), the winner bonus reward, the mystery gift, the
+// mastery stars (and a lobby tile's) and the piggy bank; the coin store's gem page and watch-to-earn
+// panel; and the top bar's coin balance canvas that those dialogs raise. Placeholders holding the
+// game's own components and the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -37,6 +37,8 @@ namespace GamePlayer
 			CollectableCardPrefab card = CollectableCardTemplate();
 			footprint.collectableCardWindow = Window(CollectableCardWindowPrefab(card));
 			footprint.trophyCardGrantWindow = Window(TrophyCardGrantPrefab(card));
+			footprint.trophyCardTutorial = Window(TrophyCardTutorialPrefab());
+			footprint.trophyCardRecycleWindow = Window(TrophyCardRecyclePrefab(card));
 			// The game loads the piggy bank's window by its name from its downloaded bundle.
 			GameObject piggyBank = PiggyBankPrefab();
 			Host.RegisterBundleAsset("piggy-bank", piggyBank.name, piggyBank);
@@ -373,7 +375,11 @@ namespace GamePlayer
 		/// </summary>
 		static CollectableCardPrefab CollectableCardTemplate()
 		{
-			GameObject go = Template("CollectableCard", typeof(RectTransform), typeof(CanvasGroup));
+			return CardParts(Template("CollectableCard", typeof(RectTransform), typeof(CanvasGroup)));
+		}
+
+		static CollectableCardPrefab CardParts(GameObject go)
+		{
 			CollectableCardPrefab card = go.AddComponent<CollectableCardPrefab>();
 			card._t = go.transform;
 			card._canvasGroup = go.GetComponent<CanvasGroup>();
@@ -425,7 +431,7 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The trophy card collection: the season's trophies and prize, a trophy's needed cards and
-		/// reward, and the star chest's progress.
+		/// reward, and the star chest's progress; its buttons (Scenes.Cards.cs).
 		/// </summary>
 		static GameObject CollectableCardWindowPrefab(CollectableCardPrefab card)
 		{
@@ -457,6 +463,7 @@ namespace GamePlayer
 			window._progressBar = ProgressBar(bar);
 			window._progressBarText = Text(bar, "Text");
 			window._starChestPageDisabledObjects = new GameObject[0];
+			CollectionButtons(go, window);
 			return go;
 		}
 

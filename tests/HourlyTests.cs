@@ -85,4 +85,90 @@ public class HourlyTests : IDisposable
         Assert.False(Scenes.Run(() => HourlyBonusPinataWindow.instance != null, 2f));
         Assert.Equal(coins + (pinata.Epic ? 50000 : 25000), (double)DataPersister.instance._data.numCoins);
     }
+
+    // The card collection's and the pinata window's buttons, tapped: the collection's star chest
+    // page shows the recycled stars and a trophy's page goes back to the list; the tutorial turns
+    // its pages; the recycle picks a duplicate (+, −, all) and adds both as 2 stars. The pinata's
+    // upgrades open with the player's points, a row for the pinata, and close; the glove asks for
+    // the Facebook login (the stand-in cancels it).
+    [Fact]
+    public void TheCollectionsPagesAndRecycleAndThePinatasUpgradesAndGloveAnswerTheirTaps()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        var log = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (message, stack, type) => log.Add(type + " " + message);
+        // The trophy cards and the pinata upgrades take the save and the tuning through callbacks
+        // that their static constructors hook once a process (see QuestTests).
+        foreach (var hook in new (Type, string, object)[] { (typeof(CardManagerModel), "GotPersistedData", DataPersister.instance._data), (typeof(CardManagerModel), "GotTuningData", TuningDataManager._data), (typeof(PinataUpgradeManager), "GotTuningData", TuningDataManager._data) })
+        {
+            hook.Item1.GetMethod(hook.Item2, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new[] { hook.Item3 });
+        }
+        PersistedData data = DataPersister.instance._data;
+        data._collectedCards["0"] = 3;
+        CollectableCardTrophyWindow cards = OpenCollection();
+        TestScene.Tap(cards._trophiesRoot.GetComponentInChildren<TrophyPrefab>()._button);
+        Assert.True(cards._trophiesPanel.activeSelf);
+        TestScene.Tap(cards, "Back");
+        Assert.True(cards._allTrophiesRoot.activeSelf && !cards._trophiesPanel.activeSelf);
+        TestScene.Tap(cards, "AllTrophies/StarChest");
+        Assert.True(cards._starChestRoot.activeSelf);
+        Assert.EndsWith("0/10", cards._progressBarText.text);
+        // The tutorial and the recycle are queued behind the open collection: they show once its
+        // back closes it.
+        TestScene.Tap(cards, "Tutorial");
+        TestScene.Tap(cards, "Back");
+        TrophyCardTutorialWindow tutorial = null;
+        Assert.True(Scenes.Run(() => (tutorial = UnityEngine.Object.FindObjectOfType<TrophyCardTutorialWindow>()) != null && tutorial._isShown, 5f));
+        TestScene.Tap(tutorial, "Next");
+        TestScene.Tap(tutorial, "Next");
+        Assert.True(tutorial._panels[2].activeSelf && !tutorial._rightArrow.activeSelf);
+        TestScene.Tap(tutorial, "Last");
+        Assert.True(tutorial._panels[1].activeSelf);
+        TestScene.Tap(tutorial, "Close");
+        Assert.True(Scenes.Run(() => tutorial == null, 5f));
+
+        cards = OpenCollection();
+        TestScene.Tap(cards, "Recycle");
+        TestScene.Tap(cards, "Back");
+        TrophyCardRecycleScreen recycle = null;
+        Assert.True(Scenes.Run(() => (recycle = UnityEngine.Object.FindObjectOfType<TrophyCardRecycleScreen>()) != null && recycle._isShown, 5f));
+        CardRecyclePrefab row = Assert.Single(recycle.GetComponentsInChildren<CardRecyclePrefab>());
+        TestScene.Tap(row, "Plus");
+        TestScene.Tap(row, "Minus");
+        Assert.False(recycle._addButton.interactable);
+        TestScene.Tap(row, "All");
+        TestScene.Tap(recycle._addButton);
+        Assert.Equal(2, data._recycleStarCount);
+        Assert.Equal(1, data._collectedCards["0"]);
+        Assert.False(row.gameObject.activeSelf);
+        TestScene.Tap(recycle, "Close");
+        Assert.True(Scenes.Run(() => recycle == null, 5f));
+
+        Bonus bonus = Bonus.instance;
+        Assert.True(Scenes.Run(() => bonus._IsBonusReady, 3f));
+        TestScene.Tap(bonus._displayButton);
+        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
+        HourlyBonusPinataWindow pinata = HourlyBonusPinataWindow.instance;
+        DataPersister.instance._data.upgradePoints = 2;
+        TestScene.Tap(pinata, "Upgrades");
+        Assert.True(pinata._upgradeRoot.activeSelf);
+        Assert.Equal("2", pinata._upgradeTotalText.text);
+        Assert.Single(pinata._pinatasRoot.GetComponentsInChildren<PinataUpgradePrefab>());
+        TestScene.Tap(pinata._upgradeRoot.transform, "Panel/Close");
+        Assert.False(pinata._upgradeRoot.activeSelf);
+        TestScene.Tap(pinata._unlockGlove.transform);
+        Assert.Contains(log, line => line.Contains("login cancelled"));
+        Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
+    }
+
+    // The collection, as the lobby's cards button opens it.
+    static CollectableCardTrophyWindow OpenCollection()
+    {
+        UiManager.instance.ShowCollectableCardWindow(BusyBehaviour.Queue);
+        CollectableCardTrophyWindow cards = null;
+        Assert.True(Scenes.Run(() => (cards = CollectableCardTrophyWindow.instance) != null && cards._isShown, 5f));
+        return cards;
+    }
 }

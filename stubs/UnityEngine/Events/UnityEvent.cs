@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
-// Invoke runs the persistent calls (set in the inspector; copied with the object), then the listeners
-// in the order they were added.
+// Invoke runs the persistent calls (set in the inspector; copied with the object; an event with a value
+// hands it to them), then the listeners in the order they were added.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -106,10 +106,25 @@ namespace UnityEngine.Events
 	[System.Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
+		List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
 		public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+
+		/// <summary>
+		/// An inspector call that is handed the event's own value (Unity's dynamic call), kept
+		/// when the event's object is copied.
+		/// </summary>
+		public void AddPersistentListener(UnityAction<T0> call)
+		{
+			m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
+		}
 
 		public void Invoke(T0 arg0)
 		{
+			foreach (PersistentCall call in m_PersistentCalls.ToArray())
+			{
+				call.m_Target.GetType().GetMethod(call.m_MethodName, new[] { typeof(T0) }).Invoke(call.m_Target, new object[] { arg0 });
+			}
 			foreach (UnityAction<T0> call in _listeners.ToArray())
 			{
 				call(arg0);

@@ -1,0 +1,98 @@
+// Part of the start: the trophy card collection's buttons (back, the star chest page, the tutorial,
+// the recycle and the admin's free cards) and the windows they open: the tutorial
+// (TrophyCardTutorialWindow, the footprint's trophyCardTutorial) with its pages, and the recycle
+// (TrophyCardRecycleScreen, the footprint's trophyCardRecycleWindow), where duplicate cards, a row for
+// each, are picked and added to the star chest. Placeholders holding the game's own components and
+// the fields their code reads.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace GamePlayer
+{
+	public static partial class Scenes
+	{
+		// The tutorial's pages.
+		const int CARD_TUTORIAL_PAGES = 3;
+
+		/// <summary>
+		/// The collection's buttons: back (from a trophy to the list, else closed), the star chest
+		/// page, the tutorial and the recycle windows, and the admin's five free cards.
+		/// </summary>
+		static void CollectionButtons(GameObject go, CollectableCardTrophyWindow window)
+		{
+			UiButton(go, "Back").onClick.AddPersistentListener(window.BackButtonPressed);
+			UiButton(window._allTrophiesRoot, "StarChest").onClick.AddPersistentListener(window.ShowStarChestPage);
+			UiButton(go, "Tutorial").onClick.AddPersistentListener(window.ShowTutorialWindow);
+			UiButton(go, "Recycle").onClick.AddPersistentListener(window.ShowRecycleWindow);
+			UiButton(go, "DebugGetCards").onClick.AddPersistentListener(window.DebugGetCards);
+		}
+
+		/// <summary>
+		/// The trophy cards' tutorial: its pages, one shown at a time with its dot, turned by its
+		/// arrows or a swipe, the first showing a card, and its close button.
+		/// </summary>
+		static GameObject TrophyCardTutorialPrefab()
+		{
+			GameObject go = Template("TrophyCardTutorial", typeof(RectTransform));
+			TrophyCardTutorialWindow window = go.AddComponent<TrophyCardTutorialWindow>();
+			window._swipeListener = go.AddComponent<SwipeListener>();
+			window._panels = new GameObject[CARD_TUTORIAL_PAGES];
+			window._pageDots = new GameObject[CARD_TUTORIAL_PAGES];
+			for (int i = 0; i < CARD_TUTORIAL_PAGES; i++)
+			{
+				window._panels[i] = Child(go, "Page" + i);
+				window._pageDots[i] = Child(go, "Dot" + i);
+			}
+			window._cards = new[] { CardParts(Child(window._panels[0], "Card", typeof(CanvasGroup))) };
+			window._cardNums = new[] { 0 };
+			window._leftArrow = UiButton(go, "Last").gameObject;
+			window._leftArrow.GetComponent<Button>().onClick.AddPersistentListener(window.ShowLastPage);
+			window._rightArrow = UiButton(go, "Next").gameObject;
+			window._rightArrow.GetComponent<Button>().onClick.AddPersistentListener(window.ShowNextPage);
+			UiButton(go, "Close").onClick.AddPersistentListener(window.CloseButton);
+			return go;
+		}
+
+		/// <summary>
+		/// The recycle: a row for each card held more than once, the stars they would add, the star
+		/// chest's progress, Add and Add all, the tooltip with its button, the text shown when there
+		/// are no duplicates, and its close button.
+		/// </summary>
+		static GameObject TrophyCardRecyclePrefab(CollectableCardPrefab card)
+		{
+			GameObject go = Template("TrophyCardRecycle", typeof(RectTransform));
+			TrophyCardRecycleScreen window = go.AddComponent<TrophyCardRecycleScreen>();
+			window._cardGrid = Child(go, "Grid").transform;
+			window._starCountText = Text(go, "Stars");
+			GameObject bar = Child(go, "ProgressBar");
+			window._progressBar = ProgressBar(bar);
+			window._progressBarText = Text(bar, "Text");
+			window._addButton = UiButton(go, "Add");
+			window._addButton.onClick.AddPersistentListener(window.AddButtonPressed);
+			window._addAllButton = UiButton(go, "AddAll");
+			window._addAllButton.onClick.AddPersistentListener(window.AddAllButtonPressed);
+			UiButton(go, "TooltipButton").onClick.AddPersistentListener(window.ToggleTooltip);
+			Button tooltip = UiButton(go, "Tooltip");
+			tooltip.onClick.AddPersistentListener(window.Tooltip_OnClick);
+			tooltip.gameObject.SetActive(false);
+			window._toolTip = tooltip.transform;
+			window._noDupsText = Child(go, "NoDuplicates");
+			window._noDupsText.SetActive(false);
+			window._fullBarAnimWait = 0.5f;
+			UiButton(go, "Close").onClick.AddPersistentListener(window.CloseButton);
+
+			GameObject row = Template("CardRecycle", typeof(RectTransform));
+			CardRecyclePrefab recycle = row.AddComponent<CardRecyclePrefab>();
+			recycle._cardPrefab = card.transform;
+			recycle._cardRoot = Child(row, "Card").transform;
+			recycle._countText = Text(row, "Count");
+			recycle._plusButton = UiButton(row, "Plus");
+			recycle._plusButton.onClick.AddPersistentListener(recycle.IncreaseCount);
+			recycle._minusButton = UiButton(row, "Minus");
+			recycle._minusButton.onClick.AddPersistentListener(recycle.DecreaseCount);
+			UiButton(row, "All").onClick.AddPersistentListener(recycle.AddAll);
+			window._cardRecyclePrefab = row.transform;
+			return go;
+		}
+	}
+}
