@@ -3,8 +3,9 @@
 // options' screens (the age gate and its ranges form, the FAQ with its data, about), the review
 // questionnaire (rateUs) with the classic machine's step that asks for it (ReviewPopupFlow), and
 // the options window's admin panel (OptionsScreenDebugButtons with its DebugButtonsHandler, pages,
-// buttons and page arrows, and the panels its buttons open). Placeholders holding the game's own
-// components and the fields their code reads; the game opens each by its footprint name.
+// buttons and page arrows, and the panels its buttons open), which the top bar's admin overlay also
+// holds. Placeholders holding the game's own components and the fields their code reads; the game
+// opens each by its footprint name.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -259,7 +260,7 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The options window's admin panel, which it instantiates under its debug buttons holder
-		/// for an admin: the buttons' handler, its pages and the button prefab.
+		/// for an admin: the buttons' handler, its pages and the button prefab, and its own buttons.
 		/// </summary>
 		static GameObject DebugButtonsPrefab()
 		{
@@ -284,6 +285,11 @@ namespace GamePlayer
 			// The arrows that turn its pages.
 			UiButton(go, "PreviousPage").onClick.AddPersistentListener(buttons.ChangePage, -1);
 			UiButton(go, "NextPage").onClick.AddPersistentListener(buttons.ChangePage, 1);
+			// Its own buttons: detach it from the window (again: close it), switch to the simple
+			// quests, and the options window's hidden guid button, reached by message.
+			UiButton(go, "Detach").onClick.AddPersistentListener(buttons.DettachOrClose);
+			UiButton(go, "SimpleQuests").onClick.AddPersistentListener(buttons.ToggleSimpleQuests);
+			UiButton(go, "Guid").onClick.AddPersistentListener<string>(buttons.DebugButtonPressed, "SuperSecretGuidButton");
 			buttons._saveGamePrefab = SaveGamePrefab();
 			buttons._finalBoardDebug = FinalBoardDebugPrefab();
 			buttons._gameplayTrackerPrefab = GameplayTrackerPrefab();
@@ -292,7 +298,8 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The admin's save game manager: the player's guid, the saved games (a node for each with
-		/// its load button), and the buttons that save the game and close the window.
+		/// its load button), and the buttons that save the game, start a new game, copy the guid
+		/// (also on each node) and close the window.
 		/// </summary>
 		static GameObject SaveGamePrefab()
 		{
@@ -302,6 +309,8 @@ namespace GamePlayer
 			window._nodeRoot = Child(go, "Nodes").transform;
 			UiButton(go, "Save").onClick.AddPersistentListener(window.SaveGame);
 			UiButton(go, "Close").onClick.AddPersistentListener(window.Hide);
+			UiButton(go, "NewGame").onClick.AddPersistentListener(window.NewGame);
+			UiButton(go, "CopyGuid").onClick.AddPersistentListener(window.CopyGuidToClipboard);
 			window._nodePrefab = Template("SaveGameNode", typeof(RectTransform));
 			SaveGameNode node = window._nodePrefab.AddComponent<SaveGameNode>();
 			node._guid = Tmp(window._nodePrefab, "Guid");
@@ -310,17 +319,21 @@ namespace GamePlayer
 			node._level = Tmp(window._nodePrefab, "Level");
 			node._slot = Tmp(window._nodePrefab, "Slot");
 			UiButton(window._nodePrefab, "Load").onClick.AddPersistentListener(node.LoadGame);
+			UiButton(window._nodePrefab, "CopyGuid").onClick.AddPersistentListener(window.CopyGuidToClipboard);
 			return go;
 		}
 
 		/// <summary>
-		/// The admin's final board panel: a column of symbol texts for each reel, and its close
-		/// button.
+		/// The admin's final board panel: a column of symbol texts for each reel, and its buttons
+		/// that fold the columns, make the panel see-through and close it.
 		/// </summary>
 		static GameObject FinalBoardDebugPrefab()
 		{
 			GameObject go = Template("FinalBoardDebug", typeof(RectTransform), typeof(Canvas));
 			FinalBoardDebug board = go.AddComponent<FinalBoardDebug>();
+			board._canvasGroup = go.AddComponent<CanvasGroup>();
+			UiButton(go, "ExpandCollapse").onClick.AddPersistentListener(board.ToggleExpandCollapse);
+			UiButton(go, "Transparent").onClick.AddPersistentListener(board.ToggleTransparent);
 			board._contentRoot = Child(go, "Content").transform;
 			board._reelPrefab = Template("FinalBoardReel", typeof(RectTransform));
 			board._symbolPrefab = Template("FinalBoardSymbol", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(TextBoxProxy)).GetComponent<TextBoxProxy>();
@@ -330,7 +343,8 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The admin's gameplay tracker: its output, a button for each bankroll run (in the order
-		/// of the run types, which the buttons pass) and its close button.
+		/// of the run types, which the buttons pass), its switches, each passed its label, and its
+		/// close button.
 		/// </summary>
 		static RectTransform GameplayTrackerPrefab()
 		{
@@ -346,11 +360,24 @@ namespace GamePlayer
 				tracker._buttonImages[i] = run.GetComponent<Image>();
 			}
 			UiButton(go, "Close").onClick.AddPersistentListener(tracker.Close);
+			TrackerSwitch(go, "QuestFlow", tracker.QuestFlowButton);
+			TrackerSwitch(go, "Bonus100", tracker.Bonus100Button);
+			TrackerSwitch(go, "UpdateReels", tracker.UpdateReelsButton);
+			TrackerSwitch(go, "DetailedOutput", tracker.DetailedOutputButton);
 			return go.GetComponent<RectTransform>();
 		}
 
+		static void TrackerSwitch(GameObject tracker, string name, UnityEngine.Events.UnityAction<TextBoxProxy> flip)
+		{
+			Button button = UiButton(tracker, name);
+			button.onClick.AddPersistentListener(flip, Text(button.gameObject, "Label"));
+		}
+
 		/// <summary>
-		/// The admin's memory panel (the DebugUI resource): its summary and its close button.
+		/// The admin's memory panel (the DebugUI resource): its summary, its close button and the
+		/// button that shows its main panel: the buttons that list the loaded textures, audio clips,
+		/// meshes or materials (a line each, whose button previews a texture), unload what is unused
+		/// and switch the summary's updates, and the preview with its close button.
 		/// </summary>
 		static GameObject DebugUIPrefab()
 		{
@@ -358,16 +385,46 @@ namespace GamePlayer
 			DebugUI ui = go.AddComponent<DebugUI>();
 			ui._infoText = Text(go, "Info");
 			UiButton(go, "Close").onClick.AddPersistentListener(ui.Close);
+			UiButton(go, "Toggle").onClick.AddPersistentListener(ui.Toggle);
+			ui._mainPanel = Child(go, "Main");
+			ui._mainPanel.SetActive(false);
+			ui._root = Child(ui._mainPanel, "List").transform;
+			ui._buttonsPanel = Child(ui._mainPanel, "Buttons");
+			UiButton(ui._buttonsPanel, "Textures").onClick.AddPersistentListener(ui.UpdateTexturesList);
+			UiButton(ui._buttonsPanel, "AudioClips").onClick.AddPersistentListener(ui.UpdateAudioClipsList);
+			UiButton(ui._buttonsPanel, "Meshes").onClick.AddPersistentListener(ui.UpdateMeshesList);
+			UiButton(ui._buttonsPanel, "Materials").onClick.AddPersistentListener(ui.UpdateMaterialList);
+			UiButton(ui._buttonsPanel, "UnloadUnused").onClick.AddPersistentListener(ui.UnloadUnused);
+			Toggle autoUpdate = Child(ui._buttonsPanel, "AutoUpdate", typeof(Toggle)).GetComponent<Toggle>();
+			autoUpdate.isOn = true;
+			autoUpdate.onValueChanged.AddPersistentListener(ui.ToggleAutoUpdate);
+			ui._previewPanel = Child(ui._mainPanel, "Preview");
+			ui._previewPanel.SetActive(false);
+			ui._preivewPanelText = Text(ui._previewPanel, "Text");
+			ui._previewPanelImage = Child(ui._previewPanel, "Image", typeof(Image)).GetComponent<Image>();
+			UiButton(ui._previewPanel, "Close").onClick.AddPersistentListener(ui.HidePreview);
+
+			GameObject line = Template("DebugUILine", typeof(RectTransform));
+			ui._linePrefab = line.AddComponent<DebugUILine>();
+			ui._linePrefab._text = Text(line, "Text");
+			ui._linePrefab._button = UiButton(line, "Preview");
+			ui._linePrefab._button.onClick.AddPersistentListener(ui._linePrefab.GUIOnClick);
 			return go;
 		}
 
 		/// <summary>
-		/// What the admin's Hide HUD fades: the top bar's root and the machine's bottom bar.
+		/// What the admin's Hide HUD fades: the top bar's root and the machine's bottom bar; and the
+		/// top bar's admin overlay: its button, which shows and hides the holder where the bar puts
+		/// an admin's copy of the options' admin panel.
 		/// </summary>
 		static void HudCanvasGroups()
 		{
 			LobbyTopBar bar = Resources.Load<GameObject>("LobbyTopBar").GetComponent<LobbyTopBar>();
 			bar._rootCanvasGroup = bar.gameObject.AddComponent<CanvasGroup>();
+			bar._debugButton = UiButton(bar.gameObject, "Debug");
+			bar._debugButton.onClick.AddPersistentListener(bar.Debug_ToggleOverlay);
+			bar._debugButtons = Child(bar.gameObject, "DebugButtons");
+			bar._debugButtonsPrefab = Resources.Load<OptionsScreen>("Options")._debugButtonsPrefab;
 			UiManagerSlotMachine ui = _templates.transform.Find("SlotMachineUi").GetComponent<UiManagerSlotMachine>();
 			ui._rootCanvasGroup = ui.gameObject.AddComponent<CanvasGroup>();
 		}

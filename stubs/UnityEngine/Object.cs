@@ -16,8 +16,37 @@ namespace UnityEngine
     public partial class Object
     {
         static int nextInstanceId;
+        // Every object made, as Unity keeps every loaded object: held weakly, so what nothing
+        // references any more goes when the collector runs (Resources.FindObjectsOfTypeAll).
+        static readonly List<WeakReference<Object>> loaded = new List<WeakReference<Object>>();
+        static int loadedPruneAt = 1024;
 
         int m_InstanceID = NewInstanceId();
+
+        public Object()
+        {
+            lock (loaded)
+            {
+                if (loaded.Count >= loadedPruneAt)
+                {
+                    loaded.RemoveAll(r => !r.TryGetTarget(out Object o) || o.m_Destroyed);
+                    loadedPruneAt = Math.Max(1024, loaded.Count * 2);
+                }
+                loaded.Add(new WeakReference<Object>(this));
+            }
+        }
+
+        // The objects that exist (made and not destroyed) and are still referenced.
+        internal static List<Object> Loaded()
+        {
+            var alive = new List<Object>();
+            lock (loaded)
+            {
+                foreach (WeakReference<Object> r in loaded)
+                    if (r.TryGetTarget(out Object o) && !o.m_Destroyed) alive.Add(o);
+            }
+            return alive;
+        }
 
         static int NewInstanceId() { return -System.Threading.Interlocked.Increment(ref nextInstanceId); }
         string m_Name = "";

@@ -43,12 +43,11 @@ namespace UnityEngine
             request.Complete();
             return request;
         }
+        // Every loaded object of the type: the scene's, the registered resources and the assets made
+        // (textures, clips, meshes, materials), while something references them.
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
-            var list = new List<Object>(Host.FindObjects(type, true));
-            foreach (Object o in Host.RegisteredResources())
-                if (Object.IsAlive(o) && type.IsInstanceOfType(o) && !list.Contains(o)) list.Add(o);
-            return list.ToArray();
+            return Object.Loaded().FindAll(type.IsInstanceOfType).ToArray();
         }
 
         // Nothing is held that is not referenced: there is nothing to unload.
