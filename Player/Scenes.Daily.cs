@@ -3,10 +3,10 @@
 // off and locked states, and the hourly Bonus), and the daily wheel window's prefab
 // (DailyWheelWindow with its BonusWheel and the wheel's slice), which the lobby's daily button opens
 // in a game whose footprint names it as its daily bonus, and the hourly bonus's pinata window
-// (HourlyBonusPinataWindow with its pinata, under the name Bonus loads it by when the footprint
-// names no hourly bonus window), and the daily bonus dialog (DailyBonusDialog, the footprint's
-// dailyBonus), which the daily gift opens. Placeholders holding the game's own components and the
-// fields those jobs read.
+// (HourlyBonusPinataWindow with its pinata and its upgrade rows, under the name Bonus loads it by
+// when the footprint names no hourly bonus window), and the daily bonus dialog (DailyBonusDialog,
+// the footprint's dailyBonus), which the daily gift opens. Placeholders holding the game's own
+// components and the fields those jobs read.
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -177,7 +177,8 @@ namespace GamePlayer
 		/// <summary>
 		/// The hourly bonus's pinata window: the pinata it drops in (tapped until it breaks), the
 		/// coin and gem balances, the win banner, the countdown to the next bonus with its gem
-		/// reset, the close button and the admin sliders its Awake reads.
+		/// reset, the close button, the tools and the upgrades, and the admin's buttons (reset,
+		/// show the debug panel, add a point) and the sliders its Awake reads, each writing its text.
 		/// </summary>
 		static void RegisterPinataWindow()
 		{
