@@ -81,6 +81,11 @@ namespace GamePlayer
 			bonus._displayButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
 			bonus._additionalOnButton.onClick.AddPersistentListener(bonus.ButtonClicked_On);
 			bonus._offButton.onClick.AddPersistentListener(bonus.ButtonClicked_Off);
+			// The Facebook connect prompt, hidden until the bonus shows it.
+			Button facebook = UiButton(go, "FacebookConnect");
+			facebook.onClick.AddPersistentListener(bonus.ClickedFacebookButton);
+			bonus._fbConnectObject = facebook.gameObject;
+			bonus._fbConnectObject.SetActive(false);
 			return bonus;
 		}
 

@@ -43,9 +43,10 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The winner bonus's bar: its level, goal and spins, the progress bar with its sparkles
-		/// and fire, and the info and goal met boxes. Its content (the view's root) is hidden
-		/// until the winner bonus's data loads; the top bar holds it under its winner bonus root
-		/// in the lobby (hidden) and the machine's in-game anchor in a machine.
+		/// and fire, and the info and goal met boxes (hidden; its info button pops the info box).
+		/// Its content (the view's root) is hidden until the winner bonus's data loads; the top
+		/// bar holds it under its winner bonus root in the lobby (hidden) and the machine's
+		/// in-game anchor in a machine.
 		/// </summary>
 		static GameObject WinnerBonusBarPrefab()
 		{
@@ -64,8 +65,11 @@ namespace GamePlayer
 			view._fireVfx = new ParticleSystem[0];
 			view._normalVfx = new GameObject[0];
 			view._infoBox = Child(root, "InfoBox").GetComponent<RectTransform>();
+			view._infoBox.gameObject.SetActive(false);
 			view._infoBoxText = Tmp(view._infoBox.gameObject, "Text");
+			UiButton(root, "Info").onClick.AddPersistentListener(view.PopInfoBoxOnClick);
 			view._goalMetBox = Child(root, "GoalMetBox").GetComponent<RectTransform>();
+			view._goalMetBox.gameObject.SetActive(false);
 			view._goalMetBoxlevelText = Tmp(view._goalMetBox.gameObject, "Level");
 			view._goalMetInfoText = Tmp(view._goalMetBox.gameObject, "Text");
 			view._encourageSlider = Child(root, "Encourage").GetComponent<RectTransform>();
@@ -560,8 +564,8 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The quest's overview: the levels' timeline, the single difficulty's info with the
-		/// quest's description and minimum bet, its bet row, the bet buttons and the overlay that
-		/// closes it.
+		/// quest's description and minimum bet, its bet row (a tap selects its bet), the bet
+		/// buttons and the overlay that closes it.
 		/// </summary>
 		static GameObject QuestOverviewPrefab()
 		{
@@ -598,7 +602,8 @@ namespace GamePlayer
 			QuestSelectBets select = multiRow.AddComponent<QuestSelectBets>();
 			select._questLevel = Text(multiRow, "Level");
 			select._questTitle = Text(multiRow, "Title");
-			GameObject row = Child(multiRow, "Row");
+			GameObject row = Child(multiRow, "Row", typeof(Image), typeof(Button));
+			row.GetComponent<Button>().onClick.AddPersistentListener<int>(select.RowSelected, 0);
 			select._rows = new[] { new QuestSelectBets.Row { _root = row, _quest = Text(row, "Quest"), _bonusPercent = Text(row, "BonusPercent"), _minBet = Text(row, "MinBet"), _symbolImage = Child(Child(row, "Symbol"), "Image", typeof(Image)).GetComponent<Image>() } };
 			Set(screen, "_questSelectBets", select);
 			Set(screen, "_multiRowChests", Child(go, "MultiRowChests"));

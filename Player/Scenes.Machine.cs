@@ -4,6 +4,7 @@
 // tuning (reel strips, paytable, paylines) is Resources/tuning - classic.txt.
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace GamePlayer
@@ -205,7 +206,7 @@ namespace GamePlayer
 		static void MachineParts(SlotMachine machine, UiManagerSlotMachine ui)
 		{
 			machine._symbolCollectionManagerPrefab = SymbolCollectionManagerPrefab();
-			ui._spinButton = ButtonWrapper(machine.gameObject, "Spin");
+			ui._spinButton = SpinButton(machine.gameObject, ui);
 			Child(machine.gameObject, "Paylines", typeof(PaylineController));
 			OffScreenCameras cameras = Child(machine.gameObject, "OffScreenCameras", typeof(OffScreenCameras)).GetComponent<OffScreenCameras>();
 			cameras._animationsRoot = Child(cameras.gameObject, "Animations").transform;
@@ -229,11 +230,12 @@ namespace GamePlayer
 		/// The quest bar: the level, the progress bar with its fill and the fill's effects, the
 		/// quest's text, the text that asks for a higher bet, the bonus slider with its double XP
 		/// and the effects of a completed level and of a bet raised or lowered (disabled, copied
-		/// beside themselves).
+		/// beside themselves). A tap on it opens the quest's overview.
 		/// </summary>
 		static void QuestBarParts(QuestBar questBar)
 		{
-			GameObject root = questBar._root = Child(questBar.gameObject, "Root");
+			GameObject root = questBar._root = Child(questBar.gameObject, "Root", typeof(Image), typeof(Button));
+			root.GetComponent<Button>().onClick.AddPersistentListener(questBar.OpenOverviewWindow);
 			questBar._levelText = Text(root, "Level");
 			questBar._normalBg = Child(root, "Background").GetComponent<RectTransform>();
 			questBar._progressBarFillSizeRef = Child(root, "Progress").GetComponent<RectTransform>();
@@ -268,8 +270,8 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// What the layout adds to the machine: its bottom bar (UiManagerSlotMachine) with the spin
-		/// and bet buttons and the bet, last win and free spins balances.
+		/// What the layout adds to the machine: its bottom bar (UiManagerSlotMachine) with the spin,
+		/// bet, bet cycle and paytable buttons and the bet, last win and free spins balances.
 		/// </summary>
 		static SlotMachineExtras SlotMachineExtrasPrefab()
 		{
@@ -283,13 +285,17 @@ namespace GamePlayer
 		{
 			GameObject go = Template("SlotMachineUi", typeof(RectTransform));
 			UiManagerSlotMachine ui = go.AddComponent<UiManagerSlotMachine>();
-			ui._spinButton = ButtonWrapper(go, "Spin");
+			ui._spinButton = SpinButton(go, ui);
 			ui._betPlus = ButtonWrapper(go, "BetPlus");
 			ui._betPlus.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonBetIncrease);
 			ui._betMinus = ButtonWrapper(go, "BetMinus");
 			ui._betMinus.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonBetDecrease);
 			ui._maxBet = ButtonWrapper(go, "MaxBet");
 			ui._maxBet.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonMaxBet);
+			ui._betCycle = ButtonWrapper(go, "BetCycle");
+			ui._betCycle.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonBetCycle);
+			ui._payTable = ButtonWrapper(go, "Paytable");
+			ui._payTable.GetComponent<Button>().onClick.AddPersistentListener(ui.ButtonPaytable);
 			ui._blackLayers = Child(go, "BlackLayers", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			Balance(go, "Bet", CreditBalance.CreditBalanceType.BetAmount);
 			Balance(go, "LastWin", CreditBalance.CreditBalanceType.LastWin);
@@ -454,6 +460,24 @@ namespace GamePlayer
 		static tk2dFcButtonWrapper ButtonWrapper(GameObject parent, string name)
 		{
 			return Child(parent, name, typeof(UnityEngine.UI.Button), typeof(tk2dFcButtonWrapper)).GetComponent<tk2dFcButtonWrapper>();
+		}
+
+		/// <summary>
+		/// The spin button: its EventTrigger's pointer down and pointer up call the machine UI's
+		/// handlers, as the prefab's entries do. A press and release spins; a hold past
+		/// _holdTimeForAutoSpin turns auto-spin on, and a press then turns it off.
+		/// </summary>
+		static tk2dFcButtonWrapper SpinButton(GameObject parent, UiManagerSlotMachine ui)
+		{
+			tk2dFcButtonWrapper spin = ButtonWrapper(parent, "Spin");
+			EventTrigger trigger = spin.gameObject.AddComponent<EventTrigger>();
+			var down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
+			down.callback.AddPersistentListener(ui.Handle_spinButtonButtonDownEvent);
+			var up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
+			up.callback.AddPersistentListener(ui.Handle_spinButtonButtonUpEvent);
+			trigger.triggers.Add(down);
+			trigger.triggers.Add(up);
+			return spin;
 		}
 
 		#endregion

@@ -177,7 +177,9 @@ namespace GamePlayer
 			GameObject go = Template("MasteryStarsTile", typeof(RectTransform));
 			MasteryStarsView view = go.AddComponent<MasteryStarsView>();
 			view._isLobbyCardVersion = true;
-			view._uiRoot = Child(go, "Root");
+			// A tap on the stars opens the mastery window.
+			view._uiRoot = Child(go, "Root", typeof(Image), typeof(Button));
+			view._uiRoot.GetComponent<Button>().onClick.AddPersistentListener(view.OpenMasterStarsWindow);
 			view._starImages = new Image[MASTERY_STARS];
 			for (int i = 0; i < MASTERY_STARS; i++)
 			{

@@ -289,7 +289,9 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The lobby's bottom bar: its gift box and daily challenges buttons and the daily gift.
+		/// The lobby's bottom bar: its gift box and daily challenges buttons, the card collection
+		/// button with its lock and the place of its locked tooltip, the machines button (the tiled
+		/// lobby) and the daily gift.
 		/// </summary>
 		static GameObject BottomBarPrefab()
 		{
@@ -298,6 +300,11 @@ namespace GamePlayer
 			bar._goldPassRoot = Child(go, "GoldPass");
 			UiButton(go, "Gifts").onClick.AddPersistentListener(bar.ShowGiftBoxPressed);
 			UiButton(go, "DailyChallenges").onClick.AddPersistentListener(bar.ShowDailyChallenges);
+			Button cards = UiButton(go, "CardCollection");
+			cards.onClick.AddPersistentListener(bar.ShowCollectableCardWindow);
+			Set(bar, "_cardCollectionLockIcon", Child(cards.gameObject, "Lock").transform);
+			Set(bar, "_cardCollectionTooltipParent", Child(cards.gameObject, "Tooltip").transform);
+			UiButton(go, "Machines").onClick.AddPersistentListener(bar.ShowSlotMachineSelection);
 			DailyGiftButton(go);
 			return go;
 		}
@@ -388,7 +395,8 @@ namespace GamePlayer
 		const int VIP_LEVELS = 8;
 
 		/// <summary>
-		/// The VIP window: a node for each VIP tier with its subscription, price and state.
+		/// The VIP window: a node for each VIP tier with its subscription, price and state, its
+		/// subscribe and info buttons, the info popup that opens and the tooltip, which a tap hides.
 		/// </summary>
 		static GameObject VipSubscriptionPrefab()
 		{
@@ -400,8 +408,10 @@ namespace GamePlayer
 			window._spinner.SetActive(false);
 			window._totalDailyCoins = Text(go, "TotalDailyCoins");
 			window._totalMonthlyVip = Text(go, "TotalMonthlyVip");
-			window._tooltipRoot = Child(go, "Tooltip").GetComponent<RectTransform>();
+			window._tooltipRoot = Child(go, "Tooltip", typeof(Image), typeof(Button)).GetComponent<RectTransform>();
+			window._tooltipRoot.GetComponent<Button>().onClick.AddPersistentListener(window.HideTooltip);
 			window._tooltipRoot.gameObject.SetActive(false);
+			window._popUpPrefab = VipSubscriptionInfoPopUpPrefab();
 			window._tooltipText = Text(window._tooltipRoot.gameObject, "Text");
 
 			GameObject node = Template("VipSubscriptionNode", typeof(RectTransform));
@@ -428,8 +438,25 @@ namespace GamePlayer
 			// One root for each state: coming soon, locked, unlocked, active.
 			n._stateRoots = new[] { Child(node, "ComingSoon"), Child(node, "Locked"), Child(node, "Unlocked"), Child(node, "Active") };
 			n._infoRoot = Child(node, "Info");
-			n._infoButtonRoot = Child(node, "InfoButton");
+			Button info = UiButton(node, "InfoButton");
+			info.onClick.AddPersistentListener(n.InfoClicked);
+			n._infoButtonRoot = info.gameObject;
+			UiButton(node, "Subscribe").onClick.AddPersistentListener(n.SubscribeClicked);
 			return go;
+		}
+
+		/// <summary>
+		/// A VIP subscription's info: its text (the subscription's name, price, store, daily coins
+		/// and monthly VIP points) and its close button.
+		/// </summary>
+		static VipSubscriptionInfoPopUp VipSubscriptionInfoPopUpPrefab()
+		{
+			GameObject go = Template("VipSubscriptionInfoPopUp", typeof(RectTransform));
+			VipSubscriptionInfoPopUp popUp = go.AddComponent<VipSubscriptionInfoPopUp>();
+			popUp._text = Text(go, "Text");
+			popUp._baseText = "VIP %SUBNAME% SUBSCRIPTION\n%PRICE% a month, through the %PLATFORM%.\n%COINGIFT% coins every day\n%POINTSGIFT% VIP points every month";
+			UiButton(go, "Close").onClick.AddPersistentListener(popUp.Hide);
+			return popUp;
 		}
 
 		/// <summary>
@@ -465,7 +492,8 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The top bar's buy button, shown as a single buy (it opens the coin store) or, while a sale
-		/// runs, as a deal (it shows the sale); and its gem button (the coin store's gem page).
+		/// runs, as a deal (it shows the sale); its gem button (the coin store's gem page); and its
+		/// VIP button, shown in the lobby, which opens the VIP subscription window.
 		/// </summary>
 		static void TopBarButtons(LobbyTopBar bar)
 		{
@@ -474,6 +502,10 @@ namespace GamePlayer
 			UiButton(bar._buyButtonSingleRoot, "Button").onClick.AddPersistentListener(bar.AddCreditsButton);
 			UiButton(bar._buyButtonDealRoot, "Button").onClick.AddPersistentListener(bar.DealButton);
 			UiButton(bar.gameObject, "AddGems").onClick.AddPersistentListener(bar.AddGemsButton);
+			bar._vipButtonW = ButtonWrapper(bar.gameObject, "Vip");
+			bar._vipButton = bar._vipButtonW.transform;
+			Button vip = bar._vipButtonW.GetComponent<Button>();
+			vip.onClick.AddPersistentListener<Button>(bar.VipButtonPressed, vip);
 		}
 
 		/// <summary>

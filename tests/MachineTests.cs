@@ -47,11 +47,20 @@ public class MachineTests : IDisposable
     // The player presses the spin button and plays until done() or the machine is ready again.
     static bool Spin(Func<bool> done = null)
     {
-        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
-        ui.Handle_spinButtonButtonDownEvent();
-        ui.Handle_spinButtonButtonUpEvent(null);
+        PressSpin();
         Host.RunUntil(() => !TestScene.InFirstMachine(), 5f);
         return Play(done);
+    }
+
+    // The player's finger on the machine's spin button (its EventTrigger): down, held for the
+    // given seconds of game time, and up.
+    internal static void PressSpin(float hold = 0f)
+    {
+        EventTrigger spin = UiManager.instance._slotMachineUi._spinButton.GetComponent<EventTrigger>();
+        var finger = new PointerEventData { button = PointerEventData.InputButton.Left };
+        spin.OnPointerDown(finger);
+        Host.Run(hold);
+        spin.OnPointerUp(finger);
     }
 
     // Frames (in game time: the spins are held) until done() or, with none, until the machine is
@@ -134,6 +143,28 @@ public class MachineTests : IDisposable
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
+    // A press and release of the spin button spins once and charges the bet; a hold past the
+    // auto-spin time turns auto-spin on, which spins on by itself until a tap turns it off.
+    [Fact]
+    public void TheSpinButtonSpinsAndAHoldAutoSpinsUntilATap()
+    {
+        SlotMachineModel model = Start(5);
+        PersistedData save = DataPersister.instance._data;
+        double coins = save.numCoins;
+        Assert.True(Spin());
+        Assert.Equal(1, model._numSpins);
+        Assert.Equal(coins - model.GetBetAmount() + model._currentSpinResultSummary._totalPayout, save.numCoins, 6);
+        PressSpin(UiManager.instance._slotMachineUi._holdTimeForAutoSpin + 0.1f);
+        Assert.True(SlotMachine.instance._isAutoSpinning);
+        Assert.True(Play(() => model._numSpins >= 4));
+        PressSpin();
+        Assert.False(SlotMachine.instance._isAutoSpinning);
+        Assert.True(Play());
+        int spins = model._numSpins;
+        Assert.False(Host.RunUntil(() => model._numSpins > spins, 5f));
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
     // The bet buttons, tapped in the machine: max bet raises the bet to the highest, bet - lowers
     // it a step and bet + raises it again, with the quest bar playing their effects.
     [Fact]
@@ -158,16 +189,13 @@ public class MachineTests : IDisposable
     public void AQuickStopLandsOnThePaidBoard()
     {
         SlotMachineModel model = Start(7);
-        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
         int quickStops = 0;
         ReelSpinManager.instance.OnQuickStop += () => quickStops++;
         for (int spin = 0; spin < 12; spin++)
         {
-            ui.Handle_spinButtonButtonDownEvent();
-            ui.Handle_spinButtonButtonUpEvent(null);
+            PressSpin();
             Host.Run(spin % 2 == 0 ? 0.3f : 0.7f);
-            ui.Handle_spinButtonButtonDownEvent();
-            ui.Handle_spinButtonButtonUpEvent(null);
+            PressSpin();
             Assert.True(Play());
             Assert.Equal(spin + 1, quickStops);
             SymbolSpriteData[][] board = model._symbolCollectionManagerModel._finalBoard;

@@ -15,6 +15,11 @@ namespace UnityEngine.EventSystems
 		void OnPointerDown(PointerEventData eventData);
 	}
 
+	public interface IPointerUpHandler : IEventSystemHandler
+	{
+		void OnPointerUp(PointerEventData eventData);
+	}
+
 	public interface IBeginDragHandler : IEventSystemHandler
 	{
 		void OnBeginDrag(PointerEventData eventData);

@@ -32,6 +32,9 @@ namespace UnityEngine.Events
 		public int m_IntArgument;
 		public bool m_BoolArgument;
 		public string m_StringArgument;
+		// A call to a method of no parameter set on an event with a value (Unity's Void mode): the
+		// value is not handed to it.
+		public bool m_Void;
 
 		internal void Invoke()
 		{
@@ -111,6 +114,14 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
 
 		/// <summary>
+		/// An inspector call to a method of no parameter, kept when the event's object is copied.
+		/// </summary>
+		public void AddPersistentListener(UnityAction call)
+		{
+			m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name, m_Void = true });
+		}
+
+		/// <summary>
 		/// An inspector call that is handed the event's own value (Unity's dynamic call), kept
 		/// when the event's object is copied.
 		/// </summary>
@@ -123,6 +134,11 @@ namespace UnityEngine.Events
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
 			{
+				if (call.m_Void)
+				{
+					call.Invoke();
+					continue;
+				}
 				call.m_Target.GetType().GetMethod(call.m_MethodName, new[] { typeof(T0) }).Invoke(call.m_Target, new object[] { arg0 });
 			}
 			foreach (UnityAction<T0> call in _listeners.ToArray())
