@@ -53,9 +53,7 @@ public class LobbyTests : IDisposable
             server.TuningJson = tuning.ToString();
         });
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
-        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
-        ui.Handle_spinButtonButtonDownEvent();
-        ui.Handle_spinButtonButtonUpEvent(null);
+        MachineTests.PressSpin();
 
         DailyChallengePopupWindow popup = null;
         Assert.True(Scenes.Run(() => (popup = UnityEngine.Object.FindObjectOfType<DailyChallengePopupWindow>()) != null, 20f));
@@ -65,8 +63,7 @@ public class LobbyTests : IDisposable
         Assert.Equal("1/1", popup._view._progressBarText.text);
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
         int spins = SlotMachine.instance._model._numSpins;
-        ui.Handle_spinButtonButtonDownEvent();
-        ui.Handle_spinButtonButtonUpEvent(null);
+        MachineTests.PressSpin();
         Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == spins + 1 && TestScene.InFirstMachine() && popup == null, 20f));
         Assert.Equal(coins - SlotMachine.instance._model.GetBetAmount() + SlotMachine.instance._model._currentSpinResultSummary._totalPayout + 5000, data.numCoins, 6);
     }
@@ -149,9 +146,7 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._isShown, 10f));
         TimedEventQuestDialog.instance.transform.Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
-        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
-        ui.Handle_spinButtonButtonDownEvent();
-        ui.Handle_spinButtonButtonUpEvent(null);
+        MachineTests.PressSpin();
         Assert.True(Scenes.Run(() => TimedEventQuestDialog.instance != null && TimedEventQuestDialog.instance._completeRoot.activeSelf && TimedEventQuestDialog.instance._isShown, 20f));
         Assert.True(Scenes.Run(() => SlotMachine.instance._state == SlotMachine.State.Idle && !SlotMachine.instance._isHandlingEndOfSpin, 5f));
         Assert.Equal(9000, TimedEventQuestsManager.instance.Reward._coinReward);
@@ -203,5 +198,98 @@ public class LobbyTests : IDisposable
 
         Sidebar.instance._backButton.onClick.Invoke();
         Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition, 20f));
+    }
+
+    // The window of type T, once it has shown.
+    static T Shown<T>() where T : WindowV2
+    {
+        T window = null;
+        Assert.True(Scenes.Run(() => (window = UnityEngine.Object.FindObjectOfType<T>()) != null && window._isShown, 10f), typeof(T).Name);
+        return window;
+    }
+
+    // The buttons that only an inspector call reaches, from the Player's start. In the machine:
+    // bet cycle moves the bet, the winner bonus's info pops its box, the quest bar opens the
+    // quest's overview, whose row sets its bet and closes it, and the paytable button opens the
+    // paytable. In the lobby: the machines button opens the tiled lobby, where a tile's mastery
+    // stars open the mastery window; the locked card collection shows its tooltip; the VIP button
+    // opens the VIP window, where the locked tier's subscribe shows a tooltip that a tap hides, the
+    // unlocked tier's info opens its popup and its subscribe goes to billing, which answers unpaid.
+    [Fact]
+    public void TheMachinesAndLobbysButtonsOpenTheirScreens()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["skus"] += "\nsub_bronze\t9.99\nsub_silver\t19.99";
+            // Two bonus levels: the quest's overview shows its rows.
+            tuning["_bpl"] = "0,1,0\n2,1.5,0";
+            tuning["_vipRawData"] = "Bronze,1000,0.0,1.0,1.0,sub_bronze\nSilver,4000,0.1,1.1,1.1,sub_silver";
+            server.TuningJson = tuning.ToString();
+            server.PromosJson = "[{\"_id\": \"subscriptions\", \"_type\": \"subscription_data\", \"_trigger\": \"manual\", \"_startDateUTC\": \"2020-01-01T00:00:00Z\", \"_endDateUTC\": \"2099-01-01T00:00:00Z\", \"_comboInfo\": ["
+                + "{\"_sku\": \"sub_bronze\", \"_coinAmount\": 25000, \"_vipPoints\": 500, \"_actions\": \"\"}, {\"_sku\": \"sub_silver\", \"_coinAmount\": 50000, \"_vipPoints\": 1000, \"_actions\": \"\"}]}]";
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        SlotMachineModel model = SlotMachine.instance._model;
+        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+        double bet = model._currentBetAmount;
+        TestScene.Tap(ui._betCycle);
+        Assert.NotEqual(bet, model._currentBetAmount);
+        Assert.True(Scenes.Run(() => WinnerBonusView.instance != null && WinnerBonusView.instance._uiRoot.gameObject.activeInHierarchy, 5f));
+        TestScene.Tap(WinnerBonusView.instance, "Root/Info");
+        Assert.True(WinnerBonusView.instance._infoBox.gameObject.activeSelf);
+
+        TestScene.Tap(QuestBar.instance, "Root");
+        QuestOverviewScreen overview = Shown<QuestOverviewScreen>();
+        QuestSelectBets rows = overview.GetComponentInChildren<QuestSelectBets>(true);
+        Assert.True(Scenes.Run(() => rows.gameObject.activeInHierarchy, 5f));
+        TestScene.Tap(rows, "Row");
+        Assert.True(Scenes.Run(() => overview == null, 5f));
+        Assert.Equal(model._betAmounts[rows._rows[0]._betIndex], model._currentBetAmount);
+
+        TestScene.Tap(ui._payTable);
+        Paytable paytable = Shown<Paytable>();
+        TestScene.Tap(WindowManager.instance._backClickButton);
+        Assert.True(Scenes.Run(() => paytable == null, 5f));
+        UiManager.instance.GoBack();
+        Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition && !WindowManager.instance.IsBlocked(), 20f));
+        TestScene.Tap(LobbyBottomBar.instance, "Machines");
+        Assert.True(Scenes.Run(() => UILobby.instance.gameObject.activeSelf, 5f));
+        MasteryStarsView stars = null;
+        Assert.True(Scenes.Run(() => (stars = UnityEngine.Object.FindObjectOfType<MasteryStarsView>()) != null && stars._uiRoot.activeInHierarchy, 10f));
+        TestScene.Tap(stars, "Root");
+        MasteryStarsWindow mastery = null;
+        Assert.True(Scenes.Run(() => (mastery = UnityEngine.Object.FindObjectOfType<MasteryStarsWindow>()) != null && mastery._shown && !UiManager.instance._inStateTransition, 10f));
+        TestScene.Tap(mastery, "Close");
+        Assert.True(Scenes.Run(() => mastery == null || !mastery.gameObject.activeSelf, 5f));
+        TestScene.Tap(UILobby.instance._container, "Close");
+        Assert.True(Scenes.Run(() => !UILobby.instance.gameObject.activeSelf && !WindowManager.instance.IsBlocked(), 5f));
+
+        Transform tooltip = LobbyBottomBar.instance.transform.Find("CardCollection/Tooltip");
+        Assert.True(CardManagerModel.IsLocked);
+        TestScene.Tap(LobbyBottomBar.instance, "CardCollection");
+        Assert.True(Scenes.Run(() => tooltip.GetComponentInChildren<SmallTooltipBox>() != null, 5f));
+
+        TestScene.Tap(LobbyTopBar.instance._vipButton);
+        VipSubscriptionWindow vip = Shown<VipSubscriptionWindow>();
+        VipSubscriptionNode[] tiers = vip.GetComponentsInChildren<VipSubscriptionNode>();
+        TestScene.Tap(tiers[1], "Subscribe");
+        Assert.True(Scenes.Run(() => vip._tooltipRoot.gameObject.activeSelf && vip._tooltipRoot.localScale == Vector3.one, 5f));
+        Assert.Equal("VIP Silver is required to subscribe", vip._tooltipText.text);
+        TestScene.Tap(vip._tooltipRoot);
+        Assert.True(Scenes.Run(() => !vip._tooltipRoot.gameObject.activeSelf, 5f));
+        TestScene.Tap(tiers[0], "InfoButton");
+        VipSubscriptionInfoPopUp info = UnityEngine.Object.FindObjectOfType<VipSubscriptionInfoPopUp>();
+        Assert.Equal("25,000 coins every day\n500 VIP points every month", info._text.text);
+        TestScene.Tap(info, "Close");
+        Assert.False(info.gameObject.activeSelf);
+        string billing = null;
+        Application.LogCallback log = (message, stack, type) => billing = message.StartsWith("GoogleIAB stand-in: purchase") ? message : billing;
+        Application.logMessageReceived += log;
+        TestScene.Tap(tiers[0], "Subscribe");
+        Application.logMessageReceived -= log;
+        Assert.Equal("GoogleIAB stand-in: purchase of sub_bronze not paid: cancelled", billing);
+        Assert.True(vip._isShown && !vip._spinner.activeSelf);
     }
 }
