@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
 // Invoke runs the persistent calls (set in the inspector; copied with the object; an event with a value
-// hands it to them), then the listeners in the order they were added.
+// hands it to those that take it), then the listeners in the order they were added.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
