@@ -85,8 +85,10 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The side bar: its scroll view's height, the settings button in the lobby and the lobby
-		/// and paytable buttons in a machine.
+		/// The side bar: its scroll view's height, the settings, help (the FAQ), about, rate us,
+		/// Facebook connect (with its label), fan page and exit buttons in the lobby and in a
+		/// machine, and the lobby and paytable buttons in a machine; the age button that it shows
+		/// in both, and the version text.
 		/// </summary>
 		static GameObject SidebarPrefab()
 		{
@@ -95,14 +97,34 @@ namespace GamePlayer
 			sidebar._scrollRectHeight = Child(go, "Scroll", typeof(ScrollRect)).GetComponent<RectTransform>();
 			sidebar._lobbyHeight = 600f;
 			sidebar._inGameHeight = 700f;
-			Button settings = UiButton(sidebar._scrollRectHeight.gameObject, "Settings");
+			GameObject scroll = sidebar._scrollRectHeight.gameObject;
+			Button settings = UiButton(scroll, "Settings");
 			settings.onClick.AddPersistentListener(sidebar.SettingsButtonPressed);
-			sidebar._backButton = UiButton(sidebar._scrollRectHeight.gameObject, "Lobby");
-			sidebar._lobbyButtons.Add(settings);
-			sidebar._inGameButtons.Add(settings);
+			Button help = UiButton(scroll, "Help");
+			help.onClick.AddPersistentListener(sidebar.Clicked_GetHelp);
+			Button about = UiButton(scroll, "About");
+			about.onClick.AddPersistentListener(sidebar.Clicked_About);
+			Button rate = UiButton(scroll, "RateUs");
+			rate.onClick.AddPersistentListener(sidebar.Clicked_RateUs);
+			sidebar._fbConnectButton = UiButton(scroll, "Facebook");
+			sidebar._fbConnectButton.onClick.AddPersistentListener(sidebar.FacebookButtonPressed);
+			sidebar._fbConnectButtonText = Text(sidebar._fbConnectButton.gameObject, "Text");
+			Button fanPage = UiButton(scroll, "FanPage");
+			fanPage.onClick.AddPersistentListener(sidebar.FanPageButtonPressed);
+			sidebar._exitButton = UiButton(scroll, "Exit");
+			sidebar._exitButton.onClick.AddPersistentListener(sidebar.Clicked_Exit);
+			sidebar._backButton = UiButton(scroll, "Lobby");
+			foreach (Button button in new[] { settings, help, about, rate, sidebar._fbConnectButton, fanPage, sidebar._exitButton })
+			{
+				sidebar._lobbyButtons.Add(button);
+				sidebar._inGameButtons.Add(button);
+			}
 			sidebar._inGameButtons.Add(sidebar._backButton);
-			sidebar._paytableButton = UiButton(sidebar._scrollRectHeight.gameObject, "Paytable");
+			sidebar._paytableButton = UiButton(scroll, "Paytable");
 			sidebar._inGameButtons.Add(sidebar._paytableButton);
+			sidebar._ageGateButton = UiButton(scroll, "Age");
+			sidebar._ageGateButton.onClick.AddPersistentListener(sidebar.Clicked_Age);
+			sidebar._version = Tmp(go, "Version");
 			return go;
 		}
 

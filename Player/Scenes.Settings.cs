@@ -46,7 +46,7 @@ namespace GamePlayer
 		static void RegisterSettings(PrefabFootprintConfig footprint)
 		{
 			footprint.cloudSync = Window(CloudSyncPrefab());
-			footprint.deviceGuidConflict = Window(Template("DeviceGuidConflict", typeof(RectTransform), typeof(DeviceGuidConflictDialog)));
+			footprint.deviceGuidConflict = Window(DeviceGuidConflictPrefab());
 			footprint.downloadingAndError = Window(DownloadingAndErrorPrefab());
 			footprint.update = Window(UpdateDialogPrefab());
 			footprint.locationGate = Window(LocationGatePrefab());
@@ -71,12 +71,34 @@ namespace GamePlayer
 			loading._sliderRoot = Child(loading.gameObject, "SliderRoot").GetComponent<RectTransform>();
 		}
 
+		/// <summary>
+		/// One of the options' buttons, calling its handler.
+		/// </summary>
+		static GameObject OptionsButton(GameObject options, string name, UnityEngine.Events.UnityAction handler)
+		{
+			Button button = UiButton(options, name);
+			button.onClick.AddPersistentListener(handler);
+			return button.gameObject;
+		}
+
 		static GameObject CloudSyncPrefab()
 		{
 			GameObject go = Template("CloudSync", typeof(RectTransform));
 			CloudSyncDialog dialog = go.AddComponent<CloudSyncDialog>();
 			dialog._bodyText1 = Tmp(go, "Body1");
 			dialog._bodyText2 = Tmp(go, "Body2");
+			UiButton(go, "Yes").onClick.AddPersistentListener(dialog.YesButtonClicked);
+			UiButton(go, "No").onClick.AddPersistentListener(dialog.NoButtonClicked);
+			return go;
+		}
+
+		/// <summary>
+		/// The device guid conflict: its Retry makes this device the guid's.
+		/// </summary>
+		static GameObject DeviceGuidConflictPrefab()
+		{
+			GameObject go = Template("DeviceGuidConflict", typeof(RectTransform));
+			UiButton(go, "Retry").onClick.AddPersistentListener(go.AddComponent<DeviceGuidConflictDialog>().Retry);
 			return go;
 		}
 
@@ -122,10 +144,18 @@ namespace GamePlayer
 			return go;
 		}
 
+		/// <summary>
+		/// The location gate: the player's guid with its copy button, and the requests of a
+		/// refund and of the device's whitelisting.
+		/// </summary>
 		static GameObject LocationGatePrefab()
 		{
 			GameObject go = Template("LocationGate", typeof(RectTransform));
-			go.AddComponent<LocationGateScreen>()._guid = Text(go, "Guid");
+			LocationGateScreen gate = go.AddComponent<LocationGateScreen>();
+			gate._guid = Text(go, "Guid");
+			UiButton(go, "CopyGuid").onClick.AddPersistentListener(gate.CopyGuid);
+			UiButton(go, "RequestRefund").onClick.AddPersistentListener(gate.RequestRefund);
+			UiButton(go, "RequestWhitelist").onClick.AddPersistentListener(gate.RequestWhitelist);
 			return go;
 		}
 
@@ -163,8 +193,9 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The FAQ: three panels side by side (categories, a category's questions, the answer with
-		/// its links), with the prefabs of the category and question buttons, the page and the
-		/// links.
+		/// its links and its back button), with the prefabs of the category and question buttons,
+		/// the page (held inactive in the window, its back button paging back to the categories)
+		/// and the links.
 		/// </summary>
 		static GameObject FaqPrefab()
 		{
@@ -181,11 +212,15 @@ namespace GamePlayer
 			Set(faq, "_questionBody", Text(answer, "Body"));
 			Set(faq, "_questionBodyCentered", Text(answer, "BodyCentered"));
 			Set(faq, "_linksRoot", Child(answer, "Links").GetComponent<RectTransform>());
+			UiButton(answer, "Back").onClick.AddPersistentListener(faq.QuestionBackOnClick);
 
-			GameObject page = Template("FaqPage", typeof(RectTransform));
+			GameObject page = Child(go, "FaqPage");
+			page.SetActive(false);
 			FaqPage p = page.AddComponent<FaqPage>();
 			Set(p, "_title", Text(page, "Title"));
-			Set(p, "_backButton", UiButton(page, "Back"));
+			Button back = UiButton(page, "Back");
+			back.onClick.AddPersistentListener(faq.CategoryBackOnClick);
+			Set(p, "_backButton", back);
 			Set(p, "_buttonsRoot", Child(page, "Questions").GetComponent<RectTransform>());
 			Set(faq, "_faqPagePrefab", p);
 			faq._faqButtonPrefab = FaqButtonPrefab("FaqCategoryButton");
@@ -228,9 +263,10 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The review questionnaire: a start page, the overall rating (the page whose rating under
-		/// five hides the store's review area) and the finish page that pays, each with its
-		/// progress arrow.
+		/// The review questionnaire: a start page with its answers, the overall rating (the page
+		/// whose rating under five hides the store's review area) with its five stars and submit,
+		/// and the finish page that pays, whose store's review area holds the review button; each
+		/// page with its progress arrow.
 		/// </summary>
 		static GameObject ReviewQuestionnairePrefab()
 		{
@@ -253,7 +289,17 @@ namespace GamePlayer
 				a._checkmark = Child(arrow, "Checkmark");
 			}
 			screen._appStoreFilterPage = 1;
+			foreach (string answer in new[] { "Yes", "No" })
+			{
+				UiButton(screen._pages[0]._pageRoot, answer).onClick.AddPersistentListener(screen.SubmitAnswerAndMoveOn, answer.ToLowerInvariant());
+			}
+			for (int star = 1; star <= 5; star++)
+			{
+				UiButton(screen._pages[1]._pageRoot, "Star" + star).onClick.AddPersistentListener(screen.StarClicked, star.ToString());
+			}
+			UiButton(screen._pages[1]._pageRoot, "Submit").onClick.AddPersistentListener(screen.Submit);
 			screen._appStoreReviewArea = Child(screen._pages[2]._pageRoot, "AppStoreReview");
+			UiButton(screen._appStoreReviewArea, "Review").onClick.AddPersistentListener(screen.ReviewButtonPressed);
 			return go;
 		}
 

@@ -477,8 +477,11 @@ namespace GamePlayer
 		}
 
 		/// <summary>
-		/// The options: the music, sound and notifications switches, and the holder of the admin
-		/// panel that the window instantiates for an admin.
+		/// The options: the music, sound and notifications switches; the buttons of the paytable
+		/// (shown in a machine), restore purchases, quit, Facebook connect (with its label), review,
+		/// feedback, FAQ, contact us (shown to payers), age, rate us, fan page and the e-mail and
+		/// text invites; the version text; and the holder of the admin panel that the window
+		/// instantiates for an admin.
 		/// </summary>
 		static GameObject OptionsPrefab()
 		{
@@ -492,6 +495,20 @@ namespace GamePlayer
 			notifications.GetComponent<Button>().onClick.AddPersistentListener<string>(notifications.SendMessage, "ButtonPressed");
 			options._notificationsToggle._onState = Child(options._notificationsToggle.gameObject, "On", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
 			options._notificationsToggle._offState = Child(options._notificationsToggle.gameObject, "Off", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+			options._paytableButton = OptionsButton(go, "Paytable", options.ShowPaytable);
+			options._restorePurchasesButton = OptionsButton(go, "RestorePurchases", options.RestorePurchasesButtonPressed);
+			options._closeGameButton = OptionsButton(go, "Quit", options.QuitButtonPressed);
+			options._fbConnectButtonText = Text(OptionsButton(go, "Facebook", options.FacebookButtonPressed), "Text");
+			options._reviewGameButton = OptionsButton(go, "Review", options.ReviewButtonPressed);
+			options._feedbackButton = OptionsButton(go, "Feedback", options.FeedbackButtonPressed).transform;
+			OptionsButton(go, "Faq", options.FaqButtonPressed);
+			options._contactUsButton = OptionsButton(go, "ContactUs", options.Clicked_GetHelp);
+			OptionsButton(go, "Age", options.Clicked_Age);
+			OptionsButton(go, "RateUs", options.Clicked_RateUs);
+			OptionsButton(go, "FanPage", options.FanPageButtonPressed);
+			OptionsButton(go, "EmailFriend", options.EmailFriendButtonPressed);
+			OptionsButton(go, "TextFriend", options.TextFriendButtonPressed);
+			options._version = Text(go, "Version");
 			options._debugButtons = Child(go, "DebugButtons");
 			options._debugButtonsPrefab = DebugButtonsPrefab();
 			return go;

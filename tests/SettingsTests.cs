@@ -14,6 +14,8 @@ public class SettingsTests : IDisposable
 
     public void Dispose()
     {
+        Application.logMessageReceived -= Logged;
+        ZENLANIX.Debug._handleLogCallback -= Logged;
         DataPersister.IsAdmin = false;
         DebugButtonsHandler._visibleHud = true;
         TestScene.AgeGateAnswer = "25";
@@ -260,5 +262,198 @@ public class SettingsTests : IDisposable
         LobbyTopBar.instance.OptionsButtonPressed();
         Assert.True(Scenes.Run(() => Shown(OptionsScreen.instance), 5f));
         return OptionsScreen.instance;
+    }
+
+    readonly System.Collections.Generic.List<string> _log = new System.Collections.Generic.List<string>();
+
+    void Logged(string message, string stack, LogType type)
+    {
+        _log.Add(message);
+    }
+
+    // What the game's logger and the stand-ins log from here on.
+    System.Collections.Generic.List<string> Logs()
+    {
+        Application.logMessageReceived += Logged;
+        ZENLANIX.Debug._handleLogCallback += Logged;
+        return _log;
+    }
+
+    // The window of this type, once shown.
+    static T Opened<T>() where T : WindowV2
+    {
+        T window = null;
+        Assert.True(Scenes.Run(() => Shown(window = UnityEngine.Object.FindObjectOfType<T>()), 5f), typeof(T).Name + " is not shown");
+        return window;
+    }
+
+    // The window of this template (its footprint name), once shown.
+    static WindowV2 Opened(string template)
+    {
+        WindowV2 window = null;
+        Assert.True(Scenes.Run(() => (window = Array.Find(UnityEngine.Object.FindObjectsOfType<WindowV2>(), w => w.name.StartsWith(template) && w._isShown)) != null, 5f), template + " is not shown");
+        return window;
+    }
+
+    // The window closed with its close button, as a player closes it.
+    static void Close(WindowV2 window)
+    {
+        window.CloseButton();
+        Assert.True(Scenes.Run(() => window == null || !window._isShown, 5f));
+    }
+
+    // The side bar's button at this path, the side bar opened with the top bar's menu button.
+    static void TapSidebar(string button)
+    {
+        TestScene.Tap(LobbyTopBar.instance, "Menu");
+        Assert.True(Scenes.Run(() => Shown(Sidebar.instance), 5f));
+        TestScene.Tap(Sidebar.instance, "Scroll/" + button);
+        Scenes.Run(() => false, 0.5f);
+    }
+
+    // The FAQ's list at the page that it shows (0 the categories, 1 a category's questions, 2 the
+    // answer) once its slide has ended.
+    static bool AtPage(FaqWindow faq, int page)
+    {
+        RectTransform list = faq.transform.Find("ListView").GetComponent<RectTransform>();
+        return Scenes.Run(() => Mathf.Approximately(list.anchoredPosition.x, -800f * page), 2f);
+    }
+
+    // In the lobby, the side bar shows the version and the Facebook label; its help button opens
+    // the FAQ, whose category, question and back buttons page it; about, the age gate (which its
+    // close button closes once an age is typed) and the quit dialog open from theirs; the Facebook press ends in the
+    // stand-in's cancelled login, the rate and fan page presses in the store and web view
+    // stand-ins.
+    [Fact]
+    public void TheSidebarsButtonsOpenTheFaqAboutTheAgeGateAndTheQuitDialog()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        var log = Logs();
+        TestScene.Tap(LobbyTopBar.instance, "Menu");
+        Assert.True(Scenes.Run(() => Shown(Sidebar.instance), 5f));
+        Assert.Equal(AppVersion.fullVersionStr, Sidebar.instance._version.text);
+        Assert.Equal("Connect", Sidebar.instance._fbConnectButtonText.text);
+        TestScene.Tap(Sidebar.instance, "Scroll/Help");
+        FaqWindow faq = Opened("Faq").GetComponent<FaqWindow>();
+        TestScene.Tap(faq.GetComponentInChildren<FaqCategoryButton>());
+        Assert.True(AtPage(faq, 1));
+        TestScene.Tap(faq.GetComponentInChildren<FaqPage>().GetComponentInChildren<FaqCategoryButton>());
+        Assert.True(AtPage(faq, 2));
+        TestScene.Tap(faq, "ListView/Answer/Back");
+        Assert.True(AtPage(faq, 1));
+        TestScene.Tap(faq.GetComponentInChildren<FaqPage>(), "Back");
+        Assert.True(AtPage(faq, 0));
+        Close(faq.GetComponent<WindowV2>());
+
+        TapSidebar("About");
+        Close(Opened("About"));
+        TapSidebar("Age");
+        AgeGateScreen gate = Opened<AgeGateScreen>();
+        // Its close button shows, and closes it once an age is typed.
+        TestScene.Tap(gate, "Digit3");
+        TestScene.Tap(gate, "Close");
+        Assert.True(Scenes.Run(() => AgeGateScreen.instance == null, 5f));
+
+        TapSidebar("Facebook");
+        Assert.Contains(log, line => line.StartsWith("Sidebar: FB connect error!"));
+        TapSidebar("RateUs");
+        Assert.Contains(log, line => line.Contains("store review page not opened"));
+        TapSidebar("FanPage");
+        Assert.Contains(log, line => line.Contains("web view not opened"));
+        TapSidebar("Exit");
+        Assert.Equal("Quit?", Opened<GenericDialog>()._title1.text);
+    }
+    // The options' button of this name, the options opened with the top bar's options button.
+    static void TapOptions(string button)
+    {
+        TestScene.Tap(Options(), button);
+        Scenes.Run(() => false, 0.5f);
+    }
+
+    // In the first machine, the options show the version and the Facebook label, the paytable
+    // button and no contact us for a player who has paid nothing: the paytable, the age gate and
+    // the quit dialog open from their buttons; restore purchases goes to the billing stand-in's
+    // inventory; FAQ and feedback end in the game's log that no help is set up; Facebook in
+    // the stand-in's cancelled login; review, rate and fan page in the store and web view
+    // stand-ins. A payer's options show contact us, which opens the FAQ.
+    [Fact]
+    public void TheOptionsButtonsReachTheirHandlers()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        var log = Logs();
+        OptionsScreen options = OpenOptions();
+        Assert.Equal(AppVersion.fullVersionStr, options._version.text);
+        Assert.Equal("Connect", options._fbConnectButtonText.text);
+        Assert.True(options._paytableButton.activeSelf);
+        Assert.False(options._contactUsButton.activeSelf);
+        TapOptions("Paytable");
+        Paytable paytable = null;
+        Assert.True(Scenes.Run(() => (paytable = UnityEngine.Object.FindObjectOfType<Paytable>()) != null && paytable._isShown, 5f));
+        Close(paytable);
+
+        // The restore asks the billing stand-in's inventory (in the app's first two minutes, once
+        // the game's cooldown has passed).
+        int at = log.Count;
+        TapOptions("RestorePurchases");
+        Assert.Contains(log.GetRange(at, log.Count - at), line => line.StartsWith("IAPManager: QueryInventoryCor"));
+        TapOptions("Faq");
+        TapOptions("Feedback");
+        Assert.Equal(2, log.FindAll(line => line.StartsWith("ShowFaq: NO HELP IS SETUP")).Count);
+        TapOptions("Facebook");
+        Assert.Contains(log, line => line.StartsWith("Sidebar: FB connect error!"));
+        TapOptions("Review");
+        TapOptions("RateUs");
+        Assert.Equal(2, log.FindAll(line => line.Contains("store review page not opened")).Count);
+        TapOptions("FanPage");
+        Assert.Contains(log, line => line.Contains("web view not opened"));
+        TapOptions("Age");
+        AgeGateScreen gate = Opened<AgeGateScreen>();
+        TestScene.Tap(gate, "Digit3");
+        TestScene.Tap(gate, "Close");
+        Assert.True(Scenes.Run(() => AgeGateScreen.instance == null, 5f));
+        TapOptions("Quit");
+        GenericDialog quit = Opened<GenericDialog>();
+        Assert.Equal("Quit?", quit._title1.text);
+        Close(quit);
+
+        // A payer's save: one purchase made.
+        DataPersister.instance._data.purchasedSkus = new System.Collections.Generic.Dictionary<string, int> { { "coins_099", 1 } };
+        Assert.True(OpenOptions()._contactUsButton.activeSelf);
+        TapOptions("ContactUs");
+        Opened("Faq");
+    }
+    // The review questionnaire, opened as the classic machine's review step opens it after a big
+    // win: a start page's answer moves it on to the overall rating, whose submit waits for a star;
+    // five stars and submit finish it, which pays the tuning's 10,000 coins and keeps the store's
+    // review area, whose review button sends the player to the store stand-in; back from there
+    // (the app paused and resumed) the questionnaire closes.
+    [Fact]
+    public void TheQuestionnairesAnswerStarsAndSubmitFinishItAndTheStoreReviewClosesIt()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        UiManager.instance.ShowReviewQuestionnaireScreen();
+        ReviewQuestionnaireScreen screen = Opened<ReviewQuestionnaireScreen>();
+        Transform overall = screen._pages[1]._pageRoot.transform;
+        TestScene.Tap(screen, "Start/Yes");
+        Assert.True(overall.gameObject.activeSelf);
+        TestScene.Tap(overall, "Submit");
+        Assert.False(screen._pages[2]._pageRoot.activeSelf);
+        double coins = DataPersister.instance._data.numCoins;
+        TestScene.Tap(overall, "Star5");
+        TestScene.Tap(overall, "Submit");
+        Assert.True(screen._pages[2]._pageRoot.activeSelf);
+        Assert.Equal(coins + 10000, (double)DataPersister.instance._data.numCoins);
+        Assert.True(Scenes.Run(() => !overall.gameObject.activeSelf, 1f));
+
+        TestScene.Tap(screen._appStoreReviewArea.transform, "Review");
+        Host.Pause(true);
+        Host.Pause(false);
+        Assert.True(Scenes.Run(() => screen == null, 5f));
     }
 }
