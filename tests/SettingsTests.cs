@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using GamePlayer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,10 +8,25 @@ using Xunit;
 // The settings and system dialogs, met as a new player meets them: the game boots as the Player
 // starts it; the age gate asks for the player's age at the first start (LobbyTopBar), the version
 // check offers the update (RemoteSaves.CheckVersion), and the options window holds the admin panel
-// for an admin. Buttons are pressed as their prefabs' buttons press them.
+// for an admin; the side bar's and the options' buttons, the review questionnaire's and the cloud
+// sync dialog's. Buttons are pressed as their prefabs' buttons press them.
 public class SettingsTests : IDisposable
 {
     GameServer.Server _server;
+    // What the game's logger and the stand-ins log.
+    readonly List<string> _log = new List<string>();
+
+    public SettingsTests()
+    {
+        Host.Reset();
+        Application.logMessageReceived += Logged;
+        ZENLANIX.Debug._handleLogCallback += Logged;
+    }
+
+    void Logged(string message, string stack, LogType type)
+    {
+        _log.Add(message);
+    }
 
     public void Dispose()
     {
@@ -264,21 +280,6 @@ public class SettingsTests : IDisposable
         return OptionsScreen.instance;
     }
 
-    readonly System.Collections.Generic.List<string> _log = new System.Collections.Generic.List<string>();
-
-    void Logged(string message, string stack, LogType type)
-    {
-        _log.Add(message);
-    }
-
-    // What the game's logger and the stand-ins log from here on.
-    System.Collections.Generic.List<string> Logs()
-    {
-        Application.logMessageReceived += Logged;
-        ZENLANIX.Debug._handleLogCallback += Logged;
-        return _log;
-    }
-
     // The window of this type, once shown.
     static T Opened<T>() where T : WindowV2
     {
@@ -321,16 +322,14 @@ public class SettingsTests : IDisposable
 
     // In the lobby, the side bar shows the version and the Facebook label; its help button opens
     // the FAQ, whose category, question and back buttons page it; about, the age gate (which its
-    // close button closes once an age is typed) and the quit dialog open from theirs; the Facebook press ends in the
-    // stand-in's cancelled login, the rate and fan page presses in the store and web view
-    // stand-ins.
+    // close button closes once an age is typed) and the quit dialog open from theirs; the Facebook
+    // press ends in the stand-in's cancelled login, the rate and fan page presses in the store and
+    // web view stand-ins.
     [Fact]
     public void TheSidebarsButtonsOpenTheFaqAboutTheAgeGateAndTheQuitDialog()
     {
-        Host.Reset();
         _server = TestScene.FirstStart();
         Assert.True(TestScene.BackToLobby());
-        var log = Logs();
         TestScene.Tap(LobbyTopBar.instance, "Menu");
         Assert.True(Scenes.Run(() => Shown(Sidebar.instance), 5f));
         Assert.Equal(AppVersion.fullVersionStr, Sidebar.instance._version.text);
@@ -357,11 +356,11 @@ public class SettingsTests : IDisposable
         Assert.True(Scenes.Run(() => AgeGateScreen.instance == null, 5f));
 
         TapSidebar("Facebook");
-        Assert.Contains(log, line => line.StartsWith("Sidebar: FB connect error!"));
+        Assert.Contains(_log, line => line.StartsWith("Sidebar: FB connect error!"));
         TapSidebar("RateUs");
-        Assert.Contains(log, line => line.Contains("store review page not opened"));
+        Assert.Contains(_log, line => line.Contains("store review page not opened"));
         TapSidebar("FanPage");
-        Assert.Contains(log, line => line.Contains("web view not opened"));
+        Assert.Contains(_log, line => line.Contains("web view not opened"));
         TapSidebar("Exit");
         Assert.Equal("Quit?", Opened<GenericDialog>()._title1.text);
     }
@@ -381,10 +380,8 @@ public class SettingsTests : IDisposable
     [Fact]
     public void TheOptionsButtonsReachTheirHandlers()
     {
-        Host.Reset();
         _server = TestScene.FirstStart();
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
-        var log = Logs();
         OptionsScreen options = OpenOptions();
         Assert.Equal(AppVersion.fullVersionStr, options._version.text);
         Assert.Equal("Connect", options._fbConnectButtonText.text);
@@ -397,19 +394,19 @@ public class SettingsTests : IDisposable
 
         // The restore asks the billing stand-in's inventory (in the app's first two minutes, once
         // the game's cooldown has passed).
-        int at = log.Count;
+        int at = _log.Count;
         TapOptions("RestorePurchases");
-        Assert.Contains(log.GetRange(at, log.Count - at), line => line.StartsWith("IAPManager: QueryInventoryCor"));
+        Assert.Contains(_log.GetRange(at, _log.Count - at), line => line.StartsWith("IAPManager: QueryInventoryCor"));
         TapOptions("Faq");
         TapOptions("Feedback");
-        Assert.Equal(2, log.FindAll(line => line.StartsWith("ShowFaq: NO HELP IS SETUP")).Count);
+        Assert.Equal(2, _log.FindAll(line => line.StartsWith("ShowFaq: NO HELP IS SETUP")).Count);
         TapOptions("Facebook");
-        Assert.Contains(log, line => line.StartsWith("Sidebar: FB connect error!"));
+        Assert.Contains(_log, line => line.StartsWith("Sidebar: FB connect error!"));
         TapOptions("Review");
         TapOptions("RateUs");
-        Assert.Equal(2, log.FindAll(line => line.Contains("store review page not opened")).Count);
+        Assert.Equal(2, _log.FindAll(line => line.Contains("store review page not opened")).Count);
         TapOptions("FanPage");
-        Assert.Contains(log, line => line.Contains("web view not opened"));
+        Assert.Contains(_log, line => line.Contains("web view not opened"));
         TapOptions("Age");
         AgeGateScreen gate = Opened<AgeGateScreen>();
         TestScene.Tap(gate, "Digit3");
@@ -421,7 +418,7 @@ public class SettingsTests : IDisposable
         Close(quit);
 
         // A payer's save: one purchase made.
-        DataPersister.instance._data.purchasedSkus = new System.Collections.Generic.Dictionary<string, int> { { "coins_099", 1 } };
+        DataPersister.instance._data.purchasedSkus = new Dictionary<string, int> { { "coins_099", 1 } };
         Assert.True(OpenOptions()._contactUsButton.activeSelf);
         TapOptions("ContactUs");
         Opened("Faq");
@@ -434,7 +431,6 @@ public class SettingsTests : IDisposable
     [Fact]
     public void TheQuestionnairesAnswerStarsAndSubmitFinishItAndTheStoreReviewClosesIt()
     {
-        Host.Reset();
         _server = TestScene.FirstStart();
         Assert.True(TestScene.BackToLobby());
         UiManager.instance.ShowReviewQuestionnaireScreen();
@@ -455,5 +451,51 @@ public class SettingsTests : IDisposable
         Host.Pause(true);
         Host.Pause(false);
         Assert.True(Scenes.Run(() => screen == null, 5f));
+    }
+    // The options' Facebook button with a login answered as the stand-in's user of this id.
+    static void ConnectFacebook(string id)
+    {
+        Facebook.Unity.FacebookStandIn.AnswerNextLogin(new Facebook.Unity.AccessToken("token", id), "Ann");
+        TestScene.Tap(Options(), "Facebook");
+    }
+
+    // A start on another device (a new process with a new device id) that plays with the first
+    // server; its player, in the lobby, connects the Facebook id that the first device's player
+    // connected, and is asked which save to keep.
+    void ConnectOnAnotherDevice(GameServer.Server first)
+    {
+        Host.Pause(true);
+        Host.Quit();
+        Facebook.Unity.FB.LogOut();
+        Host.Reset();
+        typeof(HelperMethods).GetField("_deviceId", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        SocialNetworkFacebook._nextLoginAllowed = 0f;
+        TestScene.FirstStart(server => Environment.SetEnvironmentVariable(RemoteSaves.SERVER_URL_SETTING, first.Url)).Dispose();
+        Assert.True(TestScene.BackToLobby());
+        ConnectFacebook("fb-cloud");
+    }
+
+    // A player who played on one device with Facebook connected starts on a second device and
+    // connects there: the game finds the first device's save for the Facebook id and asks which
+    // to keep; No keeps this device's save. On a third device, Yes loads the first one's.
+    [Fact]
+    public void TheCloudSyncDialogsNoKeepsThisSaveAndYesLoadsTheOther()
+    {
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        ConnectFacebook("fb-cloud");
+        Assert.True(Scenes.Run(() => DataPersister.instance._data.fbUserId == "fb-cloud", 5f));
+        string other = DataPersister.instance._data.guid;
+
+        ConnectOnAnotherDevice(_server);
+        string guid = DataPersister.instance._data.guid;
+        Assert.NotEqual(other, guid);
+        TestScene.Tap(Opened<CloudSyncDialog>(), "No");
+        Assert.True(Scenes.Run(() => CloudSyncDialog.instance == null, 5f));
+        Assert.Equal(guid, DataPersister.instance._data.guid);
+
+        ConnectOnAnotherDevice(_server);
+        TestScene.Tap(Opened<CloudSyncDialog>(), "Yes");
+        Assert.True(Scenes.Run(() => DataPersister.instance._data.guid == other && UiManager.instance._state == UiState.Lobby, 20f));
     }
 }
