@@ -19,6 +19,8 @@ public class SettingsTests : IDisposable
     public SettingsTests()
     {
         Host.Reset();
+        // A Facebook login is let through at once, as in a new process.
+        SocialNetworkFacebook._nextLoginAllowed = 0f;
         Application.logMessageReceived += Logged;
         ZENLANIX.Debug._handleLogCallback += Logged;
     }
@@ -34,6 +36,13 @@ public class SettingsTests : IDisposable
         ZENLANIX.Debug._handleLogCallback -= Logged;
         DataPersister.IsAdmin = false;
         DebugButtonsHandler._visibleHud = true;
+        // The Facebook user that a test logged in, and the next login's time, as a new process
+        // has them.
+        if (Facebook.Unity.FB.IsLoggedIn)
+        {
+            Facebook.Unity.FB.LogOut();
+        }
+        SocialNetworkFacebook._nextLoginAllowed = 0f;
         TestScene.AgeGateAnswer = "25";
         TestScene.Unload(_server);
     }
