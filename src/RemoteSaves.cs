@@ -220,11 +220,12 @@ public class RemoteSaves : MonoBehaviour
 	/// <summary>
 	/// Uploads the save (its checksum first, then its json, as on disk). The answer assigns the
 	/// guid of a new player or finds the save this device played before, and brings tuning data
-	/// when asked for, or on the first save.
+	/// when asked for, on the first save, or while the game holds none (a loaded or kept cloud save
+	/// clears TuningDataManager._tuningDataDownloaded to force a refresh).
 	/// </summary>
 	public void Save(string json, int rid, string validatingMessage, bool forceGetTuningData)
 	{
-		StartCoroutine(SaveCor(json, rid, validatingMessage, forceGetTuningData || _firstSave));
+		StartCoroutine(SaveCor(json, rid, validatingMessage, forceGetTuningData || _firstSave || (TuningDataManager.instance != null && !TuningDataManager.instance._tuningDataDownloaded)));
 	}
 
 	IEnumerator SaveCor(string json, int rid, string validatingMessage, bool getTuningData)

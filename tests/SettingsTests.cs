@@ -502,6 +502,8 @@ public class SettingsTests : IDisposable
         TestScene.Tap(Opened<CloudSyncDialog>(), "No");
         Assert.True(Scenes.Run(() => CloudSyncDialog.instance == null, 5f));
         Assert.Equal(guid, DataPersister.instance._data.guid);
+        // The kept save asks the server for the tuning again, which No cleared to force it.
+        Assert.True(Scenes.Run(() => TuningDataManager.instance._tuningDataDownloaded, 10f));
 
         ConnectOnAnotherDevice(_server);
         TestScene.Tap(Opened<CloudSyncDialog>(), "Yes");
