@@ -684,6 +684,9 @@ public class QuestManager : MonoBehaviour
 				UiManager.instance.ShowChestUnlocked(chestUnlockInfo);
 			}
 
+			// A reached mystery gift opens once the level-up's windows have all closed.
+			WindowManager.instance._onWindowCloseAndQueueEmpty += ShowMysteryGift;
+
 			// _level is one-based, so passing it as an index looks up the quest one level above
 			// the one just finished.
 			Quest nextQuest = GetQuest(_currentQuest._themeId, _currentQuest._level);
@@ -708,7 +711,6 @@ public class QuestManager : MonoBehaviour
 			{
 				yield return 1;
 			}
-			MysteryGiftWindow.TryShowForCollecting();
 
 			// Puts back the bet that was saved when a FreeMaxBet quest forced max bet, and clears
 			// it so the next timed quest saves again.
@@ -878,6 +880,12 @@ public class QuestManager : MonoBehaviour
 			SlotMachine.instance._uiManagerSlotMachine.ShowNewBetUnlocked();
 		}
 		WindowManager.instance._onWindowCloseAndQueueEmpty -= ShowNewBetUnlocked;
+	}
+
+	void ShowMysteryGift()
+	{
+		WindowManager.instance._onWindowCloseAndQueueEmpty -= ShowMysteryGift;
+		MysteryGiftWindow.TryShowForCollecting();
 	}
 
 	void ShowRewardSlider()

@@ -115,9 +115,9 @@ public class QuestTests
     // level 1 quest to completion; the reward screen shows, the player is level 2, is given the
     // level's card pack and, level 2's quest being a free max bet, the screen that says it is
     // earned opens once the reward closes. Closed, the free max bet's start screen shows; past its
-    // countdown the player spins at the max bet for nothing for its 30 seconds; then its winnings
-    // count up, its reward shows and level 3's quest starts at the bet played before. Level 2's
-    // mystery gift, opened with its button, pays once.
+    // countdown level 2's mystery gift opens once and pays once; the player spins at the max bet for
+    // nothing for its 30 seconds; then its winnings count up, its reward shows and level 3's quest
+    // starts at the bet played before. The gift's button opens the next gift, which pays nothing.
     [Fact]
     public void ThePlayersQuestListLevelsANewPlayerUpToItsFreeMaxBetWhichRunsItsTime()
     {
@@ -177,13 +177,24 @@ public class QuestTests
             Assert.Equal("30 seconds", start._secondsText.text);
             TestScene.Tap(start._continueButton.GetComponent<Button>());
             Assert.True(Host.RunUntil(() => start == null, 10f));
+            float ends = Time.time + 30f;
+            // Level 2 reached the first mystery gift (the tuning's _mysteryGift): it opens once the
+            // level-up's windows have closed, and its collect button pays its coins once.
+            PersistedData data = DataPersister.instance._data;
+            double before = data.numCoins;
+            MysteryGiftWindow gift = null;
+            Assert.True(Scenes.Run(() => (gift = Object.FindObjectOfType<MysteryGiftWindow>()) != null && gift._shown && !gift._inStateTransition, 20f));
+            Assert.True(gift._collectStateGos[0].activeSelf);
+            Scenes.Run(() => false, 1f);
+            TestScene.Tap(gift, "Collect/CollectButton");
+            TestScene.Tap(gift, "Collect/CollectButton");
+            Assert.Equal(before + 50000, data.numCoins, 6);
+            Assert.True(Scenes.Run(() => gift == null, 5f));
             double max = model._betAmountsForLevel[model._betAmountsForLevel.Length - 1];
             Assert.True(max > bet);
             Assert.Equal(max, model._currentBetAmount);
             // It spins until its time is up, each spin at the max bet and costing nothing.
-            PersistedData data = DataPersister.instance._data;
             FreeMaxBetCountUpScreen countUp = null;
-            float ends = Time.time + 30f;
             Assert.True(Host.RunUntil(() =>
             {
                 BigWinText bigWin = Core.Get<BigWinText>();
@@ -211,17 +222,18 @@ public class QuestTests
             Assert.True(Host.RunUntil(() => QuestManager.instance.GetCurrentQuest()._level == 3 && TestScene.InFirstMachine(), 20f));
             Assert.Equal(bet, model._currentBetAmount);
 
-            // Level 2 reached the first mystery gift (the tuning's _mysteryGift): the gift's button
-            // opens it to be collected, and its collect button pays its coins once.
-            double before = data.numCoins;
+            // Its button opens it on the next gift's level: it pays nothing and, closed, does not
+            // come back.
             UiManager.instance.MysteryGiftButtonPressed();
-            MysteryGiftWindow gift = null;
             Assert.True(Scenes.Run(() => (gift = Object.FindObjectOfType<MysteryGiftWindow>()) != null && gift._shown && !gift._inStateTransition, 20f));
-            Assert.True(gift._collectStateGos[0].activeSelf);
             Scenes.Run(() => false, 1f);
+            Assert.Equal("10", gift._giftLevelTxt.text);
+            before = data.numCoins;
             TestScene.Tap(gift, "Collect/CollectButton");
-            TestScene.Tap(gift, "Collect/CollectButton");
-            Assert.Equal(before + 50000, data.numCoins, 6);
+            Assert.Equal(before, data.numCoins, 6);
+            gift.CloseButtonOnClick();
+            Assert.True(Scenes.Run(() => gift == null, 5f));
+            Assert.False(Scenes.Run(() => Object.FindObjectOfType<MysteryGiftWindow>() != null, 3f));
         }
         finally
         {

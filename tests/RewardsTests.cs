@@ -63,10 +63,16 @@ public class RewardsTests : IDisposable
 
     // The static models (winner bonus, mastery stars, mystery gift, trophy cards) hook the save,
     // the tuning and the level-up of the first boot of a process: after an earlier boot they are
-    // given this boot's, as a new process has them.
+    // given this boot's, as a new process has them; the full-screen windows' stacks hold none of an
+    // earlier boot's windows.
     internal static void HookModelsToThisBoot()
     {
         const BindingFlags STATIC = BindingFlags.Static | BindingFlags.NonPublic;
+        foreach (string stack in new[] { "_windows", "_windowsForHiding" })
+        {
+            ((Stack<iWindow>)typeof(FullScreenWindow).GetField(stack, STATIC).GetValue(null)).Clear();
+        }
+        FullScreenWindow._lastWindowHidingCallback = null;
         foreach (Type model in new[] { typeof(WinnerBonusModel), typeof(MasteryStarsModel) })
         {
             model.GetMethod("OnPersistedDataLoaded", STATIC).Invoke(null, new object[] { Save });
