@@ -69,7 +69,11 @@ public class CreditsFlow : FlowMechanics, IRequireSlotMachine {
     double payout = TournamentDataManager.instance.CheckPointsToCoinsGuam(winAmount);
     WinnerBonusModel.UpdateWinnerBonus(payout);
     MasteryStarsModel.CheckForMasteryStars(payout, _slotMachine._themeId);
-    WinnerBonusModel.PotentiallyShowRewardScreen();
+    // A filled bar brings one reward window: free spins go on behind it, so it is not asked for
+    // again while one is up.
+    if (FindObjectOfType<WinnerBonusRewardScreen>() == null) {
+      WinnerBonusModel.PotentiallyShowRewardScreen();
+    }
     
     // The ratio is payout over bet, e.g. 500 won on a bet of 50 gives a ratio of 10 for the
     // big-win tier lookup.

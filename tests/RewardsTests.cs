@@ -9,8 +9,8 @@ using Xunit;
 
 // The store's and the rewards' jobs from the Player's start: a paid purchase's receipt checked by
 // the server, its VIP points and the next tier's store, a gem package, a Facebook login's connect
-// bonus, a rewarded video with none available, a win in the winner bonus and the mastery stars, and
-// a mystery gift reached on a level-up.
+// bonus, a rewarded video with none available, a win in the winner bonus and the mastery stars, the
+// winner bonus's reward filled as free spins start, and a mystery gift reached on a level-up.
 public class RewardsTests : IDisposable
 {
     GameServer.Server _server;
@@ -294,6 +294,51 @@ public class RewardsTests : IDisposable
         MasteryStarsView tile = null;
         Assert.True(Run(() => (tile = UnityEngine.Object.FindObjectOfType<MasteryStarsView>()) != null && tile._uiRoot.activeSelf));
         Assert.Equal(stars, tile._starImages.Count(star => star.gameObject.activeSelf));
+    }
+
+    // Frames in game time (the spins are held) until done(), the player tapping the big-win text
+    // (the free spins' banners) whenever it waits for a tap.
+    static bool Play(Func<bool> done, float seconds = 30f)
+    {
+        BigWinText bigWin = Core.Get<BigWinText>();
+        return Host.RunUntil(() =>
+        {
+            if (bigWin._isWaitingForInput)
+            {
+                TestScene.Tap(bigWin._clickCaptureCanvas.GetComponent<UnityEngine.UI.Button>());
+            }
+            return done();
+        }, seconds);
+    }
+
+    // The winner bonus's round ends (three levels passed, one spin left: 35,000) on a spin whose
+    // scatters win free spins: its reward window opens once, the free spins go on behind it, and
+    // its collect button pays the reward once; none opens again as they end.
+    [Fact]
+    public void AWinnerBonusFilledAsFreeSpinsStartOpensOneWindowAndPaysOnce()
+    {
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(22));
+        Assert.True(Run(TestScene.InFirstMachine, 40f));
+        HookModelsToThisBoot();
+        for (int level = 0; level < 3; level++)
+        {
+            WinnerBonusModel.LevelUpWinnerBonus();
+        }
+        WinnerBonusModel.SetWinnerBonusSpinsToOne();
+        Assert.Equal(35000, WinnerBonusModel.CalculateReward());
+        SlotMachineModel model = SlotMachine.instance._model;
+        UiManager.instance._slotMachineUi.Handle_spinButtonButtonDownEvent();
+        UiManager.instance._slotMachineUi.Handle_spinButtonButtonUpEvent(null);
+        WinnerBonusRewardScreen screen = null;
+        Assert.True(Play(() => (screen = UnityEngine.Object.FindObjectOfType<WinnerBonusRewardScreen>()) != null && screen._shown && !screen._inStateTransition));
+        int left = model._numFreeSpins;
+        Assert.True(Play(() => model._numFreeSpins <= left - 2));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<WinnerBonusRewardScreen>());
+        double coins = Save.numCoins;
+        TestScene.Tap(screen, "Collect");
+        Assert.Equal(coins + 35000, (double)Save.numCoins);
+        Assert.True(Play(() => !SlotMachine.instance._isFreeSpinningOrWonFreeSpins && TestScene.InFirstMachine(), 60f));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<WinnerBonusRewardScreen>());
     }
 
     // In the lobby, the winner bonus's reward window pays what its levels earned and closes on its
