@@ -75,7 +75,14 @@ public class UpdateDialog : WindowV2
 
 	public void NoThanksClicked()
 	{
-		DataPersister.instance._log.nextOptionalVersionForDialog = RemoteSaves.instance._versionOptional + 1;
 		TryHide(false);
+	}
+
+	// Only an optional update hides (CanHide): closed with whichever button, its version is not
+	// offered again.
+	protected override void OnBeforeHide()
+	{
+		base.OnBeforeHide();
+		DataPersister.instance._log.nextOptionalVersionForDialog = RemoteSaves.instance._versionOptional + 1;
 	}
 }

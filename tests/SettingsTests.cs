@@ -113,6 +113,28 @@ public class SettingsTests : IDisposable
         Assert.True(Scenes.Run(() => Shown(UpdateDialog.instance), 5f));
     }
 
+    // An optional update closed with its Close button is not offered at the next start on the
+    // device, and is offered again once the server offers a newer version.
+    [Fact]
+    public void AnOptionalUpdateClosedIsNotOfferedAtTheNextStart()
+    {
+        int version = AppVersion._VersionNumber + 1;
+        UpdateDialog dialog = UpdateOffered(server => server.OptionalVersion = version);
+        TestScene.Tap(dialog._closeButton.transform);
+        Assert.True(Scenes.Run(() => UpdateDialog.instance == null, 5f));
+        Host.Pause(true);
+        Host.Quit();
+        _server.Dispose();
+
+        Host.Reset();
+        _server = TestScene.Start(server => server.OptionalVersion = version);
+        Assert.True(Scenes.Run(() => Brain._fullyLoaded, 40f));
+        Assert.False(Scenes.Run(() => UpdateDialog.instance != null, 5f));
+        _server.OptionalVersion++;
+        RemoteSaves.instance.CheckVersion();
+        Assert.True(Scenes.Run(() => Shown(UpdateDialog.instance), 5f));
+    }
+
     // The options' notifications switch shows the saved setting: on for a new player, off once
     // the player has turned notifications off. When the game goes to the background the tuning's
     // reminders are scheduled a day apart, and none once notifications are off.
