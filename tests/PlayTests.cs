@@ -6,7 +6,8 @@ using Xunit;
 
 // Playing a machine: the game boots as the Player starts it, a new player is taken into the first
 // theme of the lobby (the classic machine, Resources/tuning - classic.txt), and spins with the
-// machine's spin button. Spin outcomes come from the stand-in server, drawn from a seeded source.
+// machine's spin button or the device's space key; the device's back key leaves it. Spin outcomes
+// come from the stand-in server, drawn from a seeded source.
 public class PlayTests
 {
     // Boots a first start with the server's draws seeded, runs until the game has entered the
@@ -146,6 +147,42 @@ public class PlayTests
             Spin();
             Assert.Equal(SlotMachineModel.SpinType.Paid, model._spinType);
             Assert.Equal(after - bet + SlotMachine.instance._lastSpinResultSummary._totalPayout, Coins, 6);
+        });
+    }
+
+    // The host presses a device key for a frame and releases it.
+    static void PressKey(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Host.Frame();
+        Input.SetKey(key, false);
+        Host.Frame();
+    }
+
+    // The device's keys reach the game (Brain.Update): space spins in the machine; the back key
+    // there asks whether to go back to the lobby, and a yes takes the player there; in the lobby,
+    // with the HUD hidden by the admin panel's Hide HUD, the back key shows it again and asks
+    // nothing.
+    [Fact]
+    public void TheDevicesSpaceKeySpinsAndItsBackKeyLeavesTheMachineOrShowsAHiddenHud()
+    {
+        Play(23, () =>
+        {
+            PressKey(KeyCode.Space);
+            Assert.True(SlotMachine.instance._isSpinning);
+            Assert.True(RunUntil(TestScene.InFirstMachine, 20f));
+
+            PressKey(KeyCode.Escape);
+            Assert.True(Scenes.Run(() => GenericDialog.instance != null && GenericDialog.instance._isShown, 5f));
+            Assert.Equal("Are You Sure?", GenericDialog.instance._title1.text);
+            TestScene.Tap(GenericDialog.instance, "Yes");
+            Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition, 20f));
+
+            DebugButtonsHandler.SetHudVisible(false);
+            PressKey(KeyCode.Escape);
+            Assert.True(DebugButtonsHandler._visibleHud);
+            Assert.Equal(1f, LobbyTopBar.instance._rootCanvasGroup.alpha);
+            Assert.False(Scenes.Run(() => GenericDialog.instance != null, 1f));
         });
     }
 }
