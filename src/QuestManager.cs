@@ -684,7 +684,8 @@ public class QuestManager : MonoBehaviour
 				UiManager.instance.ShowChestUnlocked(chestUnlockInfo);
 			}
 
-			// A reached mystery gift opens once the level-up's windows have all closed.
+			// A reached mystery gift opens once the level-up's windows have all closed, once.
+			WindowManager.instance._onWindowCloseAndQueueEmpty -= ShowMysteryGift;
 			WindowManager.instance._onWindowCloseAndQueueEmpty += ShowMysteryGift;
 
 			// _level is one-based, so passing it as an index looks up the quest one level above

@@ -68,11 +68,6 @@ public class RewardsTests : IDisposable
     internal static void HookModelsToThisBoot()
     {
         const BindingFlags STATIC = BindingFlags.Static | BindingFlags.NonPublic;
-        foreach (string stack in new[] { "_windows", "_windowsForHiding" })
-        {
-            ((Stack<iWindow>)typeof(FullScreenWindow).GetField(stack, STATIC).GetValue(null)).Clear();
-        }
-        FullScreenWindow._lastWindowHidingCallback = null;
         foreach (Type model in new[] { typeof(WinnerBonusModel), typeof(MasteryStarsModel) })
         {
             model.GetMethod("OnPersistedDataLoaded", STATIC).Invoke(null, new object[] { Save });

@@ -185,8 +185,12 @@ static class TestScene
         DownloadRequest._unloadRefCount = 0;
         DynamicTuningManager._tuning = null;
         QuestRewardScreen._blocking = false;
-        // The clicks an earlier boot cached for its last full-screen window's hiding, and its
-        // store's billing listeners.
+        // The full-screen windows an earlier boot left (destroyed) on the window stacks, the clicks
+        // it cached for its last full-screen window's hiding, and its store's billing listeners.
+        foreach (string stack in new[] { "_windows", "_windowsForHiding" })
+        {
+            ((System.Collections.Generic.Stack<iWindow>)typeof(FullScreenWindow).GetField(stack, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        }
         FullScreenWindow._lastWindowHidingCallback = null;
         Prime31.GoogleIABStandIn.Reset();
         // The daily challenges read the day once a frame, and wait for a popup on its way: no
