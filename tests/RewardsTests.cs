@@ -322,8 +322,7 @@ public class RewardsTests : IDisposable
         WinnerBonusModel.SetWinnerBonusSpinsToOne();
         Assert.Equal(35000, WinnerBonusModel.CalculateReward());
         SlotMachineModel model = SlotMachine.instance._model;
-        UiManager.instance._slotMachineUi.Handle_spinButtonButtonDownEvent();
-        UiManager.instance._slotMachineUi.Handle_spinButtonButtonUpEvent(null);
+        MachineTests.PressSpin();
         WinnerBonusRewardScreen screen = null;
         Assert.True(Play(() => (screen = UnityEngine.Object.FindObjectOfType<WinnerBonusRewardScreen>()) != null && screen._shown && !screen._inStateTransition));
         int left = model._numFreeSpins;
@@ -334,6 +333,8 @@ public class RewardsTests : IDisposable
         Assert.Equal(coins + 35000, (double)Save.numCoins);
         Assert.True(Play(() => !SlotMachine.instance._isFreeSpinningOrWonFreeSpins && TestScene.InFirstMachine(), 60f));
         Assert.Null(UnityEngine.Object.FindObjectOfType<WinnerBonusRewardScreen>());
+        // Its last level collected turned the bonus off for this session; the next test's boot is a new one.
+        WinnerBonusModel._bonusOff = false;
     }
 
     // In the lobby, the winner bonus's reward window pays what its levels earned and closes on its
