@@ -23,8 +23,12 @@ namespace GamePlayer
 			foreach (JToken promo in promos)
 			{
 				all.Add(promo);
-				// The bundle's popup is asked for by the bundle's name.
+				// The bundle's popup is asked for by the bundle's name (the subscriptions' data has none).
 				string bundle = (string)promo["_url"];
+				if (bundle == null)
+				{
+					continue;
+				}
 				Host.RegisterBundleAsset(bundle, bundle, LoyaltyCard(PromoPrefab(bundle), (int)tuning["_ls"], (int?)promo["_comboInfo"][0]["_stamps"] ?? 0));
 			}
 			_server.PromosJson = all.ToString();

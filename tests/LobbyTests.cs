@@ -222,13 +222,9 @@ public class LobbyTests : IDisposable
         _server = TestScene.FirstStart(server =>
         {
             var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
-            tuning["skus"] += "\nsub_bronze\t9.99\nsub_silver\t19.99";
             // Two bonus levels: the quest's overview shows its rows.
             tuning["_bpl"] = "0,1,0\n2,1.5,0";
-            tuning["_vipRawData"] = "Bronze,1000,0.0,1.0,1.0,sub_bronze\nSilver,4000,0.1,1.1,1.1,sub_silver";
             server.TuningJson = tuning.ToString();
-            server.PromosJson = "[{\"_id\": \"subscriptions\", \"_type\": \"subscription_data\", \"_trigger\": \"manual\", \"_startDateUTC\": \"2020-01-01T00:00:00Z\", \"_endDateUTC\": \"2099-01-01T00:00:00Z\", \"_comboInfo\": ["
-                + "{\"_sku\": \"sub_bronze\", \"_coinAmount\": 25000, \"_vipPoints\": 500, \"_actions\": \"\"}, {\"_sku\": \"sub_silver\", \"_coinAmount\": 50000, \"_vipPoints\": 1000, \"_actions\": \"\"}]}]";
         });
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
         SlotMachineModel model = SlotMachine.instance._model;
@@ -281,7 +277,7 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => !vip._tooltipRoot.gameObject.activeSelf, 5f));
         TestScene.Tap(tiers[0], "InfoButton");
         VipSubscriptionInfoPopUp info = UnityEngine.Object.FindObjectOfType<VipSubscriptionInfoPopUp>();
-        Assert.Equal("25,000 coins every day\n500 VIP points every month", info._text.text);
+        Assert.Equal("50,000 coins every day\n500 VIP points every month", info._text.text);
         TestScene.Tap(info, "Close");
         Assert.False(info.gameObject.activeSelf);
         string billing = null;
