@@ -16,6 +16,8 @@ public class PromoTests
         Prime31.GoogleIABStandIn.AddProduct("coins_499", "$4.99", "USD");
         var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
         tuning["skus"] = "coins_499\t4.99";
+        // No daily challenges: 20 spins complete the spin challenge, whose popup pays as it closes itself.
+        tuning["_dc"] = "";
         server.TuningJson = tuning.ToString();
     }
 
