@@ -227,6 +227,8 @@ public class LobbyTests : IDisposable
             server.TuningJson = tuning.ToString();
         });
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        // The winner bonus's model, loaded once a process, hooked to this boot, as RewardsTests does.
+        RewardsTests.HookModelsToThisBoot();
         SlotMachineModel model = SlotMachine.instance._model;
         UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
         double bet = model._currentBetAmount;

@@ -217,7 +217,6 @@ public class MechanicsATests
         GameSettings.instance = settingsGo.AddComponent<GameSettings>();
         GameSettings.instance._asset = settingsGo.AddComponent<GameSettingsAsset>();
         GameSettings.instance._asset._useWinnerBonus = new BoolOvr(false);
-        bool winnerBonusOff = WinnerBonusModel._bonusOff;
         WinnerBonusModel._bonusOff = true;
         try
         {
@@ -237,7 +236,9 @@ public class MechanicsATests
         finally
         {
             QuestManager.instance = null;
-            WinnerBonusModel._bonusOff = winnerBonusOff;
+            // On again, as the game's settings have it; a model first loaded here, with these
+            // settings, would stay off for the later boots in this process.
+            WinnerBonusModel._bonusOff = false;
             GameSettings.instance = null;
         }
     }
