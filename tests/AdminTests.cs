@@ -28,7 +28,8 @@ public class AdminTests : IDisposable
     {
         Host.Reset();
         DataPersister._adminDeviceIds.Add(HelperMethods.DeviceId);
-        _server = TestScene.FirstStart();
+        // Spins drawn from a seed whose first spin is no big win, which would wait for a tap.
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(5));
         var log = new System.Collections.Generic.List<string>();
         Application.logMessageReceived += (message, stack, type) => log.Add(type + " " + message);
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
@@ -54,9 +55,7 @@ public class AdminTests : IDisposable
         Assert.Equal("Q: Off", tracker.transform.Find("QuestFlow/Label").GetComponent<TextBoxProxy>().text);
 
         // The final board lists a spin's board.
-        UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
-        ui.Handle_spinButtonButtonDownEvent();
-        ui.Handle_spinButtonButtonUpEvent(null);
+        MachineTests.PressSpin();
         Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == 1 && TestScene.InFirstMachine(), 20f));
         TapAdmin(panel, "Debug\nFinal Board");
         FinalBoardDebug board = UnityEngine.Object.FindObjectOfType<FinalBoardDebug>();
