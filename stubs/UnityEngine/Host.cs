@@ -112,8 +112,6 @@ namespace UnityEngine
             return resources.TryGetValue(path, out o) ? o : null;
         }
 
-        internal static IEnumerable<Object> RegisteredResources() { return resources.Values; }
-
         // What the asset bundle of this name (its file's name up to the first dot, as
         // "timedeventquest_x" in "bundles-3/timedeventquest_x/timedeventquest_x.2x.Android.0.unity3d")
         // hands out for the asset's name, once the game has downloaded and loaded it.
