@@ -201,6 +201,15 @@ public class MechanicsATests
     [Fact]
     public void BetAnteChargesItsShareOfTheBetOnTopWhileOn()
     {
+        // The winner bonus's model loads once a process, with the settings of the first game that
+        // touches it: where no game has booted yet, the game boots first, so that the settings
+        // below, which leave it out, don't turn it off for the later boots.
+        if (!TestScene.Booted)
+        {
+            GameServer.Server server = TestScene.FirstStart();
+            GamePlayer.Scenes.Run(TestScene.InFirstMachine, 40f);
+            TestScene.Unload(server);
+        }
         Host.Reset();
         SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomBetAnte>(m => m._betMultiplierForAnte = 0.5f).gameObject);
         var ante = model.GetCustomMechanics<CustomBetAnte>();
@@ -217,6 +226,7 @@ public class MechanicsATests
         GameSettings.instance = settingsGo.AddComponent<GameSettings>();
         GameSettings.instance._asset = settingsGo.AddComponent<GameSettingsAsset>();
         GameSettings.instance._asset._useWinnerBonus = new BoolOvr(false);
+        bool winnerBonusOff = WinnerBonusModel._bonusOff;
         WinnerBonusModel._bonusOff = true;
         try
         {
@@ -236,9 +246,7 @@ public class MechanicsATests
         finally
         {
             QuestManager.instance = null;
-            // On again, as the game's settings have it; a model first loaded here, with these
-            // settings, would stay off for the later boots in this process.
-            WinnerBonusModel._bonusOff = false;
+            WinnerBonusModel._bonusOff = winnerBonusOff;
             GameSettings.instance = null;
         }
     }

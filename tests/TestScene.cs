@@ -168,6 +168,7 @@ static class TestScene
     // A start as FirstStart's, on a device that keeps the saves of an earlier start.
     public static GameServer.Server Start(Action<GameServer.Server> serverData = null)
     {
+        Booted = true;
         BrainForPausing._appIsQuitting = false;
         Core.ClearRaw();
         RemoteSaves._firstSave = true;
@@ -211,6 +212,9 @@ static class TestScene
         Scenes.Boot();
         return server;
     }
+
+    // Whether a game has booted in this process.
+    public static bool Booted;
 
     // A player's tap on a button (the one at path under root, or root's own): its pointer click,
     // which an inactive, non-interactable or blocked button ignores.
