@@ -409,7 +409,7 @@ public class SlotMachineModel
 
 		if (this._currentBetAmountIndex < this._minBetIndex) {
 			this._currentBetAmountIndex = this._minBetIndex;
-		} else if (this._currentBetAmountIndex >= this._maxBetIndex) {
+		} else if (this._currentBetAmountIndex > this._maxBetIndex) {
 			if (dropToLowestIfOutOfRange) {
 				this._currentBetAmountIndex = 0;
 			} else {

@@ -166,7 +166,8 @@ public class MachineTests : IDisposable
     }
 
     // The bet buttons, tapped in the machine: max bet raises the bet to the highest, bet - lowers
-    // it a step and bet + raises it again, with the quest bar playing their effects.
+    // it a step and bet + raises it again but no higher, with the quest bar playing their effects;
+    // the bet cycle goes round the ladder, top bet included.
     [Fact]
     public void TheBetButtonsMoveTheBet()
     {
@@ -180,6 +181,16 @@ public class MachineTests : IDisposable
         Assert.True(model._currentBetAmount < max);
         TestScene.Tap(ui._betPlus.GetComponent<Button>());
         Assert.Equal(max, model._currentBetAmount);
+        TestScene.Tap(ui._betPlus.GetComponent<Button>());
+        Assert.Equal(max, model._currentBetAmount);
+        // The bet cycle drops from the top bet to the lowest, then climbs the whole ladder.
+        var cycled = new List<double>();
+        for (int i = 0; i <= model._betAmounts.Length; i++)
+        {
+            TestScene.Tap(ui._betCycle);
+            cycled.Add(model._currentBetAmount);
+        }
+        Assert.Equal(model._betAmounts.Append(model._betAmounts[0]), cycled);
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
