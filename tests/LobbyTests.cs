@@ -259,6 +259,8 @@ public class LobbyTests : IDisposable
         TestScene.Tap(stars, "Root");
         MasteryStarsWindow mastery = null;
         Assert.True(Scenes.Run(() => (mastery = UnityEngine.Object.FindObjectOfType<MasteryStarsWindow>()) != null && mastery._shown && !UiManager.instance._inStateTransition, 10f));
+        // The template's "%LEVEL%", kept in the copy, names the machine's level: the sample tuning's first.
+        Assert.Equal("Bronze", mastery._masterLevelText.text);
         TestScene.Tap(mastery, "Close");
         Assert.True(Scenes.Run(() => mastery == null || !mastery.gameObject.activeSelf, 5f));
         TestScene.Tap(UILobby.instance._container, "Close");

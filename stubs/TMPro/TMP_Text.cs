@@ -9,6 +9,7 @@ namespace TMPro
 {
     public class TMP_Text : MaskableGraphic
     {
+        [SerializeField]
         private string m_text = string.Empty;
         private float m_fontSize = 36;
         private readonly TMP_TextInfo m_textInfo = new TMP_TextInfo();
