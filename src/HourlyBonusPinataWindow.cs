@@ -162,6 +162,7 @@ public class HourlyBonusPinataWindow : WindowV2
         _coinsBalance.AddStartCredits((double) Brain.instance._credits._view._actualCredits);
         _gemsBalance.AddStartCredits((double) Brain.instance._gems._view._actualCredits);
         _data = DataPersister.instance._data;
+        UpdateBuffStatus();
         if (_currentPinata == null)
         {
             GetNewPinata(true, false, true);
@@ -454,6 +455,7 @@ public class HourlyBonusPinataWindow : WindowV2
         SocialNetworkFacebook.FacebookLogin((string firstName, string id)=>
         {
             FC.Debug.Log("HourlyBonusPinataWindow: FB connect success! firstName=" + firstName + ", id=" + id);
+            UpdateBuffStatus();
         }, (string s) =>
         {
             FC.Debug.LogError("HourlyBonusPinataWindow: FB connect error! " + s);

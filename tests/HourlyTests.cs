@@ -12,6 +12,11 @@ public class HourlyTests : IDisposable
 
     public void Dispose()
     {
+        // The Facebook user that a test logged in, as a new process has none.
+        if (Facebook.Unity.FB.IsLoggedIn)
+        {
+            Facebook.Unity.FB.LogOut();
+        }
         TestScene.Unload(_server);
     }
 
@@ -86,11 +91,37 @@ public class HourlyTests : IDisposable
         Assert.Equal(coins + (pinata.Epic ? 50000 : 25000), (double)DataPersister.instance._data.numCoins);
     }
 
+    // A payer (a purchase on the save, as the store records it) who connected Facebook opens the
+    // pinata window: the glove and the bat show unlocked, the bat's unlock reads "Any Purchase" (the
+    // Gold Pass is off) and the pinata breaks two seconds sooner than a new player's.
+    [Fact]
+    public void AFacebookConnectedPayersPinataHasTheGloveAndBatUnlocked()
+    {
+        Host.Reset();
+        SocialNetworkFacebook._nextLoginAllowed = 0f;
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        DataPersister.instance._data.purchasedSkus = new System.Collections.Generic.Dictionary<string, int> { { "coins_1", 1 } };
+        Facebook.Unity.FacebookStandIn.AnswerNextLogin(new Facebook.Unity.AccessToken("token", "fb-pinata"));
+        SocialNetworkFacebook.FacebookLogin();
+        Assert.True(Scenes.Run(() => DataPersister.instance._data.fbUserId == "fb-pinata", 5f));
+
+        Bonus bonus = Bonus.instance;
+        Assert.True(Scenes.Run(() => bonus._IsBonusReady, 3f));
+        TestScene.Tap(bonus._displayButton);
+        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
+        HourlyBonusPinataWindow window = HourlyBonusPinataWindow.instance;
+        Assert.True(window._unlockGloveActive.activeSelf && !window._unlockGlove.activeSelf);
+        Assert.True(window._unlockBatActive.activeSelf && !window._unlockBat.activeSelf);
+        Assert.Equal("Any Purchase", window._batUnlockText.text);
+        Assert.Equal(window._pinataTimeToBreak - 2, window.GetPinataBreakTime());
+    }
+
     // The card collection's and the pinata window's buttons, tapped: the collection's star chest
     // page shows the recycled stars and a trophy's page goes back to the list; the tutorial turns
     // its pages; the recycle picks a duplicate (+, −, all) and adds both as 2 stars. The pinata's
     // upgrades open with the player's points, a row for the pinata, and close; the glove asks for
-    // the Facebook login (the stand-in cancels it).
+    // the Facebook login (the stand-in cancels it), and a login let through unlocks it.
     [Fact]
     public void TheCollectionsPagesAndRecycleAndThePinatasUpgradesAndGloveAnswerTheirTaps()
     {
@@ -160,6 +191,11 @@ public class HourlyTests : IDisposable
         Assert.False(pinata._upgradeRoot.activeSelf);
         TestScene.Tap(pinata._unlockGlove.transform);
         Assert.Contains(log, line => line.Contains("login cancelled"));
+        // A login let through unlocks the glove.
+        SocialNetworkFacebook._nextLoginAllowed = 0f;
+        Facebook.Unity.FacebookStandIn.AnswerNextLogin(new Facebook.Unity.AccessToken("token", "fb-glove"));
+        TestScene.Tap(pinata._unlockGlove.transform);
+        Assert.True(Scenes.Run(() => pinata._unlockGloveActive.activeSelf && !pinata._unlockGlove.activeSelf, 5f));
         Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
     }
 
