@@ -389,8 +389,9 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The admin's gameplay tracker: its output, a button for each bankroll run (in the order
-		/// of the run types, which the buttons pass), its switches, each passed its label, and its
-		/// close button.
+		/// of the run types, which the buttons pass), its switches, each passed its label, the
+		/// buttons that log the run's stats and reset the balance to the start coins, and its close
+		/// button.
 		/// </summary>
 		static RectTransform GameplayTrackerPrefab()
 		{
@@ -410,6 +411,8 @@ namespace GamePlayer
 			TrackerSwitch(go, "Bonus100", tracker.Bonus100Button);
 			TrackerSwitch(go, "UpdateReels", tracker.UpdateReelsButton);
 			TrackerSwitch(go, "DetailedOutput", tracker.DetailedOutputButton);
+			UiButton(go, "LogStats").onClick.AddPersistentListener(tracker.LogStats);
+			UiButton(go, "ResetCoinBalance").onClick.AddPersistentListener(tracker.ResetCoinBalance);
 			return go.GetComponent<RectTransform>();
 		}
 

@@ -20,9 +20,10 @@ public class AdminTests : IDisposable
 
     // The top bar's admin button shows its panel, whose own buttons switch to the simple quests
     // and detach it; what its buttons open answers its taps: the gameplay tracker's switches flip
-    // with their labels, the final board folds and fades, the memory panel lists the loaded audio
-    // clips and textures and previews one, and the save manager copies the guid (its node too)
-    // and starts a new game: the saves are deleted and the game quits.
+    // with their labels and its buttons log the run's stats and reset the balance, the final
+    // board folds and fades, the memory panel lists the loaded audio clips and textures and
+    // previews one, and the save manager copies the guid (its node too) and starts a new game:
+    // the saves are deleted and the game quits.
     [Fact]
     public void AnAdminsOverlayAndTheWindowsItOpensAnswerTheirTaps()
     {
@@ -54,9 +55,19 @@ public class AdminTests : IDisposable
         TestScene.Tap(tracker, "QuestFlow");
         Assert.Equal("Q: Off", tracker.transform.Find("QuestFlow/Label").GetComponent<TextBoxProxy>().text);
 
-        // The final board lists a spin's board.
+        // The tracker's buttons log the run's stats and put the balance, which two spins have
+        // moved, back at the start coins.
         MachineTests.PressSpin();
         Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == 1 && TestScene.InFirstMachine(), 20f));
+        MachineTests.PressSpin();
+        Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == 2 && TestScene.InFirstMachine(), 20f));
+        TestScene.Tap(tracker, "LogStats");
+        Assert.Contains(log, line => line.StartsWith("Log " + SlotMachine.instance._themeId) && line.Contains("Spins  : 2"));
+        Assert.NotEqual((double)GameSettings.instance.startCoins, (double)DataPersister.instance._data.numCoins);
+        TestScene.Tap(tracker, "ResetCoinBalance");
+        Assert.Equal((double)GameSettings.instance.startCoins, (double)DataPersister.instance._data.numCoins);
+
+        // The final board lists a spin's board.
         TapAdmin(panel, "Debug\nFinal Board");
         FinalBoardDebug board = UnityEngine.Object.FindObjectOfType<FinalBoardDebug>();
         TestScene.Tap(board, "ExpandCollapse");
