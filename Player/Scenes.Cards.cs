@@ -1,5 +1,5 @@
 // Part of the start: the trophy card collection's buttons (back, the star chest page, the tutorial,
-// the recycle and the admin's free cards) and the windows they open: the tutorial
+// the recycle and the admin's free cards, an admin's only) and the windows they open: the tutorial
 // (TrophyCardTutorialWindow, the footprint's trophyCardTutorial) with its pages, and the recycle
 // (TrophyCardRecycleScreen, the footprint's trophyCardRecycleWindow), where duplicate cards, a row for
 // each, are picked and added to the star chest. Placeholders holding the game's own components and
@@ -14,9 +14,21 @@ namespace GamePlayer
 		// The tutorial's pages.
 		const int CARD_TUTORIAL_PAGES = 3;
 
+		// The host's part: the admin's free cards button shows, as the game's admin tools do, only on
+		// an admin device, which the save says after the templates are built, so each copy decides
+		// as it wakes.
+		class AdminOnly : MonoBehaviour
+		{
+			void Awake()
+			{
+				gameObject.SetActive(DataPersister.IsAdmin);
+			}
+		}
+
 		/// <summary>
 		/// The collection's buttons: back (from a trophy to the list, else closed), the star chest
-		/// page, the tutorial and the recycle windows, and the admin's five free cards.
+		/// page, the tutorial and the recycle windows, and the admin's five free cards (an admin's
+		/// only).
 		/// </summary>
 		static void CollectionButtons(GameObject go, CollectableCardTrophyWindow window)
 		{
@@ -24,7 +36,9 @@ namespace GamePlayer
 			UiButton(window._allTrophiesRoot, "StarChest").onClick.AddPersistentListener(window.ShowStarChestPage);
 			UiButton(go, "Tutorial").onClick.AddPersistentListener(window.ShowTutorialWindow);
 			UiButton(go, "Recycle").onClick.AddPersistentListener(window.ShowRecycleWindow);
-			UiButton(go, "DebugGetCards").onClick.AddPersistentListener(window.DebugGetCards);
+			Button cards = UiButton(go, "DebugGetCards");
+			cards.onClick.AddPersistentListener(window.DebugGetCards);
+			cards.gameObject.AddComponent<AdminOnly>();
 		}
 
 		/// <summary>
