@@ -200,6 +200,34 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition, 20f));
     }
 
+    // The sample tuning's first cards are the card tutorial's, at level 2, where the collection
+    // unlocks: a new player's one-spin quest levels it up to 2 and gives it the tutorial's two
+    // cards; the bottom bar's card collection has lost its lock, and back in the lobby its button
+    // opens the collection, where a player who is not an admin has no free cards button.
+    [Fact]
+    public void LevelTwosTutorialCardsUnlockTheCardCollection()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            server.Draws = new System.Random(5);
+            server.QuestList = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t1000\t1000\t1000\t\t1\n";
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        RewardsTests.HookModelsToThisBoot();
+        Assert.True(CardManagerModel.IsLocked);
+        MachineTests.PressSpin();
+        QuestRewardScreen reward = Shown<QuestRewardScreen>();
+        Assert.Equal(2, (int)DataPersister.instance._data.xpLevel);
+        Assert.Equal(2, DataPersister.instance._data._collectedCards.Count);
+        Assert.False(LobbyBottomBar.instance.transform.Find("CardCollection/Lock").gameObject.activeSelf);
+        reward.CloseButton();
+        Assert.True(TestScene.BackToLobby());
+        TestScene.Tap(LobbyBottomBar.instance, "CardCollection");
+        CollectableCardTrophyWindow cards = Shown<CollectableCardTrophyWindow>();
+        Assert.False(cards.transform.Find("DebugGetCards").gameObject.activeSelf);
+    }
+
     // The window of type T, once it has shown.
     static T Shown<T>() where T : WindowV2
     {

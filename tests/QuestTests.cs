@@ -113,7 +113,7 @@ public class QuestTests
 
     // The Player's own quest list (its tuning's "ql"): a new player spins the classic machine's
     // level 1 quest to completion; the reward screen shows, the player is level 2, is given the
-    // level's card pack and, level 2's quest being a free max bet, the screen that says it is
+    // card tutorial's cards and, level 2's quest being a free max bet, the screen that says it is
     // earned opens once the reward closes. Closed, the free max bet's start screen shows; past its
     // countdown level 2's mystery gift opens once and pays once; the player spins at the max bet for
     // nothing for its 30 seconds; then its winnings count up, its reward shows and level 3's quest
@@ -152,19 +152,8 @@ public class QuestTests
             // The player taps beside the reward screen.
             Button beside = WindowManager.instance._backClickButton;
             TestScene.Tap(beside);
-            // Level 2 gives a card pack (the tuning's _cgc: cards every 2nd level), tapped through.
-            TrophyCardGrantWindow cards = null;
-            Assert.True(Scenes.Run(() => (cards = Object.FindObjectOfType<TrophyCardGrantWindow>()) != null && cards._isShown, 20f));
-            Assert.Equal(TrophyCardGrantWindow.GrantType.LevelUp, cards._type);
-            Assert.Single(cards._cardsRoot.GetComponentsInChildren<CollectableCardPrefab>());
-            Assert.True(Scenes.Run(() =>
-            {
-                if (cards != null)
-                {
-                    TestScene.Tap(cards, "Screen");
-                }
-                return cards == null;
-            }, 20f));
+            // Level 2 gives the card tutorial's two cards (the tuning's _cgc), with no card pack.
+            Assert.Equal(2, DataPersister.instance._data._collectedCards.Count);
             NewGameUnlockedScreen earned = null;
             Assert.True(Scenes.Run(() => (earned = Object.FindObjectOfType<NewGameUnlockedScreen>()) != null && earned._isShown, 20f));
             Assert.Equal(earned._freeMaxBetTitle, earned._title.text);
