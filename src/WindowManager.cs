@@ -395,9 +395,7 @@ public class WindowManager : MonoBehaviour
             _onWindowClose(window);
 
         UiManager.instance.OnOtherUiClosed();
-
-        if (_windowQueue.Count == 0 && _onWindowCloseAndQueueEmpty != null)
-            _onWindowCloseAndQueueEmpty();
+        bool queueEmpty = _windowQueue.Count == 0;
 
         // determine back click behaviour for blocking, and whether close is allowed
         bool blockClick = false;
@@ -435,6 +433,10 @@ public class WindowManager : MonoBehaviour
         // Ignored while other windows remain open, because SetState keeps WindowShowing while the
         // list is non-empty.
         SetState(State.Ready);
+
+        // Told once the manager is ready, so a listener may show the lobby's windows at once.
+        if (queueEmpty && _onWindowCloseAndQueueEmpty != null)
+            _onWindowCloseAndQueueEmpty();
     }
 
     void SetState(State state)
