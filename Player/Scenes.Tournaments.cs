@@ -1,7 +1,11 @@
 // The host's part for the tournaments: the game settings turn them on, and the prefabs that the
 // lobby and the game load by their footprint names are built as templates: the lobby's tournament
 // side bar (a node for each listed tournament, collapsed and expanded, whose enter button takes
-// the player into the tournament's machine: its EnterButtonClicked), the tournament results
+// the player into the tournament's machine: its EnterButtonClicked; the collapsed view's title and,
+// while expanded, the click block: ToggleExpanded; the expanded view's Leaderboards button:
+// LeaderboardsClicked), the tournament lobby window that button opens (a slot for each listed
+// tournament with its enter button: TournamentClicked; the leaderboard's rows, the player's name,
+// rank and points and its timer), the tournament results
 // window (its collect button: ClaimRewards; its ranking button: ShowRankingScreen), and the ranking
 // window that button opens (its close button: CloseButton).
 using System;
@@ -19,22 +23,29 @@ namespace GamePlayer
 			footprint.sideBar = Window(SideBarPrefab());
 			footprint.resultsScreen = Window(TournamentResultsPrefab());
 			footprint.rankScreen = Window(TournamentRankingPrefab());
+			footprint.tournamentLobbyWindow = Window(TournamentLobbyWindowPrefab());
 		}
 
 		/// <summary>
 		/// The side bar: its panel holds a collapsed and an expanded view, each with a title and a
-		/// content panel for the nodes.
+		/// content panel for the nodes. A tap on the collapsed view's title expands it, and one on the
+		/// click block under the panel (up while expanded) collapses it; the expanded view's
+		/// Leaderboards button opens the tournament lobby window.
 		/// </summary>
 		static GameObject SideBarPrefab()
 		{
 			GameObject go = Template("TournamentSideBar", typeof(RectTransform));
 			TournamentLobbySideBar bar = go.AddComponent<TournamentLobbySideBar>();
+			Button clickBlock = UiButton(go, "ClickBlock");
+			clickBlock.onClick.AddPersistentListener(bar.ToggleExpanded);
+			bar._clickBlock = clickBlock.GetComponent<RectTransform>();
 			GameObject panel = Child(go, "Panel");
 			bar._panel = panel.GetComponent<RectTransform>();
-			bar._clickBlock = Child(go, "ClickBlock", typeof(Image)).GetComponent<RectTransform>();
 			bar._collapsed = Child(panel, "Collapsed", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
 			bar._expanded = Child(panel, "Expanded", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-			bar._collapsedTitle = Child(bar._collapsed.gameObject, "Title").GetComponent<RectTransform>();
+			Button title = UiButton(bar._collapsed.gameObject, "Title");
+			title.onClick.AddPersistentListener(bar.ToggleExpanded);
+			bar._collapsedTitle = title.GetComponent<RectTransform>();
 			bar._expandedTitle = Child(bar._expanded.gameObject, "Title").GetComponent<RectTransform>();
 			bar._collapsedContentPanel = Child(bar._collapsed.gameObject, "Content", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
 			bar._expandedContentPanel = Child(bar._expanded.gameObject, "Content", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
@@ -43,6 +54,7 @@ namespace GamePlayer
 			bar._xHidden = -400f;
 			bar._collapsedPrefab = SideBarNodePrefab("TournamentNodeCollapsed");
 			bar._expandedPrefab = SideBarNodePrefab("TournamentNodeExpanded");
+			UiButton(bar._expanded.gameObject, "Leaderboards").onClick.AddPersistentListener(bar.LeaderboardsClicked);
 			return go;
 		}
 
@@ -68,6 +80,60 @@ namespace GamePlayer
 			node._enterButtonImage = node._enterButton.GetComponent<Image>();
 			node._enterButton.onClick.AddPersistentListener(node.EnterButtonClicked);
 			return node;
+		}
+
+		/// <summary>
+		/// The tournament lobby window: the root of its tournaments' slots, the leaderboard's rows, the
+		/// player's picture (a guest's or Facebook's), name, rank and points, and the leaderboard's
+		/// timer.
+		/// </summary>
+		static GameObject TournamentLobbyWindowPrefab()
+		{
+			GameObject go = Template("TournamentLobbyWindow", typeof(RectTransform));
+			TournamentLobbyWindow window = go.AddComponent<TournamentLobbyWindow>();
+			window._slotRoot = Child(go, "Slots", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
+			window._tournamentSlotPrefab = LobbyWindowSlotPrefab();
+			GameObject rows = Child(go, "Rows", typeof(VerticalLayoutGroup));
+			window._rows = new TournamentRankSlot[3];
+			for (int i = 0; i < window._rows.Length; i++)
+			{
+				window._rows[i] = RankSlotPrefab();
+				window._rows[i].transform.SetParent(rows.transform, false);
+			}
+			window._guestImage = Child(go, "GuestImage", typeof(Image)).GetComponent<Image>();
+			window._fbImage = Child(go, "FacebookImage", typeof(RawImage)).GetComponent<RawImage>();
+			window._playerName = Text(go, "PlayerName");
+			window._playerRank = Text(go, "PlayerRank");
+			window._playerLeaderboardPoints = Text(go, "PlayerPoints");
+			window._leaderboardTimer = Timer(go, "LeaderboardTimer");
+			return go;
+		}
+
+		/// <summary>
+		/// A tournament's slot in the lobby window: its prize pool, players, timer, theme image (a
+		/// spinner until it has loaded), starting-soon marker and the enter button.
+		/// </summary>
+		static TournamentLobbyWindowSlot LobbyWindowSlotPrefab()
+		{
+			GameObject go = Template("TournamentLobbyWindowSlot", typeof(RectTransform));
+			TournamentLobbyWindowSlot slot = go.AddComponent<TournamentLobbyWindowSlot>();
+			slot._prizePool = Balance(go, "PrizePool", CreditBalance.CreditBalanceType.Other);
+			slot._players = Text(go, "Players");
+			slot._timer = Timer(go, "Timer");
+			slot._themeImage = Child(go, "ThemeImage", typeof(RawImage)).GetComponent<RawImage>();
+			slot._spinnerRoot = Child(go, "Spinner");
+			slot._startingSoon = Child(go, "StartingSoon");
+			slot._startingSoon.SetActive(false);
+			slot._enterButton = UiButton(go, "Enter");
+			slot._enterButton.onClick.AddPersistentListener(slot.TournamentClicked);
+			return slot;
+		}
+
+		static CountdownTimer Timer(GameObject parent, string name)
+		{
+			CountdownTimer timer = Child(parent, name, typeof(CountdownTimer)).GetComponent<CountdownTimer>();
+			timer._timerText = Text(timer.gameObject, "Text");
+			return timer;
 		}
 
 		/// <summary>

@@ -7,7 +7,9 @@ using Xunit;
 // running on the classic machine on the stand-in server, the lobby's tournament side bar lists it,
 // its node's enter button takes the player into the machine and the tournament, the machine's wins
 // are posted as the player's score, and once it has ended the final score brings the results
-// window, whose ranking shows the player's rank and whose collect pays the prize.
+// window, whose ranking shows the player's rank and whose collect pays the prize. The side bar's
+// title expands it and its click block collapses it; its Leaderboards button opens the tournament
+// lobby window, whose slot's enter button takes the player into the tournament.
 public class TournamentTests : IDisposable
 {
     const string KEY = "0001-classic";
@@ -84,5 +86,35 @@ public class TournamentTests : IDisposable
         TestScene.Tap(screen, "Loaded/Collect");
         Assert.True(Scenes.Run(() => DataPersister.instance._data.numCoins == coins + PRIZE, 10f));
         Assert.Contains(Tournament.GetCoinGiftGuid(KEY), DataPersister.instance._data.claimedGifts);
+    }
+
+    [Fact]
+    public void TheSideBarsLeaderboardsWindowListsTheTournamentAndItsEnterButtonEntersIt()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server => server.Draws = new System.Random(5));
+        Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentLobbySideBar.instance == null, 40f));
+        Assert.True(TestScene.BackToLobby());
+        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(5), 1, 1, 100000,
+            new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 });
+        Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
+        TournamentLobbySideBar bar = TournamentLobbySideBar.instance;
+
+        // The title expands the bar; the click block, up while it is expanded, collapses it.
+        TestScene.Tap(bar, "Panel/Collapsed/Title");
+        Assert.True(Scenes.Run(() => !bar._locked && bar._expanded.interactable && bar._clickBlock.gameObject.activeSelf, 10f));
+        TestScene.Tap(bar._clickBlock);
+        Assert.True(Scenes.Run(() => !bar._locked && bar._collapsed.interactable && !bar._clickBlock.gameObject.activeSelf, 10f));
+
+        // Expanded again, its Leaderboards button opens the window with the tournament's slot, whose
+        // enter button takes the player into the machine and the tournament.
+        TestScene.Tap(bar, "Panel/Collapsed/Title");
+        Assert.True(Scenes.Run(() => !bar._locked && bar._expanded.interactable, 10f));
+        TestScene.Tap(bar, "Panel/Expanded/Leaderboards");
+        TournamentLobbyWindow window = null;
+        Assert.True(Scenes.Run(() => (window = UnityEngine.Object.FindObjectOfType<TournamentLobbyWindow>()) != null && window._isShown && !window.IsBlocked() && window._slots.ContainsKey(ClassicMachine.ID), 10f));
+        TestScene.Tap(window._slots[ClassicMachine.ID]._enterButton);
+        Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentDataManager.instance.TournamentActive(), 40f));
+        Assert.Equal(KEY, TournamentDataManager._data.key);
     }
 }
