@@ -12,11 +12,13 @@ public class HourlyTests : IDisposable
 
     public void Dispose()
     {
-        // The Facebook user that a test logged in, as a new process has none.
+        // The Facebook user that a test logged in, and the next login's time, as a new process
+        // has them.
         if (Facebook.Unity.FB.IsLoggedIn)
         {
             Facebook.Unity.FB.LogOut();
         }
+        SocialNetworkFacebook._nextLoginAllowed = 0f;
         TestScene.Unload(_server);
     }
 

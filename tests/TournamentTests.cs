@@ -22,22 +22,27 @@ public class TournamentTests : IDisposable
         TestScene.Unload(_server);
     }
 
-    [Fact]
-    public void ATournamentEnteredFromTheSideBarScoresTheMachinesWinsAndItsResultsPayThePrize()
+    // A new player back in the lobby from the first machine, where a tournament of the given
+    // length starts on the classic machine: the lobby's refresh lists it in the side bar, which
+    // slides in.
+    TournamentLobbySideBar InLobbyWithTournament(TimeSpan length)
     {
         Host.Reset();
         _server = TestScene.FirstStart(server => server.Draws = new System.Random(5));
         // The lobby's side bar slides away as the first start enters the machine.
         Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentLobbySideBar.instance == null, 40f));
         Assert.True(TestScene.BackToLobby());
-
-        // A tournament starts on the classic machine; the lobby's refresh lists it in the side bar.
-        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddSeconds(30), 1, 1, 100000,
+        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow + length, 1, 1, 100000,
             new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 });
-
-        // The side bar lists the tournament; once it has slid in, the node's enter button takes the
-        // player in.
         Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
+        return TournamentLobbySideBar.instance;
+    }
+
+    [Fact]
+    public void ATournamentEnteredFromTheSideBarScoresTheMachinesWinsAndItsResultsPayThePrize()
+    {
+        // Once the side bar has slid in, the node's enter button takes the player in.
+        InLobbyWithTournament(TimeSpan.FromSeconds(30));
         TournamentSideBarNode node = TournamentLobbySideBar.instance._collapsedList[KEY];
         Assert.Equal(100000.ToString("N0"), node._prizePool.text);
         TestScene.Tap(node._enterButton);
@@ -91,14 +96,7 @@ public class TournamentTests : IDisposable
     [Fact]
     public void TheSideBarsLeaderboardsWindowListsTheTournamentAndItsEnterButtonEntersIt()
     {
-        Host.Reset();
-        _server = TestScene.FirstStart(server => server.Draws = new System.Random(5));
-        Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentLobbySideBar.instance == null, 40f));
-        Assert.True(TestScene.BackToLobby());
-        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(5), 1, 1, 100000,
-            new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 });
-        Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
-        TournamentLobbySideBar bar = TournamentLobbySideBar.instance;
+        TournamentLobbySideBar bar = InLobbyWithTournament(TimeSpan.FromMinutes(5));
 
         // The title expands the bar; the click block, up while it is expanded, collapses it.
         TestScene.Tap(bar, "Panel/Collapsed/Title");
