@@ -2,7 +2,8 @@
 // the recycle and the admin's free cards, an admin's only) and the windows they open: the tutorial
 // (TrophyCardTutorialWindow, the footprint's trophyCardTutorial) with its pages, and the recycle
 // (TrophyCardRecycleScreen, the footprint's trophyCardRecycleWindow), where duplicate cards, a row for
-// each, are picked and added to the star chest. Placeholders holding the game's own components and
+// each, are picked and added to the star chest; the grant window's extra sprites (the card pack, the
+// completed trophy's and the season's backgrounds and logo) and its star chest. Placeholders holding the game's own components and
 // the fields their code reads.
 using UnityEngine;
 using UnityEngine.UI;
@@ -106,6 +107,36 @@ namespace GamePlayer
 			recycle._minusButton.onClick.AddPersistentListener(recycle.DecreaseCount);
 			UiButton(row, "All").onClick.AddPersistentListener(recycle.AddAll);
 			window._cardRecyclePrefab = row.transform;
+			return go;
+		}
+
+		/// <summary>
+		/// The grant window's sprites: the card pack, the completed trophy's background, and the
+		/// season's lower background and logo (blank placeholders).
+		/// </summary>
+		static GameObject TrophyCardsExtraSpritesPrefab()
+		{
+			GameObject go = Template("TrophyCardsExtraSprites");
+			TrophyCardsExtraSprites sprites = go.AddComponent<TrophyCardsExtraSprites>();
+			sprites._cardPackSprite = Resources.Load<Sprite>("CardPack");
+			sprites._completeSpriteBackground = Resources.Load<Sprite>("TrophyCompleteBackground");
+			sprites._lowerBackgroundLayer = Resources.Load<Sprite>("SeasonLowerBackground");
+			sprites._trophyCardLogo = Resources.Load<Sprite>("TrophyCardLogo");
+			return go;
+		}
+
+		/// <summary>
+		/// The star chest the grant window shows once the spare cards' stars fill it: its closed and
+		/// open tops, and how long it takes to grow in.
+		/// </summary>
+		static GameObject StarChestTemplate()
+		{
+			GameObject go = Template("StarChest", typeof(RectTransform));
+			StarChestPrefab chest = go.AddComponent<StarChestPrefab>();
+			chest._topClosed = Child(go, "TopClosed");
+			chest._topOpen = Child(go, "TopOpen");
+			chest._showAnimTime = 0.3f;
+			chest._openDelay = 0.3f;
 			return go;
 		}
 	}

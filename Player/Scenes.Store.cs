@@ -39,6 +39,9 @@ namespace GamePlayer
 			footprint.trophyCardGrantWindow = Window(TrophyCardGrantPrefab(card));
 			footprint.trophyCardTutorial = Window(TrophyCardTutorialPrefab());
 			footprint.trophyCardRecycleWindow = Window(TrophyCardRecyclePrefab(card));
+			footprint.trophyCardTrophyPrefab = Window(TrophyTemplate().gameObject);
+			footprint.trophyCardExtraSprites = Window(TrophyCardsExtraSpritesPrefab());
+			footprint.starChestPrefab = Window(StarChestTemplate());
 			// The game loads the piggy bank's window by its name from its downloaded bundle.
 			GameObject piggyBank = PiggyBankPrefab();
 			Host.RegisterBundleAsset("piggy-bank", piggyBank.name, piggyBank);
