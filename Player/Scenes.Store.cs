@@ -422,7 +422,8 @@ namespace GamePlayer
 			trophy._completedObjects = new[] { Child(go, "Completed") };
 			trophy._incompletedObjects = new[] { Child(go, "Incomplete") };
 			trophy._countRoot = Child(go, "Count", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-			trophy._countPosition = trophy._countRoot.transform;
+			// Where the count sits on the trophy, which the grant window's count follows.
+			trophy._countPosition = Child(go, "CountPosition").transform;
 			trophy._completedCountText = Text(trophy._countRoot.gameObject, "Completed");
 			trophy._incompletedCountText = Text(trophy._countRoot.gameObject, "Incomplete");
 			trophy._vfxRoot = Child(go, "VfxRoot").transform;
@@ -480,6 +481,35 @@ namespace GamePlayer
 			return bar;
 		}
 
+		// The host's part: the trophy panel's animation has no clip here, so this plays its clip's
+		// events (TrophyAnimationEvents) each time the panel shows a trophy (its name set): the
+		// trophy's count comes in, its prize counts up, and the animation ends, which lets the
+		// window go on.
+		class TrophyPanelAnimation : MonoBehaviour
+		{
+			public TrophyAnimationEvents _events;
+			string _shown;
+
+			void Update()
+			{
+				string trophy = _events._window._trophyName.text;
+				if (trophy != _shown)
+				{
+					_shown = trophy;
+					StartCoroutine(Play());
+				}
+			}
+
+			System.Collections.IEnumerator Play()
+			{
+				_events.ShowTrophyAnimations();
+				yield return new WaitForSeconds(0.3f);
+				_events.ShowCountUp();
+				yield return new WaitForSeconds(_events._window._creditsAnimTime);
+				_events.AnimationFinished();
+			}
+		}
+
 		/// <summary>
 		/// The cards granted (after a spin, a level-up, a purchase or a star chest) shown one by
 		/// one, then a trophy or the season they complete with its prize.
@@ -520,6 +550,9 @@ namespace GamePlayer
 			window._trophyShowCaseButton = UiButton(window._trophyPanel, "ShowCase").gameObject;
 			window._trophyShowCaseButton.GetComponent<Button>().onClick.AddPersistentListener(window.ShowCardWindow);
 			window._trophyAnimator = window._trophyPanel.AddComponent<Animator>();
+			TrophyPanelAnimation animation = window._trophyPanel.AddComponent<TrophyPanelAnimation>();
+			animation._events = window._trophyPanel.AddComponent<TrophyAnimationEvents>();
+			animation._events._window = window;
 			window._follower = Child(window._trophyPanel, "Follower", typeof(FollowPosition)).GetComponent<FollowPosition>();
 			window._completeBackground = Child(window._trophyPanel, "CompleteBackground", typeof(Image)).GetComponent<Image>();
 			window._seasonPanel = Child(go, "Season");
@@ -535,6 +568,10 @@ namespace GamePlayer
 			window._cardPanel.SetActive(false);
 			window._trophyPanel.SetActive(false);
 			window._seasonPanel.SetActive(false);
+			// The tap and continue prompts and the star chest show as the window asks for them.
+			window._tapText.SetActive(false);
+			window._continueText.SetActive(false);
+			window._starChestRoot.gameObject.SetActive(false);
 			window._congratsTextAnim = 0.3f;
 			window._congratsTextHold = 1f;
 			window._cardSpacingX = 220f;
@@ -556,6 +593,9 @@ namespace GamePlayer
 			window._prizeShowTime = 0.3f;
 			window._countUpTime = 1f;
 			window._cardGetTexts = new[] { "You got %NUM% cards!" };
+			window._cardRevealSound = BlankSound("CardReveal");
+			window._trophyGetSound = BlankSound("TrophyGet");
+			window._countUpSound = BlankSound("CountUp");
 			return go;
 		}
 	}

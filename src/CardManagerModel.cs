@@ -756,8 +756,9 @@ public static class CardManagerModel
 	}
 
 	/// <summary>
-	/// With clearLastGrant false, newly completed trophies add to the previous list. Coins are paid
-	/// once per trophy, since the trophy is recorded before payment.
+	/// With clearLastGrant false, newly completed trophies add to the previous list, and a season
+	/// that the previous list completed stays to be shown. Coins are paid once per trophy, since
+	/// the trophy is recorded before payment.
 	/// </summary>
 	private static void CheckForNewTrophies(bool clearLastGrant = true)
 	{
@@ -768,8 +769,8 @@ public static class CardManagerModel
 		else if (clearLastGrant)
 		{
 			_lastTrophiesCompleted.Clear();
+			_justCompletedSeason = false;
 		}
-		_justCompletedSeason = false;
 		bool flag = false;
 		for (int i = 0; i < _trophies.Count; i++)
 		{

@@ -5,7 +5,8 @@ using Xunit;
 
 // The hourly bonus, collected in the lobby as the player collects it: the game boots as the Player
 // starts it, and the collect of the lobby's hourly bonus button (Bonus, driven by
-// DailyHourlyGiftController on the bottom bar) is pressed.
+// DailyHourlyGiftController on the bottom bar) is pressed. Also the trophy card collection's
+// windows: its pages, the recycle and the card grant window.
 public class HourlyTests : IDisposable
 {
     GameServer.Server _server;
@@ -19,6 +20,9 @@ public class HourlyTests : IDisposable
             Facebook.Unity.FB.LogOut();
         }
         SocialNetworkFacebook._nextLoginAllowed = 0f;
+        // The trophies that the last card grant completed, which the game keeps until its next
+        // grant: none, as in a new process.
+        typeof(CardManagerModel).GetField("_lastTrophiesCompleted", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         TestScene.Unload(_server);
     }
 
@@ -199,6 +203,129 @@ public class HourlyTests : IDisposable
         TestScene.Tap(pinata._unlockGlove.transform);
         Assert.True(Scenes.Run(() => pinata._unlockGloveActive.activeSelf && !pinata._unlockGlove.activeSelf, 5f));
         Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
+    }
+
+    // A gift of three cards from the server, collected in the gift box (closed with a tap beside
+    // it), draws all three and so completes the sample tuning's one trophy and its season, each
+    // paid once (100,000 and 500,000). The grant window shows the cards, then the trophy, whose
+    // prize the balance shown counts in, then the season with its prize, and the last tap closes
+    // it, paying nothing more.
+    [Fact]
+    public void AGrantCompletingTheTrophyShowsItThenTheSeasonPayingEachOnce()
+    {
+        Host.Reset();
+        // The gifts wait for the save before they are taken, as in a new process (LobbyTests).
+        typeof(FreeGiftManager).GetField("_init", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+        _server = TestScene.FirstStart(server =>
+        {
+            server.AddGift("cards", TreasurePrizeType.Cards, 3, "Three cards");
+            // A gift's cards come from the drop table "default".
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_dcd"] = "DropRarity\tcommon\tdefault\n1\t1\t1";
+            server.TuningJson = tuning.ToString();
+        });
+        // The box opens by itself as the gift comes.
+        GiftBoxRow row = null;
+        Assert.True(Scenes.Run(() => GiftBoxWindow.instance != null && !GiftBoxWindow.instance.IsBlocked() && (row = GiftBoxWindow.instance.GetComponentInChildren<GiftBoxRow>()) != null, 40f));
+        HookCards();
+        PersistedData data = DataPersister.instance._data;
+        double coins = data.numCoins;
+        TestScene.Tap(row, "Collect");
+        Assert.Equal(coins + 600000, (double)data.numCoins);
+        Assert.True(Scenes.Run(() => row == null, 5f));
+        TestScene.Tap(WindowManager.instance._backClickButton);
+
+        TrophyCardGrantWindow grant = null;
+        Assert.True(Scenes.Run(() => (grant = UnityEngine.Object.FindObjectOfType<TrophyCardGrantWindow>()) != null && grant._isShown, 10f));
+        double shown = CreditBalance.instanceTotalCredits._actualCredits;
+        Assert.True(Scenes.Run(() => grant._buttonsCanvasGroup.alpha == 1f, 20f));
+        Assert.Equal("You got 3 cards!", grant._cardGetText.text);
+        TrophyThenSeason(grant, shown);
+        Assert.Equal(coins + 600000, (double)data.numCoins);
+    }
+
+    // A player past the tutorial (level 2, its two cards) with ten spare copies of a one-star card
+    // recycles them all from the collection's Recycle: the 10 stars fill the star chest, which
+    // shows over the recycle and opens with a tap. Its three cards come out (2 and 1, then 0):
+    // its first draw completes the trophy, and so the season, which still shows after its second
+    // draw; the window then closes.
+    [Fact]
+    public void ARecycleThatFillsTheStarChestOpensItAndItsCardsCompleteTheSeason()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        PersistedData data = DataPersister.instance._data;
+        data.xpLevel = 2;
+        data._collectedCards = new System.Collections.Generic.Dictionary<string, int> { { "0", 11 }, { "1", 1 } };
+        HookCards();
+        TestScene.Tap(LobbyBottomBar.instance, "CardCollection");
+        CollectableCardTrophyWindow cards = null;
+        Assert.True(Scenes.Run(() => (cards = CollectableCardTrophyWindow.instance) != null && cards._isShown, 5f));
+        TestScene.Tap(cards, "Recycle");
+        TestScene.Tap(cards, "Back");
+        TrophyCardRecycleScreen recycle = null;
+        Assert.True(Scenes.Run(() => (recycle = UnityEngine.Object.FindObjectOfType<TrophyCardRecycleScreen>()) != null && recycle._isShown, 5f));
+        // The seed the chest draws its cards by.
+        UnityEngine.Random.InitState(2);
+        TestScene.Tap(recycle, "AddAll");
+        // One copy of each card kept, and the chest's three.
+        Assert.Equal(2 + 3, System.Linq.Enumerable.Sum(data._collectedCards.Values));
+        Assert.Contains(0, data._collectedTrophies);
+
+        TrophyCardGrantWindow grant = null;
+        Assert.True(Scenes.Run(() => (grant = UnityEngine.Object.FindObjectOfType<TrophyCardGrantWindow>()) != null && grant._isShown, 10f));
+        double shown = CreditBalance.instanceTotalCredits._actualCredits;
+        Assert.True(Scenes.Run(() => grant._tapText.activeSelf, 10f));
+        StarChestPrefab chest = grant._starChestRoot.GetComponentInChildren<StarChestPrefab>();
+        TestScene.Tap(grant, "Screen");
+        Assert.True(Scenes.Run(() => chest._topOpen.activeSelf && !chest._topClosed.activeSelf, 5f));
+        Assert.True(Scenes.Run(() => grant._continueText.activeSelf, 20f));
+        Assert.Equal(3, grant._cardsRoot.GetComponentsInChildren<CollectableCardPrefab>().Length);
+        TrophyThenSeason(grant, shown);
+        TestScene.Tap(recycle, "Close");
+        Assert.True(Scenes.Run(() => recycle == null, 5f));
+    }
+
+    // The completed trophy, then the season, as the player taps the grant window's screen on (a
+    // tap while it animates only hurries it): each adds its prize to the balance shown, once, and
+    // the last tap closes the window.
+    static void TrophyThenSeason(TrophyCardGrantWindow grant, double shown)
+    {
+        TestScene.Tap(grant, "Screen");
+        Assert.True(grant._trophyPanel.activeSelf);
+        Assert.Equal("First Trophy", grant._trophyName.text);
+        Assert.Equal(shown + 100000, (double)CreditBalance.instanceTotalCredits._actualCredits);
+        Assert.True(TapUntil(grant, () => grant._seasonPanel.activeSelf));
+        Assert.Equal(100000, grant._prizeAmount._actualCredits);
+        Assert.Equal(shown + 600000, (double)CreditBalance.instanceTotalCredits._actualCredits);
+        Assert.True(TapUntil(grant, () => !grant._isShown));
+        Assert.Equal(500000, grant._megaPrizeAmount._actualCredits);
+        Assert.True(Scenes.Run(() => grant == null, 5f));
+        Assert.Equal(shown + 600000, (double)CreditBalance.instanceTotalCredits._actualCredits);
+    }
+
+    // Taps the grant window's screen each frame until done holds, as an eager player does.
+    static bool TapUntil(TrophyCardGrantWindow grant, Func<bool> done)
+    {
+        return Scenes.Run(() =>
+        {
+            if (!done())
+            {
+                TestScene.Tap(grant, "Screen");
+            }
+            return done();
+        }, 20f);
+    }
+
+    // The trophy cards take the save and the tuning through callbacks that their static
+    // constructor hooks once a process (see QuestTests).
+    static void HookCards()
+    {
+        foreach (var hook in new (string, object)[] { ("GotPersistedData", DataPersister.instance._data), ("GotTuningData", TuningDataManager._data) })
+        {
+            typeof(CardManagerModel).GetMethod(hook.Item1, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new[] { hook.Item2 });
+        }
     }
 
     // The collection, as the lobby's cards button opens it.
