@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -111,6 +112,52 @@ public class AdminTests : IDisposable
         Assert.False(System.IO.File.Exists(Application.persistentDataPath + "/Save_0.exe"));
         Assert.Contains(log, line => line.EndsWith("Application.Quit"));
         Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
+    }
+
+    // An admin at level 2 (a one-spin quest; the tutorial's cards unlock the collection) taps the
+    // collection's free cards button, shown on an admin device: five different cards are drawn from
+    // the tuning's `default` drop table (five cards), and their grant window, which opens when the
+    // collection closes, shows the five and, tapped through (the trophies and the season they
+    // complete), closes.
+    [Fact]
+    public void AnAdminsFreeCardsAreGrantedAndTheirWindowCloses()
+    {
+        Host.Reset();
+        DataPersister._adminDeviceIds.Add(HelperMethods.DeviceId);
+        _server = TestScene.FirstStart(server =>
+        {
+            // Spins drawn from a seed whose first spin is no big win, which would wait for a tap.
+            server.Draws = new System.Random(5);
+            server.QuestList = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t1000\t1000\t1000\t\t1\n";
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        RewardsTests.HookModelsToThisBoot();
+        MachineTests.PressSpin();
+        QuestRewardScreen reward = null;
+        Assert.True(Scenes.Run(() => (reward = UnityEngine.Object.FindObjectOfType<QuestRewardScreen>()) != null && reward._isShown, 10f));
+        // The Player's reward screen has no close button: its handler, as LobbyTests calls it.
+        reward.CloseButton();
+        Assert.True(TestScene.BackToLobby());
+        int held = DataPersister.instance._data._collectedCards.Values.Sum();
+
+        TestScene.Tap(LobbyBottomBar.instance, "CardCollection");
+        CollectableCardTrophyWindow cards = null;
+        Assert.True(Scenes.Run(() => (cards = UnityEngine.Object.FindObjectOfType<CollectableCardTrophyWindow>()) != null && cards._isShown, 10f));
+        TestScene.Tap(cards, "DebugGetCards");
+        Assert.Equal(held + 5, DataPersister.instance._data._collectedCards.Values.Sum());
+        TestScene.Tap(cards, "Back");
+        TrophyCardGrantWindow grant = null;
+        Assert.True(Scenes.Run(() => (grant = UnityEngine.Object.FindObjectOfType<TrophyCardGrantWindow>()) != null && grant._isShown, 10f));
+        Assert.Equal(5, grant._cardsRoot.GetComponentsInChildren<CollectableCardPrefab>().Length);
+        // A tap skips the card being shown; once they are all shown, it goes on, and at the end closes.
+        Assert.True(Scenes.Run(() =>
+        {
+            if (grant != null)
+            {
+                TestScene.Tap(grant, "Screen");
+            }
+            return grant == null && !WindowManager.instance.IsBlocked();
+        }, 60f));
     }
 
     // The admin panel's button of this label, on the page shown.
