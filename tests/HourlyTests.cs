@@ -206,7 +206,7 @@ public class HourlyTests : IDisposable
     }
 
     // A gift of three cards from the server, collected in the gift box (closed with a tap beside
-    // it), draws all three and so completes the sample tuning's one trophy and its season, each
+    // it), draws all three and so completes the sample tuning's first trophy and its season, each
     // paid once (100,000 and 500,000). The grant window shows the cards, then the trophy, whose
     // prize the balance shown counts in, then the season with its prize, and the last tap closes
     // it, paying nothing more.
@@ -219,9 +219,9 @@ public class HourlyTests : IDisposable
         _server = TestScene.FirstStart(server =>
         {
             server.AddGift("cards", TreasurePrizeType.Cards, 3, "Three cards");
-            // A gift's cards come from the drop table "default".
+            // A gift's cards come from the drop table "default", here the first trophy's three only.
             var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
-            tuning["_dcd"] = "DropRarity\tcommon\tdefault\n1\t1\t1";
+            tuning["_dcd"] = "DropRarity\tcommon\tdefault\n1\t1\t1\n2\t0\t0";
             server.TuningJson = tuning.ToString();
         });
         // The box opens by itself as the gift comes.
