@@ -30,6 +30,9 @@ namespace GamePlayer
 			GameObject flow = Resources.Load<GameObject>("slot machine - " + ClassicMachine.ID).GetComponent<SlotMachineThemeConfig>()._themeSpecificUIObjectPrefab;
 			// After the win is paid, before the machine is made ready again.
 			Child(flow, "Quests", typeof(QuestsFlow)).GetComponent<FlowMechanics>().executionOrder = 30;
+			// After the quest (whose level-up may grant the card tutorial's cards): the tutorial with
+			// its card pack, or a spin's cards.
+			Child(flow, "TrophyCards", typeof(TrophyCardsFlow)).GetComponent<FlowMechanics>().executionOrder = 35;
 			footprint.questRewardScreen = Window(QuestRewardScreenPrefab());
 		}
 

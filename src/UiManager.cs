@@ -2024,6 +2024,12 @@ public class UiManager : MonoBehaviour
 		if(WindowManager.instance.IsShowingWindow()) {
 			return;
 		}
+		// A full-screen window still up (a mystery gift under the windows) keeps the buttons off
+		// below; they are set again once the last full-screen window has hidden.
+		if(_currentFullScreenWindow != null) {
+			FullScreenWindow._lastWindowHidingCallback -= OnOtherUiClosed;
+			FullScreenWindow.AddLastWindowHidingCallback(OnOtherUiClosed);
+		}
 
 		if(_parentState == UiState.SlotMachine && _slotMachine != null && _slotMachine._themeLoaded == true) {
 			_onSlotMachineButtonEnableCallback = null;

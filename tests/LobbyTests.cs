@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GamePlayer;
 using UnityEngine;
 using Xunit;
@@ -202,10 +203,12 @@ public class LobbyTests : IDisposable
 
     // The sample tuning's first cards are the card tutorial's, at level 2, where the collection
     // unlocks: a new player's one-spin quest levels it up to 2 and gives it the tutorial's two
-    // cards; the bottom bar's card collection has lost its lock, and back in the lobby its button
-    // opens the collection, where a player who is not an admin has no free cards button.
+    // cards; the bottom bar's card collection has lost its lock. Once the reward closes, the
+    // tutorial shows; closed, its card pack, tapped open, shows the tutorial's cards; closed, level
+    // 2's mystery gift (up under them) pays, and the Spin button spins again. Back in the lobby, its
+    // button opens the collection, where a player who is not an admin has no free cards button.
     [Fact]
-    public void LevelTwosTutorialCardsUnlockTheCardCollection()
+    public void LevelTwosTutorialCardsComeInTheTutorialsCardPackAndUnlockTheCardCollection()
     {
         Host.Reset();
         _server = TestScene.FirstStart(server =>
@@ -218,14 +221,55 @@ public class LobbyTests : IDisposable
         Assert.True(CardManagerModel.IsLocked);
         MachineTests.PressSpin();
         QuestRewardScreen reward = Shown<QuestRewardScreen>();
-        Assert.Equal(2, (int)DataPersister.instance._data.xpLevel);
-        Assert.Equal(2, DataPersister.instance._data._collectedCards.Count);
+        PersistedData data = DataPersister.instance._data;
+        Assert.Equal(2, (int)data.xpLevel);
+        Assert.Equal(2, data._collectedCards.Count);
         Assert.False(LobbyBottomBar.instance.transform.Find("CardCollection/Lock").gameObject.activeSelf);
         reward.CloseButton();
+
+        TestScene.Tap(Shown<TrophyCardTutorialWindow>(), "Close");
+        TrophyCardGrantWindow pack = Shown<TrophyCardGrantWindow>();
+        Assert.True(Scenes.Run(() => pack._tapText.activeSelf, 5f));
+        // The pack's sprite is the footprint's extra sprites'.
+        Assert.NotNull(pack._cardPack.sprite);
+        TestScene.Tap(pack, "Screen");
+        Assert.True(Scenes.Run(() => pack._buttonsCanvasGroup.alpha == 1f, 10f));
+        Assert.Equal(data._collectedCards.Keys.Select(card => CardManagerModel.AllCards[int.Parse(card)]._name).OrderBy(name => name),
+            pack._cardsRoot.GetComponentsInChildren<CollectableCardPrefab>().Select(card => card._nameText.text).OrderBy(name => name));
+        TestScene.Tap(pack, "Screen");
+        Assert.True(Scenes.Run(() => pack == null, 5f));
+
+        MysteryGiftWindow gift = null;
+        Assert.True(Scenes.Run(() => (gift = UnityEngine.Object.FindObjectOfType<MysteryGiftWindow>()) != null && gift._shown && !gift._inStateTransition, 10f));
+        double coins = data.numCoins;
+        TestScene.Tap(gift, "Collect/CollectButton");
+        Assert.Equal(coins + 50000, data.numCoins, 6);
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 10f));
+        int spins = SlotMachine.instance._model._numSpins;
+        MachineTests.PressSpin();
+        Assert.Equal(spins + 1, SlotMachine.instance._model._numSpins);
+
         Assert.True(TestScene.BackToLobby());
         TestScene.Tap(LobbyBottomBar.instance, "CardCollection");
         CollectableCardTrophyWindow cards = Shown<CollectableCardTrophyWindow>();
         Assert.False(cards.transform.Find("DebugGetCards").gameObject.activeSelf);
+    }
+
+    // The player closes the card tutorial that level 2 shows in a machine, then taps its card pack
+    // open and on until it closes.
+    internal static void CloseTheCardTutorialAndItsPack()
+    {
+        TestScene.Tap(Shown<TrophyCardTutorialWindow>(), "Close");
+        TrophyCardGrantWindow pack = Shown<TrophyCardGrantWindow>();
+        Assert.True(Scenes.Run(() =>
+        {
+            if (pack == null)
+            {
+                return true;
+            }
+            TestScene.Tap(pack, "Screen");
+            return false;
+        }, 10f));
     }
 
     // The window of type T, once it has shown.

@@ -114,10 +114,11 @@ public class QuestTests
     // The Player's own quest list (its tuning's "ql"): a new player spins the classic machine's
     // level 1 quest to completion; the reward screen shows, the player is level 2, is given the
     // card tutorial's cards and, level 2's quest being a free max bet, the screen that says it is
-    // earned opens once the reward closes. Closed, the free max bet's start screen shows; past its
-    // countdown level 2's mystery gift opens once and pays once; the player spins at the max bet for
-    // nothing for its 30 seconds; then its winnings count up, its reward shows and level 3's quest
-    // starts at the bet played before. The gift's button opens the next gift, which pays nothing.
+    // earned opens once the reward closes. Closed, the free max bet's start screen shows, then the
+    // card tutorial and its card pack; level 2's mystery gift opens once and pays once; the player
+    // spins at the max bet for nothing for its 30 seconds; then its winnings count up, its reward
+    // shows and level 3's quest starts at the bet played before. The gift's button opens the next
+    // gift, which pays nothing.
     [Fact]
     public void ThePlayersQuestListLevelsANewPlayerUpToItsFreeMaxBetWhichRunsItsTime()
     {
@@ -152,7 +153,7 @@ public class QuestTests
             // The player taps beside the reward screen.
             Button beside = WindowManager.instance._backClickButton;
             TestScene.Tap(beside);
-            // Level 2 gives the card tutorial's two cards (the tuning's _cgc), with no card pack.
+            // Level 2 gives the card tutorial's two cards (the tuning's _cgc).
             Assert.Equal(2, DataPersister.instance._data._collectedCards.Count);
             NewGameUnlockedScreen earned = null;
             Assert.True(Scenes.Run(() => (earned = Object.FindObjectOfType<NewGameUnlockedScreen>()) != null && earned._isShown, 20f));
@@ -167,6 +168,8 @@ public class QuestTests
             TestScene.Tap(start._continueButton.GetComponent<Button>());
             Assert.True(Host.RunUntil(() => start == null, 10f));
             float ends = Time.time + 30f;
+            // Then the card tutorial, and its pack with the tutorial's cards.
+            LobbyTests.CloseTheCardTutorialAndItsPack();
             // Level 2 reached the first mystery gift (the tuning's _mysteryGift): it opens once the
             // level-up's windows have closed, and its collect button pays its coins once.
             PersistedData data = DataPersister.instance._data;
