@@ -110,14 +110,16 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The theme's own object: the steps that run in turn after the reels stop (SlotMachineFlow),
-		/// which show the winning paylines, pay the win, show a big win, start and end free spins
-		/// and make the machine ready again.
+		/// which show the winning paylines, pay the win, add its tournament points to the overlay,
+		/// show a big win, start and end free spins and make the machine ready again.
 		/// </summary>
 		static GameObject FlowPrefab()
 		{
 			GameObject go = Template("classic - flow", typeof(SlotMachineFlow));
 			Child(go, "Paylines", typeof(PaylinesFlow)).GetComponent<FlowMechanics>().executionOrder = 10;
 			Child(go, "Credits", typeof(CreditsFlow)).GetComponent<FlowMechanics>().executionOrder = 20;
+			// The win's tournament points go to the tournament overlay's score as the win is paid.
+			Child(go, "TournamentPoints", typeof(TournamentPointsFlow)).GetComponent<FlowMechanics>().executionOrder = 22;
 			Child(go, "BigWin", typeof(BigWinFlow)).GetComponent<FlowMechanics>().executionOrder = 25;
 			Child(go, "FreeSpinsStart", typeof(FreeSpinsStartFlow)).GetComponent<FlowMechanics>().executionOrder = 40;
 			Child(go, "FreeSpinsEnd", typeof(FreeSpinsEndFlow)).GetComponent<FlowMechanics>().executionOrder = 50;
@@ -271,13 +273,15 @@ namespace GamePlayer
 
 		/// <summary>
 		/// What the layout adds to the machine: its bottom bar (UiManagerSlotMachine) with the spin,
-		/// bet, bet cycle and paytable buttons and the bet, last win and free spins balances.
+		/// bet, bet cycle and paytable buttons and the bet, last win and free spins balances; and the
+		/// tournament overlay.
 		/// </summary>
 		static SlotMachineExtras SlotMachineExtrasPrefab()
 		{
 			GameObject go = Template("SlotMachineExtras - 3x5");
 			SlotMachineExtras extras = go.AddComponent<SlotMachineExtras>();
-			extras._objects = new[] { SlotMachineUiPrefab() };
+			// The tournament overlay (Scenes.Tournaments.cs) is the layout's too.
+			extras._objects = new[] { SlotMachineUiPrefab(), TournamentGameUiPrefab() };
 			return extras;
 		}
 

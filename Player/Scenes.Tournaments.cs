@@ -7,11 +7,18 @@
 // tournament with its enter button: TournamentClicked; the leaderboard's rows, the player's name,
 // rank and points and its timer), the tournament results
 // window (its collect button: ClaimRewards; its ranking button: ShowRankingScreen), and the ranking
-// window that button opens (its close button: CloseButton).
+// window that button opens (its close button: CloseButton). In a machine: the tournament overlay
+// (TournamentGameUiFCE), one of the machine layout's objects, with its ranking section's slots,
+// the prize pool, players and time left with the last seconds' warning, the info areas, the info
+// button and the prize pool bar (TournamentBar), which open and close the prize pool slideout
+// (its Facebook button: OnFbButtonPressed), and the progressive panel; the identity screen that
+// the overlay asks a guest to see (its Facebook button: OnFbButtonPressed; its close button:
+// CloseButton) and the bet interstitial (its bet buttons: BetButtonClicked with their index).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Spine.Unity;
 
 namespace GamePlayer
 {
@@ -24,6 +31,8 @@ namespace GamePlayer
 			footprint.resultsScreen = Window(TournamentResultsPrefab());
 			footprint.rankScreen = Window(TournamentRankingPrefab());
 			footprint.tournamentLobbyWindow = Window(TournamentLobbyWindowPrefab());
+			footprint.identityScreen = Window(TournamentIdentityPrefab());
+			footprint.betInterstitial = Window(TournamentBetInterstitialPrefab());
 		}
 
 		/// <summary>
@@ -211,6 +220,156 @@ namespace GamePlayer
 			slot._icon = Child(go, "GuestImage", typeof(Image)).GetComponent<Image>();
 			slot._fbImage = Child(go, "FacebookImage", typeof(RawImage)).GetComponent<RawImage>();
 			return slot;
+		}
+
+		/// <summary>
+		/// The overlay over a machine in a tournament: under its tournament part (shown while the
+		/// machine's tournament runs) the information panel with the players, prize pool, time
+		/// left and its last seconds' warning (hidden), the ranking section, the tournament's and
+		/// the gem's info areas (the gem's hidden), the info button and the prize pool slideout;
+		/// the prize pool bar; and the progressive tournament's panel with its counter (hidden).
+		/// </summary>
+		static GameObject TournamentGameUiPrefab()
+		{
+			GameObject go = Template("TournamentGameUi", typeof(RectTransform));
+			TournamentGameUiFCE ui = go.AddComponent<TournamentGameUiFCE>();
+			GameObject parent = Child(go, "Tournament");
+			ui._tournamentParent = parent.GetComponent<RectTransform>();
+			GameObject panel = ui._tournamentPanel = Child(parent, "Panel");
+			ui._tournamentPlayers = Text(panel, "Players");
+			ui._tournamentPrizePool = Text(panel, "PrizePool");
+			ui._tournamentTime = Timer(panel, "Time");
+			ui._extraTimerRoot = Child(panel, "ExtraTimer", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			ui._extraTimerText = Text(ui._extraTimerRoot.gameObject, "Text");
+			ui._extraTimerRoot.gameObject.SetActive(false);
+			ui._rankingSection = RankingSection(panel);
+			ui._tournamentInfoArea = Child(panel, "TournamentInfo");
+			ui._gemInfoArea = Child(panel, "GemInfo");
+			ui._spinText = Text(ui._gemInfoArea, "Spin");
+			ui._bonusText = Text(ui._gemInfoArea, "Bonus");
+			ui._bigWinText = Text(ui._gemInfoArea, "BigWin");
+			ui._gemInfoArea.SetActive(false);
+			UiButton(panel, "Info").onClick.AddPersistentListener(ui.InfoButtonPressed);
+			ui._prizePoolSlideout = PrizePoolSlideoutChild(panel);
+			Button barButton = UiButton(parent, "PrizePoolBar");
+			TournamentBar bar = barButton.gameObject.AddComponent<TournamentBar>();
+			bar._prizePool = Text(bar.gameObject, "Text");
+			barButton.onClick.AddPersistentListener(bar.BarClicked);
+			ui._progressivePanel = Child(go, "Progressive");
+			ui._progressiveCounter = Child(ui._progressivePanel, "Counter", typeof(JackpotCounter)).GetComponent<JackpotCounter>();
+			ui._progressiveCounter._description = Text(ui._progressiveCounter.gameObject, "Description");
+			ui._progressiveCounter._creditBalance = Balance(ui._progressiveCounter.gameObject, "Amount", CreditBalance.CreditBalanceType.Other);
+			ui._progressivePanel.SetActive(false);
+			return go;
+		}
+
+		/// <summary>
+		/// The leaderboard strip: the slots' root and the top slot's place, the place points fly
+		/// to, the slot that stands for the player while the ranks load (hidden), and the slots it
+		/// makes for the ranks: one for a rank, another for the player's rank-up, which plays the
+		/// move up animation.
+		/// </summary>
+		static TournamentGameUiRankingSection RankingSection(GameObject panel)
+		{
+			GameObject go = Child(panel, "Ranking");
+			TournamentGameUiRankingSection section = go.AddComponent<TournamentGameUiRankingSection>();
+			section._slotsRoot = Child(go, "Slots").transform;
+			section._topSlotPosition = Child(go, "TopSlot").transform;
+			section._pointsHitTransform = Child(go, "PointsHit").transform;
+			GameObject loading = Child(go, "LoadingSlot");
+			section._loadingSlot = TournamentSlotParts(loading);
+			loading.SetActive(false);
+			section._slotPrefab = TournamentSlotParts(Template("TournamentSlot", typeof(RectTransform)));
+			section._slotPrefabPlayer = TournamentSlotParts(Template("TournamentSlotPlayer", typeof(RectTransform)));
+			section._slotPrefabPlayer._moveUpAnim = Child(section._slotPrefabPlayer.gameObject, "MoveUp", typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
+			return section;
+		}
+
+		/// <summary>
+		/// A leaderboard slot: its rank, points, the avatar with the guest's or Facebook picture,
+		/// the background that marks the player's slot and the big win animations of another
+		/// player's slot and of the player's (hidden).
+		/// </summary>
+		static TournamentSlotUi TournamentSlotParts(GameObject go)
+		{
+			TournamentSlotUi slot = go.AddComponent<TournamentSlotUi>();
+			slot._playerBg = Child(go, "PlayerBackground", typeof(Image)).GetComponent<Image>();
+			slot._playerBg.gameObject.SetActive(false);
+			slot._rankRoot = Child(go, "Rank").transform;
+			slot._rankText = Text(slot._rankRoot.gameObject, "Text");
+			slot._coinsRoot = Child(go, "Points").transform;
+			slot._coinsText = Text(slot._coinsRoot.gameObject, "Text");
+			slot._avatarRoot = Child(go, "Avatar").transform;
+			slot._avatar = Child(slot._avatarRoot.gameObject, "Frame", typeof(Image)).GetComponent<Image>();
+			slot._playerPicture = Child(slot._avatarRoot.gameObject, "GuestImage", typeof(Image)).GetComponent<Image>();
+			slot._fbPicture = Child(slot._avatarRoot.gameObject, "FacebookImage", typeof(RawImage)).GetComponent<RawImage>();
+			slot._fbPicture.gameObject.SetActive(false);
+			slot._bigWinAnimation = Child(go, "BigWin");
+			slot._bigWinAnimation.SetActive(false);
+			slot._bigWinAnimationPlayer = Child(go, "BigWinPlayer");
+			slot._bigWinAnimationPlayer.SetActive(false);
+			return slot;
+		}
+
+		/// <summary>
+		/// The prize pool slideout (shown until the overlay starts): a scroll area whose content
+		/// gets a row for each payout level with a divider between rows, and its Facebook button.
+		/// </summary>
+		static PrizePoolSlideout PrizePoolSlideoutChild(GameObject panel)
+		{
+			GameObject go = Child(panel, "PrizePoolSlideout");
+			PrizePoolSlideout slideout = go.AddComponent<PrizePoolSlideout>();
+			slideout._scrollArea = Child(go, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
+			slideout._contentPanel = Child(slideout._scrollArea.gameObject, "Content", typeof(VerticalLayoutGroup)).GetComponent<RectTransform>();
+			slideout._scrollArea.content = slideout._contentPanel;
+			GameObject row = Template("PrizePoolRow", typeof(RectTransform));
+			PrizePoolRow rowParts = row.AddComponent<PrizePoolRow>();
+			rowParts._rank = Text(row, "Rank");
+			rowParts._coins = Text(row, "Coins");
+			rowParts._xp = Text(row, "Xp");
+			rowParts._trophies = Text(row, "Trophies");
+			slideout._rowPrefab = row;
+			slideout._divider = Template("PrizePoolDivider", typeof(RectTransform), typeof(Image));
+			Button facebook = UiButton(go, "Facebook");
+			facebook.onClick.AddPersistentListener(slideout.OnFbButtonPressed);
+			slideout._fbButton = facebook.GetComponent<RectTransform>();
+			return slideout;
+		}
+
+		/// <summary>
+		/// The identity screen that asks a guest to connect Facebook: the guest's name and picture,
+		/// the Facebook button and the close button.
+		/// </summary>
+		static GameObject TournamentIdentityPrefab()
+		{
+			GameObject go = Template("TournamentIdentityScreen", typeof(RectTransform));
+			TournamentIdentityScreen screen = go.AddComponent<TournamentIdentityScreen>();
+			screen._guestText = Text(go, "GuestName");
+			screen._guestImage = Child(go, "GuestImage", typeof(Image)).GetComponent<Image>();
+			UiButton(go, "Facebook").onClick.AddPersistentListener(screen.OnFbButtonPressed);
+			UiButton(go, "Close").onClick.AddPersistentListener(screen.CloseButton);
+			return go;
+		}
+
+		/// <summary>
+		/// The bet interstitial: the prize pool and four bet buttons with their amounts (the max,
+		/// mid and min tournament bets and one under it).
+		/// </summary>
+		static GameObject TournamentBetInterstitialPrefab()
+		{
+			GameObject go = Template("TournamentBetInterstitial", typeof(RectTransform));
+			TournamentBetInterstitial window = go.AddComponent<TournamentBetInterstitial>();
+			window._prizePool = Text(go, "PrizePool");
+			window._betAmountsText = new TextBoxProxy[4];
+			window._betButtons = new GameObject[4];
+			for (int i = 0; i < window._betButtons.Length; i++)
+			{
+				Button bet = UiButton(go, "Bet" + i);
+				bet.onClick.AddPersistentListener(window.BetButtonClicked, i);
+				window._betButtons[i] = bet.gameObject;
+				window._betAmountsText[i] = Text(bet.gameObject, "Amount");
+			}
+			return go;
 		}
 	}
 }

@@ -398,7 +398,7 @@ public class SlotMachineModel
 
 				int max = this._betAmountsForLevel.Length - 1;
 
-				int maxIndex = 0;
+				int maxIndex = max;
 				if (calendarTournament.maxBetAmount > 0) {
 					maxIndex = GetBetIndexForAmount(calendarTournament.maxBetAmount);
 				}

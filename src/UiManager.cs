@@ -2032,6 +2032,14 @@ public class UiManager : MonoBehaviour
 		_state = _parentState;
 
 		SetPhysicsSettings();
+
+		// A click cached in this state (CacheSlotMachineButtonClick) waits for the last window's
+		// hiding: with no full-screen window left under this one, that is now.
+		if(_currentFullScreenWindow == null && FullScreenWindow._lastWindowHidingCallback != null) {
+			Action cached = FullScreenWindow._lastWindowHidingCallback;
+			FullScreenWindow._lastWindowHidingCallback = null;
+			cached();
+		}
 	}
 
 	public void SetSlotMachineButtonStatusForSpin(bool status)

@@ -9,11 +9,18 @@ using Xunit;
 // are posted as the player's score, and once it has ended the final score brings the results
 // window, whose ranking shows the player's rank and whose collect pays the prize. The side bar's
 // title expands it and its click block collapses it; its Leaderboards button opens the tournament
-// lobby window, whose slot's enter button takes the player into the tournament.
+// lobby window, whose slot's enter button takes the player into the tournament. In the machine, a
+// guest is asked for Facebook by the identity screen, and the tournament overlay shows the
+// tournament, its leaderboard, the player's score and the prize pool slideout until it ends; the
+// tuning's bet interstitial sets the tournament bet.
 public class TournamentTests : IDisposable
 {
     const string KEY = "0001-classic";
     const ulong PRIZE = 5000;
+    // The second of the sample tuning's bets (100, 200, 500, 1000): the identity screen and the bet
+    // interstitial show only for a minimum bet found among them (one under them all is not), and
+    // the interstitial also offers a bet under it.
+    const double MIN_BET = 200;
 
     GameServer.Server _server;
 
@@ -23,16 +30,23 @@ public class TournamentTests : IDisposable
     }
 
     // A new player back in the lobby from the first machine, where a tournament of the given
-    // length starts on the classic machine: the lobby's refresh lists it in the side bar, which
-    // slides in.
-    TournamentLobbySideBar InLobbyWithTournament(TimeSpan length)
+    // length and minimum bet starts on the classic machine (the server given the test's data
+    // first): the lobby's refresh lists it in the side bar, which slides in.
+    TournamentLobbySideBar InLobbyWithTournament(TimeSpan length, double minBet = 1, Action<GameServer.Server> serverData = null)
     {
         Host.Reset();
-        _server = TestScene.FirstStart(server => server.Draws = new System.Random(5));
+        _server = TestScene.FirstStart(server =>
+        {
+            server.Draws = new System.Random(5);
+            if (serverData != null)
+            {
+                serverData(server);
+            }
+        });
         // The lobby's side bar slides away as the first start enters the machine.
         Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentLobbySideBar.instance == null, 40f));
         Assert.True(TestScene.BackToLobby());
-        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow + length, 1, 1, 100000,
+        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow + length, minBet, 1, 100000,
             new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 });
         Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
         return TournamentLobbySideBar.instance;
@@ -114,5 +128,82 @@ public class TournamentTests : IDisposable
         TestScene.Tap(window._slots[ClassicMachine.ID]._enterButton);
         Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentDataManager.instance.TournamentActive(), 40f));
         Assert.Equal(KEY, TournamentDataManager._data.key);
+    }
+
+    // The player's slot in the tournament overlay's leaderboard, once it shows one.
+    static TournamentSlotUi PlayerSlot(TournamentGameUiFCE ui)
+    {
+        return Array.Find(ui._rankingSection._slotsRoot.GetComponentsInChildren<TournamentSlotUi>(), slot => slot.IsCurrentPlayer());
+    }
+
+    // A guest entering a tournament from the side bar is shown the identity screen, whose Facebook
+    // button asks for the login (which the stand-in answers cancelled) and closes it. Over the
+    // machine, the tournament overlay shows the prize pool, the players, the time left with its
+    // last seconds' warning and the leaderboard with the player; the prize pool bar opens the
+    // prize pool slideout with the tournament's payouts and the info button closes it; a winning
+    // spin adds its points to the player's shown score; and when the time is up the overlay's
+    // tournament panel and the bar go.
+    [Fact]
+    public void AGuestsTournamentOverlayShowsTheTournamentScoresAWinAndGoesAtItsEnd()
+    {
+        InLobbyWithTournament(TimeSpan.FromSeconds(30), MIN_BET);
+        var log = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (message, stack, type) => log.Add(message);
+        TestScene.Tap(TournamentLobbySideBar.instance._collapsedList[KEY]._enterButton);
+        TournamentIdentityScreen identity = null;
+        Assert.True(Scenes.Run(() => (identity = TournamentIdentityScreen.instance) != null && identity._isShown && !identity.IsBlocked(), 40f));
+        TestScene.Tap(identity, "Facebook");
+        Assert.Contains("Facebook stand-in: login cancelled (no one to sign in)", log);
+        Assert.True(Scenes.Run(() => identity == null && TestScene.InFirstMachine(), 20f));
+
+        TournamentGameUiFCE ui = TournamentGameUiFCE.instance;
+        Assert.True(Scenes.Run(() => PlayerSlot(ui) != null, 20f));
+        Assert.Equal(new[] { 100000.ToString("N0"), "1", "#1", "0" }, new[] { ui._tournamentPrizePool.text, ui._tournamentPlayers.text, PlayerSlot(ui)._rankText.text, PlayerSlot(ui)._coinsText.text });
+        Assert.Matches(@"^00:00:[0-2]\d$", ui._tournamentTime._timerText.text);
+        Assert.True(ui._extraTimerRoot.gameObject.activeSelf);
+
+        TournamentBar bar = ui.GetComponentInChildren<TournamentBar>();
+        TestScene.Tap(bar);
+        Assert.True(Scenes.Run(() => ui._prizePoolSlideout.gameObject.activeSelf && ui._prizePoolSlideout._contentPanel.childCount == 1, 10f));
+        Assert.Equal("<sprite=0> " + PRIZE.ToString("N0"), ui._prizePoolSlideout._contentPanel.GetComponentInChildren<PrizePoolRow>()._coins.text);
+        TestScene.Tap(ui, "Tournament/Panel/Info");
+        Assert.True(Scenes.Run(() => !ui._prizePoolSlideout.gameObject.activeSelf, 10f));
+
+        double points = 0;
+        for (int i = 0; i < 10 && points == 0; i++)
+        {
+            MachineTests.PressSpin();
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+            points = SlotMachine.instance._lastSpinResultSummary._tournamentPoints;
+        }
+        Assert.True(points > 0);
+        Assert.Equal(points.ToString("N0"), PlayerSlot(ui)._coinsText.text);
+
+        Assert.True(Scenes.Run(() => !ui._tournamentPanel.activeSelf && !bar.gameObject.activeSelf, 40f));
+    }
+
+    // With the tuning's bet interstitial on, a guest entering the tournament gets it once the
+    // identity screen is closed: its buttons offer the max, mid and min tournament bets and one
+    // under them, and the mid one sets the machine's bet.
+    [Fact]
+    public void TheBetInterstitialAfterTheIdentityScreenSetsTheMachinesBet()
+    {
+        InLobbyWithTournament(TimeSpan.FromMinutes(5), MIN_BET, server =>
+        {
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["showTourneyBetInterstitial"] = true;
+            server.TuningJson = tuning.ToString();
+        });
+        TestScene.Tap(TournamentLobbySideBar.instance._collapsedList[KEY]._enterButton);
+        TournamentIdentityScreen identity = null;
+        Assert.True(Scenes.Run(() => (identity = TournamentIdentityScreen.instance) != null && identity._isShown && !identity.IsBlocked(), 40f));
+        TestScene.Tap(identity, "Close");
+
+        TournamentBetInterstitial interstitial = null;
+        Assert.True(Scenes.Run(() => (interstitial = TournamentBetInterstitial.instance) != null && interstitial._shown && !UiManager.instance._inStateTransition, 20f));
+        Assert.Equal(new[] { 1000.ToString("N0"), 500.ToString("N0"), 200.ToString("N0"), 100.ToString("N0") }, Array.ConvertAll(interstitial._betAmountsText, amount => amount.text));
+        TestScene.Tap(interstitial, "Bet1");
+        Assert.True(Scenes.Run(() => TournamentBetInterstitial.instance == null, 10f));
+        Assert.Equal(500, SlotMachine.instance._model._currentBetAmount);
     }
 }
