@@ -2024,12 +2024,6 @@ public class UiManager : MonoBehaviour
 		if(WindowManager.instance.IsShowingWindow()) {
 			return;
 		}
-		// A full-screen window still up (a mystery gift under the windows) keeps the buttons off
-		// below; they are set again once the last full-screen window has hidden.
-		if(_currentFullScreenWindow != null) {
-			FullScreenWindow._lastWindowHidingCallback -= OnOtherUiClosed;
-			FullScreenWindow.AddLastWindowHidingCallback(OnOtherUiClosed);
-		}
 
 		if(_parentState == UiState.SlotMachine && _slotMachine != null && _slotMachine._themeLoaded == true) {
 			_onSlotMachineButtonEnableCallback = null;
@@ -2039,9 +2033,15 @@ public class UiManager : MonoBehaviour
 
 		SetPhysicsSettings();
 
-		// A click cached in this state (CacheSlotMachineButtonClick) waits for the last window's
-		// hiding: with no full-screen window left under this one, that is now.
-		if(_currentFullScreenWindow == null && FullScreenWindow._lastWindowHidingCallback != null) {
+		// The last window's hiding: a full-screen window still up (a mystery gift under the
+		// windows) keeps the buttons off above, and they are set again as the last full-screen
+		// window hides, with the clicks cached while the windows were up
+		// (CacheSlotMachineButtonClick); with none up, those clicks run now.
+		if(_currentFullScreenWindow != null) {
+			FullScreenWindow._lastWindowHidingCallback -= SetUiButtonsToProperStatus;
+			FullScreenWindow.AddLastWindowHidingCallback(SetUiButtonsToProperStatus);
+		}
+		else if(FullScreenWindow._lastWindowHidingCallback != null) {
 			Action cached = FullScreenWindow._lastWindowHidingCallback;
 			FullScreenWindow._lastWindowHidingCallback = null;
 			cached();

@@ -137,6 +137,11 @@ public class AdminTests : IDisposable
         Assert.True(Scenes.Run(() => (reward = UnityEngine.Object.FindObjectOfType<QuestRewardScreen>()) != null && reward._isShown, 10f));
         // The Player's reward screen has no close button: its handler, as LobbyTests calls it.
         reward.CloseButton();
+        // Level 2's card tutorial and its pack, then its mystery gift, closed as a player closes them.
+        LobbyTests.CloseTheCardTutorialAndItsPack();
+        MysteryGiftWindow gift = null;
+        Assert.True(Scenes.Run(() => (gift = UnityEngine.Object.FindObjectOfType<MysteryGiftWindow>()) != null && gift._shown && !gift._inStateTransition, 10f));
+        TestScene.Tap(gift, "Collect/CollectButton");
         Assert.True(TestScene.BackToLobby());
         int held = DataPersister.instance._data._collectedCards.Values.Sum();
 

@@ -148,11 +148,13 @@ public class TournamentTests : IDisposable
     {
         InLobbyWithTournament(TimeSpan.FromSeconds(30), MIN_BET);
         var log = new System.Collections.Generic.List<string>();
-        Application.logMessageReceived += (message, stack, type) => log.Add(message);
+        Application.LogCallback logged = (message, stack, type) => log.Add(message);
         TestScene.Tap(TournamentLobbySideBar.instance._collapsedList[KEY]._enterButton);
         TournamentIdentityScreen identity = null;
         Assert.True(Scenes.Run(() => (identity = TournamentIdentityScreen.instance) != null && identity._isShown && !identity.IsBlocked(), 40f));
+        Application.logMessageReceived += logged;
         TestScene.Tap(identity, "Facebook");
+        Application.logMessageReceived -= logged;
         Assert.Contains("Facebook stand-in: login cancelled (no one to sign in)", log);
         Assert.True(Scenes.Run(() => identity == null && TestScene.InFirstMachine(), 20f));
 
