@@ -3,8 +3,8 @@
 // (TrophyCardTutorialWindow, the footprint's trophyCardTutorial) with its pages, and the recycle
 // (TrophyCardRecycleScreen, the footprint's trophyCardRecycleWindow), where duplicate cards, a row for
 // each, are picked and added to the star chest; the grant window's extra sprites (the card pack, the
-// completed trophy's and the season's backgrounds and logo) and its star chest. Placeholders holding the game's own components and
-// the fields their code reads.
+// completed trophy's and the season's backgrounds and logo) and its star chest. Placeholders holding
+// the game's own components and the fields their code reads.
 using UnityEngine;
 using UnityEngine.UI;
 

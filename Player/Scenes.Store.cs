@@ -35,11 +35,13 @@ namespace GamePlayer
 			footprint.vipMain = Window(VipMainPrefab());
 			footprint.vipLevelInfoPrefab = Window(VipLevelInfoTemplate());
 			CollectableCardPrefab card = CollectableCardTemplate();
-			footprint.collectableCardWindow = Window(CollectableCardWindowPrefab(card));
+			GameObject collection = CollectableCardWindowPrefab(card);
+			footprint.collectableCardWindow = Window(collection);
 			footprint.trophyCardGrantWindow = Window(TrophyCardGrantPrefab(card));
 			footprint.trophyCardTutorial = Window(TrophyCardTutorialPrefab());
 			footprint.trophyCardRecycleWindow = Window(TrophyCardRecyclePrefab(card));
-			footprint.trophyCardTrophyPrefab = Window(TrophyTemplate().gameObject);
+			// The grant window loads by name the trophy that the collection holds.
+			footprint.trophyCardTrophyPrefab = Window(collection.GetComponent<CollectableCardTrophyWindow>()._trophyPrefab.gameObject);
 			footprint.trophyCardExtraSprites = Window(TrophyCardsExtraSpritesPrefab());
 			footprint.starChestPrefab = Window(StarChestTemplate());
 			// The game loads the piggy bank's window by its name from its downloaded bundle.

@@ -227,7 +227,7 @@ public class HourlyTests : IDisposable
         // The box opens by itself as the gift comes.
         GiftBoxRow row = null;
         Assert.True(Scenes.Run(() => GiftBoxWindow.instance != null && !GiftBoxWindow.instance.IsBlocked() && (row = GiftBoxWindow.instance.GetComponentInChildren<GiftBoxRow>()) != null, 40f));
-        HookCards();
+        RewardsTests.HookModelsToThisBoot();
         PersistedData data = DataPersister.instance._data;
         double coins = data.numCoins;
         TestScene.Tap(row, "Collect");
@@ -258,7 +258,7 @@ public class HourlyTests : IDisposable
         PersistedData data = DataPersister.instance._data;
         data.xpLevel = 2;
         data._collectedCards = new System.Collections.Generic.Dictionary<string, int> { { "0", 11 }, { "1", 1 } };
-        HookCards();
+        RewardsTests.HookModelsToThisBoot();
         TestScene.Tap(LobbyBottomBar.instance, "CardCollection");
         CollectableCardTrophyWindow cards = null;
         Assert.True(Scenes.Run(() => (cards = CollectableCardTrophyWindow.instance) != null && cards._isShown, 5f));
@@ -316,16 +316,6 @@ public class HourlyTests : IDisposable
             }
             return done();
         }, 20f);
-    }
-
-    // The trophy cards take the save and the tuning through callbacks that their static
-    // constructor hooks once a process (see QuestTests).
-    static void HookCards()
-    {
-        foreach (var hook in new (string, object)[] { ("GotPersistedData", DataPersister.instance._data), ("GotTuningData", TuningDataManager._data) })
-        {
-            typeof(CardManagerModel).GetMethod(hook.Item1, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new[] { hook.Item2 });
-        }
     }
 
     // The collection, as the lobby's cards button opens it.
