@@ -137,7 +137,7 @@ public class TrophyCardRecycleScreen : WindowV2 {
 			chestTotal++;
 
 			if (!CardManagerModel.IsSeasonComplete || CardManagerModel._justCompletedSeason) {
-				CardManagerModel.GetRandomCards(CardManagerModel.StarChestCardsRecieved, CardManagerModel.StarChestDropTable, false);
+				CardManagerModel.GetRandomCards(CardManagerModel.StarChestCardsRecieved, CardManagerModel.StarChestDropTable, chestTotal == 1);
 				CardManagerModel.GetRandomCards(CardManagerModel.StarChestSecondCardsRecieved, CardManagerModel.StarChestSecondDropTable, false);
 			} else {
 				coinTotal += CardManagerModel.StarChestCoins;

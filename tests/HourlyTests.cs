@@ -248,7 +248,8 @@ public class HourlyTests : IDisposable
     // recycles them all from the collection's Recycle: the 10 stars fill the star chest, which
     // shows over the recycle and opens with a tap. Its three cards come out (2 and 1, then 0):
     // its first draw completes the trophy, and so the season, which still shows after its second
-    // draw; the window then closes.
+    // draw; the window then closes. An earlier grant's trophy (the second, of cards 3 and 4) is not
+    // shown again.
     [Fact]
     public void ARecycleThatFillsTheStarChestOpensItAndItsCardsCompleteTheSeason()
     {
@@ -259,6 +260,7 @@ public class HourlyTests : IDisposable
         data.xpLevel = 2;
         data._collectedCards = new System.Collections.Generic.Dictionary<string, int> { { "0", 11 }, { "1", 1 } };
         RewardsTests.HookModelsToThisBoot();
+        CardManagerModel.GetRandomCards(0, "common", true, new System.Collections.Generic.List<int> { 3, 4 });
         TestScene.Tap(LobbyBottomBar.instance, "CardCollection");
         CollectableCardTrophyWindow cards = null;
         Assert.True(Scenes.Run(() => (cards = CollectableCardTrophyWindow.instance) != null && cards._isShown, 5f));
@@ -270,7 +272,7 @@ public class HourlyTests : IDisposable
         UnityEngine.Random.InitState(2);
         TestScene.Tap(recycle, "AddAll");
         // One copy of each card kept, and the chest's three.
-        Assert.Equal(2 + 3, System.Linq.Enumerable.Sum(data._collectedCards.Values));
+        Assert.Equal(4 + 3, System.Linq.Enumerable.Sum(data._collectedCards.Values));
         Assert.Contains(0, data._collectedTrophies);
 
         TrophyCardGrantWindow grant = null;

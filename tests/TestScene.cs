@@ -201,6 +201,15 @@ static class TestScene
         // No challenges read before the boot: an earlier boot's, done there, are not collected in
         // this save, and the new day would pay them as a gift in place of the server's.
         typeof(DailyChallengeManager).GetProperty("_questDict").SetValue(null, null);
+        // The card grant an earlier boot left unshown (a level's tutorial cards would show their
+        // window at this boot's first spin), and its completed trophies and season. The card model
+        // is asked only once a lobby has set it up (its first use binds it to that boot's game).
+        if ((object)LobbyBottomBar.instance != null && CardManagerModel.LastCardGrant != null)
+        {
+            CardManagerModel.ClearLastCardGrant();
+            typeof(CardManagerModel).GetField("_lastTrophiesCompleted", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            CardManagerModel._justCompletedSeason = false;
+        }
         // The promos' listeners of earlier boots' (and tests') top bars.
         typeof(PromoManager).GetField("_onCheckedForActivePromos", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         GameServer.Server server = Scenes.StartServer();
