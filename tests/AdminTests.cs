@@ -155,14 +155,8 @@ public class AdminTests : IDisposable
         Assert.True(Scenes.Run(() => (grant = UnityEngine.Object.FindObjectOfType<TrophyCardGrantWindow>()) != null && grant._isShown, 10f));
         Assert.Equal(5, grant._cardsRoot.GetComponentsInChildren<CollectableCardPrefab>().Length);
         // A tap skips the card being shown; once they are all shown, it goes on, and at the end closes.
-        Assert.True(Scenes.Run(() =>
-        {
-            if (grant != null)
-            {
-                TestScene.Tap(grant, "Screen");
-            }
-            return grant == null && !WindowManager.instance.IsBlocked();
-        }, 60f));
+        Assert.True(HourlyTests.TapUntil(grant, () => grant == null));
+        Assert.True(Scenes.Run(() => !WindowManager.instance.IsBlocked(), 5f));
     }
 
     // The admin panel's button of this label, on the page shown.

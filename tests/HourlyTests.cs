@@ -308,7 +308,7 @@ public class HourlyTests : IDisposable
     }
 
     // Taps the grant window's screen each frame until done holds, as an eager player does.
-    static bool TapUntil(TrophyCardGrantWindow grant, Func<bool> done)
+    internal static bool TapUntil(TrophyCardGrantWindow grant, Func<bool> done)
     {
         return Scenes.Run(() =>
         {

@@ -261,15 +261,7 @@ public class LobbyTests : IDisposable
     {
         TestScene.Tap(Shown<TrophyCardTutorialWindow>(), "Close");
         TrophyCardGrantWindow pack = Shown<TrophyCardGrantWindow>();
-        Assert.True(Scenes.Run(() =>
-        {
-            if (pack == null)
-            {
-                return true;
-            }
-            TestScene.Tap(pack, "Screen");
-            return false;
-        }, 10f));
+        Assert.True(HourlyTests.TapUntil(pack, () => pack == null));
     }
 
     // The window of type T, once it has shown.
