@@ -341,7 +341,8 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The paytable window: its pages of symbols with their pays, of the special symbols with
-		/// their rules and of the paylines, the caption, and the back and forward buttons.
+		/// their rules, of the paylines and of the tournament (its prize pool, minimum bet and
+		/// level), the caption, and the back and forward buttons.
 		/// </summary>
 		static GameObject PaytablePrefab()
 		{
@@ -370,7 +371,12 @@ namespace GamePlayer
 			LayoutPaylines paylinesPage = paylines.GetComponent<LayoutPaylines>();
 			paylinesPage._root = Child(paylines, "Paylines").transform;
 			paylinesPage._caption = Text(paylines, "Caption");
-			paytable._pagePrefabs = new[] { symbols.GetComponent<PaytablePage>(), special.GetComponent<PaytablePage>(), paylines.GetComponent<PaytablePage>() };
+			GameObject tournament = PaytablePageTemplate("paytable - tournament", PaytablePage.Layout.Tournament, typeof(LayoutTournament));
+			LayoutTournament tournamentPage = tournament.GetComponent<LayoutTournament>();
+			tournamentPage.jackPotValue = Text(tournament, "PrizePool");
+			tournamentPage.betDetails = Text(tournament, "BetDetails");
+			tournamentPage.betLevel = Text(tournament, "BetLevel");
+			paytable._pagePrefabs = new[] { symbols.GetComponent<PaytablePage>(), special.GetComponent<PaytablePage>(), paylines.GetComponent<PaytablePage>(), tournamentPage };
 
 			GameObject symbol = Template("PaytableSymbol", typeof(RectTransform));
 			PaytableSymbol paytableSymbol = symbol.AddComponent<PaytableSymbol>();

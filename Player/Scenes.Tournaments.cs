@@ -9,11 +9,12 @@
 // window (its collect button: ClaimRewards; its ranking button: ShowRankingScreen), and the ranking
 // window that button opens (its close button: CloseButton). In a machine: the tournament overlay
 // (TournamentGameUiFCE), one of the machine layout's objects, with its ranking section's slots,
-// the prize pool, players and time left with the last seconds' warning, the info areas, the info
-// button and the prize pool bar (TournamentBar), which open and close the prize pool slideout
-// (its Facebook button: OnFbButtonPressed), and the progressive panel; the identity screen that
-// the overlay asks a guest to see (its Facebook button: OnFbButtonPressed; its close button:
-// CloseButton) and the bet interstitial (its bet buttons: BetButtonClicked with their index).
+// the prize pool, players and time left with the last seconds' warning, the info areas, the
+// paytable button (TryShowPaytablePage), the info button and the prize pool bar (TournamentBar),
+// which open and close the prize pool slideout (its Facebook button: OnFbButtonPressed), and the
+// progressive panel; the identity screen that the overlay asks a guest to see (its Facebook
+// button: OnFbButtonPressed; its close button: CloseButton) and the bet interstitial (its bet
+// buttons: BetButtonClicked with their index).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -226,8 +227,9 @@ namespace GamePlayer
 		/// The overlay over a machine in a tournament: under its tournament part (shown while the
 		/// machine's tournament runs) the information panel with the players, prize pool, time
 		/// left and its last seconds' warning (hidden), the ranking section, the tournament's and
-		/// the gem's info areas (the gem's hidden), the info button and the prize pool slideout;
-		/// the prize pool bar; and the progressive tournament's panel with its counter (hidden).
+		/// the gem's info areas (the gem's hidden), the paytable and info buttons and the prize
+		/// pool slideout; the prize pool bar; and the progressive tournament's panel with its
+		/// counter (hidden).
 		/// </summary>
 		static GameObject TournamentGameUiPrefab()
 		{
@@ -250,6 +252,7 @@ namespace GamePlayer
 			ui._bigWinText = Text(ui._gemInfoArea, "BigWin");
 			ui._gemInfoArea.SetActive(false);
 			UiButton(panel, "Info").onClick.AddPersistentListener(ui.InfoButtonPressed);
+			UiButton(panel, "Paytable").onClick.AddPersistentListener(ui.TryShowPaytablePage);
 			ui._prizePoolSlideout = PrizePoolSlideoutChild(panel);
 			Button barButton = UiButton(parent, "PrizePoolBar");
 			TournamentBar bar = barButton.gameObject.AddComponent<TournamentBar>();

@@ -340,6 +340,13 @@ public class Paytable : WindowV2
 			}
 		}
 
+		if (TournamentDataManager.instance.TournamentActive())
+		{
+			CreateTournamentPage();
+			yield return 1;
+			_pageCreated = false;
+		}
+
 		if (_pager != null)
 		{
 			for (int i = 0; i < _pages.Count; i++)

@@ -97,6 +97,7 @@ public class TournamentGameUiFCE : MonoBehaviour
         _tournamentTime._onTimerTick -= OnTimerTick;
 
         SlotMachine.instance.OnBeforeDisable -= OnSlotMachineDisable;
+        SlotMachine.instance.OnBetChange -= OnBetButtonPressed;
     }
 
     void OnSlotMachineDisable()
@@ -108,6 +109,8 @@ public class TournamentGameUiFCE : MonoBehaviour
     {
         // When the slot machine is about to be disabled, this overlay deactivates with it.
         SlotMachine.instance.OnBeforeDisable += OnSlotMachineDisable;
+        // A bet change shows the gem area with the new bet's points, or the tournament info.
+        SlotMachine.instance.OnBetChange += OnBetButtonPressed;
 
         _tdm = TournamentDataManager.instance;
 

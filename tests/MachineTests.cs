@@ -237,6 +237,8 @@ public class MachineTests : IDisposable
         Transform pages = paytable._rootPages;
         Func<int[]> shown = () => Enumerable.Range(0, pages.childCount).Where(page => pages.GetChild(page).gameObject.activeSelf).ToArray();
         Assert.True(Host.RunUntil(() => pages.childCount > 1 && shown().SequenceEqual(new[] { 0 }), 5f));
+        // Outside a tournament it has no tournament page.
+        Assert.Null(pages.GetComponentInChildren<LayoutTournament>(true));
         TestScene.Tap(paytable._forwardButton.GetComponent<Button>());
         Assert.Equal(new[] { 1 }, shown());
         TestScene.Tap(paytable._backButton.GetComponent<Button>());

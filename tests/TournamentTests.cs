@@ -12,7 +12,9 @@ using Xunit;
 // lobby window, whose slot's enter button takes the player into the tournament. In the machine, a
 // guest is asked for Facebook by the identity screen, and the tournament overlay shows the
 // tournament, its leaderboard, the player's score and the prize pool slideout until it ends; the
-// tuning's bet interstitial sets the tournament bet.
+// tuning's bet interstitial sets the tournament bet. The machine's and the overlay's paytable
+// buttons open the paytable on its tournament page, and in a tournament whose points are gems a
+// bet change shows the gem area with the new bet's points.
 public class TournamentTests : IDisposable
 {
     const string KEY = "0001-classic";
@@ -30,9 +32,9 @@ public class TournamentTests : IDisposable
     }
 
     // A new player back in the lobby from the first machine, where a tournament of the given
-    // length and minimum bet starts on the classic machine (the server given the test's data
-    // first): the lobby's refresh lists it in the side bar, which slides in.
-    TournamentLobbySideBar InLobbyWithTournament(TimeSpan length, double minBet = 1, Action<GameServer.Server> serverData = null)
+    // length, minimum bet and big win points starts on the classic machine (the server given the
+    // test's data first): the lobby's refresh lists it in the side bar, which slides in.
+    TournamentLobbySideBar InLobbyWithTournament(TimeSpan length, double minBet = 1, Action<GameServer.Server> serverData = null, float bigWinPoints = 0)
     {
         Host.Reset();
         _server = TestScene.FirstStart(server =>
@@ -47,7 +49,7 @@ public class TournamentTests : IDisposable
         Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentLobbySideBar.instance == null, 40f));
         Assert.True(TestScene.BackToLobby());
         _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow + length, minBet, 1, 100000,
-            new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 });
+            new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 }).bigWinPoints = bigWinPoints;
         Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
         return TournamentLobbySideBar.instance;
     }
@@ -180,6 +182,9 @@ public class TournamentTests : IDisposable
         }
         Assert.True(points > 0);
         Assert.Equal(points.ToString("N0"), PlayerSlot(ui)._coinsText.text);
+        // Its points are not gems: a bet change leaves the tournament's info area up.
+        TestScene.Tap(UiManager.instance._slotMachineUi._betPlus.GetComponent<UnityEngine.UI.Button>());
+        Assert.True(ui._tournamentInfoArea.activeSelf && !ui._gemInfoArea.activeSelf);
 
         Assert.True(Scenes.Run(() => !ui._tournamentPanel.activeSelf && !bar.gameObject.activeSelf, 40f));
     }
@@ -207,5 +212,66 @@ public class TournamentTests : IDisposable
         TestScene.Tap(interstitial, "Bet1");
         Assert.True(Scenes.Run(() => TournamentBetInterstitial.instance == null, 10f));
         Assert.Equal(500, SlotMachine.instance._model._currentBetAmount);
+    }
+
+    // A guest taps the tournament's enter button in the side bar and closes the identity screen.
+    static void EnterAsGuest()
+    {
+        TestScene.Tap(TournamentLobbySideBar.instance._collapsedList[KEY]._enterButton);
+        TournamentIdentityScreen identity = null;
+        Assert.True(Scenes.Run(() => (identity = TournamentIdentityScreen.instance) != null && identity._isShown && !identity.IsBlocked(), 40f));
+        TestScene.Tap(identity, "Close");
+        Assert.True(Scenes.Run(() => identity == null && TestScene.InFirstMachine() && !WindowManager.instance.IsBlocked(), 20f));
+    }
+
+    // The paytable that a tap on the button opens, once it shows its tournament page.
+    static LayoutTournament TournamentPageOpenedBy(UnityEngine.UI.Button button)
+    {
+        TestScene.Tap(button);
+        Paytable paytable = null;
+        LayoutTournament page = null;
+        Assert.True(Scenes.Run(() => (paytable = UnityEngine.Object.FindObjectOfType<Paytable>()) != null && paytable._isShown
+            && paytable._caption.text == "TOURNAMENT BONUS!" && (page = paytable._rootPages.GetComponentInChildren<LayoutTournament>()) != null, 10f));
+        Assert.Equal(new[] { page }, paytable._rootPages.GetComponentsInChildren<PaytablePage>());
+        return page;
+    }
+
+    // In a tournament with a minimum bet of 200, the machine's paytable button opens the paytable
+    // on its tournament page, with the prize pool, the minimum bet and the level to join; its
+    // arrows page on to the other pages and back. The overlay's paytable button opens it there too.
+    [Fact]
+    public void InATournamentThePaytableButtonsOpenThePaytableOnItsTournamentPage()
+    {
+        InLobbyWithTournament(TimeSpan.FromMinutes(5), MIN_BET);
+        EnterAsGuest();
+        LayoutTournament page = TournamentPageOpenedBy(UiManager.instance._slotMachineUi._payTable.GetComponent<UnityEngine.UI.Button>());
+        Assert.Equal(new[] { 100000.ToString("N0"), "Bet 200 or higher to gain BONUS diamonds.", "Must be level 1 to join." },
+            new[] { page.jackPotValue.text, page.betDetails.text, page.betLevel.text });
+        Paytable paytable = Paytable.instance;
+        TestScene.Tap(paytable._forwardButton.GetComponent<UnityEngine.UI.Button>());
+        Assert.False(page._page.activeSelf);
+        Assert.NotEqual("TOURNAMENT BONUS!", paytable._caption.text);
+        TestScene.Tap(paytable._backButton.GetComponent<UnityEngine.UI.Button>());
+        Assert.True(page._page.activeSelf);
+        TestScene.Tap(WindowManager.instance._backClickButton);
+        Assert.True(Scenes.Run(() => paytable == null && !WindowManager.instance.IsBlocked(), 10f));
+
+        TournamentPageOpenedBy(TournamentGameUiFCE.instance.transform.Find("Tournament/Panel/Paytable").GetComponent<UnityEngine.UI.Button>());
+    }
+
+    // In a tournament whose points are gems (its big win points set), after a spin the bet +
+    // button shows the gem area with the points for the new bet in place of the tournament's info.
+    [Fact]
+    public void InAGemsTournamentABetChangeShowsTheGemAreaWithTheNewBetsPoints()
+    {
+        InLobbyWithTournament(TimeSpan.FromMinutes(5), MIN_BET, bigWinPoints: 1);
+        EnterAsGuest();
+        TournamentGameUiFCE ui = TournamentGameUiFCE.instance;
+        MachineTests.PressSpin();
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+        TestScene.Tap(UiManager.instance._slotMachineUi._betPlus.GetComponent<UnityEngine.UI.Button>());
+        Assert.Equal(500, SlotMachine.instance._model._currentBetAmount);
+        Assert.True(ui._gemInfoArea.activeSelf && !ui._tournamentInfoArea.activeSelf);
+        Assert.Equal(new[] { "4", "8", "50" }, new[] { ui._spinText.text, ui._bonusText.text, ui._bigWinText.text });
     }
 }

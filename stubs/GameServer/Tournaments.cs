@@ -35,9 +35,10 @@ namespace GameServer
 
 		/// <summary>
 		/// Adds a tournament on a theme, running from start to end (UTC); payouts give the coins, XP
-		/// and trophies for a range of places (from 1).
+		/// and trophies for a range of places (from 1). Answers the tournament's data, which the host
+		/// may add to before the game lists it.
 		/// </summary>
-		public void AddTournament(string key, string theme, DateTime start, DateTime end, double minBetAmount, int unlockLevel, ulong prizePool, params TournamentPayoutLevel[] payouts)
+		public Tournament AddTournament(string key, string theme, DateTime start, DateTime end, double minBetAmount, int unlockLevel, ulong prizePool, params TournamentPayoutLevel[] payouts)
 		{
 			var data = new Tournament
 			{
@@ -55,6 +56,7 @@ namespace GameServer
 			{
 				_tournaments[key] = new TournamentEntry { data = data, start = start, end = end, payouts = payouts };
 			}
+			return data;
 		}
 
 		/// <summary>
