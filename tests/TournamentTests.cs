@@ -183,7 +183,7 @@ public class TournamentTests : IDisposable
         Assert.True(points > 0);
         Assert.Equal(points.ToString("N0"), PlayerSlot(ui)._coinsText.text);
         // Its points are not gems: a bet change leaves the tournament's info area up.
-        TestScene.Tap(UiManager.instance._slotMachineUi._betPlus.GetComponent<UnityEngine.UI.Button>());
+        TestScene.Tap(UiManager.instance._slotMachineUi._betPlus);
         Assert.True(ui._tournamentInfoArea.activeSelf && !ui._gemInfoArea.activeSelf);
 
         Assert.True(Scenes.Run(() => !ui._tournamentPanel.activeSelf && !bar.gameObject.activeSelf, 40f));
@@ -224,10 +224,9 @@ public class TournamentTests : IDisposable
         Assert.True(Scenes.Run(() => identity == null && TestScene.InFirstMachine() && !WindowManager.instance.IsBlocked(), 20f));
     }
 
-    // The paytable that a tap on the button opens, once it shows its tournament page.
-    static LayoutTournament TournamentPageOpenedBy(UnityEngine.UI.Button button)
+    // The tournament page of the paytable that a tap opened, once it shows that page alone.
+    static LayoutTournament TournamentPageShown()
     {
-        TestScene.Tap(button);
         Paytable paytable = null;
         LayoutTournament page = null;
         Assert.True(Scenes.Run(() => (paytable = UnityEngine.Object.FindObjectOfType<Paytable>()) != null && paytable._isShown
@@ -244,19 +243,21 @@ public class TournamentTests : IDisposable
     {
         InLobbyWithTournament(TimeSpan.FromMinutes(5), MIN_BET);
         EnterAsGuest();
-        LayoutTournament page = TournamentPageOpenedBy(UiManager.instance._slotMachineUi._payTable.GetComponent<UnityEngine.UI.Button>());
+        TestScene.Tap(UiManager.instance._slotMachineUi._payTable);
+        LayoutTournament page = TournamentPageShown();
         Assert.Equal(new[] { 100000.ToString("N0"), "Bet 200 or higher to gain BONUS diamonds.", "Must be level 1 to join." },
             new[] { page.jackPotValue.text, page.betDetails.text, page.betLevel.text });
         Paytable paytable = Paytable.instance;
-        TestScene.Tap(paytable._forwardButton.GetComponent<UnityEngine.UI.Button>());
+        TestScene.Tap(paytable._forwardButton);
         Assert.False(page._page.activeSelf);
         Assert.NotEqual("TOURNAMENT BONUS!", paytable._caption.text);
-        TestScene.Tap(paytable._backButton.GetComponent<UnityEngine.UI.Button>());
+        TestScene.Tap(paytable._backButton);
         Assert.True(page._page.activeSelf);
         TestScene.Tap(WindowManager.instance._backClickButton);
         Assert.True(Scenes.Run(() => paytable == null && !WindowManager.instance.IsBlocked(), 10f));
 
-        TournamentPageOpenedBy(TournamentGameUiFCE.instance.transform.Find("Tournament/Panel/Paytable").GetComponent<UnityEngine.UI.Button>());
+        TestScene.Tap(TournamentGameUiFCE.instance, "Tournament/Panel/Paytable");
+        TournamentPageShown();
     }
 
     // In a tournament whose points are gems (its big win points set), after a spin the bet +
@@ -269,7 +270,7 @@ public class TournamentTests : IDisposable
         TournamentGameUiFCE ui = TournamentGameUiFCE.instance;
         MachineTests.PressSpin();
         Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
-        TestScene.Tap(UiManager.instance._slotMachineUi._betPlus.GetComponent<UnityEngine.UI.Button>());
+        TestScene.Tap(UiManager.instance._slotMachineUi._betPlus);
         Assert.Equal(500, SlotMachine.instance._model._currentBetAmount);
         Assert.True(ui._gemInfoArea.activeSelf && !ui._tournamentInfoArea.activeSelf);
         Assert.Equal(new[] { "4", "8", "50" }, new[] { ui._spinText.text, ui._bonusText.text, ui._bigWinText.text });
