@@ -341,8 +341,8 @@ namespace GamePlayer
 
 		/// <summary>
 		/// The paytable window: its pages of symbols with their pays, of the special symbols with
-		/// their rules, of the paylines and of the tournament (its prize pool, minimum bet and
-		/// level), the caption, and the back and forward buttons.
+		/// their rules, of the paylines, of the tournament (its prize pool, minimum bet and
+		/// level) and of the progressive tournament, the caption, and the back and forward buttons.
 		/// </summary>
 		static GameObject PaytablePrefab()
 		{
@@ -376,7 +376,10 @@ namespace GamePlayer
 			tournamentPage.jackPotValue = Text(tournament, "PrizePool");
 			tournamentPage.betDetails = Text(tournament, "BetDetails");
 			tournamentPage.betLevel = Text(tournament, "BetLevel");
-			paytable._pagePrefabs = new[] { symbols.GetComponent<PaytablePage>(), special.GetComponent<PaytablePage>(), paylines.GetComponent<PaytablePage>(), tournamentPage };
+			// The progressive tournament's page shows no more than its caption: the game has no
+			// layout class of its own for it, and the page's SetData reads nothing.
+			GameObject progressive = PaytablePageTemplate("paytable - progressive tournament", PaytablePage.Layout.ProgressiveTournament, typeof(PaytablePage));
+			paytable._pagePrefabs = new[] { symbols.GetComponent<PaytablePage>(), special.GetComponent<PaytablePage>(), paylines.GetComponent<PaytablePage>(), tournamentPage, progressive.GetComponent<PaytablePage>() };
 
 			GameObject symbol = Template("PaytableSymbol", typeof(RectTransform));
 			PaytableSymbol paytableSymbol = symbol.AddComponent<PaytableSymbol>();

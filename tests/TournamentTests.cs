@@ -13,8 +13,9 @@ using Xunit;
 // guest is asked for Facebook by the identity screen, and the tournament overlay shows the
 // tournament, its leaderboard, the player's score and the prize pool slideout until it ends; the
 // tuning's bet interstitial sets the tournament bet. The machine's and the overlay's paytable
-// buttons open the paytable on its tournament page, and in a tournament whose points are gems a
-// bet change shows the gem area with the new bet's points.
+// buttons open the paytable on its tournament page (in a progressive tournament, which the
+// classic tile enters, on its progressive page), and in a tournament whose points are gems a bet
+// change shows the gem area with the new bet's points.
 public class TournamentTests : IDisposable
 {
     const string KEY = "0001-classic";
@@ -33,8 +34,10 @@ public class TournamentTests : IDisposable
 
     // A new player back in the lobby from the first machine, where a tournament of the given
     // length, minimum bet and big win points starts on the classic machine (the server given the
-    // test's data first): the lobby's refresh lists it in the side bar, which slides in.
-    TournamentLobbySideBar InLobbyWithTournament(TimeSpan length, double minBet = 1, Action<GameServer.Server> serverData = null, float bigWinPoints = 0)
+    // test's data first): the lobby's refresh lists it in the side bar, which slides in. A
+    // progressive tournament (its key holding "-pj-") the side bar does not list: the refresh
+    // brings it to the classic theme.
+    TournamentLobbySideBar InLobbyWithTournament(TimeSpan length, double minBet = 1, Action<GameServer.Server> serverData = null, float bigWinPoints = 0, string key = KEY)
     {
         Host.Reset();
         _server = TestScene.FirstStart(server =>
@@ -48,8 +51,13 @@ public class TournamentTests : IDisposable
         // The lobby's side bar slides away as the first start enters the machine.
         Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentLobbySideBar.instance == null, 40f));
         Assert.True(TestScene.BackToLobby());
-        _server.AddTournament(KEY, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow + length, minBet, 1, 100000,
+        _server.AddTournament(key, ClassicMachine.ID, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow + length, minBet, 1, 100000,
             new TournamentPayoutLevel { p = new ulong[] { 1, 1 }, c = PRIZE, x = 100 }).bigWinPoints = bigWinPoints;
+        if (key.Contains("-pj-"))
+        {
+            Assert.True(Scenes.Run(() => TournamentDataManager.instance.TryGetProgressiveTournament(ClassicMachine.ID) != null, 20f));
+            return null;
+        }
         Assert.True(Scenes.Run(() => TournamentLobbySideBar.instance != null && TournamentLobbySideBar.instance._collapsedList.ContainsKey(KEY) && !TournamentLobbySideBar.instance._locked, 20f));
         return TournamentLobbySideBar.instance;
     }
@@ -258,6 +266,37 @@ public class TournamentTests : IDisposable
 
         TestScene.Tap(TournamentGameUiFCE.instance, "Tournament/Panel/Paytable");
         TournamentPageShown();
+    }
+
+    // In a progressive tournament, which the classic tile enters, the machine's paytable button
+    // opens the paytable on its progressive page; its arrows page on to the other pages and back,
+    // and a tap beside it closes it, after which the machine spins again.
+    [Fact]
+    public void InAProgressiveTournamentThePaytableButtonOpensThePaytableOnItsProgressivePage()
+    {
+        InLobbyWithTournament(TimeSpan.FromMinutes(5), MIN_BET, key: "0005-pj-classic");
+        UITileNew classic = Array.Find(UnityEngine.Object.FindObjectsOfType<UITileNew>(), tile => tile._theme != null && tile._theme._id == ClassicMachine.ID);
+        classic.OnPointerClick(new UnityEngine.EventSystems.PointerEventData { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+        Assert.True(Scenes.Run(() => TestScene.InFirstMachine() && TournamentDataManager.instance.ProgressiveTournamentActive() && !WindowManager.instance.IsBlocked(), 40f));
+
+        TestScene.Tap(UiManager.instance._slotMachineUi._payTable);
+        Paytable paytable = null;
+        Assert.True(Scenes.Run(() => (paytable = Paytable.instance) != null && paytable._isShown && paytable._caption.text == "Progressive Jackpot", 10f));
+        Assert.Equal("Massive JACKPOT! Bet BIG to Win!", paytable._captionDetails.text);
+        PaytablePage page = Array.Find(paytable._rootPages.GetComponentsInChildren<PaytablePage>(), p => p._layout == PaytablePage.Layout.ProgressiveTournament);
+        Assert.Equal(new[] { page }, paytable._rootPages.GetComponentsInChildren<PaytablePage>());
+        TestScene.Tap(paytable._forwardButton);
+        Assert.False(page._page.activeSelf);
+        Assert.NotEqual("Progressive Jackpot", paytable._caption.text);
+        TestScene.Tap(paytable._backButton);
+        Assert.True(page._page.activeSelf);
+        Assert.Equal("Progressive Jackpot", paytable._caption.text);
+        TestScene.Tap(WindowManager.instance._backClickButton);
+        Assert.True(Scenes.Run(() => paytable == null && !WindowManager.instance.IsBlocked(), 10f));
+
+        int spins = SlotMachine.instance._model._numSpins;
+        MachineTests.PressSpin();
+        Assert.True(Scenes.Run(() => SlotMachine.instance._model._numSpins == spins + 1 && TestScene.InFirstMachine(), 20f));
     }
 
     // In a tournament whose points are gems (its big win points set), after a spin the bet +
