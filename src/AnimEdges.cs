@@ -13,6 +13,7 @@ public class AnimEdges : MonoBehaviour
 	
 	private float time;
 	private int cycles;
+	private int lastFrame = -1;
 	/// <summary>
 	/// Static and shared, so all instances show the same frame, and each instance's Update writes
 	/// the offset again.
@@ -52,6 +53,7 @@ public class AnimEdges : MonoBehaviour
 		time += Time.deltaTime;
 		
 		int frame = (int)(time * framesPerSecond);           
+		int rawFrame = frame;
 		frame %= uvAnimationTileX * uvAnimationTileY;
 		
 		Vector2 size = new Vector2(1.0f / uvAnimationTileX, 1.0f / uvAnimationTileY);
@@ -63,8 +65,9 @@ public class AnimEdges : MonoBehaviour
 		_mat.mainTextureOffset = offset;          
 		_mat.mainTextureScale = size;
 
-		if(frame == endAnim)
+		if(frame == endAnim % (uvAnimationTileX * uvAnimationTileY) && rawFrame >= endAnim && rawFrame != lastFrame)
 		{
+			lastFrame = rawFrame;
 			cycles++;
 
 			if(cycles >= 3)
