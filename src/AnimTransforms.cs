@@ -84,9 +84,11 @@ public class AnimTransforms : MonoBehaviour {
         if (_numPlayedTimes >= _destroyAfterNtimes && _destroyAfterNtimes>0  ) // if start Stop FX
         {            
             if (_StopBehave == StopBehave.Destroy) { 
-                // Destroy takes effect at the end of the frame, so the cycle below may still run
-                // once on this frame.
+                // Destroy takes effect at the end of the frame; this component stops here so the
+                // cycle below does not run on the removed target.
                 Destroy(_TargetGameObject.gameObject);
+                enabled = false;
+                yield break;
             }
             else if (_StopBehave == StopBehave.Stop) { yield break; }
             
