@@ -99,7 +99,7 @@ public class AnimatedProgressBar : MonoBehaviour
 		_targetScale = (float)((_currentValue - _minValue) / _valueDifference) * _scaleDifference + _minScale;
 	    // Speed is chosen so any move finishes in about _barScaleTimeTuningValue seconds, whatever
 	    // its distance.
-	    _barScaleSpeed = Mathf.Abs((_targetScale - _currentScale) / _barScaleTimeTuningValue);
+	    _barScaleSpeed = Mathf.Abs((_targetScale - _currentScaleSmallerThanZero) / _barScaleTimeTuningValue);
 
 		_shouldUpdate = true;
 		_immediately = immediately;
