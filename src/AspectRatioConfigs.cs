@@ -68,9 +68,11 @@ public class AspectRatioConfigs {
             }
         }
 
-        // Only logged: an ar outside the enabled range leaves one side null and still reaches
-        // CalcRatio.
+        // An ar outside the enabled range is logged and clamped to the nearest enabled config
+        // before reaching CalcRatio.
         if (lerper._high == null || lerper._low == null) Debug.LogError("AspectRatioConfigs.GetLerper: failed to set high or low value. Compare ARs with Device resolution.");
+        if (lerper._low == null) lerper._low = lerper._high;
+        if (lerper._high == null) lerper._high = lerper._low;
 
         lerper.CalcRatio(ar);
         return lerper;
