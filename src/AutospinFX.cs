@@ -7,6 +7,8 @@ public class AutospinFX : MonoBehaviour
   private ParticleSystem ps;
   private Material fadingMat;
   int _Opacity;
+  private Coroutine fadeRoutine;
+  private Vector3 fadeOriginalSize;
 	
 	// Use this for initialization
 	void Start () 
@@ -38,10 +40,16 @@ public class AutospinFX : MonoBehaviour
     if (ObjectToFade == null)
       return;
     
+    if (fadeRoutine != null)
+    {
+      StopCoroutine(fadeRoutine);
+      ObjectToFade.transform.localScale = fadeOriginalSize;
+    }
+
     ObjectToFade.SetActive(true);
     fadingMat.SetFloat(_Opacity,1.0f);
 
-    StartCoroutine(fading());
+    fadeRoutine = StartCoroutine(fading());
 
 	}
   IEnumerator fading()
@@ -51,6 +59,7 @@ public class AutospinFX : MonoBehaviour
 
     float fadingTime = .6f;
     Vector3 originalSize = ObjectToFade.transform.localScale;
+    fadeOriginalSize = originalSize;
 
     // Fades over 0.6 s while growing: at timer 0.6 the scale factor reaches 1.3.
     for (float timer = 0; timer < fadingTime; timer += Time.deltaTime)
@@ -64,6 +73,7 @@ public class AutospinFX : MonoBehaviour
     ObjectToFade.transform.localScale = originalSize;
     ObjectToFade.SetActive(false);
     ZENLANIX.Debug.LogWarning("active false");
+    fadeRoutine = null;
     yield return null;
   }
 } // AutospinFX
