@@ -191,7 +191,9 @@ public class BigWinText : MonoBehaviour, IRequireGameSettings, IRequireSlotMachi
             }
             HideLight();
             yield return new WaitForSeconds(0.3f);
-            bigWin.gameObject.SetActive(false);
+            if (_currentBigWin != bigWin) {
+                bigWin.gameObject.SetActive(false);
+            }
         }
     }
 
@@ -414,6 +416,7 @@ public class BigWinText : MonoBehaviour, IRequireGameSettings, IRequireSlotMachi
         this._noClickThrough = noClickthrough;
         // Dismisses any banner still shown before the state below is reset for this one.
         HideBigWinMessage();
+        HOTween.Kill(msg);
         this._isBlockingFlow = true;
         this._isWaitingForInput = false;
         this._numClicks = 0;
@@ -1287,7 +1290,11 @@ public class BigWinText : MonoBehaviour, IRequireGameSettings, IRequireSlotMachi
                     rLabel._instantiatedObjectPrefab.gameObject.SetActive(true);
                     this._currentLabel = rLabel._instantiatedObjectPrefab.gameObject;
                 } else {
+                    if (this._currentLabel != null && this._instantiatedObject != null && this._currentLabel == this._instantiatedObject.gameObject) {
+                        GameObject.Destroy(this._currentLabel);
+                    }
                     this._instantiatedObject = FCUtils.InstantiateAsChild(rLabel._instantiatedObjectPrefab, this._t);
+                    this._currentLabel = this._instantiatedObject.gameObject;
                 }
                 this._instantiatedObject.gameObject.SetActive(true);
             }
