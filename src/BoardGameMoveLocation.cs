@@ -36,8 +36,8 @@ public class BoardGameMoveLocation : MonoBehaviour
 
 	private void SetColor()
 	{
-		// Set first, so Update colours a tile at most once; later type changes are not reflected.
-		_colorSet = true;
+		// Set first once a type is chosen, so Update colours a tile at most once; later type changes are not reflected.
+		_colorSet = _type != BOARD_GAME_MOVE_TYPES.NOT_SET;
 		if (_type == BOARD_GAME_MOVE_TYPES.TREASURE_BONUS)
 		{
 			_sprite.color = TREASURE_BONUS_COLOR;
