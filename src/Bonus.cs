@@ -336,7 +336,7 @@ public class Bonus : MonoBehaviour
             }
 
             // update the state of the background to have it always show and use the same images in either state, useful for bingo hourly bonus
-            if (_hideBackgroundInReadyState && _background != null && _background.activeSelf == false)
+            if (_hideBackgroundInReadyState && _background != null && _background.activeSelf == true)
             {
                 _background.SetActive(false);
             }
