@@ -87,8 +87,11 @@ public class BonusAmountCounter : MonoBehaviour {
         if(maxAmt > 0f){
             _maxAmt   = maxAmt;
             // The extra 0.2 s is always added to the caller's delay. _currentAmt, _countTimer and
-            // _delayTimer are not reset, so a second call continues from the previous run.
+            // _delayTimer are reset, so a second call starts a fresh run.
             _delay    = delay + 0.2f;
+            _currentAmt = 0f;
+            _countTimer = 0f;
+            _delayTimer = 0f;
             _startCounting = true;
             _stepped = stepped;
             _steppedDelta = 0f;
