@@ -197,6 +197,7 @@ public class BonusWheelBase : MonoBehaviour, iWheel
         if (OnSpinStart != null)
             OnSpinStart();
 
+        _rotationTime = 0;
         _rotating = true;
         _spinUpRotationTime = _spinUp.keys[_spinUp.length - 1].time;
         yield return new WaitForSeconds(_spinUpRotationTime);
