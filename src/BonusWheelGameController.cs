@@ -77,7 +77,8 @@ public class BonusWheelGameController : MonoBehaviour
 		// Stays true for the whole round and is cleared only as the last step of SpinTextsCor,
 		// after Hide.
 		_blockingEndOfBonusGame = true;
-		_finalWinAmount = 0;
+		// Stays below zero until the wheel reports all spins complete, even when they won nothing.
+		_finalWinAmount = -1;
 
 		// The spin numbers will be much larger than the other numbers, so they need to start off screen to the left.
 		// Record all the locations so that the tweens back in the centre later.
@@ -393,8 +394,8 @@ public class BonusWheelGameController : MonoBehaviour
 
 				#region Total Stuffs
 
-				// If there's a final winning amount, then just break out of the loop so that it goes straight to the end.
-				if (_finalWinAmount > 0)
+				// Once the final winning amount is in, then just break out of the loop so that it goes straight to the end.
+				if (_finalWinAmount >= 0)
 				{
 					// This will allow the screen to remain for the holdTime without asking for input
 					yield return StartCoroutine(WaitForScreen(null));
