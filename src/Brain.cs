@@ -241,9 +241,9 @@ public class Brain : MonoBehaviour
         _rnd = new UnityRandom(newHashCode);
 
         // Initialize the anticheat crypto keys.
-        ObscuredDouble.SetNewCryptoKey((long)_rnd._rand.NextDouble());
-        ObscuredLong.SetNewCryptoKey((long)_rnd._rand.NextDouble());
-        ObscuredULong.SetNewCryptoKey((ulong)_rnd._rand.NextDouble());
+        ObscuredDouble.SetNewCryptoKey((long)(_rnd._rand.NextDouble() * long.MaxValue));
+        ObscuredLong.SetNewCryptoKey((long)(_rnd._rand.NextDouble() * long.MaxValue));
+        ObscuredULong.SetNewCryptoKey((ulong)(_rnd._rand.NextDouble() * ulong.MaxValue));
         // Next returns a non-negative int, so the float and int keys are drawn from [0,
         // int.MaxValue).
         ObscuredFloat.SetNewCryptoKey(_rnd._rand.Next());
@@ -933,15 +933,14 @@ public class Brain : MonoBehaviour
         float secondsUntilNextServerSave = DataPersister.instance.SecondsUntilNextServerSave();
 
         // If a server save is due within 0.25 s, the local save is scheduled 0.25 s from now.
-        // Otherwise the current time is added to the stored absolute time, e.g. now=100 and
-        // _nextSaveTime=220 gives 320.25.
+        // Otherwise the save is pulled to 0.25 s from now, unless it is already due sooner.
         if (secondsUntilNextServerSave <= FAST_SAVE_DELAY)
         {
             _nextSaveTime = Time.realtimeSinceStartup + FAST_SAVE_DELAY;
         }
         else
         {
-            _nextSaveTime = (Time.realtimeSinceStartup + _nextSaveTime) + FAST_SAVE_DELAY;
+            _nextSaveTime = Mathf.Min(_nextSaveTime, Time.realtimeSinceStartup + FAST_SAVE_DELAY);
         }
     }
 }
