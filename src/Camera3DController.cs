@@ -131,10 +131,10 @@ public class Camera3DController : MonoBehaviour {
 			_lastFov = _Fov;
 			float fov = Mathf.Lerp(_targetFovLow, _targetFovHigh, _Fov);
 			
-			_3DSceneAbove.fieldOfView = fov;
-			_3DSceneBelow.fieldOfView = fov;
-			_3DSceneMid.fieldOfView = fov;
-			_3DSceneAboveEverything.fieldOfView = fov;
+			if(_3DSceneAbove != null) _3DSceneAbove.fieldOfView = fov;
+			if(_3DSceneBelow != null) _3DSceneBelow.fieldOfView = fov;
+			if(_3DSceneMid != null) _3DSceneMid.fieldOfView = fov;
+			if(_3DSceneAboveEverything != null) _3DSceneAboveEverything.fieldOfView = fov;
 		}
 
 		if(_camOffsetLerp != _lastOffsetLerp)
