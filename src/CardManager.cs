@@ -134,7 +134,7 @@ public class CardManager : MonoBehaviour
         {
             CollectableCard[] availableCards = GetCardsOfRarity(data._rarity);
             List<int> selectedCardIndexes = new List<int>();
-            for (int i = 0; i < data._numCards.Count; i++)
+            for (int i = 0; i < data._numCards.Count && i < availableCards.Length; i++)
             {
                 int randIndex = UnityEngine.Random.Range(0, availableCards.Length);
                 if (selectedCardIndexes.Contains(randIndex))

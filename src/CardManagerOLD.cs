@@ -168,11 +168,11 @@ public class CardManagerOLD : MonoBehaviour
 			// Indices are unique only within one drop, so the same card can come from two
 			// different drops.
 			List<int> usedIndices = new List<int>();
-			for (int i = 0; i < drop._numCards.Count; i++)
+			for (int i = 0; i < drop._numCards.Count && i < pic.Length; i++)
 			{
 				int index = UnityEngine.Random.Range(0, pic.Length);
-				// This redraws until it finds an unused index, so the rarity needs at least
-				// _numCards.Count cards or the loop never ends.
+				// This redraws until it finds an unused index; a rarity with fewer cards than
+				// _numCards.Count gives each of its cards once.
 				if (usedIndices.Contains(index))
 				{
 					// This index has already been used, need to re-randomise
