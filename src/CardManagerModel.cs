@@ -3,6 +3,7 @@ using Sirenix.OdinInspector;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -438,7 +439,7 @@ public static class CardManagerModel
 			LobbyBottomBar.instance.ToggleCardCollectionLock(IsLocked);
 			DailyChallengeManager.ShowTrophyCardBar();
 		}
-		else if (level % _levelGrantConfig._levelMod == 0)
+		else if (level >= _levelGrantConfig._tutorialLevel && level % _levelGrantConfig._levelMod == 0)
 		{
 			GetRandomCards(_levelGrantConfig._levelUpCardTotal, _levelGrantConfig._levelUpDropTable);
 			_gotCardsFromLevelUp = true;
@@ -537,8 +538,8 @@ public static class CardManagerModel
 			int num = 1;
 			trophy._number = int.Parse(item.Groups[num++].Value);
 			trophy._fileName = item.Groups[num++].Value;
-			trophy._artPosition = new Vector2(float.Parse(item.Groups[num++].Value), float.Parse(item.Groups[num++].Value));
-			trophy._rerollChance = float.Parse(item.Groups[num++].Value);
+			trophy._artPosition = new Vector2(float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture), float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture));
+			trophy._rerollChance = float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture);
 			trophy._completionReward = double.Parse(item.Groups[num++].Value);
 			string[] array = item.Groups[num++].Value.Split(',');
 			trophy._requiredCards = new List<int>();
@@ -623,7 +624,7 @@ public static class CardManagerModel
 				// The bag is built now only to check that the replacement table can yield a card;
 				// a failure is logged, not thrown.
 				WeightedItems<int> weightedItems = CreateDropTableShuffleBag(_levelGrantConfig._forcedTutorialDropTable);
-				if (weightedItems._items.Count == 0)
+				if (weightedItems == null || weightedItems._items.Count == 0)
 				{
 					FC.Debug.LogError("CardManagerModel.ParseLevelCardGrantConfig: Forced tutorial card drop table has no cards!");
 					ConsoleLog.instance.SendLogDump(false, RemoteSaves.LogDumpType.GenericError);
@@ -641,8 +642,8 @@ public static class CardManagerModel
 			SpinCardDropConfig spinCardDropConfig = new SpinCardDropConfig();
 			int num = 1;
 			double key = double.Parse(item.Groups[num++].Value);
-			spinCardDropConfig._spinCardChance = float.Parse(item.Groups[num++].Value);
-			spinCardDropConfig._extraSpinCardChance = float.Parse(item.Groups[num++].Value);
+			spinCardDropConfig._spinCardChance = float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture);
+			spinCardDropConfig._extraSpinCardChance = float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture);
 			spinCardDropConfig._spinCardCount = int.Parse(item.Groups[num++].Value);
 			spinCardDropConfig._extraSpinCardCount = int.Parse(item.Groups[num++].Value);
 			spinCardDropConfig._spinCardsDropTable = item.Groups[num++].Value;
@@ -855,6 +856,7 @@ public static class CardManagerModel
 		// Snapshot used by IsCardFromCompletedSet. Trophies are only updated after all draws, in
 		// CheckForNewTrophies.
 		_completedTrophiesList = _data._collectedTrophies.ToList();
+		int num2 = value._items.Distinct().Count();
 		for (int j = 0; j < count; j++)
 		{
 			int num = 0;
@@ -878,7 +880,7 @@ public static class CardManagerModel
 						flag = false;
 					}
 				}
-				while (count < 20 && hashSet.Contains(randomItem));
+				while (count < 20 && hashSet.Count < num2 && hashSet.Contains(randomItem));
 			}
 			while (flag && UnityEngine.Random.value < rerollChance && num < _cardRerollCount);
 			AddCardToCollection(randomItem);
