@@ -198,6 +198,7 @@ public class ClassicLoadingAnimation : ThemeSelectorAnimation {
 
         _cardTransform              = card;
         _cardOriginalPosition       = _cardTransform.localPosition;
+        _cardOriginalScale          = _cardTransform.localScale;
         _cardTransform.position = _cardTargetPosition.position;
 
         SetSortingLayer(card.gameObject);
@@ -211,7 +212,7 @@ public class ClassicLoadingAnimation : ThemeSelectorAnimation {
 	private void SetView(Transform card, ThemeSelectorCardExtraData data)
 	{
         // Without extra data, the title and icon are made fully transparent rather than disabled.
-        // _cardOriginalScale is then left unset.
+        // The card's scale is then left as it is.
         if (data == null)
         {
             if (_descriptionText != null)
