@@ -71,10 +71,13 @@ public class CollectableCardPrefab : MonoBehaviour
             _bgImages[i].sprite = _backgroundSprites[rarityIndex];
         }
 
-        // Glares are optional. A null or shorter array simply skips this step.
-        if (_glares != null && _glares.Length > rarityIndex)
+        // Glares are optional. A null array skips this step, and a shorter one shows no glare.
+        if (_glares != null)
         {
-            _glares[rarityIndex].SetActive(true);
+            for (int i = 0; i < _glares.Length; i++)
+            {
+                _glares[i].SetActive(i == rarityIndex);
+            }
         }
 
         // The art stays hidden until the download's OnLoad fires, with the spinner shown
