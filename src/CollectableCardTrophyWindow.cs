@@ -205,6 +205,11 @@ public class CollectableCardTrophyWindow : WindowV2
             // completed is passed as forceActive, so a completed trophy shows every card in colour
             // even at count zero.
             prefab.Set(allCards[cardIndex], CardManagerModel.GetCardCount(cardIndex), completed, false);
+            prefab.gameObject.SetActive(true);
+        }
+        for (int i = trophy._requiredCards.Count, end = _selectedTrophyCards.Count; i < end; i++)
+        {
+            _selectedTrophyCards[i].gameObject.SetActive(false);
         }
 
         bool showLeft = false;
