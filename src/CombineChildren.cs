@@ -42,7 +42,7 @@ public class CombineChildren : MonoBehaviour
 
       Renderer curRenderer = filter.GetComponent<Renderer>();
 
-      if (curRenderer.sharedMaterial == null)
+      if (curRenderer == null || curRenderer.sharedMaterial == null)
         continue;
 
 
