@@ -19,9 +19,9 @@ public class ConsecPromoInfo
         _promoId = promoId;
         dailyPrizes = comboInfo;
         startDate = ServerTimeManager.instance.GetServerTimeUtcNow(true).Date;
-        // Equal to startDate, so the start day itself is never claimable and day 1 is the first
+        // The day before startDate, so the start day itself is claimable and index 0 is the first
         // index returned.
-        lastClaimedDate = startDate;
+        lastClaimedDate = startDate.AddDays(-1);
     }
 
     /// <summary>
