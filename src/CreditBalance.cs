@@ -392,7 +392,7 @@ public class CreditBalance : MonoBehaviour
         _uiUpdateForceStop = false;
 
         // change text immediately
-        if (_pendingCredits > 0)
+        if (_pendingCredits != 0)
         {
             _displayedCredits = _actualCredits;
             _pendingCredits = 0;
@@ -756,7 +756,7 @@ public class CreditBalance : MonoBehaviour
 
             UpdateUiText();
 
-            if (_pendingCredits > 0)
+            if (_pendingCredits != 0)
             {
                 if (GameSettings.instance != null && GameSettings.instance._isClassic && !GameSettings.instance._isLights)
                 {
