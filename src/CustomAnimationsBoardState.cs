@@ -62,7 +62,7 @@ public sealed class CustomAnimationsBoardState: CustomMechanics
                 }
             } else {
                 foreach(var pos in result._realSymbolPositions) {
-                    _state[pos._reel][pos._position] = 1;
+                    if (_state[pos._reel][pos._position] != 2) _state[pos._reel][pos._position] = 1;
                 }
             }
         }
