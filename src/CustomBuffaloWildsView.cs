@@ -138,7 +138,7 @@ public class CustomBuffaloWildsView : CustomMechanicsView {
 
         if (vfx._extraData == "ExtraWilds") {
             var positions = _model._extraWildPositions;
-            var extraWildReelsCount = positions.Length;
+            var extraWildReelsCount = positions != null ? positions.Length : 0;
             if (extraWildReelsCount > 0) {
                 for (var i = 0; i < extraWildReelsCount; i++) {
                     var pos = positions[i];
