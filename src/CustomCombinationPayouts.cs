@@ -100,17 +100,18 @@ public sealed class CustomCombinationPayouts : CustomMechanics {
         }
 
         if (!success) {
-          // Every allowed symbol that can be substituted is counted, so one wild position can add
-          // more than one to numWild.
+          // A wild position adds one to numWild, however many allowed symbols it can substitute.
           foreach (SymbolValue o in substituations) {
             // Make sure to use the machian substitution rules
             if (model._spinResolver.CanSubstitute(data._symbols[i], o, i)) {
+              if (!success) {
+                numWild += 1;
+              }
               success = true;
               result._didSubstitution = true;
               // The replaced symbols hold the substituted target, so the new payline data sees the
               // symbol that was matched rather than the wild.
               result._replacedSymbols[i] = o;
-              numWild += 1;
             }
           }
         }
