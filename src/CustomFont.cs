@@ -79,7 +79,12 @@ public class CustomFont : MonoBehaviour
 
 	public string ReplacePriceText(string price)
 	{
-		string output = text.Replace("$", string.Empty);
+		if (_originalText == null)
+		{
+			_originalText = text;
+		}
+
+		string output = _originalText.Replace("$", string.Empty);
 		output = output.Replace("%NUM_COMMA%", price);
 		output = output.Replace("%NUM%", price);
 
