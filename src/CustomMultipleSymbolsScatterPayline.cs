@@ -110,11 +110,11 @@ public sealed class CustomMultipleSymbolsScatterPayline : CustomMechanics
 
         payline._awardPayoutOnly = true;
 
-        // The plain total also qualifies even in left-to-right mode. The left-to-right reel count
+        // The plain total qualifies only outside left-to-right mode. The left-to-right reel count
         // then replaces _count as the paid count.
         if ((_payoutLeftToRight &&
                         symbolsPerReelCount >= _minimumSymbolsForPayout) ||
-                        symbolsCount >= _minimumSymbolsForPayout)
+                        (!_payoutLeftToRight && symbolsCount >= _minimumSymbolsForPayout))
         {
             if (_payoutLeftToRight)
             {
@@ -125,7 +125,7 @@ public sealed class CustomMultipleSymbolsScatterPayline : CustomMechanics
 
         if ((_awardsFreeSpinsLeftToRight &&
                         symbolsPerReelCount >= _minimumSymbolsForFreeSpinsPayline) ||
-                        symbolsCount >= _minimumSymbolsForFreeSpinsPayline)
+                        (!_awardsFreeSpinsLeftToRight && symbolsCount >= _minimumSymbolsForFreeSpinsPayline))
         {
             _freeSpinPayline = new PaylineResult(
                 _model,
