@@ -141,16 +141,22 @@ public sealed class CustomScatterPayout : CustomMechanics
             double calcPayoutMultiplier = payoutMultiplier;
             if (_normalizePayout)
             {
-              // Normalising reads scatterResult, which is null when no scatter result existed yet.
-              calcPayoutMultiplier = scatterResult.NormalizePayout(payoutMultiplier);
+              // Normalising uses a result built from the board when no scatter result existed yet.
+              PaylineResult normalizeResult = scatterResult;
+              if (normalizeResult == null)
+              {
+                normalizeResult = new PaylineResult(_model, PaylineResultMatchType.Scatter, _symbol, symPositions.Count, false, string.Empty, 0, 1);
+                normalizeResult.SetPositionsFromList(symPositions);
+              }
+              calcPayoutMultiplier = normalizeResult.NormalizePayout(payoutMultiplier);
             }
             // Any same-symbol line paying more than the scatter cancels the scatter; lines paying
             // the same or less are queued for removal.
             if (line._payOut > calcPayoutMultiplier)
             {
               foundHigherPriorityPayout = true;
-              // Ends only this container's loop; other containers still queue lines, and those
-              // queued lines are removed even when the scatter is cancelled.
+              // Ends only this container's loop; other containers still queue lines, but those
+              // queued lines are kept when the scatter is cancelled.
               break;
             }
             else if (line._payOut <= calcPayoutMultiplier)
@@ -163,7 +169,7 @@ public sealed class CustomScatterPayout : CustomMechanics
       // Removal happens after the scan so the containers are not changed while being read.
       foreach (var entry in linesToDestroy)
       {
-        entry._container.Remove(entry._line);
+        if (!foundHigherPriorityPayout) entry._container.Remove(entry._line);
       }
       if (foundHigherPriorityPayout)
       {
