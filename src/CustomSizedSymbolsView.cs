@@ -105,6 +105,9 @@ public class CustomSizedSymbolsView : CustomMechanicsView {
 
 		// The general expand sound plays whenever the model triggered, even if no pattern had a
 		// matching view.
+		if (!_model._triggered) {
+			yield break;
+		}
 		if (_slotMachine._isFreeSpinningOrWonFreeSpins) {
 			AudioPlayer.instance.PlaySoundEffect(_expandSoundFS);
 		} else {
