@@ -97,7 +97,9 @@ public class CustomSymbolAnimationSkin : MonoBehaviour
 					if (skin._showAbovePaylineAnimations) {
 						// The effect is moved above the payline animations; ReparentVfx needs the
 						// saved parent to undo this.
-						skin._vfxOriginalParent = skin._vfx.transform.parent;
+						if (skin._vfx.transform.parent != SlotMachine.instance._themeSpecificUIObject.transform) {
+							skin._vfxOriginalParent = skin._vfx.transform.parent;
+						}
 						skin._vfx.transform.SetParent(SlotMachine.instance._themeSpecificUIObject.transform);
 					}
 				}
