@@ -138,6 +138,7 @@ public class CustomSymbolStopAnimation : MonoBehaviour {
 
         if (_mechanics != null && _mechanics._triggered) {
             bool shouldPitchShiftRs = false;
+            List<Transform> bigAnims = new List<Transform>();
             foreach (AnimationEntry e in _animations) {
                 // A Hi_Wild entry places its animation over the reel-2 top symbol at the reels
                 // holder position with z = -300, in front of the reels; it also later hides reel
@@ -150,6 +151,7 @@ public class CustomSymbolStopAnimation : MonoBehaviour {
                     replacementAnim.position = position;
                     
                     _instances.Add(replacementAnim);
+                    bigAnims.Add(replacementAnim);
 
                     shouldPitchShiftRs = true;
                 }
@@ -277,7 +279,13 @@ public class CustomSymbolStopAnimation : MonoBehaviour {
 
             // With the art replaced, the markers are redundant and are removed at once.
             if (_replacementAnim != SymbolValue.END_ENUM) {
+                if (_hideAnimatedSymbol) {
+                    _instances.RemoveAll(bigAnims.Contains);
+                }
                 ClearAnims();
+                if (_hideAnimatedSymbol) {
+                    _instances.AddRange(bigAnims);
+                }
             }
         }
     }
