@@ -56,9 +56,8 @@ public class TextBoxProxy : MonoBehaviour
 		{
 			if (_childTexts == null || _childTexts.Length == 0)
 			{
-				// This search also returns this object itself, so a proxy that lists itself
-				// recurses when it updates.
-				_childTexts = GetComponentsInChildren<TextBoxProxy>();
+				// This search also returns this object itself, which is left out of the list.
+				_childTexts = Array.FindAll(GetComponentsInChildren<TextBoxProxy>(), t => t != this);
 			}
 		}
 
@@ -94,7 +93,7 @@ public class TextBoxProxy : MonoBehaviour
 		if (_waitingForTextSet)
 		{
 			_waitingForTextSet = false;
-			text = _value;
+			text = _value.Substring((_prefix ?? string.Empty).Length);
 		}
 	}
 
