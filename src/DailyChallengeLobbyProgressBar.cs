@@ -12,6 +12,12 @@ public class DailyChallengeLobbyProgressBar : MonoBehaviour
 		DailyChallengeManager.OnChallengesReset += OnDailyChallengeDataLoaded;
 	}
 
+	void OnDestroy()
+	{
+		DailyChallengeManager.OnChallengesUpdated -= OnDailyChallengeDataLoaded;
+		DailyChallengeManager.OnChallengesReset -= OnDailyChallengeDataLoaded;
+	}
+
 	void OnDailyChallengeDataLoaded()
 	{
 		_progressBar.gameObject.SetActive(true);
