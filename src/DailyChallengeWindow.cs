@@ -38,8 +38,9 @@ public class DailyChallengeWindow : WindowV2
                     _totalQuestsCollected++;
                 }
                 view.Init(quest);
-                // Handlers are added each time the window shows and never removed, so showing it
-                // again adds another handler to the same views.
+                // Any handler added by an earlier show is removed first, so each view keeps a
+                // single handler.
+                view.OnCollect -= OnRewardCollect;
                 view.OnCollect += OnRewardCollect;
             }
         }
