@@ -48,10 +48,9 @@ public class DailyGiftController : MonoBehaviour
     [Header("Misc")] public bool _checkedDailyBonus;
 
     /// <summary>
-    /// Converts the stored time to UTC on every read; the backing field is written both from local
-    /// server time and from UTC.
+    /// Returns the stored time as is; the backing field holds server-local time.
     /// </summary>
-    public DateTime _NextCollectionTime { get { return _nextCollectionTime.ToUniversalTime(); } }
+    public DateTime _NextCollectionTime { get { return _nextCollectionTime; } }
     public DateTime _nextCollectionTime = DateTime.MinValue;
 
     private void OnEnable()
@@ -104,7 +103,7 @@ public class DailyGiftController : MonoBehaviour
         DataPersister.instance.AddOnDataLoadedCallback((pd) =>
         {
             // The next gift is one day after the last recorded play.
-            _nextCollectionTime = pd.lastDayPlayed.AddDays(1).ToUniversalTime();
+            _nextCollectionTime = pd.lastDayPlayed.AddDays(1);
 
             SetDailyGiftMultiplierText();
             this._dirty = true;
@@ -467,7 +466,7 @@ public class DailyGiftController : MonoBehaviour
 
             if (RegularWinMessages.instance != null && shouldClaimDailyGift)
             {
-                RegularWinMessages.instance.ShowWinAmount(totalBonus, _coinSource.transform.position + new Vector3(0, -50, -550), 1.15f, 3.0f, 2.8f);
+                RegularWinMessages.instance.ShowWinAmount(totalBonus, (_coinSource != null ? _coinSource.transform : base.transform).position + new Vector3(0, -50, -550), 1.15f, 3.0f, 2.8f);
             }
 
             // The streak wraps after seven collections, going 6 -> 7 -> 0.
