@@ -39,8 +39,9 @@ public class DailyWheelPopup : MonoBehaviour
         // special handling for if the player skips the animation
         if(_showCor != null){
             // Stopping the coroutine does not kill a count-up tween that is already running, so
-            // that tween can keep writing to the text after this.
+            // that tween is killed here as well.
             StopCoroutine(_showCor);
+            DOTween.Kill(this);
             // Jumps the display straight to the final total, even when only some multiplier steps
             // have played.
             SetText(_targetCoins);
@@ -105,7 +106,7 @@ public class DailyWheelPopup : MonoBehaviour
 
     Tween AnimateText(float startVal, float endVal, float duration){
         // The tween works in float, so very large coin totals lose precision while counting.
-        Tween t = DOTween.To(a=>{ SetText(a); }, startVal, endVal, duration);
+        Tween t = DOTween.To(a=>{ SetText(a); }, startVal, endVal, duration).SetTarget(this);
         return t;
     }
 
