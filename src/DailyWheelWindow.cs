@@ -257,6 +257,8 @@ public class DailyWheelWindow : MonoBehaviour, iWindow
         _shown = false;
         // Close callbacks run before this object is destroyed.
         OnWheelClose?.Invoke();
+        // Only the callbacks added through this window are removed; other subscribers stay.
+        foreach (Action cb in _closeCallbacks) OnWheelClose -= cb;
         Destroy(gameObject);
     }
     
@@ -482,12 +484,16 @@ public class DailyWheelWindow : MonoBehaviour, iWindow
         return _shown;
     }
 
+    List<Action> _closeCallbacks = new List<Action>();
+
     /// <summary>
-    /// The event is static, so callbacks added here are shared by every instance.
+    /// The event is static, so callbacks added here are shared by every instance; they are removed
+    /// when this window closes.
     /// </summary>
     public void AddOnCloseCallback(Action cb)
     {
         OnWheelClose += cb;
+        _closeCallbacks.Add(cb);
     }
 
     public bool IsBlackEnabled()
