@@ -32,9 +32,8 @@ public static class DeepCloneHelpers
 
         if (t.IsArray)
         {
-            // The element type is found by dropping "[]" from the full name, so it only resolves
-            // for types Type.GetType can load by that name.
-            var arrType = Type.GetType(t.FullName.Replace("[]", string.Empty));
+            // The element type is taken from the array type itself.
+            var arrType = t.GetElementType();
             var copiedArr = obj as Array;
             var arr = Array.CreateInstance(arrType, copiedArr.Length);
             for (int i = 0; i< copiedArr.Length; ++i)
@@ -49,10 +48,13 @@ public static class DeepCloneHelpers
             // Only fields are copied; a shared object reached twice becomes two copies, and a
             // reference cycle recurses without end.
             object cobj = Activator.CreateInstance(obj.GetType());
-            FieldInfo[] fi = t.GetFields(
+            for (Type ft = t; ft != null; ft = ft.BaseType)
+            {
+            FieldInfo[] fi = ft.GetFields(
                 BindingFlags.Instance |
                 BindingFlags.NonPublic |
-                BindingFlags.Public
+                BindingFlags.Public |
+                BindingFlags.DeclaredOnly
             );
             foreach (FieldInfo f in fi)
             {
@@ -68,6 +70,7 @@ public static class DeepCloneHelpers
                 {
                     f.SetValue(cobj, CloneProcedure(val, fieldFilter));
                 }
+            }
             }
 
             return cobj;
