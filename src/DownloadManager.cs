@@ -604,10 +604,10 @@ public class DownloadManager : MonoBehaviour
 		{
 			bool shouldQueue = true;
 			
-			if(_currentDownload._www != null)
+			if(_currentDownload._www != null && req.HasFlag(DownloadFlags.Background))
 			{
 				// While a background theme or lobby card is running, or one is waiting in the
-				// queue, the new request is neither started nor queued and is only returned; the
+				// queue, a new background request is neither started nor queued and is only returned; the
 				// caller holds a request that nothing will process unless it asks again.
 				if((_currentDownload.HasFlag(DownloadFlags.Theme) || _currentDownload.HasFlag(DownloadFlags.LobbyCard)) && _currentDownload.HasFlag(DownloadFlags.Background))
 				{
@@ -704,11 +704,11 @@ public class DownloadManager : MonoBehaviour
 	IEnumerator DownloadFileCor(DownloadRequest req)
 	{
 		// Each file must be in _downloads at most once; Dictionary.Add would throw on a duplicate
-		// key, so the coroutine ends here instead, leaving _currentDownload unchanged.
+		// key, so a stale entry whose file is no longer on disk is dropped before this one is added.
 		if(_downloads.ContainsKey(req._filename))
 		{
 			Debug.LogError("BIG PROBLEM! Download manager already has this file in the queue: " + req._filename);
-			yield break;
+			_downloads.Remove(req._filename);
 		}
 		
 		// set request as current
