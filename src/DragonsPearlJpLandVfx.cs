@@ -8,6 +8,7 @@ public class DragonsPearlJpLandVfx : MonoBehaviour {
     public float _fadeOutTime;
 
     private Material _frameMat;
+    private Tween _fadeOutTween;
 
     void Awake() {
         // Reading .material gives this renderer its own material instance, so alpha changes here
@@ -17,6 +18,8 @@ public class DragonsPearlJpLandVfx : MonoBehaviour {
 
     public void Show(bool playBurst) {
         // Alpha is zeroed before activating so the frame never shows a visible first frame.
+        _fadeOutTween?.Kill();
+        _fadeOutTween = null;
         _frameMat.SetFloat("_alpha", 0);
         _frame.gameObject.SetActive(true);
 
@@ -28,7 +31,7 @@ public class DragonsPearlJpLandVfx : MonoBehaviour {
     public void Hide() {
         // The fade always starts from 1, so Hide during an unfinished fade-in jumps to full alpha
         // first.
-        DOTween.To(() => 1f, setter: a => _frameMat.SetFloat("_alpha", a), endValue: 0f, _fadeOutTime).SetEase(Ease.OutQuad).OnComplete(()=> {
+        _fadeOutTween = DOTween.To(() => 1f, setter: a => _frameMat.SetFloat("_alpha", a), endValue: 0f, _fadeOutTime).SetEase(Ease.OutQuad).OnComplete(()=> {
             _frame.gameObject.SetActive(false);
         });
     }
