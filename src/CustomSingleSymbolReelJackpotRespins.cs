@@ -175,6 +175,9 @@ public class CustomSingleSymbolReelJackpotRespins : SingleSymbolReelRespinsBase 
 			_respinResults = null;
 			_respinPositions = null;
 			_respinReelStripPositions = null;
+			foreach (var row in _finalBoardData) {
+				Array.Clear(row, 0, row.Length);
+			}
 
 			if (currentSpin._expandReels != null && currentSpin._expandReels.Length > 0) {
 				_respinResults = currentSpin._expandReels.Map(b => (int)b).ToList();

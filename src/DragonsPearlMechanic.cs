@@ -232,6 +232,10 @@ public class DragonsPearlMechanic : SingleSymbolReelRespinsBase
 			_respinResults = null;
 			_respinPositions = null;
 			_respinReelStripPositions = null;
+			foreach (var row in _finalBoardData)
+			{
+				Array.Clear(row, 0, row.Length);
+			}
 			if (spin._expandReels != null && spin._expandReels.Length > 0)
 			{
 				_respinResults = spin._expandReels.Map(b => (int)b).ToList();
@@ -382,6 +386,7 @@ public class DragonsPearlMechanic : SingleSymbolReelRespinsBase
 		SlotMachineSpinResolverModel.RawSpinResults rawSpinResults)
 	{
 		var flag = false;
+		_currentMultiplier = 1;
 		// A jackpot scatter pays the sum of every jackpot cell's prize in bet units,
 		// GetPrizeValue(1). When one exists, the wild multiplier is skipped.
 		foreach (var paylineResult in rawSpinResults._scatter)
