@@ -71,7 +71,7 @@ public class DynamicPromoText : MonoBehaviour
                 string strikeThroughString = IAPManager.instance.GetPriceForSku(_comboInfo.GetFullStrikeThrough());
                 if (strikeThroughString == "???") {
                     UpdateText(_strikeThrough, 0);
-                } else {
+                } else if (_strikeThrough != null) {
                     _strikeThrough.SetPriceText(strikeThroughString);
                 }
             }
