@@ -269,6 +269,7 @@ public class ExpManagerModel {
 
   internal void RestoreFromDataPersister( PersistedData data ) {
     _pd = data;
+    double savedPercent = data.xpPercent;
     _expLevel = data.xpLevel;
     _expAmount = data.xpAmount;
     if ( !_enabled ) {
@@ -278,12 +279,15 @@ public class ExpManagerModel {
     if ( _expLevel == 0 ) {
       _expLevel = 1;
       _expAmount = 0.0;
+      savedPercent = 0.0;
     }
     _nextExpAmount = GetXpForNextLevel();
     CacheXpPerBetByXpReqData();
     // Saved XP is clamped to the current threshold, so a restore never carries excess into a
     // level.
     _expAmount = Math.Min( _expAmount, _nextExpAmount );
+    // Keep the saved fraction so WaitForPersistedData can rebuild XP against current thresholds.
+    _pd.xpPercent = savedPercent;
     if ( _onLevelIncreased != null ) {
       _onLevelIncreased( _expLevel );
     }
