@@ -26,7 +26,24 @@ public class FCWWW {
       www = new WWW(url);
     }
 
-    yield return www;
+    float startTime = Time.realtimeSinceStartup;
+    float lastChangeTime = startTime;
+    float lastProgress = -1f;
+    while( !www.isDone ) {
+      float now = Time.realtimeSinceStartup;
+      float progress = www.progress + www.uploadProgress;
+      if( progress != lastProgress ) {
+        lastProgress = progress;
+        lastChangeTime = now;
+      }
+      if( now - lastChangeTime > timeout || now - startTime > emergencyTimeout ) {
+        output.www = www;
+        output.error = "timeout";
+        www.Dispose();
+        yield break;
+      }
+      yield return null;
+    }
     output.www = www;
     output.error = www.error;
   }

@@ -21,6 +21,7 @@ namespace UnityEngine
 		string _error;
 		long _bytesDownloaded;
 		long _length = -1;
+		volatile bool _sent;
 		AssetBundle _bundle;
 
 		public WWW(string url) : this(url, (byte[])null)
@@ -96,6 +97,12 @@ namespace UnityEngine
 			}
 		}
 
+		// The share of the request body sent: 1 once the server has answered (or at the end).
+		public float uploadProgress
+		{
+			get { return _isDone || _sent ? 1f : 0f; }
+		}
+
 		// The image's size is read from its header; its pixels are not decoded.
 		public Texture2D texture
 		{
@@ -160,6 +167,7 @@ namespace UnityEngine
 				}
 				using (var response = await _client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, _cancel.Token))
 				{
+					_sent = true;
 					Interlocked.Exchange(ref _length, response.Content.Headers.ContentLength ?? -1);
 					var body = new MemoryStream();
 					using (var stream = await response.Content.ReadAsStreamAsync(_cancel.Token))
