@@ -67,7 +67,7 @@ public class FacebookUser : ScrollableAreaItem
 
     public override int GetHashCode()
     {
-        // Throws if any of the string fields is null, though Equals accepts nulls.
-        return _avatarUrl.GetHashCode() ^ _firstName.GetHashCode() ^ _lastName.GetHashCode() ^ _snId.GetHashCode() ^ _type.GetHashCode();
+        // Null string fields hash as empty strings, since Equals accepts nulls.
+        return (_avatarUrl ?? string.Empty).GetHashCode() ^ (_firstName ?? string.Empty).GetHashCode() ^ (_lastName ?? string.Empty).GetHashCode() ^ (_snId ?? string.Empty).GetHashCode() ^ _type.GetHashCode();
     }
 }
