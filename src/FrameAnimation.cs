@@ -61,6 +61,7 @@ public class FrameAnimation : MonoBehaviour {
                     float totalTime = boxWidth * 2 + boxHeight * 2;
                     float durW = (boxWidth / totalTime) * (singleLoopTime * loops);
                     float durH = (boxHeight / totalTime) * (singleLoopTime * loops);
+                    float durSwap;
                     Vector3 dir1 = Vector3.zero;
                     Vector3 dir2 = Vector3.zero;
                     Vector3 dir3 = Vector3.zero;
@@ -84,12 +85,13 @@ public class FrameAnimation : MonoBehaviour {
                             dir4 = new Vector3(-boxWidth, 0, 0);
                             break;
                         case 2:
-                            ao._startPos = new Vector3(ao._initPos.x, ao._initPos.y + boxHeight / 2, 0);
+                            ao._startPos = new Vector3(ao._initPos.x - boxWidth / 2, ao._initPos.y + boxHeight / 2, 0);
                             ao._t.localPosition = ao._startPos;
                             dir1 = new Vector3(boxWidth, 0, 0);
                             dir2 = new Vector3(0, -boxHeight, 0);
                             dir3 = new Vector3(-boxWidth, 0, 0);
                             dir4 = new Vector3(0, boxHeight, 0);
+                            durSwap = durW; durW = durH; durH = durSwap;
                             break;
                         case 3:
                             ao._startPos = new Vector3(ao._initPos.x + boxWidth / 2, ao._initPos.y + boxHeight / 2, 0);
@@ -100,14 +102,15 @@ public class FrameAnimation : MonoBehaviour {
                             dir4 = new Vector3(boxWidth, 0, 0);
                             break;
                         case 4:
-                            // Case 4 starts at the middle of the right edge, yet its directions
-                            // are the same as corner 3's.
-                            ao._startPos = new Vector3(ao._initPos.x + boxWidth / 2, ao._initPos.y, 0);
+                            // Corner 4 is bottom-right; like corner 2 its first side is
+                            // horizontal, so the side durations are swapped.
+                            ao._startPos = new Vector3(ao._initPos.x + boxWidth / 2, ao._initPos.y - boxHeight / 2, 0);
                             ao._t.localPosition = ao._startPos;
-                            dir2 = new Vector3(-boxWidth, 0, 0);
-                            dir3 = new Vector3(0, boxHeight, 0);
-                            dir4 = new Vector3(boxWidth, 0, 0);
-                            dir1 = new Vector3(0, -boxHeight, 0);
+                            dir2 = new Vector3(0, boxHeight, 0);
+                            dir3 = new Vector3(boxWidth, 0, 0);
+                            dir4 = new Vector3(0, -boxHeight, 0);
+                            dir1 = new Vector3(-boxWidth, 0, 0);
+                            durSwap = durW; durW = durH; durH = durSwap;
                             break;
                     }
                     // Loops(-1) repeats without end, so these sequences only stop through Stop or
