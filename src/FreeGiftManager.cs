@@ -195,7 +195,7 @@ public sealed class FreeGiftManager : MonoBehaviour
 
         if (resp.json != null)
         {
-            _keyToTournamentUserScore = resp.ParseTournamentUserScore();
+            _keyToTournamentUserScore = resp.ParseTournamentUserScore() ?? new Dictionary<string, TournamentUserScore>();
         }
 
         foreach (TournamentUserScore userScore in _keyToTournamentUserScore.Values)
