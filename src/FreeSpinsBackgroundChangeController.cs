@@ -25,6 +25,7 @@ public class FreeSpinsBackgroundChangeController : MonoBehaviour
     [SerializeField] private bool _switchOffOnFSEnd;
     [SerializeField] private bool _tweenReelBackground;
     private SpriteRenderer[] _usednormalBgPieces;
+    private Color[] _vfxMeshTints;
     
     private SlotMachine _slotMachine;
     /// <summary>
@@ -70,6 +71,15 @@ public class FreeSpinsBackgroundChangeController : MonoBehaviour
         // The piece set is chosen once here, so a later change to the widescreen flag does not
         // switch between sets.
         _usednormalBgPieces = Brain._widescreen ? _normalBg : _normalBgTablet;
+
+        if (_vfxMeshes != null)
+        {
+            _vfxMeshTints = new Color[_vfxMeshes.Length];
+            for (var _i = 0; _i < _vfxMeshes.Length; _i++)
+            {
+                _vfxMeshTints[_i] = _vfxMeshes[_i].material.GetColor("_GlobalTint");
+            }
+        }
     }
     
     private void OnDestroy()
@@ -159,10 +169,11 @@ public class FreeSpinsBackgroundChangeController : MonoBehaviour
                 // Reading .material gives this renderer its own material instance, so tint changes
                 // do not touch the shared asset.
                 var _mat = _vfxMeshes[_i].material;
-                var color = _mat.GetColor("_GlobalTint");
+                var color = _vfxMeshTints[_i];
+                _mat.SetColor("_GlobalTint", color);
                 var targetColor = new Color(color.r, color.g, color.b, 0f);
-                // From() turns this into a fade-in: each tint animates from its current color at
-                // alpha 0 up to the value it has now.
+                // From() turns this into a fade-in: each tint animates from its original color at
+                // alpha 0 up to the value it had at startup.
                 _mat.DOColor(targetColor, "_GlobalTint", 0.3f).From();
             }
 
