@@ -35,7 +35,7 @@ public class GenericAnimation: MonoBehaviour
 		if (_animator != null)
 		{
 			// Replays the current state at normalized time 1, jumping to its last frame.
-			AnimatorStateInfo info = _animator.GetCurrentAnimatorStateInfo(-1);
+			AnimatorStateInfo info = _animator.GetCurrentAnimatorStateInfo(0);
 			_animator.Play(info.fullPathHash, -1, 1);
 		}
 	}
