@@ -66,6 +66,7 @@ public class GenericBigWinAnimatorUnity : BigWinAnimator
             // is cleared when this one is lower.
             _animator.SetBool(_megaBool, type == BigWinText.BigWinType.Mega);
             _animator.SetBool(_epicBool, type == BigWinText.BigWinType.Epic);
+            _animator.SetBool(_freeSpinsBool, false);
         }
         else if (msg._source == BigWinText.CustomBigWin.Message.Source.FreeSpinsStart)
         {
