@@ -100,7 +100,9 @@ public class GenericKeyValueCollection : Dictionary<string, string> {
 		if (!TryGetValue(key, out svalue)) {
 			return false;
 		}
-		value = (TEnum)Enum.Parse(enumType, svalue);
+		if (!Enum.TryParse<TEnum>(svalue, out value)) {
+			return false;
+		}
 		return true;
 	}
 
