@@ -31,7 +31,7 @@ public class GoldenAxeBigWinAnimator : CustomAnimator
         _panel.gameObject.SetActive(true);
         _panel.localScale = _scale;
         // Only the panel tweens; the objects below switch on at once.
-        _tween = _panel.DOScale(1f, _animTime);
+        _tween = _panel.DOScale(1f, _animTime).OnComplete(() => completeCb?.Invoke());
 
         foreach (GameObject obj in _objects)
         {
@@ -48,7 +48,11 @@ public class GoldenAxeBigWinAnimator : CustomAnimator
 
         // The panel is deactivated only after the shrink finishes, so it stays visible while
         // closing.
-        _tween = _panel.DOScale(_scale, _animTime).OnComplete(() => _panel.gameObject.SetActive(false));
+        _tween = _panel.DOScale(_scale, _animTime).OnComplete(() =>
+        {
+            _panel.gameObject.SetActive(false);
+            completeCb?.Invoke();
+        });
 
         foreach (GameObject obj in _objects)
         {
