@@ -70,6 +70,7 @@ public class HourlyBonusPinata : MonoBehaviour
 		_tapsOverNeeded = 0;
 		_timeReductionApplied = 0f;
 		_timeReductionsApplied = 0;
+		_broken = false;
 		_coinTotal = Epic ? _data.EpicCoinValue : _data.NormalCoinValue;
 		_coinsLeft = _coinTotal;
 	}
