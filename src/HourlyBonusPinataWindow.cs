@@ -312,13 +312,13 @@ public class HourlyBonusPinataWindow : WindowV2
         {
             return;
         }
-        _playAgainActive = true;
 
         int gemsNeeded = GEMS_FOR_TIMER;
         ObscuredDouble gemCount = CreditBalance.instanceGems._actualCredits;
         // The check uses the displayed gem balance from CreditBalance.instanceGems.
         if (gemsNeeded <= gemCount)
         {
+            _playAgainActive = true;
             // The gems are taken from the model and also from this window's own gem counter, so
             // the two displays stay in step.
             Brain.instance._gems.AddCredits(-gemsNeeded, true, CreditBalanceModel.Giver.Other);
