@@ -99,6 +99,7 @@ public class HourlyBonusWindow : WindowV2
 		else
 			StartCoroutine(StartTimer(startTime, endTime));
 
+		_playNowButton.onClick.RemoveListener(CompleteTimerForGems);
 		_playNowButton.onClick.AddListener(CompleteTimerForGems);
 		_gemsCountText.text = GEMS_FOR_TIMER.ToString();
 	}
