@@ -160,8 +160,9 @@ public class IAPPackage : MonoBehaviour
 			}
 			else
 			{
-				// Example: percentBonus 1.5 with a 0.1 VIP multiplier gives 1.5 * 1.1 - 1 = 0.65.
-				bonusPercent = (data.percentBonus * (1f + vipModel.GetCurrentCoinPackageMultiplier())) - 1f; //-1 because the server includes the starting base of 100%
+				// A coin package's percentBonus already has the VIP multiplier added and the base of
+				// 100% removed (IAPPackageData), e.g. 0.65 is shown as 65%; a gem package's is the percent.
+				bonusPercent = data.gemAmount > 0 ? data.percentBonus : data.percentBonus * 100f;
 			}
 			
 			string				percBonusTextColor = "FFFFFF";
