@@ -144,7 +144,7 @@ public class JackpotCounterDigit : MonoBehaviour
         // Moving backwards along the strip would mean scrolling the wrong way, so a full loop is
         // added; the 0.1 tolerance treats near-equal positions as already there.
         if (forceCycle ||
-            (!_reverse && _y < toDigit - .1f || _reverse && _y > toDigit + .1f)) //going forward, add distance
+            (!_reverse && _y > toDigit + .1f || _reverse && _y < toDigit - .1f)) //going forward, add distance
         {
             toDigit += _yMax;
         }
