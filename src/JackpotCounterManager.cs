@@ -22,6 +22,7 @@ public class JackpotCounterManager : MonoBehaviour
     {
         instance = this;
         _blockUpdateKeys = new Dictionary<string, double>();
+        _counterList = new Dictionary<string, CounterContainer>();
     }
 
     public void SaveData()
@@ -58,7 +59,6 @@ public class JackpotCounterManager : MonoBehaviour
     {
         _showingWin = false;
         _lastSync = DateTime.UtcNow;
-        _counterList = new Dictionary<string, CounterContainer>();
         TournamentDataManager.instance.TournamentListUpdated += TournamentsUpdated;
     }
     
@@ -127,7 +127,6 @@ public class JackpotCounterManager : MonoBehaviour
         if (!_counterList.ContainsKey(key))
         {
             _counterList.Add(key, new CounterContainer());
-            _lastSync = currentTime;
         }
 
         // No coroutine yet means this is the first value, so it is shown directly; later values
