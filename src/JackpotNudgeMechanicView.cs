@@ -71,7 +71,7 @@ public class JackpotNudgeMechanicView : CustomMechanicsView {
             for(int j = 0; j < values.Length; j++) {
                 // Example: with a minimum initial show of 5, column 0 weights a final count of 5
                 // and column 2 a final count of 7.
-                _nudgeWeights[i].Add(j + _minInitialShow, float.Parse(values[j]));
+                _nudgeWeights[i].Add(j + _minInitialShow, float.Parse(values[j], System.Globalization.CultureInfo.InvariantCulture));
             }
         }
     }
