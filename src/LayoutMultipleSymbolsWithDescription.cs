@@ -82,9 +82,11 @@ public class LayoutMultipleSymbolsWithDescription : PaytablePage
 		if(hint._showGroupPayouts)
 		{
 			PaytableSymbol pySymbol2 = Instantiate(pySymbolPrefab);
-			pySymbol2.transform.SetParent(_symbolsRoot.transform, false);
+			if(_symbolsRoot != null) {
+				pySymbol2.transform.SetParent(_symbolsRoot.transform, false);
+			}
 		
-			if(_symbolsRoot.transform == null)
+			if(_symbolsRoot == null)
 			{
 				ZENLANIX.Debug.LogError("Root is null ", page);
 			}
