@@ -431,6 +431,10 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 		}
 		foreach (TreasureChestButton chest in _chests)
 		{
+			if (_numChestsPicked >= _model._numOfPrizesToPick)
+			{
+				break;
+			}
 			if (chest._wasPicked)
 			{
 				continue;
