@@ -123,7 +123,7 @@ public class LevelUpAnimationSilent : LevelUpAnimationBase
 		bool containsNoWin = false;
 		double coinSum = 0;
 
-		for (int i=0; i < _model._numOfPrizesToPick; i++)
+		for (int i=0; i < _model._numOfPrizesToPick && i < _model._prizesToGive.Count; i++)
 		{
 			var prizeChance = _model._prizesToGive[i];
 
@@ -145,7 +145,7 @@ public class LevelUpAnimationSilent : LevelUpAnimationBase
 			}
 		}
 
-		for (int i=0; i < _model._numOfPrizesToPick; i++)
+		for (int i=0; i < _model._numOfPrizesToPick && i < _model._prizesToGive.Count; i++)
 		{
 			TreasurePrizeWeight prize = _model._prizesToGive[i];
 			if(prize._type == TreasurePrizeType.None)
@@ -199,6 +199,11 @@ public class LevelUpAnimationSilent : LevelUpAnimationBase
 
 	void GivePrizes()
 	{
+		// With no prize there is no GivePrize callback to lift the block that Awake set.
+		if (_winningPrizes.Count == 0)
+		{
+			LevelUpAnimationSilent._block = false;
+		}
 		foreach(TreasurePrize prize in _winningPrizes)
 		{
 			prize.GivePrize(delegate()
