@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 
@@ -261,12 +262,13 @@ public class LevelUpModel
             FC.Debug.LogError("ERROR!!! tried to add a jackpot level, " + jackpotLevel
                               + ", but we already have that one. jackpot prize level = "
                               + jackpotPrizesDefPick2Count);
+            return jackpotPrizesDefPick2Count;
         }
 
         // create the first TreasurePrizeWeight
         TreasurePrizeWeight treasurePrize0 = new TreasurePrizeWeight();
         treasurePrize0._type = TreasurePrizeTypeFromString(prizeType0);
-        treasurePrize0._quantity = double.Parse(prizeAmount0);
+        treasurePrize0._quantity = double.Parse(prizeAmount0, CultureInfo.InvariantCulture);
         _jackpotPrizesDefPick2[jackpotLevel].Add(treasurePrize0);
 
         //Now create the 2nd one if it's present
@@ -275,7 +277,7 @@ public class LevelUpModel
         if(prizeType1.IsNotEmpty())
         {
             treasurePrize1._type = TreasurePrizeTypeFromString(prizeType1);
-            treasurePrize1._quantity = double.Parse(prizeAmount1);
+            treasurePrize1._quantity = double.Parse(prizeAmount1, CultureInfo.InvariantCulture);
         }
         // The second entry is always added, even when the row has no second type, so each row
         // contributes exactly two entries. When empty it keeps the default field values.
