@@ -287,7 +287,7 @@ public class LightController : MonoBehaviour {
                     _lights[(_numLights - (_effectCounter % _numLights) + (lineNum * (_numLights / 4)))%_numLights].Set(true);
                     for (int i = 0; i < _effectCounterTwo+1; ++i)
                     {
-                        GetLight(_numLights - _effectCounter % _numLights + (lineNum * (_numLights / 4)) % _numLights, i).Set(true, Mathf.Lerp(0.95f, 0f, i / ((float)_effectCounterTwo + 1f)));
+                        GetLight((_numLights - _effectCounter % _numLights + (lineNum * (_numLights / 4))) % _numLights, i).Set(true, Mathf.Lerp(0.95f, 0f, i / ((float)_effectCounterTwo + 1f)));
                     }
                 }
                 break;
@@ -317,7 +317,7 @@ public class LightController : MonoBehaviour {
                     _lights[(_numLights - _effectCounter % _numLights + (lineNum * (_numLights / 8)))%_numLights].Set(true);
                     for (int i = 0; i < _effectCounterTwo + 1; ++i)
                     {
-                        GetLight(_numLights - _effectCounter % _numLights + (lineNum * (_numLights / 8)) % _numLights, i).Set(true, Mathf.Lerp(0.95f, 0f, i / ((float)_effectCounterTwo + 1f)));
+                        GetLight((_numLights - _effectCounter % _numLights + (lineNum * (_numLights / 8))) % _numLights, i).Set(true, Mathf.Lerp(0.95f, 0f, i / ((float)_effectCounterTwo + 1f)));
                     }
                 }
                 break;
