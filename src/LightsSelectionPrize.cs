@@ -141,7 +141,7 @@ public class LightsSelectionPrize : MonoBehaviour{
             }
             else
             {
-                _prizeSprite.color = Color.black;
+                _prizeSprite.color = _usesAdditiveMaterial ? Color.black : Color.white;
             }
 
             if (_darkText != null)
