@@ -61,6 +61,9 @@ public class LightsUIPlugin : UIPlugin, IRequireReelSpinManager
     /// </summary>
     protected override void OnUnPlug()
     {
+        if(_ui == null)
+            return;
+
         _ui._bonusCredits = null;
         _ui._bonusMultiplier = null;
         _ui._bonusTotal = null;
