@@ -488,7 +488,7 @@ public class LightsWheelSelection : MonoBehaviour, iWindow {
 	/// </summary>
 	private void SkipIntro() {
 		//just add turn off the bonus sequence and make sure everything is displayed
-		DOTween.KillAll(true, INTRO_TWEEN_ID);
+		DOTween.Kill(INTRO_TWEEN_ID, true);
 		_clickThroughButton.gameObject.SetActive(false);
 
 		// Only when the intro coroutine was still running is its partial visual state undone; once
@@ -598,7 +598,7 @@ public class LightsWheelSelection : MonoBehaviour, iWindow {
 		}
 		// Completing the spin tweens runs their OnComplete callbacks, including the prize fly-in
 		// that adds credits; the Reset below clears those partial amounts.
-		DOTween.KillAll(true, SPIN_TWEEN_ID);
+		DOTween.Kill(SPIN_TWEEN_ID, true);
 
 		_spinTextsParent.gameObject.SetActive(false);
 		UITools.SetOrderInLayer(100, _centerObjectTexts.gameObject);
