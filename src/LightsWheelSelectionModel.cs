@@ -60,8 +60,8 @@ public class LightsWheelSelectionModel
             else
             {
                 serverSpinSelections = currentSpin._bonusWheelSelections;
-                // A length mismatch is only logged. A shorter server array throws in the loop
-                // below, and a longer one has its extra entries ignored.
+                // A length mismatch is only logged. A shorter server array has its missing entries
+                // picked at random in the loop below, and a longer one has its extra entries ignored.
                 if (serverSpinSelections.Length != numSpins)
                 {
                     ZENLANIX.Debug.LogError("LightsWheelSelectionModel: Wrong number of selections");
@@ -78,7 +78,7 @@ public class LightsWheelSelectionModel
             
             // If we have a server spin it might be overriding the random selection,
             // so lets check what we have.
-            if (serverSpinSelections != null)
+            if (serverSpinSelections != null && i < serverSpinSelections.Length)
             {
                 // Server values are used directly as indexes into _prizes. An index outside the
                 // prize table throws.
