@@ -69,17 +69,28 @@ public class LoadingScreenHintManager : MonoBehaviour
 
     /// <summary>
     /// Draws again until the index differs from the previous pick and its condition holds, so the
-    /// same hint never shows twice in a row.
+    /// same hint never shows twice in a row unless it is the only valid one.
     /// </summary>
     public string GetHintString()
     {
         int index;
 
+        bool anyValid = false;
+        bool otherValid = false;
+        for (int i = 0; i < _hints.Count; i++)
+        {
+            if (!IsHintValid(_hints[i])) continue;
+            anyValid = true;
+            if (i != _lastHintIndex) otherValid = true;
+        }
+
+        if (!anyValid) return string.Empty;
+
         do
         {
             index = UnityEngine.Random.Range(0, _hints.Count);
 
-        } while (index == _lastHintIndex || !IsHintValid(_hints[index]));
+        } while ((index == _lastHintIndex && otherValid) || !IsHintValid(_hints[index]));
 
         _lastHintIndex = index;
         return ReplaceText(_hints[index]);
