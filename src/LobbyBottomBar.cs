@@ -89,7 +89,7 @@ public class LobbyBottomBar : MonoBehaviour
 
 	protected void Initialize()
 	{
-		_initialPos = new Vector2(_rect.position.x, _rect.position.y);
+		_initialPos = new Vector2(_rect.localPosition.x, _rect.localPosition.y);
 		_initialized = true;
 		// Needed when Initialize ran from the event, and harmless when it was called directly.
 		// After this the bar starts hidden.
