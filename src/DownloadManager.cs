@@ -113,7 +113,7 @@ public class DownloadManager : MonoBehaviour
 			return string.Empty;
 		}
 
-		return AssetBundleUtility.GetAssetBundleFileName(theme.ToLower().Replace(" ", string.Empty));
+		return AssetBundleUtility.GetAssetBundleFileName(theme.ToLowerInvariant().Replace(" ", string.Empty));
 	}
 
 	public static string GetPromoPackageFilename(string promo)
@@ -124,7 +124,7 @@ public class DownloadManager : MonoBehaviour
 
 	public static string GetThemePackageDirectory(string theme)
 	{
-		return AssetBundleUtility.GetAssetBundleFolder(theme.ToLower().Replace(" ", string.Empty), false);
+		return AssetBundleUtility.GetAssetBundleFolder(theme.ToLowerInvariant().Replace(" ", string.Empty), false);
 	}
 
 	public static string GetPromoPackageDirectory(string promo)

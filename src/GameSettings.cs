@@ -515,7 +515,7 @@ public class GameSettings : MonoBehaviour
     [PublicAPI]
     private SlotMachineLobbyConfig GetLobbyCard(string themeId)
     {
-        themeId = themeId.ToLower();
+        themeId = themeId.ToLowerInvariant();
         // When UiManager has any theme configs, only that dictionary is searched, keyed by the
         // lower-cased id. _themes is used only when the dictionary is missing or empty.
         if (UiManager.instance != null && UiManager.instance._themeConfigs != null && UiManager.instance._themeConfigs.Count > 0)
@@ -529,7 +529,7 @@ public class GameSettings : MonoBehaviour
             for (int j = 0; j < length; j++)
             {
                 // Case-insensitive match on the theme id.
-                if (_themes[j]._id.ToLower() == themeId)
+                if (_themes[j]._id.ToLowerInvariant() == themeId)
                 {
                     return _themes[j];
                 }

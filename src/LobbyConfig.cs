@@ -101,7 +101,7 @@ public class LobbyConfig
         }
 
         // For example, prefix "lobbycard-" and theme "Gold" give "lobbycard-gold".
-        string fullResourceName = string.Format("{0}{1}", resourcePrefix, themeId.ToLower());
+        string fullResourceName = string.Format("{0}{1}", resourcePrefix, themeId.ToLowerInvariant());
 
         return fullResourceName;
     }

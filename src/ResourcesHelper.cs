@@ -6,7 +6,7 @@ public static class ResourcesHelper
     {
         // The id is lower-cased, so "Forest" loads "unlock-title_forest". Resources.Load returns
         // null when no such sprite exists.
-        return Resources.Load<Sprite>("unlock-title_" + themeId.ToLower());
+        return Resources.Load<Sprite>("unlock-title_" + themeId.ToLowerInvariant());
     }
 
 }

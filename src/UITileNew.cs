@@ -265,7 +265,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
     {
         // The name is lowercased to match the bundle. For example, id "ABC" looks up
         // "lobbycard-abc".
-        string requestFile = string.Format("lobbycard-{0}", _theme._id.ToLower()); // by convention, lobby cards must be lowercase in the asset bundle
+        string requestFile = string.Format("lobbycard-{0}", _theme._id.ToLowerInvariant()); // by convention, lobby cards must be lowercase in the asset bundle
         AssetBundleRequest lobbyCardRequest = _dlRequest._assetBundle.LoadAssetAsync(requestFile);
         yield return lobbyCardRequest;
         // This is checked again after the await because ClearTile or a new theme may have arrived

@@ -201,7 +201,7 @@ public class UiManager : MonoBehaviour
 		SlotMachineLobbyConfig[] themes = GameSettings.instance._asset._themes._value;
 		for(int i = 0, max = themes.Length; i < max; ++i) {
 			SlotMachineLobbyConfig themeConfig = themes[i];
-			string lowercaseId = themeConfig._id.ToLower();
+			string lowercaseId = themeConfig._id.ToLowerInvariant();
 			// Theme ids are keyed in lower case, and only the first config with a given id is
 			// kept. GetThemeConfig and IsThemeValidForGame lower-case their argument to match.
 			// GetThemeLobbyConfig does not, so it only finds ids that are already lower case.
@@ -423,9 +423,9 @@ public class UiManager : MonoBehaviour
 			// the load does not overlap an unload in progress.
 			yield return StartCoroutine(DownloadManager.WaitForAssetBundleUnloaded());
 			FC.Debug.Log("UiManager: loading slot machine from resources. " + theme._id.ToLower());
-			string resourceName = "slot machine - " + theme._id.ToLower();
+			string resourceName = "slot machine - " + theme._id.ToLowerInvariant();
 			if(theme._overrideThemeId.IsNotEmpty()) {
-				resourceName = "slot machine - " + theme._overrideThemeId.ToLower();
+				resourceName = "slot machine - " + theme._overrideThemeId.ToLowerInvariant();
 				FC.Debug.Log("UiManager: Using override theme id: " + theme._overrideThemeId.ToLower());
 			}
 
@@ -507,7 +507,7 @@ public class UiManager : MonoBehaviour
 				yield break;
 			}
 			else {
-				string resourceName = "slot machine - " + req._theme.ToLower();
+				string resourceName = "slot machine - " + req._theme.ToLowerInvariant();
 
 				AssetBundleRequest loadRequest = req._assetBundle.LoadAssetAsync(resourceName);
 				yield return loadRequest;
@@ -1906,14 +1906,14 @@ public class UiManager : MonoBehaviour
 
 	public SlotMachineLobbyConfig GetThemeConfig(string themeId)
 	{
-		return _themeConfigs.ContainsKey(themeId.ToLower()) ? _themeConfigs[themeId.ToLower()] : null;
+		return _themeConfigs.ContainsKey(themeId.ToLowerInvariant()) ? _themeConfigs[themeId.ToLowerInvariant()] : null;
 	}
 
 	public bool IsThemeValidForGame(string themeId)
 	{
 		return _themeConfigs != null 
-			&&_themeConfigs.ContainsKey(themeId.ToLower()) 
-			&& _themeConfigs[themeId.ToLower()]._TagType !=  ThemeSelectorTags.TagType.ComingSoon;
+			&&_themeConfigs.ContainsKey(themeId.ToLowerInvariant()) 
+			&& _themeConfigs[themeId.ToLowerInvariant()]._TagType !=  ThemeSelectorTags.TagType.ComingSoon;
 	}
 
 	public int GetNumPlayableThemes()
