@@ -602,8 +602,8 @@ public class LobbyTopBar : MonoBehaviour {
 			.Ease(EaseType.Linear)
 		);
 
-      if(_infoButton != null) {
-			_infoButton.gameObject.SetActive(false);
+      if(_collectionButton != null) {
+			_collectionButton.gameObject.SetActive(true);
       }
    }
 
