@@ -381,8 +381,9 @@ public class MachineSymbolTutorial : FullScreenWindow {
 			
 			for (int i=0, n=_symbols.Count; i<n; i++)
 			{
-				// Assumes every entry has a symbol; an entry added without one would throw here.
-				symbolsFound.Add(_symbols[i]._symbol._SymbolValue);
+				// Entries added without a symbol are skipped.
+				if (_symbols[i]._symbol != null)
+					symbolsFound.Add(_symbols[i]._symbol._SymbolValue);
 			}
 
 			IEnumerable<SymbolValue> symbolsNotFound = SlotMachine.instance._themeConfig._helpScreenSymbols.Except<SymbolValue>(symbolsFound);//HELP SCREEN SYMBOLS
