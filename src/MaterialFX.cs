@@ -14,6 +14,13 @@ public class MaterialFX : MonoBehaviour
 	void Awake() 
 	{
 		_ColorID = Shader.PropertyToID ("_Color");
+		_materials = new Material[_GameObjects.Length];
+		originalColor = new Color[_GameObjects.Length];
+		for (int i = 0; i < _GameObjects.Length; i++)
+		{
+			_materials[i] = _GameObjects[i].GetComponent<Renderer>().material;
+			originalColor[i] = _materials[i].GetColor(_ColorID);
+		}
 	}
 
 	// Use this for initialization
