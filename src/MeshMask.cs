@@ -39,7 +39,7 @@ public class MeshMask : MonoBehaviour {
         _rt.sizeDelta = new Vector2(rt.width, rt.height);
 
         //move to top
-        _rt.transform.position = new Vector3(_rt.transform.position.x, Mathf.Min(border.y, parent.y), _rt.transform.position.z);
+        _rt.transform.position = new Vector3(_rt.transform.position.x, top, _rt.transform.position.z);
 
         // crop & resize shader :
         var uvRect2 = _sprite.rect;
