@@ -66,10 +66,11 @@ public class MessageBoxDialog : FullScreenWindow
 	{
 		if (_dialogClosedCb != null)
 		{
-			_dialogClosedCb(buttonId);
+			Action<string> cb = _dialogClosedCb;
 			// Cleared before hiding so the Hide override falls through to base.Hide instead of
 			// looping back here.
 			_dialogClosedCb = null;
+			cb(buttonId);
 		}
 		Hide(true);
 	}
