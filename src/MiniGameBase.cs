@@ -477,9 +477,9 @@ public class MiniGameBase : MonoBehaviour, iWindow
 
         // Any part not yet paid by the congratulations path is paid here, so model and view are
         // both handled exactly once overall.
-        if (_prizesSynced != SyncType.ModelView)
+        if ((_prizesSynced & SyncType.ModelView) != SyncType.ModelView)
         {
-            HandlePrizes((SyncType)~(int)_prizesSynced);
+            HandlePrizes((SyncType)(~(int)_prizesSynced & (int)SyncType.ModelView));
         }
 
         if (_autoResumeThemeMusic)
