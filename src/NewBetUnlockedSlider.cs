@@ -34,7 +34,7 @@ public class NewBetUnlockedSlider : MonoBehaviour
             yield return null;
         }
 
-        // Every call to this method, OnEnable or Hide adds another FadeOnEvent handler.
+        // OnEnable and Hide remove this handler before adding it, so only one stays subscribed.
         _spineAnim.state.Event += new Spine.AnimationState.EventDelegate(FadeOnEvent);
     }
 
@@ -43,6 +43,7 @@ public class NewBetUnlockedSlider : MonoBehaviour
         if (_spineAnim.state != null)
         {
             _spineAnim.state.SetAnimation(0, _inAnimationName, false);
+            _spineAnim.state.Event -= new Spine.AnimationState.EventDelegate(FadeOnEvent);
             _spineAnim.state.Event += new Spine.AnimationState.EventDelegate(FadeOnEvent);
         }
 
@@ -66,6 +67,7 @@ public class NewBetUnlockedSlider : MonoBehaviour
     private void Hide()
     {
         _spineAnim.state.SetAnimation(0, _outAnimationName, false);
+        _spineAnim.state.Event -= new Spine.AnimationState.EventDelegate(FadeOnEvent);
         _spineAnim.state.Event += new Spine.AnimationState.EventDelegate(FadeOnEvent);
 
         HelperMethods.CallAfterDelay(() =>
