@@ -96,6 +96,7 @@ public class OffScreenCameras : MonoBehaviour
 
     private int _numReels;
     private int _maxSymbolsPerReel;
+    private int[] _visibleSymbolsPerReel;
 
     Color _paylineColor
     {
@@ -190,7 +191,7 @@ public class OffScreenCameras : MonoBehaviour
     /// </summary>
     public void UpdateReelSymbol(ReelSymbol reelSymbol, bool allowNullCamera = false)
     {
-		int visibleId = GetVisibleId(reelSymbol._SymbolVisibleId);
+		int visibleId = GetVisibleId(reelSymbol._ReelId, reelSymbol._SymbolVisibleId);
         int cameraIndex = _symbolPositionToCameraId[reelSymbol._ReelId, visibleId];
 		CameraEntry cc = _cameras[cameraIndex];
         if (cc != null)
@@ -211,6 +212,14 @@ public class OffScreenCameras : MonoBehaviour
     {
         if (visibleId < 0) visibleId = 0;
         else if (visibleId >= _maxSymbolsPerReel) visibleId = _maxSymbolsPerReel - 1;
+        return visibleId;
+    }
+
+    int GetVisibleId(int reelId, int visibleId)
+    {
+        visibleId = GetVisibleId(visibleId);
+        int count = _visibleSymbolsPerReel[reelId];
+        if (count > 0 && visibleId >= count) visibleId = count - 1;
         return visibleId;
     }
 
@@ -251,7 +260,7 @@ public class OffScreenCameras : MonoBehaviour
         }
 
         CameraEntry cam = null;
-        int visibleSymbolId = GetVisibleId(reelSymbol._SymbolVisibleId);
+        int visibleSymbolId = GetVisibleId(reelSymbol._ReelId, reelSymbol._SymbolVisibleId);
         int index = _symbolPositionToCameraId[reelSymbol._ReelId, visibleSymbolId];
         cam = _cameras[index];
         // A camera destroyed from outside leaves a Unity-null transform; the entry is dropped and
@@ -596,7 +605,7 @@ public class OffScreenCameras : MonoBehaviour
     /// </summary>
     public void PauseAnimation(SymbolPosition symbolPos, bool resetDisableOnSpinStart = true)
     {
-        int visibleSymbolId = GetVisibleId(symbolPos._position);
+        int visibleSymbolId = GetVisibleId(symbolPos._reel, symbolPos._position);
         int index = _symbolPositionToCameraId[symbolPos._reel, visibleSymbolId];
 		CameraEntry cam = _cameras[index];
         if (cam != null)
@@ -714,11 +723,13 @@ public class OffScreenCameras : MonoBehaviour
         int numCameras = 0;
 
         _symbolPositionToCameraId = new int[_numReels, _maxSymbolsPerReel];
+        _visibleSymbolsPerReel = new int[_numReels];
 
         for (int i = 0; i < _numReels; i++)
         {
             ReelsConfig.Reel reel = _reels[i];
             int numSymbols = reel._NumSymbolsVisible;
+            _visibleSymbolsPerReel[i] = numSymbols;
             for (int j = 0; j < numSymbols; j++)
             {
                 _symbolPositionToCameraId[i, j] = numCameras;
