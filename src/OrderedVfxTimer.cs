@@ -37,6 +37,19 @@ public class OrderedVfxTimer : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        if (SlotMachine.instance != null)
+        {
+            SlotMachine.instance.OnLoad -= OnMachineLoad;
+            SlotMachine.instance.OnBeforeDisable -= OnMachineUnload;
+            if (_inSlotMachine)
+            {
+                SlotMachine.instance._uiManagerSlotMachine._onSpinIdleVfxToggled -= ToggleVfx;
+            }
+        }
+    }
+
     /// <summary>
     /// The handlers use SlotMachine.instance, so this needs that instance to exist when called.
     /// </summary>
