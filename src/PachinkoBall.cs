@@ -206,7 +206,7 @@ public class PachinkoBall : MonoBehaviour
 
         if (volume >= 0)
         {
-            var pegSounds = _pegSounds != null ? _pegSounds : AudioPlayer.instance._globalAudio._pachinkoPegHit;
+            var pegSounds = _pegSounds != null && _pegSounds.Length > 0 ? _pegSounds : AudioPlayer.instance._globalAudio._pachinkoPegHit;
             if (pegSounds.Length > 0)
             {
                 AudioPlayer.instance.PlayRandomSoundEffect(pegSounds, 0, Mathf.Lerp(0, 1, volume));
