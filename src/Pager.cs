@@ -13,7 +13,7 @@ public class Pager : MonoBehaviour
 
     public void AddBullet()
 	{
-		// With no prefab set, SetBulletNum would loop forever when bullets need to be added.
+		// With no prefab set, nothing is added.
 		if ( _bulletPrefab != null )
 		{
 			Toggle b = Object.Instantiate(_bulletPrefab) as Toggle;
@@ -38,7 +38,7 @@ public class Pager : MonoBehaviour
 	
 	public void SetBulletNum( int numBullets )
 	{
-		while ( _bullets.Count < numBullets )
+		while ( _bulletPrefab != null && _bullets.Count < numBullets )
 		{
 			AddBullet();
 		}
