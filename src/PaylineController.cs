@@ -152,10 +152,9 @@ public class PaylineController : MonoBehaviour
             }
             if (!_loop)
             {
-                // With looping off, the all-wins pulse restarts this coroutine with showAllWins
-                // still true, so only the combined pulse repeats and the per-win cycle and done
-                // callback are never reached.
-                StartCoroutine(ShowPaylineResultsCor(results, skipFirstPayline, showAllWins, playFirstSound));
+                // With looping off, the all-wins pulse hands over to a fresh run without the
+                // combined pulse, which goes on to the per-win cycle and done callback.
+                StartCoroutine(ShowPaylineResultsCor(results, skipFirstPayline, false, playFirstSound));
                 yield break;
             }
         }
@@ -173,13 +172,13 @@ public class PaylineController : MonoBehaviour
             for (int pulseNum = 0; pulseNum < _numPulses; ++pulseNum)
             {
                 state._pulseNumber = pulseNum;
-                // Only the very first pulse of the first cycle goes here; the flag is cleared at
-                // once, so state._firstItem is always false when set below.
+                // Only the very first pulse of the first cycle goes here; the flag is copied into
+                // state._firstItem and then cleared.
                 if (firstItemFirstLoop)
                 {
-                    firstItemFirstLoop = false;
                     state._firstLoop = _firstAnimLoop || false;
                     state._firstItem = firstItemFirstLoop;
+                    firstItemFirstLoop = false;
                     if (_skipFirstPaylineText)
                     {
                         skippedFirstPayline = true;
