@@ -53,6 +53,7 @@ public class PaylineVectrosity : PaylineController
     private Canvas                  _canvas;
     private Material                _lineMaterial;
     private List<CachedLine>        _linesCache = new List<CachedLine>();
+    private List<IEnumerator>       _lineCors = new List<IEnumerator>();
 
     /// <summary>
     /// Static, so every instance shares the last width computed by UpdatePaylineSize.
@@ -87,7 +88,7 @@ public class PaylineVectrosity : PaylineController
     /// </summary>
     protected override void OnDestroy()
     {
-        base.Awake();
+        base.OnDestroy();
         CleanUp();
     }
 
@@ -110,6 +111,7 @@ public class PaylineVectrosity : PaylineController
         if (_canvas != null)
         {
             Destroy(_canvas.gameObject);
+            _canvas = null;
         }
     }
 
@@ -124,12 +126,17 @@ public class PaylineVectrosity : PaylineController
     }
 
     /// <summary>
-    /// Returns every cached line to the pool, even lines a running coroutine still uses; that
-    /// coroutine returns its line again when it finishes.
+    /// Stops the running line coroutines and returns every cached line to the pool.
     /// </summary>
     protected override void HidePayline()
     {
         base.HidePayline();
+
+        for (int i = 0; i < _lineCors.Count; ++i)
+        {
+            StopCoroutine(_lineCors[i]);
+        }
+        _lineCors.Clear();
 
         int len = _linesCache.Count;
         for (int i = 0; i < len; ++i)
@@ -171,6 +178,7 @@ public class PaylineVectrosity : PaylineController
 
         if (cor != null)
         {
+            _lineCors.Add(cor);
             StartCoroutine(cor);
         }
     }
@@ -303,8 +311,8 @@ public class PaylineVectrosity : PaylineController
 
             // Example: with 5 positions, percentPerSegment is 0.2. A headPercent of 0.5 gives
             // segment 2 and 50% through that segment.
-            int headSegIdx = (int)(headPercent / percentPerSegment);
-            int tailSegIdx = (int)(tailPercent / percentPerSegment);
+            int headSegIdx = Mathf.Min((int)(headPercent / percentPerSegment), payline._positions.Length - 1);
+            int tailSegIdx = Mathf.Min((int)(tailPercent / percentPerSegment), payline._positions.Length - 1);
 
             float tailSegPercent = (tailPercent - tailSegIdx * percentPerSegment) / percentPerSegment;
             float headSegPercent = (headPercent - headSegIdx * percentPerSegment) / percentPerSegment;
@@ -402,6 +410,8 @@ public class PaylineVectrosity : PaylineController
         int len = payline._positions.Length;
         CachedLine line = CreateLine(paylineColor,_realPaylineWidthPixels);
         CachedLine lineShadow = CreateLine(shadowColor,_realPaylineWidthPixels);
+        line._line.points3.Clear();
+        lineShadow._line.points3.Clear();
         for (int i = 0; i < len; ++i)
         {
             lineShadow._line.points3.Add(payline._positions[i] + shadowLineOffset);
@@ -458,6 +468,11 @@ public class PaylineVectrosity : PaylineController
             line.color = color;
             line.layer = LayerMask.NameToLayer(Layers.reelsOverlay);
 
+            if (_canvas == null && _canvasPrefab != null)
+            {
+                _canvas = Instantiate(_canvasPrefab) as Canvas;
+            }
+
             if (_canvas != null)
             {
                 line.SetCanvas(_canvas);
@@ -479,6 +494,7 @@ public class PaylineVectrosity : PaylineController
             cache._busy = true;
             cache._line.active = true;
             cache._line.lineWidth = width;
+            cache._line.color = color;
             cache._go.SetActive(true);
         }
 
