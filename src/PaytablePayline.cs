@@ -30,8 +30,8 @@ public class PaytablePayline : MonoBehaviour
 	/// </summary>
 	public void Set(int index, ReelsConfig.ReelsConfiguration reelsConfig, int[] pos, Color color)
 	{
-		Layout currentLayout = null;
-		// Layouts before the match are never hidden, and ones sharing the matched root are kept
+		Layout currentLayout = System.Array.FindLast(_layouts, l => l._config == reelsConfig);
+		// Layouts other than the match are hidden, and ones sharing the matched root are kept
 		// visible.
 		foreach (Layout layout in _layouts)
 		{
