@@ -64,7 +64,7 @@ public class PiggyBankModel
             {
                 // These games sell the bank as the coin SKU matching its price, so s must parse as
                 // a number.
-                return IAPManager.instance.GetSkuForPrice("coin", float.Parse(_currentLevelInfo.s));
+                return IAPManager.instance.GetSkuForPrice("coin", float.Parse(_currentLevelInfo.s, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             // Example: price "4.99" becomes "bank4_99".
