@@ -37,9 +37,9 @@ public class PinballLight : MonoBehaviour
         _onMaterials = _mr.sharedMaterials;
         _offMaterials = _mr.sharedMaterials;
 
-        // Indexes with _materialIndex before the range check below, so an out-of-range index fails
-        // here first.
-        var offMaterial = CreateOrGetFromCache(_onMaterials[_materialIndex]);
+        // An out-of-range _materialIndex takes the first material as the source for the dimmed copy
+        // used on every slot below.
+        var offMaterial = CreateOrGetFromCache(_onMaterials[_materialIndex >= 0 && _materialIndex < _onMaterials.Length ? _materialIndex : 0]);
         if(offMaterial.HasProperty("_EmissiveTint"))
         {
             // Dims the emission to 30 percent where the shader has that property; other shaders
