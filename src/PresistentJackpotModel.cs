@@ -56,9 +56,9 @@ public static class PresistentJackpotModel
 				data = new Data();
 			}
 
-			// Add throws on a key that is already cached, for example one made by GetJackpotData
+			// Persisted values replace any entry already cached, for example one made by GetJackpotData
 			// before loading finished.
-			_cachedData.Add(current.Key, data);
+			_cachedData[current.Key] = data;
 		}
 	}
 
