@@ -238,8 +238,7 @@ public class ProgressiveLite : CustomMechanics
             else
             {
                 error = null;
-                // Cleared only on success; while retries keep failing, PostScore will not start a
-                // new post and pending score keeps accumulating.
+                // Cleared here on success and below on failure, so PostScore can start the next post.
                 _postingScore = false;
                 ZENLANIX.Debug.Log("ProgressiveLite.PostScoreCor: done! newPp=" + postTourneyResponse.p.ToString("N0"));                
                 _prizePool = postTourneyResponse.p;
@@ -258,11 +257,13 @@ public class ProgressiveLite : CustomMechanics
             }
         }
 
-        // On any failure the same score is resent after 5 seconds, with no limit on attempts.
+        // On any failure the score is returned to the pending score and sent with the next post.
         if (error.IsNotEmpty())
         {
-            yield return new WaitForSeconds(5);
-            StartCoroutine(PostScoreCor(score));
+            _pendingScore._score += score._score;
+            _pendingScore._bets += (double)score._bets;
+            _pendingScore._jp += score._jp;
+            _postingScore = false;
         }
     }
 }
