@@ -408,6 +408,9 @@ public class PromoInfo
       case "gift":
         _promoType = PromoType.Gift;
         break;
+      case "consecutive_days":
+        _promoType = PromoType.ConsecutiveDays;
+        break;
       case "promo_tile_only":
         _promoType = PromoType.PromoTileOnly;
         break;
