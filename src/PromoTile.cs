@@ -11,11 +11,12 @@ public class PromoTile : MonoBehaviour
         _info = info;
 
         PromoInfo.ComboInfo combo = _info.GetCombo(0);
+        _actions = null;
         if (combo != null) {
             _actions = combo._promoActions;
-            if (_actions == null) {
-                _actions = new PromoAction[0];
-            }
+        }
+        if (_actions == null) {
+            _actions = new PromoAction[0];
         }
         
         foreach (var dpt in GetComponentsInChildren<DynamicPromoText>()) {
