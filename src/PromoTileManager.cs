@@ -137,6 +137,7 @@ public class PromoTileManager : MonoBehaviour
         } else {
             // This is an edge case where our promo boot info is requesting tiles that arent visible because they arent for the current platform.
             Debug.Log("PromoTileManager.OnTileDownloaded: tile hidden or destroyed, not loading bundle");
+            _isDownloading = false;
             request.DoneWithAssetBundle(DownloadRequestSource.PromoTile);
         }
         return true;
