@@ -181,6 +181,8 @@ public class QuestBar : MonoBehaviour
     {
         QuestManager.instance.OnQuestStart -= OnQuestStart;
         OptionsScreenDebugButtons.RemoveAdminUiStatusCallback(SetAdminUiActive);
+        UiManager.instance._onLobbyShow -= OnLobbyShow;
+        PromoAction.OnPassiveActionsUpdated -= HandleDoubleXp;
     }
 
     private void OnQuestEnd(Quest quest)
