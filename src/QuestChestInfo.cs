@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class QuestChestInfo
@@ -32,9 +33,9 @@ public class QuestChestInfo
             int index = 0;
             info._id = id;
             info._name = fields[index++];
-            // float.Parse and int.Parse use the current culture, so the decimal separator follows
-            // it.
-            info._collectTime = float.Parse(fields[index++]);
+            // float.Parse uses the invariant culture, so the decimal separator is a dot; int.Parse
+            // uses the current culture.
+            info._collectTime = float.Parse(fields[index++], CultureInfo.InvariantCulture);
             info._gemCost = int.Parse(fields[index++]);
             info._unlockLevel = int.Parse(fields[index++]);
             info._coinRewardText = fields[index++];
