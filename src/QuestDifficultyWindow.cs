@@ -22,6 +22,7 @@ public class QuestDifficultyWindow : WindowV2
         _confirmPopup.SetActive(false);
         _rewardPopup.SetActive(false);
         Quest quest = QuestManager.instance.GetCurrentQuest();
+        _selectedStarIndex = quest._starIndex;
         int maxStars = QuestManager.instance.GetMaxStarsForLevel(quest._level);
         for (int i = 0; i < _questInfo.Length; i++)
         {
