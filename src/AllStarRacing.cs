@@ -166,7 +166,7 @@ public class AllStarRacing : MonoBehaviour
                 List<float> payoutMods = new List<float>();
                 for (int i = 1; i < fields.Length; i++)
                 {
-                    payoutMods.Add(float.Parse(fields[i]));
+                    payoutMods.Add(float.Parse(fields[i], System.Globalization.CultureInfo.InvariantCulture));
                 }
                 _payoutModifiers.Add(sv, payoutMods.ToArray());
             }

@@ -75,7 +75,7 @@ public class CardManagerOLD : MonoBehaviour
 			}
 			_coinAmounts = lines
 				.Select(line => line.Split(HelperMethods.SPLIT_TAB, StringSplitOptions.RemoveEmptyEntries)
-					.Select(s => double.Parse(s))
+					.Select(s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture))
 					.ToArray())
 				.ToArray();
 		}

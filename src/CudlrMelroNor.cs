@@ -1012,7 +1012,7 @@ public static class CudlrMelroNor
 		if (www.error.IsEmpty())
 		{
 			double parsed = 0d;
-			if (double.TryParse(www.text, out parsed))
+			if (double.TryParse(www.text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out parsed))
 			{
 				FC.Debug.Log("change promo time: new server hours offset = " + parsed + ", date = " + System.DateTime.UtcNow.AddHours(parsed));
 				PromoManager.ResetSaveTimer();
@@ -1041,7 +1041,7 @@ public static class CudlrMelroNor
 		if (www.error.IsEmpty())
 		{
 			double parsed = 0d;
-			if (double.TryParse(www.text, out parsed))
+			if (double.TryParse(www.text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out parsed))
 			{
 				FC.Debug.Log("reset times: new server hours offset = " + parsed + ", date = " + System.DateTime.UtcNow.AddHours(parsed));
 				PromoManager.ResetSaveTimer();

@@ -91,7 +91,7 @@ public class CustomInstaPayRespins : CustomMechanics
         for (int i = 0; i < perMultiplierList.Length; ++i)
         {
             // Values are comma-separated and indexed in enum order: Mega, Major, Mini.
-            _jackpotBaseAmounts[i] = double.Parse(perMultiplierList[i]);
+            _jackpotBaseAmounts[i] = double.Parse(perMultiplierList[i], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         perMultiplierList = _jackpotData.Split(HelperMethods.SPLIT_NEWLINES, StringSplitOptions.RemoveEmptyEntries);

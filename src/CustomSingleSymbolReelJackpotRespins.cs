@@ -519,7 +519,7 @@ public class CustomSingleSymbolReelJackpotRespins : SingleSymbolReelRespinsBase 
 		for (int i = 0; i < splitData.Length; i++) {
 			// Lines map by position to enum order: Mega, Major, Mini, CoinValue. Types with no
 			// line give 0 from GetJackpotSymbolValue.
-			_jackpotBaseAmounts.Add((JpSymbolPrizeType)i, Double.Parse(splitData[i]));
+			_jackpotBaseAmounts.Add((JpSymbolPrizeType)i, Double.Parse(splitData[i], System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		splitData = _respinData.Split(HelperMethods.SPLIT_NEWLINES, System.StringSplitOptions.RemoveEmptyEntries);

@@ -72,7 +72,7 @@ public class CustomWildMultiplierBigBonus : CustomMechanics
 
                     // Row j becomes the item value, i.e. an index into _multiplierValues. Rows
                     // "5\t1" and "3\t0" give column 0 weights {0:5, 1:3}.
-                    weightsForWinRange[k].Add(j, double.Parse(colWeights[k]));
+                    weightsForWinRange[k].Add(j, double.Parse(colWeights[k], System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
 

@@ -570,7 +570,7 @@ public class DailyGiftController : MonoBehaviour
 
             for (int i = 0, iLen = prizesStr.Length; i < iLen; i++)
             {
-                float prize = float.Parse(prizesStr[i]);
+                float prize = float.Parse(prizesStr[i], System.Globalization.CultureInfo.InvariantCulture);
 
                 // Prizes are stored as multiplier × dailyBase, so dividing by dailyBase recovers
                 // the multiplier. For example, 2.5 × 1000 = 2500, and 2500 / 1000 = 2.5.
@@ -580,7 +580,7 @@ public class DailyGiftController : MonoBehaviour
                 _prizeWeights.Add(i, Int32.Parse(prizeWeightsStr[i]));
             }
             _lowLevelBonusLevel = Int32.Parse(values[0]);
-            _lowLevelBonusMultiplierLimit = float.Parse(values[1]);
+            _lowLevelBonusMultiplierLimit = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
         }
         else
         {

@@ -65,7 +65,7 @@ public class DynamicPromoText : MonoBehaviour
 
         if (!string.IsNullOrEmpty(_comboInfo._strikeThrough)) {
             double strikeThroughValue = 0;
-            if (double.TryParse(_comboInfo._strikeThrough, out strikeThroughValue)) {
+            if (double.TryParse(_comboInfo._strikeThrough, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out strikeThroughValue)) {
                 UpdateText(_strikeThrough, strikeThroughValue);
             } else {
                 string strikeThroughString = IAPManager.instance.GetPriceForSku(_comboInfo.GetFullStrikeThrough());

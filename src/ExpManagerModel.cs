@@ -186,7 +186,7 @@ public class ExpManagerModel {
     _xpPerBetMatrix.Add( new List<float>() );
     // Each number ends its row unless followed by exactly one comma.
     foreach ( Match item in Regex.Matches( xpPerBet, "(\\d*\\.?\\d+)([,\n\r]*)" ) ) {
-      _xpPerBetMatrix[row].Add( float.Parse( item.Groups[1].Value ) );
+      _xpPerBetMatrix[row].Add( float.Parse( item.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture ) );
       if ( item.Groups[2].Value != "," ) {
         row++;
         _xpPerBetMatrix.Add( new List<float>() );
@@ -206,7 +206,7 @@ public class ExpManagerModel {
     foreach ( Match current in Regex.Matches( txt, "(\\d*\\.?\\d+)([,\n\r]*)" ) ) {
       if ( isXpReq ) {
         XpPerBetByXpReq item = new XpPerBetByXpReq {
-          xpReq = double.Parse( current.Groups[1].Value ),
+          xpReq = double.Parse( current.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture ),
           betMod = new List<float>()
         };
         _xpPerBetByXpReq.Add( item );
@@ -217,7 +217,7 @@ public class ExpManagerModel {
         continue;
       }
       XpPerBetByXpReq item2 = _xpPerBetByXpReq[modIndex];
-      item2.betMod.Add( float.Parse( current.Groups[1].Value ) );
+      item2.betMod.Add( float.Parse( current.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture ) );
       if ( current.Groups[2].Value != "," ) {
         modIndex = 0;
       } else {

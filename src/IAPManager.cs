@@ -137,7 +137,7 @@ public static Action<int> _onPromoSkuBought;
 		for (int i = 0; i < split.Length; i++)
 		{
 			var split2 = split[i].Split(HelperMethods.SPLIT_TAB, StringSplitOptions.RemoveEmptyEntries);
-			var usd = float.Parse(split2[1]);
+			var usd = float.Parse(split2[1], System.Globalization.CultureInfo.InvariantCulture);
 			var sku = SKU_PREFIX + split2[0];
 			bool skip = false;
 #if UNITY_IOS

@@ -128,7 +128,7 @@ public class LightsWheelSelectionModel
         double minPrize = Double.MaxValue;
         for (int i = 0; i < len; ++i)
         {
-            double baseAmount = Double.Parse(amounts[i]);
+            double baseAmount = Double.Parse(amounts[i], System.Globalization.CultureInfo.InvariantCulture);
             // The amount is scaled by the ratio of the bet to the base bet. For example, base
             // amount 50, base bet 25 and a bet of 100 give 100 × (50 / 25) = 200.
             double appliedAmount = _lastBetAmount * (baseAmount / baseBet);

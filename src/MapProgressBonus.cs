@@ -481,9 +481,9 @@ public class MapProgressBonus : CustomMechanics
         for(int i = 0, iend = split.Length; i < iend; i++)
         {
             string[] split2 = split[i].Split(HelperMethods.SPLIT_TAB, StringSplitOptions.RemoveEmptyEntries);
-            BonusWheelPrize slice = new BonusWheelPrize((BonusWheelPrizeType)int.Parse(split2[0]), double.Parse(split2[1]));
+            BonusWheelPrize slice = new BonusWheelPrize((BonusWheelPrizeType)int.Parse(split2[0]), double.Parse(split2[1], System.Globalization.CultureInfo.InvariantCulture));
             // The key is the slice index, which matches the position in _wheelSlices.
-            _wheelWeights.Add(new KeyValuePair<int, BonusWheelPrize>(i, slice), float.Parse(split2[2]));
+            _wheelWeights.Add(new KeyValuePair<int, BonusWheelPrize>(i, slice), float.Parse(split2[2], System.Globalization.CultureInfo.InvariantCulture));
             _wheelSlices[i] = slice;
         }
     }

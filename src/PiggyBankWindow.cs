@@ -117,7 +117,7 @@ public class PiggyBankWindow : WindowV2 {
 
         val = model.CalculateCoinValue();
 
-        float baseAmount = float.Parse(model.CurrentDollarValue);
+        float baseAmount = float.Parse(model.CurrentDollarValue, System.Globalization.CultureInfo.InvariantCulture);
 
         float amount = checkOOCMultiplier ? baseAmount * model.CurrentOocMultiplier : baseAmount;
 
@@ -208,7 +208,7 @@ public class PiggyBankWindow : WindowV2 {
     }
 
     private TrackingEvent GetTrackingEvent(string sku) {
-        return new TrackingEvent(TrackingEventCategory.purchase, TrackingEventType.piggy_bank) { interaction = "purchase", sku = _currentSku, usd = float.Parse(_model.CurrentDollarValue), vip_exp_source = (ulong)_model.CurrentVipPointsForPurchase, coin_source = (ulong)_model.PiggyBankCoinTotal, secs = Time.time - _windowOpenTime };
+        return new TrackingEvent(TrackingEventCategory.purchase, TrackingEventType.piggy_bank) { interaction = "purchase", sku = _currentSku, usd = float.Parse(_model.CurrentDollarValue, System.Globalization.CultureInfo.InvariantCulture), vip_exp_source = (ulong)_model.CurrentVipPointsForPurchase, coin_source = (ulong)_model.PiggyBankCoinTotal, secs = Time.time - _windowOpenTime };
     }
 
     private void PurchaseSuccess(IAPManager.GenericStoreProduct product) {

@@ -133,7 +133,7 @@ public class ProgressivePickGameModel
                     w._multiplier = multipliers.Next();
                 }
 
-                float amount = float.Parse(cols[1]);
+                float amount = float.Parse(cols[1], System.Globalization.CultureInfo.InvariantCulture);
                 int q = int.Parse(cols[2]);
                 w._quantity = q;
                 w._amount = amount;

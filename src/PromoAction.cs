@@ -113,8 +113,8 @@ public class PromoAction
             case ActionType.Buff:
             {
                 _gift = (int)HelperMethods.ParseEnum<GiftType>(args[index++]);
-                _buffModifier = double.Parse(args[index++]);
-                _minutes = double.Parse(args[index++]);
+                _buffModifier = double.Parse(args[index++], System.Globalization.CultureInfo.InvariantCulture);
+                _minutes = double.Parse(args[index++], System.Globalization.CultureInfo.InvariantCulture);
                 // Every argument after the fixed ones is a theme id; none gives an empty list.
                 ParseThemes(index, args);
                 break;
@@ -126,8 +126,8 @@ public class PromoAction
             }
             case ActionType.NewUnlockCost:
             {
-                _amount = double.Parse(args[index++]);
-                _minutes = double.Parse(args[index++]);
+                _amount = double.Parse(args[index++], System.Globalization.CultureInfo.InvariantCulture);
+                _minutes = double.Parse(args[index++], System.Globalization.CultureInfo.InvariantCulture);
                 ParseThemes(index, args);
                 break;
             }
@@ -139,12 +139,12 @@ public class PromoAction
             case ActionType.DailyShowLimit:
             case ActionType.WeeklyShowLimit:
             {
-                _amount = double.Parse(args[index++]);
+                _amount = double.Parse(args[index++], System.Globalization.CultureInfo.InvariantCulture);
                 break;
             }
             case ActionType.Unlock:
             {
-                _amount = double.Parse(args[index++]);
+                _amount = double.Parse(args[index++], System.Globalization.CultureInfo.InvariantCulture);
                 break;
             }
             case ActionType.OpenTimedQuest:

@@ -77,12 +77,12 @@ public class Quest {
 
             // Parse quantity for each star.
             for (int star = 0; star < 3; star++) {
-                result.__quantity[star] = double.Parse(split[i++]);
+                result.__quantity[star] = double.Parse(split[i++], System.Globalization.CultureInfo.InvariantCulture);
             }
 
             // Parse bet amount for each star.
             for (int star = 0; star < 3; star++) {
-                result._starBets[star] = double.Parse(split[i++]);
+                result._starBets[star] = double.Parse(split[i++], System.Globalization.CultureInfo.InvariantCulture);
             }
 
             // Skip winnings if we don't need them.
@@ -92,7 +92,7 @@ public class Quest {
             } else {
                 // Parse winnings for each star.
                 for (int star = 0; star < 3; star++) {
-                    result._rewards[star] = double.Parse(split[i++]);
+                    result._rewards[star] = double.Parse(split[i++], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -110,7 +110,7 @@ public class Quest {
             // the whole quest is dropped.
             if (i < split.Length) {
                 result._timedEventKey = split[i++];
-                result._timedEventCoinReward = double.Parse(split[i++]);
+                result._timedEventCoinReward = double.Parse(split[i++], System.Globalization.CultureInfo.InvariantCulture);
                 result._timedEventCardData = CardManagerModel.ParseDropData(split[i++]);
             }
 

@@ -139,8 +139,8 @@ public class QuestManager : MonoBehaviour
 			levels.Add(new BonusProgressLevel 
 			{
 			  _baseBetIndex = int.Parse(parts[0]),
-			  _basePercent = float.Parse(parts[1]),
-			  _addPercent = float.Parse(parts[2])
+			  _basePercent = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture),
+			  _addPercent = float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture)
 			});
 		}
 		_progressLevels = levels.ToArray();

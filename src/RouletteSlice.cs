@@ -27,7 +27,7 @@ public class RouletteSlice : MonoBehaviour
             // Tab-separated: field 2 flags AllWin, field 3 is the multiplier, field 4 the weight,
             // field 5 an optional BonusType name.
             _allWin = (parsedTokens[2] == "AllWin");            
-            _multiplier = float.Parse(parsedTokens[3]);
+            _multiplier = float.Parse(parsedTokens[3], System.Globalization.CultureInfo.InvariantCulture);
             _weight = Int32.Parse(parsedTokens[4]);
             _bonus = string.IsNullOrEmpty(parsedTokens[5]) ? BonusType.None : (BonusType)Enum.Parse(typeof(BonusType), parsedTokens[5]);
         }

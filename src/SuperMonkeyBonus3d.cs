@@ -1030,7 +1030,7 @@ public class SuperMonkeyBonus3d : MiniGameBase {
                 string[] split = input.Split(HelperMethods.SPLIT_TAB, StringSplitOptions.RemoveEmptyEntries);
                 // Tab-separated row. Columns 1 and 3 to 7 are read. On a parse error the fields
                 // stay unset, the error is logged and construction continues.
-                _deathChance = float.Parse(split[1]);
+                _deathChance = float.Parse(split[1], System.Globalization.CultureInfo.InvariantCulture);
                 _survivorBonus = int.Parse(split[3]);
                 _smallBananaRange = new IntRange(int.Parse(split[4]), int.Parse(split[5]));
                 _bigBananaRange = new IntRange(int.Parse(split[6]), int.Parse(split[7]));

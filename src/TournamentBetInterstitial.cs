@@ -75,7 +75,7 @@ public class TournamentBetInterstitial : FullScreenWindow
                     {
                         // double.Parse throws on a non-numeric part, which stops Start before
                         // DoneLoading.
-                        var betIndex = TournamentDataManager.instance.GetBetIndexForValue(double.Parse(valuesSplit[i]));
+                        var betIndex = TournamentDataManager.instance.GetBetIndexForValue(double.Parse(valuesSplit[i], System.Globalization.CultureInfo.InvariantCulture));
                         if (betIndex != -1)
                         {
                             _betAmountIndex[i] = betIndex;

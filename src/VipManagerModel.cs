@@ -115,9 +115,9 @@ public class VipManagerModel
             int     idx                         = 1;
             string  name                        = dataLine.Groups[idx++].Value;
             int     pointsIncrement             = int.Parse(dataLine.Groups[idx++].Value);
-            float   coinMultiplier				= float.Parse(dataLine.Groups[idx++].Value);
-            float   pointsMultiplier			= float.Parse(dataLine.Groups[idx++].Value);
-            float   dailyGiftMultiplier			= float.Parse(dataLine.Groups[idx++].Value);
+            float   coinMultiplier				= float.Parse(dataLine.Groups[idx++].Value, System.Globalization.CultureInfo.InvariantCulture);
+            float   pointsMultiplier			= float.Parse(dataLine.Groups[idx++].Value, System.Globalization.CultureInfo.InvariantCulture);
+            float   dailyGiftMultiplier			= float.Parse(dataLine.Groups[idx++].Value, System.Globalization.CultureInfo.InvariantCulture);
             // The group always exists once the pattern matches, so an absent service word gives an
             // empty string, not null.
             string  premiumService              = idx < dataLine.Groups.Count ? dataLine.Groups[idx++].Value : null;
