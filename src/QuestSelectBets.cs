@@ -34,7 +34,7 @@ public class QuestSelectBets : MonoBehaviour
 
         QuestManager.BonusProgressLevel customBonusProgressLevel = new QuestManager.BonusProgressLevel
         {
-            _baseBetIndex = minBetIndex,
+            _baseBetIndex = 0,
             _basePercent = bonusLevel.GetBonusPercent(minBetIndex, customBetIndex),
             _addPercent = bonusLevel._addPercent
         };
