@@ -264,10 +264,14 @@ public partial class ReelController : MonoBehaviour
 
   void OnMouseUp()
   {
+    bool wasDraggingForReelEdit = _draggingForReelEdit;
     _draggingForReelEdit = false;
     if (_reelEditEnabled)
     {
-      FinishDrag();
+      if (wasDraggingForReelEdit)
+      {
+        FinishDrag();
+      }
     }
     else
     {
