@@ -289,7 +289,7 @@ public sealed class ReelController3D : ReelController
 
 		// Visible symbols are lit and the rest dimmed, and the reel speed is set to zero, so the
 		// spin blur test reads as stopped.
-		if (_symbolVfx._turnOnLandedSymbolsOnBlockStart)
+		if (_symbolVfx != null && _symbolVfx._turnOnLandedSymbolsOnBlockStart)
 		{
 			for(int i = 0; i < _numTotalSymbols; ++i)
 			{
@@ -351,17 +351,17 @@ public sealed class ReelController3D : ReelController
 		    _tbOverGlowMaterial.SetFloat("_RainbowMode", 0f);
 	    }
 
-	    if(_reelVfx._anticipationOn) {
+	    if(_reelVfx != null && _reelVfx._anticipationOn) {
 			// The anticipation materials follow the rainbow settings just written to the glow
 			// material, so they must be set after the branch above.
-			_anticipationDividerMaterial.SetFloat("_RainbowMode", _tbGlowMaterial.GetFloat("_RainbowMode"));
-			_anticipationLightsMaterial.SetFloat("_RainbowMode", _tbGlowMaterial.GetFloat("_RainbowMode"));
+			_anticipationDividerMaterial?.SetFloat("_RainbowMode", _tbGlowMaterial.GetFloat("_RainbowMode"));
+			_anticipationLightsMaterial?.SetFloat("_RainbowMode", _tbGlowMaterial.GetFloat("_RainbowMode"));
 
-			_anticipationDividerMaterial.SetFloat("_RainbowStart", _tbGlowMaterial.GetFloat("_RainbowStart"));
-			_anticipationLightsMaterial.SetFloat("_RainbowStart", _tbGlowMaterial.GetFloat("_RainbowStart"));
+			_anticipationDividerMaterial?.SetFloat("_RainbowStart", _tbGlowMaterial.GetFloat("_RainbowStart"));
+			_anticipationLightsMaterial?.SetFloat("_RainbowStart", _tbGlowMaterial.GetFloat("_RainbowStart"));
 
-			_anticipationDividerMaterial.SetFloat("_RainbowSpeed", _tbGlowMaterial.GetFloat("_RainbowSpeed"));
-			_anticipationLightsMaterial.SetFloat("_RainbowSpeed", _tbGlowMaterial.GetFloat("_RainbowSpeed"));
+			_anticipationDividerMaterial?.SetFloat("_RainbowSpeed", _tbGlowMaterial.GetFloat("_RainbowSpeed"));
+			_anticipationLightsMaterial?.SetFloat("_RainbowSpeed", _tbGlowMaterial.GetFloat("_RainbowSpeed"));
 
 			_anticipationEffect.SetActive(true);
 		} else {
@@ -454,9 +454,9 @@ public sealed class ReelController3D : ReelController
 	    _tbGlowMaterial.SetColor("_Color", _glowColor);
 	    _tbOverGlowMaterial.SetColor("_Color", _overglowColor);
 
-	    if(_reelVfx._anticipationOn) {
-			_anticipationDividerMaterial.SetColor("_Color", _glowColor);
-			_anticipationLightsMaterial.SetColor("_Color", _glowColor);
+	    if(_reelVfx != null && _reelVfx._anticipationOn) {
+			_anticipationDividerMaterial?.SetColor("_Color", _glowColor);
+			_anticipationLightsMaterial?.SetColor("_Color", _glowColor);
 		}
 
 		_isOn = true;
