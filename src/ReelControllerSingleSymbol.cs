@@ -149,10 +149,10 @@ public class ReelControllerSingleSymbol : ReelController
 			}
 		}
 
-		DOTween.To(() => 0, t =>
+		DOTween.To(() => 0f, t =>
 		{
 			SpinTo(spinCurve.Evaluate(t) * numSymbols);
-		}, 1, spinTime).SetEase(Ease.Linear).OnComplete(() =>
+		}, 1f, spinTime).SetEase(Ease.Linear).OnComplete(() =>
 		{
 			ReelHasStopped();
 			if (onSpinComplete != null)
