@@ -94,7 +94,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
         _slotMachine.OnBeforeShowPaylineResults += OnBeforeShowPaylineResults;
         // Subscribes to each runner as it is created so the engine glow stops when any runner
         // stops.
-        RunningAnimationController.OnCreated += (rac) => rac._onRunnerStopMoving += OnRunnerStop;
+        RunningAnimationController.OnCreated += OnRunnerCreated;
         
         // The prefab field is replaced by its instance, which is parented to the slot machine and
         // destroyed in OnDestroy.
@@ -158,6 +158,7 @@ public class ReelHolderSonicMachine : MonoBehaviour {
         _slotMachine.OnBeforeFreeSpinsSummary -= OnBeforeFreeSpinsSummary;
         _slotMachine.OnAfterFreeSpinsSummary -= OnEndofSpinSequenceDone;
         _slotMachine.OnBeforeShowPaylineResults -= OnBeforeShowPaylineResults;
+        RunningAnimationController.OnCreated -= OnRunnerCreated;
         Destroy(_bonusJackpotIncreaseSlider.gameObject);
 
         if(_reelsHolderAnimatorController != null) {
@@ -633,6 +634,10 @@ public class ReelHolderSonicMachine : MonoBehaviour {
         _engineGlowFreeSpins.SetActive(false);
         _engineGlowNormal.SetActive(true);
         ToggleFreeSpinsBackground(false);
+    }
+
+    private void OnRunnerCreated(RunningAnimationController rac) {
+        rac._onRunnerStopMoving += OnRunnerStop;
     }
 
     void OnRunnerStop() {

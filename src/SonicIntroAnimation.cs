@@ -171,6 +171,8 @@ public class SonicIntroAnimation : MonoBehaviour
 	{
 		SlotMachine.instance.OnNowPlayIntro -= PlayIntro;
 		UiManager.instance._escapeKeyOverrideCb -= StopAnimation;
+		RunningAnimationController.OnCreated -= OnRacCreated;
+		RunningAnimationController.OnCreated -= OnRacCreatedNoIntro;
 		for (int i = 0; i < _animals.Count; i++)
 		{
 			UnityEngine.Object.Destroy(_animals[i]);

@@ -34,19 +34,22 @@ public class SonicReelSpinSequenceAnimations : MonoBehaviour
 
 	private void Awake()
 	{
-		RunningAnimationController.OnCreated += delegate(RunningAnimationController rac)
-		{
-			_rac = rac;
-			_rac._reelSequenceController = this;
-		};
+		RunningAnimationController.OnCreated += OnRacCreated;
 		_rsm = ReelSpinManager.instance;
 		_rsm.PlaySingleReelRespinAnimation += PlayRespinJumpAnimation;
 		_rsm.PlayRespinAnimation += PlaySpecialRespinAnimation;
 		_rsm.OnQuickStop += OnQuickStop;
 	}
 
+	private void OnRacCreated(RunningAnimationController rac)
+	{
+		_rac = rac;
+		_rac._reelSequenceController = this;
+	}
+
 	private void OnDestroy()
 	{
+		RunningAnimationController.OnCreated -= OnRacCreated;
 		_rsm.PlaySingleReelRespinAnimation -= PlayRespinJumpAnimation;
 		// OnQuickStop is not unsubscribed here, unlike the other two handlers.
 		_rsm.PlayRespinAnimation -= PlaySpecialRespinAnimation;
