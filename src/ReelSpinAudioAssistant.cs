@@ -375,11 +375,11 @@ public class ReelSpinAudioAssistant : MonoBehaviour
                     if (_sfxDict.ContainsKey(info._sfx[i]))
                     {
                         // An entry here can be null when no voice pack exists or a theme override
-                        // sets it so, and Count would then throw.
+                        // sets it so, and it is checked before Count is read.
                         List<FCSoundClip> sfxList = _sfxDict[info._sfx[i]];
                         FCSoundClip clip = null;
 
-                        if (sfxList.Count > 0)
+                        if (sfxList != null && sfxList.Count > 0)
                         {
                             // Only the first clip of a list decides whether the sound loops and
                             // gets extended.
