@@ -95,7 +95,7 @@ public class ReelSpinInfo
 		{
 			this._cutTime = timedBlock._cutTime > 0 ? timedBlock._cutTime : block._cutTime;
 			// Rounds the cut up to the next whole symbol, e.g. 0.42 s at 10 sps becomes 0.5 s.
-			this._cutTime = Mathf.Ceil(this._cutTime * config._symbolsPerSecond) / config._symbolsPerSecond;
+			this._cutTime = (config._symbolsPerSecond > 1 || config._symbolsPerSecond < -1) ? Mathf.Ceil(this._cutTime * config._symbolsPerSecond) / config._symbolsPerSecond : this._cutTime;
 		}
 		
 		//step 3 - grab vfx of block
