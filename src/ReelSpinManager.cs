@@ -1027,7 +1027,9 @@ public class ReelSpinManager : MonoBehaviour
 						symbols += reelLength;
 					}
 					ReelSpinMovementConfiguration config = reelInfo._config;
+					times[reelId] -= reelInfo._totalTime;
 					reelInfo._totalTime = symbols / config.GetSymbolsPerSecond();
+					times[reelId] += reelInfo._totalTime;
 					reelInfo._symbolsPerSecond = config.GetSymbolsPerSecond();
 				}
 
@@ -1301,7 +1303,7 @@ public class ReelSpinManager : MonoBehaviour
 		SpinResultSummary realSummary = fullSpinData._summary;
 		if (summariesFound.Count == 0)
 		{
-			return false;
+			return true;
 		}
 		if (_midSpinLogging)
 		{
