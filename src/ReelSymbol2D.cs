@@ -629,11 +629,11 @@ public sealed class ReelSymbol2D : ReelSymbol
 		float timeStarted = Time.time;
 		while (Time.time - timeStarted <= waitTime)
 		{
-			// Without a payline state the loop exits before yielding, so the animation is stopped
-			// in the same frame it started.
+			// Without a payline state the animation simply runs for the full wait time.
 			if (state == null)
 			{
-				break;
+				yield return 1;
+				continue;
 			}
 			// A new spin cuts the animation short, except during the pre-stop phase.
 			if (SlotMachine.instance._state == SlotMachine.State.Spinning && state._phase != PaylineController.Phase.PreReelsStop)
