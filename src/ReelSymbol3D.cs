@@ -171,7 +171,7 @@ public sealed class ReelSymbol3D : ReelSymbol
         
         // Tall symbols map position to _TallPos as 1 - position, e.g. positions 0, 1, 2 give 1, 0,
         // -1; slot 1 is the one that draws.
-        if (!data._stackableShortSymbol && data._tallSymbolPosition >= 0)
+        if (data._tallSymbolPosition >= 0)
         {
             gameObject.name = "Reel3dSymbolSlot - " + _SpriteData._symbolValue + " _tallPos: " +
                               data._tallSymbolPosition;
