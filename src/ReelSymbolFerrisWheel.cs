@@ -17,6 +17,10 @@ public class ReelSymbolFerrisWheel : ReelSymbol
     public override void SetSpriteData(SymbolSpriteData data, bool fromCycleSymbol = false, ReelSpinVFXConfiguration vfxConfig = null, string customSizedSymbolId = "")
     {
         base.SetSpriteData(data, fromCycleSymbol, vfxConfig, customSizedSymbolId);
+        if (data == null)
+        {
+            return;
+        }
         // Takes a new pooled instance on every call; ClearData is what returns it, so it must run
         // before data is set again.
         SymbolAnimation staticAnimation = SymbolPoolManager.GetFromPool(data._symbolStaticPrefab);
