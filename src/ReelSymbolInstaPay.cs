@@ -50,6 +50,10 @@ public class ReelSymbolInstaPay : ReelSymbol
             {
                 _image.color = Color.clear;
             }
+            else
+            {
+                _image.color = _dimColor;
+            }
             
             _jpPrizes.ToggleJackpotNames(new SymbolPosition(data._reelId, data._reelStripOffset - data._reelStripPosition), data._symbolValue == SymbolValue.Jackpot_Symbol);
         }
