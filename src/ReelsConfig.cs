@@ -80,11 +80,12 @@ public class ReelsConfig
         // The ways count multiplies visible symbols per reel, e.g. five reels of 3 give 243.
         _NumReels = _Reels.Length;
         _WaysToPayLineCount = 1;
+        _NumSymbols = 0;
         for (int i = 0; i < _NumReels; i++)
         {
             _Reels[i].Init();
             _WaysToPayLineCount *= _Reels[i]._NumSymbolsVisible;
-            // _NumSymbols is only added to, so a second Init call counts every reel twice.
+            // _NumSymbols sums the visible symbols of every reel.
             _NumSymbols += _Reels[i]._NumSymbolsVisible;
         }
 
