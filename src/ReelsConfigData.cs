@@ -88,9 +88,8 @@ public class ReelsConfigData : MonoBehaviour
 				}
 				else
 				{
-					// Keyed by the asset's own configuration value, so a later lookup misses the
-					// cache if that differs from the requested type.
-					this._configDict.Add(reelsConfigAsset._reelsConfig._Config, reelsConfigAsset._reelsConfig);
+					// Keyed by the requested type, so a later lookup for that type hits the cache.
+					this._configDict.Add(configType, reelsConfigAsset._reelsConfig);
 				}
 				return reelsConfigAsset._reelsConfig;
 			}
