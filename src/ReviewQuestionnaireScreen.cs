@@ -183,7 +183,10 @@ public class ReviewQuestionnaireScreen : WindowV2
 
 		// Resets the choice so the next page needs a fresh star.
 		_selectedStar = "0";
-		_arrows[_currentPage].SetComplete();
+		if (_currentPage < _arrows.Length)
+		{
+			_arrows[_currentPage].SetComplete();
+		}
 		_currentPage++;
 
 
