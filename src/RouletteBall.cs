@@ -73,6 +73,15 @@ public class RouletteBall : MonoBehaviour
         Destroy(_collectEffect, 1);
     }
 
+    void Update()
+    {
+        // Clicks last a single rendered frame, so they are read here rather than in FixedUpdate.
+        if (_init && _player && Input.GetMouseButtonDown(0))
+        {
+            SetDropIn(true);
+        }
+    }
+
     void FixedUpdate()
     {
         if (!_init)
