@@ -29,7 +29,7 @@ public class RouletteSlice : MonoBehaviour
             _allWin = (parsedTokens[2] == "AllWin");            
             _multiplier = float.Parse(parsedTokens[3], System.Globalization.CultureInfo.InvariantCulture);
             _weight = Int32.Parse(parsedTokens[4]);
-            _bonus = string.IsNullOrEmpty(parsedTokens[5]) ? BonusType.None : (BonusType)Enum.Parse(typeof(BonusType), parsedTokens[5]);
+            _bonus = (parsedTokens.Length < 6 || string.IsNullOrEmpty(parsedTokens[5])) ? BonusType.None : (BonusType)Enum.Parse(typeof(BonusType), parsedTokens[5]);
         }
         catch (Exception ex)
         {
