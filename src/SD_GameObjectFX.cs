@@ -67,6 +67,7 @@ public class SD_GameObjectFX : MonoBehaviour {
 		Init();
 	}
 	void OnEnable () {
+		_isReadyForApply=true;
 		if(_playOnAwake)
 			SetValue();
 	}
@@ -106,6 +107,9 @@ public class SD_GameObjectFX : MonoBehaviour {
 	IEnumerator WaitFXandHide (float seconds) {
 		if(_loopType==LoopType.Yoyo)
 			seconds=seconds*2;
+		if(_nTimes>1)
+			seconds=seconds*_nTimes;
+		seconds+=_delayStartingTime;
 		yield return new WaitForSeconds(seconds);
 		if(_HideMode==HideMode.Hide)
 			gameObject.SetActive(false);
@@ -224,7 +228,7 @@ public class SD_GameObjectFX : MonoBehaviour {
 		if(_loopType==LoopType.Yoyo){
 			finalLoops=finalLoops*2;
 		}
-		_myTweenMove=gameObject.transform.DOBlendableLocalMoveBy(newPosition,_easeTime).SetEase(_easeType).SetLoops(finalLoops,_loopType).SetDelay(_delayStartingTime);
+		_myTweenMove=gameObject.transform.DOBlendableLocalMoveBy(newPosition-gameObject.transform.localPosition,_easeTime).SetEase(_easeType).SetLoops(finalLoops,_loopType).SetDelay(_delayStartingTime);
 
 	}
 }
