@@ -73,6 +73,13 @@ public class SD_MaterialFX : MonoBehaviour {
 			SetValue();
 	}
 
+	void OnDisable () {
+		// A repeat wait cut short by deactivation is re-armed, so the periodic replay resumes on
+		// reactivation.
+		if(_material!=null)
+			_isReadyForApply=true;
+	}
+
 	void Update () {
 		if(_isReadyForApply){
 			// With no repeat interval the component disables itself after the first Update, which
@@ -145,6 +152,9 @@ public class SD_MaterialFX : MonoBehaviour {
 	IEnumerator WaitFXandHide (float seconds) {
 		if(_loopType==LoopType.Yoyo)
 			seconds=seconds*2;
+		if(_nTimes>1)
+			seconds=seconds*_nTimes;
+		seconds+=_delayStartingTime;
 		yield return new WaitForSeconds(seconds);
 		if(_HideMode==HideMode.Hide)
 			gameObject.SetActive(false);
@@ -222,11 +232,15 @@ public class SD_MaterialFX : MonoBehaviour {
 			_material.SetTextureScale(_propertyName, _overrideTextureTile);
 
 			_myTween=_material.DOTiling (_overrideTextureTileTo, _propertyName, _easeTime).SetEase(_easeType).SetLoops (finalLoops,_loopType).SetDelay(_delayStartingTime);
+			if(_image!=null)
+				_myTween.OnUpdate (UpdateImageMaterial);
 		}
 		if(_TextureOffsetEnabled){
 			_material.SetTextureOffset(_propertyName, _overrideTextureOffset);
 		
 			_myTween=_material.DOOffset (_overrideTextureOffsetTo, _propertyName, _easeTime).SetEase(_easeType).SetLoops (finalLoops,_loopType).SetDelay(_delayStartingTime);
+			if(_image!=null)
+				_myTween.OnUpdate (UpdateImageMaterial);
 		}
 	}
 	public void ChangeMaterialParameter (float value) {
