@@ -80,7 +80,7 @@ public class SD_ProgressBar : MonoBehaviour {
 		if(_BarLayoutMode==BarLayout.Horizontal){
 			newValue=newValue*_RefBarImage.localScale.x;
 			_RefValue.DOLocalMove(
-				new Vector3(newValue,
+				new Vector3(_BarMin.transform.localPosition.x+newValue,
 					_RefValue.transform.localPosition.y,
 					_RefValue.transform.localPosition.z),finalEaseTime
 			).SetEase(_easeType);
@@ -99,7 +99,7 @@ public class SD_ProgressBar : MonoBehaviour {
 			if(Application.isPlaying)
 				_RefBarImage.DOSizeDelta(new Vector2(newValue,_RefBarImage.rect.height),finalEaseTime).SetEase(_easeType);
 			else{
-				_RefValue.transform.localPosition=new Vector3(newValue,
+				_RefValue.transform.localPosition=new Vector3(_BarMin.transform.localPosition.x+newValue,
 					_RefValue.transform.localPosition.y,
 					_RefValue.transform.localPosition.z);
 				_RefBarImage.sizeDelta=new Vector2(newValue,_RefBarImage.rect.height);
@@ -111,7 +111,7 @@ public class SD_ProgressBar : MonoBehaviour {
 
 			_RefValue.DOLocalMove(
 				new Vector3(_RefValue.transform.localPosition.x,
-					newValue,
+					_BarMin.transform.localPosition.y+newValue,
 					_RefValue.transform.localPosition.z),finalEaseTime
 			).SetEase(_easeType);
 
@@ -129,7 +129,7 @@ public class SD_ProgressBar : MonoBehaviour {
 				_RefBarImage.DOSizeDelta(new Vector2(_RefBarImage.rect.width,newValue),finalEaseTime).SetEase(_easeType);
 			else{
 				_RefValue.transform.localPosition=new Vector3(_RefValue.transform.localPosition.x,
-					newValue,
+					_BarMin.transform.localPosition.y+newValue,
 					_RefValue.transform.localPosition.z);
 				_RefBarImage.sizeDelta=new Vector2(_RefBarImage.rect.width,newValue);
 			}
