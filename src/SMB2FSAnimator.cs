@@ -163,7 +163,10 @@ public class SMB2FSAnimator : BigWinAnimator
 		if (!string.IsNullOrEmpty(animName))
 		{
 			SkeletonAnimation anim = this.GetAnim(this.retrigger);
-			anim.Reset();
+			if (!this.retrigger && string.IsNullOrEmpty(this._inAnim))
+			{
+				anim.Reset();
+			}
 			anim.state.AddAnimation(0, animName, true, 0f);
 			string skin = this.GetSkin();
 			if (skin != null)
