@@ -16,6 +16,7 @@ public class SMBAztecIntro : MonoBehaviour
 
     private bool _introStarted;
     private bool _introSkipped;
+    private bool _showIntro;
 
     private SlotMachine _slotMachine;
     private UiManager _uiManager;
@@ -30,22 +31,27 @@ public class SMBAztecIntro : MonoBehaviour
         _uiManager = UiManager.instance;
         _topBar = LobbyTopBar.instance;
 
-        if (_slotMachine.ShouldShowIntro())
+        _showIntro = _slotMachine.ShouldShowIntro();
+        if (_showIntro)
         {
             WindowManager.instance.AddWindowBlock("SMB3 Intro");
 
             _slotMachine.OnNowPlayIntro += OnNowPlayIntro;
-        }
 
-        // The interface starts invisible and the reels are hidden and parked off screen until the
-        // intro runs.
-        _topBar.SetUIAlpha(0, 0);
-        _slotMachine._uiManagerSlotMachine.SetUIAlpha(0, 0);
-        _slotMachine._reelsHolder.SafeSetStatus(false);
+            // The interface starts invisible and the reels are hidden and parked off screen until the
+            // intro runs.
+            _topBar.SetUIAlpha(0, 0);
+            _slotMachine._uiManagerSlotMachine.SetUIAlpha(0, 0);
+            _slotMachine._reelsHolder.SafeSetStatus(false);
+        }
     }
 
     private void Start()
     {
+        if (!_showIntro)
+        {
+            return;
+        }
         // The reels' layout Y is saved before moving them to _offScreenY so the slide can return
         // them to it.
         _oldYPos = _slotMachine._reelsHolder.localPosition.y;
