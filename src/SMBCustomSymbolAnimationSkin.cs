@@ -103,6 +103,11 @@ public class SMBCustomSymbolAnimationSkin : MonoBehaviour
 			if (paytable)
 			{
 				skin = GetSkin(_paytableSymbolValue, _tag);
+				if (skin == null)
+				{
+					FC.Debug.LogErrorFormat("Skin is null for {0}", _paytableSymbolValue);
+					return;
+				}
 			}
 			else
 			{
@@ -191,7 +196,7 @@ public class SMBCustomSymbolAnimationSkin : MonoBehaviour
 				{
 					anim._animatedChildren.Clear();
 				}
-				anim._animatedChildren.Init(gameObject);
+				anim._animatedChildren.Init(anim._animatedGameObject);
 				anim._mask = animationMask;
 				anim._specialAnimatedGameObject = animationsGroup._specialAnimation;
 				anim._specialAnimationMask = animationsGroup._specialAnimationMask;
@@ -222,8 +227,8 @@ public class SMBCustomSymbolAnimationSkin : MonoBehaviour
 					}
 					else
 					{
-						gameObject.SetActive(true);
 						spriteRenderer.gameObject.SetActive(false);
+						anim._animatedGameObject.SetActive(true);
 					}
 				}
 				else
