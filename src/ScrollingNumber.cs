@@ -367,6 +367,7 @@ public class ScrollingNumber : MonoBehaviour
 
 			//Now set the queue time to a few seconds from now
 			_queuedNumberTime = Time.time + UPDATE_TIME;
+			_queuedNumber = 0;
 
 			//Get max number
 			_maxNumber = number;
