@@ -75,7 +75,7 @@ public class ScrollingSprite : MonoBehaviour
                 {
                     if (spriteFS == null)
                     {
-                        partFS.gameObject.SetActive(true);
+                        partFS.gameObject.SetActive(false);
                     }
                     else
                     {
