@@ -103,6 +103,10 @@ public static class ServerSpinsManager
             _downloadedSpins.Remove(id);
 
             res = LoadSpinsFromBytes(bytes,numReels,id);
+            if (res == null)
+            {
+                return _loadedSpins.TryGetValue(id, out set) ? set._spins : null;
+            }
             if (!_loadedSpins.TryGetValue(id, out set))
             {
                 set = new ServerSpinSet(DataPersister.instance._data, id, ServerSpinsType.ServerFile);
