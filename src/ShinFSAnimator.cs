@@ -115,6 +115,7 @@ public class ShinFSAnimator : BigWinAnimator
 	public override IEnumerator In(BigWinText.CustomBigWin.Message msg, Transform bigWinT)
 	{
 		this._animating = true;
+		this._skipped = false;
 		if (this._fadeLastWin && CreditBalance.instanceLastWin._textBox != null)
 		{
 			CreditBalance.instanceLastWin._textBox.FadeColor(0f, 0f, false);
