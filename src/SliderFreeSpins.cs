@@ -86,6 +86,7 @@ public class SliderFreeSpins : UIComponent {
 
 		// Slides in only from inactive. If it is already showing, only the text changes and the
 		// banner snaps into place.
+		HOTween.Kill(_t);
 		if (gameObject.activeInHierarchy == false) {
 			gameObject.SetActive(true);
 			_t.position = _hidePos;
