@@ -26,6 +26,8 @@ public class SlotMachineToolTip : MonoBehaviour
                       // Repeated calls while shown are ignored, including their new text.
                       if (_Shown) return;
 
+                      _t.DOKill();
+
   	                 gameObject.SetActive(true);
 
                       if (_text != null)
@@ -42,8 +44,8 @@ public class SlotMachineToolTip : MonoBehaviour
                       if (!_Shown) return;
 
                       // Cleared before the tween starts, so Show during the fade-out is accepted;
-                      // the pending OnComplete can then still deactivate the object that was just
-                      // reshown.
+                      // Show kills the pending tween, so its OnComplete does not deactivate the
+                      // object that was just reshown.
                       _Shown = false;
 
   	                 _t.DOScale(Vector3.zero, 0.3f)
