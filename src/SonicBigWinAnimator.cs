@@ -145,7 +145,8 @@ public class SonicBigWinAnimator : BigWinAnimator
 
             // Jumps to the final stage only when something else is playing, so a skip during the
             // final stage does not restart it.
-            if (_title._spineAnimation.state.GetCurrent(0) != null &&
+            if (_title._spineAnimation.state != null &&
+                _title._spineAnimation.state.GetCurrent(0) != null &&
                 _title._spineAnimation.state.GetCurrent(0).animation.name != completeAnim)
             {
                 _title._spineAnimation.state.ClearTracks();
