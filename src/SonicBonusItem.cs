@@ -28,7 +28,8 @@ public class SonicBonusItem : MonoBehaviour {
   }
 
   public void SetTargetVisible( bool visible ) {
-    _glowEffect.SetActive(true);
+    _target.SetActive(visible);
+    _glowEffect.SetActive(visible);
   }
   
   public void SetSpriteForRound(int round, int idx) {
