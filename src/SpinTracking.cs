@@ -58,8 +58,6 @@ public class SpinTracking
 			return;
 		}
 
-		summary._forcedResult = null;
-
 		double winAmt = summary._totalPayout + summary._freeSpinCarryOver;
 		double xpAmt = summary._totalXp;
 		bool tourneyChanged = false;
