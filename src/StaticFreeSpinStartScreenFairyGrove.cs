@@ -51,10 +51,7 @@ public class StaticFreeSpinStartScreenFairyGrove : StaticFeatureStartScreen
 		_shown = true;
 
 		// The retrigger state is fixed here for the rest of the show and hide.
-		if(_sm.WonMoreFreeSpins(null))
-		{
-			_retrigger = true;
-		}
+		_retrigger = _sm.WonMoreFreeSpins(null);
 
 		transform.parent = SlotMachine.instance._reelsHolder;
 		transform.localPosition = Vector3.zero;
