@@ -154,7 +154,7 @@ public static class SubscriptionManager
 		double ret = 0;
 		foreach(var s in _subs)
 		{
-			if(HasSubscriptionForSku(s))
+			if(HasSubscriptionForSku(s) && GetDataForSku(s) != null)
 				ret += GetDataForSku(s).GetIAPPackageData().FinalCoinAmount();
 		}
 		return ret;
@@ -168,7 +168,7 @@ public static class SubscriptionManager
 		double ret = 0;
 		foreach(var s in _subs)
 		{
-			if(HasSubscriptionForSku(s))
+			if(HasSubscriptionForSku(s) && GetDataForSku(s) != null)
 				ret += GetDataForSku(s).GetIAPPackageData().GetFinalVIPPointsAmount();
 		}
 		return ret;
