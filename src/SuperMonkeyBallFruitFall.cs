@@ -186,7 +186,7 @@ public class SuperMonkeyBallFruitFall : MonoBehaviour
             float yPostionNormalized = fallFirstPartCurveSpeedPair._curve.Evaluate(timePassed / totalTime);
             // The curve maps 0..1 time to 0..1 progress: a value of 0 keeps the start height and 1
             // lands on endPointY.
-            float yPos = startPos.y - (totalDistance - yPostionNormalized * totalDistance);
+            float yPos = startPos.y - yPostionNormalized * totalDistance;
 
             if (!playedSound)
             {
