@@ -539,7 +539,7 @@ public class SuperMonkeyBonus3d : MiniGameBase {
             !DebugGameplayTracker.instance._bonus100 ||
             DebugGameplayTracker.instance._bonusIndex == 99) {
             
-            customBonusPoints.ResetBonusCredits();
+            customBonusPoints?.ResetBonusCredits();
         }
     }
     
