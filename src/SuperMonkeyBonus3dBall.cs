@@ -201,8 +201,8 @@ public class SuperMonkeyBonus3dBall : MonoBehaviour
 				Vector3 toNewPos = pointOnPath - prevPosAvg;
 				toNewPos.y = 0f;
 				// Converts an atan2 angle measured from +X into a Unity yaw measured from +Z. For
-				// example, motion along +Z gives -90-90 = -180 degrees.
-				transform.eulerAngles = new Vector3(0f, -90f - Mathf.Atan2(toNewPos.z, toNewPos.x) * Mathf.Rad2Deg, 0f);
+				// example, motion along +Z gives 90-90 = 0 degrees.
+				transform.eulerAngles = new Vector3(0f, 90f - Mathf.Atan2(toNewPos.z, toNewPos.x) * Mathf.Rad2Deg, 0f);
 			}
 
 			_prevPositions.RemoveAt(0);
