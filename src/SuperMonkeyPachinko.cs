@@ -128,7 +128,7 @@ public class SuperMonkeyPachinko : MiniGameBase
     {
         // The cooldown is checked against Time.time, so a wave with _playerItemCooldown 0 allows
         // one tap per frame.
-        if (_currentWave != null && _currentWave._alive && _currentWave._playerItem != null && Time.time >= _cooldownTime && Input.GetMouseButtonDown(0))
+        if (_currentWave != null && _currentWave._alive && _currentWave._playerItem != null && _currentWave._playerItem._item != null && Time.time >= _cooldownTime && Input.GetMouseButtonDown(0))
         {
             var worldPos = _gameCamera.ScreenToWorldPoint(Input.mousePosition);
             Spawn(_currentWave._playerItem, worldPos.x);
