@@ -249,6 +249,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
 
         // Launch a projectile for each 'coin' symbol
         bool playedProgressSound = false;
+        bool addedCreditCountUp = false;
         for (int i = 0, j = sortedOrder.Length; i < j; i++)
         {
             CustomBonusProgressSymbol sp = symbolPositions[sortedOrder[i]];
@@ -309,7 +310,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
             {
                 // Only the first credit symbol gets an impact callback, so the whole credit total
                 // is counted up once over totalTime.
-                if (!playedProgressSound)
+                if (!addedCreditCountUp)
                 {
                     // The count-up runs for the full stagger span, so it ends when the last bubble
                     // would have launched.
@@ -339,6 +340,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
                 }
 
                 playedProgressSound = true;
+                addedCreditCountUp = true;
             }
             else if (!isBonusCreditsSymbol)
             {
