@@ -627,6 +627,11 @@ public class SymbolAnimation : MonoBehaviour
 						
 		FCUtils.SafeSetStatus(_animatedGameObject, false);
 		FCUtils.SafeSetStatus(_fx, false);
+
+		if(OnPause != null)
+		{
+			OnPause.Invoke(this);
+		}
 	}
 
 	void PlayTweenAnimation(Transform tr)
