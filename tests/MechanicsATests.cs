@@ -427,6 +427,33 @@ public class MechanicsATests
         model.CustomMechanicsUnload();
     }
 
+    // A wild that can stand for several symbols of its group counts as one wild, so a line with one
+    // wild is not taken for a line of wilds.
+    [Fact]
+    public void CombinationCountsAWildOnceHoweverManySymbolsItCanStandFor()
+    {
+        Host.Reset();
+        SlotMachineModel model = LoadClassicThemeAndMechanics(Prefab<CustomCombinationPayouts>(m =>
+        {
+            m._combinations.Add(new CustomCombinationPayouts.Combination
+            {
+                _name = "wild run",
+                _payouts = new CodeStage.AntiCheat.ObscuredTypes.ObscuredDouble[] { 0, 0, 0, 0, 1000 },
+                _symbols = new[]
+                {
+                    new[] { SymbolValue.Low3 }, new[] { SymbolValue.Low3 },
+                    new[] { SymbolValue.Low3, SymbolValue.Low4, SymbolValue.Mid1, SymbolValue.Mid2, SymbolValue.Mid3 },
+                    new[] { SymbolValue.Mid3 }, new[] { SymbolValue.Mid1 },
+                }.Select(g => new CustomCombinationPayouts.Combination.SymbolGroup { _s = g.ToList() }).ToList(),
+            });
+        }).gameObject);
+
+        // Board S, line 14: Low3 Low3 Hi_Wild Mid3 Mid1, the wild standing for five symbols.
+        SpinAt(model, S);
+        Assert.Contains(model._currentPaylineResults, r => r._tag == "combo:wild run");
+        model.CustomMechanicsUnload();
+    }
+
     [Fact]
     public void FreeSpinSymbolRewardPaysItsSymbolsInFreeSpinsAndItsViewCountsThemUp()
     {

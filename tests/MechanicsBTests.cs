@@ -697,6 +697,27 @@ public class MechanicsBTests : IDisposable
         Assert.Equal((1 + 40.0 / 20) * BET, lines._totalPayout, 6);
     }
 
+    // CustomScatterPayout, normalising: a scatter the resolver did not report is weighed against
+    // the lines of its symbol as one it did.
+    [Fact]
+    public void NormalisedScatterWithoutAResolverResultOutranksLesserLines()
+    {
+        Host.Reset();
+        Machine();
+        Load<CustomScatterPayout>(m =>
+        {
+            m._symbol = SymbolValue.Low3;
+            m._payoutMultiplier = 20;
+            m._prioritiseByPayout = true;
+            m._normalizePayout = true;
+        });
+
+        // Two Low3 on the board, one of them in the line.
+        SpinResultSummary lines = Spin(16, 7, 17, 9, 4);
+        Assert.DoesNotContain(_model._currentPaylineResults, r => r._symbol == SymbolValue.Low3 && r._match == PaylineResultMatchType.InARow);
+        Assert.Equal((1 + 40.0 / 20) * BET, lines._totalPayout, 6);
+    }
+
     // CustomSonicSpins: three of an animal on the board fill the next capsule with it, worth the
     // bet times the tuning's mod, and tell the spin (quests read it) and the view; the last capsule
     // wins the bonus game, after which they empty. An animal is caught at the tuning's chance, and
