@@ -763,6 +763,32 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(2f, summary.GetMechanicData<float>(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
     }
 
+    // A spin whose jackpot symbols pay skips the wild multiplier: none is reported, even after a
+    // free spin whose wild win was multiplied.
+    [Fact]
+    public void DragonsPearlReportsNoWildMultiplierOnAJackpotSpin()
+    {
+        Host.Reset();
+        SlotMachineModel model = Theme(text => text.Replace("Hi_Bonus", "Jackpot_Symbol"), SymbolValue.Jackpot_Symbol);
+        GameObject prefab = Prefab();
+        var pearl = prefab.AddComponent<DragonsPearlMechanic>();
+        pearl._prizeData = "50\t1\t1\t1\t1\t1";
+        pearl._multiplierData = "2\t1\t1";
+        pearl._respinData = "1";
+        pearl._respinDataBonus = "1";
+        pearl._wildMultiplierData = "2\t1\t1\t1\t1\t1";
+        Load(model, prefab);
+
+        StartFreeSpins(model, 1);
+        SpinResultSummary summary = Spin(model, 0, 13, 4, 5, 11);
+        Assert.Equal(2f, summary.GetMechanicData<float>(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+
+        // Row 0 of reels 0 to 2 holds the jackpot symbol.
+        summary = Spin(model, 11, 12, 12, 19, 0);
+        Assert.Contains(model._currentPaylineResults, r => r._symbol == SymbolValue.Jackpot_Symbol && r._payOut > 0);
+        Assert.False(summary.HasMechanicData(DragonsPearlMechanic.WILD_MULTIPLIER_KEY));
+    }
+
     // The win streak starts on reel 4: landing its wild stack position is a free first step, then
     // each paying spin with the streak's reel on the stack locks it and moves one reel left, where
     // the bonus reels land the wild stack; a spin that doesn't go on resets the streak.
