@@ -149,4 +149,52 @@ public class SlipsATests
         Host.Run(0.5f);
         Assert.True(panel.gameObject.activeSelf);
     }
+
+    // The level-up banner (the slider) of a level past the tuning's prize table has no prize to
+    // show: it slides in and out, and the reels, held while it shows, may spin again.
+    [Fact]
+    public void ALevelUpPastThePrizeTableLetsTheReelsSpinAgain()
+    {
+        Host.Reset();
+        NewMachine(100);
+        Brain brain = Brain.instance;
+        brain._xp.RestoreFromDataPersister(new PersistedData { xpLevel = 3 });
+        var levelUp = new LevelUpModel(brain);
+        levelUp.ProcessTuningData("1,1000,Coin\n2,2000,Coin\n", 50);
+        levelUp.GeneratePrizes();
+
+        var go = new GameObject("LevelUpSlider", typeof(RectTransform));
+        go.SetActive(false);
+        var slider = go.AddComponent<LevelUpAnimationSilent>();
+        slider._root = new GameObject("Root").AddComponent<RectTransform>();
+        slider._root.SetParent(go.transform, false);
+        slider._chestsRoot = new GameObject("Prizes").AddComponent<RectTransform>();
+        slider._chestsRoot.SetParent(slider._root, false);
+        slider._prizeViewPrefabs = new System.Collections.Generic.List<TreasurePrizeAnimator>();
+        go.SetActive(true);
+        Assert.True(LevelUpAnimationBase._block);
+
+        slider.StartAnimation();
+        Host.Run(1f);
+        Assert.False(LevelUpAnimationBase._block);
+    }
+
+    // The loading screen's hint when the tuning holds a single hint: the next loading screen
+    // shows it again.
+    [Fact]
+    public void TheOnlyLoadingHintShowsAgainOnTheNextLoadingScreen()
+    {
+        Host.Reset();
+        var go = new GameObject("BackToLobbyLoadingScreen");
+        go.SetActive(false);
+        var hints = go.AddComponent<LoadingScreenHintManager>();
+        TestScene.SetField(hints, "_lastHintIndex", -1);
+        typeof(LoadingScreenHintManager).GetMethod("OnTuningDataLoaded", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(hints, new object[] { new TuningData { _lt = "None,Free spins cost no bet." } });
+        Assert.Equal("Free spins cost no bet.", hints.GetHintString());
+
+        string next = null;
+        Assert.True(System.Threading.Tasks.Task.Run(() => next = hints.GetHintString()).Wait(5000));
+        Assert.Equal("Free spins cost no bet.", next);
+    }
 }
