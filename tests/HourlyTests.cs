@@ -97,6 +97,37 @@ public class HourlyTests : IDisposable
         Assert.Equal(coins + (pinata.Epic ? 50000 : 25000), (double)DataPersister.instance._data.numCoins);
     }
 
+    // The pinata's cooldown skip, tapped with fewer gems than it costs, takes nothing; tapped again
+    // once the player has the gems, it takes them and clears the cooldown.
+    [Fact]
+    public void ThePinataCooldownSkipRefusedForTooFewGemsWorksOnceThePlayerHasThem()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        Bonus bonus = Bonus.instance;
+        Assert.True(Scenes.Run(() => bonus._IsBonusReady, 3f));
+        bonus._displayButton.onClick.Invoke();
+        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
+        HourlyBonusPinataWindow window = HourlyBonusPinataWindow.instance;
+        HourlyBonusPinata pinata = window.GetComponentInChildren<HourlyBonusPinata>();
+        for (int tap = 0; tap < 3; tap++)
+        {
+            pinata.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+        Assert.True(Scenes.Run(() => window._closeButton.interactable, 10f));
+        Brain.instance._gems.AddCredits(50 - DataPersister.instance._data.numGems, true, CreditBalanceModel.Giver.Other);
+
+        TestScene.Tap(window._bonusCountdownGroup, "Reset");
+        Assert.Equal(50, (double)DataPersister.instance._data.numGems);
+        Assert.NotEqual(0L, (long)DataPersister.instance._data.cardCollectStartTime);
+
+        Brain.instance._gems.AddCredits(100, true, CreditBalanceModel.Giver.Other);
+        TestScene.Tap(window._bonusCountdownGroup, "Reset");
+        Assert.Equal(50, (double)DataPersister.instance._data.numGems);
+        Assert.Equal(0L, (long)DataPersister.instance._data.cardCollectStartTime);
+    }
+
     // A payer (a purchase on the save, as the store records it) who connected Facebook opens the
     // pinata window: the glove and the bat show unlocked, the bat's unlock reads "Any Purchase" (the
     // Gold Pass is off) and the pinata breaks two seconds sooner than a new player's.
