@@ -222,6 +222,25 @@ public class MachineTests : IDisposable
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
+    // A win's paylines shown without looping, as auto-spin shows them: all wins pulse together,
+    // then each win in turn, and then the paylines report that they are done.
+    [Fact]
+    public void PaylinesShownWithoutLoopingReportDone()
+    {
+        SlotMachineModel model = Start(5);
+        for (int spin = 0; spin < 20 && (spin == 0 || model._currentPaylineResults.Count == 0); spin++)
+        {
+            Assert.True(Spin());
+        }
+        Assert.NotEmpty(model._currentPaylineResults);
+        bool done = false;
+        PaylineController.instance.ResetForSpin();
+        PaylineController.instance.AddDoneShowingResultsCallback(() => done = true, true);
+        PaylineController.instance.ShowPaylineResults(model._currentPaylineResults, false, false, true);
+        Assert.True(Host.RunUntil(() => done, 20f));
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
     // In the machine, the side bar's paytable button opens the paytable on its first page; its
     // forward and back buttons page through it.
     [Fact]
