@@ -236,4 +236,36 @@ public class QuestTests
             TestScene.Unload(server);
         }
     }
+
+    // The quest's difficulty window, opened after a spin counted and closed with no star chosen,
+    // leaves the quest at its star with its progress.
+    [Fact]
+    public void TheDifficultyWindowClosedWithNoChoiceKeepsTheQuestsProgress()
+    {
+        Host.Reset();
+        GameServer.Server server = null;
+        try
+        {
+            server = TestScene.FirstStart(QuestData);
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            Quest quest = QuestManager.instance.GetCurrentQuest();
+            UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+            ui.Handle_spinButtonButtonDownEvent();
+            ui.Handle_spinButtonButtonUpEvent(null);
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+            Assert.Equal(1, quest._progress);
+
+            WindowManager.instance.TryShowWindow(GameSettings.instance._footprint.questDifficultyWindow, null, BusyBehaviour.ForceShow, 0);
+            QuestDifficultyWindow window = null;
+            Assert.True(Scenes.Run(() => (window = Object.FindObjectOfType<QuestDifficultyWindow>()) != null && window._isShown, 10f));
+            Assert.True(window.TryHide());
+            Assert.True(Scenes.Run(() => window == null || !window.gameObject.activeInHierarchy, 5f));
+            Assert.Equal(1, QuestManager.instance.GetCurrentQuest()._starIndex);
+            Assert.Equal(1, QuestManager.instance.GetCurrentQuest()._progress);
+        }
+        finally
+        {
+            TestScene.Unload(server);
+        }
+    }
 }
