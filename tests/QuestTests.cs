@@ -268,4 +268,36 @@ public class QuestTests
             TestScene.Unload(server);
         }
     }
+
+    // A quest at a bet of 500, in the upper half of the machine's bets (100, 200, 500, 1000), with
+    // two bonus levels: its overview's bottom row offers the 500 bet.
+    [Fact]
+    public void TheOverviewOfAQuestAtAHighBetShowsItsBottomRow()
+    {
+        Host.Reset();
+        GameServer.Server server = null;
+        try
+        {
+            server = TestScene.FirstStart(s =>
+            {
+                QuestData(s);
+                s.QuestList = QUESTS.Replace("\t100\t100\t100\t", "\t500\t500\t500\t");
+                var tuning = Newtonsoft.Json.Linq.JObject.Parse(s.TuningJson);
+                tuning["_bpl"] = "0,1,0\n1,1.5,0";
+                s.TuningJson = tuning.ToString();
+            });
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            TestScene.Tap(QuestBar.instance, "Root");
+            QuestOverviewScreen overview = null;
+            Assert.True(Scenes.Run(() => (overview = Object.FindObjectOfType<QuestOverviewScreen>()) != null && overview._isShown, 10f));
+            QuestSelectBets rows = overview.GetComponentInChildren<QuestSelectBets>(true);
+            Assert.True(Scenes.Run(() => rows.gameObject.activeInHierarchy, 5f));
+            Assert.True(rows._rows[0]._root.activeSelf);
+            Assert.Equal(500, SlotMachine.instance._model._betAmounts[rows._rows[0]._betIndex]);
+        }
+        finally
+        {
+            TestScene.Unload(server);
+        }
+    }
 }
