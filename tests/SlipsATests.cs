@@ -8,7 +8,7 @@ using Xunit;
 public class SlipsATests
 {
     // The slot machine with its model, as Brain and the machine's Awake leave them.
-    static SlotMachine NewMachine(double bet)
+    internal static SlotMachine NewMachine(double bet)
     {
         new DataPersister();
         var brainGo = new GameObject("Brain");

@@ -34,4 +34,56 @@ public class SlipsBTests
         Assert.True(scales[scales.Count - 1] < scales[peak]);
         Assert.Equal(Vector3.one, go.transform.localScale);
     }
+
+    // A spin on a machine with no voice pack, whose sound table (as SetupSoundDict builds it then)
+    // maps the scatter trigger to no clips: two reels that both play the trigger and the looping
+    // rumble for a second have the rumble run on from the first reel through the second.
+    [Fact]
+    public void ReelSoundsExtendALoopWhenTheScatterTriggerHasNoClips()
+    {
+        Host.Reset();
+        SlipsATests.NewMachine(100);
+        var audioGo = new GameObject("AudioPlayer");
+        audioGo.SetActive(false);
+        AudioPlayer.instance = audioGo.AddComponent<AudioPlayer>();
+        var pack = audioGo.AddComponent<AudioPlayerGlobalAudio>();
+        pack._defaultBonusSymbolHits = new FCSoundClip[0];
+        pack._defaultScatterSymbolHits = new FCSoundClip[0];
+        pack._lights_rumble = new FCSoundClip { _looping = true };
+        AudioPlayer.instance._globalAudio = pack;
+        var spinsGo = new GameObject("ReelSpinManager");
+        spinsGo.SetActive(false);
+        var audio = spinsGo.AddComponent<ReelSpinAudioAssistant>();
+        audio.SetupSoundDict();
+
+        var reels = new List<ReelSpinInfo>();
+        for (int i = 0; i < 2; i++)
+        {
+            reels.Add(new ReelSpinInfo(1f) { _sfx = new List<ReelSpinSFX> { ReelSpinSFX.ScatterTrigger, ReelSpinSFX.Rumble }, _sfxTime = 1f });
+        }
+        audio.PotentiallyExtendSounds(reels);
+
+        Assert.Equal(2f, reels[0]._sfxTime);
+        Assert.Equal(0f, reels[1]._sfxTime);
+    }
+
+    // A reel symbol's special animation, played as a mechanic plays it on a swapped symbol, with
+    // only its time: the symbol's own art stays hidden under the animation for that time, then
+    // comes back.
+    [Fact]
+    public void ASpecialSymbolAnimationPlaysForItsWholeTime()
+    {
+        Host.Reset();
+        var go = new GameObject("ReelSymbol");
+        var symbol = go.AddComponent<ReelSymbol2D>();
+        var art = new GameObject("Symbol");
+        art.transform.SetParent(go.transform, false);
+        typeof(ReelSymbol).GetField("_symbolRoot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(symbol, art.transform);
+
+        symbol.PlaySpecialSymbolAnimation(1f);
+        Host.Run(0.5f);
+        Assert.False(art.activeSelf);
+        Host.Run(1f);
+        Assert.True(art.activeSelf);
+    }
 }
