@@ -255,6 +255,30 @@ public class LobbyTests : IDisposable
         Assert.False(cards.transform.Find("DebugGetCards").gameObject.activeSelf);
     }
 
+    // With the card tutorial at level 3, the one-spin quest's level 2 (a multiple of the level
+    // grant's 2) gives no cards: the collection stays locked and empty for the tutorial.
+    [Fact]
+    public void ALevelUpBelowTheTutorialLevelGivesNoCards()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server =>
+        {
+            server.Draws = new System.Random(5);
+            server.QuestList = "classic\t1\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t1000\t1000\t1000\t\t1\n";
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning["_cgc"] = "3\t1\tcommon\t0\t2\t1\tcommon";
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+        RewardsTests.HookModelsToThisBoot();
+        MachineTests.PressSpin();
+        Shown<QuestRewardScreen>();
+        PersistedData data = DataPersister.instance._data;
+        Assert.Equal(2, (int)data.xpLevel);
+        Assert.True(CardManagerModel.IsLocked);
+        Assert.Empty(data._collectedCards);
+    }
+
     // The player closes the card tutorial that level 2 shows in a machine, then taps its card pack
     // open and on until it closes.
     internal static void CloseTheCardTutorialAndItsPack()

@@ -101,6 +101,18 @@ public class MachineTests : IDisposable
         Assert.True(_errors.Count == 0, string.Join("\n", _errors));
     }
 
+    // The free spins' summary banner shows its label alone: the start banner's label is gone.
+    [Fact]
+    public void FreeSpinsSummaryShowsOnlyItsOwnLabel()
+    {
+        Start(22);
+        BigWinText bigWin = Core.Get<BigWinText>();
+        Assert.True(Spin(() => SlotMachine.instance._state == SlotMachine.State.FreeSpinsStartScreen && bigWin._isBlockingFlow));
+        Assert.True(Play(() => SlotMachine.instance._state == SlotMachine.State.FreeSpinsSummary && bigWin._customBigWin._t.gameObject.activeSelf, 60f));
+        Assert.Single(bigWin._customBigWin._t.GetComponentsInChildren<BigWinTextSkin>().Where(skin => skin._creditText != null));
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors));
+    }
+
     // The first spin's scatters win free spins: their start banner shows how many, they follow by
     // themselves counting down, and the last one shows their summary and ends them.
     [Fact]
