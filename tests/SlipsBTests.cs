@@ -86,4 +86,53 @@ public class SlipsBTests
         Host.Run(1f);
         Assert.True(art.activeSelf);
     }
+
+    // A Super Monkey Ball symbol whose art group has only a static sprite, as its prefab sets it
+    // up: a win plays that sprite as the symbol's animation.
+    [Fact]
+    public void SkinGroupWithoutAnAnimationPlaysItsStaticSprite()
+    {
+        Host.Reset();
+        new GameObject("SkinOverrides").AddComponent<SymbolAnimationSkinOverrides>().SetSkin(SymbolValue.Mid7, "aiai");
+        var go = new GameObject("Mid7");
+        go.SetActive(false);
+        SymbolAnimation anim = go.AddComponent<SymbolAnimation>();
+        var skin = go.AddComponent<SMBCustomSymbolAnimationSkin>();
+        var root = new GameObject("aiai");
+        root.transform.SetParent(go.transform, false);
+        var sprite = new GameObject("static").AddComponent<SpriteRenderer>();
+        sprite.transform.SetParent(root.transform, false);
+        skin._animationGroups = new[] { new SMBCustomSymbolAnimationSkin.AnimationsGroup { _name = "aiai", _root = root, _static = sprite } };
+        go.SetActive(true);
+        ReelSymbol symbol = new GameObject("symbol").AddComponent<ReelSymbol>();
+        symbol.SetSpriteData(new SymbolSpriteData(SymbolValue.Mid7));
+        Host.Frame();
+
+        anim.Play(symbol, new PaylineController.PaylineAnimationState());
+
+        Assert.Same(sprite.gameObject, anim._animatedGameObject);
+        Assert.True(sprite.gameObject.activeSelf);
+    }
+
+    // The max-bet tooltip shown again while it is still shrinking away stays on screen.
+    [Fact]
+    public void TooltipShownAgainWhileHidingStaysShown()
+    {
+        Host.Reset();
+        var go = new GameObject("MaxBetToolTip");
+        go.SetActive(false);
+        var tooltip = go.AddComponent<SlotMachineToolTip>();
+        tooltip._t = go.transform;
+        go.SetActive(true);
+
+        tooltip.Show("1,000");
+        Host.Run(0.5f);
+        tooltip.Hide();
+        Host.Run(0.1f);
+        tooltip.Show("1,000");
+        Host.Run(0.5f);
+
+        Assert.True(go.activeSelf);
+        Assert.Equal(Vector3.one, go.transform.localScale);
+    }
 }
