@@ -64,6 +64,19 @@ public class HourlyTests : IDisposable
         Assert.InRange(bonus.SecondsUntilNextBonus(), 3500, 3600);
     }
 
+    // A new player's lobby with the hourly bonus ready: its button's press opens the pinata window.
+    HourlyBonusPinataWindow OpenTheReadyPinata(out Bonus bonus)
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        Bonus ready = bonus = Bonus.instance;
+        Assert.True(Scenes.Run(() => ready._IsBonusReady, 3f));
+        bonus._displayButton.onClick.Invoke();
+        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
+        return HourlyBonusPinataWindow.instance;
+    }
+
     // The game's own hourly bonus: the ready button's press opens the pinata window, whose pinata
     // breaks on the third tap and pays the tuning's coin total for its rank once (the epic total
     // for an epic pinata); the next bonus waits the collect time, so the closed window's button
@@ -71,15 +84,7 @@ public class HourlyTests : IDisposable
     [Fact]
     public void TheReadyHourlyBonusOpensThePinataWhichPaysOnce()
     {
-        Host.Reset();
-        _server = TestScene.FirstStart();
-        Assert.True(TestScene.BackToLobby());
-        Bonus bonus = Bonus.instance;
-        Assert.True(Scenes.Run(() => bonus._IsBonusReady, 3f));
-
-        bonus._displayButton.onClick.Invoke();
-        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
-        HourlyBonusPinataWindow window = HourlyBonusPinataWindow.instance;
+        HourlyBonusPinataWindow window = OpenTheReadyPinata(out Bonus bonus);
         HourlyBonusPinata pinata = window.GetComponentInChildren<HourlyBonusPinata>();
         double coins = DataPersister.instance._data.numCoins;
         for (int tap = 0; tap < 4; tap++)
@@ -102,14 +107,7 @@ public class HourlyTests : IDisposable
     [Fact]
     public void ThePinataCooldownSkipRefusedForTooFewGemsWorksOnceThePlayerHasThem()
     {
-        Host.Reset();
-        _server = TestScene.FirstStart();
-        Assert.True(TestScene.BackToLobby());
-        Bonus bonus = Bonus.instance;
-        Assert.True(Scenes.Run(() => bonus._IsBonusReady, 3f));
-        bonus._displayButton.onClick.Invoke();
-        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
-        HourlyBonusPinataWindow window = HourlyBonusPinataWindow.instance;
+        HourlyBonusPinataWindow window = OpenTheReadyPinata(out Bonus bonus);
         HourlyBonusPinata pinata = window.GetComponentInChildren<HourlyBonusPinata>();
         for (int tap = 0; tap < 3; tap++)
         {

@@ -734,6 +734,19 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(15, model._symbolCollectionManagerModel.NumFinalBoardSymbols(SymbolValue.Jackpot_Symbol, model._symbolCollectionManagerModel._finalBoard));
     }
 
+    // DragonsPearlMechanic with one prize, one respin and one wild multiplier, x2, in every band.
+    static void LoadPearlWithWildMultiplier(SlotMachineModel model)
+    {
+        GameObject prefab = Prefab();
+        var pearl = prefab.AddComponent<DragonsPearlMechanic>();
+        pearl._prizeData = "50\t1\t1\t1\t1\t1";
+        pearl._multiplierData = "2\t1\t1";
+        pearl._respinData = "1";
+        pearl._respinDataBonus = "1";
+        pearl._wildMultiplierData = "2\t1\t1\t1\t1\t1";
+        Load(model, prefab);
+    }
+
     // Outside respins, wins with a wild take the multiplier of their payout's band: in free spins
     // always, on paid spins by the band's chance (none for wins under one bet).
     [Fact]
@@ -741,15 +754,7 @@ public class MechanicsCTests : IDisposable
     {
         Host.Reset();
         SlotMachineModel model = Theme();
-        GameObject prefab = Prefab();
-        var pearl = prefab.AddComponent<DragonsPearlMechanic>();
-        pearl._prizeData = "50\t1\t1\t1\t1\t1";
-        pearl._multiplierData = "2\t1\t1";
-        pearl._respinData = "1";
-        pearl._respinDataBonus = "1";
-        // One wild multiplier, x2, in every band.
-        pearl._wildMultiplierData = "2\t1\t1\t1\t1\t1";
-        Load(model, prefab);
+        LoadPearlWithWildMultiplier(model);
 
         // Payline 11's three Low4 with a wild: 10 line bets.
         SpinResultSummary summary = Spin(model, 11, 9, 18, 17, 3);
@@ -770,14 +775,7 @@ public class MechanicsCTests : IDisposable
     {
         Host.Reset();
         SlotMachineModel model = Theme(text => text.Replace("Hi_Bonus", "Jackpot_Symbol"), SymbolValue.Jackpot_Symbol);
-        GameObject prefab = Prefab();
-        var pearl = prefab.AddComponent<DragonsPearlMechanic>();
-        pearl._prizeData = "50\t1\t1\t1\t1\t1";
-        pearl._multiplierData = "2\t1\t1";
-        pearl._respinData = "1";
-        pearl._respinDataBonus = "1";
-        pearl._wildMultiplierData = "2\t1\t1\t1\t1\t1";
-        Load(model, prefab);
+        LoadPearlWithWildMultiplier(model);
 
         StartFreeSpins(model, 1);
         SpinResultSummary summary = Spin(model, 0, 13, 4, 5, 11);
