@@ -175,6 +175,9 @@ public class CustomSingleSymbolReelJackpotRespins : SingleSymbolReelRespinsBase 
 			_respinResults = null;
 			_respinPositions = null;
 			_respinReelStripPositions = null;
+			foreach (var row in _finalBoardData) {
+				Array.Clear(row, 0, row.Length);
+			}
 
 			if (currentSpin._expandReels != null && currentSpin._expandReels.Length > 0) {
 				_respinResults = currentSpin._expandReels.Map(b => (int)b).ToList();
@@ -516,7 +519,7 @@ public class CustomSingleSymbolReelJackpotRespins : SingleSymbolReelRespinsBase 
 		for (int i = 0; i < splitData.Length; i++) {
 			// Lines map by position to enum order: Mega, Major, Mini, CoinValue. Types with no
 			// line give 0 from GetJackpotSymbolValue.
-			_jackpotBaseAmounts.Add((JpSymbolPrizeType)i, Double.Parse(splitData[i]));
+			_jackpotBaseAmounts.Add((JpSymbolPrizeType)i, Double.Parse(splitData[i], System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		splitData = _respinData.Split(HelperMethods.SPLIT_NEWLINES, System.StringSplitOptions.RemoveEmptyEntries);

@@ -48,10 +48,9 @@ public class DailyGiftController : MonoBehaviour
     [Header("Misc")] public bool _checkedDailyBonus;
 
     /// <summary>
-    /// Converts the stored time to UTC on every read; the backing field is written both from local
-    /// server time and from UTC.
+    /// Returns the stored time as is; the backing field holds server-local time.
     /// </summary>
-    public DateTime _NextCollectionTime { get { return _nextCollectionTime.ToUniversalTime(); } }
+    public DateTime _NextCollectionTime { get { return _nextCollectionTime; } }
     public DateTime _nextCollectionTime = DateTime.MinValue;
 
     private void OnEnable()
@@ -104,7 +103,7 @@ public class DailyGiftController : MonoBehaviour
         DataPersister.instance.AddOnDataLoadedCallback((pd) =>
         {
             // The next gift is one day after the last recorded play.
-            _nextCollectionTime = pd.lastDayPlayed.AddDays(1).ToUniversalTime();
+            _nextCollectionTime = pd.lastDayPlayed.AddDays(1);
 
             SetDailyGiftMultiplierText();
             this._dirty = true;
@@ -467,7 +466,7 @@ public class DailyGiftController : MonoBehaviour
 
             if (RegularWinMessages.instance != null && shouldClaimDailyGift)
             {
-                RegularWinMessages.instance.ShowWinAmount(totalBonus, _coinSource.transform.position + new Vector3(0, -50, -550), 1.15f, 3.0f, 2.8f);
+                RegularWinMessages.instance.ShowWinAmount(totalBonus, (_coinSource != null ? _coinSource.transform : base.transform).position + new Vector3(0, -50, -550), 1.15f, 3.0f, 2.8f);
             }
 
             // The streak wraps after seven collections, going 6 -> 7 -> 0.
@@ -571,7 +570,7 @@ public class DailyGiftController : MonoBehaviour
 
             for (int i = 0, iLen = prizesStr.Length; i < iLen; i++)
             {
-                float prize = float.Parse(prizesStr[i]);
+                float prize = float.Parse(prizesStr[i], System.Globalization.CultureInfo.InvariantCulture);
 
                 // Prizes are stored as multiplier × dailyBase, so dividing by dailyBase recovers
                 // the multiplier. For example, 2.5 × 1000 = 2500, and 2500 / 1000 = 2.5.
@@ -581,7 +580,7 @@ public class DailyGiftController : MonoBehaviour
                 _prizeWeights.Add(i, Int32.Parse(prizeWeightsStr[i]));
             }
             _lowLevelBonusLevel = Int32.Parse(values[0]);
-            _lowLevelBonusMultiplierLimit = float.Parse(values[1]);
+            _lowLevelBonusMultiplierLimit = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
         }
         else
         {

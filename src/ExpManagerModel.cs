@@ -186,7 +186,7 @@ public class ExpManagerModel {
     _xpPerBetMatrix.Add( new List<float>() );
     // Each number ends its row unless followed by exactly one comma.
     foreach ( Match item in Regex.Matches( xpPerBet, "(\\d*\\.?\\d+)([,\n\r]*)" ) ) {
-      _xpPerBetMatrix[row].Add( float.Parse( item.Groups[1].Value ) );
+      _xpPerBetMatrix[row].Add( float.Parse( item.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture ) );
       if ( item.Groups[2].Value != "," ) {
         row++;
         _xpPerBetMatrix.Add( new List<float>() );
@@ -206,7 +206,7 @@ public class ExpManagerModel {
     foreach ( Match current in Regex.Matches( txt, "(\\d*\\.?\\d+)([,\n\r]*)" ) ) {
       if ( isXpReq ) {
         XpPerBetByXpReq item = new XpPerBetByXpReq {
-          xpReq = double.Parse( current.Groups[1].Value ),
+          xpReq = double.Parse( current.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture ),
           betMod = new List<float>()
         };
         _xpPerBetByXpReq.Add( item );
@@ -217,7 +217,7 @@ public class ExpManagerModel {
         continue;
       }
       XpPerBetByXpReq item2 = _xpPerBetByXpReq[modIndex];
-      item2.betMod.Add( float.Parse( current.Groups[1].Value ) );
+      item2.betMod.Add( float.Parse( current.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture ) );
       if ( current.Groups[2].Value != "," ) {
         modIndex = 0;
       } else {
@@ -269,6 +269,7 @@ public class ExpManagerModel {
 
   internal void RestoreFromDataPersister( PersistedData data ) {
     _pd = data;
+    double savedPercent = data.xpPercent;
     _expLevel = data.xpLevel;
     _expAmount = data.xpAmount;
     if ( !_enabled ) {
@@ -278,12 +279,15 @@ public class ExpManagerModel {
     if ( _expLevel == 0 ) {
       _expLevel = 1;
       _expAmount = 0.0;
+      savedPercent = 0.0;
     }
     _nextExpAmount = GetXpForNextLevel();
     CacheXpPerBetByXpReqData();
     // Saved XP is clamped to the current threshold, so a restore never carries excess into a
     // level.
     _expAmount = Math.Min( _expAmount, _nextExpAmount );
+    // Keep the saved fraction so WaitForPersistedData can rebuild XP against current thresholds.
+    _pd.xpPercent = savedPercent;
     if ( _onLevelIncreased != null ) {
       _onLevelIncreased( _expLevel );
     }

@@ -60,8 +60,8 @@ public class LightsWheelSelectionModel
             else
             {
                 serverSpinSelections = currentSpin._bonusWheelSelections;
-                // A length mismatch is only logged. A shorter server array throws in the loop
-                // below, and a longer one has its extra entries ignored.
+                // A length mismatch is only logged. A shorter server array has its missing entries
+                // picked at random in the loop below, and a longer one has its extra entries ignored.
                 if (serverSpinSelections.Length != numSpins)
                 {
                     ZENLANIX.Debug.LogError("LightsWheelSelectionModel: Wrong number of selections");
@@ -78,7 +78,7 @@ public class LightsWheelSelectionModel
             
             // If we have a server spin it might be overriding the random selection,
             // so lets check what we have.
-            if (serverSpinSelections != null)
+            if (serverSpinSelections != null && i < serverSpinSelections.Length)
             {
                 // Server values are used directly as indexes into _prizes. An index outside the
                 // prize table throws.
@@ -128,7 +128,7 @@ public class LightsWheelSelectionModel
         double minPrize = Double.MaxValue;
         for (int i = 0; i < len; ++i)
         {
-            double baseAmount = Double.Parse(amounts[i]);
+            double baseAmount = Double.Parse(amounts[i], System.Globalization.CultureInfo.InvariantCulture);
             // The amount is scaled by the ratio of the bet to the base bet. For example, base
             // amount 50, base bet 25 and a bet of 100 give 100 × (50 / 25) = 200.
             double appliedAmount = _lastBetAmount * (baseAmount / baseBet);

@@ -64,6 +64,19 @@ public class HourlyTests : IDisposable
         Assert.InRange(bonus.SecondsUntilNextBonus(), 3500, 3600);
     }
 
+    // A new player's lobby with the hourly bonus ready: its button's press opens the pinata window.
+    HourlyBonusPinataWindow OpenTheReadyPinata(out Bonus bonus)
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        Bonus ready = bonus = Bonus.instance;
+        Assert.True(Scenes.Run(() => ready._IsBonusReady, 3f));
+        bonus._displayButton.onClick.Invoke();
+        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
+        return HourlyBonusPinataWindow.instance;
+    }
+
     // The game's own hourly bonus: the ready button's press opens the pinata window, whose pinata
     // breaks on the third tap and pays the tuning's coin total for its rank once (the epic total
     // for an epic pinata); the next bonus waits the collect time, so the closed window's button
@@ -71,15 +84,7 @@ public class HourlyTests : IDisposable
     [Fact]
     public void TheReadyHourlyBonusOpensThePinataWhichPaysOnce()
     {
-        Host.Reset();
-        _server = TestScene.FirstStart();
-        Assert.True(TestScene.BackToLobby());
-        Bonus bonus = Bonus.instance;
-        Assert.True(Scenes.Run(() => bonus._IsBonusReady, 3f));
-
-        bonus._displayButton.onClick.Invoke();
-        Assert.True(Scenes.Run(() => HourlyBonusPinataWindow.instance != null && HourlyBonusPinataWindow.instance._isShown, 5f));
-        HourlyBonusPinataWindow window = HourlyBonusPinataWindow.instance;
+        HourlyBonusPinataWindow window = OpenTheReadyPinata(out Bonus bonus);
         HourlyBonusPinata pinata = window.GetComponentInChildren<HourlyBonusPinata>();
         double coins = DataPersister.instance._data.numCoins;
         for (int tap = 0; tap < 4; tap++)
@@ -95,6 +100,30 @@ public class HourlyTests : IDisposable
         bonus._displayButton.onClick.Invoke();
         Assert.False(Scenes.Run(() => HourlyBonusPinataWindow.instance != null, 2f));
         Assert.Equal(coins + (pinata.Epic ? 50000 : 25000), (double)DataPersister.instance._data.numCoins);
+    }
+
+    // The pinata's cooldown skip, tapped with fewer gems than it costs, takes nothing; tapped again
+    // once the player has the gems, it takes them and clears the cooldown.
+    [Fact]
+    public void ThePinataCooldownSkipRefusedForTooFewGemsWorksOnceThePlayerHasThem()
+    {
+        HourlyBonusPinataWindow window = OpenTheReadyPinata(out Bonus bonus);
+        HourlyBonusPinata pinata = window.GetComponentInChildren<HourlyBonusPinata>();
+        for (int tap = 0; tap < 3; tap++)
+        {
+            pinata.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+        Assert.True(Scenes.Run(() => window._closeButton.interactable, 10f));
+        Brain.instance._gems.AddCredits(50 - DataPersister.instance._data.numGems, true, CreditBalanceModel.Giver.Other);
+
+        TestScene.Tap(window._bonusCountdownGroup, "Reset");
+        Assert.Equal(50, (double)DataPersister.instance._data.numGems);
+        Assert.NotEqual(0L, (long)DataPersister.instance._data.cardCollectStartTime);
+
+        Brain.instance._gems.AddCredits(100, true, CreditBalanceModel.Giver.Other);
+        TestScene.Tap(window._bonusCountdownGroup, "Reset");
+        Assert.Equal(50, (double)DataPersister.instance._data.numGems);
+        Assert.Equal(0L, (long)DataPersister.instance._data.cardCollectStartTime);
     }
 
     // A payer (a purchase on the save, as the store records it) who connected Facebook opens the

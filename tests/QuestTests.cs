@@ -236,4 +236,68 @@ public class QuestTests
             TestScene.Unload(server);
         }
     }
+
+    // The quest's difficulty window, opened after a spin counted and closed with no star chosen,
+    // leaves the quest at its star with its progress.
+    [Fact]
+    public void TheDifficultyWindowClosedWithNoChoiceKeepsTheQuestsProgress()
+    {
+        Host.Reset();
+        GameServer.Server server = null;
+        try
+        {
+            server = TestScene.FirstStart(QuestData);
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            Quest quest = QuestManager.instance.GetCurrentQuest();
+            UiManagerSlotMachine ui = UiManager.instance._slotMachineUi;
+            ui.Handle_spinButtonButtonDownEvent();
+            ui.Handle_spinButtonButtonUpEvent(null);
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 20f));
+            Assert.Equal(1, quest._progress);
+
+            WindowManager.instance.TryShowWindow(GameSettings.instance._footprint.questDifficultyWindow, null, BusyBehaviour.ForceShow, 0);
+            QuestDifficultyWindow window = null;
+            Assert.True(Scenes.Run(() => (window = Object.FindObjectOfType<QuestDifficultyWindow>()) != null && window._isShown, 10f));
+            Assert.True(window.TryHide());
+            Assert.True(Scenes.Run(() => window == null || !window.gameObject.activeInHierarchy, 5f));
+            Assert.Equal(1, QuestManager.instance.GetCurrentQuest()._starIndex);
+            Assert.Equal(1, QuestManager.instance.GetCurrentQuest()._progress);
+        }
+        finally
+        {
+            TestScene.Unload(server);
+        }
+    }
+
+    // A quest at a bet of 500, in the upper half of the machine's bets (100, 200, 500, 1000), with
+    // two bonus levels: its overview's bottom row offers the 500 bet.
+    [Fact]
+    public void TheOverviewOfAQuestAtAHighBetShowsItsBottomRow()
+    {
+        Host.Reset();
+        GameServer.Server server = null;
+        try
+        {
+            server = TestScene.FirstStart(s =>
+            {
+                QuestData(s);
+                s.QuestList = QUESTS.Replace("\t100\t100\t100\t", "\t500\t500\t500\t");
+                var tuning = Newtonsoft.Json.Linq.JObject.Parse(s.TuningJson);
+                tuning["_bpl"] = "0,1,0\n1,1.5,0";
+                s.TuningJson = tuning.ToString();
+            });
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            TestScene.Tap(QuestBar.instance, "Root");
+            QuestOverviewScreen overview = null;
+            Assert.True(Scenes.Run(() => (overview = Object.FindObjectOfType<QuestOverviewScreen>()) != null && overview._isShown, 10f));
+            QuestSelectBets rows = overview.GetComponentInChildren<QuestSelectBets>(true);
+            Assert.True(Scenes.Run(() => rows.gameObject.activeInHierarchy, 5f));
+            Assert.True(rows._rows[0]._root.activeSelf);
+            Assert.Equal(500, SlotMachine.instance._model._betAmounts[rows._rows[0]._betIndex]);
+        }
+        finally
+        {
+            TestScene.Unload(server);
+        }
+    }
 }
