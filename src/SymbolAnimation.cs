@@ -673,7 +673,7 @@ public class SymbolAnimation : MonoBehaviour
 	{
 		if(_tweener != null)
 		{			
-			_tweener.Pause();
+			_tweener.Rewind();
 		}
 	}
 

@@ -56,7 +56,7 @@ public class SymbolAnimationBlinking : MonoBehaviour
 	{
 		if(_tweener != null)
 		{
-			_tweener.Pause();
+			_tweener.Rewind();
 		}
 	}
 }

@@ -49,6 +49,14 @@ namespace DG.Tweening
 			t.isPlaying = true;
 		}
 
+		/// <summary>Back to the start values, paused.</summary>
+		public static void Rewind(this Tween t, bool includeDelay = true)
+		{
+			if (t == null || !t.active || t.sequenceParent != null) return;
+			t.RewindToStart(includeDelay);
+			t.isPlaying = false;
+		}
+
 		public static bool IsActive(this Tween t)
 		{
 			return t != null && t.active;

@@ -50,6 +50,14 @@ namespace Holoville.HOTween.Core
 			core.isPlaying = true;
 		}
 
+		/// <summary>Back to the start values (loops and delay included), paused.</summary>
+		public void Rewind()
+		{
+			if (!core.active || core.sequenceParent != null) return;
+			core.RewindToStart(true);
+			core.isPlaying = false;
+		}
+
 		/// <summary>Goes to the end, firing OnComplete, and is killed.</summary>
 		public void Complete()
 		{
