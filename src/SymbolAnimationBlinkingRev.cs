@@ -39,7 +39,7 @@ public class SymbolAnimationBlinkingRev : MonoBehaviour
 
         // _offSprite is always null here in Awake, so the resting sprite is taken from the
         // spinning component's default if it has one, otherwise from whatever the static renderer
-        // shows now.
+        // shows now, or the normal sprite that Start puts on a renderer it makes.
         if (_offSprite == null)
         {
             // Take the default sprite in symbol spinning component, if exists.
@@ -50,7 +50,7 @@ public class SymbolAnimationBlinkingRev : MonoBehaviour
             else
             {
                 var sr = _symbolAnimation._staticAnimationSR;
-                _offSprite = sr.sprite;
+                _offSprite = sr != null ? sr.sprite : _symbolAnimation._normalSprite;
             }
         }
     }
@@ -77,7 +77,8 @@ public class SymbolAnimationBlinkingRev : MonoBehaviour
     {
         // A pooled symbol can come back still showing the blink sprite, so attach always starts it
         // from the resting sprite.
-        _symbolAnimation._staticAnimationSR.sprite = _offSprite;
+        if (_symbolAnimation._staticAnimationSR != null)
+            _symbolAnimation._staticAnimationSR.sprite = _offSprite;
 
         // Find mechanics
         if (_boardState == null && SlotMachine.instance._themeLoaded)
@@ -153,7 +154,7 @@ public class SymbolAnimationBlinkingRev : MonoBehaviour
 
         if (_spinAnim != null)
             _spinAnim.Restore();
-        else
+        else if (_symbolAnimation._staticAnimationSR != null)
             _symbolAnimation._staticAnimationSR.sprite = _offSprite;
     }
 
