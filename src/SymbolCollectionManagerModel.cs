@@ -880,9 +880,8 @@ public class SymbolCollectionManagerModel
 							}
 							break;
 						case ForcedWinType.AllSymbolsOnReelAre:
-							// Mathf.Max sets a floor of 1, so reel 0 can never be chosen and the
-							// -1 branch below is never reached.
-							int reelIndex = Mathf.Max(forcedWin._argInt, 1);
+							// The argument is the reel index. A value of -1 checks every reel.
+							int reelIndex = forcedWin._argInt;
 							SymbolValue argSymbol = forcedWin._argSymbolValue;
 							_slotMachineModel.GenerateFinalBoard();
 							if (reelIndex != -1)
@@ -1157,11 +1156,12 @@ public class SymbolCollectionManagerModel
 		}
 		SymbolSpriteData spriteInfo = GetSpriteIdForSymbolId(data._symbolValue);
 		// A new instance is built, so the shared entry in _spriteIds is never changed. Only the
-		// value, tall data and strip position come from data. The rest comes from the sprite
-		// registered for that value.
+		// value, tall data, big-symbol id and strip position come from data. The rest comes from
+		// the sprite registered for that value.
 		SymbolSpriteData result = new SymbolSpriteData(data._symbolValue);
 		result.SetTallSymbolData(data);
 		result.SetStripPosition(data._reelStripPosition);
+		result._bigSymbolId = data._bigSymbolId;
 		result._stackableShortSymbol = spriteInfo._stackableShortSymbol;
 		result._symbolAnimationPrefab = spriteInfo._symbolAnimationPrefab;
 		result._symbolStaticPrefab = spriteInfo._symbolStaticPrefab;
@@ -1693,11 +1693,11 @@ public class SymbolCollectionManagerModel
 			}
 			if (!overrideComplete)
 			{
-				// This rebinds only the local variable. The list entry keeps the value written by
-				// CheckForSpecialSymbol, not the sprite-filled copy.
+				// The sprite-filled copy is stored back into the list entry below.
 				symbolScriptableObject._symbolValue = CheckForSpecialSymbol(symbolScriptableObject._symbolValue, reelId, position + r);
 				symbolScriptableObject = PutSpriteInfoIntoSymbolData(symbolScriptableObject);
 			}
+			symbols._visibleAndTop[r] = symbolScriptableObject;
 		}
 
 		symbols._extraBottom._symbolValue = CheckForSpecialSymbol(symbols._extraBottom._symbolValue, reelId, (position + symbolsInViewingArea + extraTop));

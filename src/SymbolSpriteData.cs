@@ -49,7 +49,7 @@ public class SymbolSpriteData
     public int _bigSymbolId
     {
         get;
-        private set;
+        set;
     }
 
     public SymbolSpriteData(SymbolValue value)
