@@ -310,7 +310,7 @@ public class SymbolLandAnimation : MonoBehaviour
         // remove animation instance owned by symbol
         foreach (var anim in _instances)
         {
-            if (anim._t.parent == symbol._SymbolRoot)
+            if (anim != null && anim._t.parent == symbol._SymbolRoot)
             {
                 Destroy(anim.gameObject);
             }
