@@ -34,14 +34,14 @@ public class SymbolLandAnimator : MonoBehaviour
     }
 
     /// <summary>
-    /// Completing the tween on destroy runs its OnComplete early, which destroys this same object
+    /// Killing the tween on destroy skips its OnComplete, which would destroy this same object
     /// again.
     /// </summary>
     void OnDestroy()
     {
         if (_tween != null)
         {
-            _tween.Complete();
+            _tween.Kill();
             _tween = null;
         }
     }
@@ -83,14 +83,14 @@ public class SymbolLandAnimator : MonoBehaviour
 
             if (_destroyAfterTween)
             {
-                DOTween.Sequence().Append(t.DOScale(Vector3.one, 0.25f).SetEase(Ease.OutBack)).AppendInterval(0.50f).Append(sprite.DOFade(0.0f, 0.2f)).OnComplete(delegate
+                _tween = DOTween.Sequence().Append(t.DOScale(Vector3.one, 0.25f).SetEase(Ease.OutBack)).AppendInterval(0.50f).Append(sprite.DOFade(0.0f, 0.2f)).OnComplete(delegate
                 {
                     Destroy(t.gameObject);
                 });
             }
             else
             {
-                t.DOScale(Vector3.one, 0.25f).SetEase(Ease.OutBack);
+                _tween = t.DOScale(Vector3.one, 0.25f).SetEase(Ease.OutBack);
             }
         }
     }
