@@ -58,9 +58,8 @@ public class MobiusLoadingAnimation : ThemeSelectorAnimation
                 float progress = (float)this._downloadStatus / 200f;
                 float width = progress * this._progressBarFillMax;
                 this._loadingBar.sizeDelta = new Vector2(width, this._loadingBar.sizeDelta.y);
-                // The ratio is formatted as a whole number, so values in 0–1 show as "0%" or "1%"
-                // rather than a percentage out of 100.
-                this._loadingPercent.text = progress.ToString("N0") + "%";
+                // The ratio is scaled to 0–100 and formatted as a whole-number percentage.
+                this._loadingPercent.text = (progress * 100f).ToString("N0") + "%";
                 yield return null;
             }
         }
@@ -81,7 +80,7 @@ public class MobiusLoadingAnimation : ThemeSelectorAnimation
             }
             width = progress * this._progressBarFillMax;
             this._loadingBar.sizeDelta = new Vector2(width, this._loadingBar.sizeDelta.y);
-            this._loadingPercent.text = progress.ToString("N0") + "%";
+            this._loadingPercent.text = (progress * 100f).ToString("N0") + "%";
             this._currentLoadingTime += Time.deltaTime;
             yield return null;
         }
