@@ -102,13 +102,14 @@ public class TimedEventQuestEnterPromo : WindowV2
         GetPlayerMapPosition();
 
         // The flag is one-shot, reopening the map last viewed and then clearing itself.
-        if (_showMapImmediately)
+        if (_showMapImmediately && _mapIndex < _maps.Length)
         {
             ShowMap(_lastMapIndex);
             _showMapImmediately = false;
         }
         else
         {
+            _showMapImmediately = false;
             _promoRoot.SetActive(true);
             _mapRoot.SetActive(false);
             SetUpIslandAnimations();
