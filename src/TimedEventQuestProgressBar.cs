@@ -104,14 +104,21 @@ public class TimedEventQuestProgressBar : MonoBehaviour
 			}
 			else
 			{
-				_progressBar.SetValue((float)_quest.GetProgressPercent(), immediate);
+				if (_progressBar != null)
+				{
+					_progressBar.SetValue((float)_quest.GetProgressPercent(), immediate);
+				}
+				else
+				{
+					_filledImage.DOFillAmount((float) _quest.GetProgressPercent(), immediate ? 0.0f : _fillTime);
+				}
 				if (immediate)
 				{
 					_completedProgressBar.gameObject.SetActive(true);
 				}
 				else
 				{
-					HelperMethods.CallAfterDelay(() => { _completedProgressBar.gameObject.SetActive(true); }, _progressBar._easeTime, true);
+					HelperMethods.CallAfterDelay(() => { _completedProgressBar.gameObject.SetActive(true); }, _progressBar != null ? _progressBar._easeTime : _fillTime, true);
 				}
 			}
 			
