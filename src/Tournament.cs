@@ -119,9 +119,9 @@ public class Tournament : ValidatingMessage {
         name = GameGenieHelper.ReplaceTournamentTheme(name);
         displayName = GameGenieHelper.ReplaceTournamentTheme(displayName);
         theme = GameGenieHelper.ReplaceTournamentTheme(theme);
-        // supportedThemes must not be null here, or Split throws before the IsNullOrEmpty check
-        // further down.
-        supportedThemes = string.Join("-", supportedThemes.Split('-').Map(s => GameGenieHelper.ReplaceTournamentTheme(s)));
+        // supportedThemes may be null here, and is then left as it is.
+        if (supportedThemes != null)
+            supportedThemes = string.Join("-", supportedThemes.Split('-').Map(s => GameGenieHelper.ReplaceTournamentTheme(s)));
 
         // The offsets count from the moment this runs. For example, endSeconds = 3600 gives an end
         // time one hour after setup.
