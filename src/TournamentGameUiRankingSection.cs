@@ -341,6 +341,14 @@ public class TournamentGameUiRankingSection : MonoBehaviour
             }
         }
 
+        for (int i = newSlots.Length; i < _slots.Length; i++)
+        {
+            if (activeOldSlots[i] == false && _slots[i] != null) {
+                Destroy(_slots[i].gameObject);
+                _slots[i] = null;
+            }
+        }
+
         _slots = newSlots;
     }
 
