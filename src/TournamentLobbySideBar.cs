@@ -80,7 +80,10 @@ public class TournamentLobbySideBar : MonoBehaviour
     private void OnDestroy()
     {
         TournamentDataManager.instance.TournamentListUpdated -= TournamentsUpdated;
-        instance = null;
+        if (instance == this)
+        {
+            instance = null;
+        }
     }
 
     void Start()
@@ -210,8 +213,8 @@ public class TournamentLobbySideBar : MonoBehaviour
                     // we'll want to repopulate if we have a new theme
                     Populate(tournaments);
                     // Populate walks the whole list and only adds keys that are not present yet,
-                    // so this loop can stop.
-                    break;
+                    // so this loop goes on to refresh the remaining nodes.
+                    continue;
                 }
             }
         }
@@ -306,8 +309,8 @@ public class TournamentLobbySideBar : MonoBehaviour
 
     /// <summary>
     /// The badge goes under the _animationRoot of the lobby tile whose theme id equals
-    /// tournament.theme, and the tile keeps a reference to it. If no tile matches, the case is only
-    /// logged.
+    /// tournament.theme, and the tile keeps a reference to it. If no tile matches, the case is
+    /// logged and the badge is hidden.
     /// </summary>
     private TournamentSideBarNode CreateCardNode(Tournament tournament, GameObject prefab)
     {
@@ -329,13 +332,14 @@ public class TournamentLobbySideBar : MonoBehaviour
         if (parent == null)
         {
             FC.Debug.LogError("No tile for theme " + tournament.theme);
+            uiTile = null;
         }
 
         panelObject.SetParent(parent, false);
         panelObject.transform.SetAsLastSibling();
 
         Vector2 heightOffset = Vector2.zero;
-        LobbyCardSettings lobbyCardSettings = GameSettings.instance.GetLobbyCardSettings(uiTile._theme._id);
+        LobbyCardSettings lobbyCardSettings = GameSettings.instance.GetLobbyCardSettings(tournament.theme);
         if (lobbyCardSettings != null && lobbyCardSettings._style == ThemeSelectorCardViewSwitcher.Style.Tall)
         {
             // Tall cards move the badge down by 268 units. All other cards anchor it at zero.
@@ -346,8 +350,8 @@ public class TournamentLobbySideBar : MonoBehaviour
         TournamentSideBarNode node = panelObject.GetComponent<TournamentSideBarNode>();
         node.SetData(tournament);
 
-        // A cleared tile still gets a badge, but the badge is hidden.
-        if (uiTile.IsCleared)
+        // A cleared tile still gets a badge, but the badge is hidden, as is a badge with no tile.
+        if (uiTile == null || uiTile.IsCleared)
         {
             node.gameObject.SetActive(false);
         }
