@@ -202,7 +202,7 @@ public class TournamentSlotUi : MonoBehaviour
 
 		_playerPicture.sprite = TournamentDataManager.instance.GetGuestSprite(data.g);
 
-		// An empty id leaves the picture objects as they were.
+		// An empty id shows the guest picture instead.
 		if (!string.IsNullOrEmpty(data.f))
 		{
 			_fbPicture.gameObject.SetActive(true);
@@ -217,6 +217,11 @@ public class TournamentSlotUi : MonoBehaviour
 			}
 
 			quadSpriteDL.DownloadAndReplaceExternalTextureCacheToMemory(SocialNetworkFacebook.GetFacebookPicFilename(data.f));
+		}
+		else
+		{
+			_fbPicture.gameObject.SetActive(false);
+			_playerPicture.gameObject.SetActive(true);
 		}
 	}
 
