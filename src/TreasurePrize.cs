@@ -377,7 +377,7 @@ public sealed class TreasurePrize : UnityEngine.MonoBehaviour
 
             if (_spewGift)
             {
-                // This reads _view and _starT without null checks, unlike the lines above.
+                // Falls back to this transform and the manager position when _view or _starT is unset.
                 ExpManager.instance.AddFakeExperienceWithSpewingStars(
                     adjustedXP,
                     transf,
@@ -389,7 +389,7 @@ public sealed class TreasurePrize : UnityEngine.MonoBehaviour
                     250f,
                     false,
                     -50,
-                    _view.transform.position.z - ExpManager.instance._starT.position.z,
+                    transf.position.z - ((ExpManager.instance._starT != null) ? ExpManager.instance._starT.position.z : pos.z),
                     delegate
                     {
                         if (onPrizeGiveCb != null)
