@@ -105,7 +105,7 @@ public class TuningDataManager : MonoBehaviour
         int daysElapsed = lpdIsSet ? today.Subtract(lpd.Date).Days : 0;
         if (daysElapsed > 0 || !lpdIsSet)
         {
-            DataPersister.instance._data.lpds = DataPersister.instance._data.lpds << daysElapsed;
+            DataPersister.instance._data.lpds = daysElapsed >= 32 ? 0 : DataPersister.instance._data.lpds << daysElapsed;
             DataPersister.instance._data.lpds++;
             DataPersister.instance._data.lpd = today;
 
