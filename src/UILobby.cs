@@ -1516,6 +1516,7 @@ public class UILobby : MonoBehaviour {
 			}
 			if (!foundOldCopy) {
 				DownloadTile(promo);
+				newTiles++;
 			}
 		}
         //Wait for the tile's art to load before closing this
@@ -1537,6 +1538,7 @@ public class UILobby : MonoBehaviour {
 	public void DestroyPromoTile(UITileNew promo) {
 		if (_uiPromoTiles.Contains(promo)) {
 			_uiPromoTiles.Remove(promo);
+			_tiles.Remove(promo);
 			Destroy(promo.gameObject);
 
 			if (PromoTileManager.instance != null) PromoTileManager.instance.RefreshPager();
