@@ -332,6 +332,9 @@ public class UILobbyMap : MonoBehaviour
 
                 t.localPosition = Vector3.zero;
                 _instantiatedEvents[i].SetLevel(levelIndex + 1);
+                _instantiatedEvents[i]._activeState._spinButton.onClick.AddListener(() => {
+                    ShowSlotMachineSelection(levelIndex);
+                });
             }
 
             bool isBossNode = QuestManager.instance.IsBossNode(levelIndex);
@@ -574,7 +577,8 @@ public class UILobbyMap : MonoBehaviour
         {
             // Reserves the active node's width at the level-up target so the layout doesn't shift
             // when it becomes active.
-            _instantiatedEvents[_finalEventIndex].SetActiveMinWidth();
+            int finalNode = _finalEventIndex < _instantiatedEvents.Length ? _finalEventIndex : _instantiatedEvents.Length - 1;
+            _instantiatedEvents[finalNode].SetActiveMinWidth();
         }
 
         // Same order as SetEventStatus: force layout, size the zone, freeze layout, then bend
@@ -807,7 +811,7 @@ public class UILobbyMap : MonoBehaviour
             {
                 if (openLobby)
                 {
-                    ShowSlotMachineSelection(_currentEventIndex);
+                    ShowSlotMachineSelection(_currentEventIndex + GetTotalLevelsInZones(_currentZoneIndex));
                 }
             }).SetDelay(delay); ;
         }
@@ -820,7 +824,7 @@ public class UILobbyMap : MonoBehaviour
 
             if (openLobby)
             {
-                ShowSlotMachineSelection(_currentEventIndex);
+                ShowSlotMachineSelection(_currentEventIndex + GetTotalLevelsInZones(_currentZoneIndex));
             }
         }
     }
@@ -874,6 +878,11 @@ public class UILobbyMap : MonoBehaviour
         int activeNode;
         if (_currentZoneIndex == _finalZoneIndex)
         {
+            // A level past the last zone falls back to the last node, as JumpToEvent does.
+            if (_finalEventIndex >= _instantiatedEvents.Length)
+            {
+                _finalEventIndex = _instantiatedEvents.Length - 1;
+            }
             activeNode = _finalEventIndex;
         }
         else
@@ -984,10 +993,10 @@ public class UILobbyMap : MonoBehaviour
             return;
         }
 
-        // Uses the position within the current zone, not a global level index.
+        // Converts the position within the current zone to a global level index.
         if (currentLevel)
         {
-            levelIndex = _currentEventIndex;
+            levelIndex = _currentEventIndex + GetTotalLevelsInZones(_currentZoneIndex);
         }
 
         if(themeId.IsNotEmpty())
