@@ -79,6 +79,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
     private int _order;
     private List<ThemeSelectorTags.TagType> _nonClickableTags;
     private Coroutine _jackpotCor;
+    private IEnumerator _ownDownloadCor;
 
     /// <summary>
     /// Both statics are shared by every tile. Only one machine-entry coroutine can run at a time
@@ -297,10 +298,10 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
                 FC.Debug.Log("UITileNew.SetThemeTileArt: Loading promo");
             }
 
-            ThemeSelectorCard lobbyCardPrefab = go.GetComponent<ThemeSelectorCard>();
+            ThemeSelectorCard lobbyCardPrefab = go != null ? go.GetComponent<ThemeSelectorCard>() : null;
             bool autoGenned = false;
             // Assets without a ThemeSelectorCard get one added so SetTileArt can use them.
-            if (lobbyCardPrefab == null)
+            if (lobbyCardPrefab == null && go != null)
             {
                 // auto-generate lobby card from asset
                 lobbyCardPrefab = go.AddComponent<ThemeSelectorCard>();
@@ -315,7 +316,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
                 _lobbyCard.GetComponentInChildren<Image>().GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -40);
             }
             
-            ThemeSelectorCardViewSwitcher cardViewSwitcher = go.GetComponent<ThemeSelectorCardViewSwitcher>();
+            ThemeSelectorCardViewSwitcher cardViewSwitcher = _lobbyCard != null ? _lobbyCard.GetComponent<ThemeSelectorCardViewSwitcher>() : null;
             if (cardViewSwitcher != null)
             {
                 cardViewSwitcher.InitFromSettings( GameSettings.instance.GetLobbyCardSettings(_theme._id) );
@@ -670,6 +671,15 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
         HideStatus();
     }
 
+    void OnDisable()
+    {
+        if (_ownDownloadCor != null && _playButtonClickedDownloadCor == _ownDownloadCor)
+        {
+            _playButtonClickedDownloadCor = null;
+        }
+        _ownDownloadCor = null;
+    }
+
     void OnDestroy()
     {
         if (!_cleared)
@@ -707,8 +717,8 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
     }
 
     /// <summary>
-    /// Promo tiles are always unlocked. Coming Soon themes keep their current lock state, which is
-    /// locked from Awake. Any one of the four checks unlocks the tile.
+    /// Promo tiles are always unlocked. Coming Soon themes are always locked. Any one of the four
+    /// checks unlocks the tile.
     /// </summary>
     public void ResetLockedStatus()
     {
@@ -722,6 +732,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
         if (_theme._TagType == ThemeSelectorTags.TagType.ComingSoon 
             || _theme._SecondaryTagType == ThemeSelectorTags.TagType.ComingSoon)
         {
+            _locked = true;
             return;
         }
         
@@ -1501,6 +1512,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
             return;
         }
         _playButtonClickedDownloadCor = PlayButtonClickedDownloadCor();
+        _ownDownloadCor = _playButtonClickedDownloadCor;
         StartCoroutine(_playButtonClickedDownloadCor);
     }
 
