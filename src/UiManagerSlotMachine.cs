@@ -197,8 +197,10 @@ public class UiManagerSlotMachine : MonoBehaviour
 		// The bar copies LobbyTopBar's position, size and scale whenever letterboxing turns on. It
 		// is applied once here because no state-change event fires for the initial state.
 		if (LetterboxWidescreen.IsEnabled)
+		{
 			LetterboxWidescreen._instance._onChangeState += SetSize;
-		SetSize(true);
+			SetSize(true);
+		}
 		FCUtils.SafeSetStatus(_idleVfx, false);
 	}
 
