@@ -55,9 +55,7 @@ public class VipLevelBadge : MonoBehaviour
 			SetVipLevelBadge(_currentViewLevel);		
 			// The handler ignores the diff and re-reads the level, so a multi-level jump still
 			// shows the final tier.
-			Brain.instance._vipManagerModel._onVipLevelUp += (delegate(int diff) {
-				SetVipLevelBadge(Brain.instance._vipManagerModel.GetCurrentLevel());
-			});
+			Brain.instance._vipManagerModel._onVipLevelUp += OnVipLevelUp;
 
 			Brain.instance._vipManagerModel._onVipPointsAmountChanged += OnVipPointsAmountChanged;
 		}
@@ -66,5 +64,19 @@ public class VipLevelBadge : MonoBehaviour
 	private void OnVipPointsAmountChanged()
 	{
 		SetVipLevelBadge(Brain.instance._vipManagerModel.GetCurrentLevel());
+	}
+
+	private void OnVipLevelUp(int diff)
+	{
+		SetVipLevelBadge(Brain.instance._vipManagerModel.GetCurrentLevel());
+	}
+
+	private void OnDestroy()
+	{
+		if (Brain.instance != null && Brain.instance._vipManagerModel != null)
+		{
+			Brain.instance._vipManagerModel._onVipLevelUp -= OnVipLevelUp;
+			Brain.instance._vipManagerModel._onVipPointsAmountChanged -= OnVipPointsAmountChanged;
+		}
 	}
 }
