@@ -58,7 +58,7 @@ public class VipPanel : MonoBehaviour
 
         // vip level progress
 
-        if (_vipLevelText.text != null)
+        if (_vipLevelText != null)
         {
             _vipLevelText.text = vip.GetCurrentVipLevelName();
         }
