@@ -211,6 +211,7 @@ public class VipPopUpWindow : FullScreenWindow
                             _subText.gameObject.SetActive(true);
                             _subText.fontSize = 28;
                             _subText.text = string.Format("You've won {0} free keys!", keys);
+                            int totalKeys = keys;
                             if (keys > 10)
                             {
                                 FC.Debug.LogError("THIS WINDOW IS WIDE ENOUGH FOR 10 KEYS!");
@@ -221,7 +222,7 @@ public class VipPopUpWindow : FullScreenWindow
                                 _keyImages[i].gameObject.SetActive(true);
                             }
                             _givingKeys = true;
-                            _keysToGive = keys;
+                            _keysToGive = totalKeys;
                         }
                         _panelMain.sizeDelta = new Vector2(_panelMain.sizeDelta.x, _panelMain.sizeDelta.y + 180);
                     }
