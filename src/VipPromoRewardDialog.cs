@@ -105,7 +105,10 @@ public class VipPromoRewardDialog : WindowV2
 		// This runs only after every supported reward has been credited.
 		_vipManagerModel.PromoClaimReward();
 
-		TrackingEngine.UploadEvent(GetTrackingEvent(), true);
+		if (PromoManager.GetVipDataPromo() != null)
+		{
+			TrackingEngine.UploadEvent(GetTrackingEvent(), true);
+		}
 
 		// _done is set only after the fade. Until then CanHide returns false, so the dialog cannot
 		// close mid-claim.
