@@ -48,7 +48,7 @@ public class WinAreaAnimator : MonoBehaviour
 	/// Countdown is -1 while playing, so a win on screen counts as animating until Stop arms a
 	/// positive countdown and it runs out.
 	/// </summary>
-	public bool _isAnimating => _countDown >= 0f;
+	public bool _isAnimating => _countDown != 0f;
 
 	private void Awake()
 	{
@@ -92,15 +92,16 @@ public class WinAreaAnimator : MonoBehaviour
 		// slowed.
 		if (!(_countDown <= 0f))
 		{
-			_countDown -= Time.unscaledDeltaTime;
-			if (!(_countDown > 0f) && !(_indent == null))
+			_countDown = Mathf.Max(0f, _countDown - Time.unscaledDeltaTime);
+			if (!(_countDown > 0f))
 			{
 				// Killing by instance id first stops a running grow tween from fighting the shrink
 				// tween on the same indent.
 				DG.Tweening.DOTween.Kill(GetInstanceID());
 				// Everything is hidden in OnStart, so the hide waits for the indent tween to
-				// begin, and never happens when there is no indent.
-				_indent.DOPreferredSize(_preferredSize, 0.2f).SetId(GetInstanceID()).OnStart(delegate
+				// begin; without an indent a plain tween of the same length is used.
+				Tweener hideTween = (_indent == null) ? DOVirtual.Float(0f, 0f, 0.2f, delegate(float v) { }) : _indent.DOPreferredSize(_preferredSize, 0.2f);
+				hideTween.SetId(GetInstanceID()).OnStart(delegate
 				{
 					FCUtils.DisableGameObjects(_objects);
 					FCUtils.EnableGameObjects(_disableObjects);
