@@ -183,6 +183,11 @@ public class WindowManager : MonoBehaviour
                     {
                         AddCurrentWindow(request, window);
                     }
+                    else
+                    {
+                        _windowQueue.Remove(request);
+                        SetState(State.Ready);
+                    }
                 }
             };
 
