@@ -143,7 +143,7 @@ public static class WinnerBonusModel
 			_pd.winnerBonusCoinsWon = 0;
 		}
 
-		if (_loadedData)
+		if (_loadedData && _allLevelsData.Count > 0)
 		{
 			CheckForLevelUp ();
 			CheckForEndOfBonus ();
@@ -156,7 +156,7 @@ public static class WinnerBonusModel
 
 		// With every level done and no round in progress, the bonus is turned off for this
 		// session.
-		if (IsMaxLevel && _pd.winnerBonusSpins == 0)
+		if (_allLevelsData.Count == 0 || (IsMaxLevel && _pd.winnerBonusSpins == 0))
 		{
 			_bonusOff = true;
 			return;
