@@ -21,7 +21,12 @@ public class FCArrayQueue<T> where T : class
 		{
 			return null;
 		}
-		return _queue[_currentNewestIdx];
+		int idx = _currentNewestIdx - 1;
+		if (idx < 0)
+		{
+			idx = _maxSize - 1;
+		}
+		return _queue[idx];
 	}
 	
 	public bool Enqueue(T obj)
@@ -72,6 +77,10 @@ public class FCArrayQueue<T> where T : class
 	// removes and returns the element after the oldest one, keeping the oldest one in place
 	public T Dequeue2()
 	{
+		if (_currentSize < 2)
+		{
+			return null;
+		}
 		T obj1 = Dequeue();
 		// Saves the slot of the second item so the first can be put back there.
 		int idx = _currentOldestIdx;
