@@ -192,8 +192,8 @@ public class FCDiskUtility
 			{
 				ZENLANIX.Debug.Log("ExtraInfo: " + extraInfo);
 			}
-			// Substring throws if the exception text is shorter than 200 characters.
-			RemoteSaves.instance.UploadUserError("disk_error", ex.ToString().Substring(0, 200), false);
+			// The uploaded text is cut to at most 200 characters.
+			RemoteSaves.instance.UploadUserError("disk_error", ex.ToString().Substring(0, Math.Min(200, ex.ToString().Length)), false);
 		}
 	}
 	
