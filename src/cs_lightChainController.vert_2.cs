@@ -65,8 +65,8 @@ public class cs_lightChainController_v_2 : MonoBehaviour
             // The base time is cycleTime/N·|N/2−i|·2. With N=4 and cycle 2: 2, 1, 0, 1, so the
             // light at index N/2 fires first.
             glowTime[i] = cycleTime / _child.Length * Mathf.Abs((_child.Length / 2) - i) * 2f;
-            lightsTime[i] = cycleTime / _child.Length * Mathf.Abs((_child.Length / 2) - i) * 2f + 0.05f;
-            shineTime[i] = cycleTime / _child.Length * Mathf.Abs((_child.Length / 2) - i) * 2f + 0.1f;
+            lightsTime[i] = Mathf.Repeat(cycleTime / _child.Length * Mathf.Abs((_child.Length / 2) - i) * 2f + 0.05f, cycleTime);
+            shineTime[i] = Mathf.Repeat(cycleTime / _child.Length * Mathf.Abs((_child.Length / 2) - i) * 2f + 0.1f, cycleTime);
             glowBurst[i] = false;
             lightsBurst[i] = false;
             shineBurst[i] = false;
