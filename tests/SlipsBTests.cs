@@ -114,6 +114,67 @@ public class SlipsBTests
         Assert.True(sprite.gameObject.activeSelf);
     }
 
+    // A blinking symbol, as its prefab sets it up with a static sprite, whose payline animation is
+    // paused halfway through a dim: the symbol shows its own colour again, not the dimmed one.
+    [Fact]
+    public void ABlinkingSymbolPausedMidBlinkShowsItsOwnColourAgain()
+    {
+        Host.Reset();
+        float paylineTime = SlotMachine._paylineAnimTime;
+        SlotMachine._paylineAnimTime = 3f;
+        try
+        {
+            var go = new GameObject("Low1");
+            go.SetActive(false);
+            SymbolAnimation anim = go.AddComponent<SymbolAnimation>();
+            anim._animations = new Spine.Unity.SkeletonAnimation[0];
+            anim._staticAnimationSR = new GameObject("static").AddComponent<SpriteRenderer>();
+            anim._staticAnimationSR.transform.SetParent(go.transform, false);
+            go.AddComponent<SymbolAnimationBlinking>();
+            go.SetActive(true);
+            Host.Frame();
+
+            anim.Play(null, new PaylineController.PaylineAnimationState());
+            Host.Run(0.25f);
+            Assert.NotEqual(Color.white, anim._staticAnimationSR.color);
+
+            anim.Pause();
+            Host.Run(0.25f);
+            Assert.Equal(Color.white, anim._staticAnimationSR.color);
+        }
+        finally
+        {
+            SlotMachine._paylineAnimTime = paylineTime;
+        }
+    }
+
+    // A win area with no indent, as a prefab may set it up: once a shown win is stopped and its
+    // countdown runs out, the win's highlight objects are hidden again.
+    [Fact]
+    public void AWinAreaWithoutAnIndentHidesTheWinAfterItStops()
+    {
+        Host.Reset();
+        SlipsATests.NewMachine(100);
+        var glow = new GameObject("WinGlow");
+        glow.SetActive(false);
+        var go = new GameObject("WinArea");
+        go.SetActive(false);
+        var area = go.AddComponent<WinAreaAnimator>();
+        TestScene.SetField(area, "_objects", new[] { glow });
+        TestScene.SetField(area, "_disableObjects", new GameObject[0]);
+        TestScene.SetField(area, "_particles", new ParticleSystem[0]);
+        TestScene.SetField(area, "_disableNormalMessageBar", false);
+        go.SetActive(true);
+
+        area.Play();
+        Host.Run(0.5f);
+        Assert.True(glow.activeSelf);
+
+        area.Stop();
+        Host.Run(2.5f);
+        Assert.False(glow.activeSelf);
+    }
+
     // The max-bet tooltip shown again while it is still shrinking away stays on screen.
     [Fact]
     public void TooltipShownAgainWhileHidingStaysShown()

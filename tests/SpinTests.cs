@@ -29,6 +29,25 @@ public class SpinTests
         Assert.False(nothing._containsAnyWin);
     }
 
+    // A board made from the reel strips carries each symbol's art, as the theme's symbols give it,
+    // so a mechanic that redraws the reels from the board shows the symbols that landed.
+    [Fact]
+    public void BoardCellsCarryTheArtOfTheirSymbols()
+    {
+        Host.Reset();
+        SlotMachineModel model = LoadClassicTheme();
+        var artGo = new GameObject("Low3 static");
+        artGo.SetActive(false);
+        SymbolAnimation low3Art = artGo.AddComponent<SymbolAnimation>();
+        model._symbolCollectionManagerModel.GetSymbol(SymbolValue.Low3)._symbolStatic = low3Art;
+        model._symbolCollectionManagerModel.LoadSymbols(model._themeConfig.GetSymbols(false));
+
+        SymbolSpriteData[][] board;
+        model._symbolCollectionManagerModel.GetSpinResultSummaryForIndexes(new[] { 2, 14, 13, 24, 6 }, out board);
+        Assert.Equal(SymbolValue.Low3, board[0][1]._symbolValue);
+        Assert.Same(low3Art, board[0][1].GetAnimationPrefab());
+    }
+
     [Fact]
     public void WildStandsInForTheLineAndThreeScattersAwardFreeSpins()
     {
