@@ -117,6 +117,16 @@ public class TournamentTests : IDisposable
         Assert.Contains(Tournament.GetCoinGiftGuid(KEY), DataPersister.instance._data.claimedGifts);
     }
 
+    // A leaderboard comes in the server's list with the tournaments, with no supported themes: the
+    // list is still taken, the side bar lists the tournament and the game keeps the leaderboard.
+    [Fact]
+    public void ALeaderboardListedWithoutSupportedThemesLeavesTheTournamentListedInTheSideBar()
+    {
+        InLobbyWithTournament(TimeSpan.FromMinutes(5), serverData: server =>
+            server.AddTournament("0002-GlobalV1", "GlobalV1", DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(5), 1, 1, 0).supportedThemes = null);
+        Assert.Equal("GlobalV1", TournamentDataManager.instance._leaderboardTournament.theme);
+    }
+
     [Fact]
     public void TheSideBarsLeaderboardsWindowListsTheTournamentAndItsEnterButtonEntersIt()
     {
@@ -195,6 +205,23 @@ public class TournamentTests : IDisposable
         Assert.True(ui._tournamentInfoArea.activeSelf && !ui._gemInfoArea.activeSelf);
 
         Assert.True(Scenes.Run(() => !ui._tournamentPanel.activeSelf && !bar.gameObject.activeSelf, 40f));
+    }
+
+    // The overlay's leaderboard shows the ranks around the player. When the player falls to the
+    // last of fewer ranks, a player who moves up from the old bottom row keeps a single row.
+    [Fact]
+    public void WhenTheLeaderboardAroundThePlayerShrinksEachPlayerKeepsASingleRow()
+    {
+        InLobbyWithTournament(TimeSpan.FromMinutes(5), MIN_BET);
+        EnterAsGuest();
+        TournamentGameUiFCE ui = TournamentGameUiFCE.instance;
+        Assert.True(Scenes.Run(() => PlayerSlot(ui) != null, 20f));
+        string guid = DataPersister.instance._data.guid;
+        Func<string, long, LeaderboardRank> rank = (g, r) => new LeaderboardRank { g = g, r = r, s = 1000 - r };
+        ui._rankingSection.UpdateUi(new System.Collections.Generic.List<LeaderboardRank> { rank("a", 1), rank(guid, 2), rank("b", 3), rank("c", 4), rank("d", 5) });
+        ui._rankingSection.UpdateUi(new System.Collections.Generic.List<LeaderboardRank> { rank("b", 2), rank("c", 3), rank("d", 4), rank(guid, 5) });
+        Host.Frame();
+        Assert.Single(ui._rankingSection._slotsRoot.GetComponentsInChildren<TournamentSlotUi>(), slot => slot.Data().g == "d");
     }
 
     // With the tuning's bet interstitial on, a guest entering the tournament gets it once the
