@@ -38,6 +38,34 @@ public class LobbyTests : IDisposable
         Assert.True(Scenes.Run(() => !container._fader.gameObject.activeSelf && !UILobby.instance.gameObject.activeSelf && !WindowManager.instance.IsBlocked(), 5f));
     }
 
+    // A player at the map's last level (30, its three zones of 10) levels up past it: back in the
+    // lobby the map loads at its last zone, the level-up animation ends on its last node, which is
+    // active, and windows are no longer held back.
+    [Fact]
+    public void ALevelUpPastTheMapsLastLevelEndsOnItsLastNode()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart(server => server.QuestList = "classic\t30\tSpinX\t\t\t1\t1\t1\t100\t100\t100\t1000\t1000\t1000\t\t1\n");
+        Assert.True(TestScene.BackToLobby());
+        Assert.True(Scenes.Run(() => UILobbyMap.instance != null && UILobbyMap.instance._loaded, 10f));
+        PersistedData data = DataPersister.instance._data;
+        data.xpLevel = 30;
+        UILobbyMap.Hide();
+        UILobbyMap.Show();
+        Assert.True(Scenes.Run(() => UILobbyMap.instance != null && UILobbyMap.instance._loaded, 10f));
+
+        // The level's quest completed, as QuestManager levels the player up and asks for the map's
+        // level-up; the lobby's map loads again.
+        data.xpLevel = 31;
+        UILobbyMap._showLevelUp = true;
+        UILobbyMap.Hide();
+        UILobbyMap.Show();
+        Assert.True(Scenes.Run(() => UILobbyMap.instance != null && UILobbyMap.instance._loaded, 10f));
+        UILobbyMapEvent last = UILobbyMap.instance._currentZone._eventPositions[9].GetComponentInChildren<UILobbyMapEvent>();
+        Assert.Equal("30", last._levelText.text);
+        Assert.True(Scenes.Run(() => !WindowManager.instance.IsBlocked() && last._activeState._spinButton.gameObject.activeInHierarchy, 20f));
+    }
+
     // A daily challenge of one spin: the first spin in the machine completes it and its popup
     // slides in with the challenge done; the machine is ready for the next spin, which runs; the
     // popup closes by itself and pays the challenge's 5000 coins once.
@@ -187,6 +215,20 @@ public class LobbyTests : IDisposable
         Assert.Null(Sidebar.instance);
     }
 
+    // A window request whose prefab is no window (a piece another system runs) is let go once it
+    // has loaded: the top bar's menu button still opens the side bar.
+    [Fact]
+    public void ARequestForAPrefabThatIsNoWindowDoesNotHoldBackTheNextWindow()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        WindowManager.instance.TryShowWindow(new WindowRequest(new GameObject("CustomPiece"), "CustomPiece"));
+
+        LobbyTopBar.instance.transform.Find("Menu").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(Scenes.Run(() => Sidebar.instance != null && Sidebar.instance._isShown, 5f));
+    }
+
     // In a machine, the side bar's lobby button takes the player back to the lobby.
     [Fact]
     public void TheSidebarsLobbyButtonLeavesTheMachine()
@@ -199,6 +241,27 @@ public class LobbyTests : IDisposable
 
         Sidebar.instance._backButton.onClick.Invoke();
         Assert.True(Scenes.Run(() => UiManager.instance._state == UiState.Lobby && !UiManager.instance._inStateTransition, 20f));
+    }
+
+    // The classic machine, open to the player, is tagged Coming Soon by the tuning's tag overrides:
+    // once the lobby's tags are reset its tile is locked, and a tap on it stays in the lobby.
+    [Fact]
+    public void AnOpenMachineTaggedComingSoonLocksItsTileAndATapStaysInTheLobby()
+    {
+        Host.Reset();
+        _server = TestScene.FirstStart();
+        Assert.True(TestScene.BackToLobby());
+        UITileNew classic = Array.Find(UnityEngine.Object.FindObjectsOfType<UITileNew>(), tile => tile._theme != null && tile._theme._id == ClassicMachine.ID);
+        Assert.False(classic._isLocked);
+
+        TuningDataManager._data._overrideThemeTags = new System.Collections.Generic.Dictionary<string, ThemeTagData>
+        {
+            { ClassicMachine.ID, new ThemeTagData((int)ThemeSelectorTags.TagType.ComingSoon, (int)ThemeSelectorTags.TagType.None) }
+        };
+        UILobby.instance.ResetTags();
+        Assert.True(classic._isLocked);
+        classic.OnPointerClick(new UnityEngine.EventSystems.PointerEventData { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+        Assert.False(Scenes.Run(() => UiManager.instance._state == UiState.SlotMachine, 5f));
     }
 
     // The sample tuning's first cards are the card tutorial's, at level 2, where the collection
