@@ -42,4 +42,31 @@ public class BootTests
             TestScene.Unload(server);
         }
     }
+
+    // A player last seen 40 days ago, with play days before that in the save's play-day history
+    // (lpds, a bit a day): the tuning that the next save's answer brings starts today's history
+    // afresh, with only today in it.
+    [Fact]
+    public void APlayerBackAfterFortyDaysHasOnlyTodayInThePlayDayHistory()
+    {
+        Host.Reset();
+        GameServer.Server server = null;
+        try
+        {
+            server = TestScene.FirstStart();
+            Assert.True(Scenes.Run(TestScene.InFirstMachine, 40f));
+            PersistedData save = DataPersister.instance._data;
+            System.DateTime today = save.lpd;
+            save.lpd = today.AddDays(-40);
+            save.lpds = 0b1011;
+
+            TuningDataManager.instance.GotTuningData(TuningDataManager._data);
+            Assert.True(Scenes.Run(() => save.lpd == today, 10f));
+            Assert.Equal(1, save.lpds);
+        }
+        finally
+        {
+            TestScene.Unload(server);
+        }
+    }
 }

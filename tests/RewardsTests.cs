@@ -10,7 +10,8 @@ using Xunit;
 // The store's and the rewards' jobs from the Player's start: a paid purchase's receipt checked by
 // the server, its VIP points and the next tier's store, a gem package, a Facebook login's connect
 // bonus, a rewarded video with none available, a win in the winner bonus and the mastery stars, the
-// winner bonus's reward filled as free spins start, and a mystery gift reached on a level-up.
+// winner bonus's reward filled as free spins start, a winner bonus round with no levels in the
+// tuning, and a mystery gift reached on a level-up.
 public class RewardsTests : IDisposable
 {
     GameServer.Server _server;
@@ -335,6 +336,34 @@ public class RewardsTests : IDisposable
         Assert.Null(UnityEngine.Object.FindObjectOfType<WinnerBonusRewardScreen>());
         // Its last level collected turned the bonus off for this session; the next test's boot is a new one.
         WinnerBonusModel._bonusOff = false;
+    }
+
+    // A winner bonus round under way (level 1, three spins played) on a start whose tuning has no
+    // winner bonus levels: the bonus is turned off for the session and the machine's next spin
+    // ends.
+    [Fact]
+    public void AWinnerBonusRoundUnderWayWithNoLevelsInTheTuningTurnsTheBonusOff()
+    {
+        _server = TestScene.FirstStart(server =>
+        {
+            var tuning = Newtonsoft.Json.Linq.JObject.Parse(server.TuningJson);
+            tuning.Remove("_winnerBonusData");
+            server.TuningJson = tuning.ToString();
+        });
+        Assert.True(Run(TestScene.InFirstMachine, 40f));
+        Save.winnerBonusLevel = 1;
+        Save.winnerBonusStartLevel = 1;
+        Save.winnerBonusSpins = 3;
+        HookModelsToThisBoot();
+        Assert.True(WinnerBonusModel._bonusOff);
+
+        int spins = Save.numSpins;
+        MachineTests.PressSpin();
+        Assert.True(Play(() => Save.numSpins == spins + 1 && TestScene.InFirstMachine()));
+        // The next test's boot is a new one: the bonus on and no levels loaded, as a new process
+        // has them.
+        WinnerBonusModel._bonusOff = false;
+        typeof(WinnerBonusModel).GetField("_loadedData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
 
     // In the lobby, the winner bonus's reward window pays what its levels earned and closes on its
