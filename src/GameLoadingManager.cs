@@ -379,16 +379,16 @@ public class GameLoadingManager : MonoBehaviour
             {
                 // Classic Lights uses a wider tablet threshold than the other layouts. A 1.7 ratio
                 // counts as tablet only here, while 16:9 (1.78) is never tablet.
-                _tabletSlotMachine = (Brain._aspectRatio >= 1.7377778f) ? false : true;
+                _tabletSlotMachine = (Brain._aspectRatio >= Brain.ASPECT_RATIO_FOR_WIDESCREEN_SLOTMACHINE_LIGHTS) ? false : true;
             }
             else
             {
-                _tabletSlotMachine = (Brain._aspectRatio >= 1.6f) ? false : true;
+                _tabletSlotMachine = (Brain._aspectRatio >= Brain.ASPECT_RATIO_FOR_WIDESCREEN_SLOTMACHINE) ? false : true;
             }
         }
         else
         {
-            _tabletSlotMachine = (Brain._aspectRatio >= 1.6f) ? false : true;
+            _tabletSlotMachine = (Brain._aspectRatio >= Brain.ASPECT_RATIO_FOR_WIDESCREEN_SLOTMACHINE) ? false : true;
         }
 
         // Load slot assets
