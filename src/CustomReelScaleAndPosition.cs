@@ -138,11 +138,11 @@ public class CustomReelScaleAndPosition : MonoBehaviour {
 		Vector3 scale = Vector3.zero;
 		// This repeats the startup layout choice. 1.5 and 1.6 cannot both match, so this else-if
 		// order gives the same result as the startup checks.
-		if (_useCustomPosAndScale3To2 && Mathf.Approximately(Brain._aspectRatio, 1.5f)) {
+		if (_useCustomPosAndScale3To2 && Mathf.Approximately(Brain._aspectRatio, ASPECT_RATIO_3_TO_2)) {
 			pos = _useTournamentLayout ? _reelPosTournament3To2 : _reelPos3To2;
 			scale = _useTournamentLayout ? _reelScaleTournament3To2 : _reelScale3To2;
 		}
-		else if (_useCustomPosAndScale16To10 && Mathf.Approximately(Brain._aspectRatio, 1.6f)) {
+		else if (_useCustomPosAndScale16To10 && Mathf.Approximately(Brain._aspectRatio, ASPECT_RATIO_16_TO_10)) {
 			pos = _useTournamentLayout ? _reelPosTournament16To10 : _reelPos16To10;
 			scale = _useTournamentLayout ? _reelScaleTournament16To10 : _reelScale16To10;
 		} else if (Brain._widescreen) {
@@ -190,10 +190,10 @@ public class CustomReelScaleAndPosition : MonoBehaviour {
 		}
 		// The aspect overrides are checked after the widescreen choice, so they win over it. They
 		// match only ratios within float tolerance of 1.5 or 1.6.
-		if (_useCustomPosAndScale3To2 && Mathf.Approximately(Brain._aspectRatio, 1.5f)) {
+		if (_useCustomPosAndScale3To2 && Mathf.Approximately(Brain._aspectRatio, ASPECT_RATIO_3_TO_2)) {
 			newPos = _useTournamentLayout ? _reelPosTournament3To2 : _reelPos3To2;
 		}
-		if (_useCustomPosAndScale16To10 && Mathf.Approximately(Brain._aspectRatio, 1.6f)) {
+		if (_useCustomPosAndScale16To10 && Mathf.Approximately(Brain._aspectRatio, ASPECT_RATIO_16_TO_10)) {
 			newPos = _useTournamentLayout ? _reelPosTournament16To10 : _reelPos16To10;
 		}
 		_slotMachine._reelsHolder.localPosition = newPos;
@@ -202,10 +202,10 @@ public class CustomReelScaleAndPosition : MonoBehaviour {
 		if (Brain._widescreen) {
 			newScale = _useTournamentLayout ? _reelScaleAdjustmentTournament : _reelScaleAdjustment;
 		}
-		if (_useCustomPosAndScale3To2 && Mathf.Approximately(Brain._aspectRatio, 1.5f)) {
+		if (_useCustomPosAndScale3To2 && Mathf.Approximately(Brain._aspectRatio, ASPECT_RATIO_3_TO_2)) {
 			newScale = _useTournamentLayout ? _reelScaleTournament3To2 : _reelScale3To2;
 		}
-		if (_useCustomPosAndScale16To10 && Mathf.Approximately(Brain._aspectRatio, 1.6f)) {
+		if (_useCustomPosAndScale16To10 && Mathf.Approximately(Brain._aspectRatio, ASPECT_RATIO_16_TO_10)) {
 			newScale = _useTournamentLayout ? _reelScaleTournament16To10 : _reelScale16To10;
 		}
 		_slotMachine._reelsHolder.localScale = newScale;
