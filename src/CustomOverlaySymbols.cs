@@ -61,7 +61,7 @@ public sealed class CustomOverlaySymbols : CustomMechanics {
   /// </summary>
   private void InitPrizeBag() {
     _prizeBag = new URandom.ShuffleBagCollection<int>( _model._brain._secureRnd._rand );
-    for ( int i = 0; i < 5; i++ ) {
+    for ( int i = 0; i < _MAX_SYMBOLS; i++ ) {
       _prizeBag.Add( i, weights[i] );
     }
   }
