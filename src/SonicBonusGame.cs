@@ -140,7 +140,7 @@ public class SonicBonusGame : MiniGameBase
     SonicBonusGame.instance = this;
     this._rac = RunningAnimationController.instance;
     this._tuning = SonicTuning.instance;
-    AudioPlayer.instance.PlaySoundEffect(this._bonusTrigger, 0.0f, 1f, (Action<AudioSource>) null, (Action<AudioSource>) null, 0.0f, 1f, 0.0f, (Action<AudioSource>) null, AudioPlayer.SoundGroup.Important, 0.0f, false);
+    AudioPlayer.instance.PlaySoundEffect(this._bonusTrigger, 0.0f, 1f, null, null, 0.0f, 1f, 0.0f, null, AudioPlayer.SoundGroup.Important, 0.0f, false);
     UiManager._needsPhysics = true;
     UiManager.instance.SetPhysicsSettings();
     this._jackpotBoxArrows.enableEmission = false;
@@ -204,7 +204,7 @@ public class SonicBonusGame : MiniGameBase
     component.DOAnchorPosY(component.anchoredPosition.y + 150f, 0.5f, false);
     HelperMethods.ChangeLayer(this._rac._eggmanRoot.gameObject, Layers.scene3dMidId, true);
     if (!skippingAnimations)
-      AudioPlayer.instance.PlaySoundEffect(this._transitionFx, 0.0f, 1f, (Action<AudioSource>) (source => this._transitionSfxSource = source), (Action<AudioSource>) null, 0.0f, 1f, 0.0f, (Action<AudioSource>) null, AudioPlayer.SoundGroup.Important, 0.0f, false);
+      AudioPlayer.instance.PlaySoundEffect(this._transitionFx, 0.0f, 1f, source => this._transitionSfxSource = source, null, 0.0f, 1f, 0.0f, null, AudioPlayer.SoundGroup.Important, 0.0f, false);
     MusicController.instance.StopMusic();
     MusicController.instance.Play(this._music, true, 0.0f, 100, 1f, true);
     this._transitionStarted = true;
@@ -221,17 +221,17 @@ public class SonicBonusGame : MiniGameBase
     SlotMachine.instance._reelHolderAnimator.SetTrigger("Skip");
     SlotMachine.instance.SetChildRendering(false);
     foreach (CameraAnimator camAnim in RunningAnimationController.instance._camAnims)
-      camAnim.Animate("Skip", (Action) null);
+      camAnim.Animate("Skip", null);
     if (this._startTextCor != null)
       this.StopCoroutine(this._startTextCor);
     if (this._startTextSequence != null)
       this._startTextSequence.Kill(false);
-    ((Component) this._startT).gameObject.SetActive(false);
-    if ((UnityEngine.Object) this._transitionSfxSource != (UnityEngine.Object) null)
+    this._startT.gameObject.SetActive(false);
+    if (this._transitionSfxSource != null)
       this._transitionSfxSource.Stop();
     this.ToggleExclamationPoint(false);
     RunningAnimationController.instance.EggmanAnimTrigger("Skip");
-    if (!((UnityEngine.Object) this._eggmanVoSource != (UnityEngine.Object) null))
+    if (!(this._eggmanVoSource != null))
       return;
     this._eggmanVoSource.Stop();
   }
@@ -246,42 +246,42 @@ public class SonicBonusGame : MiniGameBase
 
   private IEnumerator ShowStartText()
   {
-    yield return (object) new WaitForSeconds(this._startDelay);
+    yield return new WaitForSeconds(this._startDelay);
     float startX = this._startT.position.x;
     Transform startT = this._startT;
     startT.position = startT.position + Vector3.left * 1000f;
-    ((Component) this._startT).gameObject.SetActive(true);
+    this._startT.gameObject.SetActive(true);
     this.PlaySfx(this._bonusStart, 0.5f);
-    this._startTextSequence = DOTween.Sequence().Append((Tween) this._startT.DOMoveX(startX, 0.5f, false).SetEase<Tweener>(Ease.OutBack)).AppendInterval(0.5f).Append((Tween) this._startT.DOMoveX(startX + 1000f, 0.5f, false).SetEase<Tweener>(Ease.InBack)).OnComplete<DG.Tweening.Sequence>((TweenCallback) (() =>
+    this._startTextSequence = DOTween.Sequence().Append(this._startT.DOMoveX(startX, 0.5f, false).SetEase<Tweener>(Ease.OutBack)).AppendInterval(0.5f).Append(this._startT.DOMoveX(startX + 1000f, 0.5f, false).SetEase<Tweener>(Ease.InBack)).OnComplete<DG.Tweening.Sequence>(() =>
     {
-      ((Component) this._startT).gameObject.SetActive(false);
-      this._startTextSequence = (DG.Tweening.Sequence) null;
-    }));
-    this._startTextCor = (Coroutine) null;
+      this._startT.gameObject.SetActive(false);
+      this._startTextSequence = null;
+    });
+    this._startTextCor = null;
   }
 
   public void PlayEggmanVo()
   {
-    AudioPlayer.instance.PlaySoundEffect(this._eggmanVo, 0.0f, 1f, (Action<AudioSource>) (source => this._eggmanVoSource = source), (Action<AudioSource>) null, 0.0f, 1f, 0.0f, (Action<AudioSource>) null, AudioPlayer.SoundGroup.Important, 0.0f, false);
+    AudioPlayer.instance.PlaySoundEffect(this._eggmanVo, 0.0f, 1f, source => this._eggmanVoSource = source, null, 0.0f, 1f, 0.0f, null, AudioPlayer.SoundGroup.Important, 0.0f, false);
   }
 
   public void ShowJackpotAreaToolTip()
   {
-    WindowManager.instance.TryShowWindow(new WindowRequest(this._toolTip, "sonic-bonus-tooltip", 0, (Action<WindowV2>) (window =>
+    WindowManager.instance.TryShowWindow(new WindowRequest(this._toolTip, "sonic-bonus-tooltip", 0, window =>
     {
       this._toolTipWindow = window;
-      this._toolTipWindow.AddOnHideCallback((Action<WindowV2>) (wV2 =>
+      this._toolTipWindow.AddOnHideCallback(wV2 =>
       {
         this._toolTipShowing = false;
-        this._toolTipWindow = (WindowV2) null;
-      }));
-    })), BusyBehaviour.ForceShow);
+        this._toolTipWindow = null;
+      });
+    }), BusyBehaviour.ForceShow);
     this._toolTipShowing = true;
   }
 
   private void HideToolTip()
   {
-    if (!this._toolTipShowing || !((UnityEngine.Object) this._toolTipWindow != (UnityEngine.Object) null))
+    if (!this._toolTipShowing || !(this._toolTipWindow != null))
       return;
     this._toolTipWindow.TryHide(false);
     this._toolTipShowing = false;
@@ -301,7 +301,7 @@ public class SonicBonusGame : MiniGameBase
 
   private void SetupUI()
   {
-    ((Component) this._pickItem).gameObject.SetActive(false);
+    this._pickItem.gameObject.SetActive(false);
     this.UpdateEggmanHealth();
     this._runningCoinBalance.Reset();
     this._jackpotCoinBalance.Reset();
@@ -315,19 +315,19 @@ public class SonicBonusGame : MiniGameBase
 
   private void SetupPrizes()
   {
-    if ((UnityEngine.Object) this._tuning == (UnityEngine.Object) null)
+    if (this._tuning == null)
       this._tuning = SonicTuning.instance;
     CustomSonicSpins customMechanics = SlotMachine.instance._model.GetCustomMechanics<CustomSonicSpins>();
     // Dividing by _animalBetMod turns the machine's average animal value into a base per-animal
     // prize used by every prize type and the jackpot.
-    this._averageAnimalValue = (double) customMechanics.GetAverageAnimalBonusValue() / (double) this._tuning._animalBetMod;
+    this._averageAnimalValue = (double) customMechanics.GetAverageAnimalBonusValue() / this._tuning._animalBetMod;
     // Values are rounded to the nearest 10: an average of 37 with modifier 1.5 gives 55.5, shown
     // as 60.
     this._animalValues[SonicBonusGame.PrizeType.Rabbit] = Math.Round(this._averageAnimalValue * (double) this._tuning._rabbitPrizeMod / 10.0) * 10.0;
     this._animalValues[SonicBonusGame.PrizeType.Squirrel] = Math.Round(this._averageAnimalValue * (double) this._tuning._squirrelPrizeMod / 10.0) * 10.0;
     this._animalValues[SonicBonusGame.PrizeType.Chicken] = Math.Round(this._averageAnimalValue * (double) this._tuning._chickenPrizeMod / 10.0) * 10.0;
-    List<ServerSpin> serverSpins = (List<ServerSpin>) null;
-    ServerSpin roundSpin = (ServerSpin) null;
+    List<ServerSpin> serverSpins = null;
+    ServerSpin roundSpin = null;
     if (ServerSpinsManager.UseServerSpins)
     {
       List<ServerSpin> games = MiniGameBase.LoadGames(3);
@@ -362,7 +362,7 @@ public class SonicBonusGame : MiniGameBase
         if (!SlotMachine.instance._simulatorSkipLogs)
         {
           Debug.Log("found valid game! idx=" + gameIdx.ToString() + ", ftue=" + ftue.ToString() + ", winRatio=" + winRatio.ToString("N2") + ", tries=" + tries.ToString("N0"));
-          Debug.Log("round picks: winRatio=" + spin.GetRoundedWinRatio().ToString("N2") + ", " + (object) (SonicBonusGame.PrizeType) spin._reelIndexes[0] + ", " + (object) (SonicBonusGame.PrizeType) spin._reelIndexes[1] + ", " + (object) (SonicBonusGame.PrizeType) spin._reelIndexes[2]);
+          Debug.Log("round picks: winRatio=" + spin.GetRoundedWinRatio().ToString("N2") + ", " + (SonicBonusGame.PrizeType) spin._reelIndexes[0] + ", " + (SonicBonusGame.PrizeType) spin._reelIndexes[1] + ", " + (SonicBonusGame.PrizeType) spin._reelIndexes[2]);
         }
         int eggmanPicks = 0;
         while (true)
@@ -379,7 +379,7 @@ public class SonicBonusGame : MiniGameBase
           {
             serverSpins.Add(spin);
             if (!SlotMachine.instance._simulatorSkipLogs)
-              Debug.Log("round picks: winRatio=" + spin.GetRoundedWinRatio().ToString("N2") + ", " + (object) (SonicBonusGame.PrizeType) spin._reelIndexes[0] + ", " + (object) (SonicBonusGame.PrizeType) spin._reelIndexes[1] + ", " + (object) (SonicBonusGame.PrizeType) spin._reelIndexes[2]);
+              Debug.Log("round picks: winRatio=" + spin.GetRoundedWinRatio().ToString("N2") + ", " + (SonicBonusGame.PrizeType) spin._reelIndexes[0] + ", " + (SonicBonusGame.PrizeType) spin._reelIndexes[1] + ", " + (SonicBonusGame.PrizeType) spin._reelIndexes[2]);
           }
           else
             break;
@@ -494,7 +494,7 @@ public class SonicBonusGame : MiniGameBase
           this._prizePicks[round].Enqueue(bonusPrize);
           // Strikes and Eggman hits have no entry in _animalValues, so GetAnimalValue adds 0 for
           // them.
-          this._totalWinnings = (ObscuredDouble) ((double) this._totalWinnings + this.GetAnimalValue(bonusPrize._type, (double) this._tuning._roundMultipliers[round]));
+          this._totalWinnings = (ObscuredDouble) ((double) this._totalWinnings + this.GetAnimalValue(bonusPrize._type, this._tuning._roundMultipliers[round]));
           if (bonusPrize._type == SonicBonusGame.PrizeType.Strike)
             --lives;
           else if (bonusPrize._type == SonicBonusGame.PrizeType.Eggman)
@@ -515,8 +515,8 @@ public class SonicBonusGame : MiniGameBase
         this._totalWinnings = (ObscuredDouble) ((double) this._totalWinnings + this.GetJackpotAmount());
       // Example: animal values 30, 50, 20 give AnimalGroup 100, so with _animalBetMod 2 the
       // tracking value is 100 / 9 / 2, about 5.56.
-      this._trackingVal1 = this._animalValues[SonicBonusGame.PrizeType.AnimalGroup] / 9.0 / (double) this._tuning._animalBetMod;
-      this._trackingVal2 = (double) this._prizePicks.Count;
+      this._trackingVal1 = this._animalValues[SonicBonusGame.PrizeType.AnimalGroup] / 9.0 / this._tuning._animalBetMod;
+      this._trackingVal2 = this._prizePicks.Count;
       break;
     }
   }
@@ -615,7 +615,7 @@ public class SonicBonusGame : MiniGameBase
           slotMins[index] = slotCounts[index];
       }
     }
-    Debug.LogError("Total Animals: " + (object) ((float) totalAnimals / 100f) + "Min: " + (object) minAnimals + "Max: " + (object) maxAnimals + "\nRound 1 animals: " + (object) ((float) slotTotals[0] / 100f) + "Min: " + (object) slotMins[0] + "Max: " + (object) slotMaxes[0] + "\nTransition 1 animals: " + (object) ((float) slotTotals[1] / 100f) + "Min: " + (object) slotMins[1] + "Max: " + (object) slotMaxes[1] + "\nRound 2 animals: " + (object) ((float) slotTotals[2] / 100f) + "Min: " + (object) slotMins[2] + "Max: " + (object) slotMaxes[2] + "\nTransition 2 animals: " + (object) ((float) slotTotals[3] / 100f) + "Min: " + (object) slotMins[3] + "Max: " + (object) slotMaxes[3] + "\nRound 3 animals: " + (object) ((float) slotTotals[4] / 100f) + "Min: " + (object) slotMins[4] + "Max: " + (object) slotMaxes[4] + "\nTransition 3 animals: " + (object) ((float) slotTotals[5] / 100f) + "Min: " + (object) slotMins[5] + "Max: " + (object) slotMaxes[5]);
+    Debug.LogError("Total Animals: " + totalAnimals / 100f + "Min: " + minAnimals + "Max: " + maxAnimals + "\nRound 1 animals: " + slotTotals[0] / 100f + "Min: " + slotMins[0] + "Max: " + slotMaxes[0] + "\nTransition 1 animals: " + slotTotals[1] / 100f + "Min: " + slotMins[1] + "Max: " + slotMaxes[1] + "\nRound 2 animals: " + slotTotals[2] / 100f + "Min: " + slotMins[2] + "Max: " + slotMaxes[2] + "\nTransition 2 animals: " + slotTotals[3] / 100f + "Min: " + slotMins[3] + "Max: " + slotMaxes[3] + "\nRound 3 animals: " + slotTotals[4] / 100f + "Min: " + slotMins[4] + "Max: " + slotMaxes[4] + "\nTransition 3 animals: " + slotTotals[5] / 100f + "Min: " + slotMins[5] + "Max: " + slotMaxes[5]);
   }
 
   private SonicBonusGame.Prize GetPrizeForType(SonicBonusGame.PrizeType type)
@@ -626,7 +626,7 @@ public class SonicBonusGame : MiniGameBase
       if (this._prizes[index]._prizeType == type)
         return this._prizes[index];
     }
-    return (SonicBonusGame.Prize) null;
+    return null;
   }
 
   private void SetupSonic()
@@ -653,9 +653,9 @@ public class SonicBonusGame : MiniGameBase
   public void SetupBoard(bool immediate = false)
   {
     Debug.Log("SonicBonusGame.SetupBoard: round=" + this._currentRound.ToString());
-    if ((UnityEngine.Object) this._currentBoard != (UnityEngine.Object) null && (UnityEngine.Object) this._currentBoard.gameObject != (UnityEngine.Object) null)
+    if (this._currentBoard != null && this._currentBoard.gameObject != null)
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) this._currentBoard.gameObject);
+      UnityEngine.Object.Destroy(this._currentBoard.gameObject);
       this._items.Clear();
     }
     else if (!this._shownBanner)
@@ -674,20 +674,20 @@ public class SonicBonusGame : MiniGameBase
     this._currentBoard.SetParent(this._boardRoot);
     this._currentBoard.localPosition = Vector3.zero;
     this._currentBoard.localRotation = Quaternion.identity;
-    this.OnOtherItemClicked = (Action) null;
+    this.OnOtherItemClicked = null;
     Vector3 position = this._eggmanRoot.position;
     for (int index = 0; index < this._spawnOffsets.Length; ++index)
     {
       SonicBonusItem sonicBonusItem = UnityEngine.Object.Instantiate<SonicBonusItem>(this._pickItem);
       sonicBonusItem.SetOnClick(new Action<SonicBonusItem>(this.OnItemClick));
       sonicBonusItem.SetSpriteForRound(this._currentRound, index);
-      Transform transform = ((Component) sonicBonusItem).transform;
+      Transform transform = sonicBonusItem.transform;
       transform.SetParent(this._currentBoard);
       transform.localRotation = Quaternion.identity;
       transform.localPosition = this._spawnOffsets[index];
       if (!immediate)
         sonicBonusItem._spriteT.position = position;
-      ((Component) sonicBonusItem).gameObject.SetActive(true);
+      sonicBonusItem.gameObject.SetActive(true);
       this._items.Add(sonicBonusItem);
     }
     if (this._revealedPrizes == null)
@@ -699,19 +699,19 @@ public class SonicBonusGame : MiniGameBase
       this.PlaySfx(this._capsulesAppear, 0.0f);
       DG.Tweening.Sequence sequence = DOTween.Sequence();
       for (int index = 0; index < this._items.Count; ++index)
-        sequence.Join((Tween) this._items[index]._spriteT.DOShakePosition(this._capsuleShakeTime, this._capsuleShakeStrength, this._capsuleShakeVibrato, 90f, false, true));
-      sequence.Append((Tween) DOTween.To((DOGetter<float>) (() => 0.0f), (DOSetter<float>) (t =>
+        sequence.Join(this._items[index]._spriteT.DOShakePosition(this._capsuleShakeTime, this._capsuleShakeStrength, this._capsuleShakeVibrato, 90f, false, true));
+      sequence.Append(DOTween.To(() => 0.0f, t =>
       {
         for (int index = 0; index < this._items.Count; ++index)
         {
           SonicBonusItem sonicBonusItem = this._items[index];
-          ((Component) sonicBonusItem._spriteT).transform.position = Vector3.Lerp(position, ((Component) sonicBonusItem).transform.position, t);
+          sonicBonusItem._spriteT.transform.position = Vector3.Lerp(position, sonicBonusItem.transform.position, t);
         }
-      }), 1f, 0.5f).SetEase<TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions>>(Ease.OutQuad).OnComplete<TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions>>((TweenCallback) (() =>
+      }, 1f, 0.5f).SetEase<TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions>>(Ease.OutQuad).OnComplete<TweenerCore<float, float, DG.Tweening.Plugins.Options.FloatOptions>>(() =>
       {
         this._isHandlingPick = false;
         this._isHandlingRound = false;
-      })));
+      }));
     }
     else
     {
@@ -723,29 +723,29 @@ public class SonicBonusGame : MiniGameBase
   private IEnumerator ShowPickBanner(bool immediate)
   {
     if (!immediate)
-      yield return (object) new WaitForSeconds(1.5f);
+      yield return new WaitForSeconds(1.5f);
     this._pickBanner.localScale = new Vector3(0.05f, 0.05f, 1f);
-    ((Component) this._pickBanner).gameObject.SetActive(true);
+    this._pickBanner.gameObject.SetActive(true);
     this._pickBanner.DOScale(Vector3.one, 0.1f);
     this._forceAdvance = false;
     float startTime = Time.time;
     while ((double) startTime + 2.0 > (double) Time.time && !this._forceAdvance)
-      yield return (object) null;
-    this._pickBanner.DOScale(new Vector3(0.05f, 0.05f, 1f), 0.1f).OnComplete<Tweener>((TweenCallback) (() =>
+      yield return null;
+    this._pickBanner.DOScale(new Vector3(0.05f, 0.05f, 1f), 0.1f).OnComplete<Tweener>(() =>
     {
-      ((Component) this._pickBanner).gameObject.SetActive(false);
+      this._pickBanner.gameObject.SetActive(false);
       this._shownBanner = true;
       if (!ToolTipShowDataManager.ShouldShow(ToolTipShowData.Type.SonicBonus))
         return;
       this.ShowJackpotAreaToolTip();
-    }));
+    });
   }
 
   private void PlaySfx(FCSoundClip clip, float delay = 0.0f)
   {
-    if (clip == null || !((UnityEngine.Object) clip._audioClip != (UnityEngine.Object) null))
+    if (clip == null || !(clip._audioClip != null))
       return;
-    AudioPlayer.instance.PlaySoundEffect(clip, delay, 1f, (Action<AudioSource>) null, (Action<AudioSource>) null, 0.0f, 1f, 0.0f, (Action<AudioSource>) null, AudioPlayer.SoundGroup.Important, 0.0f, false);
+    AudioPlayer.instance.PlaySoundEffect(clip, delay, 1f, null, null, 0.0f, 1f, 0.0f, null, AudioPlayer.SoundGroup.Important, 0.0f, false);
   }
 
   private IEnumerator FinishBoard()
@@ -754,26 +754,26 @@ public class SonicBonusGame : MiniGameBase
     this._isHandlingRound = true;
     // Wait for the last spin attack to finish before revealing the rest of the board.
     while (this._isHandlingPick)
-      yield return (object) null;
+      yield return null;
     Debug.Log("SonicBonusGame.FinishBoard Picks Done");
     for (int i = 0; i < this._revealedPrizes.Count; ++i)
     {
       SonicBonusPrize sonicBonusPrize = this._revealedPrizes[i];
       sonicBonusPrize.transform.DOPunchScale(Vector3.one * 0.1f, this._prizePopAnimTime, 0, 0.0f);
     }
-    yield return (object) new WaitForSeconds(this._delayBeforeAllReveal);
+    yield return new WaitForSeconds(this._delayBeforeAllReveal);
     for (int index = 0; index < this._items.Count; ++index)
     {
       SonicBonusItem sonicBonusItem = this._items[index];
-      this.SpawnNextPrize(((Component) sonicBonusItem).transform.position);
-      UnityEngine.Object.Destroy((UnityEngine.Object) ((Component) sonicBonusItem).gameObject);
+      this.SpawnNextPrize(sonicBonusItem.transform.position);
+      UnityEngine.Object.Destroy(sonicBonusItem.gameObject);
     }
     this._items.Clear();
     Debug.Log("SonicBonusGame.FinishBoard unpicked prizes shown");
     float startTime = Time.time;
     this._forceAdvance = false;
-    while ((double) startTime + (double) this._tuning._pauseAfterPrizeReveal > (double) Time.time && !this._forceAdvance)
-      yield return (object) null;
+    while ((double) startTime + this._tuning._pauseAfterPrizeReveal > (double) Time.time && !this._forceAdvance)
+      yield return null;
     this.TweenOutBoard();
     // The round continues on remaining lives, or on a jackpot even if the last pick used the final
     // life.
@@ -783,7 +783,7 @@ public class SonicBonusGame : MiniGameBase
       {
         this.ShowCrosshairs();
         this.PlaySfx(this._eggmanAttackSequence, 0.0f);
-        yield return (object) new WaitForSeconds(this._boardTweenOutTime / 2f);
+        yield return new WaitForSeconds(this._boardTweenOutTime / 2f);
       }
       if (this._eggmanHits >= this._tuning._hitsForJackpot)
       {
@@ -814,7 +814,7 @@ public class SonicBonusGame : MiniGameBase
   public void TweenOutBoard()
   {
     this.TweenOutPrizes(this._boardTweenOutTime);
-    this._currentBoard.DOScale(new Vector3(3f, 3f, 3f), this._boardTweenOutTime).OnComplete<Tweener>((TweenCallback) (() => UnityEngine.Object.Destroy((UnityEngine.Object) this._currentBoard.gameObject)));
+    this._currentBoard.DOScale(new Vector3(3f, 3f, 3f), this._boardTweenOutTime).OnComplete<Tweener>(() => UnityEngine.Object.Destroy(this._currentBoard.gameObject));
   }
 
   public void TweenOutPrizes(float time)
@@ -864,7 +864,7 @@ public class SonicBonusGame : MiniGameBase
 
   public void EggmanRootSetActive(bool active)
   {
-    ((Component) this._rac._eggmanRoot).gameObject.SetActive(active);
+    this._rac._eggmanRoot.gameObject.SetActive(active);
   }
 
   public void ForceAdvance()
@@ -877,39 +877,39 @@ public class SonicBonusGame : MiniGameBase
 
   public void DebugButtonClick(string anim)
   {
-    UnityEngine.Object.Destroy((UnityEngine.Object) this._currentBoard.gameObject);
+    UnityEngine.Object.Destroy(this._currentBoard.gameObject);
     this._anim.SetTrigger(anim);
   }
 
   private IEnumerator ScoreTallyUp()
   {
-    Core.Get<BigWinText>().StartCoins(true, new Vector3(512f, 0.0f, 0.0f), (BigWinTextTitle) null, BigWinText.BigWinType.Big, string.Empty, -1, string.Empty);
+    Core.Get<BigWinText>().StartCoins(true, new Vector3(512f, 0.0f, 0.0f), null, BigWinText.BigWinType.Big, string.Empty, -1, string.Empty);
     // Normal ends count into the total-coins balance and can be cut short; jackpot ends count into
     // the jackpot meter and then wait for a tap.
     if (this._eggmanHits < this._tuning._hitsForJackpot)
     {
-      AudioSource countUpAudioSource = (AudioSource) null;
+      AudioSource countUpAudioSource = null;
       CreditBalance totalCoinsCreditBalance = this._totalCoinsCreditBalance;
       totalCoinsCreditBalance.AddCredits((double) this._totalWinnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, this._tuning._endCountUpTime, false, false);
-      AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, this._tuning._endCountUpTime, (Action<AudioSource>) (source => countUpAudioSource = source), (Action<AudioSource>) null, 1f, false);
+      AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, this._tuning._endCountUpTime, source => countUpAudioSource = source, null, 1f, false);
       this._forceAdvance = false;
       float startTime = Time.time;
-      while ((double) startTime + (double) this._tuning._endCountUpTime > (double) Time.time)
+      while ((double) startTime + this._tuning._endCountUpTime > (double) Time.time)
       {
         if (this._forceAdvance)
         {
           this._forceAdvance = false;
           this._totalCoinsCreditBalance.StopCreditsAnimation(false);
-          if ((UnityEngine.Object) countUpAudioSource != (UnityEngine.Object) null)
+          if (countUpAudioSource != null)
             countUpAudioSource.Stop();
           break;
         }
-        yield return (object) null;
+        yield return null;
       }
       this.PlaySfx(this._bonusCountUp, 0.0f);
       startTime = Time.time;
-      while ((double) startTime + (double) this._tuning._endPauseTime > (double) Time.time && !this._forceAdvance)
-        yield return (object) null;
+      while ((double) startTime + this._tuning._endPauseTime > (double) Time.time && !this._forceAdvance)
+        yield return null;
       this._forceAdvance = false;
     }
     else
@@ -917,25 +917,25 @@ public class SonicBonusGame : MiniGameBase
       this._jackpotCoinBalance.Reset();
       CreditBalance jackpotCoinBalance = this._jackpotCoinBalance;
       jackpotCoinBalance.AddCredits((double) this._totalWinnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, this._tuning._endCountUpTime, false, false);
-      AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, this._tuning._endCountUpTime, (Action<AudioSource>) null, (Action<AudioSource>) null, 1f, false);
-      yield return (object) new WaitForSeconds(this._tuning._endCountUpTime);
+      AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, this._tuning._endCountUpTime, null, null, 1f, false);
+      yield return new WaitForSeconds(this._tuning._endCountUpTime);
       this.PlaySfx(this._bonusCountUp, 0.0f);
       this.PlaySfx(this._jackpotVo, 0.5f);
-      yield return (object) new WaitForSeconds(this._tuning._endJackpotPauseTime);
+      yield return new WaitForSeconds(this._tuning._endJackpotPauseTime);
       // After a jackpot the game waits indefinitely until ForceAdvance is called.
       while (!this._forceAdvance)
-        yield return (object) null;
+        yield return null;
       this._forceAdvance = false;
     }
-    DOTween.To((DOGetter<float>) (() => 1f), (DOSetter<float>) (a => this._uiCanvasGroup.alpha = a), 0.0f, 0.3f);
-    yield return (object) new WaitForSeconds(0.3f);
+    DOTween.To(() => 1f, a => this._uiCanvasGroup.alpha = a, 0.0f, 0.3f);
+    yield return new WaitForSeconds(0.3f);
     Core.Get<BigWinText>().StopCoins();
     this._anim.SetTrigger("TransitionOut");
   }
 
   public void OnFireworksStart()
   {
-    AudioPlayer.instance.PlaySoundEffect(this._fireworkLoop, 0.0f, 1f, (Action<AudioSource>) (src => this._fireworkSource = src), (Action<AudioSource>) null, 0.0f, 1f, 0.0f, (Action<AudioSource>) null, AudioPlayer.SoundGroup.Important, 0.0f, false);
+    AudioPlayer.instance.PlaySoundEffect(this._fireworkLoop, 0.0f, 1f, src => this._fireworkSource = src, null, 0.0f, 1f, 0.0f, null, AudioPlayer.SoundGroup.Important, 0.0f, false);
   }
 
   public void EndGameTransition()
@@ -943,30 +943,30 @@ public class SonicBonusGame : MiniGameBase
     this._rac.SwitchGroundTiles(false);
     this._rac._swapAssets.SwitchAssets(false);
     SlotMachine.instance.SetChildRendering(true);
-    if ((UnityEngine.Object) this._fireworkSource != (UnityEngine.Object) null)
+    if (this._fireworkSource != null)
     {
       this._fireworkSource.Stop();
-      this._fireworkSource = (AudioSource) null;
+      this._fireworkSource = null;
     }
     // Eggman and Sonic are returned to the parents, layer and position saved in SetupEggman and
     // SetupSonic.
     this._rac._eggmanRoot.SetParent(this._eggmanOriginalParent);
     HelperMethods.ChangeLayer(this._rac._eggmanRoot.gameObject, this._eggmanOriginalLayer, true);
-    ((Component) this._rac._eggmanRoot).gameObject.SetActive(false);
+    this._rac._eggmanRoot.gameObject.SetActive(false);
     this._rac.RestoreEggman(1f);
-    ((Component) this._rac._runnerRoot).transform.SetParent(this._sonicOriginalParent);
-    ((Component) this._rac._runnerRoot).transform.position = this._sonicOriginalPos;
+    this._rac._runnerRoot.transform.SetParent(this._sonicOriginalParent);
+    this._rac._runnerRoot.transform.position = this._sonicOriginalPos;
     this._rac.MoveAtNormalSpeed();
-    HelperMethods.ChangeLayer(((Component) this._rac._runner).gameObject, Layers.scene3dAboveId, true);
+    HelperMethods.ChangeLayer(this._rac._runner.gameObject, Layers.scene3dAboveId, true);
     ReelHolderSonicMachine.instance.ResetAfterBonus();
     bool flag = true;
     foreach (CameraAnimator camAnim in RunningAnimationController.instance._camAnims)
     {
       // Only the first camera animator triggers BonusGameEnd, so the reel animation is fired once.
       if (flag)
-        camAnim.Animate("SonicBonusExit", (Action) (() => SlotMachine.instance._reelHolderAnimator.SetTrigger("BonusGameEnd")));
+        camAnim.Animate("SonicBonusExit", () => SlotMachine.instance._reelHolderAnimator.SetTrigger("BonusGameEnd"));
       else
-        camAnim.Animate("SonicBonusExit", (Action) null);
+        camAnim.Animate("SonicBonusExit", null);
       flag = false;
     }
     this._rac._runner.SetBool("BonusGame", false);
@@ -977,7 +977,7 @@ public class SonicBonusGame : MiniGameBase
   {
     UiManager.instance._escapeKeyOverrideCb -= new Action(this.GoBackOverride);
     SlotMachine.instance.SetUiActive(true);
-    this.StartCoroutine(this.EndGame(0.0f, true, (Action) null));
+    this.StartCoroutine(this.EndGame(0.0f, true, null));
     RectTransform component = LobbyTopBar.instance.GetComponent<RectTransform>();
     component.DOAnchorPosY(component.anchoredPosition.y - 150f, 0.5f, false);
     MusicController.instance.PlayMusic(0.0f, false);
@@ -994,7 +994,7 @@ public class SonicBonusGame : MiniGameBase
     // banner has shown, with three targets queued, on a repeat item or with the tooltip open.
     if (!this._isHandlingRound && !this._isHandlingPick && this._pendingPicks == 0 && this._shownBanner && count < 3 && !alreadyClicked && !this._toolTipShowing)
       allowClick = true;
-    Debug.Log("SonicBonusGame.OnItemClick: itemIdx=" + (object) item._idx + ", allowClick=" + (object) allowClick + ", _isHandlingRound=" + (object) this._isHandlingRound + ", _isHandlingPick=" + (object) this._isHandlingPick + ", _pendingPicks=" + (object) this._pendingPicks + ", targetItemsCnt=" + (object) count + ", alreadyClicked=" + (object) alreadyClicked + ", _shownBanner=" + (object) this._shownBanner + ", _toolTipShow=" + (object) this._toolTipShowing);
+    Debug.Log("SonicBonusGame.OnItemClick: itemIdx=" + item._idx + ", allowClick=" + allowClick + ", _isHandlingRound=" + this._isHandlingRound + ", _isHandlingPick=" + this._isHandlingPick + ", _pendingPicks=" + this._pendingPicks + ", targetItemsCnt=" + count + ", alreadyClicked=" + alreadyClicked + ", _shownBanner=" + this._shownBanner + ", _toolTipShow=" + this._toolTipShowing);
     if (allowClick)
     {
       // Callbacks from earlier targets run before this item subscribes, so the new item is not
@@ -1016,7 +1016,7 @@ public class SonicBonusGame : MiniGameBase
     // Picks the hit sound by order: with 3 queued it plays index 0, then 1, then 2, so the array
     // needs at least three clips.
     FCSoundClip clip = this._sonicCapsuleHit[3 - this._targetItems.Count];
-    Action onNadoHit = (Action) (() =>
+    Action onNadoHit = () =>
     {
       this.PlaySfx(this._capsuleShake, 0.0f);
       bool validPick = false;
@@ -1030,28 +1030,28 @@ public class SonicBonusGame : MiniGameBase
       targetItem.SetTargetVisible(false);
       // Each pending pick lengthens the shake, so capsules hit in quick order pop one after
       // another by _delayBetweenCapsulePop.
-      targetItem.transform.DOShakePosition(this._tuning._shakeDuration + (float) this._pendingPicks * this._delayBetweenCapsulePop, this._tuning._shakeStrength, this._tuning._shakeVibrato, 90f, false, false).OnComplete<Tweener>((TweenCallback) (() =>
+      targetItem.transform.DOShakePosition(this._tuning._shakeDuration + this._pendingPicks * this._delayBetweenCapsulePop, this._tuning._shakeStrength, this._tuning._shakeVibrato, 90f, false, false).OnComplete<Tweener>(() =>
       {
         --this._pendingPicks;
         if (!validPick)
           return;
-        UnityEngine.Object.Destroy((UnityEngine.Object) targetItem.gameObject);
+        UnityEngine.Object.Destroy(targetItem.gameObject);
         this.SpawnNextPrize(itemPos);
-      }));
+      });
       this._targetItems.Dequeue();
       this._lastHitTime = Time.time;
       ++this._pendingPicks;
-      Debug.Log(string.Format("SonicBonusGame.onHit: valid={0} _targetItemCount={1}", (object) validPick, (object) this._targetItems.Count));
-    });
-    Action onComplete = (Action) (() =>
+      Debug.Log(string.Format("SonicBonusGame.onHit: valid={0} _targetItemCount={1}", validPick, this._targetItems.Count));
+    };
+    Action onComplete = () =>
     {
       if (this._targetItems.Count == 0)
         this._isHandlingPick = false;
-      Debug.Log(string.Format("SonicBonusGame.onComplete: _isHandlingPick={0} _targetItemCount={1}", (object) this._isHandlingPick, (object) this._targetItems.Count));
-    });
+      Debug.Log(string.Format("SonicBonusGame.onComplete: _isHandlingPick={0} _targetItemCount={1}", this._isHandlingPick, this._targetItems.Count));
+    };
     this._lastHitTime = Time.time + 1000f;
     this.PlaySfx(clip, 0.0f);
-    Debug.Log(string.Format("SonicBonusGame.JumpAtNextItem: instant={0} _targetItemCount={1}", (object) instant, (object) this._targetItems.Count));
+    Debug.Log(string.Format("SonicBonusGame.JumpAtNextItem: instant={0} _targetItemCount={1}", instant, this._targetItems.Count));
     if (instant)
     {
       this._rac.KillJumpingTween();
@@ -1077,7 +1077,7 @@ public class SonicBonusGame : MiniGameBase
       {
         // About 0.35 s after a hit the next queued capsule is attacked at once; JumpAtNextItem
         // pushes _lastHitTime 1000 s ahead so it cannot refire before the hit lands.
-        if ((double) Time.time > (double) this._lastHitTime + 0.34999999403953552)
+        if ((double) Time.time > this._lastHitTime + 0.34999999403953552)
           this.JumpAtNextItem(true);
       }
       else
@@ -1099,9 +1099,9 @@ public class SonicBonusGame : MiniGameBase
     SonicTuning.BonusPrize bonusPrize = this._prizePicks[this._currentRound].Count <= 0 ? this._prizeUnpicked[this._currentRound].Dequeue() : this._prizePicks[this._currentRound].Dequeue();
     SonicBonusGame.Prize prizeForType = this.GetPrizeForType(bonusPrize._type);
     SonicBonusPrize sonicBonusPrize = UnityEngine.Object.Instantiate<SonicBonusPrize>(prizeForType._prize);
-    ((Component) sonicBonusPrize).transform.position = spawnPos;
-    ((Component) sonicBonusPrize).transform.SetParent(this._currentBoard);
-    ((Component) sonicBonusPrize).gameObject.SetActive(true);
+    sonicBonusPrize.transform.position = spawnPos;
+    sonicBonusPrize.transform.SetParent(this._currentBoard);
+    sonicBonusPrize.gameObject.SetActive(true);
     this._revealedPrizes.Add(sonicBonusPrize);
     if (!this._isHandlingRound)
     {
@@ -1125,7 +1125,7 @@ public class SonicBonusGame : MiniGameBase
         --this._lives;
         GameObject livesObject = this._livesObjects[this._lives];
         // Lives count down, so the icon for the life just lost is activated at the new count.
-        this.TweenImage(spawnPos, livesObject.transform.position, 0.85f, sonicBonusPrize._prizeSR.sprite, (Action) (() => livesObject.SetActive(true)), true);
+        this.TweenImage(spawnPos, livesObject.transform.position, 0.85f, sonicBonusPrize._prizeSR.sprite, () => livesObject.SetActive(true), true);
       }
       if (this._prizePicks[this._currentRound].Count != 0)
         return;
@@ -1147,7 +1147,7 @@ public class SonicBonusGame : MiniGameBase
       this._eggmanHealth[index].SetActive(index < this._eggmanHits);
     this._jackpotBoxArrows.enableEmission = true;
     // The jackpot arrows emit for one second on each health update.
-    HelperMethods.CallAfterDelay((Action) (() => this._jackpotBoxArrows.enableEmission = false), 1f, false);
+    HelperMethods.CallAfterDelay(() => this._jackpotBoxArrows.enableEmission = false, 1f, false);
   }
 
   public void UpdateAnimalPrizeView(bool playSound)
@@ -1167,7 +1167,7 @@ public class SonicBonusGame : MiniGameBase
     }
     if (!playSound)
       return;
-    AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, 1f, (Action<AudioSource>) null, (Action<AudioSource>) null, 1f, false);
+    AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, 1f, null, null, 1f, false);
   }
 
   public void SetUpAllAnimalPrizesValue()
@@ -1183,7 +1183,7 @@ public class SonicBonusGame : MiniGameBase
         int num = this._currentRound - 1;
         if (num < 0)
           num = 0;
-        double multiplier = (double) this._tuning._roundMultipliers[num];
+        double multiplier = this._tuning._roundMultipliers[num];
         this._animalCoinTotals[prize._creditIndex].AddCredits(this.GetAnimalValue(prize._prizeType, multiplier), true, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, 0.0f, false, false);
       }
     }
@@ -1207,7 +1207,7 @@ public class SonicBonusGame : MiniGameBase
 
   private double GetCurrentAnimalValue(SonicBonusGame.PrizeType prizeType)
   {
-    return this.GetAnimalValue(prizeType, (double) this._tuning._roundMultipliers[this._currentRound]);
+    return this.GetAnimalValue(prizeType, this._tuning._roundMultipliers[this._currentRound]);
   }
 
   private void GivePrize(SonicTuning.BonusPrize prizeConfig, SonicBonusPrize prizeView)
@@ -1216,7 +1216,7 @@ public class SonicBonusGame : MiniGameBase
     if (currentAnimalValue <= 0.0)
       return;
     prizeView.SetPrizeText(currentAnimalValue);
-    HelperMethods.CallAfterDelay((Action) (() => this._runningCoinBalance.AddCredits(currentAnimalValue, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, 0.55f, false, false)), this._countUpDelay, false);
+    HelperMethods.CallAfterDelay(() => this._runningCoinBalance.AddCredits(currentAnimalValue, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, 0.55f, false, false), this._countUpDelay, false);
     Vector3 position = prizeView.transform.position;
     Vector3 viewportPoint = Camera3DController.instance._3DSceneOrthographic.WorldToViewportPoint(position);
     Vector3 from = CameraLocator.instance._ui.ViewportToWorldPoint(viewportPoint);
@@ -1239,7 +1239,7 @@ public class SonicBonusGame : MiniGameBase
     {
       while (this._animalValuesBoard.gameObject.activeSelf)
       {
-        yield return (object) null;
+        yield return null;
         if (this._forceAdvance)
         {
           this._anim.SetTrigger("SkipFirstIntro");
@@ -1251,7 +1251,7 @@ public class SonicBonusGame : MiniGameBase
 
   public void ShowCrosshairs()
   {
-    ((Component) this._crossHairs).gameObject.SetActive(true);
+    this._crossHairs.gameObject.SetActive(true);
     this._crossHairs.SetParent(this._t, true);
     Vector3 viewportPoint = Camera3DController.instance._3DSceneOrthographic.WorldToViewportPoint(this._eggmanHitPrizePos);
     Vector3 target = Camera3DController.instance._3DSceneAbove.ViewportToWorldPoint(viewportPoint);
@@ -1265,13 +1265,13 @@ public class SonicBonusGame : MiniGameBase
   {
     this._animalsValuesBoardBg.localScale = new Vector3(1f, 0.0f, 1f);
     this._animalsRoot.anchoredPosition3D = new Vector3(1500f, 12f, 0.0f);
-    DOTween.Sequence().Append((Tween) this._animalsValuesBoardBg.transform.DOScaleY(1f, 0.1f)).Append((Tween) this._animalsRoot.DOAnchorPosX(0.0f, 0.3f, false));
+    DOTween.Sequence().Append(this._animalsValuesBoardBg.transform.DOScaleY(1f, 0.1f)).Append(this._animalsRoot.DOAnchorPosX(0.0f, 0.3f, false));
     this._animalValuesBoard.SetActive(true);
     float waitEndTime = Time.time + 6f;
     // The value board closes after 6 s or as soon as a pick starts.
     while ((double) Time.time < (double) waitEndTime && !this._isHandlingPick)
-      yield return (object) null;
-    DOTween.Sequence().AppendCallback((TweenCallback) (() => this.PlaySfx(this._popUpClose, 0.0f))).Append((Tween) this._animalsRoot.DOAnchorPosX(-1500f, 0.3f, false)).Append((Tween) this._animalsValuesBoardBg.transform.DOScaleY(0.0f, 0.1f)).AppendCallback((TweenCallback) (() => this._animalValuesBoard.SetActive(false)));
+      yield return null;
+    DOTween.Sequence().AppendCallback(() => this.PlaySfx(this._popUpClose, 0.0f)).Append(this._animalsRoot.DOAnchorPosX(-1500f, 0.3f, false)).Append(this._animalsValuesBoardBg.transform.DOScaleY(0.0f, 0.1f)).AppendCallback(() => this._animalValuesBoard.SetActive(false));
   }
 
   private IEnumerator MoveCrosshairs(Vector3 startPos, Transform endTransform, float time)
@@ -1281,9 +1281,9 @@ public class SonicBonusGame : MiniGameBase
     // crosshairs reach the end before the loop stops.
     while ((double) t < (double) time)
     {
-      ((Component) this._crossHairs).transform.position = Vector3.Lerp(startPos, endTransform.position, t);
+      this._crossHairs.transform.position = Vector3.Lerp(startPos, endTransform.position, t);
       t += Time.deltaTime;
-      yield return (object) null;
+      yield return null;
     }
     this._crossHairs.SetParent(this._crossHairsParent);
     this._crossHairs.localPosition = Vector3.zero;
@@ -1306,23 +1306,23 @@ public class SonicBonusGame : MiniGameBase
     ParticleSystem[] componentsInChildren = this._eggmanHitFx.GetComponentsInChildren<ParticleSystem>(true);
     for (int index = 0; index < componentsInChildren.Length; ++index)
       componentsInChildren[index].enableEmission = true;
-    this._eggmanHitFx.DOJump(position, UnityEngine.Random.Range(100f, 250f), 1, 0.85f, false).OnComplete<Sequence>((TweenCallback) (() =>
+    this._eggmanHitFx.DOJump(position, UnityEngine.Random.Range(100f, 250f), 1, 0.85f, false).OnComplete<Sequence>(() =>
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.FX_Health);
+      UnityEngine.Object.Destroy(this.FX_Health);
       this.UpdateEggmanHealth();
       // The jackpot credit is tied to exactly 5 hits, not to _hitsForJackpot.
       if (this._eggmanHits == 5)
         this._runningCoinBalance.AddCredits(this.GetJackpotAmount(), false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, 1.5f, false, false);
       for (int index = 0; index < componentsInChildren.Length; ++index)
         componentsInChildren[index].enableEmission = false;
-      HelperMethods.CallAfterDelay((Action) (() => ((Component) this._eggmanHitFx).gameObject.SetActive(false)), this._hitFxHideDelay, false);
-    }));
-    ((Component) this._eggmanHitFx).gameObject.SetActive(true);
-    ((Component) this._crossHairs).gameObject.SetActive(false);
+      HelperMethods.CallAfterDelay(() => this._eggmanHitFx.gameObject.SetActive(false), this._hitFxHideDelay, false);
+    });
+    this._eggmanHitFx.gameObject.SetActive(true);
+    this._crossHairs.gameObject.SetActive(false);
     Transform hitParticles = UnityEngine.Object.Instantiate<Transform>(this._hitParticles);
     hitParticles.SetParent(this._eggmanRoot);
     hitParticles.localPosition = Vector3.zero;
-    HelperMethods.CallAfterDelay((Action) (() => UnityEngine.Object.Destroy((UnityEngine.Object) ((Component) hitParticles).gameObject)), 2f, false);
+    HelperMethods.CallAfterDelay(() => UnityEngine.Object.Destroy(hitParticles.gameObject), 2f, false);
   }
 
   public void PlayEggmanDefeatVfx()
@@ -1330,7 +1330,7 @@ public class SonicBonusGame : MiniGameBase
     Transform explosion = UnityEngine.Object.Instantiate<Transform>(this._defeatExplosionParticles);
     explosion.SetParent(this._eggmanRoot);
     explosion.localPosition = Vector3.zero;
-    HelperMethods.CallAfterDelay((Action) (() => UnityEngine.Object.Destroy((UnityEngine.Object) ((Component) explosion).gameObject)), 2f, false);
+    HelperMethods.CallAfterDelay(() => UnityEngine.Object.Destroy(explosion.gameObject), 2f, false);
   }
 
   public void TweenImage(
@@ -1344,30 +1344,30 @@ public class SonicBonusGame : MiniGameBase
     Vector3 viewportPoint = Camera3DController.instance._3DSceneOrthographic.WorldToViewportPoint(worldPos);
     Vector3 from = CameraLocator.instance._ui.ViewportToWorldPoint(viewportPoint);
     Image component = UnityEngine.Object.Instantiate<Image>(this._tweenImage).GetComponent<Image>();
-    ((Component) component).transform.SetParent(((Component) this._tweenImage).transform.parent);
-    ((Component) component).transform.position = from;
-    if ((UnityEngine.Object) customSprite != (UnityEngine.Object) null)
+    component.transform.SetParent(this._tweenImage.transform.parent);
+    component.transform.position = from;
+    if (customSprite != null)
       component.sprite = customSprite;
-    ((Component) component).gameObject.SetActive(true);
+    component.gameObject.SetActive(true);
     DG.Tweening.Sequence sequence = DOTween.Sequence();
     if (tweenStraight)
-      sequence.Append((Tween) ((Component) component).transform.DOMove(targetPos, duration, false));
+      sequence.Append(component.transform.DOMove(targetPos, duration, false));
     else
-      sequence.Append((Tween) ((Component) component).transform.DOJump(targetPos, UnityEngine.Random.Range(100f, 250f), 1, duration, false));
-    sequence.Append((Tween) ((Component) component).transform.DOScale(Vector3.one * 1.2f, 0.1f)).Append((Tween) ((Component) component).transform.DOScale(Vector3.zero, 0.2f)).SetEase<DG.Tweening.Sequence>(Ease.Linear).OnComplete<DG.Tweening.Sequence>((TweenCallback) (() =>
+      sequence.Append(component.transform.DOJump(targetPos, UnityEngine.Random.Range(100f, 250f), 1, duration, false));
+    sequence.Append(component.transform.DOScale(Vector3.one * 1.2f, 0.1f)).Append(component.transform.DOScale(Vector3.zero, 0.2f)).SetEase<DG.Tweening.Sequence>(Ease.Linear).OnComplete<DG.Tweening.Sequence>(() =>
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) ((Component) component).gameObject);
+      UnityEngine.Object.Destroy(component.gameObject);
       Action action = onComplete;
       if (action == null)
         return;
       action();
-    }));
+    });
   }
 
   protected override void OnDestroy()
   {
     base.OnDestroy();
-    SonicBonusGame.instance = (SonicBonusGame) null;
+    SonicBonusGame.instance = null;
     // Turns physics off on UiManager, undoing the Awake setting.
     UiManager._needsPhysics = false;
     UiManager.instance.SetPhysicsSettings();
@@ -1384,10 +1384,10 @@ public class SonicBonusGame : MiniGameBase
   {
     if (this._items == null || this._items.Count <= 0 || this._endingGame || this._isHandlingPick)
       return;
-    SonicBonusItem sonicBonusItem = (SonicBonusItem) null;
+    SonicBonusItem sonicBonusItem = null;
     // Loops until it draws an item not already targeted; it relies on the early return that fewer
     // than all items are targeted.
-    while ((UnityEngine.Object) sonicBonusItem == (UnityEngine.Object) null || this._targetItems.Contains(sonicBonusItem))
+    while (sonicBonusItem == null || this._targetItems.Contains(sonicBonusItem))
       sonicBonusItem = this._items.GetRandom<SonicBonusItem>();
     // When the automatic pick is refused, Escape closes the current window instead.
     if (!this.OnItemClickInternal(sonicBonusItem))
