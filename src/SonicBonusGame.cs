@@ -200,8 +200,8 @@ public class SonicBonusGame : MiniGameBase
       camAnim.Animate("SonicBonusEnter", new Action(this.StartAnimation));
     SlotMachine.instance._reelHolderAnimator.SetTrigger("BonusGameStart");
     ReelHolderSonicMachine.instance.HideVfxForBonus();
-    RectTransform component = LobbyTopBar.instance.GetComponent<RectTransform>();
-    component.DOAnchorPosY(component.anchoredPosition.y + 150f, 0.5f, false);
+    RectTransform topBarRect = LobbyTopBar.instance.GetComponent<RectTransform>();
+    topBarRect.DOAnchorPosY(topBarRect.anchoredPosition.y + 150f, 0.5f, false);
     HelperMethods.ChangeLayer(this._rac._eggmanRoot.gameObject, Layers.scene3dMidId, true);
     if (!skippingAnimations)
       AudioPlayer.instance.PlaySoundEffect(this._transitionFx, 0.0f, 1f, source => this._transitionSfxSource = source, null, 0.0f, 1f, 0.0f, null, AudioPlayer.SoundGroup.Important, 0.0f, false);
@@ -681,10 +681,10 @@ public class SonicBonusGame : MiniGameBase
       SonicBonusItem sonicBonusItem = UnityEngine.Object.Instantiate<SonicBonusItem>(this._pickItem);
       sonicBonusItem.SetOnClick(new Action<SonicBonusItem>(this.OnItemClick));
       sonicBonusItem.SetSpriteForRound(this._currentRound, index);
-      Transform transform = sonicBonusItem.transform;
-      transform.SetParent(this._currentBoard);
-      transform.localRotation = Quaternion.identity;
-      transform.localPosition = this._spawnOffsets[index];
+      Transform itemTransform = sonicBonusItem.transform;
+      itemTransform.SetParent(this._currentBoard);
+      itemTransform.localRotation = Quaternion.identity;
+      itemTransform.localPosition = this._spawnOffsets[index];
       if (!immediate)
         sonicBonusItem._spriteT.position = position;
       sonicBonusItem.gameObject.SetActive(true);
@@ -959,15 +959,15 @@ public class SonicBonusGame : MiniGameBase
     this._rac.MoveAtNormalSpeed();
     HelperMethods.ChangeLayer(this._rac._runner.gameObject, Layers.scene3dAboveId, true);
     ReelHolderSonicMachine.instance.ResetAfterBonus();
-    bool flag = true;
+    bool isFirstCamera = true;
     foreach (CameraAnimator camAnim in RunningAnimationController.instance._camAnims)
     {
       // Only the first camera animator triggers BonusGameEnd, so the reel animation is fired once.
-      if (flag)
+      if (isFirstCamera)
         camAnim.Animate("SonicBonusExit", () => SlotMachine.instance._reelHolderAnimator.SetTrigger("BonusGameEnd"));
       else
         camAnim.Animate("SonicBonusExit", null);
-      flag = false;
+      isFirstCamera = false;
     }
     this._rac._runner.SetBool("BonusGame", false);
     this._rac._runner.SetInteger("VictoryPoseIndex", 0);
@@ -978,8 +978,8 @@ public class SonicBonusGame : MiniGameBase
     UiManager.instance._escapeKeyOverrideCb -= new Action(this.GoBackOverride);
     SlotMachine.instance.SetUiActive(true);
     this.StartCoroutine(this.EndGame(0.0f, true, null));
-    RectTransform component = LobbyTopBar.instance.GetComponent<RectTransform>();
-    component.DOAnchorPosY(component.anchoredPosition.y - 150f, 0.5f, false);
+    RectTransform topBarRect = LobbyTopBar.instance.GetComponent<RectTransform>();
+    topBarRect.DOAnchorPosY(topBarRect.anchoredPosition.y - 150f, 0.5f, false);
     MusicController.instance.PlayMusic(0.0f, false);
   }
 
@@ -1180,10 +1180,10 @@ public class SonicBonusGame : MiniGameBase
         this._animalCoinTotals[prize._creditIndex].Reset();
         // Shows the previous round's multiplier, clamped to round 0, so the board starts from old
         // values before UpdateAnimalPrizeView counts up.
-        int num = this._currentRound - 1;
-        if (num < 0)
-          num = 0;
-        double multiplier = this._tuning._roundMultipliers[num];
+        int previousRound = this._currentRound - 1;
+        if (previousRound < 0)
+          previousRound = 0;
+        double multiplier = this._tuning._roundMultipliers[previousRound];
         this._animalCoinTotals[prize._creditIndex].AddCredits(this.GetAnimalValue(prize._prizeType, multiplier), true, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, 0.0f, false, false);
       }
     }
@@ -1193,15 +1193,15 @@ public class SonicBonusGame : MiniGameBase
   {
     this._forceAdvance = false;
     // A multiplier of 1 hides the multiplier label; otherwise, for example, 1.5 shows as "1.5x!".
-    float num = this._tuning._roundMultipliers[this._currentRound];
-    if (Mathf.Approximately(num, 1f))
+    float multiplier = this._tuning._roundMultipliers[this._currentRound];
+    if (Mathf.Approximately(multiplier, 1f))
     {
       this._animalValuesMultiplierRoot.gameObject.SetActive(false);
     }
     else
     {
       this._animalValuesMultiplierRoot.gameObject.SetActive(true);
-      this._animalValuesMultiplier.text = num.ToString("0.##") + "x!";
+      this._animalValuesMultiplier.text = multiplier.ToString("0.##") + "x!";
     }
   }
 
@@ -1220,9 +1220,9 @@ public class SonicBonusGame : MiniGameBase
     Vector3 position = prizeView.transform.position;
     Vector3 viewportPoint = Camera3DController.instance._3DSceneOrthographic.WorldToViewportPoint(position);
     Vector3 from = CameraLocator.instance._ui.ViewportToWorldPoint(viewportPoint);
-    Vector3 position1 = this._runningCoinBalance._coinTarget.position;
-    from.z = position1.z;
-    SpewManager.instance._pile.SetTarget(position1);
+    Vector3 coinTargetPos = this._runningCoinBalance._coinTarget.position;
+    from.z = coinTargetPos.z;
+    SpewManager.instance._pile.SetTarget(coinTargetPos);
     SpewManager.instance._pile.Explode(1f, from, "FSW", int.MaxValue);
   }
 
