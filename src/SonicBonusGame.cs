@@ -758,8 +758,7 @@ public class SonicBonusGame : MiniGameBase
     Debug.Log("SonicBonusGame.FinishBoard Picks Done");
     for (int i = 0; i < this._revealedPrizes.Count; ++i)
     {
-      SonicBonusPrize sonicBonusPrize = this._revealedPrizes[i];
-      sonicBonusPrize.transform.DOPunchScale(Vector3.one * 0.1f, this._prizePopAnimTime, 0, 0.0f);
+      this._revealedPrizes[i].transform.DOPunchScale(Vector3.one * 0.1f, this._prizePopAnimTime, 0, 0.0f);
     }
     yield return new WaitForSeconds(this._delayBeforeAllReveal);
     for (int index = 0; index < this._items.Count; ++index)
@@ -889,8 +888,7 @@ public class SonicBonusGame : MiniGameBase
     if (this._eggmanHits < this._tuning._hitsForJackpot)
     {
       AudioSource countUpAudioSource = null;
-      CreditBalance totalCoinsCreditBalance = this._totalCoinsCreditBalance;
-      totalCoinsCreditBalance.AddCredits((double) this._totalWinnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, this._tuning._endCountUpTime, false, false);
+      this._totalCoinsCreditBalance.AddCredits((double) this._totalWinnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, this._tuning._endCountUpTime, false, false);
       AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, this._tuning._endCountUpTime, source => countUpAudioSource = source, null, 1f, false);
       this._forceAdvance = false;
       float startTime = Time.time;
@@ -915,8 +913,7 @@ public class SonicBonusGame : MiniGameBase
     else
     {
       this._jackpotCoinBalance.Reset();
-      CreditBalance jackpotCoinBalance = this._jackpotCoinBalance;
-      jackpotCoinBalance.AddCredits((double) this._totalWinnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, this._tuning._endCountUpTime, false, false);
+      this._jackpotCoinBalance.AddCredits((double) this._totalWinnings, false, false, CreditBalanceModel.Giver.SlotMachineWin, string.Empty, 0.0, this._tuning._endCountUpTime, false, false);
       AudioPlayer.instance.PlaySoundEffectForTime(this._bonusCountUpLoop, this._tuning._endCountUpTime, null, null, 1f, false);
       yield return new WaitForSeconds(this._tuning._endCountUpTime);
       this.PlaySfx(this._bonusCountUp, 0.0f);
