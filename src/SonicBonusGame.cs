@@ -146,13 +146,13 @@ public class SonicBonusGame : MiniGameBase
     this._jackpotBoxArrows.enableEmission = false;
     this._toolTipButton.SetActive(false);
     this._animalValuesBoard.SetActive(false);
-    if (Brain.instance.GetGenericKeyValueCollection().ContainsKey("son_bonus_ft"))
+    if (Brain.instance.GetGenericKeyValueCollection().ContainsKey(PD_FTUE_KEY))
     {
       this._firstTimePlay = false;
     }
     else
     {
-      Brain.instance.GetGenericKeyValueCollection().Add<bool>("son_bonus_ft", true);
+      Brain.instance.GetGenericKeyValueCollection().Add<bool>(PD_FTUE_KEY, true);
       this._firstTimePlay = true;
     }
     // The first-play check above is overridden here: after this line _firstTimePlay is always
