@@ -369,9 +369,9 @@ public class SonicBonusGame : MiniGameBase
         {
           for (int index = 0; index < 3; ++index)
           {
-            // Index 4 is PrizeType.Eggman; the count is summed over every chained round to test
-            // whether the sequence reaches the jackpot.
-            if (spin._reelIndexes[index] == 4)
+            // The Eggman count is summed over every chained round to test whether the sequence
+            // reaches the jackpot.
+            if ((SonicBonusGame.PrizeType) spin._reelIndexes[index] == SonicBonusGame.PrizeType.Eggman)
               ++eggmanPicks;
           }
           spin = spin._nextSpin;
