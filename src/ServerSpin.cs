@@ -98,23 +98,23 @@ public sealed class ServerSpin
 
 	public ServerSpin(byte[] b, int i, int numReels)
 	{
-		int num = i;
+		int startIndex = i;
 		// Layout: flag/count byte, one stop byte per reel, two win-ratio bytes, free spins,
 		// FTUE/minigame byte, then the extra blocks.
-		byte b2 = b[i++];
-		_paidSpin = (((b2 >> 7) & 1) == 1);
-		byte b3 = (byte)(b2 & 0x7F);
+		byte packedByte = b[i++];
+		_paidSpin = (((packedByte >> 7) & 1) == 1);
+		byte extraBlockCount = (byte)(packedByte & 0x7F);
 		_reelIndexes = new byte[numReels];
 		for (int j = 0; j < numReels; j++)
 		{
 			_reelIndexes[j] = b[i++];
 		}
-		byte[] array = new byte[2]
+		byte[] winRatioBytes = new byte[2]
 		{
 			b[i++],
 			b[i++]
 		};
-		_winSizeRatioShort = BitConverter.ToUInt16(array, 0);
+		_winSizeRatioShort = BitConverter.ToUInt16(winRatioBytes, 0);
 		// Rereads the same two bytes straight from the buffer as a consistency check of the copied
 		// value.
 		if (BitConverter.ToUInt16(b, i - 2) != _winSizeRatioShort)
@@ -122,21 +122,21 @@ public sealed class ServerSpin
 			throw new Exception("ToUInt16");
 		}
 		_freeSpins = b[i++];
-		b2 = b[i++];
-		_isFtue = (((b2 >> 7) & 1) == 1);
-		_minigamePlays = (byte)(b2 & 0x7F);
+		packedByte = b[i++];
+		_isFtue = (((packedByte >> 7) & 1) == 1);
+		_minigamePlays = (byte)(packedByte & 0x7F);
 		// -1 means no RSM block was present.
 		_rsmSpinIndex = -1;
-		for (int k = 0; k < b3; k++)
+		for (int k = 0; k < extraBlockCount; k++)
 		{
-			byte b4 = b[i++];
-			switch (b4)
+			byte blockType = b[i++];
+			switch (blockType)
 			{
 				case 0:
 				{
-					byte b6 = b[i++];
-					_symbolReplacements = new SymbolValue[b6];
-					for (int l = 0; l < b6; l++)
+					byte replacementCount = b[i++];
+					_symbolReplacements = new SymbolValue[replacementCount];
+					for (int l = 0; l < replacementCount; l++)
 					{
 						_symbolReplacements[l] = (SymbolValue)b[i++];
 					}
@@ -151,13 +151,13 @@ public sealed class ServerSpin
 				case 3:
 				{
 					_rsmSpinIndex = b[i++];
-					byte b7 = b[i++];
-					List<int> list = new List<int>();
-					for (int m = 0; m < b7; m++)
+					byte outcomeCount = b[i++];
+					List<int> outcomeIndexes = new List<int>();
+					for (int m = 0; m < outcomeCount; m++)
 					{
-						list.Add(b[i++]);
+						outcomeIndexes.Add(b[i++]);
 					}
-					_rsmMidSpinOutcomeIndexes = list.ToArray();
+					_rsmMidSpinOutcomeIndexes = outcomeIndexes.ToArray();
 					break;
 				}
 				case 4:
@@ -166,9 +166,9 @@ public sealed class ServerSpin
 				case 5:
 				{
 					_reelShiftRemovedReel = b[i++];
-					byte b8 = b[i++];
-					_reelShiftNewReelSymbols = new SymbolValue[b8];
-					for (int n = 0; n < b8; n++)
+					byte newSymbolCount = b[i++];
+					_reelShiftNewReelSymbols = new SymbolValue[newSymbolCount];
+					for (int n = 0; n < newSymbolCount; n++)
 					{
 						_reelShiftNewReelSymbols[n] = (SymbolValue)b[i++];
 					}
@@ -177,99 +177,99 @@ public sealed class ServerSpin
 				case 6:
 				{
 					_clusterSymbol = (SymbolValue)b[i++];
-					byte b9 = b[i++];
+					byte clusterCount = b[i++];
 					_clusters = new List<SymbolPosition[]>();
-					for (int num2 = 0; num2 < b9; num2++)
+					for (int c = 0; c < clusterCount; c++)
 					{
 						// Each cluster length is read first; all column bytes then all row bytes
 						// follow as two parallel arrays shared by every cluster.
 						_clusters.Add(new SymbolPosition[b[i++]]);
 					}
-					byte b10 = b[i++];
-					byte[] array2 = new byte[b10];
-					for (int num3 = 0; num3 < b10; num3++)
+					byte positionCount = b[i++];
+					byte[] columns = new byte[positionCount];
+					for (int j = 0; j < positionCount; j++)
 					{
-						array2[num3] = b[i++];
+						columns[j] = b[i++];
 					}
-					byte[] array3 = new byte[b10];
-					for (int num4 = 0; num4 < b10; num4++)
+					byte[] rows = new byte[positionCount];
+					for (int j = 0; j < positionCount; j++)
 					{
-						array3[num4] = b[i++];
+						rows[j] = b[i++];
 					}
-					int num5 = 0;
-					for (int num6 = 0; num6 < b9; num6++)
+					int offset = 0;
+					for (int c = 0; c < clusterCount; c++)
 					{
-						for (int num7 = 0; num7 < _clusters[num6].Length; num7++)
+						for (int p = 0; p < _clusters[c].Length; p++)
 						{
-							_clusters[num6][num7] = new SymbolPosition(array2[num5 + num7], array3[num5 + num7]);
+							_clusters[c][p] = new SymbolPosition(columns[offset + p], rows[offset + p]);
 						}
-						num5 += _clusters[num6].Length;
+						offset += _clusters[c].Length;
 					}
 					break;
 				}
 				case 7:
 				{
-					byte b5 = b[i++];
-					_changedSymbols = new SymbolPosition[b5];
-					for (int num8 = 0; num8 < b5; num8++)
+					byte changedCount = b[i++];
+					_changedSymbols = new SymbolPosition[changedCount];
+					for (int j = 0; j < changedCount; j++)
 					{
-						_changedSymbols[num8] = new SymbolPosition(b[i++], b[i++]);
+						_changedSymbols[j] = new SymbolPosition(b[i++], b[i++]);
 					}
 					break;
 				}
 				case 8:
 				{
-					byte b11 = b[i++];
-					_bonusWheelSelections = new byte[b11];
-					for (int num9 = 0; num9 < b11; num9++)
+					byte selectionCount = b[i++];
+					_bonusWheelSelections = new byte[selectionCount];
+					for (int j = 0; j < selectionCount; j++)
 					{
-						_bonusWheelSelections[num9] = b[i++];
+						_bonusWheelSelections[j] = b[i++];
 					}
 					break;
 				}
 				case 9:
 				{
 					_expandReels = new byte[b[i++]];
-					for (int num11 = 0; num11 < _expandReels.Length; num11++)
+					for (int j = 0; j < _expandReels.Length; j++)
 					{
-						_expandReels[num11] = b[i++];
+						_expandReels[j] = b[i++];
 					}
 					break;
 				}
 				case 10:
 				{
-					byte b12 = b[i++];
-					_prizeIndexes = new byte[b12];
-					_bonusWheelSelections = new byte[b12];
-					for (int num12 = 0; num12 < b12; num12++)
+					byte prizeCount = b[i++];
+					_prizeIndexes = new byte[prizeCount];
+					_bonusWheelSelections = new byte[prizeCount];
+					for (int j = 0; j < prizeCount; j++)
 					{
-						_prizeIndexes[num12] = b[i++];
-						_bonusWheelSelections[num12] = b[i++];
+						_prizeIndexes[j] = b[i++];
+						_bonusWheelSelections[j] = b[i++];
 					}
 					break;
 				}
 				case 11:
 				{
-					byte b13 = b[i++];
-					_prizeIndexes = new byte[b13];
-					for (int num13 = 0; num13 < b13; num13++)
+					byte prizeCount = b[i++];
+					_prizeIndexes = new byte[prizeCount];
+					for (int j = 0; j < prizeCount; j++)
 					{
-						_prizeIndexes[num13] = b[i++];
+						_prizeIndexes[j] = b[i++];
 					}
-					byte b14 = b[i++];
-					_bonusWheelSelections = new byte[b14];
-					for (int num14 = 0; num14 < b14; num14++)
+					byte selectionCount = b[i++];
+					_bonusWheelSelections = new byte[selectionCount];
+					for (int j = 0; j < selectionCount; j++)
 					{
-						_bonusWheelSelections[num14] = b[i++];
+						_bonusWheelSelections[j] = b[i++];
 					}
 					_clusters = new List<SymbolPosition[]>();
-					byte b15 = b[i++];
-					SymbolPosition[] array4 = new SymbolPosition[b15];
-					for (int num15 = 0; num15 < b15; num15++)
+					byte positionCount = b[i++];
+					SymbolPosition[] positions = new SymbolPosition[positionCount];
+					for (int j = 0; j < positionCount; j++)
 					{
-						array4[num15] = new SymbolPosition(b[i++], b[i++]);
+						positions[j] = new SymbolPosition(b[i++], b[i++]);
 					}
-					_clusters.Add(array4);
+					_clusters.Add(positions);
 					break;
 				}
 				case 12:
@@ -282,35 +282,35 @@ public sealed class ServerSpin
 			}
 		}
 		// Bytes consumed for this spin, so the caller can step to the next one.
-		_lastSize = i - num;
+		_lastSize = i - startIndex;
 	}
 
 	public static byte[] ExtractChecksumFromBytes(byte[] bytes, int length)
 	{
-		byte[] array = new byte[8];
-		int num = 0;
+		byte[] checksum = new byte[8];
+		int i = 0;
 		// The checksum is the final eight bytes of the given length.
-		int num2 = length - 8;
-		while (num < 8)
+		int source = length - 8;
+		while (i < 8)
 		{
-			array[num] = bytes[num2];
-			num++;
-			num2++;
+			checksum[i] = bytes[source];
+			i++;
+			source++;
 		}
-		return array;
+		return checksum;
 	}
 
 	public static byte[] CreateChecksumFromBytes(byte[] bytes, int length)
 	{
 		// Overwrites the last eight bytes with 0..7 before hashing, so the input buffer is
 		// changed.
-		int num = length - 8;
-		int num2 = 0;
-		while (num < length)
+		int target = length - 8;
+		int placeholder = 0;
+		while (target < length)
 		{
-			bytes[num] = (byte)num2;
-			num++;
-			num2++;
+			bytes[target] = (byte)placeholder;
+			target++;
+			placeholder++;
 		}
 		return SimpleHash.HashConstantLength(bytes);
 	}
@@ -322,16 +322,15 @@ public sealed class ServerSpin
 		{
 			ms.WriteByte((byte)i);
 		}
-		byte[] array = SimpleHash.HashConstantLength(ms.ToArray());
+		byte[] hash = SimpleHash.HashConstantLength(ms.ToArray());
 		// The eight placeholder bytes are rewritten with the hash itself, leaving the stream
 		// position after it.
 		ms.Position = position;
-		byte[] array2 = array;
-		foreach (byte value in array2)
+		foreach (byte value in hash)
 		{
 			ms.WriteByte(value);
 		}
-		return array;
+		return hash;
 	}
 
 	public string GetJsonDump()
@@ -347,22 +346,22 @@ public sealed class ServerSpin
 	public double GetRoundedWinRatio()
 	{
 		// The ratio is stored in hundredths: 250 gives 2.5.
-		return (double)(int)(_usedAltForVerify ? _winSizeRatioAltShort : _winSizeRatioShort) / 100.0;
+		return (int)(_usedAltForVerify ? _winSizeRatioAltShort : _winSizeRatioShort) / 100.0;
 	}
 
 	public double GetRoundedWinRatioAlternate()
 	{
-		return (double)(int)_winSizeRatioAltShort / 100.0;
+		return (int)_winSizeRatioAltShort / 100.0;
 	}
 
 	public double GetRoundedWinRatioForSequence()
 	{
-		double num = GetRoundedWinRatio();
+		double total = GetRoundedWinRatio();
 		for (ServerSpin serverSpin = _nextSpin; serverSpin != null; serverSpin = serverSpin._nextSpin)
 		{
-			num += serverSpin.GetRoundedWinRatio();
+			total += serverSpin.GetRoundedWinRatio();
 		}
-		return num;
+		return total;
 	}
 
 	public void VerifyWinRatio(double winRatio, bool useAltWinRatio = false)
@@ -373,17 +372,17 @@ public sealed class ServerSpin
 		}
 		// Rounds to hundredths and clamps to the ushort range: 3.456 becomes 346.
 		ushort val = (ushort)Math.Min(Math.Round(winRatio * 100.0), 65535.0);
-		string text = null;
+		string details = null;
 		string sub = null;
-		ushort num = useAltWinRatio ? _winSizeRatioAltShort : _winSizeRatioShort;
+		ushort expected = useAltWinRatio ? _winSizeRatioAltShort : _winSizeRatioShort;
 		// Remembered so GetRoundedWinRatio later reports the same field that was checked.
 		_usedAltForVerify = useAltWinRatio;
-		if (val != num)
+		if (val != expected)
 		{
 			string currentSpinReelIndexes = ServerSpinsManager.GetCurrentSpinReelIndexes();
-			text = "theme=" + SlotMachine.instance._themeId + ", idx=" + _idx + ", seqIdx=" + _sequenceIdx + ", ftue=" + ServerSpinsManager.InFtueSpins + ", reelIndexes=" + currentSpinReelIndexes;
+			details = "theme=" + SlotMachine.instance._themeId + ", idx=" + _idx + ", seqIdx=" + _sequenceIdx + ", ftue=" + ServerSpinsManager.InFtueSpins + ", reelIndexes=" + currentSpinReelIndexes;
 			sub = "ServerSpin.VerifyWinRatio";
-			FC.Debug.LogError("ServerSpin.VerifyWinRatio: Mismatch! expected=" + num + " actual=" + val + ", " + text);
+			FC.Debug.LogError("ServerSpin.VerifyWinRatio: Mismatch! expected=" + expected + " actual=" + val + ", " + details);
 			if (_sequenceIdx > 0)
 			{
 				ServerSpin spinAtIndex = ServerSpinsManager.GetSpinAtIndex(_idx);
@@ -404,11 +403,11 @@ public sealed class ServerSpin
 		if (Brain._trackEverySpin)
 		{
 			TrackingEvent trackingEvent = new TrackingEvent(TrackingEventCategory.debug, TrackingEventType.verbose);
-			trackingEvent.val = num;
+			trackingEvent.val = expected;
 			trackingEvent.val2 = val;
 			trackingEvent.sub6 = sub;
 			trackingEvent.success = false;
-			trackingEvent.txt_val = text;
+			trackingEvent.txt_val = details;
 			TrackingEngine.UploadEvent(trackingEvent, true);
 		}
 	}
