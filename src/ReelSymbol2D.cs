@@ -140,7 +140,7 @@ public sealed class ReelSymbol2D : ReelSymbol
 		this._TallPosX = newSprite._tallSymbolPositionX;
 		this._TallSymbolHeight = ((this._TallPos <= -1) ? 0 : newSprite._tallSymbolHeight);
 		Vector3 localPosition = Vector3.zero;
-		bool flag = false;
+		bool isTallAnchor = false;
 		// Only the anchor cell of a tall symbol gets a graphic. Cells offset sideways (_TallPosX >
 		// 0) or below the top (_TallPos > 0) return null and stay empty; the anchor's graphic
 		// spans them.
@@ -155,7 +155,7 @@ public sealed class ReelSymbol2D : ReelSymbol
 				return null;
 			}
 			localPosition = ReelSymbol2D.LocalPositionForTallPosition(this._TallPos, this._TallSymbolHeight, this._SymbolHeight, this._TallPosX, this._SymbolWidth);
-			flag = true;
+			isTallAnchor = true;
 		}
 		SymbolAnimation symbolAnimation;
 		if (newSprite._symbolStaticPrefab != null)
@@ -170,10 +170,10 @@ public sealed class ReelSymbol2D : ReelSymbol
 		// 2. A height past the array end logs an error and keeps the default graphic.
 		if (this._TallSymbolHeight > 0 && newSprite._dynamicHeightTallSymbols != null && newSprite._dynamicHeightTallSymbols.Length > 0)
 		{
-			int num = this._TallSymbolHeight - 1;
-			if (num < newSprite._dynamicHeightTallSymbols.Length)
+			int heightIndex = this._TallSymbolHeight - 1;
+			if (heightIndex < newSprite._dynamicHeightTallSymbols.Length)
 			{
-				symbolAnimation = newSprite._dynamicHeightTallSymbols[num];
+				symbolAnimation = newSprite._dynamicHeightTallSymbols[heightIndex];
 			}
 			else
 			{
@@ -202,7 +202,7 @@ public sealed class ReelSymbol2D : ReelSymbol
 			fromPool._t.localPosition -= new Vector3(0f, 0f, 50f + newSprite._zOffset);
 		}
 		fromPool._t.localScale = Vector3.one;
-		if (flag)
+		if (isTallAnchor)
 		{
 			fromPool.name = "tall-static-animation";
 			this._AttachedTallSymbol = fromPool;
@@ -217,15 +217,15 @@ public sealed class ReelSymbol2D : ReelSymbol
 
 	public void SetTemporarySymbol(SymbolAnimation prefab)
 	{
-		Transform parent = FCUtils.InstantiateAsChild(prefab._t, this._SymbolRoot, true);
-		SymbolAnimation component = parent.GetComponent<SymbolAnimation>();
-		this._symbolAnimation = component;
-		HelperMethods.ChangeLayer(component.gameObject, Layers.symbolsLayerMask, true);
-		component._t.parent = this._SymbolRoot;
-		component._t.localPosition = Vector3.zero;
-		component._t.localEulerAngles = Vector3.zero;
-		component._t.localScale = Vector3.one;
-		component.name = "static-animation";
+		Transform instantiated = FCUtils.InstantiateAsChild(prefab._t, this._SymbolRoot, true);
+		SymbolAnimation tempAnimation = instantiated.GetComponent<SymbolAnimation>();
+		this._symbolAnimation = tempAnimation;
+		HelperMethods.ChangeLayer(tempAnimation.gameObject, Layers.symbolsLayerMask, true);
+		tempAnimation._t.parent = this._SymbolRoot;
+		tempAnimation._t.localPosition = Vector3.zero;
+		tempAnimation._t.localEulerAngles = Vector3.zero;
+		tempAnimation._t.localScale = Vector3.one;
+		tempAnimation.name = "static-animation";
 		this._symbolAnimation.Attached(this);
 		this._tempAnimSet = true;
 	}
@@ -331,7 +331,7 @@ public sealed class ReelSymbol2D : ReelSymbol
 		}
 		// A negative xpos clamps to 0, so x is xpos * symbolWidth only for xpos >= 0. For example,
 		// xpos 2 gives two symbol widths to the right.
-		result.x = (float)Mathf.Clamp(xpos, 0, xpos) * symbolWidth;
+		result.x = Mathf.Clamp(xpos, 0, xpos) * symbolWidth;
 		return result;
 	}
 
@@ -372,7 +372,7 @@ public sealed class ReelSymbol2D : ReelSymbol
 	{
 		// Vertical offset of the expand effect relative to this cell. For example, expSymbolPos 0
 		// gives -1 symbol height, and 2 gives +1.
-		float num = (float)(expSymbolPos - 1) * this._SymbolHeight;
+		float yOffset = (expSymbolPos - 1) * this._SymbolHeight;
 		if (this._SpriteData._expandingSymbolAnimation != null && this._animationHolder != null)
 		{
 			this._expandingSymbolAnimation = UnityEngine.Object.Instantiate<SymbolAnimation>(this._SpriteData._expandingSymbolAnimation);
@@ -382,7 +382,7 @@ public sealed class ReelSymbol2D : ReelSymbol
 			}
 			HelperMethods.ChangeLayer(this._expandingSymbolAnimation.gameObject, Layers.symbolsLayerMask, true);
 			this._expandingSymbolAnimation._t.parent = this._animationHolder;
-			this._expandingSymbolAnimation._t.localPosition = new Vector3(0f, num, -300f);
+			this._expandingSymbolAnimation._t.localPosition = new Vector3(0f, yOffset, -300f);
 			this._isExpanded = true;
 		}
 		if (this._animationHolder != null)
@@ -404,10 +404,10 @@ public sealed class ReelSymbol2D : ReelSymbol
 				Vector3 position = this._animationHolder.transform.position;
 				position.z = -80f;
 				expandingFx.transform.position = position;
-				ExpandController component = expandingFx.GetComponent<ExpandController>();
-				if (component != null)
+				ExpandController expandController = expandingFx.GetComponent<ExpandController>();
+				if (expandController != null)
 				{
-					component.Animate(animTime, num);
+					expandController.Animate(animTime, yOffset);
 				}
 			}
 			// The effect object is removed after a fixed 2 seconds, whatever animTime is.
@@ -588,17 +588,17 @@ public sealed class ReelSymbol2D : ReelSymbol
 			}
 			if (this._TallPosX <= 0)
 			{
-				bool flag = true;
+				bool hideSymbol = true;
 				// With a small per-cell animation the static graphic stays visible under it.
 				if (this._symbolAnimation != null && this._symbolAnimation._smallAnimForTallSymbol != null)
 				{
 					source = OffScreenCameras.AnimationSource.Small;
-					flag = false;
+					hideSymbol = false;
 				}
 				this.StopCoroutines();
 				// A dummy expand replaces the normal animation with the expanding one set by
 				// SetExpandAnimation.
-				base.StartCoroutine(this.PlayCustomAnimationCor(source, state, (!this._dummyExpand) ? null : this._expandingSymbolAnimation, animTime, showFrame, flag));
+				base.StartCoroutine(this.PlayCustomAnimationCor(source, state, (!this._dummyExpand) ? null : this._expandingSymbolAnimation, animTime, showFrame, hideSymbol));
 			}
 		}
 	}
@@ -706,10 +706,10 @@ public sealed class ReelSymbol2D : ReelSymbol
 			result.transform.parent = base.transform;
 			result.transform.localPosition = new Vector3(0f, 0f, 0f);
 			result.transform.localScale = Vector3.one;
-			ColorableObject component = result.GetComponent<ColorableObject>();
-			if (component != null && instance._themeConfig._useCustomPaylinesColor)
+			ColorableObject colorable = result.GetComponent<ColorableObject>();
+			if (colorable != null && instance._themeConfig._useCustomPaylinesColor)
 			{
-				component._color = instance._themeConfig._customPaylinesColor;
+				colorable._color = instance._themeConfig._customPaylinesColor;
 			}
 		}
 		return result;
