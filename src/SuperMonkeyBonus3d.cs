@@ -723,11 +723,11 @@ public class SuperMonkeyBonus3d : MiniGameBase {
             _roundBonusText.text = "ROUND " + (_survivorRound+1) + " BONUS";
         }
 
-        string text = string.Format("{0:N0}x", teamPoints ? _teamPoints : points);
+        string multiplierLabel = string.Format("{0:N0}x", teamPoints ? _teamPoints : points);
         if (teamPoints) {
             _heroBanner.SetActive(false);
             _rainbow.SetActive(false);
-            AnimateTeamPanelWithDelay(1, text);
+            AnimateTeamPanelWithDelay(1, multiplierLabel);
         }
         else {
             _teamBanner.SetActive(false);
@@ -737,7 +737,7 @@ public class SuperMonkeyBonus3d : MiniGameBase {
             Vector3 start = _floatingText.transform.position + new Vector3(0, -30, 0);
             Vector3 end = (teamPoints ? _teamMultTransform.position : _heroMultTransform.position) + new Vector3(30, 0, 0);
             AnimateScorePanelWithDelay(1.2f, teamPoints);
-            AnimateMultiplierText(_multiplierTextPrefab, start, end, text);
+            AnimateMultiplierText(_multiplierTextPrefab, start, end, multiplierLabel);
             _endRoundPanel._root.SetActive(true);
             _endRoundPanel._round.text = (_currentRound+1).ToString();
             DOVirtual.DelayedCall(2f, () => {
