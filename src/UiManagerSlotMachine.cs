@@ -309,7 +309,7 @@ public class UiManagerSlotMachine : MonoBehaviour
 			GameObject vfx = Brain._widescreen ? _gameSettings._footprint.fxAutoSpin : _gameSettings._footprint.fxAutoSpinTablet;
 			if (vfx != null)
 			{
-				var go = (GameObject)Instantiate(vfx);
+				var go = Instantiate(vfx);
 				go.transform.SetParent(_spinButton.transform, false);
 				go.transform.localPosition = Vector3.zero;
 				go.transform.localScale = Vector3.one;
@@ -330,7 +330,7 @@ public class UiManagerSlotMachine : MonoBehaviour
 			GameObject vfx = Brain._widescreen ? _gameSettings._footprint.fxAutoSpinEnabled : _gameSettings._footprint.fxAutoSpinEnabledTablet;
 			if (vfx != null)
 			{
-				var go = (GameObject)Instantiate(vfx);
+				var go = Instantiate(vfx);
 				go.transform.SetParent(_spinButton.transform, false);
 				go.transform.localPosition = Vector3.zero;
 				go.transform.localScale = Vector3.one;
@@ -373,13 +373,13 @@ public class UiManagerSlotMachine : MonoBehaviour
 	{
 		if(_payoutBoxLabel != null)
 		{
-			string text = LAST_WIN;
+			string label = LAST_WIN;
 			// The total label appears only once a free-spin run is under way. On the spin that
 			// first awards free spins, _prevNumFreeSpins is 0 and "Last Win" stays.
 			if(_slotMachine._model._isFreeSpinningOrWonFreeSpins && _slotMachine._prevNumFreeSpins != 0)
-				text = TOTAL_WIN;
+				label = TOTAL_WIN;
 
-			_payoutBoxLabel.text = text;
+			_payoutBoxLabel.text = label;
 		}
 
 		FCUtils.SafeSetStatus(_idleVfx, false);
