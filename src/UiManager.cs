@@ -1181,7 +1181,7 @@ public class UiManager : MonoBehaviour
 		else {
 			// Passing the existing instance reuses it rather than creating a second options
 			// window.
-			request = new WindowRequest((WindowV2)OptionsScreen.instance, _footprint.options, 100, null);
+			request = new WindowRequest(OptionsScreen.instance, _footprint.options, 100, null);
 		}
 		WindowManager.instance.TryShowWindow(request, BusyBehaviour.ThrowAway);
 	}
@@ -1203,7 +1203,7 @@ public class UiManager : MonoBehaviour
 			request = new WindowRequest(_footprint.globalSidebar, 100, SidebarSetup);
 		}
 		else {
-			request = new WindowRequest((WindowV2)Sidebar.instance, _footprint.globalSidebar, 100, SidebarSetup);
+			request = new WindowRequest(Sidebar.instance, _footprint.globalSidebar, 100, SidebarSetup);
 		}
 		WindowManager.instance.TryShowWindow(request, BusyBehaviour.ThrowAway);
 	}
