@@ -870,7 +870,7 @@ public class SuperMonkeyBonusTriggerView : MonoBehaviour
                 _sm._reelHolderAnimator.SetTrigger("Respin");
                 Instantiate(_respinLeavesFallingVfx);
                 Instantiate(_respinBallHitVfx, impactPos, _respinBallHitVfx.transform.localRotation);
-                _activeRespinOutline = Instantiate(_respinReelOutlineVfx, ReelManagerView.instance.GetReelPosition(reelId), _respinReelOutlineVfx.transform.localRotation) as GameObject;
+                _activeRespinOutline = Instantiate(_respinReelOutlineVfx, ReelManagerView.instance.GetReelPosition(reelId), _respinReelOutlineVfx.transform.localRotation);
                 _activeRespinOutline.transform.SetParent(_sm._reelsHolder);
                 _activeRespinOutineMR = _activeRespinOutline.GetComponentInChildren<MeshRenderer>();
 
