@@ -56,7 +56,7 @@ public class FCArrayQueue<T> where T : class
 			return null;
 		}
 
-		T obj = _queue[_currentOldestIdx];
+		T oldest = _queue[_currentOldestIdx];
 		_currentSize--;
 		_queue[_currentOldestIdx] = null;
 		_currentOldestIdx++;
@@ -65,7 +65,7 @@ public class FCArrayQueue<T> where T : class
 			_currentOldestIdx = 0;
 		}
 		
-		return obj;
+		return oldest;
 	}
 	
 	public T Peek()
@@ -81,11 +81,11 @@ public class FCArrayQueue<T> where T : class
 		{
 			return null;
 		}
-		T obj1 = Dequeue();
+		T oldest = Dequeue();
 		// Saves the slot of the second item so the first can be put back there.
 		int idx = _currentOldestIdx;
-		T obj0 = Dequeue();
-		_queue[idx] = obj1;
+		T second = Dequeue();
+		_queue[idx] = oldest;
 		_currentSize++;
 		// Steps the oldest index back one slot, wrapping to the end, to point at the restored
 		// first item.
@@ -94,7 +94,7 @@ public class FCArrayQueue<T> where T : class
 		{
 			_currentOldestIdx = _maxSize - 1;
 		}
-		return obj0;
+		return second;
 	}
 
 	// get the nth element from the queue, without dequeuing
@@ -154,7 +154,7 @@ public class FCArrayQueue<T> where T : class
 			for (int i=0; i < _maxSize; i++)
 			{
 				T o = _queue[i];
-				if ((object)o != null)
+				if (o != null)
 				{
 					if (_currentOldestIdx == -1)
 					{
