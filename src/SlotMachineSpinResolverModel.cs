@@ -111,28 +111,28 @@ public class SlotMachineSpinResolverModel
 		/// </summary>
 		public int NumSubstitutionsOnLeft(SymbolValue symbol, int count)
 		{
-			int num = 0;
+			int substitutions = 0;
 			for (int i = 0; i < _symbols.Length; i++)
 			{
 				if (_reels[i] < count && IsSubstitution(i, symbol))
 				{
-					num++;
+					substitutions++;
 				}
 			}
-			return num;
+			return substitutions;
 		}
 
 		public int NumSubstitutionsOnAny(SymbolValue symbol, List<SymbolPosition> positions)
 		{
-			int num = 0;
+			int substitutions = 0;
 			for (int i = 0; i < _symbols.Length; i++)
 			{
 				if (IsSubstitution(i, symbol) && positions.Exists(p => p._reel == _reels[i] && p._position == _positions[i]))
 				{
-					num++;
+					substitutions++;
 				}
 			}
-			return num;
+			return substitutions;
 		}
 
 		public int NumActiveSubstitutions(PaylineResult result, SymbolValue symbol)
