@@ -276,12 +276,12 @@ public class SlotMachine : MonoBehaviour
 		if (_gameSettings._isSegaOrAtlanta)
 			_go.AddComponent<NextRewardSliderManager>();
 
-		_symbolCollectionManager = (SymbolCollectionManager)Instantiate(_symbolCollectionManagerPrefab);
+		_symbolCollectionManager = Instantiate(_symbolCollectionManagerPrefab);
 		_symbolCollectionManager.transform.parent = _t;
 
 		if (_symbolLandAnimationPrefab != null)
 		{
-			SymbolLandAnimation landAnim = (SymbolLandAnimation)Instantiate(_symbolLandAnimationPrefab);
+			SymbolLandAnimation landAnim = Instantiate(_symbolLandAnimationPrefab);
 			landAnim.transform.parent = _t;
 		}
 
@@ -427,7 +427,7 @@ public class SlotMachine : MonoBehaviour
 	void CreateRegularWinMessages()
 	{
 		if (_regularWinMessagesPrefab != null)
-			_regularWinMessages = (RegularWinMessages)Instantiate(_regularWinMessagesPrefab);
+			_regularWinMessages = Instantiate(_regularWinMessagesPrefab);
 	}
 
 	public void LoadSlotMachine()
@@ -478,7 +478,7 @@ public class SlotMachine : MonoBehaviour
 
 		if (_themeConfig._themeSpecificUIObjectPrefab != null)
 		{
-			_themeSpecificUIObject = (GameObject)Instantiate(_themeConfig._themeSpecificUIObjectPrefab);
+			_themeSpecificUIObject = Instantiate(_themeConfig._themeSpecificUIObjectPrefab);
 			_themeSpecificUIObject.transform.parent = transform;
 			_renderingChildren.Add(_themeSpecificUIObject); // save reference to ui object which is not a child of UiManager._canvas
 		}
@@ -1779,7 +1779,7 @@ public class SlotMachine : MonoBehaviour
 		// At most one free spin effect exists at a time.
 		if (freeSpinEffectPrefab != null && _currentFreeSpinEffect == null)
 		{
-			_currentFreeSpinEffect = (Transform)Instantiate(freeSpinEffectPrefab);
+			_currentFreeSpinEffect = Instantiate(freeSpinEffectPrefab);
 			_currentFreeSpinEffect.parent = transform;
 			_currentFreeSpinEffect.position = _reelsHolder.position;
 			return true;
