@@ -96,7 +96,7 @@ public static class Core {
   public static T GetOrFind<T>() where T : UnityEngine.Object {
     var ret = GetInternal<T>();
     if(ret == null) {
-      ret = UnityEngine.Object.FindObjectOfType<T>() as T;
+      ret = UnityEngine.Object.FindObjectOfType<T>();
       if(ret != null) {
         Register<T>(ret, false);
       }
@@ -114,14 +114,14 @@ public static class Core {
   }
   
   static T GetInternal<T>() {
-    object obj = null;
-    _subsystems.TryGetValue( typeof(T), out obj);
-    return (T)obj;
+    object subsystem = null;
+    _subsystems.TryGetValue( typeof(T), out subsystem);
+    return (T)subsystem;
   }
 
   static object GetInternal(Type type) {
-    object obj = null;
-    _subsystems.TryGetValue( type, out obj);
-    return obj;
+    object subsystem = null;
+    _subsystems.TryGetValue( type, out subsystem);
+    return subsystem;
   }
 }
