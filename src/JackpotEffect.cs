@@ -71,19 +71,19 @@ public class JackpotEffect : MonoBehaviour
 		{
 			this._jackpotSymbols[j].transform.localScale = Vector3.zero;
 		}
-		int num = this._jackpotSymbols.Length;
-		this._symbolHighlightsMats = new Material[num];
-		for (int k = 0; k < num; k++)
+		int symbolCount = this._jackpotSymbols.Length;
+		this._symbolHighlightsMats = new Material[symbolCount];
+		for (int k = 0; k < symbolCount; k++)
 		{
-			Renderer component = this._jackpotSymbols[k].GetComponent<Renderer>();
+			Renderer symbolRenderer = this._jackpotSymbols[k].GetComponent<Renderer>();
 			// Each symbol gets its own copy of the material so the shader values set in
 			// AnimateSymbolHighlight affect only that symbol; OnDestroy frees these copies.
-			Material material = new Material(component.sharedMaterial);
+			Material material = new Material(symbolRenderer.sharedMaterial);
 			material.hideFlags = HideFlags.DontSave;
 			material.shader = this._shader;
 			material.SetTexture("_MaskTex", this._mask);
 			this._symbolHighlightsMats[k] = material;
-			component.sharedMaterial = this._symbolHighlightsMats[k];
+			symbolRenderer.sharedMaterial = this._symbolHighlightsMats[k];
 			// Needs the second UV set from the sprite, which the mask shader uses for the
 			// highlight.
 			this._jackpotSymbols[k].SetUv2 = true;
@@ -218,8 +218,8 @@ public class JackpotEffect : MonoBehaviour
 		if (this._symbolHighlightsMats != null)
 		{
 			int i = 0;
-			int num = this._symbolHighlightsMats.Length;
-			while (i < num)
+			int matCount = this._symbolHighlightsMats.Length;
+			while (i < matCount)
 			{
 				if (this._symbolHighlightsMats[i] != null)
 				{
