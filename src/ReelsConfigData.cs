@@ -18,9 +18,9 @@ public class ReelsConfigData : MonoBehaviour
 	
 	private void Start()
 	{
-		if ((UnityEngine.Object)instance != (UnityEngine.Object)null)
+		if (instance != null)
 		{
-			Debug.LogError((object)"Multiple ReelsConfigData instances");
+			Debug.LogError("Multiple ReelsConfigData instances");
 		}
 		// A second instance logs an error but still replaces the first.
 		instance = this;
@@ -31,7 +31,7 @@ public class ReelsConfigData : MonoBehaviour
 	{
 		while (!Brain.FullyLoaded)
 		{
-			yield return (object)1;
+			yield return 1;
 		}
 		// The cache only exists once loading finishes, so GetConfig before then has no dictionary
 		// to read.
@@ -45,7 +45,7 @@ public class ReelsConfigData : MonoBehaviour
 		{
 			return this._configDict[configType];
 		}
-		string text = string.Empty;
+		string resourcePath = string.Empty;
 		// Game-settings overrides are checked first; the serialized defaults are only consulted
 		// when no override path is found. The last matching entry wins in both lists.
 		PrefabFootprintConfig.CustomReelsConfigs[] customReelsConfigs = GameSettings.instance._footprint.customReelsConfigs;
@@ -53,34 +53,34 @@ public class ReelsConfigData : MonoBehaviour
 		{
 			for (int i = 0; i < customReelsConfigs.Length; i++)
 			{
-				PrefabFootprintConfig.CustomReelsConfigs customReelsConfigs2 = customReelsConfigs[i];
-				if (customReelsConfigs2.configType == configType)
+				PrefabFootprintConfig.CustomReelsConfigs overrideEntry = customReelsConfigs[i];
+				if (overrideEntry.configType == configType)
 				{
-					text = customReelsConfigs2.reelsConfigResourcePath;
+					resourcePath = overrideEntry.reelsConfigResourcePath;
 				}
 			}
 		}
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(resourcePath))
 		{
 			for (int j = 0; j < this._defaultReelsConfigs.Length; j++)
 			{
-				PrefabFootprintConfig.CustomReelsConfigs customReelsConfigs3 = this._defaultReelsConfigs[j];
-				if (customReelsConfigs3.configType == configType)
+				PrefabFootprintConfig.CustomReelsConfigs defaultEntry = this._defaultReelsConfigs[j];
+				if (defaultEntry.configType == configType)
 				{
-					text = customReelsConfigs3.reelsConfigResourcePath;
+					resourcePath = defaultEntry.reelsConfigResourcePath;
 				}
 			}
 		}
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(resourcePath))
 		{
-			ReelsConfigAsset reelsConfigAsset = Resources.Load(text) as ReelsConfigAsset;
+			ReelsConfigAsset reelsConfigAsset = Resources.Load(resourcePath) as ReelsConfigAsset;
 			if (reelsConfigAsset == null)
 			{
-				Debug.LogError((object)("Cannot find reels config for type in resources " + configType));
+				Debug.LogError("Cannot find reels config for type in resources " + configType);
 			}
 			else
 			{
-				Debug.Log((object)("Loading reels config: " + text));
+				Debug.Log("Loading reels config: " + resourcePath);
 				reelsConfigAsset._reelsConfig.Init();
 				if (this._configDict.ContainsKey(configType))
 				{
@@ -96,7 +96,7 @@ public class ReelsConfigData : MonoBehaviour
 		}
 		else
 		{
-			Debug.LogError((object)("Cannot find reels config for type " + configType));
+			Debug.LogError("Cannot find reels config for type " + configType);
 			return null;
 		}
 		// Reached only when a path was found but the asset did not load.
