@@ -111,16 +111,16 @@ public class PrizePoolSlideout : MonoBehaviour
 			TournamentPayoutLevel tournamentPayoutLevel = payouts[i];
 			if (i >= _activeRows.Count)
 			{
-				PrizePoolRow component = UnityEngine.Object.Instantiate(_rowPrefab).GetComponent<PrizePoolRow>();
-				RectTransform component2 = component.GetComponent<RectTransform>();
-				component2.SetParent(_contentPanel, false);
-				_activeRows.Add(component);
+				PrizePoolRow row = UnityEngine.Object.Instantiate(_rowPrefab).GetComponent<PrizePoolRow>();
+				RectTransform rowRect = row.GetComponent<RectTransform>();
+				rowRect.SetParent(_contentPanel, false);
+				_activeRows.Add(row);
 				// A divider follows every row but the last; 4 payouts give 4 rows and 3 dividers.
 				if (i < payouts.Length - 1)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(_divider);
-					gameObject.transform.SetParent(_contentPanel, false);
-					gameObject.SetActive(true);
+					GameObject divider = UnityEngine.Object.Instantiate(_divider);
+					divider.transform.SetParent(_contentPanel, false);
+					divider.SetActive(true);
 				}
 			}
 			PrizePoolRow prizePoolRow = _activeRows[i];
@@ -133,9 +133,9 @@ public class PrizePoolSlideout : MonoBehaviour
 	{
 		// Destroy is deferred to the end of the frame, so the rows are forgotten right away and
 		// new ones are appended instead.
-		for (int num = _contentPanel.childCount - 1; num >= 0; num--)
+		for (int i = _contentPanel.childCount - 1; i >= 0; i--)
 		{
-			UnityEngine.Object.Destroy(_contentPanel.GetChild(num).gameObject);
+			UnityEngine.Object.Destroy(_contentPanel.GetChild(i).gameObject);
 		}
 		_activeRows.Clear();
 	}
