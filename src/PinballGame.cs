@@ -127,7 +127,7 @@ public class PinballGame : MiniGameBase
 
     private void CreateBall(Transform start)
     {
-        var ball = Instantiate(_ballPrefab, start.position, start.rotation) as Transform;
+        var ball = Instantiate(_ballPrefab, start.position, start.rotation);
         _ball = ball.GetComponent<PinballBall>();
         _ball.OnPrizeHit += BallOnPrizeHit;
         _ball.OnDie += BallOnDie;
@@ -245,11 +245,11 @@ public class PinballGame : MiniGameBase
                 break;
             case TreasurePrizeType.FreeSpins :
                 result._freeSpins += prize.GetValue();
-                var text = string.Format("+1 {0} FREE SPIN{1}", 
+                var freeSpinsText = string.Format("+1 {0} FREE SPIN{1}", 
                     prize.GetValue().ToString("N0"),
                     prize.GetValue() > 1 ? "S" : string.Empty);
 
-                ShowScore(prize.transform, text);
+                ShowScore(prize.transform, freeSpinsText);
                 _ui.SetFreeSpins(result._freeSpins);
                
                     prize.IncNumberOfCollisions();
@@ -382,7 +382,7 @@ public class PinballGame : MiniGameBase
 
     private void ShowScore(Vector3 at, string text)
     {
-        var score = Instantiate(_scorePrefab, at, Quaternion.identity) as ScoreAnimator;
+        var score = Instantiate(_scorePrefab, at, Quaternion.identity);
         if(score != null)
         {
             score.Animate(text, _env._cameras._camOverlay);
