@@ -66,7 +66,7 @@ public sealed class CustomBonusFromSymbolsView : MonoBehaviour
 			var reelSymbol = ReelManagerView.instance.GetSymbols(w._reel)[w._position];
 			reelSymbol.HideSymbol();
 
-			Transform inst = Instantiate(_symbolPrefab, reelSymbol._SymbolRoot.position + offset, Quaternion.identity) as Transform;
+			Transform inst = Instantiate(_symbolPrefab, reelSymbol._SymbolRoot.position + offset, Quaternion.identity);
 			inst.parent = SlotMachine.instance._reelsHolder;
 			inst.localScale = Vector3.one;
 			var anim = inst.GetComponentInChildren<CustomBonusFromSymbolsAnimator>();
