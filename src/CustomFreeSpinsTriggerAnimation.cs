@@ -36,7 +36,7 @@ public class CustomFreeSpinsTriggerAnimation : MonoBehaviour
 		if (_animationPrefab != null)
 		{
 			Vector3 pos = new Vector3(_slotMachine._reelsHolder.position.x, _slotMachine._reelsHolder.position.y, 0f);
-			_animation = Instantiate(_animationPrefab, pos, Quaternion.identity) as Transform;
+			_animation = Instantiate(_animationPrefab, pos, Quaternion.identity);
 			_animation.parent = transform;
 
 			// The effect is removed after 3 seconds whatever its own length.
