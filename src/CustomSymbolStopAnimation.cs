@@ -162,7 +162,7 @@ public class CustomSymbolStopAnimation : MonoBehaviour {
             GameObject go = null;
 
             if (_animation != null) {
-                Transform t = Instantiate(_animation) as Transform;
+                Transform t = Instantiate(_animation);
                 go = t.gameObject;
             }
 
