@@ -33,7 +33,7 @@ public class FreeSpinsAnimation : MonoBehaviour {
         if (_frenzyModeFx != null) {
             _frenzyModeFx.Play();
         } else if(_animationPrefab != null) {
-            GameObject tempAnim = (GameObject)Instantiate(_animationPrefab);
+            GameObject tempAnim = Instantiate(_animationPrefab);
 
             if (tempAnim != null) {
                 tempAnim.transform.parent = transform;
