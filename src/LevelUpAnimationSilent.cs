@@ -158,7 +158,7 @@ public class LevelUpAnimationSilent : LevelUpAnimationBase
 			TreasurePrize tp = TreasurePrizeDefinitions.instance._prizeDict[prize._type];
 			if (tp != null)
 			{
-				TreasurePrize newPrize = (TreasurePrize)Instantiate (tp);
+				TreasurePrize newPrize = Instantiate (tp);
 				newPrize.transform.parent = _chestsRoot;
 				
 				newPrize._quantity = allTokens ? coinSum : prize._quantity;
@@ -192,7 +192,7 @@ public class LevelUpAnimationSilent : LevelUpAnimationBase
 			Debug.LogError("Prize view not found for: " + prize._type);
 			return null;
 		}
-		TreasurePrizeAnimator newPw = (TreasurePrizeAnimator)Instantiate(found);
+		TreasurePrizeAnimator newPw = Instantiate(found);
 		newPw.transform.SetParent(_chestsRoot.transform, false);
 		return newPw;
 	}
