@@ -217,7 +217,7 @@ public class ParticleController : MonoBehaviour
 					// Spawns a copy of each system at this position and destroys it after that
 					// system's duration.
 					GameObject go = Instantiate (particleEmissors[i].gameObject, 
-					                             gameObject.transform.position, Quaternion.identity) as GameObject;		
+					                             gameObject.transform.position, Quaternion.identity);		
 					
 					StartCoroutine(DestroyParticleDelay(go, particleEmissors[i].duration));
 					
