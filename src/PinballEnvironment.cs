@@ -110,7 +110,7 @@ public class PinballEnvironment : MonoBehaviour
     {
         if(_pinballPrefab != null)
         {
-            _pinball = Instantiate(_pinballPrefab) as Transform;
+            _pinball = Instantiate(_pinballPrefab);
             _pinball.SetParent(_pinballRoot, false);
             _pinball.localPosition = Vector3.zero;
             _pinball.localRotation = Quaternion.identity;
