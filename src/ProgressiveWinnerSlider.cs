@@ -42,7 +42,7 @@ public class ProgressiveWinnerSlider : MonoBehaviour
 
 		for (int i = 0; i < _numLightsPerRow; i++)
 		{
-			_lights[i] = Instantiate(_lightPrefab) as CasinoLight;
+			_lights[i] = Instantiate(_lightPrefab);
 			_lights[i].gameObject.SetActive(true);
 			_lights[i].transform.position = _topLightLocation.transform.position;
 			_lights[i].transform.parent = _topLightLocation.transform;
@@ -52,7 +52,7 @@ public class ProgressiveWinnerSlider : MonoBehaviour
 
 		for (int i = _numLightsPerRow; i < _numLightsPerRow * 2; i++)
 		{
-			_lights[i] = Instantiate(_lightPrefab) as CasinoLight;
+			_lights[i] = Instantiate(_lightPrefab);
 			_lights[i].gameObject.SetActive(true);
 			_lights[i].transform.position = _bottomLightLocation.transform.position;
 			_lights[i].transform.parent = _bottomLightLocation.transform;
