@@ -186,7 +186,7 @@ public class PromoTileManager : MonoBehaviour
     void ShowPromoTile(GameObject prefab)
     {
         // by default spawn at same pos as the "no promos tile" 
-        _promoTile = (GameObject)Instantiate(prefab);
+        _promoTile = Instantiate(prefab);
         _promoTile.transform.SetParent(_promoTileRoot);
         _promoTile.transform.position = _noPromosTile.transform.position;
         _promoTile.transform.localScale = Vector3.one;
