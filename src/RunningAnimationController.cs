@@ -162,12 +162,12 @@ public class RunningAnimationController : MonoBehaviour {
 		_t.SetParent(CameraLocator.instance._root, true);
 		// The prefab fields are replaced by their spawned instances, so from here on they refer to
 		// scene objects.
-		_runnerPrefabController = GameObject.Instantiate(_runnerPrefabController) as RunnerPrefabController;
+		_runnerPrefabController = GameObject.Instantiate(_runnerPrefabController);
 		_runnerRoot = _runnerPrefabController._t;
 		_runnerRoot.SetParent(transform);
 		_runner = _runnerPrefabController._runner;
 		_runnerOriginalLayer = _runner.gameObject.layer;
-		_eggmanAnim = GameObject.Instantiate(_eggmanAnim) as Animator;
+		_eggmanAnim = GameObject.Instantiate(_eggmanAnim);
 		_eggmanRoot = _eggmanAnim.transform;
 		_eggmanRoot.SetParent(_t);
 		_idleAnimationHash = Animator.StringToHash("Base.idle");
@@ -731,7 +731,7 @@ public class RunningAnimationController : MonoBehaviour {
 				float rand = UnityEngine.Random.Range(_ringSpewModRange.x, _ringSpewModRange.y);
 				// Only the first ring of the first symbol triggers ShowWinnings, so the payout is
 				// shown once.
-				ExplodeRingToRunner(aboveCam.ScreenToWorldPoint(pos), new Vector3(rand, rand, 0), i == 0 && j == 0 ? ShowWinnings : (Action)null);
+				ExplodeRingToRunner(aboveCam.ScreenToWorldPoint(pos), new Vector3(rand, rand, 0), i == 0 && j == 0 ? ShowWinnings : null);
 			}
 		}
 	}
@@ -754,7 +754,7 @@ public class RunningAnimationController : MonoBehaviour {
 	}
 
 	public void ExplodeRingToRunner(Vector3 startPos, Vector3 dirMod, Action onComplete = null) {
-		Transform ringT = GameObject.Instantiate(_ringPrefab) as Transform;
+		Transform ringT = GameObject.Instantiate(_ringPrefab);
 		ringT.SetParent(_ringParent, false);
 		ringT.position = startPos;
 		RingController ring = ringT.GetComponent<RingController>();
