@@ -223,7 +223,7 @@ public class RouletteBonus : MiniGameBase
         if (!_activeBalls.Any((b) => b))
         {            
             _rewardScreen.SetActive(true);            
-            _rewardScreenWinnings.text = ((ObscuredDouble)_totalWinnings).ToString("N0");
+            _rewardScreenWinnings.text = _totalWinnings.ToString("N0");
             StartCoroutine(EndGame(4.0f));
             yield break;
         }
