@@ -263,7 +263,7 @@ public class SpinTracking
 
 			// Any type other than spin is sent as feature_win, with the type name placed in
 			// feature.
-			TrackingEvent tEvent = new TrackingEvent(TrackingEventCategory.play, (TrackingEventType)(featureWinType == TrackingEventType.spin ? TrackingEventType.spin : TrackingEventType.feature_win))
+			TrackingEvent tEvent = new TrackingEvent(TrackingEventCategory.play, featureWinType == TrackingEventType.spin ? TrackingEventType.spin : TrackingEventType.feature_win)
 			{
 				feature                     = featureWinType.ToString(),
 				bet                         = (ulong)_betPerSpin,                  // amount of coins bet per spin
