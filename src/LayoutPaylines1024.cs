@@ -17,14 +17,14 @@ public class LayoutPaylines1024 : PaytablePage
 			return;
 		}
 
-		string text = data[0] as string;
-		if(text == null)
+		string bodyText = data[0] as string;
+		if(bodyText == null)
 		{
 			ZENLANIX.Debug.LogError("Wrong argument type.");
 			return;
 		}
 		
-		_text.text = text;
+		_text.text = bodyText;
 	}
 	
 	public override void SetCaption(string caption, string details = "")
