@@ -48,20 +48,20 @@ public class LootTuning
 		int[] weights = CardManagerOLD.instance._dropWeights;
 		for (int i = 0; i < _numCards; i++)
 		{
-			// Integer Range excludes the upper bound, so num falls in [0, sum).
-			int num = UnityEngine.Random.Range(0, weights.Sum());
+			// Integer Range excludes the upper bound, so roll falls in [0, sum).
+			int roll = UnityEngine.Random.Range(0, weights.Sum());
 			for (int j = 0; j < weights.Length; j++)
 			{
 				int weight = weights[j];
 				// Walks the cumulative weights. With weights 60,30,8,2, a roll of 75 passes index
 				// 0 (75-60=15) and lands on index 1.
-				if (num < weight)
+				if (roll < weight)
 				{
 					var rarity = (CollectableCardOLD.Rarity)j;
 					probabilities[rarity]++;
 					break;
 				}
-				num -= weight;
+				roll -= weight;
 			}
 		}
 
