@@ -18,7 +18,7 @@ public class TreasurePrizeDefinitions : MonoBehaviour
     {
         instance = this;
         int i = 0;
-        for (int num = _prizeDefinitions.Length; i < num; i++)
+        for (int prizeCount = _prizeDefinitions.Length; i < prizeCount; i++)
         {
             TreasurePrize treasurePrize = _prizeDefinitions[i];
             _prizeDict.Add(treasurePrize._type, treasurePrize);
