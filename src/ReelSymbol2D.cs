@@ -58,8 +58,8 @@ public sealed class ReelSymbol2D : ReelSymbol
 	{
 		base.Init(reelId, parent, width, height, overlappingMasks);
 		this._overlappingMasks = overlappingMasks;
-		GameObject gameObject = new GameObject("Anim Holder");
-		this._animationHolder = gameObject.transform;
+		GameObject animHolder = new GameObject("Anim Holder");
+		this._animationHolder = animHolder.transform;
 		this._animationHolder.parent = base.transform;
 		this._animationHolder.localPosition = Vector3.zero;
 		this._animationHolder.localScale = Vector3.one;
@@ -498,10 +498,10 @@ public sealed class ReelSymbol2D : ReelSymbol
 		{
 			return;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(SlotMachine.instance._themeConfig._fxBonusSymbolPrefab);
-		gameObject.transform.SetParent(this._symbolRoot);
-		gameObject.transform.localPosition = Vector3.zero;
-		this._comet = gameObject.GetComponent<CometController>();
+		GameObject cometObject = UnityEngine.Object.Instantiate(SlotMachine.instance._themeConfig._fxBonusSymbolPrefab);
+		cometObject.transform.SetParent(this._symbolRoot);
+		cometObject.transform.localPosition = Vector3.zero;
+		this._comet = cometObject.GetComponent<CometController>();
 		if (this._comet != null)
 		{
 			this._comet.Animate(3f);
