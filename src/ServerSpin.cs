@@ -103,7 +103,7 @@ public sealed class ServerSpin
 		// FTUE/minigame byte, then the extra blocks.
 		byte packedByte = b[i++];
 		_paidSpin = (((packedByte >> 7) & 1) == 1);
-		byte extraBlockCount = (byte)(packedByte & 0x7F);
+		byte extraBlockCount = (byte)(packedByte & MASK_EXTRA_DATA_LENGTH);
 		_reelIndexes = new byte[numReels];
 		for (int j = 0; j < numReels; j++)
 		{
