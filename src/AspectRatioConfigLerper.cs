@@ -29,9 +29,9 @@ public class AspectRatioConfigLerper
 			_ratio = 1f;
 			return;
 		}
-		float num = _high._ar - _low._ar;
-		float num2 = ar - _low._ar;
-		_ratio = Mathf.Clamp01(num2 / num);
+		float range = _high._ar - _low._ar;
+		float offset = ar - _low._ar;
+		_ratio = Mathf.Clamp01(offset / range);
 	}
 
 	public Vector3 LerpScale()
