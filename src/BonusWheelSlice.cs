@@ -106,27 +106,27 @@ public class BonusWheelSlice : MonoBehaviour
 
 	void ShowValue(double value)
 	{
-		string text;
+		string amountText;
 		switch (_type)
 		{
 			case BonusWheelPrizeType.CoinValue:
-				text = value.ToString("N0");
+				amountText = value.ToString("N0");
 				break;
 			case BonusWheelPrizeType.Jackpot:
-				text = string.Empty;
+				amountText = string.Empty;
 				break;
 			default:
-				text = value.ToString("0.##");
+				amountText = value.ToString("0.##");
 				break;
 		}
 		if (_amountTextNormal != null)
 		{
-			_amountTextNormal.text = text;
+			_amountTextNormal.text = amountText;
 			_amountTextNormal.gameObject.SetActive(!_gold);
 		}
 		if (_amountTextGold != null)
 		{
-			_amountTextGold.text = text;
+			_amountTextGold.text = amountText;
 			_amountTextGold.gameObject.SetActive(_gold);
 		}
 	}
