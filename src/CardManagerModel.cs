@@ -383,30 +383,30 @@ public static class CardManagerModel
 		{
 			return;
 		}
-		SpinCardDropConfig value;
+		SpinCardDropConfig dropConfig;
 		// The lookup uses the exact bet as a double key, so bets missing from the table never drop
 		// cards.
-		if (_spinCardGrantConfigsPerBet.TryGetValue(SlotMachine.instance._model._lastBetAmount, out value))
+		if (_spinCardGrantConfigsPerBet.TryGetValue(SlotMachine.instance._model._lastBetAmount, out dropConfig))
 		{
 			if (_forceRandomSpinCards)
 			{
 				// Forced drops pick a count from _spinCardCount to _extraSpinCardCount inclusive,
 				// because the int Range excludes its upper bound.
-				GetRandomCards(UnityEngine.Random.Range(value._spinCardCount, value._extraSpinCardCount + 1), value._spinCardsDropTable);
+				GetRandomCards(UnityEngine.Random.Range(dropConfig._spinCardCount, dropConfig._extraSpinCardCount + 1), dropConfig._spinCardsDropTable);
 				_gotRandomSpinCards = true;
 				_forceRandomSpinCards = false;
 			}
 			else
 			{
-				float value2 = UnityEngine.Random.value;
-				if (value2 < value._spinCardChance)
+				float roll = UnityEngine.Random.value;
+				if (roll < dropConfig._spinCardChance)
 				{
-					GetRandomCards(value._spinCardCount, value._spinCardsDropTable);
+					GetRandomCards(dropConfig._spinCardCount, dropConfig._spinCardsDropTable);
 					_gotRandomSpinCards = true;
 				}
-				else if (value2 < value._extraSpinCardChance)
+				else if (roll < dropConfig._extraSpinCardChance)
 				{
-					GetRandomCards(value._extraSpinCardCount, value._spinCardsDropTable);
+					GetRandomCards(dropConfig._extraSpinCardCount, dropConfig._spinCardsDropTable);
 					_gotRandomSpinCards = true;
 				}
 			}
@@ -419,7 +419,7 @@ public static class CardManagerModel
 		// keep their keys at count 0, so it never fires again.
 		if (level >= _levelGrantConfig._tutorialLevel && _data._collectedCards.Count == 0)
 		{
-			List<int> list = new List<int>();
+			List<int> forcedCards = new List<int>();
 			// A forced card with drop rarity 0 is out of season, so a random card from the
 			// replacement table stands in for it.
 			if (_allCards[_levelGrantConfig._forcedTutorialCard]._dropRarity == 0)
@@ -427,14 +427,14 @@ public static class CardManagerModel
 				int randomTutorialCard = GetRandomTutorialCard(_levelGrantConfig._forcedTutorialDropTable);
 				if (randomTutorialCard != -1)
 				{
-					list.Add(randomTutorialCard);
+					forcedCards.Add(randomTutorialCard);
 				}
 			}
 			else
 			{
-				list.Add(_levelGrantConfig._forcedTutorialCard);
+				forcedCards.Add(_levelGrantConfig._forcedTutorialCard);
 			}
-			GetRandomCards(_levelGrantConfig._tutorialCards, _levelGrantConfig._tutorialDropTable, true, list);
+			GetRandomCards(_levelGrantConfig._tutorialCards, _levelGrantConfig._tutorialDropTable, true, forcedCards);
 			_showTutorial = true;
 			LobbyBottomBar.instance.ToggleCardCollectionLock(IsLocked);
 			DailyChallengeManager.ShowTrophyCardBar();
@@ -448,18 +448,18 @@ public static class CardManagerModel
 
 	private static int GetRandomTutorialCard(string dropTable)
 	{
-		WeightedItems<int> value;
-		if (!_shuffleBags.TryGetValue(dropTable, out value))
+		WeightedItems<int> shuffleBag;
+		if (!_shuffleBags.TryGetValue(dropTable, out shuffleBag))
 		{
-			value = CreateDropTableShuffleBag(dropTable);
-			if (value == null)
+			shuffleBag = CreateDropTableShuffleBag(dropTable);
+			if (shuffleBag == null)
 			{
 				FC.Debug.LogError("CardManagerModel.GetRandomTutorialCard: Something is wrong with drop table: " + dropTable + ", cannot get cards.");
 				// -1 marks a broken table, and the caller then grants no forced card.
 				return -1;
 			}
 		}
-		return value.GetRandomItem();
+		return shuffleBag.GetRandomItem();
 	}
 
 	/// <summary>
@@ -471,25 +471,25 @@ public static class CardManagerModel
 	{
 		_dropTables = new Dictionary<string, Dictionary<int, int>>();
 		_shuffleBags = new Dictionary<string, WeightedItems<int>>();
-		List<string> list = new List<string>();
-		string[] array = dropTable.Split('\n');
-		for (int i = 0; i < array.Length; i++)
+		List<string> tableNames = new List<string>();
+		string[] rows = dropTable.Split('\n');
+		for (int i = 0; i < rows.Length; i++)
 		{
-			string[] array2 = array[i].Split('\t');
-			if (array2[0] == "DropRarity")
+			string[] cells = rows[i].Split('\t');
+			if (cells[0] == "DropRarity")
 			{
-				for (int j = 1; j < array2.Length; j++)
+				for (int j = 1; j < cells.Length; j++)
 				{
-					string item = array2[j];
+					string item = cells[j];
 					_dropTables.Add(item, new Dictionary<int, int>());
-					list.Add(item);
+					tableNames.Add(item);
 				}
 				continue;
 			}
-			int key = int.Parse(array2[0]);
-			for (int k = 1; k < array2.Length; k++)
+			int key = int.Parse(cells[0]);
+			for (int k = 1; k < cells.Length; k++)
 			{
-				_dropTables[list[k - 1]].Add(key, int.Parse(array2[k]));
+				_dropTables[tableNames[k - 1]].Add(key, int.Parse(cells[k]));
 			}
 		}
 	}
@@ -500,8 +500,8 @@ public static class CardManagerModel
 		// The bag is cached before the table is checked, so after a failed build this name maps to
 		// an empty bag.
 		_shuffleBags.Add(dropTableName, weightedItems);
-		Dictionary<int, int> value;
-		if (!_dropTables.TryGetValue(dropTableName, out value))
+		Dictionary<int, int> dropTable;
+		if (!_dropTables.TryGetValue(dropTableName, out dropTable))
 		{
 			FC.Debug.LogError("CardManagerModel.CreateDropTableShuffleBag: No drop table for name: " + dropTableName);
 			return null;
@@ -513,15 +513,15 @@ public static class CardManagerModel
 			// missing from the table aborts the whole bag.
 			if (collectableCard._dropRarity != 0)
 			{
-				int value2;
-				if (!value.TryGetValue(collectableCard._dropRarity, out value2))
+				int weight;
+				if (!dropTable.TryGetValue(collectableCard._dropRarity, out weight))
 				{
 					FC.Debug.LogError("CardManagerModel.CreateDropTableShuffleBag: Can't get drop rate for rarity: " + collectableCard._dropRarity + ", card: " + collectableCard._name);
 					return null;
 				}
-				if (value2 > 0)
+				if (weight > 0)
 				{
-					weightedItems.Add(int.Parse(collectableCard._number), value2);
+					weightedItems.Add(int.Parse(collectableCard._number), weight);
 				}
 			}
 		}
@@ -535,19 +535,19 @@ public static class CardManagerModel
 		foreach (Match item in Regex.Matches(tuning, "(\\d+)\\t(\\w+)\\t([-+]?[0-9]*\\.?[0-9]+)\\t([-+]?[0-9]*\\.?[0-9]+)\\t([-+]?[0-9]*\\.?[0-9]+)\\t(\\d+)\\t((\\d,?)+)\\t(.+)"))
 		{
 			Trophy trophy = new Trophy();
-			int num = 1;
-			trophy._number = int.Parse(item.Groups[num++].Value);
-			trophy._fileName = item.Groups[num++].Value;
-			trophy._artPosition = new Vector2(float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture), float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture));
-			trophy._rerollChance = float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture);
-			trophy._completionReward = double.Parse(item.Groups[num++].Value);
-			string[] array = item.Groups[num++].Value.Split(',');
+			int groupIndex = 1;
+			trophy._number = int.Parse(item.Groups[groupIndex++].Value);
+			trophy._fileName = item.Groups[groupIndex++].Value;
+			trophy._artPosition = new Vector2(float.Parse(item.Groups[groupIndex++].Value, CultureInfo.InvariantCulture), float.Parse(item.Groups[groupIndex++].Value, CultureInfo.InvariantCulture));
+			trophy._rerollChance = float.Parse(item.Groups[groupIndex++].Value, CultureInfo.InvariantCulture);
+			trophy._completionReward = double.Parse(item.Groups[groupIndex++].Value);
+			string[] requiredCards = item.Groups[groupIndex++].Value.Split(',');
 			trophy._requiredCards = new List<int>();
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < requiredCards.Length; i++)
 			{
-				trophy._requiredCards.Add(int.Parse(array[i]));
+				trophy._requiredCards.Add(int.Parse(requiredCards[i]));
 			}
-			// The name is read from the last group, not num, because the nested repeat in the card
+			// The name is read from the last group, not groupIndex, because the nested repeat in the card
 			// list adds an extra group before it.
 			trophy._trophyName = item.Groups[item.Groups.Count - 1].Value;
 			_trophies.Add(trophy);
@@ -563,13 +563,13 @@ public static class CardManagerModel
 		foreach (Match item in Regex.Matches(tuning, "(\\d+)\\t(\\w+)\\t(\\d+)\\t(\\d+)\\t(\\d+)\\t(.+)"))
 		{
 			CollectableCard collectableCard = new CollectableCard();
-			int num = 1;
-			collectableCard._number = item.Groups[num++].Value;
-			collectableCard._fileName = item.Groups[num++].Value;
-			collectableCard._stars = int.Parse(item.Groups[num++].Value);
-			collectableCard._displayRarity = int.Parse(item.Groups[num++].Value);
-			collectableCard._dropRarity = int.Parse(item.Groups[num++].Value);
-			collectableCard._name = item.Groups[num++].Value;
+			int groupIndex = 1;
+			collectableCard._number = item.Groups[groupIndex++].Value;
+			collectableCard._fileName = item.Groups[groupIndex++].Value;
+			collectableCard._stars = int.Parse(item.Groups[groupIndex++].Value);
+			collectableCard._displayRarity = int.Parse(item.Groups[groupIndex++].Value);
+			collectableCard._dropRarity = int.Parse(item.Groups[groupIndex++].Value);
+			collectableCard._name = item.Groups[groupIndex++].Value;
 			_allCards.Add(collectableCard);
 		}
 		// The sort parses the number so that "10" follows "9"; a string sort would put it first.
@@ -579,37 +579,37 @@ public static class CardManagerModel
 	private static void ParseSeasonData(string data)
 	{
 		// Fields: season number, comma list of trophies, coin reward, show-timer bool, end time.
-		string[] array = data.Split('\t');
-		int num = 0;
+		string[] fields = data.Split('\t');
+		int fieldIndex = 0;
 		_currentSeason = new TrophyCardSeason();
-		_currentSeason._seasonNumber = int.Parse(array[num++]);
-		string[] array2 = array[num++].Split(',');
+		_currentSeason._seasonNumber = int.Parse(fields[fieldIndex++]);
+		string[] trophyNumbers = fields[fieldIndex++].Split(',');
 		_currentSeason._requiredTrophies = new List<int>();
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < trophyNumbers.Length; i++)
 		{
-			_currentSeason._requiredTrophies.Add(int.Parse(array2[i]));
+			_currentSeason._requiredTrophies.Add(int.Parse(trophyNumbers[i]));
 		}
-		_currentSeason._completionReward = double.Parse(array[num++]);
-		_currentSeason._showDate = bool.Parse(array[num++]);
-		_currentSeason._endTime = DateTime.Parse(array[num]);
+		_currentSeason._completionReward = double.Parse(fields[fieldIndex++]);
+		_currentSeason._showDate = bool.Parse(fields[fieldIndex++]);
+		_currentSeason._endTime = DateTime.Parse(fields[fieldIndex]);
 	}
 
 	private static void ParseLevelCardGrantConfig(string data)
 	{
 		_levelGrantConfig = new LevelCardGrantConfig();
-		string[] array = data.Split('\t');
-		int num = 0;
-		_levelGrantConfig._tutorialLevel = int.Parse(array[num++]);
-		_levelGrantConfig._tutorialCards = int.Parse(array[num++]);
-		_levelGrantConfig._tutorialDropTable = array[num++];
-		_levelGrantConfig._forcedTutorialCard = int.Parse(array[num++]);
-		_levelGrantConfig._levelMod = int.Parse(array[num++]);
-		_levelGrantConfig._levelUpCardTotal = int.Parse(array[num++]);
-		_levelGrantConfig._levelUpDropTable = array[num++];
+		string[] fields = data.Split('\t');
+		int fieldIndex = 0;
+		_levelGrantConfig._tutorialLevel = int.Parse(fields[fieldIndex++]);
+		_levelGrantConfig._tutorialCards = int.Parse(fields[fieldIndex++]);
+		_levelGrantConfig._tutorialDropTable = fields[fieldIndex++];
+		_levelGrantConfig._forcedTutorialCard = int.Parse(fields[fieldIndex++]);
+		_levelGrantConfig._levelMod = int.Parse(fields[fieldIndex++]);
+		_levelGrantConfig._levelUpCardTotal = int.Parse(fields[fieldIndex++]);
+		_levelGrantConfig._levelUpDropTable = fields[fieldIndex++];
 		// The replacement drop table is an optional eighth field and stays null when absent.
-		if (num < array.Length)
+		if (fieldIndex < fields.Length)
 		{
-			_levelGrantConfig._forcedTutorialDropTable = array[num++];
+			_levelGrantConfig._forcedTutorialDropTable = fields[fieldIndex++];
 		}
 		CollectableCard collectableCard = _allCards[_levelGrantConfig._forcedTutorialCard];
 		if (collectableCard._dropRarity == 0)
@@ -640,13 +640,13 @@ public static class CardManagerModel
 		foreach (Match item in Regex.Matches(data, "(\\d+)\\t([-+]?[0-9]*\\.?[0-9]+)\\t([-+]?[0-9]*\\.?[0-9]+)\\t(\\d+)\\t(\\d+)\\t(\\w+)"))
 		{
 			SpinCardDropConfig spinCardDropConfig = new SpinCardDropConfig();
-			int num = 1;
-			double key = double.Parse(item.Groups[num++].Value);
-			spinCardDropConfig._spinCardChance = float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture);
-			spinCardDropConfig._extraSpinCardChance = float.Parse(item.Groups[num++].Value, CultureInfo.InvariantCulture);
-			spinCardDropConfig._spinCardCount = int.Parse(item.Groups[num++].Value);
-			spinCardDropConfig._extraSpinCardCount = int.Parse(item.Groups[num++].Value);
-			spinCardDropConfig._spinCardsDropTable = item.Groups[num++].Value;
+			int groupIndex = 1;
+			double key = double.Parse(item.Groups[groupIndex++].Value);
+			spinCardDropConfig._spinCardChance = float.Parse(item.Groups[groupIndex++].Value, CultureInfo.InvariantCulture);
+			spinCardDropConfig._extraSpinCardChance = float.Parse(item.Groups[groupIndex++].Value, CultureInfo.InvariantCulture);
+			spinCardDropConfig._spinCardCount = int.Parse(item.Groups[groupIndex++].Value);
+			spinCardDropConfig._extraSpinCardCount = int.Parse(item.Groups[groupIndex++].Value);
+			spinCardDropConfig._spinCardsDropTable = item.Groups[groupIndex++].Value;
 			_spinCardGrantConfigsPerBet.Add(key, spinCardDropConfig);
 		}
 	}
@@ -655,26 +655,26 @@ public static class CardManagerModel
 	{
 		_starChestConfigLevels = new List<StarChestConfigLevel>();
 		_currentStarChestConfigLevel = -1;
-		int num = 0;
+		int levelIndex = 0;
 		//                        (chests opened for level) \t (stars needed) \t (common cards per chest) \t (first card drop table) \t (second cards per chest) \t (second card drop table) \t (base coin bonus per chest)
 		foreach (Match item in Regex.Matches(data, "(\\d+)\\t(\\d+)\\t(\\d+)\\t(\\w+)\\t(\\d+)\\t(\\w+)\\t(\\d+)"))
 		{
 			StarChestConfigLevel starChestConfigLevel = new StarChestConfigLevel();
-			int num2 = 1;
-			starChestConfigLevel._chestsOpened = int.Parse(item.Groups[num2++].Value);
-			starChestConfigLevel._starsNeeded = int.Parse(item.Groups[num2++].Value);
-			starChestConfigLevel._cardsRecieved = int.Parse(item.Groups[num2++].Value);
-			starChestConfigLevel._dropTable = item.Groups[num2++].Value;
-			starChestConfigLevel._cardsRecievedSecond = int.Parse(item.Groups[num2++].Value);
-			starChestConfigLevel._dropTableSecond = item.Groups[num2++].Value;
-			starChestConfigLevel._coinAmount = double.Parse(item.Groups[num2++].Value);
+			int groupIndex = 1;
+			starChestConfigLevel._chestsOpened = int.Parse(item.Groups[groupIndex++].Value);
+			starChestConfigLevel._starsNeeded = int.Parse(item.Groups[groupIndex++].Value);
+			starChestConfigLevel._cardsRecieved = int.Parse(item.Groups[groupIndex++].Value);
+			starChestConfigLevel._dropTable = item.Groups[groupIndex++].Value;
+			starChestConfigLevel._cardsRecievedSecond = int.Parse(item.Groups[groupIndex++].Value);
+			starChestConfigLevel._dropTableSecond = item.Groups[groupIndex++].Value;
+			starChestConfigLevel._coinAmount = double.Parse(item.Groups[groupIndex++].Value);
 			// Keeps the last row whose threshold has been reached. With thresholds 0, 10, 25 and
 			// 12 chests opened, the tier is 1.
 			if (_data._starChestsOpened >= starChestConfigLevel._chestsOpened)
 			{
-				_currentStarChestConfigLevel = num;
+				_currentStarChestConfigLevel = levelIndex;
 			}
-			num++;
+			levelIndex++;
 			_starChestConfigLevels.Add(starChestConfigLevel);
 		}
 		// If no threshold is reached, the top tier is used.
@@ -691,21 +691,21 @@ public static class CardManagerModel
 	/// </summary>
 	public static KeyValuePair<int, string>[] ParseDropData(string dropData)
 	{
-		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
-		string[] array = dropData.Split(new char[1]
+		List<KeyValuePair<int, string>> drops = new List<KeyValuePair<int, string>>();
+		string[] entries = dropData.Split(new char[1]
 		{
 			'|'
 		}, StringSplitOptions.RemoveEmptyEntries);
-		foreach (string text in array)
+		foreach (string entry in entries)
 		{
-			string[] array2 = text.Split('-');
-			KeyValuePair<int, string> item = new KeyValuePair<int, string>(int.Parse(array2[0]), array2[1]);
+			string[] parts = entry.Split('-');
+			KeyValuePair<int, string> item = new KeyValuePair<int, string>(int.Parse(parts[0]), parts[1]);
 			if (item.Key > 0)
 			{
-				list.Add(item);
+				drops.Add(item);
 			}
 		}
-		return list.ToArray();
+		return drops.ToArray();
 	}
 
 	public static void UpdateStarChestsOpened(int newChests)
@@ -772,7 +772,7 @@ public static class CardManagerModel
 			_lastTrophiesCompleted.Clear();
 			_justCompletedSeason = false;
 		}
-		bool flag = false;
+		bool trophyCompleted = false;
 		for (int i = 0; i < _trophies.Count; i++)
 		{
 			if (!_data._collectedTrophies.Contains(_trophies[i]._number) && _trophies[i].IsComplete(_data._collectedCards))
@@ -781,7 +781,7 @@ public static class CardManagerModel
 				Brain.instance._credits.AddCredits(_trophies[i]._completionReward, false, CreditBalanceModel.Giver.SlotMachineWin);
 				_lastTrophiesCompleted.Add(_trophies[i]);
 				FC.Debug.Log("CardManagerModel.CheckForNewTrophies: new! " + _trophies[i]._trophyName);
-				flag = true;
+				trophyCompleted = true;
 				TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.collect, TrackingEventType.trophy_cards)
 				{
 					action = "trophy_completed",
@@ -792,7 +792,7 @@ public static class CardManagerModel
 			}
 		}
 		// The season is checked only when this call completed a trophy, and it pays out once.
-		if (flag && !_data._completedSeasons.Contains(_currentSeason._seasonNumber) && _currentSeason.IsSeasonComplete(_data._collectedTrophies))
+		if (trophyCompleted && !_data._completedSeasons.Contains(_currentSeason._seasonNumber) && _currentSeason.IsSeasonComplete(_data._collectedTrophies))
 		{
 			_data._completedSeasons.Add(_currentSeason._seasonNumber);
 			Brain.instance._credits.AddCredits(_currentSeason._completionReward, false, CreditBalanceModel.Giver.SlotMachineWin);
@@ -833,58 +833,58 @@ public static class CardManagerModel
 			_lastCardGrant.Clear();
 			_newCardsInLastGrant.Clear();
 		}
-		if (!_shuffleBags.TryGetValue(dropTable, out WeightedItems<int> value))
+		if (!_shuffleBags.TryGetValue(dropTable, out WeightedItems<int> shuffleBag))
 		{
-			value = CreateDropTableShuffleBag(dropTable);
-			if (value == null)
+			shuffleBag = CreateDropTableShuffleBag(dropTable);
+			if (shuffleBag == null)
 			{
 				FC.Debug.LogError("CardManagerModel.GetRandomCards: Something is wrong with drop table: " + dropTable + ", cannot get cards.");
 				return;
 			}
 		}
-		HashSet<int> hashSet = new HashSet<int>();
+		HashSet<int> drawnCards = new HashSet<int>();
 		if (forcedCards != null)
 		{
-			// Forced cards go into the grant first and into hashSet, so random draws skip them.
+			// Forced cards go into the grant first and into drawnCards, so random draws skip them.
 			for (int i = 0; i < forcedCards.Count; i++)
 			{
 				AddCardToCollection(forcedCards[i]);
-				hashSet.Add(forcedCards[i]);
+				drawnCards.Add(forcedCards[i]);
 				_lastCardGrant.Add(_allCards[forcedCards[i]]);
 			}
 		}
 		// Snapshot used by IsCardFromCompletedSet. Trophies are only updated after all draws, in
 		// CheckForNewTrophies.
 		_completedTrophiesList = _data._collectedTrophies.ToList();
-		int num2 = value._items.Distinct().Count();
+		int distinctCardCount = shuffleBag._items.Distinct().Count();
 		for (int j = 0; j < count; j++)
 		{
-			int num = 0;
-			bool flag = false;
+			int rerollCount = 0;
+			bool fromCompletedSet = false;
 			int randomItem;
 			float rerollChance;
 			do
 			{
 				do
 				{
-					if (flag)
+					if (fromCompletedSet)
 					{
-						num++;
+						rerollCount++;
 					}
-					randomItem = value.GetRandomItem();
-					flag = IsCardFromCompletedSet(randomItem, out rerollChance);
+					randomItem = shuffleBag.GetRandomItem();
+					fromCompletedSet = IsCardFromCompletedSet(randomItem, out rerollChance);
 					// Cards with display rarity above 0 are never rerolled, even from completed
 					// sets.
-					if (flag && _allCards[randomItem]._displayRarity > 0)
+					if (fromCompletedSet && _allCards[randomItem]._displayRarity > 0)
 					{
-						flag = false;
+						fromCompletedSet = false;
 					}
 				}
-				while (count < 20 && hashSet.Count < num2 && hashSet.Contains(randomItem));
+				while (count < 20 && drawnCards.Count < distinctCardCount && drawnCards.Contains(randomItem));
 			}
-			while (flag && UnityEngine.Random.value < rerollChance && num < _cardRerollCount);
+			while (fromCompletedSet && UnityEngine.Random.value < rerollChance && rerollCount < _cardRerollCount);
 			AddCardToCollection(randomItem);
-			hashSet.Add(randomItem);
+			drawnCards.Add(randomItem);
 			_lastCardGrant.Add(_allCards[randomItem]);
 		}
 		CheckForNewTrophies(clearLastGrant);
@@ -1042,18 +1042,18 @@ public static class CardManagerModel
 
 	public static void DebugGiveAllCardsForTrophy(List<int> trophyNumbers)
 	{
-		List<int> list = new List<int>();
+		List<int> cards = new List<int>();
 		for (int i = 0; i < trophyNumbers.Count; i++)
 		{
 			Trophy trophy = _trophies[trophyNumbers[i]];
-			list.AddRange(trophy._requiredCards);
+			cards.AddRange(trophy._requiredCards);
 		}
-		DebugGiveSpecificCard(list);
+		DebugGiveSpecificCard(cards);
 	}
 
 	public static void DebugGiveAllButOneForTrophy(List<int> trophyNumbers)
 	{
-		List<int> list = new List<int>();
+		List<int> cards = new List<int>();
 		for (int i = 0; i < trophyNumbers.Count; i++)
 		{
 			Trophy trophy = _trophies[trophyNumbers[i]];
@@ -1061,9 +1061,9 @@ public static class CardManagerModel
 			// value.
 			IEnumerable<CollectableCard> enumerable = from card in trophy._requiredCards.Select((int x) => AllCards[x]).OrderBy((CollectableCard card) => card._dropRarity).Skip(1)
 				select card;
-			list.AddRange(from card in enumerable
+			cards.AddRange(from card in enumerable
 				select int.Parse(card._number));
 		}
-		DebugGiveSpecificCard(list);
+		DebugGiveSpecificCard(cards);
 	}
 }
