@@ -17,7 +17,7 @@ public class CreateAndDestroyObjects : MonoBehaviour
         {
             // Null entries are skipped, so the spawned list can be shorter than the prefab array.
             if (_objects[i] != null)
-                _spawned.Add((GameObject)Instantiate(_objects[i]));
+                _spawned.Add(Instantiate(_objects[i]));
         }
     }
 
