@@ -172,19 +172,19 @@ public sealed class CustomCombinationPayouts : CustomMechanics {
     /// both parts counts toward both.
     /// </summary>
     public override MatchResult Match(SlotMachineSpinResolverModel.ProcessPaylineData data, SlotMachineModel model, PayoutTable.Entry entry) {
-      int num1 = 0;
-      int num2 = 0;
+      int leftCount = 0;
+      int rightCount = 0;
       var result = new MatchResult() { _replacedSymbols = (SymbolValue[])data._symbols.Clone() };
       for (int i = 0; i < data._symbols.Length; i++) {
         SymbolValue s = data._symbols[i];
         if (_leftPart._symbols.Contains(s)) {
-          num1++;
+          leftCount++;
         }
         if (_rightPart._symbols.Contains(s)) {
-          num2++;
+          rightCount++;
         }
       }
-      if (num1 == _leftPart._count && num2 == _rightPart._count) {
+      if (leftCount == _leftPart._count && rightCount == _rightPart._count) {
         result._triggered = true;
         return result;
       } else {
