@@ -359,7 +359,7 @@ public class CustomRespinsView : MonoBehaviour
   {
     if (_animationPrefab == null) return;
 
-      WildsMultiplierAnimation animation = Instantiate(_animationPrefab) as WildsMultiplierAnimation;
+      WildsMultiplierAnimation animation = Instantiate(_animationPrefab);
     if (animation != null)
     {
       // The animation is placed at a fixed point in the machine's space, pushed 300 units toward
@@ -372,7 +372,7 @@ public class CustomRespinsView : MonoBehaviour
       _animation = animation;
       if (_respinTextVfx != null)
       {
-        Transform newRespinTextVfx = Instantiate(_respinTextVfx) as Transform;
+        Transform newRespinTextVfx = Instantiate(_respinTextVfx);
         newRespinTextVfx.SetParent(transform);
         // The text effect keeps its prefab offset relative to the animation position.
         newRespinTextVfx.position = _respinTextVfx.position + pos;
