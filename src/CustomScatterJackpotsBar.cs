@@ -70,12 +70,12 @@ public class CustomScatterJackpotsBar : MonoBehaviour {
         _jpsShowing = _nudgeView._totalJackpots - _nudgeView._remainingNudges;
         // Tier offset past the trigger count; with a trigger count of 6 and 7 showing, this is 1.
         // Negative means no tier is reached and nothing changes.
-        int num = _jpsShowing - _mechanic._triggerCount;
+        int tier = _jpsShowing - _mechanic._triggerCount;
         
-        if (num >= 0) {
+        if (tier >= 0) {
             // The earned tier is capped by the bet unlock limit; any tier beyond that is shown
             // with the "over" effect instead.
-            int numEarned = Mathf.Min(num, _mechanic._maxUnlocked);
+            int numEarned = Mathf.Min(tier, _mechanic._maxUnlocked);
             // The last multiplier entry is the top jackpot, which gets its own effect rather than
             // a moved highlight.
             if (numEarned < _mechanic._jackpotMultipliers.Length - 1) {
@@ -89,10 +89,10 @@ public class CustomScatterJackpotsBar : MonoBehaviour {
                 _vfxJackpotEarned.SetActive(true);
             }
 
-            if (num > numEarned) {
-                if (num < _mechanic._jackpotMultipliers.Length - 1) {
-                    Vector3 newScale = Vector3.one + (num * _vfxScaleIncrement);
-                    MoveAndResetParticles(_vfxOverHighlight, _inactiveBars[num].transform.position, newScale);
+            if (tier > numEarned) {
+                if (tier < _mechanic._jackpotMultipliers.Length - 1) {
+                    Vector3 newScale = Vector3.one + (tier * _vfxScaleIncrement);
+                    MoveAndResetParticles(_vfxOverHighlight, _inactiveBars[tier].transform.position, newScale);
                 }
                 else {
                     _vfxOverHighlight.SetActive(false);
@@ -102,7 +102,7 @@ public class CustomScatterJackpotsBar : MonoBehaviour {
 
             // The sound is indexed by the uncapped tier; indices past the sound array play
             // nothing.
-            PlayTierSfx(num);
+            PlayTierSfx(tier);
         }
     }
 
