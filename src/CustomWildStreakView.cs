@@ -157,7 +157,7 @@ public class CustomWildStreakView : MonoBehaviour
             _blockSlotMachine = true;
             FlyingText instance = Instantiate(_winStreakText);
 
-            instance.PlayAnimation(_playedFirstSound ? () => { ReelSpinManager.instance._audio.PlayRandomExclamation(); } : (System.Action)(() => { TryPlaySound(_animHold); }),
+            instance.PlayAnimation(_playedFirstSound ? () => { ReelSpinManager.instance._audio.PlayRandomExclamation(); } : () => { TryPlaySound(_animHold); },
                 () => { _blockSlotMachine = false; });
         }
     }
