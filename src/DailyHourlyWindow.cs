@@ -253,8 +253,8 @@ public class DailyHourlyWindow : FullScreenWindow
 								  						_collectButton.transform.position.y - 300,
 								  						_collectButton.transform.position.z))
 		         					  .Delay(1.25f)
-		         					  .OnComplete((TweenDelegate.TweenCallback)(() => { _clickListener.gameObject.SetActive(false); } ))
-		         					  .OnStart((TweenDelegate.TweenCallback)(() => { if (this == null || _collectButton == null) { return; } _collectButton.SetActive(true); } ))));
+		         					  .OnComplete(() => { _clickListener.gameObject.SetActive(false); } )
+		         					  .OnStart(() => { if (this == null || _collectButton == null) { return; } _collectButton.SetActive(true); } )));
 		
 		_tweens.Add(HOTween.From(_dailyHourlyHeadingText.transform, 1.0f, new TweenParms()
 		         					  .Prop("position", 
@@ -275,7 +275,7 @@ public class DailyHourlyWindow : FullScreenWindow
 								  						_tinkerBellContainer.transform.position.z))
 		          					  .Delay(0.5f)
 		          					  .Ease(EaseType.EaseOutQuad)
-		          					  .OnStart((TweenDelegate.TweenCallback)(() => { if (this == null || _tinkerBellContainer == null) { return; } _tinkerBellContainer.SetActive(true); } ))));
+		          					  .OnStart(() => { if (this == null || _tinkerBellContainer == null) { return; } _tinkerBellContainer.SetActive(true); } )));
 		
 		_dailyBonusBar.SetActive(false);
 		// Bars start at x = Screen.width + 800, past the right edge, and keep their own y and z.
@@ -287,13 +287,13 @@ public class DailyHourlyWindow : FullScreenWindow
 					 											_dailyBonusBar.transform.position.z))
 		          					  .Delay(0.5f)
 		          					  .Ease(EaseType.EaseOutBack, 1)
-									  .OnStart((TweenDelegate.TweenCallback)(() => { if (this == null || _dailyBonusBar == null) { return; } _dailyBonusBar.SetActive(true);
+									  .OnStart(() => { if (this == null || _dailyBonusBar == null) { return; } _dailyBonusBar.SetActive(true);
 							  		// Sounds are only played when not fast-completing, so a skip
 							  		// does not stack every woosh. _dailyBonusWooshWins needs at
 							  		// least three entries.
 							  		if (!_isFastComplete )
-							  		{AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshWins[0]);}} ))
-		          					.OnComplete((TweenDelegate.TweenCallback)(() => { StartCountingCoins(_baseAmtText, _baseAmt); } ))));
+							  		{AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshWins[0]);}} )
+		          					.OnComplete(() => { StartCountingCoins(_baseAmtText, _baseAmt); } )));
 		
 		
 		_playedYesterdayBar.SetActive(false);
@@ -305,13 +305,13 @@ public class DailyHourlyWindow : FullScreenWindow
 					 											_playedYesterdayBar.transform.position.z))
 		         					  .Delay(0.75f)
 		         					  .Ease(EaseType.EaseOutBack, 1)
-							  		  .OnStart((TweenDelegate.TweenCallback)(() => { if (this == null || _playedYesterdayBar == null) { return; } _playedYesterdayBar.SetActive(true); 
+							  		  .OnStart(() => { if (this == null || _playedYesterdayBar == null) { return; } _playedYesterdayBar.SetActive(true); 
 							  		if (!_isFastComplete)
 							  		{if (_returnAmt == 0.0f)
 							  		{ AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshFail); } 
 							  		else 
-							  		{ AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshWins[1]); }}} ))
-		         					  .OnComplete((TweenDelegate.TweenCallback)(() => { StartCountingCoins(_returnAmtText, _returnAmt); } ))));
+							  		{ AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshWins[1]); }}} )
+		         					  .OnComplete(() => { StartCountingCoins(_returnAmtText, _returnAmt); } )));
 		
 		_vipLevelBar.SetActive(false);
 		_tweens.Add(HOTween.From(_vipLevelBar.transform, 1.0f, new TweenParms()
@@ -322,13 +322,13 @@ public class DailyHourlyWindow : FullScreenWindow
 					 					_vipLevelBar.transform.position.z))
 		          					  .Delay(1.0f)
 		          					  .Ease(EaseType.EaseOutBack, 1)
-									  .OnStart((TweenDelegate.TweenCallback)(() => { if (this == null || _vipLevelBar == null) { return; } _vipLevelBar.SetActive(true); 
+									  .OnStart(() => { if (this == null || _vipLevelBar == null) { return; } _vipLevelBar.SetActive(true); 
 							  		if (!_isFastComplete)
 							  		{if (Brain.instance._vipManagerModel.GetCurrentLevel() == 0)
 							  		{ AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshFail); } 
 							  		else 
-							  		{ AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshWins[2]); }}} ))
-		         					  .OnComplete((TweenDelegate.TweenCallback)(() => { StartCountingCoins(_bonusAmtText, _bonusAmt); } ))));
+							  		{ AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshWins[2]); }}} )
+		         					  .OnComplete(() => { StartCountingCoins(_bonusAmtText, _bonusAmt); } )));
 		
 		_totalBar.SetActive(false);
 		_tweens.Add(HOTween.From(_totalBar.transform, 1.0f, new TweenParms()
@@ -339,10 +339,10 @@ public class DailyHourlyWindow : FullScreenWindow
 					 					_totalBar.transform.position.z))
 		          					  .Delay(1.25f)
 		          					  .Ease(EaseType.EaseOutBack, 1)
-									  .OnStart((TweenDelegate.TweenCallback)(() => { if (this == null || _totalBar == null) { return; } _totalBar.SetActive(true); 
+									  .OnStart(() => { if (this == null || _totalBar == null) { return; } _totalBar.SetActive(true); 
 							  		if (!_isFastComplete)
-							  		{AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshTotal);}} ))
-		          					  .OnComplete((TweenDelegate.TweenCallback)(() => { StartCountingCoins(_totalText, _totalAmt); } ))));
+							  		{AudioPlayer.instance.PlaySoundEffect(_globalAudio._dailyBonusWooshTotal);}} )
+		          					  .OnComplete(() => { StartCountingCoins(_totalText, _totalAmt); } )));
 	}
 	
 	/// <summary>
