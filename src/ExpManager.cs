@@ -325,18 +325,18 @@ public class ExpManager : MonoBehaviour
         {
             currentXp = nextExpAmountView;
         }
-        string text = "0%";
+        string progressText = "0%";
 
 		if (_model.AtMaxLevel(true))
 		{
-			text = "MAX LEVEL";
+			progressText = "MAX LEVEL";
 		}
 		else
 		{
 	        switch (_expTextMode)
 	        {
 	            case ExpTextMode.Points:
-	                text = string.Format("{0:N0}/{1:N0}", currentXp, nextExpAmountView);
+	                progressText = string.Format("{0:N0}/{1:N0}", currentXp, nextExpAmountView);
 	                break;
 	
 	            case ExpTextMode.Percent:
@@ -345,24 +345,24 @@ public class ExpManager : MonoBehaviour
 	                if (nextExpAmountView != 0d)
 	                {
 	                    float percent = (float)(currentXp / nextExpAmountView) * 100;
-	                    text = string.Format("{0:N0}%", Mathf.FloorToInt(percent));
+	                    progressText = string.Format("{0:N0}%", Mathf.FloorToInt(percent));
 	                    break;
 	                }
 	                break;
 
                 case ExpTextMode.PercentFloat:
-                    text = "0.00%";
+                    progressText = "0.00%";
                     if (nextExpAmountView != 0d)
                     {
                         float percent = (float)(currentXp / nextExpAmountView) * 100;
-                        text = string.Format("{0:0.00}%", percent);
+                        progressText = string.Format("{0:0.00}%", percent);
                         break;
                     }
                     break;
 	        }
 		}
 
-        _expText.text = text;
+        _expText.text = progressText;
     }
     
     // Changes the levelview to the new level however, still plays fill up anim
