@@ -57,15 +57,15 @@ public class FaqWindow : UnityEngine.MonoBehaviour {
 
 	public static void ContactUs (string extraText = "Please add feedback below:")
 	{
-		string str = HelperMethods.GetClientDebugInfo () + "\n\n" + extraText + "\n\n";
+		string body = HelperMethods.GetClientDebugInfo () + "\n\n" + extraText + "\n\n";
 		// Payers get " [Verified]" added to the subject.
-		string str2 = "Casino Slots" + ((!Brain.instance.IsPayer ()) ? string.Empty : " [Verified]");
-		string text = "help@slots-support.example";
+		string subject = "Casino Slots" + ((!Brain.instance.IsPayer ()) ? string.Empty : " [Verified]");
+		string address = "help@slots-support.example";
 		FC.Debug.Log ("Sidebar: Clicked_GetHelp");
 
 		// The tracking event and the log dump are sent whatever the player does in the composer.
 		TrackingEngine.UploadEvent (new TrackingEvent (TrackingEventCategory.debug, TrackingEventType.get_help), true);
-		EtceteraAndroid.showEmailComposer(text, str2, str, false);
+		EtceteraAndroid.showEmailComposer(address, subject, body, false);
 
 		ConsoleLog.instance.SendLogDump (false, RemoteSaves.LogDumpType.GenericError);
 	}
@@ -178,12 +178,12 @@ public class FaqWindow : UnityEngine.MonoBehaviour {
 		if (immediate) {
 			// The list view holds three equal panels side by side, so page n sits at -width/3*n.
 			// With a width of 2400, page 2 is at x = -1600.
-			this._listView.anchoredPosition = new UnityEngine.Vector2 (-this._listView.sizeDelta.x / 3f * (float)pageIndex, 0f);
+			this._listView.anchoredPosition = new UnityEngine.Vector2 (-this._listView.sizeDelta.x / 3f * pageIndex, 0f);
 		} else {
 			// Kill any slide tagged with this window's id first, so a new slide replaces one still
 			// running. SetId below sets that tag.
 			DG.Tweening.DOTween.Kill (base.GetInstanceID (), false);
-			this._listView.DOAnchorPos (new UnityEngine.Vector2 (-this._listView.sizeDelta.x / 3f * (float)pageIndex, 0f), 0.3f, false).SetId (base.GetInstanceID ());
+			this._listView.DOAnchorPos (new UnityEngine.Vector2 (-this._listView.sizeDelta.x / 3f * pageIndex, 0f), 0.3f, false).SetId (base.GetInstanceID ());
 		}
 	}
 
