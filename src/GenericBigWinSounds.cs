@@ -373,7 +373,7 @@ public class GenericBigWinSounds : MonoBehaviour
     RangedSound GetRangedSound(RangedSound[] sounds, double winAmount)
     {
         if (GameSettings.instance._soundSettings._smallWinTunesPlayedRandomly)
-            return sounds[(int)Random.Range(0, sounds.Length)];
+            return sounds[Random.Range(0, sounds.Length)];
 
         double ratio = winAmount / (double)SlotMachine.instance._model._lastBetAmount;
         for (int i = 0; i < sounds.Length; ++i)
