@@ -552,7 +552,7 @@ public class HourlyBonusPinataWindow : WindowV2
         // The cooldown start is stamped with server time before any waiting. Closing or
         // interrupting after this point still counts the bonus as collected.
         DateTime startTime = ServerTimeManager.instance.GetServerTimeUtcNow();
-        pd.cardCollectStartTime = (long)HelperMethods.ConvertToUnixTimestamp(startTime);
+        pd.cardCollectStartTime = HelperMethods.ConvertToUnixTimestamp(startTime);
         DataPersister.instance._log.pinataBonusesCollected++;
         Bonus.instance.PinataChangeCollectStatus();
         PinataUpgradeManager.ResetStartPinata();
