@@ -47,8 +47,8 @@ public class OptionsScreen : WindowV2
         FCUtils.SafeSetStatus(this._paytableButton, UiManager.instance._parentState == UiState.SlotMachine);
         FCUtils.SafeSetStatus(this._contactUsButton, Brain.instance.IsPayer());
 
-        var str = SocialNetworkFacebook._loggedIn ? "Connected" : "Connect";
-        TextBoxProxy.SafeSetText(this._fbConnectButtonText, str);
+        var label = SocialNetworkFacebook._loggedIn ? "Connected" : "Connect";
+        TextBoxProxy.SafeSetText(this._fbConnectButtonText, label);
         TextBoxProxy.SafeSetText(this._version, AppVersion.fullVersionStr);
 
         LobbyTopBar.instance.UpdateCustomerSupportBadgeCount();
