@@ -183,7 +183,7 @@ public class PachinkoBall : MonoBehaviour
         {
             if (PachinkoGame.instance._ballCollisionParticlePrefab != null)
             {
-                var go = (GameObject)Instantiate(PachinkoGame.instance._ballCollisionParticlePrefab);
+                var go = Instantiate(PachinkoGame.instance._ballCollisionParticlePrefab);
                 go.transform.parent = PachinkoGame.instance._t;
                 go.transform.position = pos + new Vector3(0, 0, 1);
                 // Local Z is forced to -10 after placement so the effect draws in front of the
@@ -269,7 +269,7 @@ public class PachinkoBall : MonoBehaviour
                 spec = PachinkoGame.instance._ballInBucketParticlePrefab;
             }
 
-            var go = (GameObject)Instantiate(spec);
+            var go = Instantiate(spec);
             go.transform.parent = PachinkoGame.instance._t;
             Vector3 pp = position;
             pp.z = PachinkoGame.instance._t.position.z - 5f;
