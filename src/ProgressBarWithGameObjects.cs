@@ -33,8 +33,8 @@ public sealed class ProgressBarWithGameObjects : MonoBehaviour
 	{
 		// Clamped to the last part, so asking past the end returns the final object instead of
 		// throwing.
-		int num = Mathf.Min(_partsCnt - 1, _activatedObjects + mod);
-		return _parts[num];
+		int partIndex = Mathf.Min(_partsCnt - 1, _activatedObjects + mod);
+		return _parts[partIndex];
 	}
 
 	/// <summary>
@@ -60,12 +60,12 @@ public sealed class ProgressBarWithGameObjects : MonoBehaviour
 
 	public void UpdateViewAnimated(int cnt, float overrideDelay)
 	{
-		int num = cnt;
-		if (num > 0)
+		int count = cnt;
+		if (count > 0)
 		{
 			float timePerObject = _easeTime;
 			// A zero or negative override falls back to the configured delay.
-			StartCoroutine(AnimateViewCor(num, timePerObject, (overrideDelay <= 0f) ? _delay : overrideDelay));
+			StartCoroutine(AnimateViewCor(count, timePerObject, (overrideDelay <= 0f) ? _delay : overrideDelay));
 		}
 	}
 
