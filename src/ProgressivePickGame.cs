@@ -1278,7 +1278,7 @@ public class ProgressivePickGame : MiniGameBase
             yield return new WaitForSeconds(1f);
             // Indexed by the good-pick total, so _stepVfx._stepVfx needs one more entry than the
             // largest step index.
-            _stepVfx._stepVfx[(int)Mathf.RoundToInt(_numberOfGoodChestsPicked)].SetActive(true);
+            _stepVfx._stepVfx[Mathf.RoundToInt(_numberOfGoodChestsPicked)].SetActive(true);
         }
 
         yield return new WaitForSeconds(_jackpotDelay);
