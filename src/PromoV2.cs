@@ -52,9 +52,9 @@ public class PromoV2 : WindowV2
     void SetupDynamicTexts(Transform root)
     {
         // setup this tranform's text params based on combo info
-        var text = root.GetComponent<DynamicPromoText>();
-        if (text != null) {
-            text.Init(this);
+        var promoText = root.GetComponent<DynamicPromoText>();
+        if (promoText != null) {
+            promoText.Init(this);
         }
         
         // setup any children that have text params
@@ -399,7 +399,7 @@ public class PromoV2 : WindowV2
             return;
         }
         if (_spinner == null) {
-            _spinner = (GameObject)Instantiate(UiManager.instance._spinnerPrefab);
+            _spinner = Instantiate(UiManager.instance._spinnerPrefab);
         }
         if (_spinner != null) {
             var spinner = _spinner.GetComponent<Spinner>();
