@@ -116,7 +116,7 @@ public class QuestBar : MonoBehaviour
         // stored index is then updated so repeated calls at one level use the small effect.
         Transform prefab = QuestManager.instance._bonusProgressLevelIndex > _previousBonusLevel ? _betUpVfxBigPrefab : _betUpVfxPrefab;
         _previousBonusLevel = QuestManager.instance._bonusProgressLevelIndex;
-        Transform fx = Instantiate(prefab, prefab.position, prefab.rotation) as Transform;
+        Transform fx = Instantiate(prefab, prefab.position, prefab.rotation);
         fx.gameObject.SetActive(true);
         fx.SetParent(prefab.parent, true);
         fx.localScale = prefab.localScale;
@@ -142,7 +142,7 @@ public class QuestBar : MonoBehaviour
         // Mirror of the bet-up case: the big effect plays only when the bonus level index dropped.
         Transform prefab = QuestManager.instance._bonusProgressLevelIndex < _previousBonusLevel ? _betDownVfxBigPrefab : _betDownVfxPrefab;
         _previousBonusLevel = QuestManager.instance._bonusProgressLevelIndex;
-        Transform fx = Instantiate(prefab, prefab.position, prefab.rotation) as Transform;
+        Transform fx = Instantiate(prefab, prefab.position, prefab.rotation);
         fx.gameObject.SetActive(true);
         fx.SetParent(prefab.parent, true);
         fx.localScale = prefab.localScale;
