@@ -112,7 +112,7 @@ public class ReelManagerView : MonoBehaviour
         var reels = new List<ReelController>();
 		for(var i = 0; i < reelsConfig._NumReels; i++)
 		{
-			var reel = (ReelController)Instantiate(reelsConfig._ReelPrefab);
+			var reel = Instantiate(reelsConfig._ReelPrefab);
 			reel.Init(i, reelsConfig, _reelsRoot, slotMachine._themeConfig._SymbolSize.x, slotMachine._themeConfig._ReelPadding);
             reel.AddReelStoppedCallback(slotMachine.ReelHasStopped);
 			reels.Add(reel);
