@@ -115,9 +115,9 @@ public class SMBCustomSymbolAnimationSkin : MonoBehaviour
 				return;
 			}
 		}
-		bool flag = false;
+		bool groupMatched = false;
 		int i = 0;
-		for (int num = _animationGroups.Length; i < num; i++)
+		for (int count = _animationGroups.Length; i < count; i++)
 		{
 			AnimationsGroup animationsGroup = _animationGroups[i];
 			// Substring match: every group whose name occurs in the skin name becomes active, and
@@ -235,14 +235,14 @@ public class SMBCustomSymbolAnimationSkin : MonoBehaviour
 				{
 					spriteRenderer.gameObject.SetActive(true);
 				}
-				flag = true;
+				groupMatched = true;
 			}
 			else
 			{
 				animationsGroup._root.SetActive(false);
 			}
 		}
-		if (!flag)
+		if (!groupMatched)
 		{
 			// Logged when no group name matched the skin name.
 			FC.Debug.LogErrorFormat("Skin not set {0}", skin._name);
