@@ -75,11 +75,11 @@ public class SaveGameWindow : MonoBehaviour
 	{
 		instance = this;
 		_guid.text = string.Format("GUID: {0}", DataPersister.instance._data.guid);
-		string text = Path.Combine(SAVE_PATH, "data.exe");
-		if (Directory.Exists(SAVE_PATH) && File.Exists(text))
+		string indexPath = Path.Combine(SAVE_PATH, "data.exe");
+		if (Directory.Exists(SAVE_PATH) && File.Exists(indexPath))
 		{
-			string text2 = File.ReadAllText(text);
-			_data = JsonFx.Json.JsonReader.Deserialize<SaveGameNode.SaveData[]>(text2);
+			string json = File.ReadAllText(indexPath);
+			_data = JsonFx.Json.JsonReader.Deserialize<SaveGameNode.SaveData[]>(json);
 			if (_data != null)
 			{
 				// Entries are shown sorted by slot; a missing file or a null parse leaves the list
@@ -87,9 +87,9 @@ public class SaveGameWindow : MonoBehaviour
 				_data = _data.OrderBy((SaveGameNode.SaveData d) => d.slot).ToArray();
 				for (int i = 0; i < _data.Length; i++)
 				{
-					GameObject obj = UnityEngine.Object.Instantiate(_nodePrefab);
-					obj.GetComponent<SaveGameNode>().Init(_data[i]);
-					obj.transform.SetParent(_nodeRoot, worldPositionStays: false);
+					GameObject node = UnityEngine.Object.Instantiate(_nodePrefab);
+					node.GetComponent<SaveGameNode>().Init(_data[i]);
+					node.transform.SetParent(_nodeRoot, worldPositionStays: false);
 				}
 			}
 		}
@@ -112,34 +112,34 @@ public class SaveGameWindow : MonoBehaviour
 
 	public void SaveGame()
 	{
-		List<SaveGameNode.SaveData> list = new List<SaveGameNode.SaveData>();
+		List<SaveGameNode.SaveData> saves = new List<SaveGameNode.SaveData>();
 		if (_data != null && _data.Length > 0)
 		{
-			list.AddRange(_data);
+			saves.AddRange(_data);
 		}
 		SaveGameNode.SaveData saveData = new SaveGameNode.SaveData();
 		saveData.SetData();
-		bool flag = false;
+		bool replaced = false;
 		int i = 0;
 		// Saving with a GUID already listed overwrites that entry and reuses its list position as
 		// the slot; otherwise the new entry goes in the next slot, e.g. three saved entries give
 		// slot 3.
-		for (int count = list.Count; i < count; i++)
+		for (int count = saves.Count; i < count; i++)
 		{
-			if (list[i].guid == saveData.guid)
+			if (saves[i].guid == saveData.guid)
 			{
 				// Slot is reset to the list position, which matches the stored slot because Start
 				// sorts entries by slot.
 				saveData.slot = i;
-				list[i] = saveData;
-				flag = true;
+				saves[i] = saveData;
+				replaced = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!replaced)
 		{
-			saveData.slot = list.Count;
-			list.Add(saveData);
+			saveData.slot = saves.Count;
+			saves.Add(saveData);
 		}
 		if (!Directory.Exists(SAVE_PATH))
 		{
@@ -152,7 +152,7 @@ public class SaveGameWindow : MonoBehaviour
 		}
 		// The index file is rewritten in full before the game data is saved and copied into the
 		// slot folder.
-		File.WriteAllText(Path.Combine(SAVE_PATH, "data.exe"), JsonFx.Json.JsonWriter.Serialize(list));
+		File.WriteAllText(Path.Combine(SAVE_PATH, "data.exe"), JsonFx.Json.JsonWriter.Serialize(saves));
 		DataPersister.instance.SaveData();
 		DataPersister.instance.CopySaves(path, load: false);
 		ReloadData();
