@@ -99,7 +99,7 @@ public class Sidebar : WindowV2 {
 			if (DataPersister.IsAdmin) {
 				_debugButtons.SetActive(true);
 				if (_debugButtonsPrefab != null) {
-					GameObject go = (GameObject)Instantiate(_debugButtonsPrefab);
+					GameObject go = Instantiate(_debugButtonsPrefab);
 					go.transform.SetParent(_debugButtons.transform, false);
 				}
 			} else {
