@@ -428,10 +428,10 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
         _sm.ResetSymbolsAndPaylineForSpin();
         _sm.StopCountUp();
 
-        var obj = Instantiate(_selectionPrefab);
-        obj.transform.SetParent(SlotMachine.instance.transform);
-        obj.SetSourceFromClick(true);
-        StartCoroutine(UpdateIsShowingHeroSelect(obj.gameObject));
+        var selection = Instantiate(_selectionPrefab);
+        selection.transform.SetParent(SlotMachine.instance.transform);
+        selection.SetSourceFromClick(true);
+        StartCoroutine(UpdateIsShowingHeroSelect(selection.gameObject));
     }
 
     IEnumerator UpdateIsShowingHeroSelect(GameObject obj)
@@ -507,7 +507,7 @@ public class SurvivorsBonusTriggerView : MonoBehaviour
                // Spawn the outline effect on the reel
                _activeRespinOutline = GameObject.Instantiate(_respinReelOutlineVfx,
                    ReelManagerView.instance.GetReelPosition(reelId),
-                   _respinReelOutlineVfx.transform.localRotation) as GameObject;
+                   _respinReelOutlineVfx.transform.localRotation);
 
                _activeRespinOutline.transform.SetParent(_sm._reelsHolder);
                _activeRespinOutineMR = _activeRespinOutline.GetComponentInChildren<MeshRenderer>();
