@@ -55,7 +55,7 @@ public class MobiusLoadingAnimation : ThemeSelectorAnimation
             {
                 // Status 0–100 maps to 0–0.5, so downloading covers the first half of the bar;
                 // status 60 gives 0.3 of the fill width.
-                float progress = (float)this._downloadStatus / 200f;
+                float progress = this._downloadStatus / 200f;
                 float width = progress * this._progressBarFillMax;
                 this._loadingBar.sizeDelta = new Vector2(width, this._loadingBar.sizeDelta.y);
                 // The ratio is scaled to 0–100 and formatted as a whole-number percentage.
@@ -735,13 +735,13 @@ public class ThemeSelectorCardObs : MonoBehaviour
             if (this._animation == null && this._animationPrefab != null)
             {
                 this._animation = FCUtils.InstantiateAsChild(this._animationPrefab, base.transform, true);
-                ThemeSelectorCard component = this._animation.GetComponent<ThemeSelectorCard>();
-                if (component != null)
+                ThemeSelectorCard card = this._animation.GetComponent<ThemeSelectorCard>();
+                if (card != null)
                 {
-                    this._mask = component._mask;
-                    this._rotator = component._animationRoot.gameObject.AddComponent<ThemeSelectorCardRotator>();
+                    this._mask = card._mask;
+                    this._rotator = card._animationRoot.gameObject.AddComponent<ThemeSelectorCardRotator>();
                     this._rotator._index = this._rotatorIndex;
-                    this._rotator.FillArrays(component.gameObject);
+                    this._rotator.FillArrays(card.gameObject);
                 }
             }
             if (this._unlockAnimation == null && this._unlockAnimationPrefab != null)
