@@ -45,15 +45,15 @@ public class ThemeSelectorAnimation : MonoBehaviour
 	public float GetLoadingTime(SlotMachineLobbyConfig config)
 	{
 		bool downloadOn = config._DlSlot;
-		float num = (!downloadOn) ? DataPersister.instance._log.lltsmr : DataPersister.instance._log.lltsmab;
+		float loadingTime = (!downloadOn) ? DataPersister.instance._log.lltsmr : DataPersister.instance._log.lltsmab;
 		// Zero means no time has been stored yet, so a default applies: 2 seconds from resources,
 		// 4 when the slot is downloaded.
-		if (num == 0f)
+		if (loadingTime == 0f)
 		{
-			num = ((!downloadOn) ? 2f : 4f);
+			loadingTime = ((!downloadOn) ? 2f : 4f);
 		}
-		FC.Debug.Log("GetLoadingTime: loadFromAb=" + downloadOn + ", time=" + num.ToString("N2"));
-		return num;
+		FC.Debug.Log("GetLoadingTime: loadFromAb=" + downloadOn + ", time=" + loadingTime.ToString("N2"));
+		return loadingTime;
 	}
 
 	/// <summary>
