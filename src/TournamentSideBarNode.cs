@@ -95,12 +95,12 @@ public class TournamentSideBarNode : MonoBehaviour
 		_data = tourny;
 		// Shows the full "N0" value, or short notation unless _useFullPrizeValue is set;
 		// _prizePoolPrefix is prepended either way.
-		string text = tourny.prizePool.ToString("N0");
+		string prizeText = tourny.prizePool.ToString("N0");
 		if (!_useFullPrizeValue)
 		{
-			text = HelperMethods.ConvertToShortNumberNotation3(tourny.prizePool, false);
+			prizeText = HelperMethods.ConvertToShortNumberNotation3(tourny.prizePool, false);
 		}
-		_prizePool.text = _prizePoolPrefix + text;
+		_prizePool.text = _prizePoolPrefix + prizeText;
 		// In lights mode only the prize pool is filled in. The icon download, lock state, name,
 		// player count and timer are all left unset.
 		if (GameSettings.instance._isLights)
@@ -135,8 +135,8 @@ public class TournamentSideBarNode : MonoBehaviour
 		{
 			if (_useUserShortNotation)
 			{
-				string text2 = HelperMethods.ConvertToShortNumberNotation3(tourny.numPlayers, false);
-				_userCount.text = text2;
+				string playerCountText = HelperMethods.ConvertToShortNumberNotation3(tourny.numPlayers, false);
+				_userCount.text = playerCountText;
 			}
 			else
 			{
@@ -163,9 +163,9 @@ public class TournamentSideBarNode : MonoBehaviour
 		}
 		if (_timeLeft != null && _timeLeft.AlreadyStarted() && _updatingTimer)
 		{
-			// num is 1 minus the timer's PercentComplete. For example, 0.8 complete gives 0.2,
+			// remainingFraction is 1 minus the timer's PercentComplete. For example, 0.8 complete gives 0.2,
 			// which is at or below 0.25 and shows the just-started tag on an unlocked node.
-			float num = 1f - _timeLeft.PercentComplete();
+			float remainingFraction = 1f - _timeLeft.PercentComplete();
 			if (IsUnlocked())
 			{
 				if (_justStarted)
@@ -181,19 +181,19 @@ public class TournamentSideBarNode : MonoBehaviour
 			{
 				_bgImage.sprite = _lockedBg;
 			}
-			if (IsUnlocked() && num <= 0.25f && !_justStarted)
+			if (IsUnlocked() && remainingFraction <= 0.25f && !_justStarted)
 			{
 				_justStartedTag.gameObject.SetActive(true);
 				_justStarted = true;
 			}
-			else if (num >= 0.25 && _justStarted)
+			else if (remainingFraction >= 0.25 && _justStarted)
 			{
 				_justStartedTag.gameObject.SetActive(false);
 				_justStarted = false;
 			}
-			// Once num reaches 1 the node stops updating, flags the tournament list for refresh
+			// Once remainingFraction reaches 1 the node stops updating, flags the tournament list for refresh
 			// and asks the sidebar to destroy it.
-			if (num >= 1f)
+			if (remainingFraction >= 1f)
 			{
 				if (_timeLeftText != null)
 				{
@@ -277,20 +277,20 @@ public class TournamentSideBarNode : MonoBehaviour
 			return false;
 		}
 		// Anything from the first '(' on is dropped, so "Gold(2)" becomes "Gold".
-		string text = _data.theme.Split('(')[0];
-		if (text.IsNotEmpty())
+		string themeName = _data.theme.Split('(')[0];
+		if (themeName.IsNotEmpty())
 		{
-			UILobby.instance._tryEnterTournament = text;
+			UILobby.instance._tryEnterTournament = themeName;
 			if (UILobbyMap.instance != null)
 			{
-				UILobbyMap.instance.ShowSlotMachineSelection(-1, false, text, true);
+				UILobbyMap.instance.ShowSlotMachineSelection(-1, false, themeName, true);
 			}
-			else if (text.IsNotEmpty())
+			else if (themeName.IsNotEmpty())
 			{
-				UILobby.instance.SelectTheme(text, true, 0f, false, false, true, DownloadStatus);
+				UILobby.instance.SelectTheme(themeName, true, 0f, false, false, true, DownloadStatus);
 			}
 		}
-		if (DownloadManager.instance.IsThemeDownloaded(text))
+		if (DownloadManager.instance.IsThemeDownloaded(themeName))
 		{
 			TournamentLobbySideBar.instance.ShowCollapsed(true);
 			return true;
