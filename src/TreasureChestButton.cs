@@ -143,7 +143,7 @@ public class TreasureChestButton : MonoBehaviour
 
 		if (_clickFxPrefab != null)
 		{
-			_clickFx = Instantiate(_clickFxPrefab) as ParticleSystem;
+			_clickFx = Instantiate(_clickFxPrefab);
 
 			if(_clickFx != null)
 			{
