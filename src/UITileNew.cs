@@ -824,7 +824,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
         if (_settings != null) // we prefer new tag behavior because of the API
         {
             ThemeSelectorTags.TagType tag = ThemeSelectorTags.TagType.None;
-            string text = string.Empty;
+            string tagText = string.Empty;
             object tagData = null;
 
             // -1 stays when there is no player data, so a level gate of 1 or more is never met. A
@@ -853,7 +853,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
                     {
                         hasRequiredLevel = false;
                         tag = ThemeSelectorTags.TagType.UnlockLevel;
-                        text = "Unlock at Level " + requiredLevel;
+                        tagText = "Unlock at Level " + requiredLevel;
                         tagData = requiredLevel;
 
                         if(_changeableBorder != null)
@@ -889,7 +889,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
                 else
                 {
                     // When both level and keys fall short, the key tag replaces the level tag,
-                    // while text and tagData keep the level values.
+                    // while tagText and tagData keep the level values.
                     hasKeys = false;
                     tag = ThemeSelectorTags.TagType.NeedsMoreKeys;
                 }
@@ -904,7 +904,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
             if (hasKeys && hasRequiredLevel)
             {
                 tag = ThemeSelectorTags.TagType.UnlockNow;
-                text = string.Empty;
+                tagText = string.Empty;
                 _button.interactable = true;
             }
             else
@@ -913,7 +913,7 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
             }
             
 
-            SetTag(tag, text, tagData);
+            SetTag(tag, tagText, tagData);
         }
         else
         {
@@ -924,8 +924,8 @@ public class UITileNew : MonoBehaviour, IPointerClickHandler, IPointerDownHandle
             {
                 // Pluralizes the count. For example, 1 gives "NEEDS 1 KEY" and 3 gives "NEEDS 3
                 // KEYS".
-                string text = string.Format("NEEDS {0} KEY{1}", keyCost, keyCost == 1 ? string.Empty : "S");
-                SetTag(ThemeSelectorTags.TagType.NeedsMoreKeys, text, keyCost);
+                string tagText = string.Format("NEEDS {0} KEY{1}", keyCost, keyCost == 1 ? string.Empty : "S");
+                SetTag(ThemeSelectorTags.TagType.NeedsMoreKeys, tagText, keyCost);
             }
             else
             {
