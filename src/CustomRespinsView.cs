@@ -453,9 +453,9 @@ public class CustomRespinsView : MonoBehaviour
                 break;
             }
 
-            Transform transform = FCUtils.InstantiateAsChild(vfxTransform, ReelSpinManager.instance._reels[reelId].transform);
-            transform.position = position;
-            _instantiatedOutlineVfxs.Add(transform);
+            Transform outlineVfx = FCUtils.InstantiateAsChild(vfxTransform, ReelSpinManager.instance._reels[reelId].transform);
+            outlineVfx.position = position;
+            _instantiatedOutlineVfxs.Add(outlineVfx);
 
             count = 0;
           }
