@@ -160,10 +160,10 @@ public class SMB2BigWinAnimator : BigWinAnimator
 		if (this._idleAnimNames != null && this._idleAnimNames.Length > 0)
 		{
 			int i = 0;
-			int num = this._idleAnimNames.Length;
-			while (i < num)
+			int count = this._idleAnimNames.Length;
+			while (i < count)
 			{
-				bool loop = i == num - 1;
+				bool loop = i == count - 1;
 				float delay = 0f;
 				if (this._idleAnimIndexToExtend != -1)
 				{
