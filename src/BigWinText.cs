@@ -299,7 +299,7 @@ public class BigWinText : MonoBehaviour, IRequireGameSettings, IRequireSlotMachi
             return;
         }
         for (int i = 0; i < _coinsNumber; i++) {
-            BigWinCoin coinInstance = (BigWinCoin)Instantiate(_coinPrefab);
+            BigWinCoin coinInstance = Instantiate(_coinPrefab);
             if (coinInstance != null) {
                 coinInstance._t.parent = _coinsRoot;
                 coinInstance._t.localPosition = Vector3.zero;
@@ -1054,7 +1054,7 @@ public class BigWinText : MonoBehaviour, IRequireGameSettings, IRequireSlotMachi
 
             if (coinsRainPrefab != null) {
                 if (this._coinsRain == null) {
-                    this._coinsRain = ((GameObject)Instantiate(coinsRainPrefab)).transform;
+                    this._coinsRain = Instantiate(coinsRainPrefab).transform;
                     this._coinsRain.position = startPos;
                     // Bonus and classic games put the fountain on an explicit sorting layer.
                     // Sega/Atlanta keeps the particle system's own layer unless an override is
