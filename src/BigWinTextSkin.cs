@@ -106,17 +106,17 @@ public class BigWinTextSkin : MonoBehaviour
 			ReelSpinList reelSpinList = ReelSpinManager.instance._reelSpinList;
 			// Checked highest first, so a win at or above the epic amount takes labels[2] even
 			// though it also clears the mega amount.
-			if (winWager >= (double)reelSpinList._epicWinAmount)
+			if (winWager >= reelSpinList._epicWinAmount)
 			{
 				return labels[2];
 			}
-			if (winWager >= (double)reelSpinList._megaWinAmount && winWager < (double)reelSpinList._epicWinAmount)
+			if (winWager >= reelSpinList._megaWinAmount && winWager < reelSpinList._epicWinAmount)
 			{
 				return labels[1];
 			}
 			// This bound is strict, unlike the two above: a win equal to the exclamation amount
 			// falls through to the range search.
-			if (winWager > (double)reelSpinList._randomExclamationAmount)
+			if (winWager > reelSpinList._randomExclamationAmount)
 			{
 				return labels[0];
 			}
@@ -130,7 +130,7 @@ public class BigWinTextSkin : MonoBehaviour
 			{
 				aboveBegin = true;
 			}
-			else if (winWager >= (double)rangedLabel._begin)
+			else if (winWager >= rangedLabel._begin)
 			{
 				aboveBegin = true;
 			}
@@ -141,7 +141,7 @@ public class BigWinTextSkin : MonoBehaviour
 				{
 					belowEnd = true;
 				}
-				else if (winWager < (double)rangedLabel._end)
+				else if (winWager < rangedLabel._end)
 				{
 					belowEnd = true;
 				}
