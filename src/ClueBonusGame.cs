@@ -254,9 +254,9 @@ public partial class ClueBonusGame : MiniGameBase
                 ProgressivePickChest progressivePickChest = _chests[UnityEngine.Random.Range(0, _chests.Count)];
                 if (!progressivePickChest._clickedByUser)
                 {
-                    ParticleSystem particleSystem = (ParticleSystem)UnityEngine.Object.Instantiate(_highlightFx);
-                    particleSystem.transform.parent = _prizeViewsRoot;
-                    particleSystem.transform.position = progressivePickChest.transform.position + new Vector3(-30f, 40f, 0f);
+                    ParticleSystem highlight = UnityEngine.Object.Instantiate(_highlightFx);
+                    highlight.transform.parent = _prizeViewsRoot;
+                    highlight.transform.position = progressivePickChest.transform.position + new Vector3(-30f, 40f, 0f);
                 }
                 _highLightTime = UnityEngine.Random.Range(2f, 4f);
             }
@@ -277,7 +277,7 @@ public partial class ClueBonusGame : MiniGameBase
     {
         if (_topBarPrefab != null)
         {
-            _topBar = (MiniGameTopBar)UnityEngine.Object.Instantiate(_topBarPrefab);
+            _topBar = UnityEngine.Object.Instantiate(_topBarPrefab);
             _topBar.transform.SetParent(_uiRoot, false);
             _totalCoinsCreditBalance = _topBar._creditBalance;
             _hintLabel = _topBar._hintText;
@@ -338,9 +338,9 @@ public partial class ClueBonusGame : MiniGameBase
             // Fixed point with three decimals: the multiplier is scaled by 1000, multiplied by
             // PrizeBase, truncated to ulong, then divided back. For example 2.5 with PrizeBase 400
             // gives 2500 * 400 = 1,000,000, which is 1000.0. Any fraction below 0.001 is dropped.
-            double num = _model._steps[0]._prizes[i] * 1000.0;
-            ulong num2 = (ulong)(num * (double)_model.PrizeBase);
-            double final = (double)num2 / 1000.0;
+            double scaledMultiplier = _model._steps[0]._prizes[i] * 1000.0;
+            ulong scaledPrize = (ulong)(scaledMultiplier * (double)_model.PrizeBase);
+            double final = scaledPrize / 1000.0;
             bonusTextCopy.DOMove(panel._text.transform.position, 0.2f).SetDelay(pause).OnComplete(delegate
             {
                 panel.SetPrizeAmount(final, true, 0.75f);
@@ -357,7 +357,7 @@ public partial class ClueBonusGame : MiniGameBase
             _chests[i].transform.localScale = Vector3.zero;
             // Chests in the same anim group pop in together. Each group is staggered by 0.1 s, so
             // group 3 starts after 0.3 s.
-            float duration = (float)_chestAnimGroups[i] * 0.1f;
+            float duration = _chestAnimGroups[i] * 0.1f;
             _chests[i].transform.DOScale(Vector3.one, 0.3f).SetEase(Ease.OutBack).SetDelay(duration);
         }
         MusicController.instance.PlayBonusMusic(_music, 0f);
@@ -372,9 +372,9 @@ public partial class ClueBonusGame : MiniGameBase
         {
             // Uses the same truncating three-decimal product as AnimatePrizeAmounts, so skipping
             // the intro shows the same amounts as the animated path.
-            double num = _model._steps[0]._prizes[i] * 1000.0;
-            ulong num2 = (ulong)(num * (double)_model.PrizeBase);
-            double final = (double)num2 / 1000.0;
+            double scaledMultiplier = _model._steps[0]._prizes[i] * 1000.0;
+            ulong scaledPrize = (ulong)(scaledMultiplier * (double)_model.PrizeBase);
+            double final = scaledPrize / 1000.0;
             _panels[i].SetPrizeAmount(final, false);
         }
         if (_introSource != null && _introSource.clip != null)
@@ -386,15 +386,14 @@ public partial class ClueBonusGame : MiniGameBase
 
     private void InitChests()
     {
-        PickGameButton[] array = _pickButtons;
+        PickGameButton[] buttons = _pickButtons;
         if (!Brain._widescreen && _pickButtonsTablet.Length > 0)
         {
-            array = _pickButtonsTablet;
+            buttons = _pickButtonsTablet;
         }
-        PickGameButton[] array2 = array;
-        foreach (PickGameButton pickGameButton in array2)
+        foreach (PickGameButton pickGameButton in buttons)
         {
-            ProgressivePickChest progressivePickChest = (ProgressivePickChest)UnityEngine.Object.Instantiate(_chestPrefab);
+            ProgressivePickChest progressivePickChest = UnityEngine.Object.Instantiate(_chestPrefab);
             progressivePickChest._t.SetParent(pickGameButton.transform, false);
             progressivePickChest._uGUIButton = pickGameButton._button;
             progressivePickChest._uGUIButton.onClick.AddListener(progressivePickChest.OnClickEvent);
@@ -534,15 +533,15 @@ public partial class ClueBonusGame : MiniGameBase
         {
             chest._clickFxPrefab = _pickVFX[index];
         }
-        ParticleSystem particleSystem = (ParticleSystem)UnityEngine.Object.Instantiate(_trailVFX[index]);
-        Transform trailT = particleSystem.transform;
+        ParticleSystem trailFx = UnityEngine.Object.Instantiate(_trailVFX[index]);
+        Transform trailT = trailFx.transform;
         trailT.position = chest._uGUIButton.transform.position;
         // The trail flies along a curve with a random offset of 0–100 in x and −200 to 200 in y,
         // so repeated picks take different paths. The trail object is destroyed when it lands.
         HelperMethods.DOCurvedMove(trailT, landPosition, new Vector3(UnityEngine.Random.Range(0, 100), UnityEngine.Random.Range(-200, 200), 0f), animTime).SetDelay(delay).OnComplete(delegate
        {
-           ParticleSystem particleSystem2 = (ParticleSystem)UnityEngine.Object.Instantiate(_landVFX[index]);
-           Transform transform = particleSystem2.transform;
+           ParticleSystem landFx = UnityEngine.Object.Instantiate(_landVFX[index]);
+           Transform transform = landFx.transform;
            transform.position = landPosition;
            UnityEngine.Object.Destroy(trailT.gameObject);
            PlaySound(_prizeHitsPanel);
@@ -735,7 +734,7 @@ public partial class ClueBonusGame : MiniGameBase
     private IEnumerator ShowPrizeCor(ClueBonusGameModel.Prize aPrize, Vector3 pos, bool gray)
     {
         yield return new WaitForSeconds(_showPrizeDelay);
-        ProgressivePickPrize prizeView = (ProgressivePickPrize)UnityEngine.Object.Instantiate(_prizePrefab);
+        ProgressivePickPrize prizeView = UnityEngine.Object.Instantiate(_prizePrefab);
         prizeView.transform.parent = _prizeViewsRoot;
         prizeView.transform.position = pos;
         // Picks the prize entry whose tag matches the enum name, ignoring case.
