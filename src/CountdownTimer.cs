@@ -92,29 +92,29 @@ public class CountdownTimer : MonoBehaviour
 						}
 						else
 						{
-							string text = timeSpan.Seconds.ToString("N0");
-							string text2 = timeSpan.Minutes.ToString("N0");
+							string seconds = timeSpan.Seconds.ToString("N0");
+							string minutes = timeSpan.Minutes.ToString("N0");
 							// Hours come from TotalHours, so a span of 1 day 2 hours shows as 26
 							// and not 2.
-							string text3 = Math.Floor(timeSpan.TotalHours).ToString("N0");
-							if (text.Length == 1)
+							string hours = Math.Floor(timeSpan.TotalHours).ToString("N0");
+							if (seconds.Length == 1)
 							{
-								text = string.Format("0{0}", text);
+								seconds = string.Format("0{0}", seconds);
 							}
 							// With _shortenTime and under an hour, minutes are not zero-padded and
 							// the hours part is dropped, e.g. 5 min 7 s shows as "5:07".
 							if (!this._shortenTime || timeSpan.Hours > 0)
 							{
-								if (text2.Length == 1)
+								if (minutes.Length == 1)
 								{
-									text2 = string.Format("0{0}", text2);
+									minutes = string.Format("0{0}", minutes);
 								}
 							}
 							if (!this._shortenTime)
 							{
-								if (text3.Length == 1)
+								if (hours.Length == 1)
 								{
-									text3 = string.Format("0{0}", text3);
+									hours = string.Format("0{0}", hours);
 								}
 							}
 							if (this._timerText != null)
@@ -124,23 +124,23 @@ public class CountdownTimer : MonoBehaviour
 								{
 									format = "{0}:{1}:{2}";
 								}
-								this.SetTimerText(string.Format(format, text3, text2, text));
+								this.SetTimerText(string.Format(format, hours, minutes, seconds));
 							}
 						}
-						Color white = Color.white;
+						Color tint = Color.white;
 						// Goes red once under _secondsBeforeColorChange, 30 s by default, and
 						// stays white otherwise.
-						if (timeSpan.TotalSeconds < (double)this._secondsBeforeColorChange)
+						if (timeSpan.TotalSeconds < this._secondsBeforeColorChange)
 						{
-							white = Color.red;
+							tint = Color.red;
 						}
 						if (this._imageTint != null)
 						{
-							this._imageTint.color = white;
+							this._imageTint.color = tint;
 						}
 						if (this._colorChangeText != null)
 						{
-							this._colorChangeText.color = white;
+							this._colorChangeText.color = tint;
 						}
 						this._lastSeconds = timeSpan.TotalSeconds;
 						if (this._onTimerTick != null)
