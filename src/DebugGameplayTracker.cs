@@ -166,9 +166,9 @@ public class DebugGameplayTracker : MonoBehaviour
 		this._bankroll = (DebugGameplayTracker.BankrollType)arg;
 		// Bankrupt and QuestComplete runs spin unattended until their end condition and turn
 		// tracking off so test spins are not reported.
-		bool flag = this._bankroll == DebugGameplayTracker.BankrollType.QuestComplete || this._bankroll == DebugGameplayTracker.BankrollType.Bankrupt;
-		SlotMachine.instance.SetAutoSpin(flag);
-		TrackingEngine.isEnabled = !flag;
+		bool unattended = this._bankroll == DebugGameplayTracker.BankrollType.QuestComplete || this._bankroll == DebugGameplayTracker.BankrollType.Bankrupt;
+		SlotMachine.instance.SetAutoSpin(unattended);
+		TrackingEngine.isEnabled = !unattended;
 	}
 
 	public void QuestFlowButton(TextBoxProxy tbp)
