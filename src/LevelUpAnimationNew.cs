@@ -158,7 +158,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 			TreasurePrize tp = TreasurePrizeDefinitions.instance._prizeDict[prize._type];
 			if (tp != null && _prizeViews[i] != null)
 			{
-				TreasurePrize newPrize = (TreasurePrize)Instantiate (tp);
+				TreasurePrize newPrize = Instantiate (tp);
 				newPrize.transform.parent = _prizeViews[i].transform.parent;
 
 				_winningPrizes.Add(newPrize);
@@ -178,7 +178,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 			Debug.LogError("Prize view not found for: " + prize._type);
 			return null;
 		}
-		TreasurePrizeAnimator newPw = (TreasurePrizeAnimator)Instantiate(found);
+		TreasurePrizeAnimator newPw = Instantiate(found);
 		newPw.transform.parent = _chestsRoot.transform;
 		newPw.gameObject.SetActive(false);
 		return newPw;
@@ -358,7 +358,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 	{
 		if (_burstPrefab != null)
 		{
-			Transform fx = (Transform)Instantiate(_burstPrefab);
+			Transform fx = Instantiate(_burstPrefab);
 			fx.position = parent.position + new Vector3(0f, 0f, -50f);
 		}
 
