@@ -128,21 +128,21 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 
 	private void Awake()
 	{
-		DebugButtonsHandler component = GetComponent<DebugButtonsHandler>();
-		_cudlr = AddButton("Cudlr", component.SetupCUDLR, hideWindow: false);
-		_freeIap = AddButton("IAP: make free", component.IapFreeToggle, hideWindow: false);
-		_reelEdit = AddButton("Reel Edit", component.ReelEditDev, hideWindow: false, Visiblity.SlotMachine);
-		_toggleDynTuning = AddButton("Dynamic Tuning\nTurn Msg ON", component.ToggleDynamicTuningMsg, hideWindow: false);
-		_reelIndexes = AddButton("Server Reel Indexes", component.TogglePredefinedReelIndexes, hideWindow: false, Visiblity.SlotMachine);
+		DebugButtonsHandler handler = GetComponent<DebugButtonsHandler>();
+		_cudlr = AddButton("Cudlr", handler.SetupCUDLR, hideWindow: false);
+		_freeIap = AddButton("IAP: make free", handler.IapFreeToggle, hideWindow: false);
+		_reelEdit = AddButton("Reel Edit", handler.ReelEditDev, hideWindow: false, Visiblity.SlotMachine);
+		_toggleDynTuning = AddButton("Dynamic Tuning\nTurn Msg ON", handler.ToggleDynamicTuningMsg, hideWindow: false);
+		_reelIndexes = AddButton("Server Reel Indexes", handler.TogglePredefinedReelIndexes, hideWindow: false, Visiblity.SlotMachine);
 		if (OptionsScreenDebugButtons._debugButtonsFirstPageOverride != null)
 		{
 			// These buttons are created only when a first-page handler is subscribed, so the
 			// handler must be attached before this component's Awake runs.
-			List<DebugButton> list = new List<DebugButton>
+			List<DebugButton> firstPage = new List<DebugButton>
 			{
-				AddButton("Win (Epic)", component.EpicWin, hideWindow: true, Visiblity.SlotMachine),
-				AddButton("Win (Mega)", component.MegaWin, hideWindow: true, Visiblity.SlotMachine),
-				AddButton("Win (Big)", component.BigWin, hideWindow: true, Visiblity.SlotMachine),
+				AddButton("Win (Epic)", handler.EpicWin, hideWindow: true, Visiblity.SlotMachine),
+				AddButton("Win (Mega)", handler.MegaWin, hideWindow: true, Visiblity.SlotMachine),
+				AddButton("Win (Big)", handler.BigWin, hideWindow: true, Visiblity.SlotMachine),
 				AddButton("Unlock All Themes", DebugButtonsHandler.UnlockAllThemes, hideWindow: true, Visiblity.Lobby),
 				AddButton("Reset Daily Challenges", DailyChallengeManager.ResetChallengeProgress),
 				AddButton("Complete Daily Challenge", DailyChallengeManager.CompleteChallenge),
@@ -151,83 +151,83 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			};
 			// The handler may append to the list before the shared _cudlr and _reelEdit buttons
 			// are added, so those two always end the page.
-			OptionsScreenDebugButtons._debugButtonsFirstPageOverride(this, component, list);
-			list.Add(_cudlr);
-			list.Add(_reelEdit);
-			AddPage(list);
+			OptionsScreenDebugButtons._debugButtonsFirstPageOverride(this, handler, firstPage);
+			firstPage.Add(_cudlr);
+			firstPage.Add(_reelEdit);
+			AddPage(firstPage);
 		}
 		if (OptionsScreenDebugButtons._debugButtonsSecondPageOverride != null)
 		{
-			List<DebugButton> list2 = new List<DebugButton>();
-			OptionsScreenDebugButtons._debugButtonsSecondPageOverride(this, component, list2);
-			AddPage(list2);
+			List<DebugButton> secondPage = new List<DebugButton>();
+			OptionsScreenDebugButtons._debugButtonsSecondPageOverride(this, handler, secondPage);
+			AddPage(secondPage);
 		}
 		// _cudlr, _reelIndexes, _reelEdit, _freeIap and _toggleDynTuning were created above and
 		// are placed again on the pages below; DebugPage.Setup decides what happens to a button
 		// that appears on more than one page.
-		List<DebugButton> list3 = new List<DebugButton>
+		List<DebugButton> page = new List<DebugButton>
 		{
-			AddButton("Server LOCAL", component.SetServerLocal, hideWindow: false),
-			AddButton("Server PROD", component.SetServerProd, hideWindow: false),
-			AddButton("Server DEV", component.SetServerDev, hideWindow: false),
-			AddButton("Server STAGE", component.SetServerStage, hideWindow: false),
-			AddButton("Tracking Debug", component.TrackingDebugOn, hideWindow: false),
-			AddButton("Level: +1", component.IncreaseLevel, hideWindow: false),
+			AddButton("Server LOCAL", handler.SetServerLocal, hideWindow: false),
+			AddButton("Server PROD", handler.SetServerProd, hideWindow: false),
+			AddButton("Server DEV", handler.SetServerDev, hideWindow: false),
+			AddButton("Server STAGE", handler.SetServerStage, hideWindow: false),
+			AddButton("Tracking Debug", handler.TrackingDebugOn, hideWindow: false),
+			AddButton("Level: +1", handler.IncreaseLevel, hideWindow: false),
 			AddButton("Force Win Notif", WinNotification.instance.ShowNextNotification),
-			AddButton("Max Level to Unlock Bets", component.MaxLevelToUnlockBets),
-			AddButton("VIP++", component.IncreaseVipLevel, hideWindow: false),
+			AddButton("Max Level to Unlock Bets", handler.MaxLevelToUnlockBets),
+			AddButton("VIP++", handler.IncreaseVipLevel, hideWindow: false),
 			AddButton("Toggle\nAdmin UI", ToggleAdminUI),
-			AddButton("Server Reel Indexes Debug Text", component.ShowReelIndexesDebugText, hideWindow: false),
-			AddButton("Win (Over 50)", component.WinOver50, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Win (Epic)", component.EpicWin, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Win (Mega)", component.MegaWin, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Win (Big)", component.BigWin, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Win (Small)", component.WinOver2, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Scatter: 2x", component.WinWithScatter2X, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Scatter: 3+", component.ForceScatters, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Bonus: 3+", component.ForceBonusGame, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Bonus: full", component.ForceBonusGameFullPath, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Replay", component.ReplayLatestBoard, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Free Spins: no auto spin", component.StickFreeSpins, hideWindow: true, Visiblity.SlotMachine),
-			AddButton("Free Spins: reset", component.ResetFreeSpins, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Server Reel Indexes Debug Text", handler.ShowReelIndexesDebugText, hideWindow: false),
+			AddButton("Win (Over 50)", handler.WinOver50, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Win (Epic)", handler.EpicWin, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Win (Mega)", handler.MegaWin, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Win (Big)", handler.BigWin, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Win (Small)", handler.WinOver2, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Scatter: 2x", handler.WinWithScatter2X, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Scatter: 3+", handler.ForceScatters, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Bonus: 3+", handler.ForceBonusGame, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Bonus: full", handler.ForceBonusGameFullPath, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Replay", handler.ReplayLatestBoard, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Free Spins: no auto spin", handler.StickFreeSpins, hideWindow: true, Visiblity.SlotMachine),
+			AddButton("Free Spins: reset", handler.ResetFreeSpins, hideWindow: true, Visiblity.SlotMachine),
 			_cudlr,
 			_reelIndexes,
 			_reelEdit
 		};
-		AddPage(list3);
-		list3 = new List<DebugButton>
+		AddPage(page);
+		page = new List<DebugButton>
 		{
-			AddButton("Review: Pop up", component.ForcePopUpReview, hideWindow: false),
-			AddButton("Review: Reset", component.ResetReview, hideWindow: false),
+			AddButton("Review: Pop up", handler.ForcePopUpReview, hideWindow: false),
+			AddButton("Review: Reset", handler.ResetReview, hideWindow: false),
 			AddButton("Toggle Tutorial Test Mode", delegate
 			{
 				UiManager._testTutorialMode = !UiManager._testTutorialMode;
 			}, hideWindow: false),
-			AddButton("Add 100k to Piggy", component.Add100KToPiggyBank, hideWindow: false),
-			AddButton("Add 1M to Piggy", component.Add1MToPiggyBank, hideWindow: false),
-			AddButton("Force Random Spin Cards", component.ForceRandomSpinCards, hideWindow: false),
-			AddButton("Increase Star Chest Level", component.IncreaseStarChestLevel, hideWindow: false),
-			AddButton("Allow Hourly Bonus", component.AllowHourlyBonus),
-			AddButton("Allow Daily Bonus", component.AllowDailyBonus),
-			AddButton("Give Return Bonus", component.GiveReturnBonus, hideWindow: false),
+			AddButton("Add 100k to Piggy", handler.Add100KToPiggyBank, hideWindow: false),
+			AddButton("Add 1M to Piggy", handler.Add1MToPiggyBank, hideWindow: false),
+			AddButton("Force Random Spin Cards", handler.ForceRandomSpinCards, hideWindow: false),
+			AddButton("Increase Star Chest Level", handler.IncreaseStarChestLevel, hideWindow: false),
+			AddButton("Allow Hourly Bonus", handler.AllowHourlyBonus),
+			AddButton("Allow Daily Bonus", handler.AllowDailyBonus),
+			AddButton("Give Return Bonus", handler.GiveReturnBonus, hideWindow: false),
 			AddButton("Save Game\nManager", OpenSaveGameWindow, hideWindow: false),
-			AddButton("Test local notifs", component.TestLocalNotifs, hideWindow: false),
+			AddButton("Test local notifs", handler.TestLocalNotifs, hideWindow: false),
 			AddButton("Debug\nFinal Board", FinalBoardDebug),
-			AddButton("Unconsumed Coin Purchase", component.BuyCoinPack),
-			AddButton("Unconsumed Promo", component.BuyPromoUnconsumed),
-			AddButton("VIP Promo buy", component.VipPromoBuy),
-			AddButton("VIP Promo reset", component.VipPromoReset),
-			AddButton("VIP Promo inc", component.VipPromoInc),
-			AddButton("VIP Promo claim", component.VipPromoClaimReset),
+			AddButton("Unconsumed Coin Purchase", handler.BuyCoinPack),
+			AddButton("Unconsumed Promo", handler.BuyPromoUnconsumed),
+			AddButton("VIP Promo buy", handler.VipPromoBuy),
+			AddButton("VIP Promo reset", handler.VipPromoReset),
+			AddButton("VIP Promo inc", handler.VipPromoInc),
+			AddButton("VIP Promo claim", handler.VipPromoClaimReset),
 			AddButton("Gameplay Tracker", ToggleGameplayTracker),
 			AddButton("Show Reward Slider", ShowNextRewardSlider),
-			AddButton("Show Debug UI", component.ShowDebugUI),
+			AddButton("Show Debug UI", handler.ShowDebugUI),
 			_freeIap
 		};
-		AddPage(list3);
-		list3 = new List<DebugButton>
+		AddPage(page);
+		page = new List<DebugButton>
 		{
-			AddButton("De-admin", component.DisableAdmin, hideWindow: false),
+			AddButton("De-admin", handler.DisableAdmin, hideWindow: false),
 			AddButton("Send Log", delegate
 			{
 				ConsoleLog.instance.SendLogDump(stackTrace: false, RemoteSaves.LogDumpType.Manual);
@@ -236,15 +236,15 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			{
 				DebugButtonsHandler.SetHudVisible(visible: false);
 			}),
-			AddButton("reset symbol\ntutorial times", component.ResetSymbolTutorialTimes),
-			AddButton("reset promo\n display times", component.ResetPromoViewTimes, hideWindow: false),
+			AddButton("reset symbol\ntutorial times", handler.ResetSymbolTutorialTimes),
+			AddButton("reset promo\n display times", handler.ResetPromoViewTimes, hideWindow: false),
 			AddButton("test tutorials", delegate
 			{
 				UiManager._testTutorialMode = true;
 			}),
-			AddButton("Set Promo\n Test Mode", component.SetPromoTestMode, hideWindow: false),
-			AddButton("Force Show\n Next Promo", component.ForceShowNextPromo),
-			AddButton("Add 40 Spins", component.Add40Spins),
+			AddButton("Set Promo\n Test Mode", handler.SetPromoTestMode, hideWindow: false),
+			AddButton("Force Show\n Next Promo", handler.ForceShowNextPromo),
+			AddButton("Add 40 Spins", handler.Add40Spins),
 			AddButton("Trigger\n Welcome", delegate
 			{
 				TriggerPromo(1);
@@ -261,7 +261,7 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			{
 				TriggerPromo(5);
 			}),
-			AddButton("Consec Days ++", component.ConsecDaysPromoDebug, hideWindow: false),
+			AddButton("Consec Days ++", handler.ConsecDaysPromoDebug, hideWindow: false),
 			AddButton("DC: Spin +50", delegate
 			{
 				DailyChallengeManager.DebugAddProgress(Quest.Type.SpinX, 50.0);
@@ -280,7 +280,7 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			}, hideWindow: false),
 			_toggleDynTuning
 		};
-		AddPage(list3);
+		AddPage(page);
 	}
 
 	private void AddPage(List<DebugButton> buttons)
@@ -434,16 +434,16 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 		// Wraps around at both ends: with 4 pages, index 0 plus -1 gives 3, and index 3 plus 1
 		// gives 0. Only steps of one page are wrapped exactly; larger steps jump straight to the
 		// far end.
-		int num = _pageIndex + addIndex;
-		if (num < 0)
+		int newIndex = _pageIndex + addIndex;
+		if (newIndex < 0)
 		{
-			num = _pages.Count - 1;
+			newIndex = _pages.Count - 1;
 		}
-		else if (num >= _pages.Count)
+		else if (newIndex >= _pages.Count)
 		{
-			num = 0;
+			newIndex = 0;
 		}
-		_pageIndex = num;
+		_pageIndex = newIndex;
 		for (int i = 0; i < _pages.Count; i++)
 		{
 			DebugPage debugPage = _pages[i];
