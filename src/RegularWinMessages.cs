@@ -51,7 +51,7 @@ public class RegularWinMessages : MonoBehaviour
             return;
 
         // Each call makes its own instance, so overlapping wins animate independently.
-        Transform t = Instantiate(prefab, spawnPosition, Quaternion.identity) as Transform;
+        Transform t = Instantiate(prefab, spawnPosition, Quaternion.identity);
         if (t == null)
             return;
 
