@@ -407,7 +407,7 @@ public class MiniGameBase : MonoBehaviour, iWindow
         }
 
         // This holds the sync parts not yet handled, as the complement of those already synced.
-        SyncType syncType =  (SyncType)~(int)_prizesSynced;
+        SyncType syncType =  (SyncType)~_prizesSynced;
         
         if (!TournamentDataManager.instance.GuamStyleTournamentPoints())
         {
@@ -642,9 +642,9 @@ public class MiniGameBase : MonoBehaviour, iWindow
     public static ServerSpin GetRandomGame(int numReels)
     {
         List<ServerSpin> games = LoadGames(numReels);
-        int num = games.Count;
+        int gameCount = games.Count;
         // Range with int arguments excludes the upper bound. An empty list makes games[0] throw.
-        int random = UnityEngine.Random.Range(0, num);
+        int random = UnityEngine.Random.Range(0, gameCount);
         ServerSpin ss = games[random];
         return ss;
     }
