@@ -114,7 +114,7 @@ public class KeyManagerUI : MonoBehaviour
 			return;
 		}
 		_themeWasUnlocked = false;
-		_keyManagerWindow = (KeyManagerWindow)UnityEngine.Object.Instantiate(_keyManagerWindowPrefab);
+		_keyManagerWindow = UnityEngine.Object.Instantiate(_keyManagerWindowPrefab);
 		if (_keyManagerWindow == null)
 		{
 			Debug.LogError("Key manager window is null.");
@@ -124,7 +124,7 @@ public class KeyManagerUI : MonoBehaviour
 		_keyManagerWindow._sender = sender;
 		if (sender != null && sender is MonoBehaviour)
 		{
-			_keyManagerWindow._expandFromPosition = ((MonoBehaviour)sender).transform;
+			_keyManagerWindow._expandFromPosition = sender.transform;
 		}
 
 		if (hasEnoughKeys)
@@ -134,8 +134,8 @@ public class KeyManagerUI : MonoBehaviour
 		}
 		else
 		{
-			string text = string.Format("Requires {0} key{1}", keyCost, (keyCost != 1) ? "s" : string.Empty);
-			_keyManagerWindow.SetLocked(keyCost, sender._lobbyCard, text);
+			string lockedMessage = string.Format("Requires {0} key{1}", keyCost, (keyCost != 1) ? "s" : string.Empty);
+			_keyManagerWindow.SetLocked(keyCost, sender._lobbyCard, lockedMessage);
 		}
 		_keyManagerWindow.AddOnCloseCallback(KeyManagerWindowOnClose);
 		_keyManagerWindow.OnBuy += KeyManagerWindowOnBuy;
@@ -191,12 +191,12 @@ public class KeyManagerUI : MonoBehaviour
 		string themeType = window._themeId;
 		// The cost must be read before paying, because the fallback cost depends on how many
 		// machines are already unlocked.
-		int num = _keyManager.NextMachineUnlockKeyCost(themeType);
+		int keyCost = _keyManager.NextMachineUnlockKeyCost(themeType);
 
 		if (_keyManager.PayAndUnlockTheme(themeType, delegate { OnThemeUnlock(themeType, false); }))
 		{
 			// One key sprite flies per key paid; a cost of 0 just reports the animation complete.
-			AnimateKeys(window._smallKeyT, num);
+			AnimateKeys(window._smallKeyT, keyCost);
 			SetKeys(_keyManager._keys);
 			_themeWasUnlocked = true;
 
@@ -264,7 +264,7 @@ public class KeyManagerUI : MonoBehaviour
 		for (int i = 0; i < keyCount; i++)
 		{
 			int index = i;
-			Transform key = (Transform)UnityEngine.Object.Instantiate(_smallKeyPreafab);
+			Transform key = UnityEngine.Object.Instantiate(_smallKeyPreafab);
 			key.position = start;
 			key.gameObject.SetActive(false);
 
@@ -272,7 +272,7 @@ public class KeyManagerUI : MonoBehaviour
 
 			// Each key starts 0.3 s after the previous one and flies for 0.7 s, so 3 keys finish
 			// 1.3 s after startDelay.
-			HOTween.To(key, 0.7f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved)).Delay(startDelay + 0.3f * (float)index).OnStart(delegate
+			HOTween.To(key, 0.7f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved)).Delay(startDelay + 0.3f * index).OnStart(delegate
 			{
 				key.gameObject.SetActive(true);
 				HelperMethods.ChangeLayer(key.gameObject, "Treasure");
