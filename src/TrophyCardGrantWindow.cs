@@ -578,7 +578,7 @@ public class TrophyCardGrantWindow : WindowV2
             }
             
             Transform trophyT = FCUtils.InstantiateAsChild(_loadedTrophyPrefab, _trophyRoot, true);
-            _instantiatedTrophy = (TrophyPrefab) trophyT.GetComponent<TrophyPrefab>();
+            _instantiatedTrophy = trophyT.GetComponent<TrophyPrefab>();
         }
         
         _instantiatedTrophy.SetTrophy(trophy,true,CardManagerModel.GetTrophyProgress(trophy), 0,false,false);
@@ -637,7 +637,7 @@ public class TrophyCardGrantWindow : WindowV2
             }
             
             Transform trophyT = FCUtils.InstantiateAsChild(_loadedTrophyPrefab, _trophiesRoot, true);
-            TrophyPrefab trophy = (TrophyPrefab) trophyT.GetComponent<TrophyPrefab>();
+            TrophyPrefab trophy = trophyT.GetComponent<TrophyPrefab>();
             
             Trophy tr = allTrophies[trophiesInSeason[i]];
             // Progress is set to the required card count, so every season trophy shows as
