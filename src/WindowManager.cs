@@ -194,7 +194,7 @@ public class WindowManager : MonoBehaviour
         // prefab is provided in this request? instantiate it
         if (request._prefab != null)
         {
-            GameObject window = GameObject.Instantiate(request._prefab) as GameObject;
+            GameObject window = GameObject.Instantiate(request._prefab);
             onLoaded(window);
         }
         // instance of a window provided? show it immediately, move on to the next request
