@@ -216,7 +216,7 @@ public class CoinPileController : MonoBehaviour
 
         // Each call spawns its own emitter under this object, which the auto-destruct component
         // removes when it is done.
-        ParticleSystem emitter = Instantiate(_emitPrefab, position, Quaternion.identity) as ParticleSystem;
+        ParticleSystem emitter = Instantiate(_emitPrefab, position, Quaternion.identity);
         emitter.gameObject.SetActive(true);
         emitter.transform.parent = this.transform;
         emitter.Emit(count);
