@@ -711,7 +711,7 @@ public class CustomInstaPayRespinsView : MonoBehaviour
 		double prizeAmount = _mechanic.GetJackpotSymbolValue( data._type )
 		                     * _sm._model._lastBetAmount;
 
-		var trail = (Transform) Instantiate( _countUpVfx );
+		var trail = Instantiate( _countUpVfx );
 		trail.transform.position = startPos;
 		// _vfxPowerRange is indexed by reel and needs one entry per reel.
 		var curvePower = UnityEngine.Random.Range( _vfxPowerRange[reelId]._min, _vfxPowerRange[reelId]._max );
@@ -753,7 +753,7 @@ public class CustomInstaPayRespinsView : MonoBehaviour
 			_reels[i] = new ReelControllerSingleSymbol[reel.Length];
 			_vfxPerSymbol[i] = new RespinBorder[reel.Length];
 
-			var go = (GameObject) Instantiate( _borderVfxFullReel );
+			var go = Instantiate( _borderVfxFullReel );
 			go.transform.SetParent( transform );
 			go.transform.position = reel[0].transform.position;
 			_tallSymbolBorders[i] = go.GetComponent<RespinBorder>();
@@ -782,7 +782,7 @@ public class CustomInstaPayRespinsView : MonoBehaviour
 				controller.gameObject.SetActive( false );
 				_reels[i][j] = controller;
 
-				var vfxGO = (GameObject) Instantiate( _borderVfx );
+				var vfxGO = Instantiate( _borderVfx );
 				vfxGO.transform.SetParent( transform );
 				vfxGO.transform.position = symbol.GetPosition( false );
 				_vfxPerSymbol[i][j] = vfxGO.GetComponent<RespinBorder>();
