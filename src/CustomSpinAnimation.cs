@@ -21,7 +21,7 @@ public class CustomSpinAnimation : MonoBehaviour
 		if(_animationPrefab != null)
 		{
 			Vector3 startPos = new Vector3(_slotMachine._reelsHolder.position.x, _slotMachine._reelsHolder.position.y, 0);
-			_animation = Instantiate(_animationPrefab, startPos, Quaternion.identity) as Transform;
+			_animation = Instantiate(_animationPrefab, startPos, Quaternion.identity);
 			_animation.parent = transform;
 		}
 		
