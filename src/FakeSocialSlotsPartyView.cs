@@ -27,7 +27,7 @@ public class FakeSocialSlotsPartyView : MonoBehaviour {
 	public void Fill (List<FakeSocialSlotsPartyModel.Player> players) {
 		for (int i = 0, count = players.Count; i < count; ++i) {
 			FakeSocialSlotsPartyModel.Player player = players[i];
-			FakeSocialSlotsPartySlot slot = UnityEngine.Object.Instantiate(this._slotPrefab) as FakeSocialSlotsPartySlot;
+			FakeSocialSlotsPartySlot slot = UnityEngine.Object.Instantiate(this._slotPrefab);
 			slot.transform.SetParent(this._slotsRoot, false);
 			slot.Fill(player);
 
