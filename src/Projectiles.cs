@@ -145,7 +145,7 @@ public class Projectiles : MonoBehaviour
 			return null;
 		}
 		var rotation = Quaternion.identity;
-		var instance = Object.Instantiate(projParams._prefab, position, rotation) as Transform;
+		var instance = Object.Instantiate(projParams._prefab, position, rotation);
 		return instance;
 	}
 	
