@@ -428,7 +428,7 @@ public partial class ReelController : MonoBehaviour
   protected virtual ReelSymbol SetupSymbol(SlotMachineThemeConfig themeConfig, float symbolWidth,
       float symbolHeight, bool overlappingMasks)
   { // To be overwritten in derived classes...
-    ReelSymbol symbol = Instantiate(_symbolPrefab) as ReelSymbol;
+    ReelSymbol symbol = Instantiate(_symbolPrefab);
     symbol.Init(_reelId, _symbolRoot, symbolWidth, symbolHeight, overlappingMasks);
     _lastSymbol = symbol;
     return symbol;
