@@ -316,7 +316,7 @@ public class SonicIntroAnimation : MonoBehaviour
 			{
 				for (int i = 0; i < 5; i++)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(_animalPrefab2) as GameObject;
+					GameObject gameObject = UnityEngine.Object.Instantiate(_animalPrefab2);
 					gameObject.transform.localScale *= CameraLocator.instance._zoomFactor;
 					_animals.Add(gameObject);
 					gameObject.transform.position = reelSymbol2D.GetPosition();
