@@ -16,7 +16,7 @@ public class SuperMonkeyBonus3dObstacle : MonoBehaviour
 			ball.DoRandomJump();
 			// The hit effect spawns halfway between the ball and the obstacle.
 			Vector3 pos = (other.transform.position + transform.position)/2;
-			GameObject vfx = Instantiate(_onHitFx, pos, Quaternion.identity) as GameObject;
+			GameObject vfx = Instantiate(_onHitFx, pos, Quaternion.identity);
 			vfx.SetActive(true);
 		}
 		
