@@ -68,7 +68,7 @@ public class PaylineVectrosity : PaylineController
 
         if (_canvasPrefab != null)
         {
-            _canvas = Instantiate(_canvasPrefab) as Canvas;
+            _canvas = Instantiate(_canvasPrefab);
         }
     }
 
@@ -470,7 +470,7 @@ public class PaylineVectrosity : PaylineController
 
             if (_canvas == null && _canvasPrefab != null)
             {
-                _canvas = Instantiate(_canvasPrefab) as Canvas;
+                _canvas = Instantiate(_canvasPrefab);
             }
 
             if (_canvas != null)
@@ -577,7 +577,7 @@ public class PaylineVectrosity : PaylineController
         PaylineFx fx = _paylineParticles.Find(l => !l._busy);
         if (fx == null)
         {
-            fx = Instantiate(_paylineParticlesPrefab) as PaylineFx;
+            fx = Instantiate(_paylineParticlesPrefab);
             fx._t.SetParent(SlotMachine.instance._reelsHolder);
             _paylineParticles.Add(fx);
         }
