@@ -22,6 +22,6 @@ public class CustomBonusFromSymbolsTextValue : MonoBehaviour
 
 	private void SetText()
 	{
-		_text.text = HelperMethods.ConvertToShortNumberNotation3(SlotMachine.instance._model._lastBetAmount / (double)_mechanics._pointsForTrigger);
+		_text.text = HelperMethods.ConvertToShortNumberNotation3(SlotMachine.instance._model._lastBetAmount / _mechanics._pointsForTrigger);
 	}
 }
