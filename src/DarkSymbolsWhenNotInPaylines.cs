@@ -76,8 +76,8 @@ public class DarkSymbolsWhenNotInPaylines : MonoBehaviour
 			if (symbols != null)
 			{
 				int j = 0;
-				int num = symbols.Length;
-				while (j < num)
+				int symbolCount = symbols.Length;
+				while (j < symbolCount)
 				{
 					if (action != null)
 					{
