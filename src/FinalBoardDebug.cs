@@ -73,8 +73,8 @@ public class FinalBoardDebug : MonoBehaviour
 
                 // Each line shows the board id and name, then the symbol the view holds, so
                 // mismatches between the two are visible.
-                var val2 = symbols[r]._SymbolValue;
-                s.text += "\n" + val2;
+                var viewValue = symbols[r]._SymbolValue;
+                s.text += "\n" + viewValue;
 
                 // A tall position of -1 or below is not shown.
                 if (symbols[r]._TallPos > -1)
