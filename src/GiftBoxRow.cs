@@ -29,7 +29,7 @@ public class GiftBoxRow : MonoBehaviour {
 
 		_title.text = _gift.giftDescription;
 		if (gift.quantity > 0UL) {
-			_description.text = string.Format("{0:N0} {1}", gift.quantity, TreasurePrize.GetNameForPrize(type, (double)(ulong)_gift.quantity).ToLower());
+			_description.text = string.Format("{0:N0} {1}", gift.quantity, TreasurePrize.GetNameForPrize(type, (ulong)_gift.quantity).ToLower());
 		} else {
 			_description.text = string.Empty;
 		}
