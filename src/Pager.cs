@@ -16,10 +16,10 @@ public class Pager : MonoBehaviour
 		// With no prefab set, nothing is added.
 		if ( _bulletPrefab != null )
 		{
-			Toggle b = Object.Instantiate(_bulletPrefab) as Toggle;
-			b.gameObject.SetActive(true);
-            b.transform.SetParent(this.transform, false);
-            _bullets.Add(b);
+			Toggle bullet = Object.Instantiate(_bulletPrefab);
+			bullet.gameObject.SetActive(true);
+            bullet.transform.SetParent(this.transform, false);
+            _bullets.Add(bullet);
 		}
 	}
 	
@@ -29,10 +29,10 @@ public class Pager : MonoBehaviour
 		{
 			// Removes from the front; the bullets are all alike, so which one goes does not
 			// matter.
-			Toggle b = _bullets[0];
+			Toggle bullet = _bullets[0];
 			_bullets.RemoveAt(0);
 			
-			Object.Destroy( b.gameObject );
+			Object.Destroy( bullet.gameObject );
 		}
 	}
 	
