@@ -526,7 +526,7 @@ public class PersistedData : PersistedDataSaveFile
 		}
 		if (newStyleHandling == false && genericKeyValueCollection != null && genericKeyValueCollection.Count > 0)
 		{
-			sb.AppendSpecial((Dictionary<string, string>)genericKeyValueCollection);
+			sb.AppendSpecial(genericKeyValueCollection);
 		}
 		if (StringExtensions.IsNotEmpty(gameId))
 		{
