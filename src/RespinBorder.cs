@@ -35,7 +35,7 @@ public class RespinBorder : MonoBehaviour
 		{
 			if (destroy)
 			{
-				UnityEngine.Object.Destroy((UnityEngine.Object)base.gameObject);
+				UnityEngine.Object.Destroy(base.gameObject);
 			}
 			else
 			{
@@ -50,7 +50,7 @@ public class RespinBorder : MonoBehaviour
 			{
 				if (destroy)
 				{
-					UnityEngine.Object.Destroy((UnityEngine.Object)base.gameObject);
+					UnityEngine.Object.Destroy(base.gameObject);
 				}
 				else
 				{
@@ -62,7 +62,7 @@ public class RespinBorder : MonoBehaviour
 		{
 			if (destroy)
 			{
-				UnityEngine.Object.Destroy((UnityEngine.Object)base.gameObject);
+				UnityEngine.Object.Destroy(base.gameObject);
 			}
 			else
 			{
