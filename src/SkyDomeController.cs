@@ -18,8 +18,8 @@ public class SkyDomeController : MonoBehaviour
 		{
 			// Adds ground travel to the yaw and wraps into 0..360, so a distance of 30 at mod 2
 			// turns the dome 60 degrees.
-			float num = (_t.localEulerAngles.y + distance * _rotationSpeedMod) % 360f;
-			_t.localEulerAngles = new Vector3(_t.localEulerAngles.x, num, _t.localEulerAngles.z);
+			float yaw = (_t.localEulerAngles.y + distance * _rotationSpeedMod) % 360f;
+			_t.localEulerAngles = new Vector3(_t.localEulerAngles.x, yaw, _t.localEulerAngles.z);
 		}
 		// Keeps the dome centred horizontally on the lower 3D scene camera whether or not it
 		// rotates.
