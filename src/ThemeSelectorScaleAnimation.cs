@@ -30,7 +30,7 @@ public class ThemeSelectorScaleAnimation : ThemeSelectorAnimation
 		this._frontBlackLayer.color = Vector4.zero;
 		// The zoom works on a copy, so the lobby card stays where it is; the copy is destroyed
 		// when the front layer turns fully black.
-		Transform newCard = (GameObject.Instantiate(lobbyCard.gameObject) as GameObject).transform;
+		Transform newCard = GameObject.Instantiate(lobbyCard.gameObject).transform;
 		newCard.SetParent(base.transform, false);
 		newCard.position = lobbyCard.transform.position;
 		Renderer[] renderers = newCard.GetComponentsInChildren<Renderer>();
