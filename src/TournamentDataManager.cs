@@ -264,7 +264,7 @@ public class TournamentDataManager : MonoBehaviour
 						// Scores ended between zero and four minutes ago are re-posted as final
 						// every ten seconds until a final response arrives and removes the key
 						// from _keyToEndTime.
-						PostFinalScore(FinalTournamentScoreReponseTournamentOver, pair.Key, (ObscuredDouble)_keyToScore[pair.Key], (ObscuredDouble)_keyToBetAmount[pair.Key]);
+						PostFinalScore(FinalTournamentScoreReponseTournamentOver, pair.Key, _keyToScore[pair.Key], _keyToBetAmount[pair.Key]);
 					}
 				}
 
@@ -390,7 +390,7 @@ public class TournamentDataManager : MonoBehaviour
 		double bet = 0;
 		if(_model._data != null && _keyToBetAmount.ContainsKey(_model._data.key))
 		{
-			bet = (ObscuredDouble)_keyToBetAmount[_model._data.key] + _pendingBet;
+			bet = _keyToBetAmount[_model._data.key] + _pendingBet;
 		}
 		return bet;
 	}
