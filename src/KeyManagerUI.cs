@@ -253,13 +253,13 @@ public class KeyManagerUI : MonoBehaviour
 		// For example, from (0,0) to (100,0) the control point is (100,0).
 		Vector3 controlPoint = (start + end) * 0.5f + new Vector3(50f, 0f, 0f);
 		controlPoint.z = start.z;
-		Vector3 vector = end;
-		vector.z = start.z;
+		Vector3 endPoint = end;
+		endPoint.z = start.z;
 		Vector3[] path = new Vector3[3]
 		{
 			start,
 			controlPoint,
-			vector
+			endPoint
 		};
 		for (int i = 0; i < keyCount; i++)
 		{
