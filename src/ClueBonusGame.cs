@@ -541,8 +541,8 @@ public partial class ClueBonusGame : MiniGameBase
         HelperMethods.DOCurvedMove(trailT, landPosition, new Vector3(UnityEngine.Random.Range(0, 100), UnityEngine.Random.Range(-200, 200), 0f), animTime).SetDelay(delay).OnComplete(delegate
        {
            ParticleSystem landFx = UnityEngine.Object.Instantiate(_landVFX[index]);
-           Transform transform = landFx.transform;
-           transform.position = landPosition;
+           Transform landT = landFx.transform;
+           landT.position = landPosition;
            UnityEngine.Object.Destroy(trailT.gameObject);
            PlaySound(_prizeHitsPanel);
        });
