@@ -203,11 +203,11 @@ public class CountdownTimer : MonoBehaviour
 	{
 		TimeSpan timeSpan = this._endTime.Subtract(DateTime.Now);
 		double totalSeconds = timeSpan.TotalSeconds;
-		TimeSpan timeSpan2 = this._endTime.Subtract(this._startTime);
-		double totalSeconds2 = timeSpan2.TotalSeconds;
+		TimeSpan fullSpan = this._endTime.Subtract(this._startTime);
+		double fullSeconds = fullSpan.TotalSeconds;
 		// Holds the fraction of time still left, not the part done: 1 at the start, 0 at the end.
 		// It is Infinity or NaN when start equals end.
-		float result = (float)(totalSeconds / totalSeconds2);
+		float result = (float)(totalSeconds / fullSeconds);
 		return result;
 	}
 }
