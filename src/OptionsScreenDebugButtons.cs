@@ -477,15 +477,15 @@ public class OptionsScreenDebugButtons : MonoBehaviour
 			UnityEngine.Object.Destroy(canvas.gameObject);
 			return;
 		}
-		GameObject gameObject = new GameObject("Debug Parent");
-		canvas = gameObject.AddComponent<Canvas>();
+		GameObject debugParent = new GameObject("Debug Parent");
+		canvas = debugParent.AddComponent<Canvas>();
 		canvas.renderMode = RenderMode.WorldSpace;
 		canvas.worldCamera = CameraLocator.instance._ui;
 		canvas.sortingLayerName = "Fade";
-		gameObject.AddComponent<CanvasScaler>();
-		gameObject.AddComponent<GraphicRaycaster>();
+		debugParent.AddComponent<CanvasScaler>();
+		debugParent.AddComponent<GraphicRaycaster>();
 		// worldPositionStays keeps the menu where it was on screen when moved under the new
 		// world-space canvas.
-		base.transform.SetParent(gameObject.transform, worldPositionStays: true);
+		base.transform.SetParent(debugParent.transform, worldPositionStays: true);
 	}
 }
