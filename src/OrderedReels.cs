@@ -526,14 +526,14 @@ public  class OrderedReels
             }
         }
 
-        SymbolData symbol2 = new SymbolData();
+        SymbolData stripSymbol = new SymbolData();
 
-        symbol2._value = _symbols[reelId][reelStripPosition];
-        symbol2._tallPosition = _tallPositions[reelId][reelStripPosition];
-        symbol2._tallHeight = _tallHeights[reelId][reelStripPosition];
-        symbol2._reelStripPosition = reelStripPosition;
+        stripSymbol._value = _symbols[reelId][reelStripPosition];
+        stripSymbol._tallPosition = _tallPositions[reelId][reelStripPosition];
+        stripSymbol._tallHeight = _tallHeights[reelId][reelStripPosition];
+        stripSymbol._reelStripPosition = reelStripPosition;
 
-        return symbol2;
+        return stripSymbol;
     }
 
     //Create internal data structures and fill them with start data.
