@@ -272,9 +272,9 @@ public class SonicIntroAnimation : MonoBehaviour
 		// Aims at the second symbol of reel 2 and converts its screen position into the upper 3D
 		// scene at the runner's depth, so the jump lands on it visually.
 		ReelSymbol[] symbols = ReelManagerView.instance.GetSymbols(2);
-		Camera symbols2 = CameraLocator.instance._symbols;
+		Camera symbolCamera = CameraLocator.instance._symbols;
 		ReelSymbol2D reelSymbol2D = (ReelSymbol2D)symbols[1];
-		Vector3 position = symbols2.WorldToScreenPoint(reelSymbol2D.GetPosition());
+		Vector3 position = symbolCamera.WorldToScreenPoint(reelSymbol2D.GetPosition());
 		Camera _3DSceneAbove = Camera3DController.instance._3DSceneAbove;
 		position.z = _rac._runnerT.position.z - _3DSceneAbove.transform.position.z;
 		Vector3 target = _3DSceneAbove.ScreenToWorldPoint(position);
@@ -285,11 +285,11 @@ public class SonicIntroAnimation : MonoBehaviour
 			{
 				for (int i = 0; i < 5; i++)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(_animalPrefab1);
-					gameObject.transform.localScale *= CameraLocator.instance._zoomFactor;
-					_animals.Add(gameObject);
-					gameObject.transform.position = reelSymbol2D.GetPosition();
-					StartCoroutine(AnimalFallAndRunAnimation(gameObject.transform));
+					GameObject animal = UnityEngine.Object.Instantiate(_animalPrefab1);
+					animal.transform.localScale *= CameraLocator.instance._zoomFactor;
+					_animals.Add(animal);
+					animal.transform.position = reelSymbol2D.GetPosition();
+					StartCoroutine(AnimalFallAndRunAnimation(animal.transform));
 					// The same symbol is triggered and added once per animal, so the list holds it
 					// five times; MakeStatic then runs five times on it.
 					reelSymbol2D._symbolAnimation.PlaySpecialAnimation1();
@@ -302,9 +302,9 @@ public class SonicIntroAnimation : MonoBehaviour
 	public void SonicJumpAtCapsule2()
 	{
 		ReelSymbol[] symbols = ReelManagerView.instance.GetSymbols(3);
-		Camera symbols2 = CameraLocator.instance._symbols;
+		Camera symbolCamera = CameraLocator.instance._symbols;
 		ReelSymbol2D reelSymbol2D = (ReelSymbol2D)symbols[2];
-		Vector3 position = symbols2.WorldToScreenPoint(reelSymbol2D.GetPosition());
+		Vector3 position = symbolCamera.WorldToScreenPoint(reelSymbol2D.GetPosition());
 		Camera _3DSceneAbove = Camera3DController.instance._3DSceneAbove;
 		position.z = _rac._runnerT.position.z - _3DSceneAbove.transform.position.z;
 		Vector3 target = _3DSceneAbove.ScreenToWorldPoint(position);
@@ -316,11 +316,11 @@ public class SonicIntroAnimation : MonoBehaviour
 			{
 				for (int i = 0; i < 5; i++)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(_animalPrefab2);
-					gameObject.transform.localScale *= CameraLocator.instance._zoomFactor;
-					_animals.Add(gameObject);
-					gameObject.transform.position = reelSymbol2D.GetPosition();
-					StartCoroutine(AnimalFallAndRunAnimation(gameObject.transform));
+					GameObject animal = UnityEngine.Object.Instantiate(_animalPrefab2);
+					animal.transform.localScale *= CameraLocator.instance._zoomFactor;
+					_animals.Add(animal);
+					animal.transform.position = reelSymbol2D.GetPosition();
+					StartCoroutine(AnimalFallAndRunAnimation(animal.transform));
 					reelSymbol2D._symbolAnimation.PlaySpecialAnimation1();
 					_symbolAnims.Add(reelSymbol2D._symbolAnimation);
 				}
@@ -334,8 +334,8 @@ public class SonicIntroAnimation : MonoBehaviour
 		// The ground height is set as a viewport fraction and converted into world Y of the
 		// overlay camera.
 		float groundPos = (Brain._widescreen ? _groundYPos : _groundYPosTablet);
-		Vector3 vector = CameraLocator.instance._reelsOverlay.ScreenCamera.ViewportToWorldPoint(new Vector3(0f, groundPos, 0f));
-		groundPos = vector.y;
+		Vector3 groundPoint = CameraLocator.instance._reelsOverlay.ScreenCamera.ViewportToWorldPoint(new Vector3(0f, groundPos, 0f));
+		groundPos = groundPoint.y;
 		float xVelocity = UnityEngine.Random.Range(_xVelocityRange.x, _xVelocityRange.y);
 		float yVelocity = UnityEngine.Random.Range(_yVelocityRange.x, _yVelocityRange.y);
 		// Simple ballistic fall: the velocity is integrated each frame and Y is clamped to the
