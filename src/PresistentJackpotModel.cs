@@ -47,9 +47,9 @@ public static class PresistentJackpotModel
 			_pd.persistentJackpot = new Dictionary<string, string>();
 		}
 
-		foreach(var current in _pd.persistentJackpot)
+		foreach(var entry in _pd.persistentJackpot)
 		{
-			Data data = HelperMethods.ParseJson<Data>(current.Value);
+			Data data = HelperMethods.ParseJson<Data>(entry.Value);
 
 			if(data == null)
 			{
@@ -58,7 +58,7 @@ public static class PresistentJackpotModel
 
 			// Persisted values replace any entry already cached, for example one made by GetJackpotData
 			// before loading finished.
-			_cachedData[current.Key] = data;
+			_cachedData[entry.Key] = data;
 		}
 	}
 
@@ -124,15 +124,15 @@ public static class PresistentJackpotModel
 
 	public static void Flush()
 	{
-		foreach(var current in _cachedData)
+		foreach(var entry in _cachedData)
 		{
-			if(_pd.persistentJackpot.ContainsKey(current.Key))
+			if(_pd.persistentJackpot.ContainsKey(entry.Key))
 			{
-				_pd.persistentJackpot[current.Key] = HelperMethods.WriteJson<Data>(current.Value);
+				_pd.persistentJackpot[entry.Key] = HelperMethods.WriteJson<Data>(entry.Value);
 			}
 			else
 			{
-				_pd.persistentJackpot.Add(current.Key, HelperMethods.WriteJson<Data>(current.Value));
+				_pd.persistentJackpot.Add(entry.Key, HelperMethods.WriteJson<Data>(entry.Value));
 			}
 		}
 	}
