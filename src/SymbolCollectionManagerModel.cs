@@ -254,11 +254,11 @@ public class SymbolCollectionManagerModel
 	{
 		if (_forcedWins != null)
 		{
-			foreach (var list in _forcedWins)
+			foreach (var entry in _forcedWins)
 			{
 				// _maxSpins of 0 makes every queued head trigger on the next paid spin that is
 				// counted.
-				list.Value.First.Value._maxSpins = 0;
+				entry.Value.First.Value._maxSpins = 0;
 			}
 		}
 	}
@@ -274,11 +274,11 @@ public class SymbolCollectionManagerModel
 				// Only the head of each type's queue advances per spin. The first type that
 				// triggers or expires ends the pass, so the types later in the dictionary do not
 				// count this spin.
-				foreach (var list in _forcedWins)
+				foreach (var entry in _forcedWins)
 				{
 					someAreActive = true;
-					var fwType = list.Key;
-					var fw = list.Value.First.Value;
+					var fwType = entry.Key;
+					var fw = entry.Value.First.Value;
 					var addSpinResult = fw.AddSpin(spinType);
 					if (addSpinResult == ForcedWin.ForcedWinResult.Trigger)
 					{
@@ -1449,12 +1449,12 @@ public class SymbolCollectionManagerModel
 	public int GetNumWeightings(int reelId, SlotMachineSpinResolverModel.NamedReelsType reelType)
 	{
 		OrderedReels config = GetConfig(reelType);
-		int num = 0;
+		int weightingCount = 0;
 		if (config != null)
 		{
-			num = config._weightsShuffleBags[reelId].Size;
+			weightingCount = config._weightsShuffleBags[reelId].Size;
 		}
-		return num;
+		return weightingCount;
 	}
 
 	public SymbolValue GetSymbolAt(int reelId, int pos, SlotMachineSpinResolverModel.NamedReelsType reelType)
@@ -1514,9 +1514,9 @@ public class SymbolCollectionManagerModel
 		{
 			return null;
 		}
-		foreach (var list in namedReels._reelsOrder)
+		foreach (var reelOrder in namedReels._reelsOrder)
 		{
-			if (list.Count == 0)
+			if (reelOrder.Count == 0)
 			{
 				return null;
 			}
@@ -1612,13 +1612,13 @@ public class SymbolCollectionManagerModel
 	/// </summary>
 	public void RerollReel(int reelId, bool forceNew)
 	{
-		int num = -1;
+		int position = -1;
 		int prev = _lastFinalBoardPositions[reelId];
 		do
 		{
-			num = GetRandomPosition(GetReelsConfig(), reelId);
-		} while (forceNew && prev == num);
-		SetReelPositionAndGenerateFinalBoardSymbols(reelId, num);
+			position = GetRandomPosition(GetReelsConfig(), reelId);
+		} while (forceNew && prev == position);
+		SetReelPositionAndGenerateFinalBoardSymbols(reelId, position);
 	}
 
 	public void SetReelPositionAndGenerateFinalBoardSymbols(int reelId, int position)
@@ -1806,37 +1806,37 @@ public class SymbolCollectionManagerModel
 	public void GenerateFinalBoardSymbols(int reelId, int forcedPosition = -1, int bigSymbolReelPosition = -1)
 	{
 		OrderedReels config = GetReelsConfig();
-		int num;
+		int position;
 		if (forcedPosition != -1) //used by slot machine test bench
 		{
-			num = forcedPosition;
+			position = forcedPosition;
 		}
 		else if (ServerSpinsManager.UseServerSpins)
 		{
-			num = ServerSpinsManager.GetNextSetOfReelIndexes(reelId);
+			position = ServerSpinsManager.GetNextSetOfReelIndexes(reelId);
 		}
 		else
 		{
-			num = GetRandomPosition(config, reelId);
+			position = GetRandomPosition(config, reelId);
 		}
 		// A replay, edit mode without a forced position, or a locked reel keeps the previous strip
-		// position. In that case the freshly drawn num is thrown away, unless the stored position
+		// position. In that case the freshly drawn position is thrown away, unless the stored position
 		// is -1.
 		if (_replaying || (_slotMachine._editReelMode && forcedPosition == -1) || forcedPosition == -1 && _lockedReels[reelId])
 		{
 			if (_lastFinalBoardPositions[reelId] != -1)
 			{
-				num = _lastFinalBoardPositions[reelId];
+				position = _lastFinalBoardPositions[reelId];
 			}
 		}
 		else
 		{
 			// Only newly chosen positions are recorded. This is what later replays and reel locks
 			// read back.
-			_lastFinalBoardPositions[reelId] = num;
+			_lastFinalBoardPositions[reelId] = position;
 		}
 
-		SetupFinalBoardSymbols(config, reelId, num, bigSymbolReelPosition);
+		SetupFinalBoardSymbols(config, reelId, position, bigSymbolReelPosition);
 	}
 
 	private SymbolValue CheckForSpecialSymbol(SymbolValue value, int reelId, int reelStripPos)
