@@ -766,10 +766,10 @@ public class RemoteSaves : MonoBehaviour
 	{
 		Answer answer = new Answer();
 		yield return StartCoroutine(Post(url, form, answer));
-		T[] list = ParseAnswer<T[]>(answer, url);
+		T[] items = ParseAnswer<T[]>(answer, url);
 		if (cb != null)
 		{
-			cb(list);
+			cb(items);
 		}
 	}
 
