@@ -246,7 +246,7 @@ public class PresistentJackpotMechanicsView : MonoBehaviour
 				pos = CameraLocator.instance._ui.ViewportToWorldPoint(screenPos);
 			}
 
-			var inst = Instantiate(pref, pos, Quaternion.identity) as Transform;
+			var inst = Instantiate(pref, pos, Quaternion.identity);
 			
 			Animate(inst, targetPos, 0.9f, 0.23f, delegate()
 			{
