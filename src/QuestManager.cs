@@ -345,7 +345,7 @@ public class QuestManager : MonoBehaviour
 		{
 			///kinda a hack to speed things up. probably shoud have a timed quest manager
 			QuestBar.instance.gameObject.SetActive(false);
-			StartNewQuest((Quest)null);
+			StartNewQuest(null);
 		}
 		else
 		{
