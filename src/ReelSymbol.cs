@@ -163,7 +163,7 @@ public class ReelSymbol : MonoBehaviour
         _SpriteData = data;
         // A null data value resets the symbol value to zero. The strip position and big symbol id
         // keep their old values in that case.
-        _SymbolValue = data == null ? (SymbolValue)0 : data._symbolValue;
+        _SymbolValue = data == null ? SymbolValue.None : data._symbolValue;
         _CustomSizedSymbolId = customSizedSymbolId;
         if(data != null)
         {
