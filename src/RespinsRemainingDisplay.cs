@@ -144,9 +144,9 @@ public class RespinsRemainingDisplay : MonoBehaviour {
     private void OnRespinsUpdated(int count) {
         // Plural unless exactly one, e.g. 0 gives "0 spins remaining" and 1 gives "1 spin
         // remaining".
-        string text = "spin" + ((count != 1) ? "s" : "");
+        string spinWord = "spin" + ((count != 1) ? "s" : "");
 
-        _text.text = count + " " + text + " remaining";
+        _text.text = count + " " + spinWord + " remaining";
     }
 
     /// <summary>
