@@ -170,7 +170,7 @@ public class ScrollingNumber : MonoBehaviour
 			for (int j = -1; j <= 9; j++)
 			{
 				//Create the object
-				tk2dTextMesh newObject = (tk2dTextMesh)Instantiate(_digit);
+				tk2dTextMesh newObject = Instantiate(_digit);
 
 				//Set the parent and the local position
 				newObject.transform.parent = newItem.transform;
@@ -196,7 +196,7 @@ public class ScrollingNumber : MonoBehaviour
 			if ((i + 1) % 3 == 1 && i > 1)
 			{
 				//Create a comma object
-				tk2dTextMesh newObject = (tk2dTextMesh) Instantiate(_digit);
+				tk2dTextMesh newObject = Instantiate(_digit);
 
 				//Set the comma transform parent equal to the base
 				newObject.transform.parent = newBase.transform;
