@@ -550,7 +550,7 @@ public class SlotMachineThemeConfig : MonoBehaviour
                       GameObject genericMiniGamePrefab = GetBonusGamePrefab();
 
                       return (genericMiniGamePrefab != null)
-                                 ? Instantiate(genericMiniGamePrefab) as GameObject
+                                 ? Instantiate(genericMiniGamePrefab)
                                  : null;
            }
 }
