@@ -62,7 +62,7 @@ public class TournamentPayoutSlider : MonoBehaviour
 
     private TournamentPayoutSlot CreateSlot(TournamentPayoutLevel data, int index)
     {
-        TournamentPayoutSlot slot = (TournamentPayoutSlot)GameObject.Instantiate(_paylineSlotPrefab);
+        TournamentPayoutSlot slot = GameObject.Instantiate(_paylineSlotPrefab);
         if (data != null)
         {
             if (data.p != null && data.p.Length == 2)
