@@ -1323,7 +1323,7 @@ public class UILobby : MonoBehaviour {
 		if(GameSettings.instance._footprint.tiledLobbyGameSpecificObject != string.Empty) {
 			GameObject o = Resources.Load(GameSettings.instance._footprint.tiledLobbyGameSpecificObject) as GameObject;
 			if(o != null) {
-				_gameSpecificObject = GameObject.Instantiate(o) as GameObject;
+				_gameSpecificObject = GameObject.Instantiate(o);
 			}
 			if(_gameSpecificObject != null) {
 				_gameSpecificObject.transform.parent = transform;
