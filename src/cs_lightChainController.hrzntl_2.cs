@@ -38,7 +38,7 @@ public class cs_lightChainController_h_2 : MonoBehaviour
 
         for (int i = 0; i < lightsCount; i++)
         {
-            _child[i] = Instantiate(_light) as SingleLight;
+            _child[i] = Instantiate(_light);
             _child[i]._t.position = _t.position;
             _child[i]._t.parent = _t;
         }
