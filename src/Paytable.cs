@@ -705,7 +705,7 @@ public class Paytable : WindowV2
 		{
 			var page = CreatePage(PaytablePage.Layout.Paylines1024);
 			page.SetData(this, FormatWaysToPayText(_waysToPayText));
-			int numPaylines = (int)_slotMachine._themeConfig._reelConfigId == 0 ? 243 : 1024;
+			int numPaylines = _slotMachine._themeConfig._reelConfigId == ReelsConfig.ReelsConfiguration.Config3x5 ? 243 : 1024;
 			string caption = string.Format(_waysToPayCaption, numPaylines);
 			page.SetCaption(caption, caption);
 		}
@@ -815,10 +815,10 @@ public class Paytable : WindowV2
 		{
 			if (sm._themeConfig._genericMiniGamePrefab != null)
 			{
-				var b = sm._themeConfig._genericMiniGamePrefab.GetComponent<MiniGameBase>();
-				if (b != null && b._name != string.Empty)
+				var miniGame = sm._themeConfig._genericMiniGamePrefab.GetComponent<MiniGameBase>();
+				if (miniGame != null && miniGame._name != string.Empty)
 				{
-					return b._name;
+					return miniGame._name;
 				}
 			}
 		}
@@ -858,7 +858,7 @@ public class Paytable : WindowV2
 			FC.Debug.LogError("Paytable Error: couldn't find page for layout: " + layout + ". you may have to convert old flow. talk to alex or check out PaytablePage.Layout.cs");
 		}
 
-		PaytablePage page2 = Instantiate(layoutPage) as PaytablePage;
+		PaytablePage page2 = Instantiate(layoutPage);
 		page2.transform.SetParent(_rootPages, false); //Set child to be under _Content, but keep its original size by setting last arg to false
 		page2.transform.localScale = Vector3.one;
 		page2.transform.localPosition = Vector3.zero;
@@ -1015,7 +1015,7 @@ public class Paytable : WindowV2
 	{
 		if (_slotMachine._themeConfig._use1024Paylines)
 		{
-			if ((int)_slotMachine._themeConfig._reelConfigId == 0)
+			if (_slotMachine._themeConfig._reelConfigId == ReelsConfig.ReelsConfiguration.Config3x5)
 			{
 				return "two hundred and forty-three";
 			}
@@ -1031,7 +1031,7 @@ public class Paytable : WindowV2
 	{
 		if (_slotMachine._themeConfig._use1024Paylines)
 		{
-			if ((int)_slotMachine._themeConfig._reelConfigId == 0)
+			if (_slotMachine._themeConfig._reelConfigId == ReelsConfig.ReelsConfiguration.Config3x5)
 			{
 				return 30.ToString();
 			}
