@@ -335,7 +335,7 @@ public class SpewManager : MonoBehaviour, iWindow {
 					.OnComplete((data) => {
 						// The AnimatedCoin is passed as the tween parameter so each completion
 						// returns its own coin to the pool.
-						var animatedCoin = (data.parms as object[])[0] as AnimatedCoin;
+						var animatedCoin = data.parms[0] as AnimatedCoin;
 						animatedCoin._coin.gameObject.SetActive(false);
 					   
                         if (_coinHitFx != null)
