@@ -42,7 +42,7 @@ public class GiftBoxModel {
 		} else if (prizeType == TreasurePrizeType.ExperienceVariableAmount) {
 			_brain._xp.AddExperienceRaw((ulong)amount);
 		} else if (prizeType == TreasurePrizeType.VIPPoints) {
-			_brain._vipManagerModel.AddPointsNoMult((float)((ulong)amount), TrackingEventSub2.gift, claimTime, true);
+			_brain._vipManagerModel.AddPointsNoMult((ulong)amount, TrackingEventSub2.gift, claimTime, true);
 		} else if (prizeType == TreasurePrizeType.Key) {
 			_brain._keyManager.AddKeys((int)(ulong)amount);
 		} else if (prizeType == TreasurePrizeType.Gems) {
