@@ -223,7 +223,7 @@ public class AllStarRacing : MonoBehaviour
             {
                 foreach (GridCell gc in collection)
                 {
-                    GameObject go = (GameObject)Instantiate(_tempEffect, gc._symbolPosition, Quaternion.identity);
+                    GameObject go = Instantiate(_tempEffect, gc._symbolPosition, Quaternion.identity);
                     go.SetActive(true);
                 }
                 int count = collection.Length;
