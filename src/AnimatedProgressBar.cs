@@ -395,12 +395,12 @@ public class AnimatedProgressBar : MonoBehaviour
 	/// </summary>
 	void UpdateUv()
 	{
-		int num = -1;
+		int uvIndex = -1;
 		Vector2[] uvs = new Vector2[2 + _numRoundedCornerSections];
 		float normalizedCornerRadius = _cornerRadius / _spriteWidth;
 		
-        uvs[++num] = new Vector3(0f, 0.5f, 0f);
-        uvs[++num] = new Vector3(0f, 1f, 0f);
+        uvs[++uvIndex] = new Vector3(0f, 0.5f, 0f);
+        uvs[++uvIndex] = new Vector3(0f, 1f, 0f);
 
 		float angleStart = Mathf.PI * 0.5f;
 		float angleStep = -Mathf.PI / _numRoundedCornerSections;
@@ -411,7 +411,7 @@ public class AnimatedProgressBar : MonoBehaviour
 			float y = Mathf.Sin(angleStart + angleStep * (i + 1));
 			y = ((y + 1f) / 2f);
 
-            uvs[++num] = new Vector3(x, y, 0f);
+            uvs[++uvIndex] = new Vector3(x, y, 0f);
 		}
 		
 		_rightMesh.uv = uvs;
@@ -441,7 +441,7 @@ public class AnimatedProgressBar : MonoBehaviour
 		
 		if (_rightSideFXPrefab != null && _rightSideFX == null)
 		{
-			_rightSideFX = Instantiate(_rightSideFXPrefab, _rightT.position, Quaternion.identity) as Transform;
+			_rightSideFX = Instantiate(_rightSideFXPrefab, _rightT.position, Quaternion.identity);
 			_rightSideFX.parent = _rightT;
 			_rightSideFX.localScale = Vector3.one;
 			
@@ -459,7 +459,7 @@ public class AnimatedProgressBar : MonoBehaviour
 	/// </summary>
 	public void CreateCenterMesh()
 	{
-		int numOfSprites = (int)Mathf.CeilToInt(_currentScale);
+		int numOfSprites = Mathf.CeilToInt(_currentScale);
 		float lastUv = _currentScale - (numOfSprites - 1f);
 		
 		Vector3[] vertices = new Vector3[(4 * (numOfSprites))];
