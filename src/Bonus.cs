@@ -714,7 +714,7 @@ public class Bonus : MonoBehaviour
         // remaining.
         if (pd.cardCollectStartTime == -1)
         {
-            pd.cardCollectStartTime = (long)HelperMethods.ConvertToUnixTimestamp(ServerTimeManager.instance.GetServerTimeUtcNow());
+            pd.cardCollectStartTime = HelperMethods.ConvertToUnixTimestamp(ServerTimeManager.instance.GetServerTimeUtcNow());
         }
 
         DateTime collectStart = HelperMethods.ConvertFromUnixTimestamp(pd.cardCollectStartTime);
