@@ -194,7 +194,7 @@ public class CardManagerOLD : MonoBehaviour
 
 	public CardView CreateInstance()
 	{
-		CardView c = (CardView)UnityEngine.Object.Instantiate(_cardPrefab);
+		CardView c = UnityEngine.Object.Instantiate(_cardPrefab);
 		return c;
 	}
 
