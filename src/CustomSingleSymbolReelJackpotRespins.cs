@@ -203,7 +203,7 @@ public class CustomSingleSymbolReelJackpotRespins : SingleSymbolReelRespinsBase 
 							_finalBoardData[i][j] = null;
 
 							//reel strip replace
-							_respinReelStripPositions.Add(new SymbolPosition(i, j), (int)stripPosition);
+							_respinReelStripPositions.Add(new SymbolPosition(i, j), stripPosition);
 
 							OrderedReels jackpotReplaceGrandReels = _model._symbolCollectionManagerModel.GetNamedReels(_usedBonusReels ? SlotMachineSpinResolverModel.NamedReelsType.special_reel : SlotMachineSpinResolverModel.NamedReelsType.jackpot_replace_grand);
 							List<SymbolValue> playStripJackpotReplaceGrand = jackpotReplaceGrandReels._symbols[0];
