@@ -112,13 +112,13 @@ public sealed class CustomStickyWildsFreeSpins : CustomMechanics
             // Rebuilt after removals so the ranges stay contiguous and _maxWeight matches the
             // remaining total.
             BuildWeightsList(_weightList.ToArray(), _model._freeSpinCnt);
-            int num = UnityEngine.Random.Range(0, _maxWeight);
+            int roll = UnityEngine.Random.Range(0, _maxWeight);
             Weights selection = _weightList[0];
             // Entry 0 is the fallback and is never removed here; a chosen later entry is removed
             // so it cannot be picked again this run.
             for (int i = 1, count = _weightList.Count; i < count; i++)
             {
-                if (_weightList[i].Contains(num))
+                if (_weightList[i].Contains(roll))
                 {
                     selection = _weightList[i];
                     _weightList.RemoveAt(i);
