@@ -40,7 +40,7 @@ public class CustomWinAnimation : MonoBehaviour {
         // do the animation
         if (_animationPrefab != null) {
             Vector3 pos = new Vector3(_slotMachine._reelsHolder.position.x, _slotMachine._reelsHolder.position.y, 0);
-            _animation = Instantiate(_animationPrefab, pos, Quaternion.identity) as Transform;
+            _animation = Instantiate(_animationPrefab, pos, Quaternion.identity);
             _animation.parent = transform;
             // Removes the effect after 3 seconds, so repeated payouts do not pile up instances.
             Destroy(_animation.gameObject, 3.0f);
