@@ -726,7 +726,7 @@ public class Paytable : WindowV2
 						i / _maxNumberOfPaylinesPerPage * _maxNumberOfPaylinesPerPage,
 						_slotMachine._themeConfig._reelConfigId,
 						_paylinePrefab);
-					string extraTurd = "All pays left to right";
+					string details = "All pays left to right";
 					var sm = SlotMachine.instance._model;
 					if (sm.CustomMechanicsExists<CustomScatterPayout>())
 					{
@@ -735,9 +735,9 @@ public class Paytable : WindowV2
 							.Where(s => s._value == SymbolValue.Hi_Scatter)
 							.ToArray();
 						if (scatterSymbol != null && scatterSymbol.Length > 0)
-						{ extraTurd += " except " + scatterSymbol[0]._name.ToUpper() + " which pays ANY"; };
+						{ details += " except " + scatterSymbol[0]._name.ToUpper() + " which pays ANY"; };
 					}
-					page.SetCaption(string.Format("{0} PAY LINES", numPaylines), extraTurd);
+					page.SetCaption(string.Format("{0} PAY LINES", numPaylines), details);
 					fewPaylines.Clear();
 				}
 			}
