@@ -234,24 +234,24 @@ public class DailyGiftController : MonoBehaviour
 
     public static string TimeSpanToString(TimeSpan ts)
     {
-        string d = string.Empty;
+        string formatted = string.Empty;
 
         // Spans under 5 minutes show seconds, e.g. "4m 30s". Spans of a day or more show "1d 2h
         // 3m", and the rest show "3h 12m". Negative spans also take the first branch.
         if (ts.TotalMinutes < 5)//Only display seconds if it's really close
         {
-            d = string.Format("{0}m {1}s", ts.Minutes, ts.Seconds);
+            formatted = string.Format("{0}m {1}s", ts.Minutes, ts.Seconds);
         }
         else if (ts.Days > 0)
         {
-            d = string.Format("{0}d {1}h {2}m", ts.Days, ts.Hours, ts.Minutes);
+            formatted = string.Format("{0}d {1}h {2}m", ts.Days, ts.Hours, ts.Minutes);
         }
         else
         {
-            d = string.Format("{0}h {1}m", ts.Hours, ts.Minutes);
+            formatted = string.Format("{0}h {1}m", ts.Hours, ts.Minutes);
         }
 
-        return d;
+        return formatted;
     }
 
     public void ButtonClicked_On()
