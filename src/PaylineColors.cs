@@ -11,14 +11,14 @@ public class PaylineColors : MonoBehaviour
     {
         _colors = new Color[_numColors];
 
-        float f = Random.value;
+        float hue = Random.value;
         for (int i = 0; i < _colors.Length; ++i)
         {
             // Steps hue by the golden ratio fraction so the colours spread evenly around the
             // wheel, and saturation drops from 1 to 0.5 across the list.
-            f += 0.618034f;
-            f = f % 1f;
-            _colors[i] = Color.HSVToRGB(f, Mathf.Lerp(1f, 0.5f, (float)i / (float)_colors.Length), 1f);
+            hue += 0.618034f;
+            hue = hue % 1f;
+            _colors[i] = Color.HSVToRGB(hue, Mathf.Lerp(1f, 0.5f, (float)i / (float)_colors.Length), 1f);
         }
     }
 
