@@ -264,18 +264,18 @@ public sealed class WildsMultiplier : CustomMechanics
     private void ProcessOneWay(int a, int b, int c, int d, int e, PaylineResult r, SymbolSpriteData[][] board, Multipliers m, ref int multAcc)
     {
         var byReels = r._positionsByReel;
-        var l = new List<SymbolPosition>();
-        if (a != -1) l.Add(byReels[0][a]);
-        if (b != -1) l.Add(byReels[1][b]);
-        if (c != -1) l.Add(byReels[2][c]);
-        if (d != -1) l.Add(byReels[3][d]);
-        if (e != -1) l.Add(byReels[4][e]);
+        var wayPositions = new List<SymbolPosition>();
+        if (a != -1) wayPositions.Add(byReels[0][a]);
+        if (b != -1) wayPositions.Add(byReels[1][b]);
+        if (c != -1) wayPositions.Add(byReels[2][c]);
+        if (d != -1) wayPositions.Add(byReels[3][d]);
+        if (e != -1) wayPositions.Add(byReels[4][e]);
 
         switch (_mulitiplierGeneration)
         {
             case MulitiplierGeneration.OneForAll:
                 var mult = m._multiplier;
-                var symbolCount = SlotMachineSpinResolverModel.GetSymbolCountOnPositions(SymbolValue.Hi_Wild, board, l);
+                var symbolCount = SlotMachineSpinResolverModel.GetSymbolCountOnPositions(SymbolValue.Hi_Wild, board, wayPositions);
                 
                 if (symbolCount > 0)
                 {
@@ -289,9 +289,9 @@ public sealed class WildsMultiplier : CustomMechanics
                 break;
             case MulitiplierGeneration.Individual:
                 int product = 1;
-                for (int i = 0; i < l.Count; i++)
+                for (int i = 0; i < wayPositions.Count; i++)
                 {
-                    var symPos = l[i];
+                    var symPos = wayPositions[i];
                     product *= m._individual[symPos._reel][symPos._position];
                 }
                 if (product > 0)
@@ -416,14 +416,14 @@ public sealed class WildsMultiplier : CustomMechanics
         string[] lines = text.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 
         int lineNumber = 0;
-        foreach (string l in lines)
+        foreach (string line in lines)
         {
             lineNumber++;
 
-            if (l.StartsWith("#"))
+            if (line.StartsWith("#"))
                 continue;
 
-            string[] secondLevel = l.Split(new string[] { ":" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] secondLevel = line.Split(new string[] { ":" }, System.StringSplitOptions.RemoveEmptyEntries);
 
             if (secondLevel.Length != 2)
                 continue;
