@@ -507,9 +507,9 @@ public class Bonus : MonoBehaviour
                 ts = TimeSpan.Zero;
             }
 
-            string s = DailyGiftController.TimeSpanToString(ts);
+            string timerText = DailyGiftController.TimeSpanToString(ts);
 
-            SetTimerText(s);
+            SetTimerText(timerText);
         }
     }
 
