@@ -378,8 +378,8 @@ public class InformationMessages : MonoBehaviour
         input = input.Replace("[%BONUS_GAME%]", Paytable.GetBonusGameName().ToUpper());
         if (_slotMachine._themeConfig._use1024Paylines)
         {
-            // Ways count depends only on whether the reel config id is zero.
-            int numLines = (int)_slotMachine._themeConfig._reelConfigId == 0 ? 243 : 1024;
+            // Ways count depends only on whether the reel config is 3x5.
+            int numLines = _slotMachine._themeConfig._reelConfigId == ReelsConfig.ReelsConfiguration.Config3x5 ? 243 : 1024;
             input = input.Replace("%LINE_TYPE%", "ways");
             input = input.Replace("%MAX_LINES%", numLines.ToString());
         }
