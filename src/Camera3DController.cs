@@ -52,7 +52,7 @@ public class Camera3DController : MonoBehaviour {
 		
 		// Tablet lerp amount
 		const float _tabletAspectSize = 0.1875f; // iPad, Nexus
-		float difference = _aspectRatio - 0.5625f;
+		float difference = _aspectRatio - CameraLocator.PHONE_AR;
 		float lerpAmount = _ignoreTabletLogic ? 0f : difference / _tabletAspectSize;
 		
 		_cameraLocator._zoomFactor = Mathf.Lerp(1f, 0.84f, lerpAmount);
