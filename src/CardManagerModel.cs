@@ -880,7 +880,7 @@ public static class CardManagerModel
 						fromCompletedSet = false;
 					}
 				}
-				while (count < 20 && drawnCards.Count < distinctCardCount && drawnCards.Contains(randomItem));
+				while (count < MAX_CARD_NO_DUPES && drawnCards.Count < distinctCardCount && drawnCards.Contains(randomItem));
 			}
 			while (fromCompletedSet && UnityEngine.Random.value < rerollChance && rerollCount < _cardRerollCount);
 			AddCardToCollection(randomItem);
