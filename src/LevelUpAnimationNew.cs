@@ -354,7 +354,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 		HOTween.To(chest._t, 0.7f, new TweenParms().Prop("localScale", new Vector3(1f, 0f, 1f)).Ease(EaseType.Linear));
 	}
 
-	IEnumerator ShowPrize(int num, Transform parent)
+	IEnumerator ShowPrize(int prizeIndex, Transform parent)
 	{
 		if (_burstPrefab != null)
 		{
@@ -362,7 +362,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 			fx.position = parent.position + new Vector3(0f, 0f, -50f);
 		}
 
-		TreasurePrizeAnimator prizeView = _prizeViews[num];
+		TreasurePrizeAnimator prizeView = _prizeViews[prizeIndex];
 		if (prizeView != null)
 		{
 			Transform prizeViewT = prizeView.transform;
@@ -374,7 +374,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 
 			// Indexes below _numOfPrizesToPick are picked prizes and get highlighted. Any later
 			// ones are only shown, dimmed to 60% grey.
-			if (num < _model._numOfPrizesToPick)
+			if (prizeIndex < _model._numOfPrizesToPick)
 			{
 				prizeView.Highlight();
 			}
@@ -385,9 +385,9 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 		}
 		if(!GameSettings.instance._isClassic)
 		{
-			if(num < _winningPrizes.Count)
+			if(prizeIndex < _winningPrizes.Count)
 			{
-				TreasurePrize winningPrize = _winningPrizes[num];
+				TreasurePrize winningPrize = _winningPrizes[prizeIndex];
 				FCSoundClip sound = AudioPlayer.instance._globalAudio.GetSoundForPrize(winningPrize._type);
 				if(sound._audioClip != null && winningPrize._type != TreasurePrizeType.CoinVariableAmount)
 				{
