@@ -158,7 +158,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 			TreasurePrize tp = TreasurePrizeDefinitions.instance._prizeDict[prize._type];
 			if (tp != null && _prizeViews[i] != null)
 			{
-				TreasurePrize newPrize = (TreasurePrize)Instantiate (tp);
+				TreasurePrize newPrize = Instantiate (tp);
 				newPrize.transform.parent = _prizeViews[i].transform.parent;
 
 				_winningPrizes.Add(newPrize);
@@ -178,7 +178,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 			Debug.LogError("Prize view not found for: " + prize._type);
 			return null;
 		}
-		TreasurePrizeAnimator newPw = (TreasurePrizeAnimator)Instantiate(found);
+		TreasurePrizeAnimator newPw = Instantiate(found);
 		newPw.transform.parent = _chestsRoot.transform;
 		newPw.gameObject.SetActive(false);
 		return newPw;
@@ -354,15 +354,15 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 		HOTween.To(chest._t, 0.7f, new TweenParms().Prop("localScale", new Vector3(1f, 0f, 1f)).Ease(EaseType.Linear));
 	}
 
-	IEnumerator ShowPrize(int num, Transform parent)
+	IEnumerator ShowPrize(int prizeIndex, Transform parent)
 	{
 		if (_burstPrefab != null)
 		{
-			Transform fx = (Transform)Instantiate(_burstPrefab);
+			Transform fx = Instantiate(_burstPrefab);
 			fx.position = parent.position + new Vector3(0f, 0f, -50f);
 		}
 
-		TreasurePrizeAnimator prizeView = _prizeViews[num];
+		TreasurePrizeAnimator prizeView = _prizeViews[prizeIndex];
 		if (prizeView != null)
 		{
 			Transform prizeViewT = prizeView.transform;
@@ -374,7 +374,7 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 
 			// Indexes below _numOfPrizesToPick are picked prizes and get highlighted. Any later
 			// ones are only shown, dimmed to 60% grey.
-			if (num < _model._numOfPrizesToPick)
+			if (prizeIndex < _model._numOfPrizesToPick)
 			{
 				prizeView.Highlight();
 			}
@@ -385,9 +385,9 @@ public class LevelUpAnimationNew : LevelUpAnimationBase
 		}
 		if(!GameSettings.instance._isClassic)
 		{
-			if(num < _winningPrizes.Count)
+			if(prizeIndex < _winningPrizes.Count)
 			{
-				TreasurePrize winningPrize = _winningPrizes[num];
+				TreasurePrize winningPrize = _winningPrizes[prizeIndex];
 				FCSoundClip sound = AudioPlayer.instance._globalAudio.GetSoundForPrize(winningPrize._type);
 				if(sound._audioClip != null && winningPrize._type != TreasurePrizeType.CoinVariableAmount)
 				{
