@@ -385,7 +385,7 @@ public class DragonsPearlMechanic : SingleSymbolReelRespinsBase
 	public void OnBeforeDetermineBestResultOnPayline(SymbolSpriteData[][] board,
 		SlotMachineSpinResolverModel.RawSpinResults rawSpinResults)
 	{
-		var flag = false;
+		var hasJackpotScatter = false;
 		_currentMultiplier = 1;
 		// A jackpot scatter pays the sum of every jackpot cell's prize in bet units,
 		// GetPrizeValue(1). When one exists, the wild multiplier is skipped.
@@ -393,7 +393,7 @@ public class DragonsPearlMechanic : SingleSymbolReelRespinsBase
 		{
 			if (paylineResult._symbol == SymbolValue.Jackpot_Symbol)
 			{
-				flag = true;
+				hasJackpotScatter = true;
 				double prize = 0;
 				for (var x = 0; x < paylineResult._reelPositions.Length; x++)
 				{
@@ -414,7 +414,7 @@ public class DragonsPearlMechanic : SingleSymbolReelRespinsBase
 			}
 		}
 
-		if (!flag)
+		if (!hasJackpotScatter)
 		{
 			var paylines = _model._spinResolver.SelectBestPaylines(rawSpinResults._paylines);
 			double totalPayout = 0;

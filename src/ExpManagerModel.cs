@@ -153,22 +153,22 @@ public class ExpManagerModel {
     FC.Debug.Log( "ExpManagerModel: LoadTextData, level cap = " + levelCap );
     int count = 0;
     int level = -1;
-    string[] array = new string[2];
+    string[] pair = new string[2];
     // Numbers are read in pairs; the first of each pair labels the row, the second is that row's
     // threshold.
     foreach ( Match match in Regex.Matches( xpLevels, "([\\d]+)(?:[,\n\r]*)" ) ) {
-      array[count] = match.Groups[1].Value;
+      pair[count] = match.Groups[1].Value;
       count++;
       if ( count == 2 ) {
         count = 0;
-        char c = array[0][0];
+        char c = pair[0][0];
         // Pairs whose first value starts with space, # or / are skipped without advancing the
         // level.
         if ( c == ' ' || c == '#' || c == '/' ) {
           continue;
         }
         level++;
-        _expLevels.Add( double.Parse( array[1] ) );
+        _expLevels.Add( double.Parse( pair[1] ) );
         // Stops once level exceeds the cap, so at most levelCap + 2 entries are stored.
         if ( level > levelCap ) {
           break;
