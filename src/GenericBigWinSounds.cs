@@ -158,13 +158,10 @@ public class GenericBigWinSounds : MonoBehaviour
         SpinResultSummary results = _slotMachine._model._currentSpinResultSummary;
 
         // Each of these cases skips the win tune and leaves it to other events.
-        if (results._freeSpins > 0)
+        if (!_playSoundOnFreeSpinsAvailable && results._freeSpins > 0)
             return;
 
         if (!_playSoundOnBonusSpin && results._minigamePlays > 0)
-            return;
-
-        if (_playSoundOnFreeSpinsAvailable)
             return;
 
         // Tournament payouts are converted to coins first so the win-to-bet ratio uses coins.

@@ -78,6 +78,54 @@ public class SlipsATests
         Assert.Equal(1, played);
     }
 
+    // A machine whose win tunes also play on a spin that wins free spins plays its tune for an
+    // ordinary win as well, as the credits step assigns it.
+    [Fact]
+    public void AnOrdinaryWinPlaysItsTuneWhereFreeSpinWinsPlayTheirsToo()
+    {
+        Host.Reset();
+        Core.ClearRaw();
+        SlotMachine machine = NewMachine(100);
+        DataPersister.instance._data = new PersistedData { sounds = true };
+        AudioPlayer player = NewAudioPlayer();
+        var bigWinGo = new GameObject("BigWinText");
+        bigWinGo.SetActive(false);
+        Core.Register(bigWinGo.AddComponent<BigWinText>());
+        var tdmGo = new GameObject("TournamentDataManager");
+        tdmGo.SetActive(false);
+        TournamentDataManager.instance = tdmGo.AddComponent<TournamentDataManager>();
+        var settingsGo = new GameObject("GameSettings");
+        settingsGo.SetActive(false);
+        GameSettings.instance = settingsGo.AddComponent<GameSettings>();
+        GameSettings.instance._asset = settingsGo.AddComponent<GameSettingsAsset>();
+        var spewGo = new GameObject("SpewManager");
+        spewGo.SetActive(false);
+        SpewManager.instance = spewGo.AddComponent<SpewManager>();
+
+        var soundsGo = new GameObject("GenericBigWinSounds");
+        soundsGo.SetActive(false);
+        var sounds = soundsGo.AddComponent<GenericBigWinSounds>();
+        sounds._machineSpecialBigWinSounds = new[] { new GenericBigWinSounds.RangedSound() };
+        FCSoundClip tune = Clip("small win");
+        sounds._machineSpecialSmallWinSounds = new[] { new GenericBigWinSounds.RangedSound { _clip = tune } };
+        sounds._machineSpecialRanged5OAKSounds = new GenericBigWinSounds.RangedSound[0];
+        sounds._playSoundOnFreeSpinsAvailable = true;
+        soundsGo.SetActive(true);
+        try
+        {
+            machine._model._currentSpinResultSummary = new SpinResultSummary(200);
+            machine._model._currentPaylineResults = new System.Collections.Generic.List<PaylineResult>();
+            machine.EmitOnBeforeCreditsAssign();
+            Host.Run(0.1f);
+
+            Assert.Contains(player.GetComponentsInChildren<AudioSource>(), s => s.clip == tune._audioClip);
+        }
+        finally
+        {
+            GameSettings.instance = null;
+        }
+    }
+
     // The machine's bet list as UiManager loads it for the theme: the bet tuning for the player's
     // level (small bets on, so the quest minimum is not needed).
     static SlotMachine MachineWithBets()
