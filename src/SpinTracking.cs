@@ -42,7 +42,6 @@ public class SpinTracking
 
 	public void Reset()
 	{
-		_betPerSpin = 0;
 		_betCnt = 0;
 		_betAmt = 0;
 		_winCnt = 0;
@@ -69,8 +68,7 @@ public class SpinTracking
 			tourneyChanged = true;
 		}
 
-		// Reset sets _betPerSpin to 0, so the first spin of every batch also sends change_bet,
-		// with val 0.
+		// _betPerSpin is 0 only before the first spin, which also sends change_bet, with val 0.
 		if (_betPerSpin == 0)
 		{
 			betPerSpinChanged = true;

@@ -198,6 +198,37 @@ public class SlipsATests
         Assert.True(panel.gameObject.activeSelf);
     }
 
+    // The spin batches the credits step adds each spin to, as the debug console's tracking logs
+    // show their events: after a batch of 20 paid spins the next spin at the same bet is no bet
+    // change, and a later change reports the bet it changed from.
+    [Fact]
+    public void ANewSpinBatchAtTheSameBetSendsNoBetChange()
+    {
+        Host.Reset();
+        SlotMachine machine = MachineWithBets();
+        var changes = new System.Collections.Generic.List<string>();
+        System.Action<string, string, LogType> logged = (message, stack, type) => { if (message.Contains("evt=change_bet")) changes.Add(message); };
+        ZENLANIX.Debug._handleLogCallback += logged;
+        CudlrMelroNor._trackingLogs = true;
+        try
+        {
+            for (int spin = 0; spin < 21; spin++)
+            {
+                machine._spinTracking.AddSpinResult(100, new SpinResultSummary { _spinType = SlotMachineModel.SpinType.Paid });
+            }
+            Assert.Single(changes);
+
+            machine._spinTracking.AddSpinResult(200, new SpinResultSummary { _spinType = SlotMachineModel.SpinType.Paid });
+            Assert.Equal(2, changes.Count);
+            Assert.Contains(", val=100,", changes[1]);
+        }
+        finally
+        {
+            CudlrMelroNor._trackingLogs = false;
+            ZENLANIX.Debug._handleLogCallback -= logged;
+        }
+    }
+
     // The level-up banner (the slider) of a level past the tuning's prize table has no prize to
     // show: it slides in and out, and the reels, held while it shows, may spin again.
     [Fact]
