@@ -98,6 +98,7 @@ public class CustomRandomSymbolClusters : CustomMechanics {
                 }
 
                 _triggered = true;
+                return;
             } else if (!_forceTrigger) {
                 return;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static TestScene;
@@ -512,6 +513,60 @@ public class MechanicsBTests : IDisposable
         Spin(2, 14, 13, 24, 6);
         Assert.False(clusters._triggered);
         Assert.Equal(2, Count(Board, SymbolValue.Mid3));
+    }
+
+    // With server spins, the clusters the server's spin gives land as given (here three wilds down
+    // reel 0), and the mechanic lays none of its own over them.
+    [Fact]
+    public void ServerSpinClustersLandAsTheServerGivesThem()
+    {
+        Host.Reset();
+        Machine();
+        ReelSpinManagerOfTheScene();
+        UnityEngine.Random.InitState(3);
+        var clusters = Load<CustomRandomSymbolClusters>(m =>
+        {
+            m._overridingMechanics = new CustomMechanics[0];
+            m._preMechanicCheck = Condition(true);
+            m._postConditionBlock = Condition(true);
+            m._percentChance = 1f;
+            m._weightPerTotalSymbols = new[] { 0, 0, 0, 0, 1 };
+            m._weightPerReplacementSymbolValue = new[] { new SymbolValueWeightPair { _symbolValue = SymbolValue.Mid3, _weight = 1 } };
+            m._clusterMin = 4;
+            m._clusterMax = 4;
+        });
+        SymbolPosition[] wilds = { new SymbolPosition(0, 0), new SymbolPosition(0, 1), new SymbolPosition(0, 2) };
+        var spins = new ServerSpinSet(null, "classic", ServerSpinsManager.ServerSpinsType.ServerFile);
+        spins.SetSpins(new List<ServerSpin> { new ServerSpin { _clusterSymbol = SymbolValue.Hi_Wild, _clusters = new List<SymbolPosition[]> { wilds } } });
+        spins.NextSpin(false);
+        FieldInfo current = typeof(ServerSpinsManager).GetField("_currentThemeSpins", BindingFlags.Static | BindingFlags.NonPublic);
+        object held = current.GetValue(null);
+        current.SetValue(null, spins);
+        ServerSpinsManager._useServerSpinsOverride = true;
+        try
+        {
+            // The reels land at the stops of the board with two Mid3 (reels 2 and 4, bottom row).
+            int[] stops = { 2, 14, 13, 24, 6 };
+            Action<List<int>, BoardGenerationPhase> at = (overrides, phase) =>
+            {
+                for (int i = 0; i < stops.Length; i++)
+                {
+                    overrides[i] = stops[i];
+                }
+            };
+            _model._symbolCollectionManagerModel.OnBeforeBoardGeneration += at;
+            _model.GenerateFinalBoard();
+            _model._symbolCollectionManagerModel.OnBeforeBoardGeneration -= at;
+        }
+        finally
+        {
+            current.SetValue(null, held);
+        }
+
+        Assert.All(wilds, p => Assert.Equal(SymbolValue.Hi_Wild, Board[p._reel][p._position]._symbolValue));
+        Assert.Equal(2, Count(Board, SymbolValue.Mid3));
+        Assert.True(clusters._triggered);
+        Assert.Equal(wilds, clusters._positionsPerCluster.Single());
     }
 
     // CustomRandomSymbols: the middle reel full of its symbol (a wild) scatters as many more onto
