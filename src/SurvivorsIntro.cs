@@ -166,7 +166,7 @@ public class SurvivorsIntro : MonoBehaviour
         string symName = skinSettings._name;
         string symSymbolName = skinSettings._symbolName;
 
-        SymbolAnimationSkinOverrides.instance.SetSkin(et, symName + "r", string.Empty, symName);
+        SymbolAnimationSkinOverrides.instance.SetSkin(et, symName + "r", string.Empty, symSymbolName);
 
         TrackingEngine.UploadEvent(new TrackingEvent(TrackingEventCategory.debug, TrackingEventType.info)
         {

@@ -691,6 +691,46 @@ public class MechanicsCTests : IDisposable
         Assert.Equal(200, wheel._winnings);
     }
 
+    // The survivor picked in the machine's survivor select (SurvivorsIntro, which
+    // SurvivorsBonusTriggerView opens under the machine) stands in for Mid7: Mid7 takes the
+    // survivor's skin, as its "r" variant, and the survivor's name, which the game's messages show
+    // for the symbol.
+    [Fact]
+    public void SurvivorPickedInTheIntroGivesMid7ItsSkinAndName()
+    {
+        Host.Reset();
+        GameServer.Server server = FirstStart();
+        try
+        {
+            Assert.True(GamePlayer.Scenes.Run(InFirstMachine, 40f));
+            var skinsGo = new GameObject("SymbolAnimationSkinOverrides");
+            skinsGo.SetActive(false);
+            skinsGo.AddComponent<SymbolAnimationSkinOverrides>()._defaultAnimations = new List<SymbolAnimationSkinOverrides.SkinSettings>
+            {
+                new SymbolAnimationSkinOverrides.SkinSettings { _symbol = SymbolValue.Mid7, _name = "aiai", _symbolName = "AiAi" },
+                new SymbolAnimationSkinOverrides.SkinSettings { _symbol = SymbolValue.Mid6, _name = "meemee", _symbolName = "MeeMee" },
+            };
+            skinsGo.SetActive(true);
+            var introGo = new GameObject("SurvivorsIntro");
+            introGo.SetActive(false);
+            SurvivorsIntro intro = introGo.AddComponent<SurvivorsIntro>();
+            SetField(intro, "_skipButton", new GameObject("Skip"));
+            introGo.transform.SetParent(SlotMachine.instance.transform);
+            introGo.SetActive(true);
+            intro.SetSourceFromClick(true);
+
+            intro.OnSelect(1);
+            SymbolAnimationSkinOverrides.SkinSettings mid7 = SymbolAnimationSkinOverrides.instance.GetSkin(SymbolValue.Mid7);
+            Assert.Equal("meemeer", mid7._name);
+            Assert.Equal("MeeMee", mid7._symbolName);
+        }
+        finally
+        {
+            SymbolAnimationSkinOverrides.instance = null;
+            Unload(server);
+        }
+    }
+
     // Three jackpot symbols start the respins: each respin adds symbols from its row of weights,
     // and they go on until one adds none; each jackpot symbol's prize is paid as the jackpot
     // scatter's payout, and a full board wins the grand.
