@@ -205,6 +205,9 @@ public static class MasteryStarsModel
         }
 
         double highestWinSoFar = GetHighestWinForTheme(currentTheme);
+        // The goal is computed before the record changes, so it is the star that was still
+        // missing even when the caches are empty.
+        double nextGoal = GetNextGoal(currentTheme);
         if (highestWinSoFar > 0)
         {
             if (highestWinSoFar < totalWin)
@@ -221,9 +224,6 @@ public static class MasteryStarsModel
             _pd.highestWinForTheme.Add(currentTheme, totalWin);
         }
 
-        // The goal is computed from cached values that still reflect the previous best, so the
-        // comparison is against the star that was still missing.
-        double nextGoal = GetNextGoal(currentTheme);
         if (totalWin >= nextGoal && nextGoal != -1)
         {
             // Clearing the caches first makes the tracking values below reflect the new record.

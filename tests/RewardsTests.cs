@@ -254,7 +254,7 @@ public class RewardsTests : IDisposable
 
     // A new player's winning spin in the classic machine: its win fills the winner bonus (the
     // coins toward the level's goal, or the levels passed) and is the machine's best win, with the
-    // mastery stars its amount reaches, which its lobby tile shows.
+    // mastery stars its amount reaches, which are announced once and its lobby tile shows.
     [Fact]
     public void AWinFillsTheWinnerBonusAndRecordsTheMachinesMasteryStars()
     {
@@ -262,12 +262,16 @@ public class RewardsTests : IDisposable
         Assert.True(Run(TestScene.InFirstMachine, 40f));
         HookModelsToThisBoot();
         SlotMachine machine = SlotMachine.instance;
+        int announced = 0;
+        Action onNewStar = () => announced++;
+        MasteryStarsModel._onNewStar += onNewStar;
         double won = 0;
         for (int spin = 0; spin < 10 && won == 0; spin++)
         {
             Spin();
             won = machine._lastSpinResultSummary._totalPayout;
         }
+        MasteryStarsModel._onNewStar -= onNewStar;
         Assert.True(won > 0);
 
         Assert.Equal(won, WinnerBonusModel.CalculateTotalCoinsWon());
@@ -275,6 +279,7 @@ public class RewardsTests : IDisposable
         // The classic tuning's stars: 500, 2000, 5000 for the first level.
         int stars = won >= 5000 ? 3 : won >= 2000 ? 2 : won >= 500 ? 1 : 0;
         Assert.Equal(stars, MasteryStarsModel.GetStarsInLevelForTheme(ClassicMachine.ID) + 3 * MasteryStarsModel.GetLevelForTheme(ClassicMachine.ID));
+        Assert.Equal(stars > 0 ? 1 : 0, announced);
 
         // The winner bonus's bar sits on the machine's anchor, and once the big-win sequence ends
         // its fill grows to the coins' share of the goal (the prefab's 400 is the full length).
