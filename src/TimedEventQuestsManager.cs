@@ -997,13 +997,12 @@ public class TimedEventQuestsManager : MonoBehaviour
         
         if (_eventAssetBundles != null && _eventAssetBundles.ContainsKey(ASSET_BUNDLE_PREFIX + eventId))
         {
-            // The release is delayed briefly and the dictionary entry is set to null rather than
-            // removed. ContainsKey stays true afterwards, so a second unload would call into a
-            // null entry.
+            // The release is delayed briefly and the dictionary entry is removed, so a second
+            // unload finds nothing to release.
             HelperMethods.CallAfterDelay(() =>
             {
                 _eventAssetBundles[ASSET_BUNDLE_PREFIX + eventId].DoneWithAssetBundle(DownloadRequestSource.TimedQuest, true);
-                _eventAssetBundles[ASSET_BUNDLE_PREFIX + eventId] = null;
+                _eventAssetBundles.Remove(ASSET_BUNDLE_PREFIX + eventId);
                 UiManager.instance.UnloadAssets(0f);
                 if (cb != null)
                 {
@@ -1029,7 +1028,7 @@ public class TimedEventQuestsManager : MonoBehaviour
             HelperMethods.CallAfterDelay(() =>
             {
                 _eventAssetBundles[IN_GAME_ASSET_BUNDLE_PREFIX + eventId].DoneWithAssetBundle(DownloadRequestSource.TimedQuest, true);
-                _eventAssetBundles[IN_GAME_ASSET_BUNDLE_PREFIX + eventId] = null;
+                _eventAssetBundles.Remove(IN_GAME_ASSET_BUNDLE_PREFIX + eventId);
                 UiManager.instance.UnloadAssets(0f);
             }, 0.05f, false);
         }
