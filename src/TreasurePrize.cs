@@ -186,8 +186,7 @@ public sealed class TreasurePrize : UnityEngine.MonoBehaviour
 
     /// <summary>
     /// Instance entry point for a configured prize. syncType picks whether balances (Model),
-    /// animations (View) or both change. Gems have no case here and fall to GiveUnknown, which logs
-    /// an error and gives nothing.
+    /// animations (View) or both change.
     /// </summary>
     public void GivePrize(
         System.Action   onPrizeGiveCb,
@@ -219,6 +218,9 @@ public sealed class TreasurePrize : UnityEngine.MonoBehaviour
             break;
         case TreasurePrizeType.Key:
             Give = GiveKey;
+            break;
+        case TreasurePrizeType.Gems:
+            Give = GiveGems;
             break;
         default:
             Give = GiveUnknown;
@@ -509,6 +511,24 @@ public sealed class TreasurePrize : UnityEngine.MonoBehaviour
             onPrizeGiveCb();
         }
     }//GiveKey()
+
+    private void GiveGems(System.Action onPrizeGiveCb, SyncType syncType, CreditBalanceModel.Giver giver, bool playSounds = false)
+    {
+        if ((syncType & SyncType.Model) != 0)
+        {
+            GiveGemsModel(_brain, _quantity);
+        }
+
+        if ((syncType & SyncType.View) != 0 && _view != null)
+        {
+            _view.ShowText(_quantity);
+        }
+
+        if (onPrizeGiveCb != null)
+        {
+            onPrizeGiveCb();
+        }
+    }//GiveGems()
 
     private void GiveUnknown(System.Action onPrizeGiveCb, SyncType syncType, CreditBalanceModel.Giver giver, bool playSounds = false)
     {
