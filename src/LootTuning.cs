@@ -100,7 +100,7 @@ public class LootTuning
 		int numDropDatas = UnityEngine.Random.Range(_minUniqueCards, _maxUniqueCards + 1);
 
 		//split datas to achieve that amount
-		while (dropDatas.Sum(d => d._numCards.Count) < numDropDatas)
+		while (dropDatas.Sum(d => d._numCards.Count) < numDropDatas && dropDatas.Any(d => d._numCards.Count < 2 && d._numCards[0] > 1))
 		{
 			int i = UnityEngine.Random.Range(0, dropDatas.Count);
 			dropDatas[i].TrySplit();

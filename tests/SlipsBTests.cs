@@ -196,4 +196,32 @@ public class SlipsBTests
         Assert.True(go.activeSelf);
         Assert.Equal(Vector3.one, go.transform.localScale);
     }
+
+    // The card manager with its tuning loaded (drop weights of 60, 30, 8 and 2 for common to
+    // legendary), and a chest of it as its loot tuning line gives it.
+    static LootTuning Chest(string loot)
+    {
+        var tuning = new GameObject("TuningDataManager").AddComponent<TuningDataManager>();
+        TuningDataManager._data = new TuningData { cdw = "60\n30\n8\n2", clu = "1\n1\n1\n1", cca = "1\n1\n1\n1", cdd = loot, cl = "" };
+        tuning._tuningDataDownloaded = true;
+        new GameObject("CardManager").AddComponent<CardManagerOLD>();
+        return LootTuning.Parse(loot);
+    }
+
+    // A chest of two cards with one to three kinds of card: when both cards are of one rarity,
+    // they can't make three kinds, and the chest is still filled.
+    [Fact]
+    public void AChestWithMoreKindsThanItsCardsCanMakeIsStillFilled()
+    {
+        Host.Reset();
+        LootTuning chest = Chest("2\t0\t0\t1\t3");
+
+        Assert.True(System.Threading.Tasks.Task.Run(() =>
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                chest.GetDrops();
+            }
+        }).Wait(5000));
+    }
 }
