@@ -79,6 +79,7 @@ public class SD_FX_gameObjects : MonoBehaviour
       if (_StopBehave == StopBehave.Destroy)
       {
         Destroy(_TargetGameObject.gameObject);
+        Destroy(this);
       }
       else if (_StopBehave == StopBehave.Stop)
       {
