@@ -66,15 +66,16 @@ public class LootTuning
 		}
 
 		//make sure conditions are met
-		int dif = _minRare - probabilities[CollectableCardOLD.Rarity.Rare];
+		int dif = Math.Min(_minRare - probabilities[CollectableCardOLD.Rarity.Rare], probabilities[CollectableCardOLD.Rarity.Common]);
 		if (dif > 0)
 		{
-			// The shortfall is taken from Common, so the card total stays at _numCards.
+			// The shortfall is taken from Common, as far as it holds cards, so the card total stays
+			// at _numCards.
 			probabilities[CollectableCardOLD.Rarity.Common] -= dif;
 			probabilities[CollectableCardOLD.Rarity.Rare] += dif;
 		}
 
-		dif = _minEpic - probabilities[CollectableCardOLD.Rarity.Epic];
+		dif = Math.Min(_minEpic - probabilities[CollectableCardOLD.Rarity.Epic], probabilities[CollectableCardOLD.Rarity.Common]);
 		if (dif > 0)
 		{
 			probabilities[CollectableCardOLD.Rarity.Common] -= dif;

@@ -224,4 +224,23 @@ public class SlipsBTests
             }
         }).Wait(5000));
     }
+
+    // A chest of three cards with at least one rare and one epic: packs that roll few commons
+    // to trade for them still hold three cards.
+    [Fact]
+    public void AChestWithMinimumRaritiesKeepsItsCardCount()
+    {
+        Host.Reset();
+        LootTuning chest = Chest("3\t1\t1\t1\t1");
+
+        for (int i = 0; i < 200; i++)
+        {
+            int cards = 0;
+            foreach (LootTuning.DropData drop in chest.GetDrops())
+            {
+                cards += drop._numCards[0];
+            }
+            Assert.Equal(3, cards);
+        }
+    }
 }
