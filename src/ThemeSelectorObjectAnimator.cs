@@ -27,8 +27,8 @@ public class ThemeSelectorObjectAnimator : MonoBehaviour
 				// so it is destroyed here.
 				UnityEngine.Object.Destroy(this._animationGO);
 			}
-			this._animating = false;
 		}
+		this._animating = false;
 	}
 
 	public void PlayShortAnimation(SlotMachineLobbyConfig config)

@@ -243,4 +243,31 @@ public class SlipsBTests
             Assert.Equal(3, cards);
         }
     }
+
+    // A lobby card whose loading animation has finished and removed itself, hidden with the lobby
+    // and shown again: the card's next tap plays the animation again.
+    [Fact]
+    public void ACardPlaysItsLoadingAnimationAgainAfterTheLastOneEnded()
+    {
+        Host.Reset();
+        var footprint = ScriptableObject.CreateInstance<PrefabFootprintConfig>();
+        footprint.themeLoadingAnimation = "ThemeLoadingAnimation";
+        Host.RegisterResource(footprint.themeLoadingAnimation, new GameObject("ThemeLoadingAnimation", typeof(RectTransform), typeof(ThemeSelectorAnimation)));
+        var asset = new GameObject("GameSettingsAsset").AddComponent<GameSettingsAsset>();
+        asset._footprint._value = footprint;
+        asset._themes._value = new SlotMachineLobbyConfig[0];
+        new GameObject("GameSettings").AddComponent<GameSettings>()._asset = asset;
+        new GameObject("Loading").AddComponent<AsynchronousLoadingManager>();
+        var config = new GameObject("classic").AddComponent<SlotMachineLobbyConfig>();
+        var card = new GameObject("Card").AddComponent<ThemeSelectorObjectAnimator>();
+
+        card.PlayShortAnimation(config);
+        Object.Destroy(ThemeSelectorAnimation._runningInstance.gameObject);
+        Host.Frame();
+        card.gameObject.SetActive(false);
+        card.gameObject.SetActive(true);
+        card.PlayShortAnimation(config);
+
+        Assert.True(ThemeSelectorAnimation._runningInstance != null);
+    }
 }
