@@ -82,10 +82,10 @@ public class SD_MaterialFX : MonoBehaviour {
 
 	void Update () {
 		if(_isReadyForApply){
-			// With no repeat interval the component disables itself after the first Update, which
-			// stops the polling.
+			// With no repeat interval the first Update just clears the flag; only OnEnable plays
+			// the effect again.
 			if(_playEvery+_playEveryRandom<=0){
-				this.enabled=false;
+				_isReadyForApply=false;
 				return;
 			}
 			StartCoroutine(WaitForNextApply());

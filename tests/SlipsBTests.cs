@@ -270,4 +270,29 @@ public class SlipsBTests
 
         Assert.True(ThemeSelectorAnimation._runningInstance != null);
     }
+
+    // A glow that fades in once as it is shown (no repeat), hidden and shown again as a pooled
+    // effect is: it fades in again from its start value.
+    [Fact]
+    public void AMaterialFadeWithoutRepeatPlaysAgainWhenItsObjectIsShownAgain()
+    {
+        Host.Reset();
+        var go = new GameObject("Glow");
+        go.SetActive(false);
+        var material = new Material((Shader)null);
+        material.SetFloat("_Fade", 1f);
+        go.AddComponent<MeshRenderer>().sharedMaterial = material;
+        var fx = go.AddComponent<SD_MaterialFX>();
+        fx._propertyName = "_Fade";
+        fx._overrideStartValue = true;
+        fx._loopType = DG.Tweening.LoopType.Restart;
+        go.SetActive(true);
+        Host.Run(1f);
+        Assert.Equal(1f, fx._material.GetFloat("_Fade"));
+
+        go.SetActive(false);
+        go.SetActive(true);
+
+        Assert.Equal(0f, fx._material.GetFloat("_Fade"));
+    }
 }
