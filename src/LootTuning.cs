@@ -66,15 +66,16 @@ public class LootTuning
 		}
 
 		//make sure conditions are met
-		int dif = _minRare - probabilities[CollectableCardOLD.Rarity.Rare];
+		int dif = Math.Min(_minRare - probabilities[CollectableCardOLD.Rarity.Rare], probabilities[CollectableCardOLD.Rarity.Common]);
 		if (dif > 0)
 		{
-			// The shortfall is taken from Common, so the card total stays at _numCards.
+			// The shortfall is taken from Common, as far as it holds cards, so the card total stays
+			// at _numCards.
 			probabilities[CollectableCardOLD.Rarity.Common] -= dif;
 			probabilities[CollectableCardOLD.Rarity.Rare] += dif;
 		}
 
-		dif = _minEpic - probabilities[CollectableCardOLD.Rarity.Epic];
+		dif = Math.Min(_minEpic - probabilities[CollectableCardOLD.Rarity.Epic], probabilities[CollectableCardOLD.Rarity.Common]);
 		if (dif > 0)
 		{
 			probabilities[CollectableCardOLD.Rarity.Common] -= dif;
@@ -100,7 +101,7 @@ public class LootTuning
 		int numDropDatas = UnityEngine.Random.Range(_minUniqueCards, _maxUniqueCards + 1);
 
 		//split datas to achieve that amount
-		while (dropDatas.Sum(d => d._numCards.Count) < numDropDatas)
+		while (dropDatas.Sum(d => d._numCards.Count) < numDropDatas && dropDatas.Any(d => d._numCards.Count < 2 && d._numCards[0] > 1))
 		{
 			int i = UnityEngine.Random.Range(0, dropDatas.Count);
 			dropDatas[i].TrySplit();

@@ -196,4 +196,103 @@ public class SlipsBTests
         Assert.True(go.activeSelf);
         Assert.Equal(Vector3.one, go.transform.localScale);
     }
+
+    // The card manager with its tuning loaded (drop weights of 60, 30, 8 and 2 for common to
+    // legendary), and a chest of it as its loot tuning line gives it.
+    static LootTuning Chest(string loot)
+    {
+        var tuning = new GameObject("TuningDataManager").AddComponent<TuningDataManager>();
+        TuningDataManager._data = new TuningData { cdw = "60\n30\n8\n2", clu = "1\n1\n1\n1", cca = "1\n1\n1\n1", cdd = loot, cl = "" };
+        tuning._tuningDataDownloaded = true;
+        new GameObject("CardManager").AddComponent<CardManagerOLD>();
+        return LootTuning.Parse(loot);
+    }
+
+    // A chest of two cards with one to three kinds of card: when both cards are of one rarity,
+    // they can't make three kinds, and the chest is still filled.
+    [Fact]
+    public void AChestWithMoreKindsThanItsCardsCanMakeIsStillFilled()
+    {
+        Host.Reset();
+        LootTuning chest = Chest("2\t0\t0\t1\t3");
+
+        Assert.True(System.Threading.Tasks.Task.Run(() =>
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                chest.GetDrops();
+            }
+        }).Wait(5000));
+    }
+
+    // A chest of three cards with at least one rare and one epic: packs that roll few commons
+    // to trade for them still hold three cards.
+    [Fact]
+    public void AChestWithMinimumRaritiesKeepsItsCardCount()
+    {
+        Host.Reset();
+        LootTuning chest = Chest("3\t1\t1\t1\t1");
+
+        for (int i = 0; i < 200; i++)
+        {
+            int cards = 0;
+            foreach (LootTuning.DropData drop in chest.GetDrops())
+            {
+                cards += drop._numCards[0];
+            }
+            Assert.Equal(3, cards);
+        }
+    }
+
+    // A lobby card whose loading animation has finished and removed itself, hidden with the lobby
+    // and shown again: the card's next tap plays the animation again.
+    [Fact]
+    public void ACardPlaysItsLoadingAnimationAgainAfterTheLastOneEnded()
+    {
+        Host.Reset();
+        var footprint = ScriptableObject.CreateInstance<PrefabFootprintConfig>();
+        footprint.themeLoadingAnimation = "ThemeLoadingAnimation";
+        Host.RegisterResource(footprint.themeLoadingAnimation, new GameObject("ThemeLoadingAnimation", typeof(RectTransform), typeof(ThemeSelectorAnimation)));
+        var asset = new GameObject("GameSettingsAsset").AddComponent<GameSettingsAsset>();
+        asset._footprint._value = footprint;
+        asset._themes._value = new SlotMachineLobbyConfig[0];
+        new GameObject("GameSettings").AddComponent<GameSettings>()._asset = asset;
+        new GameObject("Loading").AddComponent<AsynchronousLoadingManager>();
+        var config = new GameObject("classic").AddComponent<SlotMachineLobbyConfig>();
+        var card = new GameObject("Card").AddComponent<ThemeSelectorObjectAnimator>();
+
+        card.PlayShortAnimation(config);
+        Object.Destroy(ThemeSelectorAnimation._runningInstance.gameObject);
+        Host.Frame();
+        card.gameObject.SetActive(false);
+        card.gameObject.SetActive(true);
+        card.PlayShortAnimation(config);
+
+        Assert.True(ThemeSelectorAnimation._runningInstance != null);
+    }
+
+    // A glow that fades in once as it is shown (no repeat), hidden and shown again as a pooled
+    // effect is: it fades in again from its start value.
+    [Fact]
+    public void AMaterialFadeWithoutRepeatPlaysAgainWhenItsObjectIsShownAgain()
+    {
+        Host.Reset();
+        var go = new GameObject("Glow");
+        go.SetActive(false);
+        var material = new Material((Shader)null);
+        material.SetFloat("_Fade", 1f);
+        go.AddComponent<MeshRenderer>().sharedMaterial = material;
+        var fx = go.AddComponent<SD_MaterialFX>();
+        fx._propertyName = "_Fade";
+        fx._overrideStartValue = true;
+        fx._loopType = DG.Tweening.LoopType.Restart;
+        go.SetActive(true);
+        Host.Run(1f);
+        Assert.Equal(1f, fx._material.GetFloat("_Fade"));
+
+        go.SetActive(false);
+        go.SetActive(true);
+
+        Assert.Equal(0f, fx._material.GetFloat("_Fade"));
+    }
 }
