@@ -42,6 +42,7 @@ public class DragonsPearlMechanicView : MonoBehaviour {
 
 	public Action OnRespinsStart;
 	public Action OnRespinsEnd;
+	public Action<int> OnRespinsUpdated;
 	[HideInInspector]
 	public bool _jackpotWaitsForInput;
 	[HideInInspector]
@@ -116,6 +117,7 @@ public class DragonsPearlMechanicView : MonoBehaviour {
 		var spins = "respin";
 		if (count != 1) { spins += "s"; }
 		UpdateInfoText(count + " " + spins + " remaining");
+		if (OnRespinsUpdated != null) { OnRespinsUpdated(count); }
 
 		if (_doMessageBarVfx) {
 			AudioPlayer.instance.PlaySoundEffect(_respinRecharge, 0, _reelSoundVolume);

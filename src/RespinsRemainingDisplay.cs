@@ -118,6 +118,7 @@ public class RespinsRemainingDisplay : MonoBehaviour {
             // Subscribe to the Delegates in Mechanics View
             mechanics.OnRespinsStart += OnRespinStarted;
             mechanics.OnRespinsEnd += OnRespinEnd;
+            mechanics.OnRespinsUpdated += OnRespinsUpdated;
         } else {
             FC.Debug.LogError("RespinsRemainingDisplay: Missing DragonsPearlMechanicView!");
         }
