@@ -42,6 +42,7 @@ public class SpinTracking
 
 	public void Reset()
 	{
+		_betPerSpin = 0;
 		_betCnt = 0;
 		_betAmt = 0;
 		_winCnt = 0;
@@ -68,7 +69,8 @@ public class SpinTracking
 			tourneyChanged = true;
 		}
 
-		// _betPerSpin is 0 only before the first spin, which also sends change_bet, with val 0.
+		// _betPerSpin is 0 only before the first spin in a machine, which also sends change_bet,
+		// with val 0.
 		if (_betPerSpin == 0)
 		{
 			betPerSpinChanged = true;
@@ -282,7 +284,10 @@ public class SpinTracking
 			SendAppsflyerEvent(tEvent);
 		}
 
+		// The bet per spin carries into the next batch, so only a real change sends change_bet.
+		float betPerSpin = _betPerSpin;
 		Reset();
+		_betPerSpin = betPerSpin;
 	}
 
 	/// <summary>
