@@ -312,9 +312,9 @@ public class SuperMonkeyPachinko : MiniGameBase
             _currentWave = _currentWave._nextWaveId < 0 ? null : _waves[_currentWave._nextWaveId];
         }
 
-        // Reached without _endGame only when the wave chain ends; in that case no winnings or
-        // end-game call follow.
-        if (_endGame)
+        // Reached when no player is left or when the wave chain ends; either way the round ends
+        // and pays.
+        if (_endGame || _currentWave == null)
         {
             if (_onEndOfGame != null)
                 _onEndOfGame.Invoke();

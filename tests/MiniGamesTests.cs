@@ -873,6 +873,23 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(10 * 100, Coins());
     }
 
+    // The last wave of the chain (no next wave) ends the game too, with the players still in.
+    [Fact]
+    public void MonkeyPachinkoPaysThePointsCaughtWhenTheLastWaveEnds()
+    {
+        Host.Reset();
+        BonusScene();
+        SuperMonkeyPachinko game = Object.Instantiate(MonkeyPachinkoPrefab(Wave(SuperMonkeyPachinkoItem.Type.Banana, 5, 2, -1)));
+        Host.Run(2f);
+        var bananas = Object.FindObjectsOfType<SuperMonkeyPachinkoItem>();
+        Drop(bananas[0], game._players[0]);
+        Drop(bananas[1], game._players[1]);
+        Host.Run(4f);
+        Assert.True(game == null);
+        Assert.Equal(10 * 100, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(10 * 100, Coins());
+    }
+
     // A prefab component as the editor saves it: every view it names (objects, transforms, texts,
     // sprites, images, effects) is a child of its own, and its lists and sound settings are
     // empty rather than missing. Game components it names are left to the caller.
