@@ -541,6 +541,11 @@ public class ProgressivePickGame : MiniGameBase
         // _currentRound must stay below the number of prize lists in _allRoundsPrizes;
         // CheckCompletion ends the game at _numberOfRounds before this is reached again.
         _currentRoundPrizes = _model._allRoundsPrizes[_currentRound];
+        // The model's draw marked every prize it gives; the round marks them as they come out.
+        foreach (ProgressivePick.PickChestPrize prize in _currentRoundPrizes)
+        {
+            prize._isGiven = false;
+        }
 
         CreateChests();
 
@@ -856,15 +861,16 @@ public class ProgressivePickGame : MiniGameBase
                     _jackpotPrizeTransform = _chestPositions[chest._index];
                 }
 
-                // Only coin and diamond prizes are opened here; the others stay for
+                // Only coin and diamond prizes not yet won are opened here; the others stay for
                 // ShowAllPrizesCor at round end.
                 for (int i = 0; i < _chests.Count; ++i)
                 {
                     ProgressivePick.PickChestPrize chestPrize = _currentRoundPrizes[i];
                     ProgressivePickChest c = _chests[i];
 
-                    if (chestPrize._type == ProgressivePick.PrizeType.Coins || chestPrize._type == ProgressivePick.PrizeType.Diamonds)
+                    if (!chestPrize._isGiven && (chestPrize._type == ProgressivePick.PrizeType.Coins || chestPrize._type == ProgressivePick.PrizeType.Diamonds))
                     {
+                        chestPrize._isGiven = true;
                         // Coin chests
                         if (i == chest._index)
                         {

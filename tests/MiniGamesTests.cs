@@ -300,6 +300,28 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(2 * BET, Coins());
     }
 
+    // A reveal-all prize opens the round's coins not yet won and adds them to the game's balance;
+    // the round's end shows what is left on the chests still closed.
+    [Fact]
+    public void PickGamesRevealAllOpensTheCoinsNotYetWon()
+    {
+        Host.Reset();
+        BonusScene();
+        // Four coin chests of two bets, a reveal-all and a skull: the draw gives two coins, then
+        // the reveal-all.
+        ProgressivePickGame game = Object.Instantiate(ProgressivePickPrefab("round\nc 2 4\nr 0 1\ns 0 1\n", 6, 1));
+        Host.Run(1f);
+        foreach (int chest in new[] { 1, 3, 5 })
+        {
+            game.Chests[chest].OnClickEvent();
+            Host.Run(1.5f);
+        }
+        Assert.Equal(6, game.PrizeViews.Count);
+        Assert.Equal(4 * 2 * BET, game._totalCoinsCreditBalance.GetCredits());
+        Host.Run(5f);
+        Assert.True(game == null);
+    }
+
     // A spin that wins the bonus game: the machine's end-of-spin flow (SlotMachineFlow, with the
     // theme's MiniGameFlow step) opens the theme's bonus game, holds the machine in its bonus state
     // while the game plays and hands it back when the game closes.
