@@ -679,13 +679,6 @@ public class ProgressivePickGame : MiniGameBase
                     "<sprite=0>",
                     0d,
                     1f);
-
-                if (onCoinSpewDone != null)
-                {
-                    // onCoinSpewDone is only called on the lights path, so the multiplier bonus
-                    // that depends on it is never applied on the other two paths.
-                    HelperMethods.CallAfterDelay(onCoinSpewDone, 1f);
-                }
             }
             else
             {
@@ -699,6 +692,13 @@ public class ProgressivePickGame : MiniGameBase
                     playSounds: false,
                     preText: coinPretext);
             }
+        }
+
+        if (onCoinSpewDone != null)
+        {
+            // A second after the spew starts every path has added its coins to the balance (the
+            // coin loop's own delayed add is made first).
+            HelperMethods.CallAfterDelay(onCoinSpewDone, 1f);
         }
     }
 

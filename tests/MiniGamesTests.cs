@@ -300,6 +300,19 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(2 * BET, Coins());
     }
 
+    // A multiplier prize adds its coins, then multiplies the game's balance once they are in.
+    [Fact]
+    public void PickGamesMultiplierMultipliesTheBalance()
+    {
+        Host.Reset();
+        BonusScene();
+        ProgressivePickGame game = Object.Instantiate(ProgressivePickPrefab("round\nm 1 1 1 3 1\ns 0 5\n", 6, 1));
+        Host.Run(1f);
+        game.Chests[0].OnClickEvent();
+        Host.Run(2f);
+        Assert.Equal(3 * BET, game._totalCoinsCreditBalance.GetCredits());
+    }
+
     // A reveal-all prize opens the round's coins not yet won and adds them to the game's balance;
     // the round's end shows what is left on the chests still closed.
     [Fact]
