@@ -384,6 +384,14 @@ public class ProgressivePickGame : MiniGameBase
     {
         yield return new WaitForSeconds(delay);
 
+        // Without the intro (its option off, or the instructions screen shown instead) there is
+        // nothing to restore.
+        if (_mainGameBg == null)
+        {
+            StartCoroutine(EndGame(0f, true));
+            yield break;
+        }
+
         _outroBg.gameObject.SetActive(true);
         _root.SetActive(false);
         _introBg.SetActive(false);

@@ -300,6 +300,39 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(2 * BET, Coins());
     }
 
+    // The pick game's prefab with the option that a count-up banner ends the game, and its normal
+    // win banner (no intro and outro).
+    static ProgressivePickGame CountUpBannerPickPrefab(string weights)
+    {
+        ProgressivePickGame game = ProgressivePickPrefab(weights, 6, 1);
+        game._countUpBannerEndsGame = true;
+        var skeleton = Part<Spine.Unity.SkeletonAnimation>("banner skeleton", game.transform);
+        game._normalWinSpineBanner = Part<BonusGameSpineBanner>("normal win banner", game.transform);
+        game._normalWinSpineBanner._skeleton = skeleton;
+        game._normalWinSpineBanner._idleAnimName = "idle";
+        game._normalWinSpineBanner._hideAnimName = "hide";
+        return game;
+    }
+
+    // With the count-up banner option, the banner's close ends the game, also when no intro ran.
+    [Fact]
+    public void PickGamesCountUpBannerEndsTheGameWhenClosed()
+    {
+        Host.Reset();
+        BonusScene();
+        ProgressivePickGame game = Object.Instantiate(CountUpBannerPickPrefab("round\nc 2 1\ns 0 5\n"));
+        Host.Run(1f);
+        game.Chests[0].OnClickEvent();
+        Host.Run(1f);
+        game.Chests[1].OnClickEvent();
+        Host.Run(3f);
+        Assert.NotNull(game);
+        game._normalWinSpineBanner.Close();
+        Host.Run(2f);
+        Assert.True(game == null);
+        Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
+    }
+
     // A multiplier prize adds its coins, then multiplies the game's balance once they are in.
     [Fact]
     public void PickGamesMultiplierMultipliesTheBalance()
