@@ -478,7 +478,8 @@ public class ProgressivePickGame : MiniGameBase
             StartCoroutine(ShowAllPrizesCor(0.7f));
             HideAllChestsAndPrizes(2.5f);
 
-            if (!_countUpBannerEndsGame)
+            // With the count-up option the jackpot banner's close ends the game, when it shows.
+            if (!_countUpBannerEndsGame || !_playingJackpotAnimation || _jackpotSpineBanner == null)
             {
                 // A longer delay leaves room for the jackpot banner and effects when they are
                 // playing.

@@ -333,6 +333,21 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
     }
 
+    // With the count-up banner option, a last round that ends without the jackpot banner ends the
+    // game by itself.
+    [Fact]
+    public void PickGamesLastRoundWithoutAJackpotBannerEndsTheGame()
+    {
+        Host.Reset();
+        BonusScene();
+        ProgressivePickGame game = Object.Instantiate(CountUpBannerPickPrefab("round\npicks 1\nc 2 6\n"));
+        Host.Run(1f);
+        game.Chests[0].OnClickEvent();
+        Host.Run(5f);
+        Assert.True(game == null);
+        Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
+    }
+
     // A multiplier prize adds its coins, then multiplies the game's balance once they are in.
     [Fact]
     public void PickGamesMultiplierMultipliesTheBalance()
