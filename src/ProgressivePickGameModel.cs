@@ -256,7 +256,7 @@ public class ProgressivePickGameModel
                         for (int j = 0; j < pc; j++)
                         {
                             var p = prizes[j];
-                            if (p._type == PrizeType.Coins || p._type == PrizeType.Diamonds)
+                            if (!p._isGiven && (p._type == PrizeType.Coins || p._type == PrizeType.Diamonds))
                             {
                                 p._isGiven = true;
                                 totalWinnings += p._amount;

@@ -379,6 +379,7 @@ public class MiniGamesTests : System.IDisposable
         }
         Assert.Equal(6, game.PrizeViews.Count);
         Assert.Equal(4 * 2 * BET, game._totalCoinsCreditBalance.GetCredits());
+        Assert.Equal(4 * 2 * BET, (double)game._totalWinnings);
         Host.Run(5f);
         Assert.True(game == null);
     }
