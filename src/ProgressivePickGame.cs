@@ -384,6 +384,14 @@ public class ProgressivePickGame : MiniGameBase
     {
         yield return new WaitForSeconds(delay);
 
+        // Without the intro (its option off, or the instructions screen shown instead) there is
+        // nothing to restore.
+        if (_mainGameBg == null)
+        {
+            StartCoroutine(EndGame(0f, true));
+            yield break;
+        }
+
         _outroBg.gameObject.SetActive(true);
         _root.SetActive(false);
         _introBg.SetActive(false);
@@ -470,7 +478,8 @@ public class ProgressivePickGame : MiniGameBase
             StartCoroutine(ShowAllPrizesCor(0.7f));
             HideAllChestsAndPrizes(2.5f);
 
-            if (!_countUpBannerEndsGame)
+            // With the count-up option the jackpot banner's close ends the game, when it shows.
+            if (!_countUpBannerEndsGame || !_playingJackpotAnimation || _jackpotSpineBanner == null)
             {
                 // A longer delay leaves room for the jackpot banner and effects when they are
                 // playing.
@@ -541,6 +550,11 @@ public class ProgressivePickGame : MiniGameBase
         // _currentRound must stay below the number of prize lists in _allRoundsPrizes;
         // CheckCompletion ends the game at _numberOfRounds before this is reached again.
         _currentRoundPrizes = _model._allRoundsPrizes[_currentRound];
+        // The model's draw marked every prize it gives; the round marks them as they come out.
+        foreach (ProgressivePick.PickChestPrize prize in _currentRoundPrizes)
+        {
+            prize._isGiven = false;
+        }
 
         CreateChests();
 
@@ -674,13 +688,6 @@ public class ProgressivePickGame : MiniGameBase
                     "<sprite=0>",
                     0d,
                     1f);
-
-                if (onCoinSpewDone != null)
-                {
-                    // onCoinSpewDone is only called on the lights path, so the multiplier bonus
-                    // that depends on it is never applied on the other two paths.
-                    HelperMethods.CallAfterDelay(onCoinSpewDone, 1f);
-                }
             }
             else
             {
@@ -694,6 +701,13 @@ public class ProgressivePickGame : MiniGameBase
                     playSounds: false,
                     preText: coinPretext);
             }
+        }
+
+        if (onCoinSpewDone != null)
+        {
+            // A second after the spew starts every path has added its coins to the balance (the
+            // coin loop's own delayed add is made first).
+            HelperMethods.CallAfterDelay(onCoinSpewDone, 1f);
         }
     }
 
@@ -856,15 +870,16 @@ public class ProgressivePickGame : MiniGameBase
                     _jackpotPrizeTransform = _chestPositions[chest._index];
                 }
 
-                // Only coin and diamond prizes are opened here; the others stay for
+                // Only coin and diamond prizes not yet won are opened here; the others stay for
                 // ShowAllPrizesCor at round end.
                 for (int i = 0; i < _chests.Count; ++i)
                 {
                     ProgressivePick.PickChestPrize chestPrize = _currentRoundPrizes[i];
                     ProgressivePickChest c = _chests[i];
 
-                    if (chestPrize._type == ProgressivePick.PrizeType.Coins || chestPrize._type == ProgressivePick.PrizeType.Diamonds)
+                    if (!chestPrize._isGiven && (chestPrize._type == ProgressivePick.PrizeType.Coins || chestPrize._type == ProgressivePick.PrizeType.Diamonds))
                     {
+                        chestPrize._isGiven = true;
                         // Coin chests
                         if (i == chest._index)
                         {

@@ -69,7 +69,7 @@ public class SpinTracking
 			tourneyChanged = true;
 		}
 
-		// Reset sets _betPerSpin to 0, so the first spin of every batch also sends change_bet,
+		// _betPerSpin is 0 only before the first spin in a machine, which also sends change_bet,
 		// with val 0.
 		if (_betPerSpin == 0)
 		{
@@ -284,7 +284,10 @@ public class SpinTracking
 			SendAppsflyerEvent(tEvent);
 		}
 
+		// The bet per spin carries into the next batch, so only a real change sends change_bet.
+		float betPerSpin = _betPerSpin;
 		Reset();
+		_betPerSpin = betPerSpin;
 	}
 
 	/// <summary>

@@ -300,6 +300,90 @@ public class MiniGamesTests : System.IDisposable
         Assert.Equal(2 * BET, Coins());
     }
 
+    // The pick game's prefab with the option that a count-up banner ends the game, and its normal
+    // win banner (no intro and outro).
+    static ProgressivePickGame CountUpBannerPickPrefab(string weights)
+    {
+        ProgressivePickGame game = ProgressivePickPrefab(weights, 6, 1);
+        game._countUpBannerEndsGame = true;
+        var skeleton = Part<Spine.Unity.SkeletonAnimation>("banner skeleton", game.transform);
+        game._normalWinSpineBanner = Part<BonusGameSpineBanner>("normal win banner", game.transform);
+        game._normalWinSpineBanner._skeleton = skeleton;
+        game._normalWinSpineBanner._idleAnimName = "idle";
+        game._normalWinSpineBanner._hideAnimName = "hide";
+        return game;
+    }
+
+    // With the count-up banner option, the banner's close ends the game, also when no intro ran.
+    [Fact]
+    public void PickGamesCountUpBannerEndsTheGameWhenClosed()
+    {
+        Host.Reset();
+        BonusScene();
+        ProgressivePickGame game = Object.Instantiate(CountUpBannerPickPrefab("round\nc 2 1\ns 0 5\n"));
+        Host.Run(1f);
+        game.Chests[0].OnClickEvent();
+        Host.Run(1f);
+        game.Chests[1].OnClickEvent();
+        Host.Run(3f);
+        Assert.NotNull(game);
+        game._normalWinSpineBanner.Close();
+        Host.Run(2f);
+        Assert.True(game == null);
+        Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
+    }
+
+    // With the count-up banner option, a last round that ends without the jackpot banner ends the
+    // game by itself.
+    [Fact]
+    public void PickGamesLastRoundWithoutAJackpotBannerEndsTheGame()
+    {
+        Host.Reset();
+        BonusScene();
+        ProgressivePickGame game = Object.Instantiate(CountUpBannerPickPrefab("round\npicks 1\nc 2 6\n"));
+        Host.Run(1f);
+        game.Chests[0].OnClickEvent();
+        Host.Run(5f);
+        Assert.True(game == null);
+        Assert.Equal(2 * BET, SlotMachine.instance._bonusGameWinnings);
+    }
+
+    // A multiplier prize adds its coins, then multiplies the game's balance once they are in.
+    [Fact]
+    public void PickGamesMultiplierMultipliesTheBalance()
+    {
+        Host.Reset();
+        BonusScene();
+        ProgressivePickGame game = Object.Instantiate(ProgressivePickPrefab("round\nm 1 1 1 3 1\ns 0 5\n", 6, 1));
+        Host.Run(1f);
+        game.Chests[0].OnClickEvent();
+        Host.Run(2f);
+        Assert.Equal(3 * BET, game._totalCoinsCreditBalance.GetCredits());
+    }
+
+    // A reveal-all prize opens the round's coins not yet won and adds them to the game's balance;
+    // the round's end shows what is left on the chests still closed.
+    [Fact]
+    public void PickGamesRevealAllOpensTheCoinsNotYetWon()
+    {
+        Host.Reset();
+        BonusScene();
+        // Four coin chests of two bets, a reveal-all and a skull: the draw gives two coins, then
+        // the reveal-all.
+        ProgressivePickGame game = Object.Instantiate(ProgressivePickPrefab("round\nc 2 4\nr 0 1\ns 0 1\n", 6, 1));
+        Host.Run(1f);
+        foreach (int chest in new[] { 1, 3, 5 })
+        {
+            game.Chests[chest].OnClickEvent();
+            Host.Run(1.5f);
+        }
+        Assert.Equal(6, game.PrizeViews.Count);
+        Assert.Equal(4 * 2 * BET, game._totalCoinsCreditBalance.GetCredits());
+        Assert.Equal(4 * 2 * BET, (double)game._totalWinnings);
+        Host.Run(5f);
+        Assert.True(game == null);
+    }
+
     // A spin that wins the bonus game: the machine's end-of-spin flow (SlotMachineFlow, with the
     // theme's MiniGameFlow step) opens the theme's bonus game, holds the machine in its bonus state
     // while the game plays and hands it back when the game closes.
@@ -867,6 +951,23 @@ public class MiniGamesTests : System.IDisposable
         Drop(bombs[0], game._players[1]);
         Assert.False(game._players[1]._active);
         Drop(bombs[1], game._players[0]);
+        Host.Run(4f);
+        Assert.True(game == null);
+        Assert.Equal(10 * 100, SlotMachine.instance._bonusGameWinnings);
+        Assert.Equal(10 * 100, Coins());
+    }
+
+    // The last wave of the chain (no next wave) ends the game too, with the players still in.
+    [Fact]
+    public void MonkeyPachinkoPaysThePointsCaughtWhenTheLastWaveEnds()
+    {
+        Host.Reset();
+        BonusScene();
+        SuperMonkeyPachinko game = Object.Instantiate(MonkeyPachinkoPrefab(Wave(SuperMonkeyPachinkoItem.Type.Banana, 5, 2, -1)));
+        Host.Run(2f);
+        var bananas = Object.FindObjectsOfType<SuperMonkeyPachinkoItem>();
+        Drop(bananas[0], game._players[0]);
+        Drop(bananas[1], game._players[1]);
         Host.Run(4f);
         Assert.True(game == null);
         Assert.Equal(10 * 100, SlotMachine.instance._bonusGameWinnings);

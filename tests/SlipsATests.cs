@@ -78,6 +78,54 @@ public class SlipsATests
         Assert.Equal(1, played);
     }
 
+    // A machine whose win tunes also play on a spin that wins free spins plays its tune for an
+    // ordinary win as well, as the credits step assigns it.
+    [Fact]
+    public void AnOrdinaryWinPlaysItsTuneWhereFreeSpinWinsPlayTheirsToo()
+    {
+        Host.Reset();
+        Core.ClearRaw();
+        SlotMachine machine = NewMachine(100);
+        DataPersister.instance._data = new PersistedData { sounds = true };
+        AudioPlayer player = NewAudioPlayer();
+        var bigWinGo = new GameObject("BigWinText");
+        bigWinGo.SetActive(false);
+        Core.Register(bigWinGo.AddComponent<BigWinText>());
+        var tdmGo = new GameObject("TournamentDataManager");
+        tdmGo.SetActive(false);
+        TournamentDataManager.instance = tdmGo.AddComponent<TournamentDataManager>();
+        var settingsGo = new GameObject("GameSettings");
+        settingsGo.SetActive(false);
+        GameSettings.instance = settingsGo.AddComponent<GameSettings>();
+        GameSettings.instance._asset = settingsGo.AddComponent<GameSettingsAsset>();
+        var spewGo = new GameObject("SpewManager");
+        spewGo.SetActive(false);
+        SpewManager.instance = spewGo.AddComponent<SpewManager>();
+
+        var soundsGo = new GameObject("GenericBigWinSounds");
+        soundsGo.SetActive(false);
+        var sounds = soundsGo.AddComponent<GenericBigWinSounds>();
+        sounds._machineSpecialBigWinSounds = new[] { new GenericBigWinSounds.RangedSound() };
+        FCSoundClip tune = Clip("small win");
+        sounds._machineSpecialSmallWinSounds = new[] { new GenericBigWinSounds.RangedSound { _clip = tune } };
+        sounds._machineSpecialRanged5OAKSounds = new GenericBigWinSounds.RangedSound[0];
+        sounds._playSoundOnFreeSpinsAvailable = true;
+        soundsGo.SetActive(true);
+        try
+        {
+            machine._model._currentSpinResultSummary = new SpinResultSummary(200);
+            machine._model._currentPaylineResults = new System.Collections.Generic.List<PaylineResult>();
+            machine.EmitOnBeforeCreditsAssign();
+            Host.Run(0.1f);
+
+            Assert.Contains(player.GetComponentsInChildren<AudioSource>(), s => s.clip == tune._audioClip);
+        }
+        finally
+        {
+            GameSettings.instance = null;
+        }
+    }
+
     // The machine's bet list as UiManager loads it for the theme: the bet tuning for the player's
     // level (small bets on, so the quest minimum is not needed).
     static SlotMachine MachineWithBets()
@@ -148,6 +196,37 @@ public class SlipsATests
         dropdown.OnShow();
         Host.Run(0.5f);
         Assert.True(panel.gameObject.activeSelf);
+    }
+
+    // The spin batches the credits step adds each spin to, as the debug console's tracking logs
+    // show their events: after a batch of 20 paid spins the next spin at the same bet is no bet
+    // change, and a later change reports the bet it changed from.
+    [Fact]
+    public void ANewSpinBatchAtTheSameBetSendsNoBetChange()
+    {
+        Host.Reset();
+        SlotMachine machine = MachineWithBets();
+        var changes = new System.Collections.Generic.List<string>();
+        System.Action<string, string, LogType> logged = (message, stack, type) => { if (message.Contains("evt=change_bet")) changes.Add(message); };
+        ZENLANIX.Debug._handleLogCallback += logged;
+        CudlrMelroNor._trackingLogs = true;
+        try
+        {
+            for (int spin = 0; spin < 21; spin++)
+            {
+                machine._spinTracking.AddSpinResult(100, new SpinResultSummary { _spinType = SlotMachineModel.SpinType.Paid });
+            }
+            Assert.Single(changes);
+
+            machine._spinTracking.AddSpinResult(200, new SpinResultSummary { _spinType = SlotMachineModel.SpinType.Paid });
+            Assert.Equal(2, changes.Count);
+            Assert.Contains(", val=100,", changes[1]);
+        }
+        finally
+        {
+            CudlrMelroNor._trackingLogs = false;
+            ZENLANIX.Debug._handleLogCallback -= logged;
+        }
     }
 
     // The level-up banner (the slider) of a level past the tuning's prize table has no prize to
