@@ -179,9 +179,9 @@ public class TournamentSlotUi : MonoBehaviour
 
 		SetRank((double)data.r);
 
-		// This groups as (firstLoad && not current) || _wasOtherPlayer. A row that last showed the
-		// current player keeps its existing score text here.
-		if (firstLoad && !data.IsCurrentPlayer() || _wasOtherPlayer)
+		// Another player's score always shows. The current player's shows only on a row that last
+		// showed another player (a new row counts as such); on the player's own row SetScore keeps it.
+		if (!data.IsCurrentPlayer() || _wasOtherPlayer)
 		{
 			SetScoreText(data.s);
 		}
